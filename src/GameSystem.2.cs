@@ -1,16 +1,13 @@
+using Binding = Glb.Binding;
 using UnityEngine;
 using System;
 #if UNITY_IPHONE
 #endif
-using UnityEngine.UI;
 #if UNITY_5_0 || UNITY_5_1 || UNITY_5_2 || UNITY_5_3
-using UnityEngine.SceneManagement;
 #endif
 
 public partial class gameSystem {
-	public float [] layer_zoom;
 
-	gameSystem.SHARED_DATA shared_data;
 	sbyte [] img_load_type;
 	
 	void draw_ptn_key_sub (GameLib app, string str , int x, int y ,int w, int h ,int key,int idx,int csr, int sel, int win_mode) {

@@ -1,17 +1,8 @@
 using UnityEngine;
-using UnityEngine.UI;
-using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 
 public partial class gameSystem
 {
-	byte touch_mode;
-	short[][] map_escape_tbl;
 	int[] item_grp_tbl;
-	string[][] menu_sel_str_tbl;
-	string[][] menu_sel_ans_str_tbl;
-	int[][] item_dat_tbl;
-	int[][] item_effect_no_tbl;
 	void	menu_item_ctrl( GameLib app )
 	{
 		int			idx, kIdx;

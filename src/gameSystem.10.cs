@@ -1,15 +1,10 @@
 using System.Xml.Schema;
 using System.Security;
 using UnityEngine;
-using UnityEngine.UI;
-using UnityEngine.Networking;
 /// <summary>
 /// ゲーム補助プログラム
 /// </summary>
 public partial class gameSystem{
-int gchr_rinsetu_idx;
-public float []layer_zoom;
-SHARED_DATA shared_data;
 short []sys00_ptn;
 short []sys01_ptn;
 short []sys02_ptn;
@@ -17,8 +12,6 @@ short []sys06_ptn;
 short []sys07_ptn;
 short []kumo00_ptn;
 short []kumo02_ptn;
-short [][]chr_ptn_idx_tbl;
-short [][]top_obj_make_area_tbl;
 /// <summary>
 /// 反射方向さくせい座標 取得
 /// asebi06.c 7786

@@ -1,3 +1,4 @@
+using Binding = Glb.Binding;
 using UnityEngine;
 using UnityStandardAssets.ImageEffects;
 using System;
@@ -13,7 +14,6 @@ public partial class gameSystem {
 	private Vector2[][] req_uv = new Vector2[5000][];				// uv情報.
 	private Color[][] req_col = new Color[5000][];					// color情報.
 
-	private int[][] save_clip;															// クリッピング情報保存用
 
 	private sbyte[] game_center_save;				// GameCenterセーブエリア
 	private sbyte[] game_center_save_trans;			// GameCenterセーブエリア コピー先
@@ -168,7 +168,6 @@ public partial class gameSystem {
 	// テクスチャのidからGameObjectを引く配列 default=null
 	private GameObject[] gcam_tbl = new GameObject[10];			// カメラ格納配列
 	private GameObject[] gobj2d_tbl = new GameObject[10];			// 2dオブジェクトの格納配列
-	public Texture2D[] tex_tbl = new Texture2D[50];					// テクスチャデータ格納用
 	private Material[] mtl_tbl;							// マテリアル使い回し用データ
 
 	public float[] layer_zoom = new float[10];					// zoom量
@@ -177,7 +176,6 @@ public partial class gameSystem {
 
 	// テクスチャ削除フラグ
 	public bool[] cobj_data_del_flg = new bool[500];						// オブジェクト削除フラグ
-	public bool[] cobj_tex_del_flg = new bool[50];						// テクスチャ削除フラグ
 
 	public gameSystem.GameLib gameLibWork = new gameSystem.GameLib();				// ライブラリクラス
 	private SHARED_DATA shared_data = new SHARED_DATA();				// データ構造体

@@ -11,23 +11,18 @@ public partial class gameSystem
 	int[] mtl_tno = new int[Glb.REQ_SIZE];
 	int[] mtl_s = new int[Glb.REQ_SIZE];
 	int[] req_tno = new int[Glb.REQ_SIZE];
-	Vector3[][] req_vert = new Vector3[Glb.REQ_SIZE][];
-	Vector2[][] req_uv = new Vector2[Glb.REQ_SIZE][];
-	Color[][] req_col = new Color[Glb.REQ_SIZE][];
 	int[] req_vcnt = new int[Glb.REQ_SIZE];
 	int[] req_flg = new int[Glb.REQ_SIZE];
 	int[] req_mtl = new int[Glb.REQ_SIZE];
 	public string[] keep_read_tex_name = new string[Glb.TEX_MAX];
 	Font[] tex_font_res = new Font[Glb.FONT_MAX];
-	int[][] save_clip = new int[8][];
+	int[][] save_clip = new int[10][];
 
 	public bool[] cobj_tex_del_flg = new bool[Glb.TEX_MAX];
 	
 
 	// maingame -> gamelib(配信/アクション)
-	public GameLib gameLibWork;
 	// maingame -> shared data(全部送る)
-	SHARED_DATA shared_data;
 
 
 	//-------------------------
@@ -784,7 +779,7 @@ public partial class gameSystem
 
 	void setClipPush()
 	{
-		// save_clip has 8 rows, so pushes may nest 8 deep and must pair with pops.
+		// save_clip has 10 rows, so pushes may nest 10 deep and must pair with pops.
 		save_clip[save_clip_idx][0] = clip_x;
 		save_clip[save_clip_idx][1] = clip_y;
 		save_clip[save_clip_idx][2] = clip_w;

@@ -1,24 +1,12 @@
 using System;
 using UnityEngine;
-using UnityEngine.UI;
 
 
 public partial class gameSystem
 {
     /*** [3D] ***/
 
-    private GameObject[] gcam_tbl;
-    private GameObject[] gobj2d_tbl;
 
-    public Texture2D[] tex_tbl;
-    private int[] req_tno;
-    private Vector3[][] req_vert;
-    private Vector2[][] req_uv;
-    private Color[][] req_col;
-    private int[] req_vcnt;
-    private int[] req_flg;
-    public string[] keep_read_tex_name;
-    private Font[] tex_font_res;
 
     private float[] [] btl_chr_amb_light_col_tbl;
 

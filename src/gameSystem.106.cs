@@ -1,3 +1,4 @@
+using Binding = Glb.Binding;
 using UnityEngine;
 
 public partial class gameSystem

@@ -4,8 +4,6 @@ public partial class gameSystem
 	private int[] b_up_col_par_tbl;
 	private bool[] icade_button_selected;
 	private short[] icade_button_type;
-	public gameSystem.GameLib gameLibWork;
-	private gameSystem.SHARED_DATA shared_data;
 	
 	/// <summary>
 	/// Syncs the option cursor after a move and applies a pending button reassignment. Rows hold

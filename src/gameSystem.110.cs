@@ -1,9 +1,5 @@
 using UnityEngine;
 using System;
-using MiniJSON;
-using LitJson;
-using AssetBundles;
-using soundSystem;
 
 /*
  * ゲームシステム
@@ -369,7 +365,7 @@ public partial class gameSystem : MonoBehaviour {
 		}
 	}
 
-	private class SHARED_DATA {
+	private partial class SHARED_DATA {
 		public long menuKeyChk;
 		public long analog_key_dir_flg;
 		public long analog_key_dir_flg_old;
@@ -536,7 +532,7 @@ public partial class gameSystem : MonoBehaviour {
 		public int font_idx;
 	}
 
-	public class KATAMUKI {
+	public partial class KATAMUKI {
 		public float x;
 		public float y;
 		public float z;
@@ -548,7 +544,7 @@ public partial class gameSystem : MonoBehaviour {
 		}
 	}
 
-	public class GameWork {
+	public partial class GameWork {
 		public long analog_key_dir_flg;
 		public long analog_key_dir_flg_old;
 		public int analog_key_dir_idx;

@@ -1,6 +1,4 @@
 using UnityEngine;
-using U = UnityUtil;
-using UnityEngine.UI;
 
 public partial class gameSystem
 {
@@ -11,14 +9,10 @@ public partial class gameSystem
 //
 //////////////////////////////////////////////////////////////////////////////////
 	short[]	bup00_ptn;
-	short[]	bup01_ptn;
-	short[]	bup02_ptn;
-	short[]	bup03_ptn;
 	short[]	bup04_ptn;
 	short[]	bup05_ptn;
 	short[]	bup06_ptn;
 	short[]	bup07_ptn;
-	short[]	bup08_ptn;
 	short[]	bup09_ptn;
 	int[] bup_pos_tbl;
 	short[][] bup_num_tbl;

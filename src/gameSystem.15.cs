@@ -1,56 +1,13 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 public partial class gameSystem {
 	
 	//メンバ変数
-	public float[] layer_zoom;
 	
-	private SHARED_DATA shared_data = new SHARED_DATA();
 	
 	//other_param
 	private int[] col_tbl = {0,0xffffff,0xff2828,0x28ff28,0x2828ff,0xffff28,0x28ffff,0xff28ff,0xdfdfdf,0xc09020,0x805030,0xff8800};
 
-	/// <summary>
-	/// The first twelve rows have eight columns and the rest have six, so columns 6 and 7 can be
-	/// read only for indices 0 to 11.
-	/// </summary>
-	private short[][] otomon_para_tbl = {
-		new short[]{8000,15,33,27,13,33,0,0},
-		new short[]{7800,7,50,13,10,23,0,0},
-		new short[]{5500,16,30,28,18,26,1,0},
-		new short[]{7000,27,11,35,16,10,0,0},
-		new short[]{4000,7,45,20,30,23,2,0},
-		new short[]{4500,20,50,23,30,19,0,0},
-		new short[]{2500,23,28,18,9,22,0,1},
-		new short[]{6600,13,9,30,23,34,1,0},
-		new short[]{9500,8,22,37,9,15,1,1},
-		new short[]{4700,40,20,40,20,35,2,0},
-		new short[]{7500,17,2,27,20,48,1,2},
-		new short[]{6000,22,4,50,28,55,0,2},
-		new short[]{6500,40,20,5,40,30},
-		new short[]{4000,20,22,21,16,20},
-		new short[]{4800,29,23,31,12,12},
-		new short[]{8000,23,35,30,25,52},
-		new short[]{3000,35,50,15,23,45},
-		new short[]{6000,50,42,40,40,60},
-		new short[]{4500,15,30,23,25,27},
-		new short[]{3500,11,15,13,5,18},
-		new short[]{8000,46,20,20,20,60},
-		new short[]{7500,45,16,27,23,13},
-		new short[]{7100,38,22,35,28,24},
-		new short[]{9000,19,18,37,28,12},
-		new short[]{6400,28,6,13,17,26},
-		new short[]{4700,44,38,26,28,15},
-		new short[]{7900,25,40,40,40,45},
-		new short[]{5800,9,7,30,30,30},
-		new short[]{4600,35,3,16,13,10},
-		new short[]{4500,12,15,12,10,20},
-		new short[]{5600,25,15,30,30,23},
-		new short[]{3900,5,14,14,13,28},
-		new short[]{6000,40,10,30,23,35},//おたこ
-		new short[]{7500,45,10,30,7,6}//しろたま
-	};
 	
 	//sys
 	private short[] item_base_tbl = {0, 100, 180, 305, 362, 1000};

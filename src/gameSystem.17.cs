@@ -5,7 +5,6 @@ using System.Xml.Serialization;
 public partial class gameSystem {
 
 	//ゲームデータの管理クラス
-	private SHARED_DATA shared_data;
 
 	//==================================================================
 
@@ -19,7 +18,6 @@ public partial class gameSystem {
 	private int[] item_type_tbl;
 
 	//アイテムフラグテーブル
-	private int[][] item_dat_tbl;
 
 	//=========================================================================
 	private void party_stat_draw(GameLib app, int cur, int _lock, int mode, int key_req, int ofs_y, int ofs_mode) {

@@ -1,18 +1,13 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 public partial class gameSystem
 {
-	short[][] map_monster_group_tbl;
-	short[] map_mayose_dat_tbl;
 	
 	short[][] map_pos_tbl;
 	short[][] map_area_name_tbl;
 	
 	sbyte[][] encount_hosuu_tbl;
 	
-	short[] item_base_tbl;
-	int[][] item_dat_tbl;
 	
 	/// <summary>
 	/// True only while the script is waiting (3) or mov_next_flg is set, and either nothing is

@@ -12,22 +12,18 @@ public partial class gameSystem
     /// One bit per trophy id, read with bit_data_get so that tiers already unlocked are not set
     /// again.
     /// </summary>
-    private sbyte[] game_center_save;
 
-    private gameSystem.SHARED_DATA shared_data;
 
     /// <summary>
     /// Column 7 of each row is compared with attribute or companion levels, and column 3 with
     /// KEY_DIR_SC_UP.
     /// </summary>
-    private short[][] skill_data_tbl;
     private short[] zoku_lv_idx;
     private int[] skl_start_tbl;
     private int[] skl_max_tbl;
     private int[] skill_start_tbl;
     private sbyte[] otomon_skill_kaihou_lv_tbl;
     private string[] otomon_name;
-    private int[] map_item_max_tbl;
 
 #region Update_Counter
     private void Update_Counter( gameSystem.GameLib app,

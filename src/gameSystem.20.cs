@@ -1,15 +1,12 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 public partial class gameSystem
 {
-    private SHARED_DATA shared_data;				// スレッド間で共有するデータクラス
 
     // ss_gra.cから移動.
     private int[] top_msg_col_tbl = new int[] { 0xffffff, 0x80ffff, 0xb8ffff };
 
     // ss_btl_skill.cで使用される.
-    private short[][] skill_data_tbl;
 
     // ss_btl_act.cから.
     private int[] stat_darw_list = new int[] { 2, 4, 16, 64, 32, 8, 1024, 0, 2048, 4096, 8192, 16384, 32768, 65536, 131072, 262144, 524288, 1048576, 16777216, 4194304, 8388608, 33554432, 67108864, 268435456 };

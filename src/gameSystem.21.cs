@@ -1,15 +1,9 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 public partial class gameSystem
 {
 	private int[] btl_cmd_bup_tbl;
-	private int[] soubi_idx_tbl;
-	private short[][] skill_data_tbl;
-	private short[] gattai_magic_ptn_tbl;
 	private int[,] skill_icon_idx_tbl;
-	private int[][] item_dat_tbl;
-	private short[] amr_def_tbl;
 
 	private void chr_skill_draw(GameLib app, int m_mode)
 	{

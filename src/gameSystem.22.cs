@@ -26,16 +26,10 @@ public partial class gameSystem{
 		new sbyte[]{22,1},
 	};
 
-	short[] quest_narabi_tbl;
-	int[] soubi_idx_tbl;
 	int[] soubi_type_tbl2;
 	short[] fld_menu_idx_tbl;
-	string[][] menu_sel_str_tbl;
-	string[][] menu_sel_ans_str_tbl;
 
-	public float[] layer_zoom;		// g2d_req_draw（描画用の描画先テーブルを作る）　ズーム値
 	// === 共有データ構造体 ===============
-	private SHARED_DATA shared_data;
 
 	/// <summary>
 	/// k 0 is the weapon pass and k 1 the armour pass; a nonzero mode runs only the weapon pass.

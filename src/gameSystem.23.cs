@@ -1,8 +1,5 @@
 public partial class gameSystem {
-	private sbyte[][] KyukaTbl;
-	private short[][] skill_data_tbl;
 	private short[] msgDrw;
-	private short[] amr_def_tbl;
 
 	/// <summary>
 	/// Slides a character on ice floors. When the tile under the character's centre matches the

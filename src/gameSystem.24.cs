@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Text;
 public partial class gameSystem
 {
-	short[] item_base_tbl = new short[]{
+	short[] scr_item_base_tbl = new short[]{
 		128,119,123,126,226,130,233,207,169,172,183
 	};
 	/// <summary>
@@ -369,9 +369,9 @@ public partial class gameSystem
 							cnt = prm;
 							len++;
 						}
-						// kind indexes item_base_tbl (11 entries), and cod is the offset within
+						// kind indexes scr_item_base_tbl (11 entries), and cod is the offset within
 						// that kind.
-						if(chk_data(app,item_base_tbl[kind]+cod,val,cnt) == 0){
+						if(chk_data(app,scr_item_base_tbl[kind]+cod,val,cnt) == 0){
 							hit_flg = 0;
 						}
 					break;

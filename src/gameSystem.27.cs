@@ -2,14 +2,9 @@ using System;
 using System.Text;
 
 using UnityEngine;
-using GameVertex = gameGlobal.GameVertex;
 
 public partial class gameSystem
 {
-	gameSystem.SHARED_DATA shared_data = new SHARED_DATA();
-	string[] quest_name_tbl;
-	string[][] quest_setumei_tbl;
-	short[] quest_narabi_tbl;
 	int[] chr_name_col;
 	string[,] shop_sel_msg_tbl;
 

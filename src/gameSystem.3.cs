@@ -1,5 +1,5 @@
+using Binding = Glb.Binding;
 using UnityEngine;
-using UnityEngine.UI;
 using System;
 using System.IO;
 

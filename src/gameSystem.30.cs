@@ -1,10 +1,4 @@
-using Common;
-using Language;
-using Maps;
 using UnityEngine;
-using UnityEngine.UI;
-using Utf8Json;
-using UnityEngine.SceneManagement;
 
 public partial class gameSystem : MonoBehaviour
 {

@@ -1,12 +1,10 @@
 using UnityEngine;
 using System;
 using System.Linq;
-using UnityEngine.UI;
 
 public partial class gameSystem
 {
 	public const int KEY_DIR_SC_UP = 12;
-	public const int KEY_DIR_1 = 15;
 	public const int KEY_DIR_6 = 20;
 	public const int KEY_DIR_9 = 23;
 	public const int KEY_DIR_10 = 24;
@@ -22,10 +20,6 @@ public partial class gameSystem
 	public const long _KEY_DIR_1 = 32768;
 	public const int USER_KEY_BUTTON_MAX = 64;
 	public const int KEY_ALL_WORK_IDX = 120;
-	private int screen_width;
-	private int screen_height;
-	private int screen_ofx;
-	private int screen_ofy;
 	private short flick_end_flg;
 	private int zoom_tx;
 	private int zoom_ty;
@@ -33,13 +27,10 @@ public partial class gameSystem
 
 	private string[] checkName;
 
-	public float[] layer_zoom;
 
-	private gameSystem.SHARED_DATA shared_data;
 
 	private int[] flick_start_x;
 
-	private int[] touch_pos_x;
 
 	private int[] touch_pos_y;
 
@@ -49,7 +40,6 @@ public partial class gameSystem
 
 	private byte touch_mode;
 
-	private short[] bup00_ptn;
 
 	private short[] bup01_ptn;
 
@@ -61,7 +51,6 @@ public partial class gameSystem
 
 	private short[] map_mayose_dat_tbl;
 
-	private string[][] menu_sel_str_tbl;
 
 	private string[][] menu_sel_ans_str_tbl;
 	private void ply_next_pos_set(gameSystem.GameLib app, int x, int y, int talk_id)

@@ -1,22 +1,15 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 public partial class gameSystem
 {
-    private SHARED_DATA shared_data;
-    private byte touch_mode;
     private short[][] map_monster_group_tbl;
-    private short[] map_mayose_dat_tbl;
     private int[,] tougijyou_info_tbl;
     private int[] tougijyou_souki_icon_tbl;
-    private short[,] sel_btn_pos_tbl;
     private string[] tougijyou_emy_grp_name;
     private short[] tougijyou_syouhin_coin_num;
     private int[] tougijyou_souki_coin_num;
     private string[,] tougijyou_souki_list;
     private string[] tougijyou_jyouken_list;
-    private string[][] menu_sel_str_tbl;
-    private string[][] menu_sel_ans_str_tbl;
     private void mayose_ctrl(GameLib app)
     {
         int idx;

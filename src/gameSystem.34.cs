@@ -1,9 +1,7 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 public partial class gameSystem
 {
-	private gameSystem.SHARED_DATA shared_data;
 
 	private int[] drag_start_y;
 

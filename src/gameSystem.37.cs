@@ -1,9 +1,7 @@
+using Binding = Glb.Binding;
 using System;
 using System.Collections.Concurrent;
 using UnityEngine;
-using UnityEngine.UI;
-using fNetwork;
-using EMOJI;
 using Gatya;
 //==============================================================================
 //	ゲームシステム
@@ -293,7 +291,6 @@ public partial class gameSystem{
 		},
 	};
 
-    private short[]        amr_def_tbl;
 
 	//==========================================================
 	//	レビューページ表示

@@ -7,12 +7,9 @@ using System.IO;
 using System;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
-using k2i;
 #if UNITY_ANDROID
 #endif
-using UnityEngine.UI;
 #if UNITY_IPHONE
-using UnityEngine.Advertisements;
 #endif
 using System.Linq;
 

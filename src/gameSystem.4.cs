@@ -1,8 +1,6 @@
 using System.Text;
 using System.Security.Cryptography;
 using UnityEngine;
-using UnityEngine.SceneManagement;
-using I2.Loc;
 
 public partial class gameSystem {
 

@@ -1,5 +1,4 @@
 using System;using System.Collections;using System.Collections.Generic;
-using UnityEngine.UI;
 using UnityEngine;
 
 public partial class gameSystem
@@ -573,16 +572,6 @@ if (((app.joyTrg & _KEY_DIR_SOFT1) !=0))
 		sbyte[] icade_opt_syssave_idx;
 			sbyte[] map_pla_cnt_tbl;
 			
-			public Texture2D[] tex_tbl;
-			public float[] layer_zoom;
-			Font[] tex_font_res;
-			SHARED_DATA shared_data;
-			short[] sys00_ptn;
-			short[] sys01_ptn;
-			short[] sys04_ptn;
-			short[] sys05_ptn;
-			short[] sys06_ptn;
-			short[] chr_ptn;
 			short[] worp_data_get_tbl;
 			short[][] map_file_chg_tbl;
 			

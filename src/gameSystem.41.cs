@@ -1,11 +1,8 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 public partial class gameSystem {
 
-	public float[] layer_zoom;
 
-	private gameSystem.SHARED_DATA shared_data;
 
 	private short[][] kakusi_yuka_tbl;
 

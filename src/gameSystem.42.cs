@@ -145,10 +145,8 @@ public partial class gameSystem
 
 		}
 
-		private gameSystem.SHARED_DATA shared_data;
 		private short[] chr_ptn;
 		private int[] mark_alpha_tbl;
-		private int gchr_rinsetu_idx;
 		private void gctrl_v2_scr_push (gameSystem.GameLib app, int idx)
 		{
 				app.add_scr_x = app.v2_add_scr_x [idx];
@@ -462,7 +460,6 @@ public partial class gameSystem
 				cntPlayMoveStop = 0;
 		}
 
-public float[] layer_zoom;
 		private void gctrl_game_init (gameSystem.GameLib app)
 		{
 				sys_dialog_ctrl_init (app);

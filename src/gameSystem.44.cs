@@ -2,8 +2,6 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-    private SHARED_DATA shared_data;
-    private sbyte[][] move_point_tbl2;
 
     private int gctrl_gchr_move_add(GameLib app, int num, int mode, int eve)
     {

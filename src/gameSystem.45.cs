@@ -1,13 +1,10 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 public partial class gameSystem {
 
-    private SHARED_DATA shared_data;  // private
     /// <summary>
     /// Indexed [vec][i]: the corner numbers mov_hit_chk tests for each direction.
     /// </summary>
-    private sbyte[][] move_point_tbl;  // private
     /// <summary>
     /// Per-call y steps of the arc action, with the row chosen from ply_act_ach_max.
     /// </summary>

@@ -6,7 +6,6 @@ public partial class gameSystem {
     /// Rows are indexed by gchr_think_val. Column [2] picks the axis (0 = x), [3] and [4] are the
     /// two stop tiles, and [5] is the wait count loaded on arrival.
     /// </summary>
-    private   short[][] flo_thk_tbl ;
 
     //指定した座標がフロア位置から出て居ないか
     //num     : いるキャラNo

@@ -3,14 +3,11 @@ using UnityEngine;
 #pragma warning disable 0219,0168
 public partial class gameSystem
 {
-	private SHARED_DATA shared_data;
 	private int[][][] world_point_tbl2;
 	private int[][] world_point_tbl_sub;
 	private short[,] world_map_data_tbl;
 	private short[][] world_obj_data_tbl;
 	private short[] world_obj_parts_tbl;
-	private string[][] menu_sel_str_tbl;
-	private string[][] menu_sel_ans_str_tbl;
 
 	/// <summary>
 	/// This handles per-frame input on the travel screen. It returns early while a move plays or a

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 public partial class gameSystem
 {
@@ -8,7 +7,6 @@ public partial class gameSystem
 	private long[][] spc_key_buff;
 	private int[][] vect_spd_tbl;
 
-	public GameLib gameLibWork;
 
 	// 落下エリアとワープ先のテーブル
 	private int[][] fall_area_tbl;

@@ -1,10 +1,8 @@
 using UnityEngine;
 using System;
 using System.Security.Cryptography;
-using UnityEngine.UI;
 
 public partial class gameSystem {
-    private gameSystem.SHARED_DATA shared_data;
 
     /// <summary>
     /// Draws a character bust. Returns without drawing when the image for the base pattern is not
@@ -363,12 +361,7 @@ public partial class gameSystem {
 
     short[][] face_pos_tbl;
     short[] face_ptn_ofs_tbl;
-    short[][] otomon_hyoujyou_ofs_tbl;
-    short[] stat_bup_start_tbl;
 
-    int[] col_tbl;
-    short[][][] gatya_rare_tbl;
-    short[][][][] gatya_seed_item_tbl;
 
     /// <summary>
     /// Builds a weapon name with the inline colour code for slot_num filled slots, so col_idx_tbl
@@ -1308,9 +1301,7 @@ public partial class gameSystem {
 
     int[][] soubi_wep_chk_tbl;
 
-    int[] item_shop_tbl;
 
-    short[] wep_str_tbl;
 
     /// <summary>
     /// Overwrites have_item_list with the weapon item numbers 100..179 whose shop mask contains

@@ -1,12 +1,8 @@
 using System;
 using System.Xml.Serialization;
-using Cute;
 
 public partial class gameSystem
 {
-	public float[] layer_zoom;
-	private byte touch_mode;
-	private string[][] menu_sel_ans_str_tbl;
 	private void menu_save_ctrl(gameSystem.GameLib app)
 	{
 		int ret;

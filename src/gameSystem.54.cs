@@ -1,9 +1,5 @@
 public partial class gameSystem {
-  public float[] layer_zoom;
-  private gameSystem.SHARED_DATA shared_data;
-  private byte touch_mode;
   private string[] half_str_nannido;
-  private string[][] menu_sel_ans_str_tbl;
   private string[] eula_pp_str;
   private string[] e_eula_pp_str;
   private void menu_load_ctrl(GameLib app) {

@@ -1,8 +1,6 @@
 using System;
 using System.Xml.Serialization;
 using UnityEngine;
-using UnityEngine.UI;
-using UnityEngine.SceneManagement;
 
 public partial class gameSystem {
 	
@@ -13,22 +11,14 @@ public partial class gameSystem {
 	public const int KEY_DIR_2 = 16;
 	public const int KEY_DIR_3 = 17;
 	public const int KEY_DIR_5 = 19;
-	public const int KEY_DIR_6 = 20;
 	public const int KEY_DIR_7 = 21;
 	public const int KEY_DIR_8 = 22;
-	public const int KEY_DIR_9 = 23;
-	public const int KEY_DIR_10 = 24;
 	public const int KEY_DIR_11 = 25;
 	public const int KEY_DIR_12 = 26;
-	public const int KEY_DIR_14 = 28;
-	public const int KEY_DIR_16 = 30;
-	public const int KEY_DIR_17 = 31;
 	public const int KEY_DIR_18 = 32;
 	public const int KEY_DIR_19 = 33;
 	public const int KEY_DIR_20 = 34;
 	public const int KEY_DIR_21 = 35;
-	public const int KEY_DIR_22 = 36;
-	public const int KEY_DIR_23 = 37;
 	public const int KEY_DIR_26 = 40;
 	public const int KEY_DIR_30 = 44;
 	public const int KEY_DIR_MENU = 46;		// メニューキー
@@ -54,11 +44,9 @@ public partial class gameSystem {
 	int screen_ofy;							//縦オフセット
 	//----------------------------------
 	int[] para_icon_tbl;
-	int[] wep_para_use_tbl;
 	string[] add_para_name;
 	//----------------------------------
 	string[][] menu_sel_str_tbl;
-	string[][] menu_sel_ans_str_tbl;
 	//----------------------------------
 
 	static string[] item_nam_tbl;

@@ -2,15 +2,12 @@ using System;
 
 public partial class gameSystem
 {
-    private gameSystem.SHARED_DATA shared_data;
     private short[][] ini_ply_data;
     private short[] stat_bup_start_tbl;
     private int[] job_icon_tbl;
-    private short[] zoku_lv_idx;
     private string[] personal_data_idx;
     private string[,] personal_data;
     private string[] maou_lv_msg;
-    private short[] amr_def_tbl;
     
     private void menu_stat_ctrl(gameSystem.GameLib app)
     {

@@ -9,9 +9,6 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-    public Texture2D[] tex_tbl;
-    SHARED_DATA shared_data;
-    sbyte[] img_load_type;
     short[] map_bgm_tbl;
 
 

@@ -1,19 +1,10 @@
 using UnityEngine;
 using System;
-using UnityEngine.UI;
 
 public partial class gameSystem {
 
 	// -------------------------------------------------------
-	SHARED_DATA		shared_data;
 
-	byte		touch_mode;
-	int			[]soubi_idx_tbl;
-	byte		[]tairetu_narabi_idx_tbl;
-	string		[][]menu_sel_str_tbl;
-	string		[][]menu_sel_ans_str_tbl;
-	short		[]wep_str_tbl;
-	short		[]amr_def_tbl;
 
 	void	menu_tactics_ctrl(GameLib app) {
 		int	i;

@@ -833,15 +833,10 @@ public partial class gameSystem
 		app.sub_cock_draw_cancel_flg = 1;
 	}
 
-	private gameSystem.SHARED_DATA shared_data;
 
-	private int[] soubi_idx_tbl;
 
 	private byte[] tairetu_narabi_idx_tbl;
 
-	private int[][] item_dat_tbl;
 
-	private short[] amr_def_tbl;
 
-	private int[][] soubi_kouka_tbl;
 }

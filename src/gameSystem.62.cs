@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.UI;
 
 public partial class gameSystem
 {
@@ -691,12 +690,9 @@ public partial class gameSystem
         }
         return true;
     }
-    public float[] layer_zoom;
-    private SHARED_DATA shared_data;
     private string[] quest_name_tbl;
     private string[][] quest_setumei_tbl;
     private string[][] murabito_setumei_tbl;
-    private short[] quest_narabi_tbl;
     private int[][] sub_quest_item_tbl;
     private int[][,] sub_quest_clear_tbl;
     private int[][,] sub_quest_hensu_tbl;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 using System;
 
 public partial class gameSystem
@@ -13,12 +12,7 @@ public partial class gameSystem
 	LayoutItem[][] layoutItemButtonKakinPointShop	= null;
 
 	int idxSaveCharMsg				= 0;
-	SHARED_DATA shared_data;
-	byte touch_mode;
 	short[] st_bup04_ptn;
-	short[] fld_menu_idx_tbl;
-	string[][] menu_sel_str_tbl;
-	string[][] menu_sel_ans_str_tbl;
 	string[] fukidasiShopMessageTable;
 
 	// system画面

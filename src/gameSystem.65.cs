@@ -5,9 +5,7 @@ public partial class gameSystem {
     private short[] mon_zukan_narabi_tbl2;
     private short[] otomon_zukan_narabi_tbl;
     private float[,] zukan_cam_tbl;
-    private short[][] skill_data_tbl;
     private string[] seisoku_point_name;
-    private string[] otomon_name;
     private string[] shopPointInMessageTable;
     private void drawPointIn(GameLib app, int type) {
         int i;

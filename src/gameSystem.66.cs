@@ -2,18 +2,10 @@ using UnityEngine;
 
 public partial class gameSystem {
 
-	public string[] anime_name_tbl;
-	private string[] emy_anime_name_tbl;
 	private short[] bup11_ptn;
 	private short[] bup12_ptn;
-	private short[] mon_zukan_atama_tbl2;
-	private float[,] zukan_mon_cam_tbl;
 	private float[,] mon_zukan_scale_tbl;
-	private short[][] otomon_para_tbl;
 	private short[] otomon_get_gcoin_tbl;
-	private string[] otomon_name;
-	private string[] support_setumei;
-	private string[] tagenergy_name;
 
 	/// <summary>
 	/// Handles one frame of encyclopedia and companion-book input. First it completes a pending

@@ -1,12 +1,9 @@
 using UnityEngine;
-using UnityEngine.UI;
 using UnityEngine.Rendering;
-using UnityEngine.SceneManagement;
 
 
 public partial class gameSystem{
 
-    public float[] layer_zoom;
 
     //ドラッグタイプのメニュー用
     private int[]                  drag_key_area_ofy;
@@ -22,7 +19,6 @@ public partial class gameSystem{
     private sbyte[]                dram_roll_move_flg;
     private long[]                 key_def_tbl;
     private string[]                otomon_zukan_kasira_str;
-    private string[]                seisoku_point_name;
 
 
     /// <summary>

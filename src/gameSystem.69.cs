@@ -1,16 +1,8 @@
 public partial class gameSystem{
-private UnityEngine.GameObject[] gobj2d_tbl;
-private int[] touch_pos_x;
-private int[] touch_pos_y;
-private int[] last_touch_pos_x;
-private int[] last_touch_pos_y;
 private int[] first_touch_pos_x;
 private int[] first_touch_pos_y;
 private short[] sys03_ptn;
 private int[] labo_next_gold;
-private short[][] skill_data_tbl;
-private short[] zoku_lv_idx;
-private short[] gattai_magic_ptn_tbl;
 private void skill_data_draw(gameSystem.GameLib app,int xw,int yw,int show_chr,int skill_no,int rgb_col,int option,int str_mode)
 {
 int skill_no2=skill_no;

@@ -1,18 +1,12 @@
 public partial class gameSystem
 {
-	private int gchr_rinsetu_idx;
 
-	public float[] layer_zoom;
 
-	private gameSystem.SHARED_DATA shared_data;
 
-	private short[] chr_ptn;
 
 	private short[][] chr_ptn_tbl;
 
-	private int[] map_item_max_sum;
 
-	private int[] map_item_max_tbl;
 
 	private void gchr_init(gameSystem.GameLib app)
 	{

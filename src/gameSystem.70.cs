@@ -1,34 +1,13 @@
 using UnityEngine;
-public class gameSystem{
-	public const int KEY_DIR_SC_UP=12;
+public partial class gameSystem{
 	public const int KEY_DIR_SC_DN=13;
-	public const int KEY_DIR_1=15;
-	public const int KEY_DIR_7=21;
-	public const int KEY_DIR_9=23;
-	public const int KEY_DIR_10=24;
-	public const int KEY_DIR_11=25;
-	public const int KEY_DIR_16=30;
-	public const int KEY_DIR_17=31;
-	public const int KEY_DIR_18=32;
-	public const int KEY_DIR_19=33;
-	public const long _KEY_DIR_SELECT=1024;
 	public const long _KEY_DIR_9=8388608;
 	public const long DEF_KEY_MOVE=201;
-	public const int SYS_KEY_BUTTON_ON=256;
 	public	int				req_efe_idx;
 
-	int screen_ofx;
-	int screen_ofy;
-	GameObject [] gobj2d_tbl;
-	byte					touch_mode;
-	short[][] otomon_para_tbl;
-	short[] otomon_radar_item_tbl;
-	short[] otomon_get_gcoin_tbl;
 	byte[] sisetu_kaihou_jyouken;
-	string[] otomon_name;
 	string[] set_garden_type_name;
 
-    static string[] item_nam_tbl;
 /// <summary>
 /// This is the per-frame farm input handler. When SYS_KEY_BUTTON_ON is set, it runs the facility
 /// picker. When 0x20000000 is clear, it runs the plot grid, a companion menu or the seed list.

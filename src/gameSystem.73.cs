@@ -27,7 +27,6 @@ public partial class gameSystem
 	private short[] btbg18_ptn;		// チップテクスチャBTBG18用ポインタ
 	public string[] anime_name_tbl;		// キャラアニメーション名
 	public byte[] anime_type_tbl;		// キャラアニメーションタイプ
-	private string[] emy_anime_name_tbl;		// 敵キャラアニメーション名
 	public byte[] emy_anime_type_tbl;		// 敵キャラアニメーションタイプ
 	private float[,] btl_cam_dat;		// 戦闘シーン専用　カメラデータテーブル
 	/// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 using System.Text; // UTF-8制御
 using System.Xml; //XMLを扱うのに必要
 
@@ -12,11 +11,7 @@ public partial class gameSystem
     /// Texture slots used here: 100+ bodies, 108..113 enemies, 114+ weapons, 122+ second character
     /// textures, 130..139 freed on release.
     /// </summary>
-    public Texture2D[] tex_tbl;
-    public byte[] cobj_ani_type;
 
-    SHARED_DATA shared_data;
-    short[][] skill_data_tbl;
     int[][] chart_chk_tbl;
     float[,] btl_atk_snd_req_tbl;
     byte[] wep_tex_chg_tbl;

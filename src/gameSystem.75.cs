@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Security.Cryptography;
 using System.Xml.Serialization;
-using UnityEngine.UI;
 using Random = UnityEngine.Random;
 
 public partial class gameSystem {
@@ -911,7 +910,6 @@ public partial class gameSystem {
 	/// Rows are indexed by skill number. [0] is cost, [3] type, [8] base power, [9] and [10] effect
 	/// codes, [12] to [14] effect parameters.
 	/// </summary>
-	private short[][] skill_data_tbl;
 	private int[] ijyou_tbl;
 	private short[] heel_item_tbl;
 	private int[] heel_skill_tbl;

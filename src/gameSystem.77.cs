@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 public partial class gameSystem {
     public const int KEY_DIR_13 = 0x1B;

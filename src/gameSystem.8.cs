@@ -1,11 +1,6 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 public partial class gameSystem {
-	private int gchr_rinsetu_idx;
-	public float[] layer_zoom;
-	private gameSystem.SHARED_DATA shared_data;
-	private short[][] chr_ptn_tbl;
 	private short[][] chr_ptn_idx_tbl;
 	private int[,] hukidasi_ptn_tbl;
 	private int[][] pyon_spd_tbl;

@@ -1,11 +1,9 @@
 using UnityEngine;
 using System.Xml.Serialization;
-using UnityEngine.UI;
 
 
 public partial class gameSystem 
 {
-	short[][] skill_data_tbl;
 
 	//治癒系属性変換
 	int target_zoku_get( GameLib app , int idx )

@@ -4,9 +4,6 @@ using System.Security.Cryptography;
 
 public partial class gameSystem
 {
-	public byte[] cobj_ani_type;
-	private short[,] sub_quest_mon_cnt;
-	private string[] emy_anime_name_tbl;
 	private byte[][] btl_drop_rnd_tbl;
 
 	void btl_death_set(GameLib app, int idx, int mode)

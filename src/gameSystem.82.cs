@@ -2,9 +2,7 @@ using UnityEngine;
 
 public partial class gameSystem 
 {
-	private short[][] skill_data_tbl;
 	private sbyte[][] zoku_pw_chk;
-	private int[][] item_dat_tbl;
 
 	private void btl_que_chr_pos_ini_init(gameSystem.GameLib app){
 		for(int i = 0; i < KEY_DIR_SC_UP; i++){

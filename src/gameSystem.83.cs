@@ -1,12 +1,8 @@
 using UnityEngine;
-using UnityEngine.UI;
-using UnityEngine.Events;
-using UnityEngine.EventSystems;
 
 
 public partial class gameSystem{
 
-	private short[][] skill_data_tbl;
 
 
 

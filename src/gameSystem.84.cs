@@ -2,14 +2,11 @@ using System;
 
 public partial class gameSystem
 {
-	private short[][] skill_data_tbl;
-	public string[] anime_name_tbl;
 	private short[][] takara_tbl;
 	private short[][] iwa_tbl;
 	private short[] kara_percent;
 	private byte[] wep_atk_upper_idx;
 	private byte[] wep_takara_max;
-	private short[] lv_toppa_bonus_taru_tbl;
 
 	/// <summary>
 	/// Returns 0 unless area is below 3. With mode -1, later checks override earlier ones: effect 5

@@ -1,11 +1,8 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 public partial class gameSystem {
 
 	/* Variables */
-	public byte[] cobj_ani_type;
-	private short[][] skill_data_tbl;
 
 	/* Methods */
 	/*--------------------------------------------------------------------------

@@ -5,7 +5,6 @@ using UnityEngine;
 
 public partial class gameSystem{
 
-	private short[][] skill_data_tbl;
 
 	
 	//威力補正

@@ -1,10 +1,6 @@
 using UnityEngine;
 public partial class gameSystem     {
-	SHARED_DATA shared_data;
 	short[][] btl_mon_tap_aera_ofs_tbl;
-	short[][] skill_data_tbl;
-	int[][] item_dat_tbl;
-	int[][] item_effect_no_tbl;
 	
 
 	void btl_que_chr_sort(GameLib app,int idx)         					//内容:新規追加した行動待ちキャラの順番を決める 引数:idx…行動待ちにする番号						

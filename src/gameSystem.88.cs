@@ -1,11 +1,9 @@
 using UnityEngine;
-using UnityEngine.UI;
 using System.Runtime.Serialization.Formatters.Binary;
 
 
 public partial class gameSystem : MonoBehaviour
 {
-	private short[][]	skill_data_tbl;
 	private float[]		cpos_tbl;
 
 	int		get_cool_time( GameLib app , int use_idx,int skl_idx,int mode )

@@ -1,18 +1,11 @@
 using UnityEngine;
-using UnityEngine.UI;
-using UnityEngine.EventSystems;
 
 public partial class gameSystem
 {
-	gameSystem.SHARED_DATA shared_data;
 
-	int[] btl_cmd_bup_tbl;
-	short[][] skill_data_tbl;
 	int[][] anime_link_tbl;
 	int[][] b_key_tbl;
 	int[] b_chk_area;
-	int[][] item_dat_tbl;
-	int[][] item_effect_no_tbl;
 
 	/// <summary>
 	/// Queues a 2D effect into the first free slot of the 100-entry request table. Slot [0] is the

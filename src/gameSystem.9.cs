@@ -1,7 +1,6 @@
 using UnityEngine;
 
 public partial class gameSystem {
-	private int[][] pyon_spd_tbl;
 
 	private int gchr_think(GameLib app, int num, int flg)
 	{

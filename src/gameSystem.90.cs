@@ -1,10 +1,8 @@
 using System;
 using UnityEngine;
-using UnityEngine.UI;
 
 public partial class gameSystem
 {
-	private SHARED_DATA shared_data;
 	/// <summary>
 	/// This table is indexed by image number. In btl_chr_make, classes 1, 2/4/6, 3 and 8 pick which
 	/// base is added to area. Other values leave area unchanged.

@@ -3,16 +3,10 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-    private GameObject[] gobj2d_tbl;
-    private short[][] skill_data_tbl;
     private int[] mon_icon_tbl;
     private int[] mon_irregular_icon_tbl;
-    private short[] btl_otomo_act_icon;
-    private int[][] item_dat_tbl;
-    private int[][] item_effect_no_tbl;
     private short[] item_heal_hp_add_tbl;
     private short[] item_heal_mp_add_tbl;
-    private int[][] item_heal_hmp_add_tbl;
 
     private void btl_chr_img_init(GameLib app)
     {

@@ -1,17 +1,14 @@
 using UnityEngine;
 using System.Text;
 public partial class gameSystem {
-    gameSystem.SHARED_DATA shared_data;
     short[][] monster_skill_tbl;
     short[][] monster_group_tbl;
     short[][] monster_dat_tbl2;
-    short[][] skill_data_tbl;
     short[][] ran_efe_draw_tbl;
     short[][] ran_end_efe_draw_tbl;
     short[][] ran_dam_draw_wait;
     int[] slot_rnd_tbl;
     int[] slot_param_mode_rnd_tbl;
-    short[] otomon_radar_item_tbl;
     string[] btl_msg_tbl;
     void btl_pha_result_ini_set(GameLib app) {
         int i;

@@ -3,12 +3,10 @@ public partial class gameSystem {
 	/// Each entry is a monster number; death_cnt_add_mon_no_chk does a linear search over it.
 	/// </summary>
 	private int[] mon_no_tbl;
-	private short[][] skill_data_tbl;
 	private string[] hako_name_tbl;
 	/// <summary>
 	/// Indexed by item number; column 2 is a bitmask that tag_emy_chr_chg_chk tests.
 	/// </summary>
-	private int[][] item_effect_no_tbl;
 	
 	/// <summary>
 	/// Enemy model objects sit in cobj_data_obj starting at slot 8, so enemy slot idx - btl_ply_max

@@ -1,10 +1,4 @@
 using System;
-using mcs;
-using BestHTTP.Cookies;
-using BestHTTP;
-using mcs.AppsFlyerCs;
-using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using UnityEngine;
 public partial class gameSystem
 {

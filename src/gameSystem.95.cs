@@ -1,12 +1,8 @@
 using UnityEngine;
-using UnityEngine.UI;
 using System;
 
 public partial class gameSystem
 {
-    private GameObject[] gobj2d_tbl;
-    public float[] layer_zoom;
-    private SHARED_DATA shared_data;
     private int[] ply_next_lv;
     private int[] ply_next_lv2;
     private short[] ply_next_skill_lv;
@@ -14,13 +10,9 @@ public partial class gameSystem
     /// Per skill row, index 7 holds the level at which the skill is learned. A negative value there
     /// means magic_master_chk never grants it by level.
     /// </summary>
-    private short[][] skill_data_tbl;
     private float[][][] btl_chr_pos_dat_sub;
     private sbyte[][] bt_map_kousei_dat_sub;
     private sbyte[][] bt_map_kousei_dat_sub2;
-    private sbyte[] btl_btbg_tbl;
-    private int[] skl_start_tbl;
-    private int[] skl_max_tbl;
     private sbyte[] otomon_next_lv;
 
     /// <summary>

@@ -3,7 +3,6 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	private GameObject[] gobj2d_tbl;
 
 	public bool[] cam_flush_flg;
 
@@ -13,13 +12,10 @@ public partial class gameSystem
 
 	public Color[] cam_flush_col;
 
-	private SHARED_DATA shared_data;
 
 	private short[,] btl_bgm_bos_tbl;
 
-	private short[][] skill_data_tbl;
 
-	private string[] emy_anime_name_tbl;
 
 	private void pha_btl_ini3(GameLib app)
 	{

@@ -1,21 +1,17 @@
 using System;
 using UnityEngine;
-using UnityEngine.UI;
 using System.Security.Cryptography;
 using System.IO.Compression;
 using System.Net.Sockets;
 
 public partial class gameSystem {
 
-	private	SHARED_DATA			shared_data;				// クラスで管理していた Sprite やテーブルです
 
-	private	short[][] skill_data_tbl;					// スキルデータテーブル
 	private short[][] bt_map_kousei_dat;				// 戦闘背景マップ構成データ
 	private short[] lv_toppa_bonus_taru_tbl;			// Ｖ突破宝箱ＢＯＮＵＳ
 	private short[] hanten_emy_model_tbl;				// 反転敵キャラ
 	private short[] hanten_otomo_model_tbl;				// 反転おともキャラ
 	private short[] gattai_magic_ptn_tbl;				// 合体魔法
-	private int[][] item_effect_no_tbl;					// アイテムエフェクトテーブル
 	private int[][] soubi_kouka_tbl;					// 装備効果テーブル
 
 	/**

@@ -1,9 +1,7 @@
 using UnityEngine;
 using System;   // Math関数利用のため
-using UnityEngine.UI;
 
 public partial class gameSystem {
-	private short [][] skill_data_tbl;
 	private void  menu_skill_ctrl(gameSystem.GameLib app)
 	{
 		int type_cnt;

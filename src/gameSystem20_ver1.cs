@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.UI;
 public partial class gameSystem
 {
 /// <summary>
@@ -191,9 +190,6 @@ string[] zukan_zoku_name_tbl2 = {
 	"陰陽道",
 	"古代術"
 };
-string[][] menu_sel_str_tbl;
-string[][] menu_sel_ans_str_tbl;
-string[] otomon_name;
 string[] otomon_memo;
 
 	void menu_zukan_draw(GameLib app)

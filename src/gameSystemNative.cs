@@ -1,14 +1,7 @@
 using Slb;
-using Slb2d;
 
 public partial class gameSystem
 {
-	private int gchr_rinsetu_idx;
-	private gameSystem.SHARED_DATA shared_data;
-	private short[] map_mayose_dat_tbl;
-	private string[] num_str_large;
-	private string[][] menu_sel_str_tbl;
-	private string[][] menu_sel_ans_str_tbl;
 
 	//-----------------------------------------------------------------------------
 	int all_wep_sell_chk( gameSystem.GameLib app )

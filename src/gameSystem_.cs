@@ -1,12 +1,10 @@
 using System;
 using UnityEngine;
 using Object = UnityEngine.Object;
-using Cute;
 
 // ゲームシステム
 public partial class gameSystem
 {
-    gameSystem.SHARED_DATA shared_data;
 
 
     //----------------------------------------

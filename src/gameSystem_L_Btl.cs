@@ -1,20 +1,18 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 public partial class gameSystem {
 
     private short[] btl_mon_atk_efe_dat;
-    private short[][] skill_data_tbl;
     /// <summary>
     /// Vertical lift per animation step of a damage digit. The last step, 0, is the final height.
     /// </summary>
     private sbyte[] dam_move2= new sbyte [] {10 ,5 ,3 ,0};
-    private int[] ptn_col_tbl= new int [] {16777215 ,16777066 ,16766720
+    private int[] btl_ptn_col_tbl= new int [] {16777215 ,16777066 ,16766720
         ,16776448};
     /// <summary>
     /// Per img_no: the drawn digit size, then the horizontal step between digits.
     /// </summary>
-    private short[,] num_size_tbl2= new short [,] {{61 ,60} ,{48 ,48} ,{44 ,44}};
+    private short[,] btl_num_size_tbl2= new short [,] {{61 ,60} ,{48 ,48} ,{44 ,44}};
     private short[] nor_atk_efe_no_tbl= new short [] {33 ,34 ,31 ,35 ,32 ,30};
     
     /// <summary>
@@ -27,21 +25,21 @@ public partial class gameSystem {
         // Centers the number on psX, then moves to its rightmost digit. Multiplication binds
         // before the shift: three digits of width 60 add 120 >> 1 = 60, and half a width is taken
         // back below.
-        psX+= num_size_tbl2[img_no, 1] * (kazu_keta_get(app, data) -1) >> 1;
-        psX-= (num_size_tbl2[img_no, 1] >> 1) + ofs_size * num_size_tbl2[img_no
+        psX+= btl_num_size_tbl2[img_no, 1] * (kazu_keta_get(app, data) -1) >> 1;
+        psX-= (btl_num_size_tbl2[img_no, 1] >> 1) + ofs_size * btl_num_size_tbl2[img_no
             , 1] / 2;
         // ofs_size widens each digit cell by ofs_size whole widths. This shift moves the start
         // right so the widened number stays centered.
-        psX+= ofs_size * num_size_tbl2[img_no, 1] / 2 * (kazu_keta_get(app,
+        psX+= ofs_size * btl_num_size_tbl2[img_no, 1] / 2 * (kazu_keta_get(app,
             data) -1);
         do
             {
             loop= (int) (data % 10L);
             data/= 10L;
-            draw_ptn_sub_rgb(app, loop, psX, psY, num_size_tbl2[img_no, 0] +
-                ofs_size, num_size_tbl2[img_no, 0] + ofs_size, 0, ptn_col_tbl
+            draw_ptn_sub_rgb(app, loop, psX, psY, btl_num_size_tbl2[img_no, 0] +
+                ofs_size, btl_num_size_tbl2[img_no, 0] + ofs_size, 0, btl_ptn_col_tbl
                 [col]);
-            psX-= num_size_tbl2[img_no, 1] + ofs_size * num_size_tbl2[img_no
+            psX-= btl_num_size_tbl2[img_no, 1] + ofs_size * btl_num_size_tbl2[img_no
                 , 1];
             if(zketa != 0)
                 zketa--;
@@ -73,16 +71,16 @@ public partial class gameSystem {
             if(app.btl_dam_moji[idx][t][1] == 0){
                 draw_ptn_sub_rgb(app, (int) app.btl_dam_moji[idx][t][0],
                     psX -(int) KEY_DIR_2, psY -(int) dam_move2[(int) app
-                    .btl_dam_moji[idx][t][1]] + key, num_size_tbl2[img_no
-                    , 0], num_size_tbl2[img_no, 0], 0, ptn_col_tbl[col]);
+                    .btl_dam_moji[idx][t][1]] + key, btl_num_size_tbl2[img_no
+                    , 0], btl_num_size_tbl2[img_no, 0], 0, btl_ptn_col_tbl[col]);
                 key+= mvy;
                 mvy+= mvy;
                 }
             else
                 draw_ptn_sub_rgb(app, (int) app.btl_dam_moji[idx][t][0],
                     psX -(int) KEY_DIR_2, psY -(int) dam_move2[(int) app
-                    .btl_dam_moji[idx][t][1]], num_size_tbl2[img_no, 0],
-                    num_size_tbl2[img_no, 0], 0, ptn_col_tbl[col]);
+                    .btl_dam_moji[idx][t][1]], btl_num_size_tbl2[img_no, 0],
+                    btl_num_size_tbl2[img_no, 0], 0, btl_ptn_col_tbl[col]);
             // The step advances by ply_speed only once the delay in slot 2 has run out. It is
             // clamped to the last entry of dam_move2.
             if(app.btl_dam_moji[idx][t][1] < KEY_DIR_14 && app.btl_dam_moji[

@@ -3,7 +3,6 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-    short[][] skill_data_tbl;
     int[] stat_up_flg_list;
     int[] stat_down_flg_list;
     int[] stat_icon_list;
@@ -11,12 +10,9 @@ public partial class gameSystem
     /// stat_darw_list and stat_darw_icon_tbl are parallel by index; stat_taisei_darw_list and its
     /// icon table also read stat_darw_list at the same index.
     /// </summary>
-    int[] stat_darw_list;
     short[] stat_darw_icon_tbl;
-    int[] stat_taisei_darw_list;
     short[] stat_taisei_darw_icon_tbl;
 
-    int[][] item_dat_tbl;
 
     /// <summary>
     /// Draws the status and stat-change icons of fighter idx at x, y. Indices from btl_ply_max up

@@ -5,20 +5,14 @@ using UnityEngine;
 /// ダメージ表示シーケンス.
 /// </summary>
 public partial class gameSystem {
-	SHARED_DATA shared_data;
 	
-	short[][] btl_mon_tap_aera_ofs_tbl;
-	short[][] skill_data_tbl;
 	
-	string[] emy_anime_name_tbl;
 	
-	float[,] btl_cam_dat;
 	
 	sbyte[] dam_move;
 	sbyte[] up_move;
 	sbyte[] multi_dam_pos;
 	
-	int[][] item_effect_no_tbl;
 
 	//======================================================
 	// 関数名 :dam_draw
