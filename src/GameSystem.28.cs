@@ -1630,7 +1630,7 @@ using UnityStandardAssets.ImageEffects;
                                         if( app.scr_hensu[452 + num3] != (short)app.msg_num[0] )
                                         {
                                             num2 = app.msg_num[0];
-                                            scroll_base_pos_get(app, app.gchr_x[num2], app.gchr_y[num2]);
+                                            gctrl_scroll_base_pos_get(app, app.gchr_x[num2], app.gchr_y[num2]);
                                             app.v2_scr_x[num3] = app.scr_x;
                                             app.v2_scr_y[num3] = app.scr_y;
                                             app.v2_mini_scr_x[num3] = app.mini_scr_x;

@@ -150,8 +150,8 @@ public partial class gameSystem
 			y = this.gameLibWork.efe_pos[1];
 			z = this.gameLibWork.efe_pos[2];
 		}
-		this.efe_cam_idx = -1;
-		this.efe_cam_time = 2;
+		this.gameLibWork.efe_cam_idx = -1;
+		this.gameLibWork.efe_cam_time = 2;
 		this.efe_cam_idx_off_flg = false;
 		shared_data.effect_data_num = 0;
 		// Numbers from 5100 up name a linked sequence rather than a single effect.
@@ -504,11 +504,11 @@ public partial class gameSystem
 			this.now_tag_pos = new Vector3((float)this.gameLibWork.efe_pos[0] / 100f, (float)this.gameLibWork.efe_pos[1] / 100f, (float)this.gameLibWork.efe_pos[2] / 100f);
 			if (mode - 1 < this.gameLibWork.btl_ply_max)
 			{
-				this.now_tag_obj = this.GSYS.cobj_data_obj[(int)this.gameLibWork.scr_hensu[1211 + (int)this.gameLibWork.btl_chr_area[mode - 1]]];
+				this.now_tag_obj = GSYS.cobj_data_obj[(int)this.gameLibWork.scr_hensu[1211 + (int)this.gameLibWork.btl_chr_area[mode - 1]]];
 			}
 			else
 			{
-				this.now_tag_obj = this.GSYS.cobj_data_obj[8 + (mode - 1) - this.gameLibWork.btl_ply_max];
+				this.now_tag_obj = GSYS.cobj_data_obj[8 + (mode - 1) - this.gameLibWork.btl_ply_max];
 				base_pos.Set(x, y, z);
 			}
 		}
@@ -1092,6 +1092,19 @@ public partial class gameSystem
 		app.srnd_z[0] = app.srnd_w[0];
 		app.srnd_w[0] = (app.srnd_w[0] ^ app.srnd_w[0] >> KEY_DIR_5 & 8191L ^ (num ^ num >> 8 & 16777215L));
 		return (int)(app.srnd_w[0] % max);
+	}
+
+	/// <summary>
+	/// Same as srnd_i, on seed slot idx (slot 1 is the saved one that set_seed fills).
+	/// </summary>
+	private int srnd_i(gameSystem.GameLib app, int idx, long max)
+	{
+		long num = app.srnd_x[idx] ^ app.srnd_x[idx] << 11 & 4294967295L;
+		app.srnd_x[idx] = app.srnd_y[idx];
+		app.srnd_y[idx] = app.srnd_z[idx];
+		app.srnd_z[idx] = app.srnd_w[idx];
+		app.srnd_w[idx] = (app.srnd_w[idx] ^ app.srnd_w[idx] >> KEY_DIR_5 & 8191L ^ (num ^ num >> 8 & 16777215L));
+		return (int)(app.srnd_w[idx] % max);
 	}
 
 	/// <summary>

@@ -337,7 +337,7 @@ public partial class gameSystem
     }
 
     /*-------------------------------------------------------------------------*/
-    private void g3d_col_set_chr(GameLib app,int chr_idx, float r, float g, float b, float a, int max_ofs)
+    private void g3d_col_set_chr(GameLib app,int chr_idx, float r, float g, float b, float a, int max_ofs = 0)
     {
         g3d_col_set_chr_sub(app, chr_idx, r, g, b, a, max_ofs, -1, string.Empty);
     }

@@ -486,15 +486,15 @@ public partial class gameSystem
 			{
 				Int64 wkx;
 				Int64 wky;
-				int per_x;
-				int per_y;
+				int per_x2;
+				int per_y2;
 
 				wkx = ((wh - 8) * 65535) / get_ptn_width(app, ptnNo.PTN377);
 				wky = ((ht - 8) * 65535) / get_ptn_height(app, ptnNo.PTN377);
-				per_x = (int)((wkx * (int)100 + 58982) / 65535);
-				per_y = (int)((wky * (int)100 + 58982) / 65535);
+				per_x2 = (int)((wkx * (int)100 + 58982) / 65535);
+				per_y2 = (int)((wky * (int)100 + 58982) / 65535);
 
-				draw_ptn_sub2(app, ptnNo.PTN377, x + 4, y + 4, per_x, per_y, 0, 100, rgb_alpha, 0, 0, 0, 0, 0, 0);		// 中心
+				draw_ptn_sub2(app, ptnNo.PTN377, x + 4, y + 4, per_x2, per_y2, 0, 100, rgb_alpha, 0, 0, 0, 0, 0, 0);		// 中心
 			}
 
 			Int64 wk;
@@ -613,7 +613,7 @@ public partial class gameSystem
 	}
 
 	// 選択肢ウィンドウ
-	private void sel_window_draw(GameLib app, int x, int y, string[] str_tbl, string[] btn_str_tbl, int sel_max, int sel, int key_start, int key_add)
+	private void sel_window_draw(GameLib app, int x, int y, string[] str_tbl, string[] btn_str_tbl, int sel_max, int sel, int key_start, int key_add = 0)
 	{
 		// Forwards with null for the third table and zero for the remaining options.
 		sel_window_draw_sub(app, x, y, str_tbl, btn_str_tbl, null, sel_max, sel, key_start,key_add, 0, 0,0,0);

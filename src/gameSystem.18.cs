@@ -164,8 +164,8 @@ public partial class gameSystem
 				int tmp_x = app.move_pos_x[chr_num][app.move_pos_idx[chr_num]];
 				int tmp_y = app.move_pos_y[chr_num][app.move_pos_idx[chr_num]];
 				if (move_no == 201) {
-					tmp_x = scroll_base_x_get(app, tmp_x, 60);
-					tmp_y = scroll_base_y_get(app, tmp_y, 60);
+					tmp_x = gctrl_scroll_base_x_get(app, tmp_x, 60);
+					tmp_y = gctrl_scroll_base_y_get(app, tmp_y, 60);
 				}
 				app.view_object_x = tmp_x;
 				app.view_object_y = tmp_y;

@@ -947,7 +947,7 @@ public partial class gameSystem {
 		app.scr_msg_x = array[(int)app.scr_hensu[258]];
 		app.scr_msg_y = array2[(int)app.scr_hensu[258]];
 		app.uin_posi[0][2] = 0;
-		app.msgFlg = (int)this.msgDrw[(int)app.scr_hensu[258]];
+		app.msgFlg = (short)this.msgDrw[(int)app.scr_hensu[258]];
 		app.cur_ofs_x = 0;
 		app.cur_msg_len = 0;
 		app.msg_null_flg = 1;

@@ -3941,7 +3941,7 @@ private void paint_sub(gameSystem.GameLib app) {
 			app.credit_timer = -6;
 			app.credit_img_idx =
 			app.credit_img_idx2 =
-			app.credit_idx = 0;
+			(sbyte)(app.credit_idx = 0);
 			
 			__setColor(app, 0);
 			_fillRect(0,0,960,640);

@@ -444,10 +444,10 @@ public partial class gameSystem
             this.drawString_sub_key(app, subStr[j], textX[j], textY[j] + lineOfs[j], strFlg, 19 + j);
         }
         this.menu_time_gold_draw(app, 126, 539, 0);
-        this.party_stat_draw(app, -1, -1, 0, 0, 0, true);
+        this.party_stat_draw(app, -1, -1, 0, 0, 0, 1);
         if (app.selMnu == 2)
         {
-            this.fillRectRGB(0, 0, 960, 640, 2130706432u, 0, 1);
+            this.fillRectRGB(0, 0, 960, 640, 2130706432, 0, 1);
             // Rows 25, 26 and 27 of menu_sel_str_tbl belong to windows 0, 1 and 2.
             if (app.selEqu == 0)
             {
@@ -956,7 +956,7 @@ public partial class gameSystem
             // The confirm and gold notice are overlays on the rank screen and return early.
             if (app.selGrp == 2)
             {
-                this.fillRectRGB(0, 0, 960, 640, 2130706432u, 0, 1);
+                this.fillRectRGB(0, 0, 960, 640, 2130706432, 0, 1);
                 this.__setColor(app, 16777215);
                 for (int l = 0; l < 2; l++)
                 {
@@ -977,14 +977,14 @@ public partial class gameSystem
             }
             if (app.selGrp == 3)
             {
-                this.fillRectRGB(0, 0, 960, 640, 2130706432u, 0, 1);
+                this.fillRectRGB(0, 0, 960, 640, 2130706432, 0, 1);
                 this.draw_ptn(app, 486, 8, 205);
                 this.__setColor(app, 4797220);
                 this.drawString_sub(app, "ＧＯＬＤが足りません！", 480, 307, 9);
                 // Pattern 225 moves down 0 to 4 pixels, one step every 4 sysTim ticks, and
                 // repeats.
                 this.draw_ptn(app, 225, 860, 355 + app.sysTim / 4 % 5);
-                this.sys_key_req(14, -this.screen_ofx, -this.screen_ofy, this.screen_width, this.screen_height, true, 2);
+                this.sys_key_req(14, -this.screen_ofx, -this.screen_ofy, this.screen_width, this.screen_height, 1, 2);
                 return;
             }
         }

@@ -312,7 +312,7 @@ public partial class gameSystem
 										app.genCnt = 0;
 										app.selEqu = 0;
 										
-										app.gatya_rare = gatya_play(app, (short)(app.kakin_gatya_flg), out app.selUse, false );
+										app.gatya_rare = gatya_play(app, (byte)(app.kakin_gatya_flg), out app.selUse, false );
 										
 									}else{
 										
@@ -801,7 +801,7 @@ public partial class gameSystem
 											app.genCnt = 0;
 											app.selEqu = 0;
 											
-											app.gatya_rare = gatya_play(app, (short)(app.kakin_gatya_flg), out app.selUse, false );
+											app.gatya_rare = gatya_play(app, (byte)(app.kakin_gatya_flg), out app.selUse, false );
 											
 										}
 									}

@@ -699,7 +699,7 @@ public partial class gameSystem
                     app.sys_save[KEY_DIR_14] = app.sys_save[62];
                 }
 
-                app.pad_chg_wait = skip_time;
+                app.pad_chg_wait = (short)skip_time;
             }
         }
         return;

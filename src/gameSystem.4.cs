@@ -462,7 +462,7 @@ private void dialog( GameLib app, string bstr )
 				lCol=4797220;
 			}
 			app.dia_sub_str_col_num=-1;
-			sys_key_req(_KEY_DIR_20, -screen_ofx, -screen_ofy, screen_width, screen_height, 1, 2);
+			sys_key_req(KEY_DIR_20, -screen_ofx, -screen_ofy, screen_width, screen_height, 1, 2);
 		}
 		else if ( app.dialogFlg == 2 || app.dialogFlg == 3) {
 			// 0x7f in the top byte draws a half-transparent black cover over the screen.
@@ -478,7 +478,7 @@ private void dialog( GameLib app, string bstr )
 				lCol=4797220;
 			}
 			app.dia_sub_str_col_num=-1;
-			sys_key_req(_KEY_DIR_20, -screen_ofx, -screen_ofy, screen_width, screen_height, 1, 2);
+			sys_key_req(KEY_DIR_20, -screen_ofx, -screen_ofy, screen_width, screen_height, 1, 2);
 		}
 		else {
 
@@ -496,7 +496,7 @@ private void dialog( GameLib app, string bstr )
 				lCol=4797220;
 			}
 			app.dia_sub_str_col_num=-1;
-			sys_key_req(_KEY_DIR_20, -screen_ofx, -screen_ofy, screen_width, screen_height, 1, 2);
+			sys_key_req(KEY_DIR_20, -screen_ofx, -screen_ofy, screen_width, screen_height, 1, 2);
 			
 		}
 		app.diaTim++;
@@ -525,7 +525,7 @@ private void dialog( GameLib app, string bstr )
 	}
 }
 //敵依存のパラメータ（HP,MP）のセット
-private int otomon_para_get( GameLib app, int otomon_idx, int get_para, int chr )//1:hp,2:mp,3:atk,4:def,5:int,6:agi
+private int otomon_para_get( GameLib app, int otomon_idx, int get_para, int chr = 0 )//1:hp,2:mp,3:atk,4:def,5:int,6:agi
 {	
 	int ret = otomon_para_tbl[otomon_idx][get_para];
 	// Maps get_para 1-6 to chr_para_get indices: HP→8, MP→9, attack→0, defense→1, intelligence→4,

@@ -32,7 +32,7 @@ public partial class gameSystem {
 		int savedFlag3gs = this.shared_data.sys_flag_3gs;
 		this.shared_data.sys_flag_3gs = 0;
 		this.shared_data.sys_spc_col_flg = 2;
-		this.mini_map_wait = (this.kumo_stop = 0);
+		app.mini_map_wait = (sbyte)(this.kumo_stop = 0);
 		int tableIdx = this.map_file_tbl_idx_get(app, map_no, pla_no);
 		int fileOffset = 0;
 		app.map_png_num = (sbyte)tableIdx;
@@ -399,7 +399,7 @@ public partial class gameSystem {
 				{
 					this.ply_next_pos_add(app, ofsX, ofsY);
 				}
-				this.gctrl_chara_worp(app, app.plyIdx, (short)plyX, (short)plyY, (int)app.gchr_muki[app.plyIdx]);
+				this.gctrl_chara_worp(app, app.plyIdx, (short)plyX, (short)plyY, (short)app.gchr_muki[app.plyIdx]);
 				if (app.sys_save[28] == 0)
 				{
 					this.route_search_loop(app, loopFlg, loopMargin);
@@ -775,7 +775,7 @@ public partial class gameSystem {
 				ptnIdx += 2;
 			}
 		}
-		this.set_tex_pofs(0.5f);
+		this.set_pofs(0.5f);
 		int posX = wx;
 		while (posX < sizex)
 		{
@@ -957,7 +957,7 @@ public partial class gameSystem {
 			}
 			sx++;
 		}
-		this.set_tex_pofs(0f);
+		this.set_pofs(0f);
 		if (put_mode == 0)
 		{
 			this.SprReqSort(0, (int)this.shared_data.spr_req_cnt);
@@ -1056,8 +1056,8 @@ public partial class gameSystem {
 			}
 		}
 		app.next_sroll_init = savedSrollInit;
-		app.view_x = (float)savedViewX;
-		app.view_y = (float)savedViewY;
+		app.view_x = (int)savedViewX;
+		app.view_y = (int)savedViewY;
 		app.scr_now_x = savedNowX;
 		app.scr_now_y = savedNowY;
 		app.scr_put_dot_size_x = savedDotSizeX;

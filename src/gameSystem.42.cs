@@ -39,8 +39,8 @@ public partial class gameSystem
 								
 								// Flushes the sprites queued so far, so the image effect and later
 								// layers are drawn over them.
-								gameSystem.SprReqSort (0, shared_data.spr_req_cnt);
-								gameSystem.SprReqTrans (0, shared_data.spr_req_cnt, 1);
+								SprReqSort (0, shared_data.spr_req_cnt);
+								SprReqTrans (0, shared_data.spr_req_cnt, 1);
 
 								gameSystem.ImageEffect.Draw ();
 								
@@ -63,8 +63,8 @@ public partial class gameSystem
 										// restored.
 										int bak = shared_data.sys_flag_3gs;
 										shared_data.sys_flag_3gs = 0;
-										gameSystem.SprReqSort (0, shared_data.spr_req_cnt);
-										gameSystem.SprReqTrans (0, shared_data.spr_req_cnt, 1);
+										SprReqSort (0, shared_data.spr_req_cnt);
+										SprReqTrans (0, shared_data.spr_req_cnt, 1);
 										
 										shared_data.sys_flag_3gs = bak;
 								}
@@ -76,8 +76,8 @@ public partial class gameSystem
 								top_draw_chr_disp (app);
 								
 								//書き込んだ情報を描画
-								gameSystem.SprReqSort (0, shared_data.spr_req_cnt);
-								gameSystem.SprReqTrans (0, shared_data.spr_req_cnt, 1);
+								SprReqSort (0, shared_data.spr_req_cnt);
+								SprReqTrans (0, shared_data.spr_req_cnt, 1);
 
 								mini_map_posi = -1;
 								
@@ -467,7 +467,7 @@ public partial class gameSystem
 				app.mst_lok_fall = 0;
 				app.map_png_num = -1;
 				app.worpMuki2 = 3;
-				app.chr_make_pos_typ = app.local_map_jmp = 0;
+				app.chr_make_pos_typ = (short)(app.local_map_jmp = 0);
 		}
 		
 		private void gctrl_play_make (gameSystem.GameLib app, int num)
@@ -702,7 +702,7 @@ public partial class gameSystem
 		// requested unless more than 1 pixel stays visible on each axis and the image slot is
 		// loaded.
 		if (px >= 0 && py >= 0 && sh - py > 1 && sw - px > 1 && idx >= 0 && shared_data.all_img [idx] != -1) {
-				gameSystem.SprReqSub (shared_data.all_img [idx], x, y, (chr_ptn [pat] * 2 + px + ofs_x) / 2, (chr_ptn [pat + 1] * 2 + py + ofs_y) / 2, (sw - px) / 2, (sh - py) / 2, 0, 0,
+				SprReqSub (shared_data.all_img [idx], x, y, (chr_ptn [pat] * 2 + px + ofs_x) / 2, (chr_ptn [pat + 1] * 2 + py + ofs_y) / 2, (sw - px) / 2, (sh - py) / 2, 0, 0,
 						zoomX * 2, zoomY * 2, 0, pri, 0, alpha, 100);
 		}
 	}
@@ -768,7 +768,7 @@ public partial class gameSystem
 					}
 			
 				if (px >= 0 && py >= 0 && sizY - py > 1 && sizX - px > 1 && idx >= 0 && shared_data.all_img [idx] != -1) {
-						gameSystem.SprReq (shared_data.all_img [idx], x, y, (sx + px) / 2, (sy + py) / 2, (sizX - px) / 2, (sizY - py) / 2, 0, 0,
+						SprReq (shared_data.all_img [idx], x, y, (sx + px) / 2, (sy + py) / 2, (sizX - px) / 2, (sizY - py) / 2, 0, 0,
 						zoom * 2, zoom * 2, 0, pri, 0);
 				}
 		}
@@ -836,7 +836,7 @@ public partial class gameSystem
 }
 		private void ply_efe_draw_clr (gameSystem.GameLib app)
 		{
-				app.ply_plt_cnt = (short)0;
+				app.ply_plt_cnt = (sbyte)0;
 		}
 		
 }

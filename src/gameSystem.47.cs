@@ -525,8 +525,8 @@ public partial class gameSystem
         // mod 0 uses the movement direction and probes the centre after the step. Other mods use
         // the facing and probe the leading edge.
         int num2 = (mod != 0) ? ((int)app.gchr_muki[num]) : ((int)app.gchr_move_muki[num]);
-        int num3 = this.muki_pos_get2(app, 0, (int)app.gchr_x[num], (sbyte)num2, spd);
-        int num4 = this.muki_pos_get2(app, 1, (int)app.gchr_y[num], (sbyte)num2, spd);
+        int num3 = this.muki_pos_get2(app, 0, (short)app.gchr_x[num], (sbyte)num2, spd);
+        int num4 = this.muki_pos_get2(app, 1, (short)app.gchr_y[num], (sbyte)num2, spd);
         int num5;
         int num6;
         if (mod == 0)

@@ -356,7 +356,7 @@ public partial class gameSystem
 			}
 			if (app.ply_efe_cnt < 0)
 			{
-				app.gchr_flg[app.plyIdx] &= -193L;
+				app.gchr_flg[app.plyIdx] &= -193;
 			}
 			app.scr_flg[10] = (sbyte)(1 + app.plyIdx);
 			app.ply_fal_flg = 0;
@@ -551,7 +551,7 @@ public partial class gameSystem
 				else
 				{
 					talk_chk(app, app.plyIdx, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx], app.gchr_muki[app.plyIdx], 3);
-					app.gchr_flg[app.plyIdx] &= -32769L;
+					app.gchr_flg[app.plyIdx] &= -32769;
 					if (app.ply_act_flg == -1)
 					{
 						encounter_chk(app);
@@ -1423,7 +1423,7 @@ public partial class gameSystem
 						{
 							if (app.movKey == 1 || (slipFlag != 0 && app.ply_srp_cnt > 0) || pushFlag != 0)
 							{
-								app.gchr_flg[app.plyIdx] |= 192L;
+								app.gchr_flg[app.plyIdx] |= 192;
 								slideMoved = 1;
 								// Sliding runs along move_muki at twice the step, for example 30
 								// for a step of 15. The facing is corrected only when it points
@@ -1699,19 +1699,19 @@ public partial class gameSystem
 			}
 			if ((app.scr_hensu[4084] & 6) == 0)
 			{
-				app.gchr_flg[app.ply_sub_num] &= -193L;
+				app.gchr_flg[app.ply_sub_num] &= -193;
 				// The two party slots 0 and 1 are paired, so sub 1 looks at 0 and sub 0 looks at
 				// 1.
 				int subIdx = app.ply_sub_num & 1;
 				int otherIdx = subIdx + 1 & 1;
 				if ((app.gchr_flg[otherIdx] & 8L) != 0L)
 				{
-					app.gchr_flg[subIdx] |= 192L;
+					app.gchr_flg[subIdx] |= 192;
 					app.gchr_muki[subIdx] = app.gchr_muki[otherIdx];
 				}
 				if (app.ply_srp_cnt > 0 || pushFlag != 0)
 				{
-					app.gchr_flg[app.ply_sub_num] |= 192L;
+					app.gchr_flg[app.ply_sub_num] |= 192;
 				}
 			}
 		}

@@ -420,7 +420,7 @@ public partial class gameSystem {
   private int getWidthButtonEula() {
     // This is 20 px wider than the button drawn in drawButtonEula, which uses the text width plus
     // 40.
-    return this.get_str_width(!gameSystem.japan ? this.e_eula_pp_str[0] : this.eula_pp_str[0]) + 40 + 20;
+    return this.get_str_width(!japan ? this.e_eula_pp_str[0] : this.eula_pp_str[0]) + 40 + 20;
   }
 
   private void ctrlButtonEula(GameLib app) {
@@ -441,7 +441,7 @@ public partial class gameSystem {
   private void drawButtonEula(GameLib app) {
     if (this.eula_wait != 0)
       return;
-    string str = !gameSystem.japan ? this.e_eula_pp_str[0] : this.eula_pp_str[0];
+    string str = !japan ? this.e_eula_pp_str[0] : this.eula_pp_str[0];
     int sav = this.font_size;
     this.setFont(0, 18);
     int w = this.get_str_width(str) + 40;

@@ -76,7 +76,7 @@ public partial class gameSystem {
 					option |= 0x4000;
 					__setColor(app, 0xffff00);
 					if(app.sys_save[KEY_DIR_17] != 0 && app.selOptSta == 0){
-						j = gameSystem.icade_col_par_get();
+						j = icade_col_par_get();
 					}
 				}
 
@@ -395,7 +395,7 @@ public partial class gameSystem {
 					if(app.selOpt != 0 && app.sys_save[KEY_DIR_17] != 0)
 					{
 						option |= 0x4000;
-						i = gameSystem.icade_col_par_get();
+						i = icade_col_par_get();
 
 						__setColor(app, 0xffff00);
 						setHutiColor(app, 0);

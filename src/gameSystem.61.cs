@@ -321,7 +321,7 @@ public partial class gameSystem
 		// recounts `player_max`.
 		for (int i = 0; i < 6; i++)
 		{
-			app.scr_hensu[430 + i] = (int)app.keep_chr_narabi[i];
+			app.scr_hensu[430 + i] = (short)app.keep_chr_narabi[i];
 		}
 		app.player_max = (sbyte)this.player_num_get(app);
 		kill_menu();
@@ -379,7 +379,7 @@ public partial class gameSystem
 				if (num3 - 1 != (int)(app.itemIdxSta / 8))
 				{
 					this.snd_req_sub(app, 24, 1);
-					this.menu_flick_set(app, num3 - 1, (int)app.itemIdxSta, 8, false);
+					this.menu_flick_set(app, num3 - 1, (int)app.itemIdxSta, 8, 0);
 				}
 				else
 				{
@@ -389,11 +389,11 @@ public partial class gameSystem
 		}
 		else if (num3 == 2)
 		{
-			this.menu_flick_set(app, 0, (int)app.itemIdxSta, 8, true);
+			this.menu_flick_set(app, 0, (int)app.itemIdxSta, 8, 1);
 		}
 		else if (num3 == 3)
 		{
-			this.menu_flick_set(app, num / 8, (int)app.itemIdxSta, 8, true);
+			this.menu_flick_set(app, num / 8, (int)app.itemIdxSta, 8, 1);
 		}
 		if (num3 == 0)
 		{
@@ -593,7 +593,7 @@ public partial class gameSystem
 			app.itemIdxKeep3 = (int)app.itemIdx;
 			app.selOptKeep = (int)app.selOpt;
 			app.itemIdxStaKeep3 = (int)app.itemIdxSta;
-			app.genFlgKeep = (int)app.genFlg;
+			app.genFlgKeep = (sbyte)app.genFlg;
 			app.genCntKeep = app.genCnt;
 			app.itemIdxKeepFlag = true;
 			app.menu_memo_jump = true;
@@ -608,7 +608,7 @@ public partial class gameSystem
 			app.itemIdx = (sbyte)app.itemIdxKeep3;
 			app.selOpt = (sbyte)app.selOptKeep;
 			app.itemIdxSta = (sbyte)app.itemIdxStaKeep3;
-			app.genFlg = (short)app.genFlgKeep;
+			app.genFlg = (sbyte)app.genFlgKeep;
 			app.genCnt = app.genCntKeep;
 			app.itemIdxKeepFlag = false;
 			app.menu_memo_jump = false;
@@ -703,7 +703,7 @@ public partial class gameSystem
 		this.window_draw(app, 170, 153, 620, 236, 2048, 2, 100);
 		this.window_draw(app, 190, 397, 580, 126, 2048, 2, 100);
 		int num3 = this.draw_win_cur_area(app, 99, 442, 84, 78, 128, 100, 100, 18);
-		this.draw_ptn_sub2(app, 71, 107 + num3, 447 + num3, 100, 100, 0, 100, 100, 0, 0, 0, 0, 0, false);
+		this.draw_ptn_sub2(app, 71, 107 + num3, 447 + num3, 100, 100, 0, 100, 100, 0, 0, 0, 0, 0, 0);
 		this.drawLinePoly(188, 203, 772, 203, 0, 13812368, 0);
 		this.drawLinePoly(188, 204, 772, 204, 0, 13812368, 0);
 		this.drawLinePoly(226, 440, 734, 440, 0, 13812368, 0);
@@ -726,7 +726,7 @@ public partial class gameSystem
 				this.__setColor(app, 16776960);
 			}
 			this.window_draw(app, num4, num5, 280, 54, num6, 2, bright);
-			this.draw_ptn_sub2(app, 351, num4 + 12, num5 + 6, 80, 80, 0, 100, bright, 0, 0, 0, 0, 0, false);
+			this.draw_ptn_sub2(app, 351, num4 + 12, num5 + 6, 80, 80, 0, 100, bright, 0, 0, 0, 0, 0, 0);
 			this.drawString_sub(app, menu_name[i], num4 + 162, num5 + 22, 9);
 			this.sys_key_req(15 + i, num4, num5, 280, 54, 1, 2);
 		}

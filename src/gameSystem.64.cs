@@ -720,7 +720,7 @@ public partial class gameSystem
 			jump	= 1;
 		}
 
-		app.kakin_jump_flg	= jump;
+		app.kakin_jump_flg	= (short)jump;
 		// Saves and shows the overlay first. The jump itself runs later from
 		// checkWaitGoKakinPointThread with the stored return phase.
 		requestSaveKakinShop(app, true);

@@ -31,19 +31,19 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 				}
 				if( ((app.joyTrg & gameSystem._KEY_DIR_SELECT)!=0) || kidoku_flg==1 )
 				{
-					gameSystem.snd_req_sub(app,gameSystem.KEY_DIR_10,1);
+					snd_req_sub(app,gameSystem.KEY_DIR_10,1);
 			        if(app.scr_hensu[1]>=(int)sisetu_kaihou_jyouken[app.selOdr])
 			        {
 						app.selOpt=1;
 						app.selAsk=0;
 					}
 					else{
-						gameSystem.dialog(app,"まだ利用できない設備です。");
+						dialog(app,"まだ利用できない設備です。");
 					}
 				}
 				else if( (app.joyCnt & (1L<<(7)))!=0 )		///* カーソル左／↑ */
 				{
-	                gameSystem.snd_req_sub(app,gameSystem.KEY_DIR_9,1);
+	                snd_req_sub(app,gameSystem.KEY_DIR_9,1);
 					app.selOdr--;
 					if(app.selOdr<0)
 					{
@@ -52,7 +52,7 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 				}
 				else if( (app.joyCnt & (1L<<(6)))!=0 )		///* カーソル右／↓ */
 				{
-	                gameSystem.snd_req_sub(app,gameSystem.KEY_DIR_9,1);
+	                snd_req_sub(app,gameSystem.KEY_DIR_9,1);
 					app.selOdr++;
 					if(app.selOdr>2)
 					{
@@ -70,7 +70,7 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 				}
 				if( ( (app.joyTrg & gameSystem._KEY_DIR_SELECT)!=0) || kidoku_flg==1 )
 				{
-					gameSystem.snd_req_sub(app,gameSystem.KEY_DIR_10,1);
+					snd_req_sub(app,gameSystem.KEY_DIR_10,1);
 					app.selOpt=0;
 					if(app.selAsk!=0)
 					{
@@ -82,7 +82,7 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 						app.scr_hensu[3696+app.selCurPos]=0;	/* ID */
 						// Picker rows 0 to 2 map to plot types 1 to 3.
 						app.scr_hensu[3690+app.selCurPos]=(short)(1+app.selOdr);
-						gameSystem.dialog(app,set_garden_type_name[app.selOdr]+"\u3000をセットした！");
+						dialog(app,set_garden_type_name[app.selOdr]+"\u3000をセットした！");
 												
 						app.mnuFlg &=(~gameSystem.SYS_KEY_BUTTON_ON);
 						
@@ -101,7 +101,7 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 				}
 				else if( (app.joyCnt & ((1L<<(7))|(1L<<(6))))!=0 )		///* カーソル左右／↑↓ */
 				{
-	                gameSystem.snd_req_sub(app,gameSystem.KEY_DIR_9,1);
+	                snd_req_sub(app,gameSystem.KEY_DIR_9,1);
 					// Toggles between 0 and 1.
 					app.selAsk=(short)(((app.selAsk+1))&0x01);
 				}
@@ -125,24 +125,24 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 					    	if(app.scr_hensu[3702+app.selCurPos]>=100)
 							{
 												/* アイテムＬｉｓｔ(キー武器も処理) */
-								gameSystem.dialog(app,gameSystem.item_nam_tbl[app.scr_hensu[3702+app.selCurPos]]+"\u3000を収穫した！");
-								gameSystem.add_have_wep_item(app,(short)app.scr_hensu[3702+app.selCurPos],0,new short[]{0,KEY_DIR_7,KEY_DIR_16});
+								dialog(app,gameSystem.item_nam_tbl[app.scr_hensu[3702+app.selCurPos]]+"\u3000を収穫した！");
+								add_have_wep_item(app,(short)app.scr_hensu[3702+app.selCurPos],0,new short[]{0,KEY_DIR_7,KEY_DIR_16});
 								app.scr_hensu[3696+app.selCurPos]=0;
-								gameSystem.Update_Counter(app,(int)Def.INFO_ITEM,1);
-								gameSystem.Update_Counter(app,(int)Def.INFO_SYUUKAKUKAI,1);
+								Update_Counter(app,(int)Def.INFO_ITEM,1);
+								Update_Counter(app,(int)Def.INFO_SYUUKAKUKAI,1);
 							}
 							else
 							{
-								gameSystem.dialog(app,gameSystem.item_nam_tbl[app.scr_hensu[3702+app.selCurPos]]+"\u3000を"+gameSystem.get_str_large_num(app,app.scr_hensu[3708+app.selCurPos],1)+"個収穫した！");
+								dialog(app,gameSystem.item_nam_tbl[app.scr_hensu[3702+app.selCurPos]]+"\u3000を"+get_str_large_num(app,app.scr_hensu[3708+app.selCurPos],1)+"個収穫した！");
 								app.item_chk_cnt =app.scr_hensu[3708+app.selCurPos];
-								gameSystem.Update_Counter(app,(int)Def.INFO_ITEM,app.item_chk_cnt);
-								gameSystem.Update_Counter(app,(int)Def.INFO_SYUUKAKUKAI,1);
+								Update_Counter(app,(int)Def.INFO_ITEM,app.item_chk_cnt);
+								Update_Counter(app,(int)Def.INFO_SYUUKAKUKAI,1);
 
-								gameSystem.item_chk(app,app.scr_hensu[3702+app.selCurPos],1);
+								item_chk(app,app.scr_hensu[3702+app.selCurPos],1);
 
 								app.scr_hensu[3696+app.selCurPos]=0;	/* ID */
 							}
-							gameSystem.analytics_send_idx(app,78,1L);
+							analytics_send_idx(app,78,1L);
 							
 						}
 						else if(app.scr_hensu[3690+app.selCurPos]==3){  /**< 内職 */					
@@ -150,21 +150,21 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 							w=app.scr_hensu[3708+app.selCurPos];
 							// The reward is multiplied by one plus the count of item 352 held. For
 							// example, a base of 20 with 2 held pays 20+20*2=60.
-							w+=w*gameSystem.get_have_item_num(app,352,1);	/*釣り銭袋*/
-							gameSystem.dialog(app,"報酬としてジジョコインを"+gameSystem.get_str_large_num(app,w,1)+"枚受け取った！");
-							gameSystem.sint_add(app,app.scr_hensu,416,w);
+							w+=w*get_have_item_num(app,352,1);	/*釣り銭袋*/
+							dialog(app,"報酬としてジジョコインを"+get_str_large_num(app,w,1)+"枚受け取った！");
+							sint_add(app,app.scr_hensu,416,w);
 							// Coin total is capped at 99999.
-							if(gameSystem.sint_get(app,app.scr_hensu,416)>99999)
+							if(sint_get(app,app.scr_hensu,416)>99999)
 							{
-								gameSystem.sint_set(app,app.scr_hensu,416,99999);
+								sint_set(app,app.scr_hensu,416,99999);
 							}
 							// Plot IDs are stored one-based so that 0 can mean empty. The
 							// companion data is therefore indexed by ID-1.
-							gameSystem.otomo_exp_dat_set2(app,app.scr_hensu[3696+app.selCurPos]-1,gameSystem.KEY_DIR_16);	/* レベルアップ処理 */
+							otomo_exp_dat_set2(app,app.scr_hensu[3696+app.selCurPos]-1,gameSystem.KEY_DIR_16);	/* レベルアップ処理 */
 							app.scr_hensu[3696+app.selCurPos]=0;	/* ID */
-							gameSystem.analytics_send_idx(app,79,1L);
+							analytics_send_idx(app,79,1L);
 						}
-						gameSystem.syuukaku_time_keep(app);
+						syuukaku_time_keep(app);
 					}
 				
 
@@ -174,7 +174,7 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 				if( ( (app.joyCnt & (gameSystem._KEY_DIR_SELECT|gameSystem.DEF_KEY_MOVE))==0) && ( (app.joyOldOffTrg & ((1L<<(14))|(1L<<(15))|(1L<<(16))|(1L<<(17))|(1L<<(18))|(1L<<(19))))!=0) )
 				{
 					w1=app.selCurPos;
-					app.selCurPos=(short)gameSystem.get_sc_key_idx( (long)(app.joyOldOffTrg & ((1L<<(14))|(1L<<(15))|(1L<<(16))|(1L<<(17))|(1L<<(18))|(1L<<(19)))) );
+					app.selCurPos=(short)get_sc_key_idx( (long)(app.joyOldOffTrg & ((1L<<(14))|(1L<<(15))|(1L<<(16))|(1L<<(17))|(1L<<(18))|(1L<<(19)))) );
 					// Tapping the plot that is already selected counts as confirm.
 					if(w1==app.selCurPos)
 					{
@@ -182,56 +182,56 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 					}
 					else
 					{
-		                gameSystem.snd_req_sub(app,gameSystem.KEY_DIR_9,1);
-						gameSystem.sel_ctrl_sub_init(app,2,app.selCurPos,6,3,1);
+		                snd_req_sub(app,gameSystem.KEY_DIR_9,1);
+						sel_ctrl_sub_init(app,2,app.selCurPos,6,3,1);
 					}
 				}
 				if( ((app.joyTrg & gameSystem._KEY_DIR_SELECT)!=0) || kidoku_flg==1 )
 				{
-					gameSystem.snd_req_sub(app,gameSystem.KEY_DIR_10,1);
+					snd_req_sub(app,gameSystem.KEY_DIR_10,1);
 					if(app.selSys!=0)
 					{
 						app.selSys=0;
 						app.selCurPos=0;
-						gameSystem.sel_ctrl_sub_init(app,2,app.selCurPos,6,3,1);
+						sel_ctrl_sub_init(app,2,app.selCurPos,6,3,1);
 					}
 						
 					else if( (app.selPos!=0) && (app.sys_save[129+app.selCurPos]==0) )
 					{
 						if( (app.scr_hensu[3690+app.selCurPos]==1) && (app.scr_hensu[3696+app.selCurPos]>=KEY_DIR_11) )
 						{
-							k=gameSystem.ueki_time_get(app,app.selCurPos,0);
-							w1=gameSystem.ueki_time_get(app,app.selCurPos,1);
-							w2=gameSystem.ueki_time_get(app,app.selCurPos,2);
+							k=ueki_time_get(app,app.selCurPos,0);
+							w1=ueki_time_get(app,app.selCurPos,1);
+							w2=ueki_time_get(app,app.selCurPos,2);
 							app.dialogFlg=2;
 							// All three remaining-time parts at zero means growth or the job has
 							// finished.
 							if( ( (w1 == 0) && (k == 0) ) && (w2 == 0) )
 							{
 								app.diaSubStr="花の収穫後、設備を入れ替えられます。";
-								gameSystem.dialog(app,"畑には収穫可能な花が咲いています。 ");
+								dialog(app,"畑には収穫可能な花が咲いています。 ");
 							}
 							else
 							{
 								app.diaSubStr="球根の収穫後、設備を入れ替えられます。";
-								gameSystem.dialog(app,"畑にまだ球根が植えられています。");
+								dialog(app,"畑にまだ球根が植えられています。");
 							}
 						}
 						else if( (app.scr_hensu[3690+app.selCurPos]==3) && (app.scr_hensu[3696+app.selCurPos]>0) )
 						{
-							k=gameSystem.ueki_time_get(app,app.selCurPos,0);
-							w1=gameSystem.ueki_time_get(app,app.selCurPos,1);
-							w2=gameSystem.ueki_time_get(app,app.selCurPos,2);
+							k=ueki_time_get(app,app.selCurPos,0);
+							w1=ueki_time_get(app,app.selCurPos,1);
+							w2=ueki_time_get(app,app.selCurPos,2);
 							app.dialogFlg=2;
 							if( ( (w1 == 0) && (k == 0) ) && (w2 == 0) )
 							{
 								app.diaSubStr="成果の確認後、設備を入れ替えられます。";
-								gameSystem.dialog(app,"使い魔が内職を完了しています。 ");
+								dialog(app,"使い魔が内職を完了しています。 ");
 							}
 							else
 							{
 								app.diaSubStr="使い魔が内職を完了後、設備を入れ替えられます。";
-								gameSystem.dialog(app,"使い魔が派遣中の状態です。");
+								dialog(app,"使い魔が派遣中の状態です。");
 							}
 						}
 						else
@@ -268,16 +268,16 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 								app.otomon_otachidai_flg =true; 
 								app.otomon_zukan_flg =true;
 								gobj2d_tbl[3].transform.localScale =new Vector3(1.0f,1.0f,1.0f);
-								gameSystem.menu_zukan_init(app);
+								menu_zukan_init(app);
 							}
 						}
 						else if(app.scr_hensu[3690+app.selCurPos]==1)  /**< 畑 */
 						{
 							if(app.scr_hensu[3696+app.selCurPos]>=KEY_DIR_11)
 							{
-								k=gameSystem.ueki_time_get(app,app.selCurPos,0);
-								w1=gameSystem.ueki_time_get(app,app.selCurPos,1);
-								w2=gameSystem.ueki_time_get(app,app.selCurPos,2);
+								k=ueki_time_get(app,app.selCurPos,0);
+								w1=ueki_time_get(app,app.selCurPos,1);
+								w2=ueki_time_get(app,app.selCurPos,2);
 								// wk is the number of accelerator items (343) needed: the whole
 								// units k, plus one if any remainder is left in w1 or w2. For
 								// example, k=2, w1=0, w2=5 needs 3.
@@ -289,25 +289,25 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 								if(( (w1==0) && (k==0) ) && (w2==0)){
 									// A weapon harvest is refused when the weapon list is full. A
 									// stacked item is refused if the new total would pass 99.
-									if( (app.scr_hensu[3702+app.selCurPos]>=100) && (gameSystem.get_have_wep_num(app)>=gameSystem.get_now_wep_have_max(app)) )
+									if( (app.scr_hensu[3702+app.selCurPos]>=100) && (get_have_wep_num(app)>=get_now_wep_have_max(app)) )
 									{
 										app.selOpt=0;
 										app.dialogFlg=2;
 										app.diaSubStr="所持数を減らしてから収穫してください。";
-										gameSystem.dialog(app,"武器これ以上持てません！");
+										dialog(app,"武器これ以上持てません！");
 									}
-									else if( (app.scr_hensu[3702+app.selCurPos]<100) && ((gameSystem.get_have_item_num(app,app.scr_hensu[3702+app.selCurPos],1)+app.scr_hensu[3708+app.selCurPos])>99) )
+									else if( (app.scr_hensu[3702+app.selCurPos]<100) && ((get_have_item_num(app,app.scr_hensu[3702+app.selCurPos],1)+app.scr_hensu[3708+app.selCurPos])>99) )
 									{
 										app.selOpt=0;
 										app.dialogFlg=2;
 										app.diaSubStr="所持数を減らしてから収穫してください。";
-										gameSystem.dialog(app,gameSystem.item_nam_tbl[app.scr_hensu[3702+app.selCurPos]]+"はこれ以上収穫できません！");
+										dialog(app,gameSystem.item_nam_tbl[app.scr_hensu[3702+app.selCurPos]]+"はこれ以上収穫できません！");
 									}
 									else
 									{
 										app.sftKeyChg=0;
 										app.farm_efe_set=1;
-										gameSystem.draw_2d_req_init(app);
+										draw_2d_req_init(app);
 										// A weapon, or a count of 6 or more, gets the larger
 										// effect pair.
 										if(  (app.scr_hensu[3702+app.selCurPos]>=100)||( app.scr_hensu[3708+app.selCurPos]>=6 ) )
@@ -315,16 +315,16 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 											// The grid has 3 columns and 2 rows. x =
 											// 230+column*250 and y = 300+row*210, so plot 4 sits
 											// at (480,510) plus the screen offset.
-											gameSystem.draw_2d_req(app,434,screen_ofx+(230+(app.selCurPos%3)*250),screen_ofy+(300+(app.selCurPos/3)*210),0);  /**< キラキラ */
+											draw_2d_req(app,434,screen_ofx+(230+(app.selCurPos%3)*250),screen_ofy+(300+(app.selCurPos/3)*210),0);  /**< キラキラ */
 											req_efe_idx++;
-											gameSystem.draw_2d_req(app,436,screen_ofx+(230+(app.selCurPos%3)*250),screen_ofy+(300+(app.selCurPos/3)*210),0);  /**< ハートマーク */
+											draw_2d_req(app,436,screen_ofx+(230+(app.selCurPos%3)*250),screen_ofy+(300+(app.selCurPos/3)*210),0);  /**< ハートマーク */
 											req_efe_idx++;
 										}
 										else
 										{
-											gameSystem.draw_2d_req(app,433,screen_ofx+(230+(app.selCurPos%3)*250),screen_ofy+(300+(app.selCurPos/3)*210),0);  /**< 花びら */
+											draw_2d_req(app,433,screen_ofx+(230+(app.selCurPos%3)*250),screen_ofy+(300+(app.selCurPos/3)*210),0);  /**< 花びら */
 											req_efe_idx++;
-											gameSystem.draw_2d_req(app,435,screen_ofx+(230+(app.selCurPos%3)*250),screen_ofy+(300+(app.selCurPos/3)*210),0);  /**< 草 */
+											draw_2d_req(app,435,screen_ofx+(230+(app.selCurPos%3)*250),screen_ofy+(300+(app.selCurPos/3)*210),0);  /**< 草 */
 											req_efe_idx++;
 										}
 									}
@@ -333,7 +333,7 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 								{
 									if(app.scr_hensu[3696+app.selCurPos]>=KEY_DIR_11)
 									{
-				                        if( gameSystem.get_have_item_num(app,343,1)>= wk )
+				                        if( get_have_item_num(app,343,1)>= wk )
 				                        {
 											app.selOpt=1;						/* 加速器β */
 											app.selAsk=1;
@@ -344,7 +344,7 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 											app.dialogFlg=2;
 											app.dia_str_col_num=1;
 											app.diaSubStr="加速器βは【メニュー】⇒【ショップ】からも購入できます。";
-											gameSystem.dialog(app,"所持している加速器βが足りません！");
+											dialog(app,"所持している加速器βが足りません！");
 									    }
 				                    }
 								}
@@ -373,9 +373,9 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 							if(app.scr_hensu[3696+app.selCurPos]>0)
 							{
 
-								k=gameSystem.ueki_time_get(app,app.selCurPos,0);
-								w1=gameSystem.ueki_time_get(app,app.selCurPos,1);
-								w2=gameSystem.ueki_time_get(app,app.selCurPos,2);
+								k=ueki_time_get(app,app.selCurPos,0);
+								w1=ueki_time_get(app,app.selCurPos,1);
+								w2=ueki_time_get(app,app.selCurPos,2);
 								wk=k;
 								if( (w1!=0) || (w2!=0) )
 								{
@@ -386,22 +386,22 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 									{
 										int w;
 										w=app.scr_hensu[3708+app.selCurPos];
-										w+=w*gameSystem.get_have_item_num(app,352,1);	/*釣り銭袋*/
+										w+=w*get_have_item_num(app,352,1);	/*釣り銭袋*/
 										// The check refuses a total that reaches exactly 99999, so
 										// the clamp after payout is a second bound.
-										if(gameSystem.sint_get(app,app.scr_hensu,416)+w>=99999)
+										if(sint_get(app,app.scr_hensu,416)+w>=99999)
 										{
 											app.selOpt=0;
 											app.dialogFlg=2;
 											app.diaSubStr="所持数を減らしてから受け取ってください。";
-											gameSystem.dialog(app,"ジジョコインはこれ以上所持できません！");
+											dialog(app,"ジジョコインはこれ以上所持できません！");
 										}
 										else
 										{
 											
 											app.sftKeyChg=0;
 											app.farm_efe_set=1;
-											gameSystem.draw_2d_req_init(app);
+											draw_2d_req_init(app);
 											// This threshold picks the larger effect. It takes the
 											// table value indexed by
 											// (otomon_para_tbl[ID-1][7]-1)/2, scales it by
@@ -410,16 +410,16 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 											// gives 60+5=65.
 											if(  (app.scr_hensu[3702+app.selCurPos]>=100)||( app.scr_hensu[3708+app.selCurPos]>=otomon_get_gcoin_tbl[(otomon_para_tbl[app.scr_hensu[3696+app.selCurPos]-1][7]-1)/2]*150/100+(app.scr_hensu[3789+app.scr_hensu[3696+app.selCurPos]-1]+2) ))
 											{
-												gameSystem.draw_2d_req(app,434,screen_ofx+(230+(app.selCurPos%3)*250),screen_ofy+(300+(app.selCurPos/3)*210),0);  /**< キラキラ */
+												draw_2d_req(app,434,screen_ofx+(230+(app.selCurPos%3)*250),screen_ofy+(300+(app.selCurPos/3)*210),0);  /**< キラキラ */
 												req_efe_idx++;
-												gameSystem.draw_2d_req(app,493,screen_ofx+(230+(app.selCurPos%3)*250),screen_ofy+(300+(app.selCurPos/3)*210),0);  /**< ハート媚 */
+												draw_2d_req(app,493,screen_ofx+(230+(app.selCurPos%3)*250),screen_ofy+(300+(app.selCurPos/3)*210),0);  /**< ハート媚 */
 												req_efe_idx++;
 											}
 											else
 											{
-												gameSystem.draw_2d_req(app,433,screen_ofx+(230+(app.selCurPos%3)*250),screen_ofy+(300+(app.selCurPos/3)*210),0);  /**< 花びら */
+												draw_2d_req(app,433,screen_ofx+(230+(app.selCurPos%3)*250),screen_ofy+(300+(app.selCurPos/3)*210),0);  /**< 花びら */
 												req_efe_idx++;
-												gameSystem.draw_2d_req(app,492,screen_ofx+(230+(app.selCurPos%3)*250),screen_ofy+(300+(app.selCurPos/3)*210),0);  /**< 草 */
+												draw_2d_req(app,492,screen_ofx+(230+(app.selCurPos%3)*250),screen_ofy+(300+(app.selCurPos/3)*210),0);  /**< 草 */
 												req_efe_idx++;
 											}
 
@@ -431,7 +431,7 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 								else
 								{
 
-				                    if( gameSystem.get_have_item_num(app,343,1)>= wk )
+				                    if( get_have_item_num(app,343,1)>= wk )
 				                    {
 										app.selOpt=1;						/* 加速器β */
 										app.selAsk=1;
@@ -442,7 +442,7 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 										app.dialogFlg=2;
 										app.dia_str_col_num=1;
 										app.diaSubStr="加速器βは【メニュー】⇒【ショップ】からも購入できます。";
-										gameSystem.dialog(app,"所持している加速器βが足りません！");
+										dialog(app,"所持している加速器βが足りません！");
 								    }
 								}
 
@@ -452,11 +452,11 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 								app.otomon_haken_flg =true;
 								app.otomon_zukan_flg =true;
 								gobj2d_tbl[3].transform.localScale =new Vector3(1.0f,1.0f,1.0f);
-								gameSystem.menu_zukan_init(app);
+								menu_zukan_init(app);
 							}
 						}
 					}
-					else if( gameSystem.kakin_dat_get(app)>= 150 )
+					else if( kakin_dat_get(app)>= 150 )
 					{
 						app.selOpt=2;
 						app.selAsk=1;
@@ -465,19 +465,19 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 					}
 					else{
 						app.dialogFlg=2;
-						gameSystem.dialog(app,"所持している魔精石が足りません！");
+						dialog(app,"所持している魔精石が足りません！");
 					}
 				}
 				else if( ( (app.joyOldOffTrg & ((1L<<(gameSystem.KEY_DIR_10))|(1L<<(gameSystem.KEY_DIR_11))))!=0))
 				{
 					w1=app.selPos;
 					// The two tab touch keys map to selPos 0 and 1.
-					app.selPos=(short)(gameSystem.get_sc_key_idx( (long)(app.joyOldOffTrg & ((1L<<(gameSystem.KEY_DIR_10))|(1L<<(gameSystem.KEY_DIR_11)))) )-10);
+					app.selPos=(short)(get_sc_key_idx( (long)(app.joyOldOffTrg & ((1L<<(gameSystem.KEY_DIR_10))|(1L<<(gameSystem.KEY_DIR_11)))) )-10);
 					if(w1!=app.selPos)
 					{
-		                gameSystem.snd_req_sub(app,gameSystem.KEY_DIR_9,1);
+		                snd_req_sub(app,gameSystem.KEY_DIR_9,1);
 						app.selCurPos=0;
-						gameSystem.sel_ctrl_sub_init(app,2,app.selCurPos,6,3,1);
+						sel_ctrl_sub_init(app,2,app.selCurPos,6,3,1);
 					}
 				}
 				else if( (app.joyCnt & gameSystem.DEF_KEY_MOVE)!=0 )
@@ -487,21 +487,21 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 						// for the tab row.
 						if( ( ((app.selCurPos/3)==0) && ((app.joyCnt & (1L<<(0)))!=0) )||( ((app.selCurPos/3)==1) && ((app.joyCnt & (1L<<(3)))   !=0) ) )
 						{
-							gameSystem.snd_req_sub(app,gameSystem.KEY_DIR_9,1);
+							snd_req_sub(app,gameSystem.KEY_DIR_9,1);
 							app.selSys=1;
 						}
 						else{
-							app.selCurPos=(short)gameSystem.sel_ctrl(app);
+							app.selCurPos=(short)sel_ctrl(app);
 						}
 					}
 					else{
 						if( (app.joyCnt & ((1L<<(7))|(1L<<(6))))!=0 )
 						{
-		                    gameSystem.snd_req_sub(app,gameSystem.KEY_DIR_9,1);
+		                    snd_req_sub(app,gameSystem.KEY_DIR_9,1);
 							app.selPos=( short )(((app.selPos+1))&0x01);
 						}
 						else{
-		                    gameSystem.snd_req_sub(app,gameSystem.KEY_DIR_9,1);
+		                    snd_req_sub(app,gameSystem.KEY_DIR_9,1);
 							app.selSys=0;
 							if((app.joyCnt & (1L<<(0)))!=0)
 							{
@@ -513,7 +513,7 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 							{
 								app.selCurPos=( short )(((app.selCurPos%3)));
 							}
-							gameSystem.sel_ctrl_sub_init(app,2,app.selCurPos,6,3,1);
+							sel_ctrl_sub_init(app,2,app.selCurPos,6,3,1);
 						}
 
 					}
@@ -524,13 +524,13 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 				kidoku_flg=0;
 				if( ((app.joyCnt & (gameSystem._KEY_DIR_SELECT|gameSystem.DEF_KEY_MOVE))==0) && (( app.joyOldOffTrg & ((1L<<(26))|(1L<<(27))|(1L<<(28))))!=0 ) )
 				{
-					i=(int)gameSystem.get_sc_key_idx( (long)(app.joyOldOffTrg & ((1L<<(26))|(1L<<(27))|(1L<<(28)))) )-gameSystem.KEY_DIR_SC_UP;
+					i=(int)get_sc_key_idx( (long)(app.joyOldOffTrg & ((1L<<(26))|(1L<<(27))|(1L<<(28)))) )-gameSystem.KEY_DIR_SC_UP;
 					if(app.selAsk!=i)
 					{
                         app.selAsk=(short)i;
 						if(touch_mode==0)
 						{
-		                    gameSystem.snd_req_sub(app,gameSystem.KEY_DIR_9,1);
+		                    snd_req_sub(app,gameSystem.KEY_DIR_9,1);
 						}
 						else
 						{
@@ -547,7 +547,7 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 				{
 					if( ( ( app.joyTrg & gameSystem._KEY_DIR_SELECT)!=0) || ( kidoku_flg==1 ) )
 					{
-	                    gameSystem.snd_req_sub(app,gameSystem.KEY_DIR_10,1);
+	                    snd_req_sub(app,gameSystem.KEY_DIR_10,1);
 						// Option 1 shows the item this companion collects and option 2 opens the
 						// index. Both, like option 0, close the menu by clearing genCnt.
 						if(app.selAsk==1)
@@ -556,7 +556,7 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 							app.dia_sub_str[0]="１０戦闘毎に上記アイテムを戦闘終了時に入手します。";
 							app.dialogFlg=2;
 							app.dia_str_col_num=1;
-							gameSystem.dialog( app , "『"+otomon_name[app.scr_hensu[3696+app.selCurPos]-1]+"が回収するアイテム』" );
+							dialog( app , "『"+otomon_name[app.scr_hensu[3696+app.selCurPos]-1]+"が回収するアイテム』" );
 							app.not_flip_cnt=1;
 						}
 						else if(app.selAsk==2)
@@ -566,7 +566,7 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 							app.otomon_rader_flg =true;
 							app.otomon_zukan_flg =true;
 							gobj2d_tbl[3].transform.localScale =new Vector3(1.0f,1.0f,1.0f);
-							gameSystem.menu_zukan_init(app);
+							menu_zukan_init(app);
 						}
 						app.genCnt=0;
 						app.selAsk=0;
@@ -574,13 +574,13 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 				}
 				else if( (app.joyCnt & (1L<<(7)))!=0 )		///* カーソル左／↑ */
 				{
-	                gameSystem.snd_req_sub(app,gameSystem.KEY_DIR_9,1);
+	                snd_req_sub(app,gameSystem.KEY_DIR_9,1);
 					app.selAsk--;
 					if(app.selAsk<0) app.selAsk=2;
 				}
 				else if( (app.joyCnt & (1L<<(6)))!=0 )		///* カーソル右／↓ */
 				{
-	                gameSystem.snd_req_sub(app,gameSystem.KEY_DIR_9,1);
+	                snd_req_sub(app,gameSystem.KEY_DIR_9,1);
 					app.selAsk++;
 					if(app.selAsk>=3) app.selAsk=0;
 				}
@@ -591,10 +591,10 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 				if(   ((app.joyCnt & (gameSystem._KEY_DIR_SELECT|gameSystem.DEF_KEY_MOVE))==0)
 					     &&  ( ( app.joyOldOffTrg & 0x00FFC000L  )!=0))
 				{
-					w1=(int)gameSystem.get_sc_key_idx((long)(app.joyOldOffTrg&0x00FFC000L));
+					w1=(int)get_sc_key_idx((long)(app.joyOldOffTrg&0x00FFC000L));
 					if(app.itemIdx!=w1)
 					{
-		                gameSystem.snd_req_sub(app,gameSystem.KEY_DIR_9,1);
+		                snd_req_sub(app,gameSystem.KEY_DIR_9,1);
 						app.itemIdx=w1;
 					}
 					else
@@ -607,7 +607,7 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 					// Confirm does nothing when no seeds are owned.
 					if(app.have_item_list_max>0)
 					{
-						gameSystem.snd_req_sub(app,gameSystem.KEY_DIR_10,1);
+						snd_req_sub(app,gameSystem.KEY_DIR_10,1);
 						app.selOpt=4;
 						app.selAsk=1;
 						app.selOdr=0;
@@ -616,7 +616,7 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 				}
 				else{
 					w1=app.itemIdx;
-					gameSystem.item_csr_ctrl3( app,5,app.have_item_list_max,2, ref app.itemIdx, ref app.itemIdxSta);	/* カーソル移動　多い時用 */
+					item_csr_ctrl3( app,5,app.have_item_list_max,2, ref app.itemIdx, ref app.itemIdxSta);	/* カーソル移動　多い時用 */
 					if(w1==app.itemIdx)
 					{
 						if(  (app.joyCnt & (1L<<(0)))!=0)		///* カーソル↑ */
@@ -637,7 +637,7 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 						}
 						if(w1!=app.itemIdx && app.have_item_list_max>0)
 						{
-							gameSystem.snd_req_sub(app,gameSystem.KEY_DIR_9,1);
+							snd_req_sub(app,gameSystem.KEY_DIR_9,1);
 						}
 					}
 				}
@@ -656,13 +656,13 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 					{
 						// The two confirm buttons map to selOdr 0 and 1. 0 cancels, 1 carries out
 						// the pending action.
-						w1=(int)gameSystem.get_sc_key_idx( (long)(app.joyOldOffTrg & ((1L<<(29))|(1L<<(30)))) )-gameSystem.KEY_DIR_1;
+						w1=(int)get_sc_key_idx( (long)(app.joyOldOffTrg & ((1L<<(29))|(1L<<(30)))) )-gameSystem.KEY_DIR_1;
 						if(app.selOdr!=w1)
 						{
 							app.selOdr=(short)w1;
 							if(touch_mode==0)
 							{
-								gameSystem.snd_req_sub(app,gameSystem.KEY_DIR_9,1);
+								snd_req_sub(app,gameSystem.KEY_DIR_9,1);
 							}
 							else
 							{
@@ -687,7 +687,7 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 			{
 				if( ( (app.joyTrg & gameSystem._KEY_DIR_SELECT)!=0) || kidoku_flg ==1 )
 				{
-					gameSystem.snd_req_sub(app,gameSystem.KEY_DIR_10,1);
+					snd_req_sub(app,gameSystem.KEY_DIR_10,1);
 					if(app.selAsk==1)
 					{
 						if(app.selOdr==0)
@@ -702,9 +702,9 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 							app.selAsk=2;
 							if(app.selOpt==1)
 							{
-								k=gameSystem.ueki_time_get(app,app.selCurPos,0);
-								w1=gameSystem.ueki_time_get(app,app.selCurPos,1);
-								w2=gameSystem.ueki_time_get(app,app.selCurPos,2);
+								k=ueki_time_get(app,app.selCurPos,0);
+								w1=ueki_time_get(app,app.selCurPos,1);
+								w2=ueki_time_get(app,app.selCurPos,2);
 								wk=k;
 								if( (w1!=0) || (w2!=0) )
 								{
@@ -712,15 +712,15 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 								}
 
 								app.scr_flg[638]-=(sbyte)( wk );	/* system::game_play_info->dat_sel.heart(638) に、加速器βで促進した回数の合計を含む */
-								gameSystem.use_seichouzai(app,app.selCurPos);
+								use_seichouzai(app,app.selCurPos);
 							}
 							else if(app.selOpt==2)
 							{
 								// The unlock flag is cleared and saved before the 150 is deducted.
 								app.sys_save[129+app.selCurPos]=0;
-				                gameSystem.data_idx_save(app,app.sys_save,0,0,0x100);
-								gameSystem.kakin_dat_add(app,-150,1);	/*ガチャ回数には入らないが開封した一度としておく*/
-								gameSystem.analytics_send_idx(app,74,1L);
+				                data_idx_save(app,app.sys_save,0,0,0x100);
+								kakin_dat_add(app,-150,1);	/*ガチャ回数には入らないが開封した一度としておく*/
+								analytics_send_idx(app,74,1L);
 							}
 						}
 						else{
@@ -745,7 +745,7 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 							// The harvest item is offset from the seed. With KEY_DIR_11=25 and
 							// KEY_DIR_19=33, seed 27 yields item 35.
 							app.scr_hensu[3702+app.selCurPos]=(short)(KEY_DIR_19+(app.have_item_list[app.itemIdx]-KEY_DIR_11));
-				            i=gameSystem.srnd(app)%100;
+				            i=srnd(app)%100;
 				            for(j=0;j<4;j++)
 				            {
 				                if(i<har_num[j])
@@ -754,11 +754,11 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 				            if(app.have_item_list[app.itemIdx]<KEY_DIR_16)
 				            {
 								app.scr_hensu[3708+app.selCurPos]=(short)sel_item_num[0,j];
-								if(gameSystem.get_have_item_num(app,358,1)>0)	/* 豊作のお札 */
+								if(get_have_item_num(app,358,1)>0)	/* 豊作のお札 */
 								{
 									app.scr_hensu[3708+app.selCurPos]+=2;
 								}
-								if(gameSystem.get_have_item_num(app,355,1)>0)	/* 超豊作のお札 */
+								if(get_have_item_num(app,355,1)>0)	/* 超豊作のお札 */
 								{
 									app.scr_hensu[3708+app.selCurPos]+=3;
 								}
@@ -766,11 +766,11 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 				            else if(app.have_item_list[app.itemIdx]<KEY_DIR_17)
 				            {
 								app.scr_hensu[3708+app.selCurPos]=(short)sel_item_num[1,j];
-								if(gameSystem.get_have_item_num(app,359,1)>0)
+								if(get_have_item_num(app,359,1)>0)
 								{
 									app.scr_hensu[3708+app.selCurPos]+=2;
 								}
-								if(gameSystem.get_have_item_num(app,355,1)>0)	/* 超豊作のお札 */
+								if(get_have_item_num(app,355,1)>0)	/* 超豊作のお札 */
 								{
 									app.scr_hensu[3708+app.selCurPos]+=3;
 								}
@@ -778,17 +778,17 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 				            else
 				            {
 								app.scr_hensu[3708+app.selCurPos]=(short)sel_item_num[2,j];
-								if(gameSystem.get_have_item_num(app,359,1)>0)	/* 大豊作のお札 */
+								if(get_have_item_num(app,359,1)>0)	/* 大豊作のお札 */
 								{
 									app.scr_hensu[3708+app.selCurPos]+=2;
 								}
-								if(gameSystem.get_have_item_num(app,355,1)>0)	/* 超豊作のお札 */
+								if(get_have_item_num(app,355,1)>0)	/* 超豊作のお札 */
 								{
 									app.scr_hensu[3708+app.selCurPos]+=3;
 								}
 				            }
 							app.scr_hensu[3750]++;     /*  花10株以上作った回数 */
-							gameSystem.set_ueki_time(app,app.selCurPos);
+							set_ueki_time(app,app.selCurPos);
 							app.itemIdx=0;
 							app.joy_wait=5;	/*　間違えて植えないようにする　*/
 						}
@@ -804,7 +804,7 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 			}
 			else if( ( (app.joyCnt & ((1L<<(7))|(1L<<(6))))!=0 ) && app.selAsk==1 )		///* カーソル左右／↑↓ */
 			{
-                gameSystem.snd_req_sub(app,gameSystem.KEY_DIR_9,1);
+                snd_req_sub(app,gameSystem.KEY_DIR_9,1);
 				// Toggles between 0 and 1.
 				app.selOdr=(short)(((app.selOdr+1))&0x01);
 			}

@@ -47,7 +47,7 @@ public partial class gameSystem
         return (fn);
     }
     
-    void area_data_del (gameSystem.GameLib app, int idx)
+    void area_data_del (gameSystem.GameLib app, int idx = -1)
     {
         for (var i = 0; i < 9; i++)
         {

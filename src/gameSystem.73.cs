@@ -519,7 +519,7 @@ public partial class gameSystem
 		}
 	}
 	
-	private void btl_animation_req(int chr, int ani_idx, float fade_time, int mode)
+	private void btl_animation_req(int chr, int ani_idx, float fade_time, int mode = 0)
 	{
 		btl_obj_animation_req(chr, anime_name_tbl[ani_idx], fade_time, mode);
 		if ((GSYS.cobj_data_obj[chr] != null) && (anime_type_tbl[ani_idx] == 1) && (ani_idx != 6)) 
@@ -531,7 +531,7 @@ public partial class gameSystem
 	/// <summary>
 	/// Enemy c is object 8 + c. Index 7 is never recorded here.
 	/// </summary>
-	private void btl_emy_animation_req(int chr, int ani_idx, float fade_time, int mode)
+	private void btl_emy_animation_req(int chr, int ani_idx, float fade_time, int mode = 0)
 	{
 		btl_obj_animation_req(8 + chr, emy_anime_name_tbl[ani_idx], fade_time, mode);
 		if ((GSYS.cobj_data_obj[8 + chr] != null) && (emy_anime_type_tbl[ani_idx] == 1) && (ani_idx != 7)) 
@@ -583,7 +583,7 @@ public partial class gameSystem
 	/// when the object or the child is missing. chr_idx -1 does every slot; otherwise only that one
 	/// is done.
 	/// </summary>
-	private void efe_pos_hosei_data_init(gameSystem.GameLib app, int chr_idx)
+	private void efe_pos_hosei_data_init(gameSystem.GameLib app, int chr_idx = -1)
 	{
 		int i;
 		int j;

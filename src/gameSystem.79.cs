@@ -5,7 +5,7 @@ public partial class gameSystem {
 	/// Applies status change kind flg to battler tag: kinds 4 to 7 lower a stat through
 	/// para_chg_dat_set, the rest try an ailment and act only if it lands.
 	/// </summary>
-	private void kyoutuu_stat_set(GameLib app,int tag,int flg,int num,int rnd,int wait,int miss_flg){
+	private void kyoutuu_stat_set(GameLib app,int tag,int flg,int num,int rnd,int wait,int miss_flg=0){
 		int ck;
 		int efe;
 		bool chk;

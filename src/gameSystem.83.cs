@@ -11,7 +11,7 @@ public partial class gameSystem{
 	/// Negative damage hurts and positive damage heals. The result is queued for display and
 	/// returned with its final sign.
 	/// </summary>
-	private long dam_draw_req(gameSystem.GameLib app, int idx, long damage, int flg, int time, int wait){
+	private long dam_draw_req(gameSystem.GameLib app, int idx, long damage, int flg, int time, int wait = 0){
 		int i, k;
 		int atk_chr;
 	 

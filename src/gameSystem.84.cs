@@ -724,11 +724,11 @@ public partial class gameSystem
 				int add_num = 1;
 				int rnd = this.srnd(app) % (app.btl_emy_no[idx - app.btl_ply_max] - 169 + 1);
 				this.btl_msg_log_set(app, gameSystem.item_nam_tbl[(int)app.takara_item_idx[idx - app.btl_ply_max, rare_idx]], "を発見した！", 80);
-				app.btl_shouhi_agp_num += (long)add_num;
+				app.btl_shouhi_agp_num += (int)add_num;
 				// Capped so kakin_dat_get plus the pending amount never exceeds 99999.
 				if (this.kakin_dat_get(app) + app.btl_shouhi_agp_num > 99999L)
 				{
-					app.btl_shouhi_agp_num = 99999L - this.kakin_dat_get(app);
+					app.btl_shouhi_agp_num = 99999 - this.kakin_dat_get(app);
 				}
 			}
 			else if (app.takara_item_idx[idx - app.btl_ply_max, rare_idx] >= 100 && (int)app.takara_item_idx[idx - app.btl_ply_max, rare_idx] < 180)

@@ -1073,7 +1073,7 @@ public partial class gameSystem {
 	 * Returns:
 	 *  The damage value.
 	 *--------------------------------------------------------------------------*/
-	private long damage_counter_stop(GameLib app, long damage, int mode) {
+	private long damage_counter_stop(GameLib app, long damage, int mode = 0) {
 		/* Place cap if number is too big to show */
 		if (damage > 999999999) {
 			damage = 999999999;

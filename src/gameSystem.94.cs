@@ -22,7 +22,7 @@ public partial class gameSystem
     app.selBtl = (sbyte) 4;
     app.selBtlBk = (sbyte) 3;
     app.other_flg = 0;
-    app.btlemyTime = (short) 0;
+    app.btlemyTime = (sbyte) 0;
     app.itemIdx = 0;
     app.itemIdxSta = 0;
     app.nor_atk_num = 1;
@@ -147,7 +147,7 @@ public partial class gameSystem
     app.reflect_cnt = (sbyte) 0;
     app.reflect_cnt_keep = (sbyte) 0;
     app.double_atk_death_time = (sbyte) -1;
-    app.mov_chk_cnt = app.efe_chk_cnt = (sbyte) 0;
+    app.mov_chk_cnt = (sbyte)(app.efe_chk_cnt = (sbyte) 0);
     app.btl_result_end_cnt = 0;
     app.btl_result_end_cnt_set = false;
     app.btl_shouhi_hp = app.btl_shouhi_ep = (short) 0;
@@ -190,7 +190,7 @@ public partial class gameSystem
     app.she_hit_flg = false;
     app.jyogai_flg = false;
     app.atk_tuigeki_flg = false;
-    shared_data.efe_chr_draw_flg = (short) 0;
+    shared_data.efe_chr_draw_flg = (sbyte) 0;
     app.now_turn_chr = app.btl_act_que_tbl[0];
     app.item_show_mode = 0;
     if (!app.bcombo_ply_flg && !app.bcombo_ply_flg2)
@@ -203,7 +203,7 @@ public partial class gameSystem
       this.btl_msg_log_clear(app);
     for (int index = 0; index < KEY_DIR_21; ++index)
       shared_data.one_draw_efe_idx[index] = -1;
-    app.ply_stat_draw_flg = (short) 1;
+    app.ply_stat_draw_flg = (sbyte) 1;
     app.dam_ref_cnt = (short) 0;
     app.skill_dam_up_flg = false;
     app.atk_critical_flg = false;
@@ -213,14 +213,14 @@ public partial class gameSystem
     app.btl_emy_sum_damage = 0;
     app.btl_skill_idx_bak = -1;
     app.btl_acm_mov_wait = 0;
-    app.death_voi_wait = (short) 0;
+    app.death_voi_wait = (sbyte) 0;
     app.atk_hit_draw_flg = app.atk_hit_draw_flg2 = false;
     app.atk_hit_draw_flg_chk = app.atk_hit_draw_flg_chk2 = false;
-    app.dam_draw_num = (short) 0;
+    app.dam_draw_num = (sbyte) 0;
     app.btl_efe_cam_roll_flg = false;
     app.tag_chg_flg = false;
     app.atk_rot_req_flg = false;
-    app.tag_area_draw_wait = (short) 0;
+    app.tag_area_draw_wait = (sbyte) 0;
     app.drop_item_msg_idx = 0;
     app.keep_snd_wait = app.keep_atk_wait = (sbyte) 0;
     app.btl_com_pha = (sbyte) 0;
@@ -228,10 +228,10 @@ public partial class gameSystem
     app.btl_damage_max = 0L;
     app.btl_item_use_cnt = 0;
     app.kp_tag_lock_idx = -1;
-    app.btl_menu_move_set_time = (short) 0;
+    app.btl_menu_move_set_time = (sbyte) 0;
     app.voice_req_dat = -1;
     app.voice_req_wait = (sbyte) 0;
-    app.ran_critical_flash_wait = (sbyte) 0;
+    app.ran_critical_flash_wait = (byte) 0;
     app.learning_skill_no = -1;
     app.learning_msg_wait = (sbyte) 0;
     app.moshasu_chg_idx = 0;
@@ -242,11 +242,11 @@ public partial class gameSystem
     app.dcounter_end_flg = false;
     app.dcounter_chk_flg = false;
     app.hinshi_hit_flg = false;
-    gameSystem.now_act_ply_obj = (GameObject) null;
-    gameSystem.now_tag_obj = (GameObject) null;
-    gameSystem.del_motion_name = string.Empty;
-    gameSystem.now_act_ply_pos = gameSystem.now_tag_pos = gameSystem.now_act_ply_scale = Vector3.zero;
-    gameSystem.now_ply_motion_name = string.Empty;
+    now_act_ply_obj = (GameObject) null;
+    now_tag_obj = (GameObject) null;
+    del_motion_name = string.Empty;
+    now_act_ply_pos = now_tag_pos = now_act_ply_scale = Vector3.zero;
+    now_ply_motion_name = string.Empty;
     // Only runs once more than one turn has been counted. Collect, wait for finalizers, then
     // collect again, so objects freed by finalizers are reclaimed too.
     if (app.btl_all_trun > 1)
@@ -554,7 +554,7 @@ public partial class gameSystem
         // only moves the cursor, and num1 = 2 blocks confirming in that frame.
         if (selAsk == (int) app.selAsk)
           num1 = 1;
-        else if (gameSystem.touch_mode == 0)
+        else if (touch_mode == 0)
         {
           this.snd_req_sub(app, KEY_DIR_9, 1);
           num1 = 2;
@@ -655,7 +655,7 @@ public partial class gameSystem
       }
       else
       {
-        if (gameSystem.btl_ad_show_type == 1)
+        if (btl_ad_show_type == 1)
           this.ad_banner_request(app, 0, 0, 0);
         // Must agree with the string table choice in the drawing loop.
         if (app.btl_esc_flg || app.scr_hensu[437] != 0 && app.scr_hensu[438] != 2)
@@ -670,9 +670,9 @@ public partial class gameSystem
         {
           this.image_ptn_set_name_png(app, "set1", KEY_DIR_25, (string) null, -1, KEY_DIR_11, KEY_ALL_WORK_IDX);
           this.image_ptn_set_name_png(app, "set", KEY_DIR_31, this.sys02_ptn, 590, KEY_DIR_4, KEY_ALL_WORK_IDX);
-          this.image_ptn_set_name_png(app, "set", 8, (string) null, -1, KEY_DIR_SC_UP, KEY_ALL_WORK_IDX);
+          this.image_ptn_set_name_png(app, "set", 8, null, -1, KEY_DIR_SC_UP, KEY_ALL_WORK_IDX);
           this.app_image_load();
-          gameSystem.ply_speed = 1f;
+          ply_speed = 1f;
           app.map_op_del_flg = false;
         }
         if ((int) app.btl_shouhi_agp_num != 0)
@@ -689,7 +689,7 @@ public partial class gameSystem
         app.btl_get_exp_bonus = app.btl_get_gold_bonus = app.btl_get_skill_point_bonus = 0;
         app.btl_get_exp = 0;
         app.btl_get_gold = 0;
-        app.get_item_cnt = (byte) 0;
+        app.get_item_cnt = (sbyte) 0;
         for (int index = 0; index < app.btl_chr_max; ++index)
         {
           if (index >= app.btl_ply_max && (UnityEngine.Object) app.btl_efe_obj_id_emy[index - app.btl_ply_max] != (UnityEngine.Object) null)
@@ -736,9 +736,9 @@ public partial class gameSystem
           this.__setColor(app, 10000536);
         }
         // The correction flag is off only while the row frame is drawn.
-        app.sys_key_req_hosei_flg = (byte) 0;
+        app.sys_key_req_hosei_flg = (sbyte) 0;
         this.draw_win_cur_area(app, 80, 174 + index1 * 82 - 7 + 82, 800, 65, idx1, num2, 100, 14 + index1);
-        app.sys_key_req_hosei_flg = (byte) 1;
+        app.sys_key_req_hosei_flg = (sbyte) 1;
         if (app.btl_esc_flg || app.scr_hensu[437] != 0 && app.scr_hensu[438] != 2)
         {
           // Label 3 replaces option 0 while item 356 is held.

@@ -23,13 +23,13 @@ public partial class gameSystem
 		int[] array = new int[4];
 		if (app.gamPha != 15)
 		{
-			gameSystem.shared_data.sys_window_flg |= 262144;
+			shared_data.sys_window_flg |= 262144;
 		}
 		else
 		{
-			gameSystem.shared_data.sys_window_flg &= -33;
+			shared_data.sys_window_flg &= -33;
 		}
-		this.sys_key_req(14, -gameSystem.screen_ofx, -gameSystem.screen_ofy, gameSystem.screen_width, gameSystem.screen_height, 1, 2);
+		this.sys_key_req(14, -screen_ofx, -screen_ofy, screen_width, screen_height, 1, 2);
 		this.window_draw(app, 10, 0, 940, 640, 8192, 1, 100);
 		this.window_draw(app, 14, 4, 920, 90, 2048, 1, 100);
 		this.window_draw(app, 16, 68, 682, 114, 1024, 1, 100);
@@ -105,7 +105,7 @@ public partial class gameSystem
 		this.setClipPush();
 		// Clips to the party panel area so that sliding banners are cut at its edge. The clip is
 		// popped before the item overlay, which is therefore not clipped.
-		this.setClip(14, 96 - gameSystem.screen_ofy, 905, 640 + gameSystem.screen_ofy * 2);
+		this.setClip(14, 96 - screen_ofy, 905, 640 + screen_ofy * 2);
 		flag = false;
 		for (int i = 0; i < app.btl_ply_max; i++)
 		{
@@ -166,7 +166,7 @@ public partial class gameSystem
 								// already held.
 								if (app.scr_hensu[1057 + num14 + num17 * 8] + 1 < 99)
 								{
-									this.draw_kazu_str_sub(app, (int)gameSystem.ply_next_skill_lv[(int)app.scr_hensu[1057 + num14 + num17 * 8]] - (int)app.scr_hensu[587 + num14 + num17 * 8], 1, num11 + 302 + 102, num12 + 98 + 3, 0, 8, 10);
+									this.draw_kazu_str_sub(app, (int)ply_next_skill_lv[(int)app.scr_hensu[1057 + num14 + num17 * 8]] - (int)app.scr_hensu[587 + num14 + num17 * 8], 1, num11 + 302 + 102, num12 + 98 + 3, 0, 8, 10);
 								}
 								else
 								{
@@ -183,7 +183,7 @@ public partial class gameSystem
 								this.draw_kazu_str_sub(app, (int)((short)(app.scr_hensu[1057 + num14 + num17 * 8] + app.lvup_cnt[0][i] + 1)), 1, num11 + 248 + 29, num12 + 98 + 3, 0, 8, 10);
 								if ((int)app.scr_hensu[1057 + num14 + num17 * 8] + (int)app.lvup_cnt[0][i] + 1 < 99)
 								{
-									this.draw_kazu_str_sub(app, (int)(gameSystem.ply_next_skill_lv[(int)app.scr_hensu[1057 + num14 + num17 * 8] + (int)app.lvup_cnt[0][i]] - app.scr_hensu[587 + num14 + num17 * 8]), 1, num11 + 302 + 102, num12 + 98 + 3, 0, 8, 10);
+									this.draw_kazu_str_sub(app, (int)(ply_next_skill_lv[(int)app.scr_hensu[1057 + num14 + num17 * 8] + (int)app.lvup_cnt[0][i]] - app.scr_hensu[587 + num14 + num17 * 8]), 1, num11 + 302 + 102, num12 + 98 + 3, 0, 8, 10);
 								}
 								else
 								{
@@ -215,7 +215,7 @@ public partial class gameSystem
 				{
 					// Character 3 shows fixed dashes instead of rank values under its three
 					// element icons.
-					this.drawString_sub(app, "本気度\u3000" + gameSystem.maou_lv_msg[this.maou_lv_dankai_get(app)], num11 + 236 + 91, num12 + 68 + 3, 9);
+					this.drawString_sub(app, "本気度\u3000" + maou_lv_msg[this.maou_lv_dankai_get(app)], num11 + 236 + 91, num12 + 68 + 3, 9);
 					int num17 = 0;
 					this.draw_ptn_sub(app, 75 + num17, num11 + 220 + 10, num12 + 87 - 1, 26, 26, 0);
 					this.minus_draw_str(app, num11 + 228 + 66, num12 + 87 + 3, 2, 0, 8, 10);
@@ -238,7 +238,7 @@ public partial class gameSystem
 				this.__setColor(app, color);
 				if (num14 >= 5)
 				{
-					this.drawString_sub(app, this.get_pname_chg(app, gameSystem.otomon_name[(int)app.scr_hensu[(int)((short)(409 + (num14 - 5)))]]), num11 + 236 + 91, num12 + 14 + 2, 9);
+					this.drawString_sub(app, this.get_pname_chg(app, otomon_name[(int)app.scr_hensu[(int)((short)(409 + (num14 - 5)))]]), num11 + 236 + 91, num12 + 14 + 2, 9);
 				}
 				else
 				{
@@ -586,8 +586,8 @@ public partial class gameSystem
 			int num22 = 0;
 			int num23 = 68;
 			int num24 = 0;
-			this.fillRectRGB(-gameSystem.screen_ofx, -gameSystem.screen_ofy, gameSystem.screen_width, gameSystem.screen_height, int.MinValue, 0, 1);
-			if (app.battle_efe_idx == -1 || gameSystem.shared_data.efe_buff_data_efe_no[(int)app.battle_efe_idx] == -1)
+			this.fillRectRGB(-screen_ofx, -screen_ofy, screen_width, screen_height, int.MinValue, 0, 1);
+			if (app.battle_efe_idx == -1 || shared_data.efe_buff_data_efe_no[(int)app.battle_efe_idx] == -1)
 			{
 				int num25 = 0;
 				if (app.btlaniTime != 0)
@@ -772,6 +772,6 @@ public partial class gameSystem
 				}
 			}
 		}
-		gameSystem.shared_data.draw_counter = 0;
+		shared_data.draw_counter = 0;
 	}
 }

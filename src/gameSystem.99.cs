@@ -874,7 +874,7 @@ public partial class gameSystem {
 	/// <param name="flg">確認する状態異常</param>
 	/// <param name="mode">フラグ種類</param>
 	/// <returns>該当する状態異常の数</returns>
-	private int btl_flg_chk( GameLib app, int idx, int flg, int mode ) {
+	private int btl_flg_chk( GameLib app, int idx, int flg, int mode = 0 ) {
 		int		ret;
 		int		idx2;
 

@@ -716,7 +716,7 @@ public partial class gameSystem
 	}
 
 	//-----------------------------------------------------------------------------
-	string get_str_large_num(GameLib app, int data, int zketa )
+	string get_str_large_num(GameLib app, int data, int zketa = 1 )
 	{
 		int k;
 		sbyte flg = 0;

@@ -552,7 +552,7 @@ public partial class gameSystem
                     for (i = 0; i < 1; i++)
                     {
                         // Letters other than these are ignored.
-                        switch (app.move_cmd_para[sp24][app.move_pos_idx[sp24]][i][0])
+                        switch ((char)app.move_cmd_para[sp24][app.move_pos_idx[sp24]][i][0])
                         {
                         case 'E':
                             efe_set(app,

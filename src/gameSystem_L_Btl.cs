@@ -220,7 +220,7 @@ public partial class gameSystem {
             if(!app.btl_auto_flg && app.sys_save[KEY_DIR_8] >= 1){
                 // btl_mon_atk_efe_dat holds a pair per monster image: the effect number at 2n and
                 // the wait at 2n+1. The wait extends btlaniTime only when full effects play.
-                app.btlaniTime+= (int) btl_mon_atk_efe_dat[(int) app
+                app.btlaniTime+= (short) btl_mon_atk_efe_dat[(int) app
                     .btl_chr_img_no[use_idx] * 2 + 1];
                 s= effect_request((int) btl_mon_atk_efe_dat[(int) app
                     .btl_chr_img_no[use_idx] * 2], app.efe_pos[0], app

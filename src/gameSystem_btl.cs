@@ -1,0 +1,123 @@
+using UnityEngine;
+
+public partial class gameSystem
+{
+	// 3Dオブジェクト (0..7 味方 8..14 敵 126..131 影) cobj_data_del_flg と同じ数
+	public GameObject[] cobj_data_obj = new GameObject[500];
+	// オブジェクトごとの再生中モーション名
+	public string[] cobj_ply_motion_name = new string[500];
+
+	// 戦闘中フラグ
+	public bool game_btl_flg;
+	// 戦闘テクスチャ開放フラグ (btl_fbx_tex_reset で作り直す)
+	public bool btl_release_tex_flg;
+	public bool btl_release_tex_flg2;
+	// 敵テクスチャpng読み込み済み
+	public bool emy_tex_png_flg;
+	// ★3演出削除リクエスト
+	public bool req_star3_efe_delete;
+
+	// 最終ゲージ長
+	public int final_gage_len;
+
+	// タグ種別フラグ (1 << tag, 1フレームのみ有効)
+	public int tag_typ_flg;
+
+	//オートモード用カウンター
+	public int battle_auto_wait;
+	public int battle_auto_trg;
+	public int battle_semi_auto_trg;
+	public int battle_waza_trg;
+	public int battle_auto_cancel;
+
+	// 演出の対象(行動中キャラ)
+	public GameObject now_act_ply_obj;
+	public byte now_act_ply_obj_idx;
+	public Vector3 now_act_ply_pos;
+	public Vector3 now_act_ply_scale;
+	public string now_ply_motion_name = string.Empty;
+	// act_mode != 0 の演出で使う行動キャラ
+	public GameObject now_act_ply_obj2;
+	public byte now_act_ply_obj_idx2;
+	public Vector3 now_act_ply_pos2;
+	public string now_ply_motion_name2 = string.Empty;
+	// 演出のターゲット
+	public GameObject now_tag_obj;
+	public Vector3 now_tag_pos;
+	public string del_motion_name = string.Empty;
+
+	// 演出バッファ(200)ごとのファイル番号と行動キャラの控え
+	public short[] efe_buff_data_efe_file_no = new short[200];
+	public byte[] kp_now_act_ply_obj_idx = new byte[200];
+	public GameObject[] kp_now_act_ply_obj = new GameObject[200];
+	public string[] kp_now_ply_motion_name = new string[200];
+	public Vector3[] kp_now_act_ply_pos = new Vector3[200];
+	public Vector3[] kp_now_act_ply_scale = new Vector3[200];
+	// 演出カメラ
+	public bool efe_cam_idx_off_flg;
+
+	// 戦闘スプライト画像番号 (課金ショップの 57,58)
+	public const int IMAGE_NO_SPR_BATTLE = 57;
+	public const int IMAGE_NO_SPR_BATTLE2 = 58;
+
+	// 名前・説明テーブル
+	public static string[] skill_name_tbl;				// スキル名
+	public static string[] skill_setumei_tbl;			// スキル説明 (スキル番号*2+ページ)
+	public static string[] zoku_name_tbl;				// 属性名
+	string[] emy_leader_setumei_tbl;					// 敵リーダー効果説明
+	string[] monster_name_tbl;							// モンスター名
+
+	// 難易度(scr_flg[140])ごとの敵補正率
+	int[] game_lv_late;									// 攻撃
+	int[] game_lv_spd_late;								// 素早さ
+	int[] game_lv_def_late;								// 防御
+	// 魔王レベル段階のしきい値
+	short[] maou_lv_msg_num;
+
+	// 行動入力ごとのコマンド並び
+	short[][] btl_com_tbl;
+	// 敵のターゲットを取る力 (確率,値)の並び
+	short[][] btl_mon_thk_tbl;
+	sbyte[][] btl_mon_tag_thk_tbl;
+
+	// 初期データ
+	short[] default_sinraido;							// 神雷同
+	short[][] ini_zoku_data;							// キャラごとの属性レベル初期値
+
+	// 闘技場専用モンスター
+	short[] tougijyou_senyou_monster;
+	// 武器アイコン (外見変更装備)
+	short[] rwep_icon_tbl;
+
+	/// <summary>
+	/// 戦闘のメイン処理 (1フレーム)
+	/// </summary>
+	void btl_main(GameLib app)
+	{
+		// TODO(issue 6)
+	}
+
+	/// <summary>
+	/// 戦闘キャラの表示
+	/// </summary>
+	void btl_char_disp(GameLib app)
+	{
+		// TODO(issue 6)
+	}
+
+	/// <summary>
+	/// 隊列の孤立チェック (PRSET)
+	/// </summary>
+	void tairetu_koritu_chk(GameLib app)
+	{
+		// TODO(issue 6)
+	}
+
+	/// <summary>
+	/// 隊列の単独チェック (COF)
+	/// </summary>
+	void tairetu_tandoku_chk(GameLib app)
+	{
+		// TODO(issue 6)
+	}
+}

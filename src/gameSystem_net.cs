@@ -1,0 +1,228 @@
+using UnityEngine;
+using System;
+using System.Collections.Generic;
+
+public partial class gameSystem {
+
+	//----------------------------------
+	// データダウンロード
+	//----------------------------------
+	private int data_download_idx;							// ダウンロード中のファイル (data_download_tbl の位置)
+	private int data_download_max;							// ダウンロードするファイル数
+	private int data_download_end_flg;						// 0:処理中 1:完了 2:通信エラー 3:書き込みエラー
+	private int data_download_retry_cnt;					// リトライ回数
+	private int data_download_progress;						// 完了したファイル分の進捗 (1ファイル100)
+	private int data_download_progress_add;					// ダウンロード中のファイルの進捗 (0-100)
+	private float data_download_progress_keep;				// 前回の www.progress
+	private int data_download_progress_time_out;			// 進捗が止まっているフレーム数
+	private int data_download_hash_chk_flg;					// 1:ハッシュチェックを省略
+	private DateTime photon_www_time_out;					// 通信タイムアウト時刻
+	private int www_load_size;								// 前回の受信バイト数
+	private string dl_fname;								// サーバー上のファイル名の頭
+	private int dl_all_size;								// ダウンロードの総容量 (MB)
+	public int res_unload_req_flg;							// リソース解放要求
+
+	private string ver_str;									// "Ver:" + バージョン
+	private string ver_str2;								// バージョン
+
+	// Choices of the download prompts (phase 61). res_down_str: with 2 choices the list starts
+	// at [1], so [0] is the SD card; the last item cancels. res_del_str: [0] keeps the SD copy,
+	// [1] keeps the internal copy, [2] cancels. res_redown_str: [1] cancels.
+	private string[] res_down_str = {
+		"SDカードにダウンロードする",
+		"本体にダウンロードする",
+		"キャンセル",
+	};
+	private string[] res_del_str = {
+		"本体のデータを削除する",
+		"SDカードのデータを削除する",
+		"キャンセル",
+	};
+	private string[] res_redown_str = {
+		"再ダウンロードする",
+		"キャンセル",
+	};
+
+	// Resource loading steps, row get_res_mode-1 (paint_sub); 4 ends a row. Row 0 (boot) chains
+	// steps 1, 2, 3, 7, 9 in one frame; row 1 (map load) is step 11 then the wait step 8 that
+	// holds while coroutine_pha is 1.
+	private int[][] get_res_mode_tbl = {
+		new int[] { 1, 2, 3, 7, 9, 4 },
+		new int[] { 11, 8, 4 },
+	};
+
+	// Shift-JIS code -> character, filled by sjis_tbl_set.
+	private Dictionary<int, char> uni = new Dictionary<int, char>();
+
+	//----------------------------------
+	// ネットワーク
+	//----------------------------------
+	private bool network_act;								// 最後に確認した通信状態
+	private int news_flg;									// お知らせ表示中
+	private int otoiawase_wait;								// お問い合わせボタンの待ち
+
+	// web view
+	private int web_view_ctrl_pha;							// 0:無し 1:表示要求 2:表示中 3:通信不可
+	private string web_view_url;
+	private int web_view_window_x;
+	private int web_view_window_y;
+	private int web_view_window_w;
+	private int web_view_window_h;
+	private int web_view_ml;								// 端末の各辺からの余白
+	private int web_view_mt;
+	private int web_view_mr;
+	private int web_view_md;
+
+	//----------------------------------
+	// アナリティクス
+	//----------------------------------
+	// Event rows {category, action, label}; the label is also a format string with {0}. The real
+	// names are not in the sources: rows are neutral and sized as analytics_send_idx indexes
+	// (116), since they are only passed to the analytics plugin.
+	private string[][] analytics_send_str = analytics_send_str_make();
+	private int analytics_item_cnt;
+	private int[] analytics_item_req_idx = new int[116];
+	private int[] analytics_item_req_val = new int[116];
+	// {item number, send flag} per kakin_item_para row, ended by a row with -1.
+	private int[][] analytics_item_send_idx_tbl = {
+		new int[] { -1, 0 },
+	};
+	// One {value, value} pair per opt_chg_chk_tbl row; rows are made by
+	// analytics_option_change_chk_init. 64 is taken as the row limit.
+	private sbyte[][] analytics_option_mem = new sbyte[64][];
+	private int code_analytics_value;
+	private string analytics_privacy_url;
+	private string[] analytics_qes_msg_str;
+	private string[] analytics_qes_str;
+
+	// 通知設定
+	private string[] gcm_qes_msg_str;
+	private string[] gcm_qes_str;
+	private string[] gcm_setting_str;
+	private string[] e_gcm_qes_msg_str;
+	private string[] e_gcm_qes_str;
+	private string[] e_gcm_setting_str;
+
+	//----------------------------------
+	// GameCenter / Google Play Games
+	//----------------------------------
+	private int game_center_access;							// 送信処理の状態
+	private int game_center_access_mode;
+	private int game_center_chk_timer;
+	private int gc_authenticateLocalPlayer_result;			// -1:失敗 0:無し 1:成功
+	private int gc_signin_chk_flg;
+	private sbyte[] game_center_save_back = new sbyte[8];			// game_center_save の作業用コピー
+	private sbyte[] game_center_save_back_trans = new sbyte[8];	// game_center_save_trans の作業用コピー
+	private int loop_trophy;
+	private int idx_trophy;
+	private int code_trophy_num;
+	private int all_trophy_cnt;
+	private int gms_sign_in_btn_ctrl_wait;
+	private int gms_sign_in_btn_ctrl_draw;
+	private int gms_sign_in_btn_ctrl_mode;
+
+	// トロフィー解析
+	private int trppy_data_ana_ach_hidx;
+	private int trppy_data_ana_ach_fidx;
+	private int trppy_data_ana_ach_fmem;
+	private int[] trophy_housyuu_get_hen_tbl;				// トロフィー報酬 -> 変数番号
+
+	//----------------------------------
+	// シェア
+	//----------------------------------
+	private int twitter_req_stat;							// シェア処理の状態 (0:無し)
+	private int twitter_button_flg;
+
+	//----------------------------------
+	// その他
+	//----------------------------------
+	private long game_synch_timer;							// 移動処理のフレームカウンタ
+	private long game_synch_timer_old;
+	private string[] ptk_text;								// プレミアムチケット配布の説明文
+	private string[] retry_str;								// 全滅時の選択肢 (逃走戦闘など)
+	private string[] retry_str2;							// 全滅時の選択肢
+	private string[][] pre_response_tbl;					// キャラ別の返答
+
+	private static string[][] analytics_send_str_make() {
+		string[][] tbl = new string[116][];
+		for (int i = 0; i < tbl.Length; i++) {
+			tbl[i] = new string[] { "event", string.Format("{0}", i), "{0}" };
+		}
+		return tbl;
+	}
+
+	//-----------------------------------------------
+	// web view (native)
+	//-----------------------------------------------
+	// There is no embedded browser here: the page is opened as a URL and the view has nothing
+	// to close or scroll.
+	public void webViewReq(string url, int ml, int mt, int mr, int md) {
+		Application.OpenURL(url);
+	}
+
+	public void webViewExit() {
+	}
+
+	public void webViewPageUp() {
+	}
+
+	public void webViewPageDown() {
+	}
+
+	//-----------------------------------------------
+	// Google Play Games
+	//-----------------------------------------------
+	// The service is not available: never signed in, a sign-in attempt fails.
+	public bool gpg_stat_chk() {
+		return false;
+	}
+
+	public void gpg_sign_in() {
+	}
+
+	public void gpg_sign_out() {
+	}
+
+	public void gpg_achievement_set(string identifier, float percent) {
+	}
+
+	public void gpg_achievement_show() {
+	}
+
+	//-----------------------------------------------
+	// シェア
+	//-----------------------------------------------
+	private void twitter_req(GameLib app, int type) {
+		// TODO(issue 9)
+	}
+
+	private void twitter_ctrl(GameLib app) {
+		// TODO(issue 9)
+		twitter_req_stat = 0;
+	}
+
+	private void twitter_draw(GameLib app) {
+		// TODO(issue 9)
+	}
+
+	//-----------------------------------------------
+	// トロフィー
+	//-----------------------------------------------
+	private int trophy_jyouken_clear_chk(GameLib app) {
+		// TODO(issue 7)
+		return 0;
+	}
+
+	private void rireki_trophy_housyuu_init(GameLib app) {
+		// TODO(issue 7)
+	}
+
+	//-----------------------------------------------
+	// データバンドル
+	//-----------------------------------------------
+	// Path of the asset bundle holding name, or null to load it from Resources.
+	private string get_data_bundle_name(string name) {
+		// TODO(issue 3)
+		return null;
+	}
+}

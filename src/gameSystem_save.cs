@@ -1,0 +1,224 @@
+using UnityEngine;
+using System;
+using System.IO;
+
+public partial class gameSystem {
+
+	//----------------------------------
+	// セーブ関連
+	//----------------------------------
+	// Record store: each record n is the file mem_path + "savedata" + n.
+	//   0      system save (sys_save, 256 bytes)
+	//   2-4    save slots 0-2 (19000 bytes: 7000 flag bytes, then 6000 shorts little-endian)
+	//   5      quick save (same layout)
+	//   6      paid currency (kakin_hensu, 20 shorts = 40 bytes)
+	//   7-8    save slots 4-5 (slot 3 is the quick save)
+	public const int SAVE_SYS = 256;						// システムセーブのサイズ (= sys_save.Length)
+	// sys_save byte that marks the language / paid-shop save notice as seen (0 = not yet).
+	// The index is not in the sources: 210 is an unused byte of the 256-byte system save.
+	public const int SYS_SAVE_LANGUAGE = 210;
+
+	private string mem_path;								// 内部ストレージのパス (末尾に区切り付き)
+	private string sdcard_path;								// SDカードのパス (null = 無し)
+	private int storage_mode;								// データの保存先 0:内部 1:SDカード
+	private string pack_name;								// パッケージ名
+
+	private int[] sys_sav_tbl;								// オプション項目 -> sys_save の位置
+	private int save_clip_idx;								// save_clip の使用数
+	private int game_q_save_data;							// クイックセーブの有無 -1:未確認 0:無し 1:有り
+	private long game_q_save_flg;							// クイックセーブ要求 (移動フレーム数)
+	private long game_q_save_wait;							// クイックセーブまでの待ち
+	private float timerNotifySaveNow;						// セーブ中表示のタイマー
+	private string codeNotifySaveNow = string.Empty;		// セーブ中表示の画像コード
+	private int idxSaveCharHyo;								// セーブ中キャラの表情
+	private sbyte[] file_cash_buff;							// ファイルキャッシュ
+	private int first_exec_flg;								// 初回起動フラグ
+
+	// Data files are read through sysFile from the zip archives in mem_path (or sdcard_path when
+	// storage_mode is 1); the path is taken at each use since Binding sets mem_path at init.
+	private SysFile _sysFile;
+	private SysFile sysFile {
+		get {
+			if (_sysFile == null) {
+				_sysFile = new SysFile();
+			}
+			if (storage_mode == 1 && sdcard_path != null) {
+				_sysFile.path = sdcard_path;
+			} else {
+				_sysFile.path = mem_path;
+			}
+			return _sysFile;
+		}
+	}
+
+	//-----------------------------------------------
+	// レコードストア初期化
+	//-----------------------------------------------
+	// Makes sure the save folder exists. On failure shared_data.err_code is set and the boot
+	// stops at phase 0.
+	private void _initRecordStore(GameLib app) {
+		try {
+			if (mem_path == null || mem_path.Length == 0) {
+				shared_data.err_code = 1;
+				return;
+			}
+			if (!Directory.Exists(mem_path)) {
+				Directory.CreateDirectory(mem_path);
+			}
+			shared_data.err_code = 0;
+		} catch (Exception err) {
+			shared_data.err_code = 1;
+		}
+	}
+
+	// レコードのファイル名
+	private string record_file_name(int idx) {
+		return mem_path + string.Format("savedata{0}", idx);
+	}
+
+	//-----------------------------------------------
+	// レコード書き込み
+	//-----------------------------------------------
+	/// <summary>
+	/// Writes size bytes of data from start as record idx, replacing the whole file. Returns the
+	/// byte count written, or -1 after 5 failed attempts.
+	/// </summary>
+	private int data_idx_save(GameLib app, sbyte[] data, int idx, int start, int size) {
+		byte[] bWork;
+		int ret, retry;
+		FileStream fs0 = null;
+
+		if (start + size > data.Length) {
+			size = data.Length - start;
+		}
+		if (size < 0) {
+			size = 0;
+		}
+		bWork = new byte[size];
+		Buffer.BlockCopy(data, start, bWork, 0, size);
+
+		for (retry = 0; retry < 5; retry++) {
+			ret = 0;
+			try {
+				fs0 = new FileStream(record_file_name(idx), FileMode.Create, FileAccess.Write);
+				fs0.Write(bWork, 0, size);
+			} catch (Exception ex) {
+				ret = 1;
+			} finally {
+				try {
+					if (fs0 != null) {
+						fs0.Close();
+						fs0.Dispose();
+						fs0 = null;
+					}
+				} catch (Exception ex) {
+					ret = 1;
+				}
+			}
+			if (ret == 0) {
+				break;
+			}
+		}
+		if (retry >= 5) {
+			return -1;
+		}
+		return size;
+	}
+
+	//-----------------------------------------------
+	// レコード読み込み
+	//-----------------------------------------------
+	/// <summary>
+	/// Reads up to size bytes of record idx into data from index 0. Returns the byte count read,
+	/// or -1 when the record is missing or unreadable (data is then unchanged).
+	/// </summary>
+	private int data_idx_load(GameLib app, sbyte[] data, int idx, int size) {
+		byte[] bWork;
+		string file_name;
+
+		file_name = record_file_name(idx);
+		try {
+			if (!File.Exists(file_name)) {
+				return -1;
+			}
+			bWork = File.ReadAllBytes(file_name);
+		} catch (Exception ex) {
+			return -1;
+		}
+		if (size > bWork.Length) {
+			size = bWork.Length;
+		}
+		if (size > data.Length) {
+			size = data.Length;
+		}
+		Buffer.BlockCopy(bWork, 0, data, 0, size);
+		return size;
+	}
+
+	//-----------------------------------------------
+	// レコード書き込み (short配列)
+	//-----------------------------------------------
+	// len is a count of shorts; each is stored as 2 bytes, low byte first.
+	private int data_idx_save_short(GameLib app, short[] data, int idx, int start, int len) {
+		sbyte[] work = new sbyte[len * 2];
+
+		data_move_short2byte(work, data, 0, start, len);
+		return data_idx_save(app, work, idx, 0, len * 2);
+	}
+
+	//-----------------------------------------------
+	// レコード読み込み (short配列)
+	//-----------------------------------------------
+	// size is a count of bytes (two per short). Returns the byte count read, or -1.
+	private int data_idx_load_short(GameLib app, short[] data, int idx, int size) {
+		sbyte[] work = new sbyte[size];
+		int ret;
+
+		ret = data_idx_load(app, work, idx, size);
+		if (ret > 0) {
+			data_move_byte2short(data, work, 0, 0, ret / 2);
+		}
+		return ret;
+	}
+
+	//-----------------------------------------------
+	// データ移動
+	//-----------------------------------------------
+	// dst[dst_idx..] = src[src_idx..], len bytes
+	private void data_move_byte2byte(sbyte[] dst, sbyte[] src, int dst_idx, int src_idx, int len) {
+		Buffer.BlockCopy(src, src_idx, dst, dst_idx, len);
+	}
+
+	// len shorts from src[src_idx..] to bytes at dst[dst_idx..], low byte first
+	private void data_move_short2byte(sbyte[] dst, short[] src, int dst_idx, int src_idx, int len) {
+		int i;
+
+		for (i = 0; i < len; i++) {
+			dst[dst_idx + i * 2] = (sbyte)(src[src_idx + i] & 0xff);
+			dst[dst_idx + i * 2 + 1] = (sbyte)((src[src_idx + i] >> 8) & 0xff);
+		}
+	}
+
+	// len shorts to dst[dst_idx..] from bytes at src[src_idx..], low byte first
+	private void data_move_byte2short(short[] dst, sbyte[] src, int dst_idx, int src_idx, int len) {
+		int i;
+
+		for (i = 0; i < len; i++) {
+			dst[dst_idx + i] = (short)((src[src_idx + i * 2] & 0xff) | ((src[src_idx + i * 2 + 1] & 0xff) << 8));
+		}
+	}
+
+	//-----------------------------------------------
+	// セーブ画面の項目描画
+	//-----------------------------------------------
+	private void save_item_draw(GameLib app, int idx, int add_x, int add_y, int csr, int mode) {
+		// TODO(issue 7)
+	}
+
+	//-----------------------------------------------
+	// クリアセーブ作成
+	//-----------------------------------------------
+	private void clear_save_make(GameLib app) {
+		// TODO(issue 7)
+	}
+}
