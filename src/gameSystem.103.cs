@@ -1157,7 +1157,7 @@ public partial class gameSystem {
 
 	// 角度のリセット
 	public void ResetVortex() {
-		Vortex vortexScript = GetCamera<Vortex>();
+		UnityStandardAssets.ImageEffects.Vortex vortexScript = GetCamera<UnityStandardAssets.ImageEffects.Vortex>();
 		vortexScript.angle = 0f;
 		vortexScript.enabled = false;
 	}

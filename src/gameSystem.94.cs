@@ -633,7 +633,7 @@ public partial class gameSystem
             app.zenmetu_flg = false;
             app.battle_flg = true;
             app.battle_end_flg = false;
-            app.scr_flg[KEY_DIR_24] = (short) 0;
+            app.scr_flg[KEY_DIR_24] = (sbyte) 0;
             app.scr_hensu[554] = 99;
             this.btl_msg_log_set(app, "全回復で復活！！", string.Empty, 60);
             app.btl_auto_flg = app.btl_auto_flg_keep = false;
@@ -668,7 +668,7 @@ public partial class gameSystem
         app.fade_cnt = (sbyte) 5;
         if (app.map_op_del_flg)
         {
-          this.image_ptn_set_name_png(app, "set1", KEY_DIR_25, (string) null, -1, KEY_DIR_11, KEY_ALL_WORK_IDX);
+          this.image_ptn_set_name_png(app, "set1", KEY_DIR_25, null, -1, KEY_DIR_11, KEY_ALL_WORK_IDX);
           this.image_ptn_set_name_png(app, "set", KEY_DIR_31, this.sys02_ptn, 590, KEY_DIR_4, KEY_ALL_WORK_IDX);
           this.image_ptn_set_name_png(app, "set", 8, null, -1, KEY_DIR_SC_UP, KEY_ALL_WORK_IDX);
           this.app_image_load();

@@ -61,7 +61,8 @@ public partial class gameSystem
 	public const int IMAGE_NO_SPR_BATTLE2 = 58;
 
 	// 名前・説明テーブル
-	public static string[] skill_name_tbl;				// スキル名
+	// GameLib の配列長に使うので null にしない (データは未設定)
+	public static string[] skill_name_tbl = new string[0];	// スキル名
 	public static string[] skill_setumei_tbl;			// スキル説明 (スキル番号*2+ページ)
 	public static string[] zoku_name_tbl;				// 属性名
 	string[] emy_leader_setumei_tbl;					// 敵リーダー効果説明
