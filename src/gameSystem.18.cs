@@ -6,7 +6,7 @@ public partial class gameSystem
 	short[][] map_pos_tbl;
 	short[][] map_area_name_tbl;
 	
-	sbyte[][] encount_hosuu_tbl;
+	sbyte[][] encount_hosuu_tbl = { new sbyte[]{ 12, 24 }, new sbyte[]{ 12, 24 }, new sbyte[]{ 12, 24 }, new sbyte[]{ 12, 24 } };
 	
 	
 	/// <summary>

@@ -4,8 +4,8 @@ using System.Text;
 
 public partial class gameSystem
 {
-	private int[] tbl_make_base;
-	private int[] tbl_make_makFlg;
+	private int[] tbl_make_base = { 17, 2, 4 };	// op 6 キャラ配置, 7 種類, 8 メッセージ の行頭の長さ
+	private int[] tbl_make_makFlg = { 1, 0, 0 };
 	private short[] flg_eve_sys_set_cancel_tbl;
 	
 	//キャラデータのセット

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-    private short[][] map_monster_group_tbl;
+    private short[][] map_monster_group_tbl = { new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 } };
     private int[,] tougijyou_info_tbl;
     private int[] tougijyou_souki_icon_tbl;
     private string[] tougijyou_emy_grp_name;

@@ -23,12 +23,12 @@ public partial class gameSystem
 	//----------------------------------
 	// ダウンロードファイル情報
 	//----------------------------------
-	private short[] data_download_tbl;					// ダウンロードファイルインデックス番号
-	private short[] data_download_sub_idx;			// ダウンロードファイルインデックス番号　サブ
-	private short[] data_download_sub_max;			// ダウンロードファイル最大数　サブ
-	private short[,] data_download_sub_tbl;			// ダウンロードファイルインデックス番号　サブ
+	private short[] data_download_tbl = new short[1];					// ダウンロードファイルインデックス番号
+	private short[] data_download_sub_idx = new short[1];			// ダウンロードファイルインデックス番号　サブ
+	private short[] data_download_sub_max = new short[1];			// ダウンロードファイル最大数　サブ
+	private short[,] data_download_sub_tbl = new short[1,1];			// ダウンロードファイルインデックス番号　サブ
 	private short[][] map_escape_tbl;						// マップデータ番号テーブル
-	private short[] sub_download_file_tbl;
+	private short[] sub_download_file_tbl = {1};				// ダウンロードファイル数 (分割数)
 	private string[] download_file_ext_tbl = {
 		"bin",
 		"ptx",

@@ -1,7 +1,7 @@
 public partial class gameSystem {
   private string[] half_str_nannido;
-  private string[] eula_pp_str;
-  private string[] e_eula_pp_str;
+  private string[] eula_pp_str = { "利用規約・プライバシーポリシー", "（第{0}版）" };
+  private string[] e_eula_pp_str = { "Terms of Use / Privacy Policy", "(Version {0})" };
   private void menu_load_ctrl(GameLib app) {
     int key_idx;
     int chg_flg = 0;

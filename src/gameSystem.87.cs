@@ -1,6 +1,6 @@
 using UnityEngine;
 public partial class gameSystem     {
-	short[][] btl_mon_tap_aera_ofs_tbl;
+	short[][] btl_mon_tap_aera_ofs_tbl = { new short[]{ 0, 0, 0, 0, 0 }, new short[]{ 0, 0, 0, 0, 0 } };
 	
 
 	void btl_que_chr_sort(GameLib app,int idx)         					//内容:新規追加した行動待ちキャラの順番を決める 引数:idx…行動待ちにする番号						

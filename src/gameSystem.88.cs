@@ -4,7 +4,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 
 public partial class gameSystem : MonoBehaviour
 {
-	private float[]		cpos_tbl;
+	private float[]		cpos_tbl = { 0.25f, 0.3f, 0.2f, 0.5f, 0.25f, 0.7f, 0.1f, 0.3f, 0.05f, 0.5f, 0.1f, 0.7f, 0.7f, 0.35f, 0.75f, 0.55f, 0.65f, 0.45f, 0.8f, 0.45f, 0.7f, 0.6f, 0.75f, 0.3f };
 
 	int		get_cool_time( GameLib app , int use_idx,int skl_idx,int mode )
 	{

@@ -4,8 +4,15 @@ public partial class gameSystem
 {
 
 	int[][] anime_link_tbl;
-	int[][] b_key_tbl;
-	int[] b_chk_area;
+	// b_array の並びのキー番号 (0:通常 1:左列 2:主人公 3:おとも)
+	int[][] b_key_tbl = {
+		new int[]{ BTL_KEY_SPEED, BTL_KEY_ATTACK, BTL_KEY_SKILL, BTL_KEY_MAGIC, BTL_KEY_ITEM },
+		new int[]{ BTL_KEY_ESCAPE, BTL_KEY_GUARD, BTL_KEY_AUTO },
+		new int[]{ BTL_KEY_SPEED, BTL_KEY_ATTACK, BTL_KEY_MAGIC, BTL_KEY_ITEM },
+		new int[]{ BTL_KEY_SPEED, BTL_KEY_SKILL, BTL_KEY_MAGIC, BTL_KEY_ENGO },
+	};
+	// 敵ターゲットボタンのエリア (2x2)
+	int[] b_chk_area = { 6, 7, 8, 9 };
 
 	/// <summary>
 	/// Queues a 2D effect into the first free slot of the 100-entry request table. Slot [0] is the

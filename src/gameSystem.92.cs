@@ -1,15 +1,15 @@
 using UnityEngine;
 using System.Text;
 public partial class gameSystem {
-    short[][] monster_skill_tbl;
-    short[][] monster_group_tbl;
-    short[][] monster_dat_tbl2;
+    short[][] monster_skill_tbl = { new short[]{ -1, -1, -1, -1, -1 } };
+    short[][] monster_group_tbl = { new short[]{ 0, 0, 1, 1, 1, 2, -1, -1 } };
+    short[][] monster_dat_tbl2 = { new short[]{ 0, 1, 100, 1, 0, 0 }, new short[]{ 1, 1, 100, 3, 0, 0 } };
     short[][] ran_efe_draw_tbl;
     short[][] ran_end_efe_draw_tbl;
     short[][] ran_dam_draw_wait;
     int[] slot_rnd_tbl;
     int[] slot_param_mode_rnd_tbl;
-    string[] btl_msg_tbl;
+    string[] btl_msg_tbl = { "先制攻撃！", "不意をつかれた！", "逃げ出した", "まわりこまれた！" };
     void btl_pha_result_ini_set(GameLib app) {
         int i;
         int assume_num;

@@ -4,7 +4,7 @@ using UnityEngine;
 public partial class gameSystem
 {
 
-	public bool[] cam_flush_flg;
+	public bool[] cam_flush_flg = new bool[3];
 
 	public byte[] cam_flush_num;
 

@@ -3,7 +3,7 @@ public partial class gameSystem{
     private int[][] chr_up_rank; 
     private int[][] chr_stat_hosei; 
     private short[][] stat_tbl;
-    private short[] map_monster_lv_tbl;
+    private short[] map_monster_lv_tbl = { 1, 1, 1, 1 };
 
     private int[] slv_late;
     private short[][] equ_up_stat_tbl;

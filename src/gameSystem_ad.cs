@@ -38,21 +38,78 @@ public partial class gameSystem {
 	private int reward_req_stat;							// リワード処理の状態 (3:結果待ち)
 	private bool reward_daily_bonus_err;					// デイリーボーナスの取得エラー
 	private int adreward_err_flg;							// 動画再生エラー
-	// Paid points per rewarded view, by the view counter sys_save[194] (0-5).
-	private int[] reward_add_kakin_point;
+	// Paid points per rewarded view, by the view counter sys_save[194] (0-5). The amounts are not
+	// in the sources.
+	private int[] reward_add_kakin_point = { 1, 1, 1, 1, 1, 1 };
+	// 視聴回数を数えている日 (sys_save[240]:年-2000 [241]:月 [242]:日). The bytes are not in the
+	// sources: 240-242 are unused bytes of the 256-byte system save.
+	public const int SYS_SAVE_REWARD_DAY = 240;
+	private const int REWARD_DAY_MAX = 6;					// 1日の視聴回数
 
-	// Rewarded video (maio). The ad stand-in never has an ad: nothing is available, no view
-	// completes, and no request is left waiting.
+	// maio
+	private const string MAIO_MEDIA_ID = "";
+	private bool maio_init_flg;
+	private int maio_req_wait_flg;							// 1:動画の再生中 (閉じられるまで)
+	private int maio_reward_flg;							// 1:最後まで再生した (報酬待ち)
+
+	private void maio_init() {
+		if(maio_init_flg) {
+			return;
+		}
+		maio_init_flg = true;
+		Maio.OnFinishedAd += maio_finished;
+		Maio.OnClosedAd += maio_closed;
+		Maio.OnFailed += maio_failed;
+		Maio.Start(MAIO_MEDIA_ID);
+	}
+
+	private void maio_finished(string zone, int playtime, bool skipped) {
+		if(skipped) {
+			adreward_err_flg = 1;
+		} else {
+			maio_reward_flg = 1;
+		}
+	}
+
+	private void maio_closed(string zone) {
+		// 最後まで見ずに閉じた
+		if(maio_reward_flg == 0) {
+			adreward_err_flg = 1;
+		}
+		maio_req_wait_flg = 0;
+	}
+
+	private void maio_failed(string zone, int reason) {
+		adreward_err_flg = 1;
+		maio_req_wait_flg = 0;
+	}
+
+	private void maio_show() {
+		maio_init();
+		maio_reward_flg = 0;
+		adreward_err_flg = 0;
+		maio_req_wait_flg = 1;
+		Maio.Show();
+	}
+
+	// 動画が再生できるか
 	public bool maio_stat_chk() {
-		return false;
+		maio_init();
+		return Maio.CanShow();
 	}
 
+	// 最後まで再生した動画の報酬を受け取る (1回だけ true)
 	public bool maio_update() {
+		if(maio_reward_flg != 0) {
+			maio_reward_flg = 0;
+			return true;
+		}
 		return false;
 	}
 
+	// 動画の再生中なら 1
 	public int ad_req_wait_flg_chk() {
-		return 0;
+		return maio_req_wait_flg;
 	}
 
 	public int get_adreward_err_chk() {
@@ -63,15 +120,64 @@ public partial class gameSystem {
 		adreward_err_flg = 0;
 	}
 
+	// リワード動画の要求 (reward_req_stat 1:要求 2:再生要求 3:結果待ち)。結果は paint_sub の
+	// 先頭で受け取る。
 	private void reward_ctrl(GameLib app) {
-		// TODO(issue 9)
+		switch(reward_req_stat) {
+			case 1:
+				if(app.dialogFlg != 0) {
+					break;
+				}
+				reward_daily_bonus_chk(app);
+				if(reward_daily_bonus_err) {
+					app.dialogFlg = 2;
+					app.dia_str_col_num = 1;
+					app.diaSubStr = "端末の日付をご確認下さい。";
+					dialog(gameLibWork, "動画広告は視聴できません。");
+					reward_req_stat = 0;
+				} else if(app.sys_save[194] >= REWARD_DAY_MAX) {
+					app.dialogFlg = 2;
+					app.dia_str_col_num = 1;
+					app.diaSubStr = "明日また視聴できます。";
+					dialog(gameLibWork, "本日の動画広告の視聴は終了しました。");
+					reward_req_stat = 0;
+				} else {
+					reward_req_stat = 2;
+				}
+				break;
+			case 2:
+				// 読み込み中の表示を1フレーム出してから再生する
+				maio_show();
+				reward_req_stat = 3;
+				break;
+		}
 	}
 
 	private void reward_draw(GameLib app) {
-		// TODO(issue 9)
+		if(app.dialogFlg != 0 || reward_req_stat < 2) {
+			return;
+		}
+		fillRectRGB(0, 0, 960, 640, 0x7f << 24, 0, 1);
+		__setColor(app, 0xffffff);
+		setHutiColor(app, 0);
+		drawString_sub(app, "動画広告を読み込んでいます…", 480, 300, 5);
 	}
 
+	// 日付が変わっていれば視聴回数を戻す。端末の日付が記録より前なら視聴させない。
 	private void reward_daily_bonus_chk(GameLib app) {
-		// TODO(issue 9)
+		DateTime t = DateTime.Now;
+		int now_day = (t.Year - 2000) * 10000 + t.Month * 100 + t.Day;
+		int sav_day = app.sys_save[SYS_SAVE_REWARD_DAY] * 10000 + app.sys_save[SYS_SAVE_REWARD_DAY + 1] * 100 + app.sys_save[SYS_SAVE_REWARD_DAY + 2];
+
+		reward_daily_bonus_err = false;
+		if(now_day < sav_day) {
+			reward_daily_bonus_err = true;
+		} else if(now_day > sav_day) {
+			app.sys_save[194] = 0;
+			app.sys_save[SYS_SAVE_REWARD_DAY] = (sbyte)(t.Year - 2000);
+			app.sys_save[SYS_SAVE_REWARD_DAY + 1] = (sbyte)t.Month;
+			app.sys_save[SYS_SAVE_REWARD_DAY + 2] = (sbyte)t.Day;
+			data_idx_save(app, app.sys_save, 0, 0, SYS_KEY_BUTTON_ON);
+		}
 	}
 }

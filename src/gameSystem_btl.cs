@@ -78,8 +78,8 @@ public partial class gameSystem
 	// 行動入力ごとのコマンド並び
 	short[][] btl_com_tbl;
 	// 敵のターゲットを取る力 (確率,値)の並び
-	short[][] btl_mon_thk_tbl;
-	sbyte[][] btl_mon_tag_thk_tbl;
+	short[][] btl_mon_thk_tbl = { new short[]{ 0 } };
+	sbyte[][] btl_mon_tag_thk_tbl = { new sbyte[]{ 100, 0 } };
 
 	// 初期データ
 	short[] default_sinraido;							// 神雷同
@@ -91,34 +91,99 @@ public partial class gameSystem
 	short[] rwep_icon_tbl;
 
 	/// <summary>
-	/// 戦闘のメイン処理 (1フレーム)
-	/// </summary>
-	void btl_main(GameLib app)
-	{
-		// TODO(issue 6)
-	}
-
-	/// <summary>
 	/// 戦闘キャラの表示
 	/// </summary>
 	void btl_char_disp(GameLib app)
 	{
-		// TODO(issue 6)
+		int i;
+		int obj;
+
+		for (i = 0; i < app.btl_chr_max; i++)
+		{
+			if (i < app.btl_ply_max)
+			{
+				obj = app.scr_hensu[1211 + app.btl_chr_area[i]];
+				if (obj < 0)
+				{
+					continue;
+				}
+				btl_chr_2d_pos_set(app, i, obj);
+				if (GSYS.cobj_data_obj[obj] != null)
+				{
+					g3d_req(GSYS.cobj_data_obj[obj]);
+				}
+				// 後列(おとも)
+				if (app.btl_chr_area[i] < 3 && app.scr_hensu[1211 + app.btl_chr_area[i] + 3] != -1 && GSYS.cobj_data_obj[app.scr_hensu[1211 + app.btl_chr_area[i] + 3]] != null)
+				{
+					g3d_req(GSYS.cobj_data_obj[app.scr_hensu[1211 + app.btl_chr_area[i] + 3]]);
+				}
+			}
+			else
+			{
+				obj = 8 + i - app.btl_ply_max;
+				btl_chr_2d_pos_set(app, i, obj);
+				// 倒れた敵は消える演出の間だけ表示
+				if (app.btl_chr_hp[i] > 0 || app.btldeathTime != 0)
+				{
+					emy_draw_ptn_sub(app, i, 0, 0, app.btl_chr_down_x[i], app.btl_chr_down_y[i], 0, 0);
+				}
+				if (app.btl_chr_hp[i] > 0 && !app.result_start_flg && !app.btl_end_flg)
+				{
+					emy_hp_bar_draw(app, i);
+				}
+			}
+		}
+		if (app.btldeathTime > 0)
+		{
+			app.btldeathTime--;
+		}
 	}
 
 	/// <summary>
 	/// 隊列の孤立チェック (PRSET)
+	/// パーティにいて隊列にいないキャラを空いている場所に置き、前列が空いた後列を前に出す
 	/// </summary>
 	void tairetu_koritu_chk(GameLib app)
 	{
-		// TODO(issue 6)
+		int i;
+		int k;
+		int chr;
+
+		for (i = 0; i < 6; i++)
+		{
+			chr = app.scr_hensu[430 + i];
+			if (chr < 0 || tairetu_idx_get(app, chr) != -1)
+			{
+				continue;
+			}
+			// 人は前列、おとも(5以上)は後列から探す
+			for (k = 0; k < 6; k++)
+			{
+				if (app.scr_hensu[1211 + (chr < 5 ? k : (k + 3) % 6)] == -1)
+				{
+					app.scr_hensu[1211 + (chr < 5 ? k : (k + 3) % 6)] = (short)chr;
+					break;
+				}
+			}
+		}
+		tairetu_tandoku_chk(app);
 	}
 
 	/// <summary>
 	/// 隊列の単独チェック (COF)
+	/// 前列が空いて後列だけになった場所は後列を前に出す
 	/// </summary>
 	void tairetu_tandoku_chk(GameLib app)
 	{
-		// TODO(issue 6)
+		int i;
+
+		for (i = 0; i < 3; i++)
+		{
+			if (app.scr_hensu[1211 + i] == -1 && app.scr_hensu[1211 + i + 3] != -1)
+			{
+				app.scr_hensu[1211 + i] = app.scr_hensu[1211 + i + 3];
+				app.scr_hensu[1211 + i + 3] = -1;
+			}
+		}
 	}
 }

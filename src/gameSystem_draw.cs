@@ -626,19 +626,42 @@ public partial class gameSystem
 	//=========================================================================
 	// 3D モデル
 
-	// TODO(issue 5)
+	// Resources の name (モデル) を cobj_data_obj[idx] に作る。前のオブジェクトは消す。
 	public void fbx_data_read(int idx, string name)
 	{
+		if (cobj_data_obj[idx] != null) {
+			GameObject.Destroy(cobj_data_obj[idx]);
+			cobj_data_obj[idx] = null;
+		}
+		UnityEngine.Object res = Resources.Load(name);
+		if (res != null) {
+			cobj_data_obj[idx] = GameObject.Instantiate(res) as GameObject;
+			cobj_data_del_flg[idx] = false;
+		}
 	}
 
-	// TODO(issue 5)
+	// cobj_data_obj[child_idx] を parent_idx の子にして name と名付ける (影など)
 	public void obj_parent_set(int parent_idx, int child_idx, string name)
 	{
+		if (cobj_data_obj[parent_idx] == null || cobj_data_obj[child_idx] == null) {
+			return;
+		}
+		cobj_data_obj[child_idx].name = name;
+		cobj_data_obj[child_idx].transform.SetParent(cobj_data_obj[parent_idx].transform, false);
 	}
 
-	// TODO(issue 5)
+	// cobj_data_obj[obj_idx] のレンダラー全部に tex_tbl[tex_idx] を貼る。reset_mode が 0 以外なら色を白に戻す。
 	public void set_material(int obj_idx, int tex_idx, int dblend, int flg, int reset_mode)
 	{
+		if (cobj_data_obj[obj_idx] == null || tex_idx < 0) {
+			return;
+		}
+		foreach (Renderer r in cobj_data_obj[obj_idx].GetComponentsInChildren<Renderer>()) {
+			r.material.mainTexture = tex_tbl[tex_idx];
+			if (reset_mode != 0) {
+				r.material.color = Color.white;
+			}
+		}
 	}
 
 	//=========================================================================

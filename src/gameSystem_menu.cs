@@ -111,10 +111,22 @@ public partial class gameSystem
 	int keyButtonEula;
 	// タイトルで選ばれた項目 (規約の後で続ける)
 	int selNumMemEula;
-	string[] eula_qes_msg_str;
-	string[] e_eula_qes_msg_str;
-	string[] eula_qes_str;
-	string[] e_eula_qes_str;
+	// 規約の同意の質問 (phase 113): 本文、選択肢 [0]:同意しない [1]:同意する
+	string[] eula_qes_msg_str = {
+		"利用規約・プライバシーポリシーが",
+		"更新されました。",
+		"内容をご確認のうえ、",
+		"同意していただける場合は",
+		"「同意する」を選んでください。",
+	};
+	string[] e_eula_qes_msg_str = {
+		"The Terms of Use and Privacy Policy",
+		"have been updated.",
+		"Please read them and choose",
+		"\"Agree\" to continue.",
+	};
+	string[] eula_qes_str = { "同意しない", "同意する" };
+	string[] e_eula_qes_str = { "Disagree", "Agree" };
 
 	//----------------------------------------------------------
 	//	オプション
@@ -250,21 +262,97 @@ public partial class gameSystem
 	//-------------------------------------------------------------------------
 	// メッセージ・イベント
 	//-------------------------------------------------------------------------
+	// キャラ配置テーブル (scr_action_chk の makFlg 1 が makFlgIdx[キャラ番号] に行位置を入れたもの) から
+	// キャラを出し入れする。行 (tbl_make_base[0] = 17 バイト): 0xff, x, y (60 ドットの升), 画像, 向き,
+	// char_type, move_type, hp, 幅, 高さ, x 補正, y 補正, think, dam, alpha, eve, ang; 続いて条件; 0xfe で終わり。
+	// 条件の合わない行 (0) のキャラは消え, 合う行でまだいないキャラは gchr_Chara で作る。行 0 が主人公。
 	void char_make_ctrl(GameLib app)
 	{
-		// TODO(issue 5)
+		int i, idx;
+		for (i = 0; i < app.makFlgCnt; i++) {
+			idx = app.makFlgIdx[i];
+			if (idx == 0) {
+				if (app.gchr_flg[i] != 0 && i != app.plyIdx) {
+					app.gchr_flg[i] = 0;
+					app.map_rewrite_flg = 1;
+				}
+				continue;
+			}
+			if (app.gchr_flg[i] != 0) {
+				continue;
+			}
+			gchr_Chara(app, i, (short)get_byte_code(app, idx + 1), (short)get_byte_code(app, idx + 2),
+				(sbyte)get_byte_code(app, idx + 3), (sbyte)get_byte_code(app, idx + 4),
+				(sbyte)get_byte_code(app, idx + 5), (sbyte)get_byte_code(app, idx + 6),
+				(short)get_byte_code(app, idx + 7), (short)get_byte_code(app, idx + 8),
+				(short)get_byte_code(app, idx + 9), (short)get_byte_code(app, idx + 10),
+				(short)get_byte_code(app, idx + 11), (sbyte)get_byte_code(app, idx + 12),
+				(sbyte)get_byte_code(app, idx + 13), (sbyte)get_byte_code(app, idx + 14),
+				(short)get_byte_code(app, idx + 15), (sbyte)get_byte_code(app, idx + 16));
+		}
+		if (app.eveChrCnt < app.makFlgCnt) {
+			app.eveChrCnt = app.makFlgCnt;
+		}
+		app.map_rewrite_flg = 1;
 	}
 
 	// %j・%c のコマンド名 (app.msg_cmd_str) と数値 (app.msg_num, app.msg_num_cnt) を読む
+	// 形: 名前 (英数字と _) の後に数値を並べる。数値の間は end_str 以外の何でもよい (例 "FEQ 10 1", "FRND=5.0.3")。
+	// end_str の文字で終わり, str_end_cod にその文字, str_num_idx にその次を入れる。文字列の終わりは ')' 扱い。
 	void msg_cmd_get(GameLib app, string str, int idx, string end_str)
 	{
-		// TODO(issue 5)
+		int st, num, sign, keta;
+		char c;
+		for (num = 0; num < app.msg_num.Length; num++) {
+			app.msg_num[num] = 0;
+		}
+		app.msg_num_cnt = 0;
+		app.str_end_cod = ')';
+		while (idx < str.Length && str[idx] == ' ') {
+			idx++;
+		}
+		st = idx;
+		while (idx < str.Length && (char.IsLetterOrDigit(str[idx]) || str[idx] == '_') && end_str.IndexOf(str[idx]) < 0) {
+			idx++;
+		}
+		app.msg_cmd_str = str.Substring(st, idx - st);
+		sign = 1;
+		keta = 0;
+		num = 0;
+		for (; idx < str.Length; idx++) {
+			c = str[idx];
+			if (c >= '0' && c <= '9') {
+				num = num * 10 + (c - '0');
+				keta++;
+				continue;
+			}
+			if (keta > 0 && app.msg_num_cnt < app.msg_num.Length) {
+				app.msg_num[app.msg_num_cnt++] = num * sign;
+			}
+			num = keta = 0;
+			sign = 1;
+			if (end_str.IndexOf(c) >= 0) {
+				app.str_end_cod = c;
+				idx++;
+				break;
+			}
+			if (c == '-') {
+				sign = -1;
+			}
+		}
+		if (idx >= str.Length && keta > 0 && app.msg_num_cnt < app.msg_num.Length) {
+			app.msg_num[app.msg_num_cnt++] = num * sign;
+		}
+		app.str_num_idx = idx;
 	}
 
 	// メッセージウインドウの表示処理 (ゲーム中用): 表示中なら 0 以外
 	int msg_game_ctrl(GameLib app)
 	{
-		// TODO(issue 5)
+		// メッセージ表示中・待ち中, またはメッセージウインドウ (cptDrw bit 3) が出ている
+		if (app.scr_msg_idx != -1 || app.scr_msg_wait != 0 || (app.cptDrw & 8) != 0) {
+			return 1;
+		}
 		return 0;
 	}
 
@@ -277,30 +365,34 @@ public partial class gameSystem
 	//-------------------------------------------------------------------------
 	// 利用規約
 	//-------------------------------------------------------------------------
-	// 現在の版に同意済みか
+	// 規約の現在の版と同意した版 (sys_save[243])、規約のページ. The version, the byte and the
+	// address are not in the sources: 243 is an unused byte of the 256-byte system save.
+	public const int EULA_VER = 1;
+	public const int SYS_SAVE_EULA_VER = 243;
+	const string EULA_URL = "http://www.publisher.example/eula/eula.html";
+
+	// 規約の同意を聞く必要があるか (同意した版が現在の版より古い)
 	bool eulaCheck()
 	{
-		// TODO(issue 9)
-		return false;
+		return gameLibWork.sys_save[SYS_SAVE_EULA_VER] < EULA_VER;
 	}
 
-	// 同意を記録する
+	// 同意を記録する (セーブは呼び出し元)
 	void eulaCheckOK()
 	{
-		// TODO(issue 9)
+		gameLibWork.sys_save[SYS_SAVE_EULA_VER] = (sbyte)EULA_VER;
 	}
 
 	// 規約を開く
 	void eulaView()
 	{
-		// TODO(issue 9)
+		Application.OpenURL(EULA_URL);
 	}
 
 	// 規約の版
 	string eulaVer()
 	{
-		// TODO(issue 9)
-		return "";
+		return EULA_VER.ToString();
 	}
 
 	//-------------------------------------------------------------------------
@@ -343,11 +435,13 @@ public partial class gameSystem
 
 	void menu_rireki_ctrl(GameLib app)
 	{
+		gpg_key_ctrl(app);
 		// TODO(issue 7)
 	}
 
 	void menu_rireki_draw(GameLib app)
 	{
+		gpg_key_draw(app);
 		// TODO(issue 7)
 	}
 

@@ -91,17 +91,29 @@ public partial class gameSystem {
 	// analytics_option_change_chk_init. 64 is taken as the row limit.
 	private sbyte[][] analytics_option_mem = new sbyte[64][];
 	private int code_analytics_value;
-	private string analytics_privacy_url;
-	private string[] analytics_qes_msg_str;
-	private string[] analytics_qes_str;
+	private string analytics_privacy_url = "http://www.publisher.example/privacy/";
+	// 利用状況の送信の質問 (phase 111): 本文 (5行まで)、選択肢 [0]:送信しない [1]:送信する
+	private string[] analytics_qes_msg_str = {
+		"より良いゲーム作りのため、",
+		"ゲームの利用状況を送信してもよろしいですか？",
+		"個人を特定する情報は送信しません。",
+		"設定はオプションでいつでも変えられます。",
+	};
+	private string[] analytics_qes_str = { "送信しない", "送信する" };
 
-	// 通知設定
-	private string[] gcm_qes_msg_str;
-	private string[] gcm_qes_str;
-	private string[] gcm_setting_str;
-	private string[] e_gcm_qes_msg_str;
-	private string[] e_gcm_qes_str;
-	private string[] e_gcm_setting_str;
+	// 通知設定 (phase 115): 本文、選択肢 [0]:受け取る [1]:受け取らない、今の設定 [sys_save[81]]
+	private string[] gcm_qes_msg_str = {
+		"お知らせの通知を受け取りますか？",
+		"設定はあとで変えられます。",
+	};
+	private string[] gcm_qes_str = { "受け取る", "受け取らない" };
+	private string[] gcm_setting_str = { "現在の設定：受け取らない", "現在の設定：受け取る" };
+	private string[] e_gcm_qes_msg_str = {
+		"Receive notifications?",
+		"You can change this later.",
+	};
+	private string[] e_gcm_qes_str = { "Yes", "No" };
+	private string[] e_gcm_setting_str = { "Now: Off", "Now: On" };
 
 	//----------------------------------
 	// GameCenter / Google Play Games
@@ -154,55 +166,105 @@ public partial class gameSystem {
 	//-----------------------------------------------
 	// web view (native)
 	//-----------------------------------------------
-	// There is no embedded browser here: the page is opened as a URL and the view has nothing
-	// to close or scroll.
+	// The page is shown by the native web view over the game screen, ml/mt/mr/md pixels in from
+	// each edge of the device screen; the game draws the frame around it (web_view_ctrl_draw).
 	public void webViewReq(string url, int ml, int mt, int mr, int md) {
-		Application.OpenURL(url);
+		WebView.Open(url, ml, mt, mr, md);
 	}
 
 	public void webViewExit() {
+		WebView.Close();
 	}
 
 	public void webViewPageUp() {
+		WebView.Scroll(-1);
 	}
 
 	public void webViewPageDown() {
+		WebView.Scroll(1);
 	}
 
 	//-----------------------------------------------
 	// Google Play Games
 	//-----------------------------------------------
-	// The service is not available: never signed in, a sign-in attempt fails.
+	// サインイン中か
 	public bool gpg_stat_chk() {
-		return false;
+		return PlayGames.IsAuthenticated();
 	}
 
+	// The result comes back through gc_authenticateLocalPlayer_result (1:成功 -1:失敗), which
+	// game_center_ctrl waits on.
 	public void gpg_sign_in() {
+		gc_authenticateLocalPlayer_result = 0;
+		PlayGames.Authenticate((bool success) => {
+			gc_authenticateLocalPlayer_result = success ? 1 : -1;
+		});
 	}
 
 	public void gpg_sign_out() {
+		PlayGames.SignOut();
 	}
 
 	public void gpg_achievement_set(string identifier, float percent) {
+		PlayGames.ReportProgress(identifier, percent, (bool success) => {
+			gc_authenticateLocalPlayer_result = success ? 1 : -1;
+		});
 	}
 
 	public void gpg_achievement_show() {
+		PlayGames.ShowAchievementsUI();
 	}
 
 	//-----------------------------------------------
 	// シェア
 	//-----------------------------------------------
+	// 投稿文 (twitter_req の type 0:メニュー 1-3:ガチャのレア度 4-7:1回の戦闘の総ダメージ)
+	private string[] twitter_str = {
+		"冒険を楽しんでいます！",
+		"ガチャでレアアイテムを手に入れました！",
+		"ガチャで超レアアイテムを手に入れました！",
+		"ガチャで最高レアアイテムを手に入れました！",
+		"1回の戦闘で50万ダメージを達成しました！",
+		"1回の戦闘で100万ダメージを達成しました！",
+		"1回の戦闘で1000万ダメージを達成しました！",
+		"1回の戦闘で1億ダメージを達成しました！",
+	};
+	private int twitter_req_type;
+
+	// シェアの要求 (twitter_req_stat 1:要求 2:投稿)
 	private void twitter_req(GameLib app, int type) {
-		// TODO(issue 9)
+		twitter_req_type = type;
+		twitter_req_stat = 1;
 	}
 
 	private void twitter_ctrl(GameLib app) {
-		// TODO(issue 9)
-		twitter_req_stat = 0;
+		// 戻るキー (SOFT1) でやめる
+		if((app.joyTrg & _KEY_DIR_SOFT1) != 0) {
+			twitter_req_stat = 0;
+			return;
+		}
+		switch(twitter_req_stat) {
+			case 1:
+				// 表示を1フレーム出してから投稿する
+				twitter_req_stat = 2;
+				break;
+			case 2:
+				Share.Post(twitter_str[twitter_req_type]);
+				// ダメージ達成は1回だけ (sys_save[77]-[80])
+				if(twitter_req_type >= 4) {
+					app.sys_save[73 + twitter_req_type] = 1;
+					data_idx_save(app, app.sys_save, 0, 0, SYS_KEY_BUTTON_ON);
+				}
+				twitter_req_stat = 0;
+				break;
+		}
 	}
 
 	private void twitter_draw(GameLib app) {
-		// TODO(issue 9)
+		fillRectRGB(0, 0, 960, 640, 0x7f << 24, 0, 1);
+		__setColor(app, 0xffffff);
+		setHutiColor(app, 0);
+		drawString_sub(app, "シェアの準備をしています…", 480, 300, 5);
 	}
 
 	//-----------------------------------------------

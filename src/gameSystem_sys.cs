@@ -80,9 +80,16 @@ public partial class gameSystem
 	//-------------------------------------------------------------------------
 	// ゲーム終了チェック
 	//-------------------------------------------------------------------------
+	// 中断から戻った時にタイトルへ戻る要求 (ret_title 2) があればタイトル (phase 5) へ
 	private void game_end_chk(gameSystem.GameLib app)
 	{
-		// TODO(issue 5)
+		if (app.ret_title == 2) {
+			app.ret_title = 0;
+			if (app.mnuFlg != 0) {
+				menu_work_init();
+			}
+			app.gamPha = 5;
+		}
 	}
 
 	//-------------------------------------------------------------------------
@@ -90,6 +97,15 @@ public partial class gameSystem
 	//-------------------------------------------------------------------------
 	private void flg_hen_rnd_set(gameSystem.GameLib app, int mode, int idx, int min, int max)
 	{
-		// TODO(issue 5)
+		// min..max (両端含む) の乱数
+		int val = min;
+		if (max > min) {
+			val = min + srnd(app) % (max - min + 1);
+		}
+		if (mode == 0) {
+			app.scr_flg[idx] = (sbyte)val;
+		} else {
+			app.scr_hensu[idx] = (short)val;
+		}
 	}
 }

@@ -113,12 +113,21 @@ public partial class Glb
 
 		public static void news_release() { opened.Add("news:release"); }
 
-		// ---- push notifications: off, nothing scheduled ----
+		// ---- push notifications: nothing is scheduled; the on/off registration is kept as the device keeps it ----
 
-		public static bool gcm_stat_get() { return false; }
+		// Registered = the file "gcm_on" exists in mem_path (it outlives a restart, like the device's setting).
+		public static bool gcm_stat_get() { return File.Exists(mem_path + "gcm_on"); }
 		public static void gcm_start() { }
-		public static void gcm_add() { }
-		public static void gcm_delete() { }
+		public static void gcm_add()
+		{
+			File.WriteAllText(mem_path + "gcm_on", "1");
+			opened.Add("gcm: on");
+		}
+		public static void gcm_delete()
+		{
+			File.Delete(mem_path + "gcm_on");
+			opened.Add("gcm: off");
+		}
 		public static void gcm_alarm() { }
 
 		// ---- analytics: nothing is sent ----

@@ -1,0 +1,709 @@
+using UnityEngine;
+
+public partial class gameSystem
+{
+	// コマンドボタンのキー番号 (btl_cock_draw の b_array と同じ並び)
+	//  0:通常 1:左列(逃走/防御/オート) 2:主人公 3:おとも
+	const int BTL_KEY_SPEED		= 26;	// 58 戦闘スピード
+	const int BTL_KEY_ATTACK	= 14;	// 66 通常攻撃
+	const int BTL_KEY_SKILL		= 15;	// 61 物理スキル
+	const int BTL_KEY_MAGIC		= 16;	// 65 魔法スキル
+	const int BTL_KEY_ITEM		= 17;	// 63 アイテム
+	const int BTL_KEY_ESCAPE	= 18;	// 67 逃走
+	const int BTL_KEY_GUARD		= 23;	// 74 防御
+	const int BTL_KEY_AUTO		= 27;	// 73 オート
+	const int BTL_KEY_ENGO		= 28;	// 88 援護 (おとも)
+
+	// 行動後のダメージ表示待ち (btl_pha 32)
+	int btl_dam_wait_cnt;
+	// 勝敗確定後の待ち
+	int btl_end_wait_cnt;
+
+	/// <summary>
+	/// 戦闘開始 (btl_pha 0)
+	/// </summary>
+	void btl_pha_start(GameLib app)
+	{
+		app.btl_end_flg = false;
+		app.result_start_flg = false;
+		app.zenmetu_flg = false;
+		app.battle_flg = true;
+		app.battle_end_flg = false;
+		app.act_chr_flg = false;
+		btl_dam_wait_cnt = 0;
+		btl_end_wait_cnt = 0;
+		// 先制・不意打ちの表示が終わってから行動順へ
+		app.btl_pha = 28;
+	}
+
+	/// <summary>
+	/// 勝敗チェック 戻り値 0:続行 1:決着
+	/// </summary>
+	int btl_end_chk(GameLib app)
+	{
+		int i;
+		int ply_live = 0;
+		int emy_live = 0;
+
+		for (i = 0; i < app.btl_ply_max; i++)
+		{
+			if (app.btl_chr_area[i] < 3 && app.btl_chr_hp[i] > 0)
+			{
+				ply_live++;
+			}
+		}
+		for (i = app.btl_ply_max; i < app.btl_chr_max; i++)
+		{
+			if (app.btl_chr_hp[i] > 0)
+			{
+				emy_live++;
+			}
+		}
+		if (emy_live == 0)
+		{
+			// 敵全滅 → 勝利
+			app.btl_end_flg = true;
+			app.zenmetu_flg = false;
+			app.battle_end_flg = true;
+			btl_end_wait_cnt = 0;
+			btl_pha_result_ini_set(app);
+			// 経験値の配分 (レベルアップはリザルト画面で反映)
+			for (i = 0; i < app.btl_ply_max; i++)
+			{
+				app.lvup_cnt[0][i] = app.lvup_cnt[1][i] = app.lvup_cnt[2][i] = app.lvup_cnt[3][i] = 0;
+				app.lvup_ani[0][i] = app.lvup_ani[1][i] = app.lvup_ani[2][i] = app.lvup_ani[3][i] = 0;
+				app.btl_chr_flg[i] &= ~16777216;
+				exp_dat_set(app, i, app.btl_get_exp + app.btl_get_exp_bonus);
+			}
+			app.btlaniTime = 0;
+			return 1;
+		}
+		if (ply_live == 0)
+		{
+			// 味方全滅 → ゲームオーバー
+			app.zenmetu_flg = true;
+			app.btl_end_flg = true;
+			app.battle_end_flg = true;
+			btl_msg_log_set(app, "全滅してしまった・・・", string.Empty, 60);
+			btl_end_wait_cnt = 60;
+			app.btl_pha = 0x11;
+			return 1;
+		}
+		return 0;
+	}
+
+	/// <summary>
+	/// 次の行動キャラを決める (btl_pha 5)
+	/// </summary>
+	void btl_pha_next(GameLib app)
+	{
+		int idx;
+
+		// メッセージ表示中は待つ
+		if (app.moji_time > 0 && (app.btl_moji_flg & 0x00020400) != 0)
+		{
+			return;
+		}
+		if (btl_end_chk(app) != 0)
+		{
+			return;
+		}
+		app.act_chr_flg = false;
+		que_tbl_move_chk(app);
+		if (!app.act_chr_flg)
+		{
+			return;
+		}
+		idx = app.btl_act_que_tbl[0];
+		btl_data_ini(app);
+		app.keep_act_chr_idx = (sbyte)idx;
+		app.com_set_selUse = -1;
+		btl_dam_wait_cnt = 0;
+		// 行動時間の再設定 (素早さ順の待ち行列の最後尾へ)
+		app.btl_act_que_time_cnt[idx] = app.btl_act_stn_time * 0x28;
+		if (idx >= app.btl_ply_max)
+		{
+			btl_emy_act_set(app, idx);
+		}
+		else if ((app.btl_chr_flg[idx] & 4) != 0)
+		{
+			// 詠唱していたスキルの発動
+			btl_ply_skill_exec(app, idx);
+		}
+		else if (app.btl_auto_flg || berserker_chk(app, idx) != 0)
+		{
+			// オート・セミオート
+			btl_auto_act_set(app, idx);
+		}
+		else
+		{
+			app.btl_pha = 2;
+			app.btl_com_pha = 0;
+			app.selBtlBk = 0;
+			app.btl_menu_move_set_flg = true;
+			app.tap_key_select = false;
+		}
+	}
+
+	/// <summary>
+	/// オート時の行動決定
+	/// </summary>
+	void btl_auto_act_set(GameLib app, int idx)
+	{
+		auto_brain_set(app, idx);
+		// auto_brain_set が行動を決めきれず待ちになった場合は通常攻撃
+		if (app.btl_pha != 4 && app.btl_pha != 5 && app.btl_pha != KEY_DIR_18)
+		{
+			btl_atk_set(app, idx, -1);
+		}
+		else if (app.btl_pha == 5 && (app.btl_chr_flg[idx] & 4) == 0 && (app.btl_chr_flg[idx] & 1) == 0)
+		{
+			btl_atk_set(app, idx, -1);
+		}
+	}
+
+	/// <summary>
+	/// 通常攻撃のセット tag:-1 ならランダムな相手
+	/// </summary>
+	void btl_atk_set(GameLib app, int idx, int tag)
+	{
+		int i;
+		int n;
+		int[] list = new int[12];
+
+		if (tag < 0 || app.btl_chr_hp[tag] <= 0)
+		{
+			n = 0;
+			if (idx < app.btl_ply_max)
+			{
+				for (i = app.btl_ply_max; i < app.btl_chr_max; i++)
+				{
+					if (app.btl_chr_hp[i] > 0 && (app.btl_chr_flg[i] & 0x01080000) == 0)
+					{
+						list[n++] = i;
+					}
+				}
+			}
+			else
+			{
+				for (i = 0; i < app.btl_ply_max; i++)
+				{
+					if (app.btl_chr_hp[i] > 0 && app.btl_chr_area[i] < 3)
+					{
+						list[n++] = i;
+					}
+				}
+			}
+			if (n == 0)
+			{
+				app.btl_pha = 5;
+				return;
+			}
+			tag = list[srnd(app) % n];
+		}
+		app.btl_com_dat = 1;
+		app.area_check = 0;
+		btl_attack_dat_set(app);
+		btl_target_reset(app);
+		app.Attack_Target = target_reset(app, tag, 0);
+		app.Attack_Target = (short)nor_atk_tag_set(app, idx, app.Attack_Target);
+	}
+
+	/// <summary>
+	/// 敵の行動決定
+	/// </summary>
+	void btl_emy_act_set(GameLib app, int idx)
+	{
+		int i;
+		int n;
+		int tag = -1;
+		int[] list = new int[12];
+
+		// 行動できない状態 (石化・停止)
+		if (btl_stat_chk(app, idx, 8192) != 0)
+		{
+			app.btl_pha = 5;
+			return;
+		}
+		// 狙う相手: 前衛の生きているキャラからランダム
+		n = 0;
+		for (i = 0; i < app.btl_ply_max; i++)
+		{
+			if (app.btl_chr_hp[i] > 0 && app.btl_chr_area[i] < 3)
+			{
+				list[n++] = i;
+			}
+		}
+		if (n != 0)
+		{
+			tag = list[srnd(app) % n];
+		}
+		btl_atk_set(app, idx, tag);
+		app.btlemyTime = 1;
+	}
+
+	/// <summary>
+	/// 詠唱済みスキルの発動
+	/// </summary>
+	void btl_ply_skill_exec(GameLib app, int idx)
+	{
+		int i;
+		int tag;
+
+		app.have_item_list_max = 0;
+		app.have_item_list[0] = app.btl_chr_skill[idx];
+		app.have_item_list_max = 1;
+		tag = app.btl_chr_skill_tag[idx];
+		if (tag < 0 || tag >= app.btl_chr_max || app.btl_chr_hp[tag] <= 0)
+		{
+			tag = -1;
+			for (i = app.btl_ply_max; i < app.btl_chr_max; i++)
+			{
+				if (app.btl_chr_hp[i] > 0)
+				{
+					tag = i;
+					break;
+				}
+			}
+		}
+		if (tag == -1)
+		{
+			app.btl_chr_flg[idx] &= ~4;
+			app.btl_pha = 5;
+			return;
+		}
+		app.selUse = (short)tag;
+		btl_target_set(app, tag);
+		btl_skill_use_dat_set(app, 0, tag);
+		app.btl_chr_flg[idx] &= ~4;
+	}
+
+	/// <summary>
+	/// コマンド入力 (btl_pha 2)
+	/// </summary>
+	void btl_pha_command(GameLib app)
+	{
+		int idx = app.btl_act_que_tbl[0];
+		long trg = app.joyTrg | app.joyOldOffTrg;
+
+		if (idx >= app.btl_ply_max || app.btl_start_mov)
+		{
+			return;
+		}
+		if (app.command_ini_wait_time > 0)
+		{
+			app.command_ini_wait_time--;
+			return;
+		}
+		if (app.btl_auto_flg)
+		{
+			btl_auto_act_set(app, idx);
+			return;
+		}
+		if ((trg & (1L << BTL_KEY_ATTACK)) != 0 || (app.joyTrg & _KEY_DIR_SELECT) != 0)
+		{
+			// 通常攻撃 → ターゲット選択へ
+			snd_req_sub(app, KEY_DIR_10, 1);
+			app.btl_com_dat = 1;
+			app.area_check = 0;
+			app.selBtl = 4;
+			app.btl_menu_move_set_flg = false;
+			app.ret_btl_pha[app.ret_btl_pha_idx++] = app.btl_pha;
+			app.btl_pha = 7;
+			fast_tag_set(app, 1);
+			app.not_flip_cnt = 1;
+		}
+		else if ((trg & (1L << BTL_KEY_GUARD)) != 0)
+		{
+			// 防御
+			snd_req_sub(app, KEY_DIR_10, 1);
+			app.btl_menu_move_set_flg = false;
+			btl_main_char_cmd_keep(app, idx, 1, 0, idx);
+			def_action_set(app);
+			btl_msg_log_set(app, get_chr_name(app, app.scr_hensu[1211 + app.btl_chr_area[idx]]) + "は", "身を守っている", 30);
+			app.btl_pha = 5;
+		}
+		else if ((trg & (1L << BTL_KEY_ESCAPE)) != 0)
+		{
+			// 逃走の確認
+			snd_req_sub(app, KEY_DIR_10, 1);
+			app.btl_menu_move_set_flg = false;
+			app.genFlg = 0;
+			app.selAsk = 0;
+			app.btl_pha = KEY_DIR_MOVE;
+		}
+		else if ((trg & (1L << BTL_KEY_AUTO)) != 0)
+		{
+			// オートに切り替え
+			snd_req_sub(app, KEY_DIR_10, 1);
+			app.btl_auto_flg = app.btl_auto_flg_keep = true;
+			btl_auto_motion_chg(app);
+			app.btl_menu_move_set_flg = false;
+			btl_auto_act_set(app, idx);
+		}
+		else if ((trg & (1L << BTL_KEY_SPEED)) != 0)
+		{
+			// 戦闘スピード 1→2→3→1
+			snd_req_sub(app, KEY_DIR_10, 1);
+			ply_speed += 1f;
+			if (ply_speed > 3f)
+			{
+				ply_speed = 1f;
+			}
+		}
+	}
+
+	/// <summary>
+	/// ターゲット選択 (btl_pha 6:味方 7:敵)
+	/// </summary>
+	void btl_pha_target(GameLib app)
+	{
+		int i;
+		int tag = -1;
+		int idx = app.btl_act_que_tbl[0];
+		long trg = app.joyTrg | app.joyOldOffTrg;
+
+		tag_sel_draw(app);
+		if ((app.joyTrg & KEY_RET) != 0)
+		{
+			// キャンセル → コマンドへ
+			snd_req_sub(app, KEY_DIR_9, 1);
+			btl_target_reset(app);
+			btl_chr_icade_reset(app);
+			app.btl_pha = app.ret_btl_pha_idx > 0 ? app.ret_btl_pha[--app.ret_btl_pha_idx] : 2;
+			app.btl_menu_move_set_flg = true;
+			return;
+		}
+		if (app.btl_pha == 7)
+		{
+			for (i = 0; i < b_chk_area.Length; i++)
+			{
+				if ((trg & (1L << (KEY_DIR_5 + (b_chk_area[i] - 6)))) != 0)
+				{
+					tag = area_emy_idx_get(app, b_chk_area[i]);
+					break;
+				}
+			}
+			if (tag == -1 && (app.joyTrg & _KEY_DIR_SELECT) != 0)
+			{
+				tag = app.selUse + app.btl_ply_max;
+			}
+			if (tag < app.btl_ply_max || tag >= app.btl_chr_max || app.btl_chr_hp[tag] <= 0)
+			{
+				return;
+			}
+			snd_req_sub(app, KEY_DIR_10, 1);
+			btl_chr_icade_reset(app);
+			app.selUse = (short)(tag - app.btl_ply_max);
+			if (app.btl_com_dat == 1)
+			{
+				btl_main_char_cmd_keep(app, idx, 4, 0, tag);
+				if (app.btl_pha == 2)
+				{
+					// おともの入力へ移った
+					return;
+				}
+				btl_atk_set(app, idx, tag);
+			}
+			else if (app.btl_com_dat == 2)
+			{
+				app.btl_chr_flg[idx] |= 4;
+				app.btl_chr_skill[idx] = (short)app.skillIdxSta;
+				app.btl_chr_skill_tag[idx] = (sbyte)tag;
+				app.btl_pha = 5;
+			}
+			else
+			{
+				btl_target_set(app, tag);
+				btl_item_use_dat_set(app, app.itemIdx, 1, tag);
+			}
+		}
+		else
+		{
+			if ((app.joyTrg & _KEY_DIR_SELECT) == 0)
+			{
+				return;
+			}
+			tag = app.selUse;
+			if (tag < 0 || tag >= app.btl_ply_max)
+			{
+				tag = idx;
+			}
+			snd_req_sub(app, KEY_DIR_10, 1);
+			btl_chr_icade_reset(app);
+			if (app.btl_com_dat == 3)
+			{
+				btl_target_set(app, tag);
+				btl_item_use_dat_set(app, app.itemIdx, 1, tag);
+			}
+			else
+			{
+				app.btl_chr_flg[idx] |= 4;
+				app.btl_chr_skill[idx] = (short)app.skillIdxSta;
+				app.btl_chr_skill_tag[idx] = (sbyte)tag;
+				app.btl_pha = 5;
+			}
+		}
+	}
+
+	/// <summary>
+	/// 行動とダメージ (btl_pha 4)
+	/// </summary>
+	void btl_pha_action(GameLib app)
+	{
+		int i;
+
+		if (app.btl_com_dat == 0x0c || (app.btl_chr_flg[app.btl_act_que_tbl[0]] & 0x18) != 0)
+		{
+			btl_escape_set(app, 0);
+			return;
+		}
+		if (app.atk_btl_wait > 0)
+		{
+			app.atk_btl_wait--;
+			return;
+		}
+		if (app.btlaniTime > 0)
+		{
+			app.btlaniTime -= (short)ply_speed;
+			if (app.btlaniTime < 0)
+			{
+				app.btlaniTime = 0;
+			}
+			if (app.btlaniTime != 0)
+			{
+				return;
+			}
+		}
+		if (app.btl_effect == 0x18)
+		{
+			btl_skl_dam_set(app);
+		}
+		else
+		{
+			for (i = 0; i < app.tag_set_idx_max; i++)
+			{
+				if (app.btl_tag_set_tbl[i] != -1)
+				{
+					btl_efe_draw(app, app.btl_tag_set_tbl[i]);
+				}
+			}
+		}
+		if (app.btl_pha == 4)
+		{
+			app.btl_pha = KEY_DIR_18;
+		}
+		btl_dam_wait_cnt = 0;
+	}
+
+	/// <summary>
+	/// スキルのダメージ (攻撃スキルは威力を通常攻撃に掛ける、回復スキルは威力分回復)
+	/// </summary>
+	void btl_skl_dam_set(GameLib app)
+	{
+		int i;
+		int tag;
+		int att = app.btl_act_que_tbl[0];
+		long dam;
+		int pw = skill_data_tbl[app.skillIdxSta][8];
+
+		if (pw <= 0)
+		{
+			pw = 100;
+		}
+		for (i = 0; i < app.tag_set_idx_max; i++)
+		{
+			tag = app.btl_tag_set_tbl[i];
+			if (tag == -1 || app.btl_chr_hp[tag] <= 0)
+			{
+				continue;
+			}
+			if (skill_data_tbl[app.skillIdxSta][3] == 11)
+			{
+				// 回復
+				dam = (long)app.btl_chr_mnd[att] * pw / 100;
+				if (dam < 1)
+				{
+					dam = 1;
+				}
+				dam_draw_req(app, tag, dam, 0, KEY_DIR_14, 0);
+			}
+			else
+			{
+				app.attack_hit_flg = true;
+				dam = btl_damage_get(app, att, tag, 1) * pw / 100;
+				if (dam < 1)
+				{
+					dam = 1;
+				}
+				dam_draw_req(app, tag, -dam, 0, KEY_DIR_14, 0);
+			}
+		}
+		btl_moji_flg_skl_name(app);
+	}
+
+	/// <summary>
+	/// スキル名のメッセージ
+	/// </summary>
+	void btl_moji_flg_skl_name(GameLib app)
+	{
+		if (app.skillIdxSta >= 0 && app.skillIdxSta < skill_name_tbl.Length && skill_name_tbl[app.skillIdxSta] != null)
+		{
+			btl_msg_log_set(app, skill_name_tbl[app.skillIdxSta], string.Empty, 30);
+		}
+	}
+
+	/// <summary>
+	/// 戦闘のメイン処理 (1フレーム)
+	/// </summary>
+	void btl_main(GameLib app)
+	{
+		btl_msg_log_ctrl(app);
+		// 登場の移動
+		if (app.btl_start_mov)
+		{
+			if (app.btl_start_mov_wait > 0)
+			{
+				app.btl_start_mov_wait--;
+				return;
+			}
+			app.btl_start_mov = false;
+		}
+		// オート解除キー
+		if (app.btl_auto_flg && (app.joyTrg & (1L << KEY_DIR_25)) != 0)
+		{
+			app.btl_auto_flg_keep = false;
+		}
+		switch (app.btl_pha)
+		{
+		case 0:		// 戦闘開始
+			btl_pha_start(app);
+			break;
+		case 28:	// 開始メッセージ
+			if (app.moji_time <= 0 || (app.joyTrg & (_KEY_DIR_SELECT | (1L << KEY_DIR_5))) != 0)
+			{
+				app.btl_pha = 5;
+			}
+			break;
+		case 2:		// コマンド入力
+			btl_pha_command(app);
+			break;
+		case 6:		// 味方の選択
+		case 7:		// 敵の選択
+			btl_pha_target(app);
+			break;
+		case 4:		// 行動
+			btl_pha_action(app);
+			break;
+		case KEY_DIR_18:	// ダメージ表示待ち
+			btl_dam_wait_cnt += (int)ply_speed;
+			if (btl_dam_wait_cnt >= 30)
+			{
+				btl_dam_wait_cnt = 0;
+				btl_act_end(app, 0);
+			}
+			break;
+		case 5:		// 次の行動キャラ
+			btl_pha_next(app);
+			break;
+		case KEY_DIR_MOVE:	// 逃走の確認
+			btl_pha_escape_ask(app);
+			break;
+		case 0x10:	// 逃走成功
+			app.btl_end_flg = true;
+			app.gamPha = 47;
+			break;
+		case 0x11:	// 全滅 → ゲームオーバー
+			if (--btl_end_wait_cnt <= 0 || (app.joyTrg & (1L << KEY_DIR_5)) != 0)
+			{
+				app.battle_flg = false;
+				app.q_active = 0;
+				app.q_active2 = 0;
+				app.genCnt = 0;
+				app.gamPha = KEY_DIR_24;
+			}
+			break;
+		case KEY_DIR_5:	// リザルト
+			btl_pha_result(app);
+			break;
+		}
+	}
+
+	/// <summary>
+	/// 逃走の確認 (はい/いいえ)
+	/// </summary>
+	void btl_pha_escape_ask(GameLib app)
+	{
+		int idx = app.btl_act_que_tbl[0];
+		int ans = -1;
+
+		if ((app.joyOldOffTrg & 0xC000) != 0)
+		{
+			ans = get_sc_key_idx(app.joyOldOffTrg & 0xC000);
+		}
+		else if ((app.joyTrg & _KEY_DIR_SELECT) != 0)
+		{
+			ans = app.selAsk;
+		}
+		else if ((app.joyTrg & KEY_RET) != 0)
+		{
+			ans = 1;
+		}
+		else if ((app.joyCnt & 9) != 0)
+		{
+			app.selAsk = (sbyte)(app.selAsk + 1 & 1);
+		}
+		if (ans == 0)
+		{
+			snd_req_sub(app, KEY_DIR_10, 1);
+			app.btl_com_dat = 0x0c;
+			app.btl_pha = 4;
+			btl_escape_set(app, 0);
+		}
+		else if (ans == 1)
+		{
+			snd_req_sub(app, KEY_DIR_9, 1);
+			app.btl_pha = 2;
+			app.btl_menu_move_set_flg = true;
+		}
+	}
+
+	/// <summary>
+	/// リザルト画面 (btl_pha KEY_DIR_5)
+	/// </summary>
+	void btl_pha_result(GameLib app)
+	{
+		app.cptDrw |= 0x800;
+		app.result_start_flg = true;
+		btl_end_wait_cnt++;
+		if (btl_end_wait_cnt < 20)
+		{
+			return;
+		}
+		if ((app.joyTrg & (_KEY_DIR_0 | _KEY_DIR_SELECT)) == 0)
+		{
+			return;
+		}
+		// レベルアップ表示中は飛ばさない
+		if (party_lvup_ani_end_chk(app, -1) != 0)
+		{
+			return;
+		}
+		snd_req_sub(app, KEY_DIR_10, 1);
+		if ((app.result_phase & 1) == 0)
+		{
+			app.result_phase |= 1;
+		}
+		else if ((app.result_phase & 2) == 0 && app.get_item_cnt > 0)
+		{
+			app.result_phase |= 2;
+			app.btlaniTime = 0;
+		}
+		else
+		{
+			app.result_start_flg = false;
+			app.btl_result_flg = false;
+			app.gamPha = 47;
+		}
+	}
+}
