@@ -8,7 +8,7 @@ using System;
 
 public partial class gameSystem {
 
-	sbyte [] img_load_type;
+	sbyte [] img_load_type = new sbyte[256];
 	
 	void draw_ptn_key_sub (GameLib app, string str , int x, int y ,int w, int h ,int key,int idx,int csr, int sel, int win_mode) {
 		int flags;

@@ -15,12 +15,12 @@ public partial class gameSystem {
 	private Color[][] req_col = new Color[5000][];					// color情報.
 
 
-	private sbyte[] game_center_save;				// GameCenterセーブエリア
-	private sbyte[] game_center_save_trans;			// GameCenterセーブエリア コピー先
+	private sbyte[] game_center_save = new sbyte[8];				// GameCenterセーブエリア
+	private sbyte[] game_center_save_trans = new sbyte[8];			// GameCenterセーブエリア コピー先
 	private string ns_msg_null;
-	private string[] notify_tit;			// 通知データ.タイトル
-	private string[] notify_mes;			// 通知データ.タイトルメッセージ
-	private bool[] notify_lok;				// 通知データ　ポーズしない方のフラグ
+	private string[] notify_tit = new string[10];			// 通知データ.タイトル
+	private string[] notify_mes = new string[10];			// 通知データ.タイトルメッセージ
+	private bool[] notify_lok = new bool[10];				// 通知データ　ポーズしない方のフラグ
 	//                ID NUM
 	private int[][] trophy_tbl = {
 		new int[]{		0,		1},		//  1 「バトルチュートリアル」をクリア
@@ -168,7 +168,7 @@ public partial class gameSystem {
 	// テクスチャのidからGameObjectを引く配列 default=null
 	private GameObject[] gcam_tbl = new GameObject[10];			// カメラ格納配列
 	private GameObject[] gobj2d_tbl = new GameObject[10];			// 2dオブジェクトの格納配列
-	private Material[] mtl_tbl;							// マテリアル使い回し用データ
+	private Material[] mtl_tbl = new Material[500];							// マテリアル使い回し用データ
 
 	public float[] layer_zoom = new float[10];					// zoom量
 

@@ -2,8 +2,8 @@ public partial class gameSystem
 {
 	private int[] b_col_par_tbl;
 	private int[] b_up_col_par_tbl;
-	private bool[] icade_button_selected;
-	private short[] icade_button_type;
+	private bool[] icade_button_selected = new bool[12];
+	private short[] icade_button_type = new short[12];
 	
 	/// <summary>
 	/// Syncs the option cursor after a move and applies a pending button reassignment. Rows hold

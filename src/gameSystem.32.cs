@@ -32,11 +32,11 @@ public partial class gameSystem
 	private int[] flick_start_x;
 
 
-	private int[] touch_pos_y;
+	private int[] touch_pos_y = new int[5];
 
-	private int[] last_touch_pos_x;
+	private int[] last_touch_pos_x = new int[5];
 
-	private int[] last_touch_pos_y;
+	private int[] last_touch_pos_y = new int[5];
 
 	private byte touch_mode;
 

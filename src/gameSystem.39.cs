@@ -18,7 +18,7 @@ public partial class gameSystem
 	//----------------------------------
 	// バージョン情報
 	//----------------------------------
-	private VersionData[] ver_data;									// バージョンデータ（前回）
+	private VersionData[] ver_data = new VersionData[16];									// バージョンデータ（前回）
 
 	//----------------------------------
 	// ダウンロードファイル情報

@@ -4,7 +4,7 @@ public partial class gameSystem
 {
 	private int gchr_rinsetu_idx = 0;
 	private GCHR_PTN_CTRL[] gchr_ptn_ctrl_work;
-	private long[][] spc_key_buff;
+	private long[][] spc_key_buff = new long[8][];
 	private int[][] vect_spd_tbl;
 
 

@@ -1,6 +1,6 @@
 public partial class gameSystem{
-private int[] first_touch_pos_x;
-private int[] first_touch_pos_y;
+private int[] first_touch_pos_x = new int[5];
+private int[] first_touch_pos_y = new int[5];
 private short[] sys03_ptn;
 private int[] labo_next_gold;
 private void skill_data_draw(gameSystem.GameLib app,int xw,int yw,int show_chr,int skill_no,int rgb_col,int option,int str_mode)

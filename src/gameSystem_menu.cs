@@ -142,13 +142,13 @@ public partial class gameSystem
 	// 説明 (1 項目 3 行)
 	string[] opt_setumei_tbl;
 	// 変更を数えるオプション {sys_save 番号, sys_save 番号, 規則, ...} 最後は -1
-	int[][] opt_chg_chk_tbl;
+	int[][] opt_chg_chk_tbl = { new int[] { -1, -1, -1, -1 } };
 
 	//----------------------------------------------------------
 	//	表・文字列
 	//----------------------------------------------------------
 	// 仲間の初期名
-	string[] chr_name_tbl;
+	string[] chr_name_tbl = { "アルト", "リナ", "ガルド", "ミオ" };
 	// プロローグ {行の種類, 文字列}
 	string[][] prologue2_str;
 	// 紹介文
@@ -221,20 +221,36 @@ public partial class gameSystem
 	//-------------------------------------------------------------------------
 	// 選択カーソル
 	//-------------------------------------------------------------------------
+	// mode 0: 上下, 1: 左右, 2: line 個ずつの格子 (loop 0 で端止まり)
 	void sel_ctrl_init(GameLib app, int mode, int pos, int max)
 	{
-		// TODO(issue 4)
+		sel_ctrl_sub_init(app, mode, pos, max, max, 1);
 	}
 
 	void sel_ctrl_sub_init(GameLib app, int mode, int pos, int max, int line, int loop)
 	{
-		// TODO(issue 4)
+		app.selVec = mode;
+		app.selNum = pos;
+		app.selMax = max;
+		app.selXlen = line;
+		app.selLoopMode = loop;
 	}
 
+	// 方向キー (joyCnt: 1 上, 8 下, 64 右, 128 左) でカーソルを動かし, 位置を返す
 	int sel_ctrl(GameLib app)
 	{
-		// TODO(issue 4)
-		return 0;
+		int add = 0;
+		if (app.selVec != 1 && (app.joyCnt & 1) != 0) add = (app.selVec == 2) ? -app.selXlen : -1;
+		if (app.selVec != 1 && (app.joyCnt & 8) != 0) add = (app.selVec == 2) ? app.selXlen : 1;
+		if (app.selVec != 0 && (app.joyCnt & 128) != 0) add = -1;
+		if (app.selVec != 0 && (app.joyCnt & 64) != 0) add = 1;
+		if (add != 0 && app.selMax > 0) {
+			int pos = app.selNum + add;
+			if (pos < 0) pos = (app.selLoopMode != 0) ? pos + app.selMax : app.selNum;
+			if (pos >= app.selMax) pos = (app.selLoopMode != 0) ? pos - app.selMax : app.selNum;
+			app.selNum = pos;
+		}
+		return app.selNum;
 	}
 
 	//-------------------------------------------------------------------------

@@ -59,6 +59,7 @@ namespace Player
         public void Frame()
         {
             MonoBehaviour.RunFrame();
+            WWW.WaitPending(TimeSpan.FromSeconds(10));
             Time.Advance(FrameTime);
             Input.NextFrame();
             frame++;
@@ -146,8 +147,12 @@ namespace Player
                     }
                 }
             }
+            // Outlined and shadowed text draws each glyph again a few pixels off: keep one.
+            var kept = new List<(float x, float y, float w, char c)>();
+            foreach (var gl in glyphs.OrderBy(g => g.y).ThenBy(g => g.x))
+                if (!kept.Any(k => k.c == gl.c && Math.Abs(k.x - gl.x) <= 3 && Math.Abs(k.y - gl.y) <= 3)) kept.Add(gl);
             // Glyphs on one baseline make one line; a gap wider than a glyph becomes a space.
-            foreach (var row in glyphs.GroupBy(gl => (int)Math.Round(gl.y / 4f)))
+            foreach (var row in kept.GroupBy(gl => (int)Math.Round(gl.y / 4f)))
             {
                 var run = row.OrderBy(gl => gl.x).ToList();
                 StringBuilder sb = new StringBuilder();

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): WWW, an HTTP GET run in the background with HttpClient.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Text;
@@ -27,7 +28,19 @@ namespace UnityEngine
         {
             this.url = url;
             string target = urlRewrite != null ? urlRewrite(url) : url;
-            Task.Run(() => Fetch(target));
+            Task t = Task.Run(() => Fetch(target));
+            lock (pending) pending.Add(t);
+        }
+
+        static readonly List<Task> pending = new List<Task>();
+
+        // For the host: waits (up to timeout) for the requests in flight, so that a run does not
+        // depend on how fast frames go by.
+        public static void WaitPending(TimeSpan timeout)
+        {
+            Task[] list;
+            lock (pending) { list = pending.ToArray(); pending.Clear(); }
+            if (list.Length > 0) Task.WaitAll(list, timeout);
         }
 
         async Task Fetch(string target)
