@@ -5,13 +5,13 @@ using UnityEngine;
 /// ゲーム補助プログラム
 /// </summary>
 public partial class gameSystem{
-short []sys00_ptn;
-short []sys01_ptn;
-short []sys02_ptn;
-short []sys06_ptn;
-short []sys07_ptn;
-short []kumo00_ptn;
-short []kumo02_ptn;
+short []sys00_ptn = ptn_grid(399, 32, 32);
+short []sys01_ptn = ptn_grid(191, 32, 32);
+short []sys02_ptn = ptn_grid(5, 32, 32);
+short []sys06_ptn = ptn_grid(1, 32, 32);
+short []sys07_ptn = ptn_grid(3, 32, 32);
+short []kumo00_ptn = ptn_grid(3, 32, 32);
+short []kumo02_ptn = ptn_grid(1, 32, 32);
 /// <summary>
 /// 反射方向さくせい座標 取得
 /// asebi06.c 7786

@@ -27,7 +27,14 @@ public partial class gameSystem
 	private short[] data_download_sub_idx = new short[1];			// ダウンロードファイルインデックス番号　サブ
 	private short[] data_download_sub_max = new short[1];			// ダウンロードファイル最大数　サブ
 	private short[,] data_download_sub_tbl = new short[1,1];			// ダウンロードファイルインデックス番号　サブ
-	private short[][] map_escape_tbl;						// マップデータ番号テーブル
+	// マップデータ番号テーブル [scr_hensu[421]] = { 脱出先マップ (-1 脱出不可), x, y, 次の scr_hensu[421] }
+	private short[][] map_escape_tbl = {
+		new short[]{ -1, 0, 0, -1 }, new short[]{ -1, 0, 0, -1 },
+		new short[]{ 9, 18, 7, 9 },	// 2 草原 → はじまりの町
+		new short[]{ -1, 0, 0, -1 }, new short[]{ -1, 0, 0, -1 }, new short[]{ -1, 0, 0, -1 },
+		new short[]{ -1, 0, 0, -1 }, new short[]{ -1, 0, 0, -1 }, new short[]{ -1, 0, 0, -1 },
+		new short[]{ -1, 0, 0, -1 },	// 9 はじまりの町
+	};
 	private short[] sub_download_file_tbl = {1};				// ダウンロードファイル数 (分割数)
 	private string[] download_file_ext_tbl = {
 		"bin",

@@ -570,10 +570,13 @@ if (((app.joyTrg & _KEY_DIR_SOFT1) !=0))
 			sbyte[] icade_opt_typ_tbl;
 		sbyte[] icade_opt_idx_cnt;
 		sbyte[] icade_opt_syssave_idx;
-			sbyte[] map_pla_cnt_tbl;
+			// マップ番号ごとの場所の数 (map_ptn_file_tbl の行): マップ 2 草原が行 0, マップ 9 はじまりの町が行 1
+			sbyte[] map_pla_cnt_tbl = { 0, 0, 1, 0, 0, 0, 0, 0, 0, 1 };
 			
-			short[] worp_data_get_tbl;
-			short[][] map_file_chg_tbl;
+			// ワープファイル (種類 4) の 11 バイトを map_worp の同じ位置へ
+			short[] worp_data_get_tbl = { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10 };
+			// 画像・属性の読み替え (map<<2|pla, map_atr_file_table の行) 読み替え無し
+			short[][] map_file_chg_tbl = { new short[]{ -1, -1 } };
 			
 		int[] ueki_syuukaku_time;
 		

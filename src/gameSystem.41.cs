@@ -6,13 +6,20 @@ public partial class gameSystem {
 
 	private short[][] kakusi_yuka_tbl;
 
-	private short[][][][] map_ani_ofs_tbl;
+	// アニメするパーツ [画像グループ][レイヤー][行][..] 先頭 -1 は無し
+	private short[][][][] map_ani_ofs_tbl = { null, null, null, null, null,
+		new short[][][]{ new short[][]{ new short[]{ -1 } }, new short[][]{ new short[]{ -1 } }, new short[][]{ new short[]{ -1 } } } };
 
 	private sbyte[][] shake_pos_tbl;
 
 	private short[][] map_over_ptn_tbl;
 
-	private string[][] map_atr_file_table;
+	// マップ番号ごとの { 属性ファイル, パーツ画像 (50), 上のパーツ画像 (51) }
+	private string[][] map_atr_file_table = { null, null,
+		new string[]{ "map_atr_000", "map_000", "map_000_up" },	// 2 草原
+		null, null, null, null, null, null,
+		new string[]{ "map_atr_000", "map_000", "map_000_up" },	// 9 はじまりの町
+	};
 
 	private short[] map_null_parts_idx_tbl;
 

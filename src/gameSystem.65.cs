@@ -1,7 +1,7 @@
 public partial class gameSystem {
     private LayoutItem[] layoutItemThanksDialog;
-    private short[] sys04_ptn;
-    private short[] sys05_ptn;
+    private short[] sys04_ptn = ptn_grid(3, 32, 32);
+    private short[] sys05_ptn = ptn_grid(14, 32, 32);
     private short[] mon_zukan_narabi_tbl2;
     private short[] otomon_zukan_narabi_tbl;
     private float[,] zukan_cam_tbl;

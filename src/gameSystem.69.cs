@@ -1,7 +1,7 @@
 public partial class gameSystem{
 private int[] first_touch_pos_x = new int[5];
 private int[] first_touch_pos_y = new int[5];
-private short[] sys03_ptn;
+private short[] sys03_ptn = ptn_grid(34, 32, 32);
 private int[] labo_next_gold;
 private void skill_data_draw(gameSystem.GameLib app,int xw,int yw,int show_chr,int skill_no,int rgb_col,int option,int str_mode)
 {

@@ -1,7 +1,21 @@
 using UnityEngine;
 
 public partial class gameSystem {
-	private short[][] chr_ptn_idx_tbl;
+	// イベントキャラの画像 [画像番号] = { chr_ptn_tbl の行, 画像 (set_002 は 0) }  1 主人公, 2 村人, 3 店主, 4/5 宝箱 (閉/開), 65/66 宝箱
+	private short[][] chr_ptn_idx_tbl = {
+		new short[]{ 0, 0 }, new short[]{ 45, 0 }, new short[]{ 0, 0 }, new short[]{ 3, 0 }, new short[]{ 8, 0 }, new short[]{ 9, 0 },
+		new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 },
+		new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 },
+		new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 },
+		new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 },
+		new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 },
+		new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 },
+		new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 },
+		new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 },
+		new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 },
+		new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 6, 0 },
+		new short[]{ 7, 0 },
+	};
 	private int[,] hukidasi_ptn_tbl;
 	private int[][] pyon_spd_tbl;
 	private void gchr_disp(gameSystem.GameLib app, int num) {

@@ -294,8 +294,8 @@ public partial class gameSystem
 	//-------------------------
 	// 画像の切り出しテーブル (データ未設定)
 
-	short[] sys10_ptn;
-	short[] kumo03_ptn;
+	short[] sys10_ptn = ptn_grid(25, 32, 32);
+	short[] kumo03_ptn = ptn_grid(1, 32, 32);
 	short[] st_bup00_ptn;
 	short[] st_bup01_ptn;
 	short[] st_bup02_ptn;
@@ -346,8 +346,8 @@ public partial class gameSystem
 	int[] image_file_size;				// 画像ごとに {通常, 大} のサイズ
 	int[] logo_pha_chg;					// ロゴごとの次のフェーズ
 	int[] logo_cnt_tim;					// ロゴごとのモデル読み込みフレーム
-	int[] title_bg_spd_tbl;				// タイトル背景の速度 (3 種)
-	int[] title_bg_y_tbl;				// タイトル背景の Y (4 種)
+	int[] title_bg_spd_tbl = { 32767, 65535, 98302 };				// タイトル背景の速度 (3 種)
+	int[] title_bg_y_tbl = { 40, 90, 140, 190 };				// タイトル背景の Y (4 種)
 	int[] rainbow_col_tbl;				// 虹色 (0xRRGGBB)
 	int[] kumo2_col_tbl;				// エリアごとの雲の色 (0xRRGGBB)
 	int[,] top_obj_make_tbl;			// {X, パターン, 速度X, 速度Y}
@@ -576,50 +576,127 @@ public partial class gameSystem
 		img_load_type[idx] = 0;
 	}
 
-	// TODO(issue 3)
+	// 読み込み中のゲージ (len 0-360)
 	void draw_gage(GameLib app, int len)
 	{
+		__setColor(app, 0x404040);
+		_fillRect(300, 590, 360, 10);
+		__setColor(app, 0xffffff);
+		_fillRect(300, 590, len, 10);
 	}
 
-	// TODO(issue 3)
+	// システム画像 (sys_tex_font) はテクスチャ 180 番から, 画像名 "sys_NNN"
+	const int SYS_TEX_BASE = 180;
+
+	// 常駐のシステム画像 (0 から 12 番) を読み込む
 	void app_image_load()
 	{
+		for (int i = 0; i <= 12; i++) {
+			image_set_tbl(i);
+		}
 	}
 
-	// TODO(issue 3)
 	void app_image_delate(GameLib app)
 	{
+		for (int i = 0; i <= 12; i++) {
+			if (shared_data.sys_tex_font[i] != -1) {
+				deleteTexture2(shared_data.sys_tex_font[i]);
+				keep_read_tex_name[shared_data.sys_tex_font[i]] = null;
+				shared_data.sys_tex_font[i] = -1;
+			}
+		}
 	}
 
-	// TODO(issue 3)
+	// システム画像 idx を読み込み, テクスチャ番号を sys_tex_font[idx] に入れる (無ければ -1)
 	void image_set_tbl(int idx)
 	{
+		string name = string.Format("sys_{0:D3}", idx);
+		shared_data.sys_tex_font[idx] = makeTexture_png(SYS_TEX_BASE + idx, name, 1);
+		if (shared_data.sys_tex_font[idx] != -1) {
+			keep_read_tex_name[SYS_TEX_BASE + idx] = name;
+		}
 	}
 
-	// TODO(issue 3)
+	// PNG のバイト列を画像 imgIdx にする
 	int java_image_set(sbyte[] buf, int imgIdx, int size)
 	{
-		return -1;
+		byte[] data = new byte[size];
+		Buffer.BlockCopy(buf, 0, data, 0, size);
+		deleteTexture(imgIdx);
+		Texture2D tex = new Texture2D(2, 2, TextureFormat.ARGB32, false);
+		if (!tex.LoadImage(data)) {
+			return -1;
+		}
+		tex_tbl[imgIdx] = tex;
+		img_load_type[imgIdx] = 0;
+		shared_data.all_img[imgIdx] = imgIdx;
+		return imgIdx;
 	}
 
-	// TODO(issue 3)
+	// データファイル name の画像を imgIdx に読み, パターンを設定する
 	void java_image_ptn_set_file(GameLib app, string name, int imgIdx, short[] ptnTbl, int ptnIdx, int pal, int mode)
 	{
+		int size;
+		byte[] data = sysFile.fread_buff(name, out size, japan);
+		if (size > 0 && java_image_set((sbyte[])(Array)data, imgIdx, size) != -1) {
+			java_image_ptn_set_sub(app, imgIdx, imgIdx, ptnTbl, ptnIdx, 0, pal, 0, mode);
+		}
 	}
 
-	// TODO(issue 3)
+	// Resources の画像 name を imgIdx に読み, パターンを設定する
 	void java_image_ptn_set_file_png(GameLib app, string name, int imgIdx, short[] ptnTbl, int ptnIdx, int pal, int mode)
 	{
+		if (makeTexture_png(imgIdx, name, 1) == -1) {
+			return;
+		}
+		keep_read_tex_name[imgIdx] = name;
+		img_load_type[imgIdx] = 1;
+		shared_data.all_img[imgIdx] = imgIdx;
+		java_image_ptn_set_sub(app, imgIdx, imgIdx, ptnTbl, ptnIdx, 0, pal, 0, mode);
 	}
 
-	// TODO(issue 3)
+	// パターン表 ptnTbl (1 パターン x, y, 幅, 高さ) を ptnIdx 番から画像 imgIdx のパターンにする。
+	// name が読み込み済みの画像でなければ画像 "set_NNN" (num) を読み込む。ofs は x の補正。
 	void java_image_ptn_set_sub(GameLib app, int name, int imgIdx, short[] ptnTbl, int ptnIdx, int num, int pal, int ofs, int mode)
 	{
+		if (name != imgIdx) {
+			java_image_ptn_set_file_png(app, string.Format("set_{0:D3}", num), imgIdx, ptnTbl, ptnIdx, pal, mode);
+			return;
+		}
+		if (ptnTbl == null || ptnIdx < 0) {
+			return;
+		}
+		for (int i = 0; i * 4 + 3 < ptnTbl.Length; i++) {
+			app.all_ptn[(ptnIdx + i) * 4 + 0] = (short)(ptnTbl[i * 4 + 0] + (ofs > 0 ? ofs : 0));
+			app.all_ptn[(ptnIdx + i) * 4 + 1] = ptnTbl[i * 4 + 1];
+			app.all_ptn[(ptnIdx + i) * 4 + 2] = ptnTbl[i * 4 + 2];
+			app.all_ptn[(ptnIdx + i) * 4 + 3] = ptnTbl[i * 4 + 3];
+			app.all_idx[ptnIdx + i] = (short)imgIdx;
+		}
 	}
 
-	// TODO(issue 3)
+	// 空の画像 (1024 ピクセル幅) 用のパターン表: n 個の w x h のコマを左上から並べる
+	static short[] ptn_grid(int n, int w, int h)
+	{
+		short[] tbl = new short[n * 4];
+		int line = 1024 / w;
+		for (int i = 0; i < n; i++) {
+			tbl[i * 4 + 0] = (short)(i % line * w);
+			tbl[i * 4 + 1] = (short)(i / line * h);
+			tbl[i * 4 + 2] = (short)w;
+			tbl[i * 4 + 3] = (short)h;
+		}
+		return tbl;
+	}
+
+	// 読み込み済みテクスチャの名前からテクスチャ番号を返す (無ければ -1)
 	public int tex_name_to_no(string name)
 	{
+		for (int i = 0; i < keep_read_tex_name.Length; i++) {
+			if (keep_read_tex_name[i] == name) {
+				return i;
+			}
+		}
 		return -1;
 	}
 

@@ -43,7 +43,11 @@ public partial class gameSystem
 	// ダメージ床のパターン [png][最小, 最大, レイヤー]
 	private short[,] map_dmg_ptn_tbl;
 	// マップパターンファイル名 [番号][種類]
-	private string[][] map_ptn_file_tbl;
+	// 種類 0 配置, 1 ギミック, 2 エンカウント, 3 スクロール停止, 4 ワープ, 7 高さ (5, 6 は使わない)
+	private string[][] map_ptn_file_tbl = {
+		new string[]{ "m002_0", "", "m002_2", "m002_3", "m002_4", "", "", "m002_7" },	// 2 草原
+		new string[]{ "m009_0", "", "", "m009_3", "m009_4", "", "", "m009_7" },	// 9 はじまりの町
+	};
 
 	// マップ画像の読み込み段階 (Glb.Def.IMG_MAP_SET_*)
 	public int map_img_set_cnt;

@@ -154,7 +154,7 @@ public partial class gameSystem
 	// 紹介文
 	string[] shokai_msg_str;
 	// タイトルの new 表示の画像パターン
-	short[] title_new_ptn;
+	short[] title_new_ptn = ptn_grid(1, 32, 32);
 	// アイコン番号 {アイコン, 開始アイテム番号, 終了アイテム番号}
 	int[,] item_icon_idx_tbl;
 	// 図鑑の解放条件 {種類 (0 変数, 1 フラグ), 番号, 値} 
@@ -373,9 +373,24 @@ public partial class gameSystem
 	}
 
 	// Shift-JIS の変換表
+	// データの文字列 (Shift_JIS) の文字コード -> 文字 (uni) を作る
 	void sjis_tbl_set()
 	{
-		// TODO(issue 3)
+		System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
+		System.Text.Encoding sjis = System.Text.Encoding.GetEncoding(932);
+		char[] c = new char[2];
+		uni.Clear();
+		for (int cd1 = 0; cd1 < 0x100; cd1++) {
+			if (cd1 >= 0x80 && (cd1 < 0xa0 || cd1 >= 0xe0)) {
+				for (int cd2 = 0x40; cd2 <= 0xfc; cd2++) {
+					if (sjis.GetChars(new byte[] { (byte)cd1, (byte)cd2 }, 0, 2, c, 0) == 1 && c[0] != '\uFFFD' && c[0] != '?') {
+						uni[(cd1 << 8) + cd2] = c[0];
+					}
+				}
+			} else if (sjis.GetChars(new byte[] { (byte)cd1 }, 0, 1, c, 0) == 1) {
+				uni[cd1] = c[0];
+			}
+		}
 	}
 
 	//-------------------------------------------------------------------------

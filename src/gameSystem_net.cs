@@ -283,8 +283,8 @@ public partial class gameSystem {
 	// データバンドル
 	//-----------------------------------------------
 	// Path of the asset bundle holding name, or null to load it from Resources.
+	// アセットバンドルは使わない: 画像は Resources から読む
 	private string get_data_bundle_name(string name) {
-		// TODO(issue 3)
 		return null;
 	}
 }

@@ -74,7 +74,7 @@ public partial class gameSystem
 	//-------------------------------------------------------------------------
 	public void set_fps(int fps)
 	{
-		// TODO(issue 3)
+		Application.targetFrameRate = fps;
 	}
 
 	//-------------------------------------------------------------------------

@@ -171,14 +171,16 @@ namespace Player
                 items.Add((run[0].y, startX, sb.ToString()));
             }
             StringBuilder outp = new StringBuilder();
-            outp.AppendLine("== screen, frame " + frame + " ==");
+            outp.AppendLine("== screen, frame " + frame + ", phase " + game.gameLibWork.gamPha + " ==");
             foreach (var it in items.OrderBy(i => (int)i.y).ThenBy(i => i.x))
                 outp.AppendLine(string.Format("{0,4},{1,4}  {2}", (int)it.x, (int)it.y, it.s));
             foreach (string u in Application.openedUrls.Skip(urlsShown)) outp.AppendLine("opened: " + u);
             urlsShown = Application.openedUrls.Count;
             foreach (string u in Glb.Binding.opened.Skip(openedShown)) outp.AppendLine("plugin: " + u);
             openedShown = Glb.Binding.opened.Count;
-            foreach (string s in Slb.SndDrv.log.Skip(soundShown)) outp.AppendLine("sound: " + s);
+            string last = null;
+            foreach (string s in Slb.SndDrv.log.Skip(soundShown))
+                if (s != last) outp.AppendLine("sound: " + (last = s));
             soundShown = Slb.SndDrv.log.Count;
             return outp.ToString();
         }
