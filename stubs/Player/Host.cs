@@ -22,6 +22,7 @@ namespace Player
         // server to use (null starts the stand-in server on 127.0.0.1).
         public Host(string root, string save, string serverUrl)
         {
+            GameObject.ResetScene();
             Resources.root = root;
             Glb.Binding.mem_path = save;
             if (serverUrl == null)

@@ -61,6 +61,13 @@ namespace UnityEngine
         public static bool GetButtonDown(string buttonName) { return buttonsNow.Contains(buttonName) && !buttonsBefore.Contains(buttonName); }
         public static bool GetButtonUp(string buttonName) { return !buttonsNow.Contains(buttonName) && buttonsBefore.Contains(buttonName); }
 
+        internal static void Reset()
+        {
+            keysNow.Clear(); keysBefore.Clear(); buttonsNow.Clear(); buttonsBefore.Clear();
+            axes.Clear(); touchList.Clear();
+            for (int i = 0; i < 3; i++) mouseNow[i] = mouseBefore[i] = false;
+        }
+
         // ---- fed by the host ----
         public static void SetKey(KeyCode key, bool down) { if (down) keysNow.Add(key); else keysNow.Remove(key); }
         public static void SetMouseButton(int button, bool down) { mouseNow[button] = down; }

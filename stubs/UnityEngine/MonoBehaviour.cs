@@ -52,6 +52,8 @@ namespace UnityEngine
         static int stepCount;
         internal bool started;
 
+        internal static void StopAll() { running.Clear(); }
+
         // Number of coroutines still running (for the host).
         public static int runningCoroutineCount { get { return running.Count; } }
 

@@ -159,6 +159,20 @@ namespace UnityEngine
     {
         // Every GameObject made in the scene (not assets loaded from Resources), in creation order.
         internal static readonly List<GameObject> scene = new List<GameObject>();
+
+        // For the host: a new scene, as when the player starts again (objects, coroutines, input,
+        // time and the quit flag are cleared).
+        public static void ResetScene()
+        {
+            foreach (GameObject g in scene.ToArray()) Destroy(g);
+            scene.Clear();
+            MonoBehaviour.StopAll();
+            Input.Reset();
+            Time.time = Time.deltaTime = Time.realtimeSinceStartup = Time.unscaledTime = 0f;
+            Time.frameCount = 0;
+            Application.quitRequested = false;
+            Application.openedUrls.Clear();
+        }
         internal readonly List<Component> components = new List<Component>();
         bool selfActive = true;
         internal bool isAsset;
