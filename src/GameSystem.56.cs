@@ -2,7 +2,7 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	int[] item_grp_tbl;
+	int[] item_grp_tbl = { 0, 1, 2, 3, 4 };
 	void	menu_item_ctrl( GameLib app )
 	{
 		int			idx, kIdx;

@@ -5,7 +5,11 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-    private short[,] sel_btn_pos_tbl;
+    private short[,] sel_btn_pos_tbl = {
+        { 335, 280, 0 }, { 175, 280, 320 }, { 55, 260, 290 }, { 45, 200, 220 }, { 30, 170, 180 },
+        { 410, 130, 0 }, { 335, 130, 150 }, { 260, 130, 150 }, { 185, 130, 150 }, { 110, 130, 150 },
+        { 260, 130, 150 }, { 260, 130, 150 }, { 260, 130, 150 }, { 260, 130, 150 }, { 260, 130, 150 }, { 260, 130, 150 }, { 260, 130, 150 },
+    };	// {x, 幅, 間隔} [ボタン数-1] / 顔ボタン [5+数-1] / 並び [10+数-1]
 
     /// <summary>
     /// Draws the prompt lines, then up to sel_max buttons, either text buttons or portrait buttons

@@ -9,7 +9,7 @@ public partial class gameSystem {
 	//==================================================================
 
 	//装備品のインデックステーブル
-	private int[] soubi_idx_tbl;
+	private int[] soubi_idx_tbl = { 675, 683, 691, 627, 755 };
 
 	//アイテム種別
 	private int[] soubi_type_tbl;

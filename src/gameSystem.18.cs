@@ -4,7 +4,7 @@ public partial class gameSystem
 {
 	
 	short[][] map_pos_tbl;
-	short[][] map_area_name_tbl;
+	short[][] map_area_name_tbl = { null, null, new short[]{ -1 }, null, null, null, null, null, null, new short[]{ -1 } };
 	
 	sbyte[][] encount_hosuu_tbl = { new sbyte[]{ 12, 24 }, new sbyte[]{ 12, 24 }, new sbyte[]{ 12, 24 }, new sbyte[]{ 12, 24 } };
 	

@@ -18,7 +18,7 @@ public partial class gameSystem
     /// Column 7 of each row is compared with attribute or companion levels, and column 3 with
     /// KEY_DIR_SC_UP.
     /// </summary>
-    private short[] zoku_lv_idx;
+    private short[] zoku_lv_idx = { 1057, 1065, 1073, 1081, 1089 };
     private int[] skl_start_tbl;
     private int[] skl_max_tbl;
     private int[] skill_start_tbl;

@@ -1,5 +1,5 @@
 public partial class gameSystem {
-	private short[] msgDrw;
+	private short[] msgDrw = { 0x608, 0x608 };
 
 	/// <summary>
 	/// Slides a character on ice floors. When the tile under the character's centre matches the

@@ -52,7 +52,72 @@ public partial class gameSystem
 	private short[] map_mayose_dat_tbl;
 
 
-	private string[][] menu_sel_ans_str_tbl;
+	private string[][] menu_sel_ans_str_tbl = {
+		new string[] { "%P" },	// 0
+		new string[] { "いいえ", "はい" },	// 1
+		new string[] { "いいえ", "はい" },	// 2
+		new string[] { "いいえ", "はい" },	// 3
+		new string[] { "いいえ", "はい" },	// 4
+		new string[] { "いいえ", "はい" },	// 5
+		new string[] { "いいえ", "はい" },	// 6
+		new string[] { "いいえ", "はい" },	// 7
+		new string[] { "いいえ", "はい" },	// 8
+		new string[] { "いいえ", "はい" },	// 9
+		new string[] { "%P" },	// 10
+		new string[] { "いいえ", "はい" },	// 11
+		new string[] { "いいえ", "はい" },	// 12
+		new string[] { "いいえ", "はい" },	// 13
+		new string[] { "いいえ", "はい" },	// 14
+		new string[] { "いいえ", "はい" },	// 15
+		new string[] { "いいえ", "はい" },	// 16
+		new string[] { "いいえ", "はい" },	// 17
+		new string[] { "いいえ", "はい" },	// 18
+		new string[] { "いいえ", "はい" },	// 19
+		new string[] { "いいえ", "はい" },	// 20
+		new string[] { "隊列", "作戦", "図鑑" },	// 21
+		new string[] { "いいえ", "はい" },	// 22
+		new string[] { "いいえ", "はい" },	// 23
+		new string[] { "いいえ", "はい" },	// 24
+		new string[] { "いいえ", "はい" },	// 25
+		new string[] { "いいえ", "はい" },	// 26
+		new string[] { "いいえ", "はい" },	// 27
+		new string[] { "いいえ", "はい" },	// 28
+		new string[] { "いいえ", "はい" },	// 29
+		new string[] { "%P" },	// 30
+		new string[] { "いいえ", "はい" },	// 31
+		new string[] { "いいえ", "はい" },	// 32
+		new string[] { "%P" },	// 33
+		new string[] { "%P" },	// 34
+		new string[] { "いいえ", "はい" },	// 35
+		new string[] { "始める", "止める", "やめる" },	// 36
+		new string[] { "いいえ", "はい" },	// 37
+		new string[] { "%P" },	// 38
+		new string[] { "いいえ", "はい" },	// 39
+		new string[] { "いいえ", "はい" },	// 40
+		new string[] { "いいえ", "はい" },	// 41
+		new string[] { "いいえ", "はい" },	// 42
+		new string[] { "いいえ", "はい" },	// 43
+		new string[] { "いいえ", "はい" },	// 44
+		new string[] { "いいえ", "はい" },	// 45
+		new string[] { "効果１", "効果２", "効果３", "効果４", "効果５", "効果６" },	// 46
+		new string[] { "いいえ", "はい" },	// 47
+		new string[] { "いいえ", "はい" },	// 48
+		new string[] { "%P" },	// 49
+		new string[] { "いいえ", "はい" },	// 50
+		new string[] { "いいえ", "はい" },	// 51
+		new string[] { "いいえ", "はい" },	// 52
+		new string[] { "いいえ", "はい" },	// 53
+		new string[] { "いいえ", "はい" },	// 54
+		new string[] { "%P" },	// 55
+		new string[] { "いいえ", "はい" },	// 56
+		new string[] { "いいえ", "はい" },	// 57
+		new string[] { "いいえ", "はい" },	// 58
+		new string[] { "いいえ", "はい" },	// 59
+		new string[] { "いいえ", "はい" },	// 60
+		new string[] { "ＯＫ" },	// 61
+		new string[] { "いいえ", "はい" },	// 62
+		new string[] { "いいえ", "はい" },	// 63
+	};
 	private void ply_next_pos_set(gameSystem.GameLib app, int x, int y, int talk_id)
 	{
 		if (app.sys_save[28] == 1)

@@ -3,7 +3,7 @@ using UnityEngine;
 public partial class gameSystem
 {
 
-	private int[] drag_start_y;
+	private int[] drag_start_y = new int[3];
 
 	/// <summary>
 	/// Moves up to four pending message lines into the 150-line backlog; empty or single-space

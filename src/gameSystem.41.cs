@@ -12,7 +12,7 @@ public partial class gameSystem {
 
 	private sbyte[][] shake_pos_tbl;
 
-	private short[][] map_over_ptn_tbl;
+	private short[][] map_over_ptn_tbl = { null, null, new short[]{ }, null, null, null, null, null, null, new short[]{ } };
 
 	// マップ番号ごとの { 属性ファイル, パーツ画像 (50), 上のパーツ画像 (51) }
 	private string[][] map_atr_file_table = { null, null,

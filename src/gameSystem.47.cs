@@ -5,7 +5,7 @@ public partial class gameSystem
     /// <summary>
     /// Number of moving floors per map and place. 0 skips saving floor state.
     /// </summary>
-    private sbyte[][] map_flo_max_tbl;
+    private sbyte[][] map_flo_max_tbl = { null, null, new sbyte[]{ 0, 0, 0, 0 }, null, null, null, null, null, null, new sbyte[]{ 0, 0, 0, 0 } };
     /// <summary>
     /// Moving-floor rows: column 0 is the map/place key, 1 the floor index, 2 the axis, 3 and 4 the
     /// end tiles, 5 the initial think count, 6 half the speed, and 7 the start flag or 999.

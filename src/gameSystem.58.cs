@@ -46,7 +46,72 @@ public partial class gameSystem {
 	int[] para_icon_tbl;
 	string[] add_para_name;
 	//----------------------------------
-	string[][] menu_sel_str_tbl;
+	string[][] menu_sel_str_tbl = {
+		new string[] { "誰の装備を変更しますか？" },	// 0
+		new string[] { "よろしいですか？" },	// 1
+		new string[] { "このアイテムを捨てますか？", "" },	// 2
+		new string[] { "よろしいですか？" },	// 3
+		new string[] { "タイトルに戻りますか？", "セーブしていない内容は失われます。" },	// 4
+		new string[] { "よろしいですか？" },	// 5
+		new string[] { "よろしいですか？" },	// 6
+		new string[] { "ロードしますか？" },	// 7
+		new string[] { "音量を初期設定に戻しますか？" },	// 8
+		new string[] { "すべての設定を初期状態に戻しますか？" },	// 9
+		new string[] { "誰に使いますか？" },	// 10
+		new string[] { "このアイテムを使いますか？" },	// 11
+		new string[] { "このアイテムを使いますか？" },	// 12
+		new string[] { "このアイテムを使いますか？" },	// 13
+		new string[] { "装備をはずしますか？" },	// 14
+		new string[] { "ダンジョンから脱出しますか？" },	// 15
+		new string[] { "よろしいですか？" },	// 16
+		new string[] { "よろしいですか？" },	// 17
+		new string[] { "購入しますか？" },	// 18
+		new string[] { "売却しますか？" },	// 19
+		new string[] { "交換しますか？" },	// 20
+		new string[] { "ガチャを引きますか？" },	// 21
+		new string[] { "よろしいですか？" },	// 22
+		new string[] { "ガチャを引きますか？" },	// 23
+		new string[] { "このアイテムを捨てますか？" },	// 24
+		new string[] { "挑戦しますか？" },	// 25
+		new string[] { "挑戦しますか？" },	// 26
+		new string[] { "挑戦しますか？" },	// 27
+		new string[] { "よろしいですか？" },	// 28
+		new string[] { "よろしいですか？" },	// 29
+		new string[] { "誰の名前を変更しますか？" },	// 30
+		new string[] { "よろしいですか？" },	// 31
+		new string[] { "よろしいですか？" },	// 32
+		new string[] { "誰を選びますか？" },	// 33
+		new string[] { "誰のステータスを見ますか？" },	// 34
+		new string[] { "強化しますか？" },	// 35
+		new string[] { "よろしいですか？" },	// 36
+		new string[] { "{0}日後に収穫できます。", "植えますか？" },	// 37
+		new string[] { "誰に渡しますか？" },	// 38
+		new string[] { "よろしいですか？" },	// 39
+		new string[] { "よろしいですか？" },	// 40
+		new string[] { "{0}を設置しますか？", "ここへ移動しますか？" },	// 41
+		new string[] { "", "ここへ移動しますか？" },	// 42
+		new string[] { "", "ここへ移動しますか？" },	// 43
+		new string[] { "よろしいですか？" },	// 44
+		new string[] { "派遣を終了しますか？" },	// 45
+		new string[] { "削除する効果を選んでください。" },	// 46
+		new string[] { "よろしいですか？" },	// 47
+		new string[] { "よろしいですか？" },	// 48
+		new string[] { "誰を選びますか？" },	// 49
+		new string[] { "よろしいですか？" },	// 50
+		new string[] { "よろしいですか？" },	// 51
+		new string[] { "よろしいですか？" },	// 52
+		new string[] { "よろしいですか？" },	// 53
+		new string[] { "装備を変更しますか？" },	// 54
+		new string[] { "誰と入れ替えますか？" },	// 55
+		new string[] { "よろしいですか？" },	// 56
+		new string[] { "{0}を撤去しますか？", "" },	// 57
+		new string[] { "お立ち台に設定しますか？" },	// 58
+		new string[] { "{0}日後に成長します。", "植えますか？" },	// 59
+		new string[] { "よろしいですか？" },	// 60
+		new string[] { "この使い魔はまだ仲間にしていません。" },	// 61
+		new string[] { "", "" },	// 62
+		new string[] { "購入しますか？" },	// 63
+	};
 	//----------------------------------
 
 	static string[] item_nam_tbl;

@@ -694,7 +694,7 @@ public partial class gameSystem
     private string[][] quest_setumei_tbl;
     private string[][] murabito_setumei_tbl;
     private int[][] sub_quest_item_tbl;
-    private int[][,] sub_quest_clear_tbl;
+    private int[][,] sub_quest_clear_tbl = { };
     private int[][,] sub_quest_hensu_tbl;
     private short[,] sub_quest_mon_cnt;
     private int[] mayose_gauge_kijyun;

@@ -6,18 +6,18 @@ public partial class gameSystem{
 
 
     //ドラッグタイプのメニュー用
-    private int[]                  drag_key_area_ofy;
-    private int[]                  drag_btn_height;
-    private int[]                  drag_btn_list_all_num;
-    private int[]                  drag_btn_gyo;
-    private int[]                  drag_btn_select_idx;
-    private short[][]              dram_roll_list;
-    private string[][]             dram_roll_str_list;
-    private short[][]              dram_roll_icon_list;
-    private int[]                  dram_roll_width;
-    private int[]                  dram_roll_height;
-    private sbyte[]                dram_roll_move_flg;
-    private long[]                 key_def_tbl;
+    private int[]                  drag_key_area_ofy = new int[3];
+    private int[]                  drag_btn_height = new int[3];
+    private int[]                  drag_btn_list_all_num = new int[3];
+    private int[]                  drag_btn_gyo = new int[3];
+    private int[]                  drag_btn_select_idx = new int[3];
+    private short[][]              dram_roll_list = new short[3][];
+    private string[][]             dram_roll_str_list = new string[3][];
+    private short[][]              dram_roll_icon_list = new short[3][];
+    private int[]                  dram_roll_width = new int[3];
+    private int[]                  dram_roll_height = new int[3];
+    private sbyte[]                dram_roll_move_flg = new sbyte[3];
+    private long[]                 key_def_tbl = sc_key_tbl_make();
     private string[]                otomon_zukan_kasira_str;
 
 

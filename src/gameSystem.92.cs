@@ -7,8 +7,8 @@ public partial class gameSystem {
     short[][] ran_efe_draw_tbl;
     short[][] ran_end_efe_draw_tbl;
     short[][] ran_dam_draw_wait;
-    int[] slot_rnd_tbl;
-    int[] slot_param_mode_rnd_tbl;
+    int[] slot_rnd_tbl = { 70, 50, 50, 100 };
+    int[] slot_param_mode_rnd_tbl = { 10, 0, 20, 0, 30, 0, 40, 0, 50, 0, 60, 0, 70, 0, 80, 0 };
     string[] btl_msg_tbl = { "先制攻撃！", "不意をつかれた！", "逃げ出した", "まわりこまれた！" };
     void btl_pha_result_ini_set(GameLib app) {
         int i;

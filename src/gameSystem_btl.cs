@@ -82,8 +82,8 @@ public partial class gameSystem
 	sbyte[][] btl_mon_tag_thk_tbl = { new sbyte[]{ 100, 0 } };
 
 	// 初期データ
-	short[] default_sinraido;							// 神雷同
-	short[][] ini_zoku_data;							// キャラごとの属性レベル初期値
+	short[] default_sinraido = { 100, 100, 100, 100, 100 };							// 神雷同
+	short[][] ini_zoku_data = { new short[]{ 0, 0, 0 }, new short[]{ 0, 0, 0 }, new short[]{ 0, 0, 0 }, new short[]{ 0, 0, 0 } };							// キャラごとの属性レベル初期値
 
 	// 闘技場専用モンスター
 	short[] tougijyou_senyou_monster;

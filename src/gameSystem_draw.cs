@@ -343,12 +343,12 @@ public partial class gameSystem
 	//-------------------------
 	// タイトル・ロゴ・雲 (データ未設定)
 
-	int[] image_file_size;				// 画像ごとに {通常, 大} のサイズ
+	int[] image_file_size = { 150, 150, 150, 150, 200, 200 };			// 画像ごとに {通常, 大} のサイズ
 	int[] logo_pha_chg;					// ロゴごとの次のフェーズ
 	int[] logo_cnt_tim;					// ロゴごとのモデル読み込みフレーム
 	int[] title_bg_spd_tbl = { 32767, 65535, 98302 };				// タイトル背景の速度 (3 種)
 	int[] title_bg_y_tbl = { 40, 90, 140, 190 };				// タイトル背景の Y (4 種)
-	int[] rainbow_col_tbl;				// 虹色 (0xRRGGBB)
+	int[] rainbow_col_tbl = { 0xff0000, 0xff8000, 0xffff00, 0x00ff00, 0x00ffff, 0x0080ff, 0x8000ff, 0xff00ff };	// 虹色 (0xRRGGBB)
 	int[] kumo2_col_tbl;				// エリアごとの雲の色 (0xRRGGBB)
 	int[,] top_obj_make_tbl;			// {X, パターン, 速度X, 速度Y}
 	int[,,] kumo2_ctrl_tbl;				// [種類, 値, {開始, 終了, 周期}]

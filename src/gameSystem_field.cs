@@ -35,13 +35,13 @@ public partial class gameSystem
 	private short[][][] nuru_chk_tbl;
 	private short[][][] nuru_chk_tbl_base;
 	// 上半分だけ表示するエリア [フラグ, マップ, 色, 透明度, alpha_mode, 番号...]
-	private short[][] top_half_area_tbl;
+	private short[][] top_half_area_tbl = { };
 
 	// 脱出先の拡張テーブル [マップ, x, y, 復活地点]
 	private short[][] map_escape_ex_tbl;
 	private short[] map_escape_ex_idx_tbl;
 	// ダメージ床のパターン [png][最小, 最大, レイヤー]
-	private short[,] map_dmg_ptn_tbl;
+	private short[,] map_dmg_ptn_tbl = { { -1, -1, 0 }, { -1, -1, 0 }, { -1, -1, 0 }, { -1, -1, 0 }, { -1, -1, 0 }, { -1, -1, 0 } };
 	// マップパターンファイル名 [番号][種類]
 	// 種類 0 配置, 1 ギミック, 2 エンカウント, 3 スクロール停止, 4 ワープ, 7 高さ (5, 6 は使わない)
 	private string[][] map_ptn_file_tbl = {
@@ -62,8 +62,8 @@ public partial class gameSystem
 	private string[] mini_map_str;
 	private string[] mini_map_str2;
 	// マップ名
-	private string[] map_str;
-	private string[][] map_str_sub;
+	private string[] map_str = { "", "", "草原", "", "", "", "", "", "", "はじまりの町" };
+	private string[][] map_str_sub = { null, null, new string[]{ "" }, null, null, null, null, null, null, new string[]{ "" } };
 	// ワールド名
 	private string[] world_map_name;
 

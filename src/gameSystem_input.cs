@@ -166,8 +166,9 @@ public partial class gameSystem
 	private int mag_trg_flg;
 
 	// ソフトキー表示文字列 (c_menu_return の番号順)
-	private string[] sftKeyTbl = new string[KEY_DIR_28];
-	private string[] e_sftKeyTbl = new string[KEY_DIR_28];
+	// ソフトキーのラベル (sftKeyChg の番号): 2 フィールドのメニュー, 3 メニューの戻る, 4 やめる
+	private string[] sftKeyTbl = { "", "", "メニュー", "戻る", "やめる", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "" };
+	private string[] e_sftKeyTbl = { "", "", "MENU", "BACK", "CANCEL", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "" };
 
 	//--------------------------------------------------
 	// ドラッグ (drag_id 0..2)
@@ -198,6 +199,21 @@ public partial class gameSystem
 	private int[] drag_key_area_width = new int[3];
 	private int[] drag_key_area_height = new int[3];
 	private int[] drag_key_area_ofx = new int[3];
+	public const int DRAG_START_DIST = 5;		// これだけ動くとドラッグ (drag_ctrl_start_pos_set と同じ)
+	public const int DRAG_HIST_MAX = 16;		// はじきの速さを測るフレーム数の上限
+	private int[,] drag_hist_x = new int[3, DRAG_HIST_MAX];	// 最近の位置 (速さ用)
+	private int[,] drag_hist_y = new int[3, DRAG_HIST_MAX];
+	private int[] drag_hist_cnt = new int[3];
+	private int[] drag_still = new int[3];		// 止まっているフレーム数 (drag_wait で停止判定)
+
+	// ドラッグボタン (一覧) ・ドラムロール
+	private int[] drag_btn_pos = new int[3];	// スクロール位置 (行 × drag_btn_height)
+	private int[] drag_btn_base = new int[3];	// ドラッグを始めた時の位置
+	private int[] drag_btn_target = new int[3];	// 慣性・吸着で止まる位置
+	private int[] drag_btn_stat = new int[3];	// 0:遊び 1:ドラッグ中 2:慣性・吸着中
+	private int[] drag_btn_x_line = new int[3];	// 1 行の項目数
+	private int[] drag_btn_y = new int[3];		// drag_button_init の y
+	private int[] drag_btn_mode = new int[3];	// drag_button_init / dram_roll_init の mode (ドラムは 0:端で止まる それ以外:回る)
 
 	//--------------------------------------------------
 	// 傾きセンサ
@@ -226,12 +242,43 @@ public partial class gameSystem
 	// ゲームパッド・キーボード (icade)
 	//--------------------------------------------------
 	// 列 0:キーコード(-1 で終了) 1:0 押す/1 離す 2:ボタン番号(4096|n は sys_save[n]) 3:0 key down で判定/1 key up で判定 4:入力元の種類
-	// (キーの行はデータ側で埋める)
+	// キーコード (key_code_event_*_chk) 4..11:iCade ボタン押す 16..23:iCade ボタン離す 24..27:方向 上右下左
+	//   28..33:パッドのボタン 34:Return 35..40:F1..F6 / 入力元 0:iCade 1:方向 2:パッド 3:キーボード
 	private static short[][] icade_key_code_tbl = new short[][] {
+		new short[] { 4, 0, 4, 0, 0 },  new short[] { 16, 1, 4, 0, 0 },	// iCade Y/T
+		new short[] { 5, 0, 5, 0, 0 },  new short[] { 17, 1, 5, 0, 0 },	// H/R
+		new short[] { 6, 0, 6, 0, 0 },  new short[] { 18, 1, 6, 0, 0 },	// U/F
+		new short[] { 7, 0, 7, 0, 0 },  new short[] { 19, 1, 7, 0, 0 },	// J/N
+		new short[] { 8, 0, 8, 0, 0 },  new short[] { 20, 1, 8, 0, 0 },	// I/M
+		new short[] { 9, 0, 9, 0, 0 },  new short[] { 21, 1, 9, 0, 0 },	// K/P
+		new short[] { 10, 0, 10, 0, 0 }, new short[] { 22, 1, 10, 0, 0 },	// O/G
+		new short[] { 11, 0, 11, 0, 0 }, new short[] { 23, 1, 11, 0, 0 },	// L/V
+		new short[] { 24, 0, 0, 0, 1 }, new short[] { 24, 1, 0, 1, 1 },	// 上
+		new short[] { 25, 0, 1, 0, 1 }, new short[] { 25, 1, 1, 1, 1 },	// 右
+		new short[] { 26, 0, 2, 0, 1 }, new short[] { 26, 1, 2, 1, 1 },	// 下
+		new short[] { 27, 0, 3, 0, 1 }, new short[] { 27, 1, 3, 1, 1 },	// 左
+		new short[] { 28, 0, 9, 0, 2 }, new short[] { 28, 1, 9, 1, 2 },	// パッド A
+		new short[] { 31, 0, 11, 0, 2 }, new short[] { 31, 1, 11, 1, 2 },	// B
+		new short[] { 29, 0, 4, 0, 2 }, new short[] { 29, 1, 4, 1, 2 },	// X
+		new short[] { 30, 0, 8, 0, 2 }, new short[] { 30, 1, 8, 1, 2 },	// Y
+		new short[] { 32, 0, 7, 0, 2 }, new short[] { 32, 1, 7, 1, 2 },	// L
+		new short[] { 33, 0, 10, 0, 2 }, new short[] { 33, 1, 10, 1, 2 },	// R
+		new short[] { 34, 0, 4096 | 102, 0, 3 }, new short[] { 34, 1, 4096 | 102, 1, 3 },	// Return : 決定のボタン
+		new short[] { 35, 0, 4096 | 103, 0, 3 }, new short[] { 35, 1, 4096 | 103, 1, 3 },	// F1..F6 : sys_save[103..108] のボタン
+		new short[] { 36, 0, 4096 | 104, 0, 3 }, new short[] { 36, 1, 4096 | 104, 1, 3 },
+		new short[] { 37, 0, 4096 | 105, 0, 3 }, new short[] { 37, 1, 4096 | 105, 1, 3 },
+		new short[] { 38, 0, 4096 | 106, 0, 3 }, new short[] { 38, 1, 4096 | 106, 1, 3 },
+		new short[] { 39, 0, 4096 | 107, 0, 3 }, new short[] { 39, 1, 4096 | 107, 1, 3 },
+		new short[] { 40, 0, 4096 | 108, 0, 3 }, new short[] { 40, 1, 4096 | 108, 1, 3 },
 		new short[] { -1, 0, 0, 0, 0 },
 	};
 	// [icade_joy_data_idx の行][動作] : キービット (-2:ESCAPE -3:MENU)
-	private long[][] icade_joy_tbl;
+	//   行 0..3:方向ボタン 4..10:sys_save[102..108] のボタン (決定, 戻る, メニュー, -, 道具 key16, -, ショップ key15)
+	private long[][] icade_joy_tbl = new long[][] {
+		new long[] { 1 }, new long[] { 64 }, new long[] { 8 }, new long[] { 128 },
+		new long[] { _KEY_DIR_SELECT }, new long[] { -2 }, new long[] { -3 },
+		new long[] { 0 }, new long[] { 1L << 16 }, new long[] { 0 }, new long[] { 1L << 15 },
+	};
 	private sbyte[] icade_joy_data_idx = new sbyte[KEY_DIR_SC_UP];
 	private sbyte[] icade_joy_act_chk = new sbyte[KEY_DIR_SC_UP];
 	private sbyte[] icade_joy_act = new sbyte[KEY_DIR_SC_UP];

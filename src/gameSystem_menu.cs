@@ -66,7 +66,7 @@ public partial class gameSystem
 	string sys_dialog_titile = string.Empty;
 	string sys_dialog_msg = string.Empty;
 	// はい・いいえ
-	static string[] ask_str;
+	static string[] ask_str = { "いいえ", "はい" };	// [0] いいえ(左) [1] はい(右)
 	static string[] ask_str2;
 	// 戦闘から離脱の選択肢
 	static string[] esc_ask_str;
@@ -131,16 +131,67 @@ public partial class gameSystem
 	//----------------------------------------------------------
 	//	オプション
 	//----------------------------------------------------------
-	// 表示順の項目 -> 項目番号
-	int[] opt_dat_idx;
+	// 表示順の項目 -> 項目番号 (21 行: 4 行ずつのページ、ページ 4 は 3 行なので行 7 は出ない)
+	// 行 3 難易度 (タイトル・戦闘中は不可), 4 音量を戻す, 5/6 音量バー (項目 0/1 = 音量の番号),
+	// 8 操作方法, 9 操作位置設定, 20 振動
+	int[] opt_dat_idx = { 2, 3, 4, 5, 6, 0, 1, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16, 17, 18, 19, 20 };
 	// 項目ごとの値の数
-	int[] opt_idx_cnt;
+	int[] opt_idx_cnt = { 101, 101, 3, 4, 2, 4, 1, 101, 4, 1, 3, 2, 2, 2, 2, 2, 2, 2, 2, 2, 2 };
 	// 項目名
-	string[] opt_idx_str;
-	// 項目ごとの値の名前
-	string[][] opt_dat_str;
+	string[] opt_idx_str = {
+		"ＢＧＭ音量", "効果音音量", "メッセージ速度", "エンカウント", "エフェクト",
+		"難易度", "音量を戻す", "ボイス音量", "操作方法", "操作位置設定",
+		"ミニマップ", "セーブボタン", "カーソル表示", "戦闘の左右反転", "常にダッシュ",
+		"移動の継続", "楽勝戦闘の省略", "シェアボタン", "攻撃の間", "一覧の幅", "振動",
+	};
+	// 項目ごとの値の名前 (sys_save の値の順)
+	string[][] opt_dat_str = {
+		new string[] { "" },
+		new string[] { "" },
+		new string[] { "おそい", "はやい", "瞬間" },
+		new string[] { "ふつう", "少ない", "ふつう", "多い" },
+		new string[] { "軽い", "ふつう" },
+		new string[] { "ＥＡＳＹ", "ＮＯＲＭＡＬ", "ＨＡＲＤ", "ＫＩＬＬ" },
+		new string[] { "戻す" },
+		new string[] { "" },
+		new string[] { "タッチ", "ダイレクト", "パッド", "パッド大" },
+		new string[] { "設定する" },
+		new string[] { "ＯＦＦ", "ＯＮ", "画面内" },
+		new string[] { "ＯＦＦ", "ＯＮ" },
+		new string[] { "ＯＦＦ", "ＯＮ" },
+		new string[] { "ＯＦＦ", "ＯＮ" },
+		new string[] { "ＯＦＦ", "ＯＮ" },
+		new string[] { "ＯＦＦ", "ＯＮ" },
+		new string[] { "ＯＦＦ", "ＯＮ" },
+		new string[] { "ＯＦＦ", "ＯＮ" },
+		new string[] { "あり", "なし" },
+		new string[] { "ふつう", "広い" },
+		new string[] { "ＯＦＦ", "ＯＮ" },
+	};
 	// 説明 (1 項目 3 行)
-	string[] opt_setumei_tbl;
+	string[] opt_setumei_tbl = {
+		"ＢＧＭの音量を変更します。", "バーをタッチするか左右キーで", "調整してください。",
+		"効果音の音量を変更します。", "バーをタッチするか左右キーで", "調整してください。",
+		"メッセージの表示速度を変更します。", "", "",
+		"敵と出会う頻度を変更します。", "", "",
+		"エフェクトの表示を変更します。", "「軽い」にすると演出が簡略化されます。", "",
+		"難易度を変更します。", "難易度によって敵の強さと", "得られる経験値・ゴールドが変わります。",
+		"音量を初期設定に戻します。", "", "",
+		"ボイスの音量を変更します。", "", "",
+		"フィールドの操作方法を変更します。", "「パッド」では画面に方向パッドを", "表示します。",
+		"方向パッドの位置・大きさ・", "透明度を設定します。", "",
+		"ミニマップの表示を変更します。", "", "",
+		"フィールドのセーブボタンの", "表示を変更します。", "",
+		"キー操作のカーソルを表示します。", "", "",
+		"戦闘画面の配置を左右反転します。", "", "",
+		"フィールドで常にダッシュします。", "", "",
+		"キーを離しても移動を続けます。", "", "",
+		"弱い敵との戦闘を省略します。", "", "",
+		"メニューのシェアボタンの", "表示を変更します。", "",
+		"通常攻撃を決めた後の", "間を変更します。", "",
+		"一覧の表示幅を変更します。", "", "",
+		"振動のＯＮ・ＯＦＦを変更します。", "", "",
+	};
 	// 変更を数えるオプション {sys_save 番号, sys_save 番号, 規則, ...} 最後は -1
 	int[][] opt_chg_chk_tbl = { new int[] { -1, -1, -1, -1 } };
 
@@ -256,23 +307,63 @@ public partial class gameSystem
 	//-------------------------------------------------------------------------
 	// メッセージの文字描画
 	//-------------------------------------------------------------------------
+	// %C の色番号 -> 色 (0 は呼び出し元の色のまま。1..11 は col_tbl と同じ並び、%C7 の item_col_idx は 14 まで)
+	int[] code_str_col_tbl = {
+		0, 0xffffff, 0xff2828, 0x28ff28, 0x2828ff, 0xffff28, 0x28ffff, 0xff28ff,
+		0xdfdfdf, 0xc09020, 0x805030, 0xff8800, 0x80ff80, 0x80c0ff, 0xffff80, 0xff80ff,
+	};
+
+	// col: %C の色番号 (get_put_flg の col_num), center: 0 以外で x を中心に, type: %B の番号 (get_put_flg の bold_num)
+	//   type 1 太字, 2 縁取り, 3 影 (drawString_sub の 2, 4, 8)
 	void code_string_draw(GameLib app, string str, int x, int y, int col, int center, int type)
 	{
-		// TODO(issue 4)
+		int old_col = shared_data.now_col;
+		int old_alpha = shared_data.now_alpha;
+		int flg = 0;
+
+		if (center != 0) {
+			flg |= 1;
+		}
+		if (type >= 1 && type <= 3) {
+			flg |= 1 << type;
+		}
+		if (col > 0 && col < code_str_col_tbl.Length) {
+			__setColor(app, code_str_col_tbl[col], old_alpha);
+		}
+		drawString_sub(app, str, x, y, flg);
+		if (shared_data.now_col != old_col) {
+			__setColor(app, old_col, old_alpha);
+		}
 	}
 
-	// 数値を文字列に (%W)
+	// 数値を文字列に (%W): 全角の数字
 	string NumKeta(GameLib app, int num, int speed_flg)
 	{
-		// TODO(issue 4)
-		return num.ToString();
+		return get_str_large_num(app, num, 1);
 	}
 
-	// 文字列変数 (%w)
+	// 文字列変数 (%w): 中の %C などのコードは取り除く (色は %C7 の item_col_idx で付く)
 	string StrKeta(GameLib app, string str, int speed_flg)
 	{
-		// TODO(issue 4)
-		return str;
+		System.Text.StringBuilder sb = new System.Text.StringBuilder();
+		int i;
+		if (str == null) {
+			return string.Empty;
+		}
+		for (i = 0; i < str.Length; i++) {
+			if (str[i] != '%') {
+				sb.Append(str[i]);
+				continue;
+			}
+			// %英字 と続く 1 桁の数字をとばす。% だけならそれだけ
+			if (i + 1 < str.Length && char.IsLetter(str[i + 1])) {
+				i++;
+				if (i + 1 < str.Length && str[i + 1] >= '0' && str[i + 1] <= '9') {
+					i++;
+				}
+			}
+		}
+		return sb.ToString();
 	}
 
 	//-------------------------------------------------------------------------
@@ -429,39 +520,486 @@ public partial class gameSystem
 	//-------------------------------------------------------------------------
 	// メニュー
 	//-------------------------------------------------------------------------
+	// フィールドのメインメニュー (mnuFlg 32: アイコン 10 個, 16: 積まれた画面が動作中)
+	// gctrl_player_main がソフトキー 1 で mnuFlg 32, menu_act_time -13 にして開く。
+	// menu_act_time: -13～-1 出てくる, 0 操作, 13～1 しまう (0 で閉じる)
 	void menu_ctrl(GameLib app)
 	{
-		// TODO(issue 7)
+		int k;
+		int flg = 0;
+		long trg;
+
+		if (app.menu_act_time < 0) {
+			app.menu_act_time++;
+			app.map_rewrite_flg = 1;
+			return;
+		}
+		if (app.menu_act_time > 0) {
+			app.menu_act_time--;
+			app.map_rewrite_flg = 1;
+			if (app.menu_act_time == 0) {
+				menu_close(app);
+			}
+			return;
+		}
+		if (app.dialogFlg != 0) {
+			return;
+		}
+
+		// 積まれた画面 (一番上) の操作, 戻るでその画面の ret
+		if ((app.mnuFlg & KEY_DIR_2) != 0) {
+			if (delegate_idx > 0) {
+				if (((app.joyTrg & _KEY_DIR_SOFT1) != 0 || menu_ret_req_flg != 0) && menu_ret_cancel_flg == 0) {
+					menu_ret_req_flg = 0;
+					menu_ret_snd_cancel_flg = 0;
+					menu_exec(app, 2);
+					if (menu_ret_snd_cancel_flg == 0) {
+						snd_req_sub(app, KEY_DIR_10, 1);
+					}
+					menu_ret_snd_cancel_flg = 0;
+				} else {
+					menu_exec(app, 0);
+				}
+			}
+			if (delegate_idx == 0 && (app.mnuFlg & KEY_DIR_18) != 0) {
+				app.mnuFlg = (short)(app.mnuFlg & ~KEY_DIR_2);
+				app.map_rewrite_flg = 1;
+				app.sftKeyChg = 3;
+				app.sub_cock_draw_cancel_flg = 0;
+				// 近道 (セーブボタン・広告削除) で開いたときはメニューごと閉じる
+				if (app.scut_save_flg != 0 || app.scut_kakin_flg != 0) {
+					app.scut_save_flg = 0;
+					app.scut_kakin_flg = 0;
+					menu_close(app);
+				}
+			}
+			return;
+		}
+		if ((app.mnuFlg & KEY_DIR_18) == 0) {
+			return;
+		}
+
+		// アイコン 10 個 (キー 14～23), トロフィー 36, リワード 37, シェア 39
+		trg = app.joyOldOffTrg;
+		if ((app.joyCnt & 1225) == 0 && (trg & (0x3ffL << 14)) != 0) {
+			app.selMnu = (sbyte)get_sc_key_idx(trg & (0x3ffL << 14));
+			sel_ctrl_sub_init(app, 2, app.selMnu, 10, 5, 1);
+			flg = 1;
+		} else if ((app.joyTrg & _KEY_DIR_SELECT) != 0) {
+			flg = 1;
+		} else if ((app.joyTrg & _KEY_DIR_SOFT1) != 0) {
+			snd_req_sub(app, KEY_DIR_10, 1);
+			app.menu_act_time = 13;
+			app.sftKeyChg = 0;
+			return;
+		} else if ((trg & (1L << 36)) != 0) {
+			snd_req_sub(app, KEY_DIR_10, 1);
+			app.mnuFlg = (short)(app.mnuFlg | KEY_DIR_2);
+			menu_rireki_init(app);
+			return;
+		} else if ((trg & (1L << 37)) != 0) {
+			snd_req_sub(app, KEY_DIR_10, 1);
+			reward_req_stat = 1;
+			return;
+		} else if ((trg & (1L << 39)) != 0) {
+			snd_req_sub(app, KEY_DIR_10, 1);
+			twitter_req(app, 0);
+			return;
+		} else {
+			k = sel_ctrl(app);
+			if (k != app.selMnu) {
+				snd_req_sub(app, KEY_DIR_9, 1);
+				app.selMnu = (sbyte)k;
+			}
+		}
+		if (flg == 0) {
+			return;
+		}
+
+		k = app.selMnu;
+		// 鍵のかかったアイコン (22.cs と同じ条件)
+		if ((shared_data.crack_flg != 0 && k == 9) || main_menu_lock_chk(app, k) == 0) {
+			snd_req_sub(app, KEY_DIR_9, 1);
+			return;
+		}
+		snd_req_sub(app, KEY_DIR_10, 1);
+		app.mnuFlg = (short)(app.mnuFlg | KEY_DIR_2);
+		app.not_flip_cnt = 1;
+		switch (k) {
+		case 0:	menu_item_init(app);		break;	// アイテム
+		case 1:	menu_soubi_init(app);		break;	// 装備
+		case 2:	menu_memo_init(app);		break;	// メモ・クエスト
+		case 3:	menu_madou_labo_init(app);	break;	// 魔導ラボ
+		case 4:	menu_custom_init(app);		break;	// 武器工房
+		case 5:	menu_stat_init(app);		break;	// ステータス
+		case 6:	menu_senryaku_init(app);	break;	// 戦略
+		case 7:	menu_sys_init(app);			break;	// システム
+		case 8:	menu_farm_init(app);		break;	// 農園
+		case 9:	menu_kakin_init(app);		break;	// ショップ
+		}
 	}
 
+	// メインメニューを閉じてフィールドに戻る
+	void menu_close(GameLib app)
+	{
+		kill_menu_all();
+		app.mnuFlg = 0;
+		app.menu_act_time = 0;
+		app.scr_hensu[258] = 0;
+		app.sub_cock_draw_cancel_flg = 0;
+		app.show_chr_sel = 0;
+		app.selGrp = 0;
+		app.selSys = 0;
+		app.sftKeyChg = 2;
+		app.sftKeyChg2 = 0;
+		shared_data.key_spr_not_draw = 0;
+		app.map_rewrite_flg = 1;
+		app.chrMakChk = true;
+	}
+
+	// アイテム (カテゴリー 5 つ: キー 14～18, 0 道具 1 武器 2～4 その他)
+	void menu_item_init(GameLib app)
+	{
+		app.sftKeyChg = 3;
+		app.sftKeyChg2 = 0;
+		app.selGrp = 0;
+		app.selSys = 0;
+		app.selAsk = 0;
+		app.genCnt = 0;
+		app.itemIdx = 0;
+		app.itemIdxSta = 0;
+		app.item_dust_flg = 0;
+		app.item_chg_flg = 0;
+		app.item_use_mode = 0;
+		app.use_item_num = -1;
+		app.use_item_chr = -1;
+		item_list_make(app, item_grp_tbl[app.selGrp]);
+		if (app.have_item_list_max > 0) {
+			app.selSys = 1;
+		}
+		sel_ctrl_init(app, 1, app.selGrp, 5);
+		menu_flick_init(app);
+		page_window_touch_init(app);
+		add_menu(menu_item_ctrl, menu_item_draw, menu_item_ret);
+	}
+
+	// スキル (システムメニュー 2: 合体リスト)
 	void menu_skill_init(GameLib app)
 	{
-		// TODO(issue 7)
+		int scr_para;
+
+		app.sftKeyChg = 3;
+		app.sftKeyChg2 = 0;
+		app.show_chr_sel = 1;
+		app.show_chr = 0;
+		app.selGrp = 0;
+		app.selSys = 0;
+		app.selPos = 0;
+		app.selUse = 0;
+		app.itemIdx = 0;
+		app.itemIdxSta = 0;
+		scr_para = app.scr_hensu[1211 + app.show_chr];
+		use_zoku_set(app, scr_para, 0);
+		if (app.use_zoku_max > 0) {
+			use_skill_list_set(app, 1 << app.use_zoku_tbl[0], scr_para, 0);
+		} else {
+			use_skill_list_set(app, 0, scr_para, 14);
+		}
+		sel_ctrl_init(app, 1, app.selGrp, app.use_zoku_max);
+		if (app.have_item_list_max > 0) {
+			app.selSys = 1;
+		}
+		menu_flick_init(app);
+		page_window_touch_init(app);
+		app.sub_cock_draw_cancel_flg = 1;
+		add_menu(menu_skill_ctrl, menu_skill_draw, menu_skill_ret);
 	}
 
+	//-------------------------------------------------------------------------
+	// ヘルプ
+	//-------------------------------------------------------------------------
+	// 項目名
+	string[] help_title_tbl = {
+		"ゲームの始め方", "フィールドの操作", "会話と調べる", "戦闘", "メインメニュー",
+		"セーブとロード", "オプション", "ショップ",
+	};
+	// 項目ごとのページ (1 ページ最大 8 行)
+	string[][][] help_page_tbl = {
+		new string[][] {
+			new string[] { "タイトル画面の「ＮＥＷ　ＧＡＭＥ」で", "難易度を選ぶと新しく冒険が始まります。", "", "「ＣＯＮＴＩＮＵＥ」はフィールドで", "自動セーブされたところから再開します。", "「ＬＯＡＤ　ＧＡＭＥ」はセーブした", "データを選んで再開します。" },
+		},
+		new string[][] {
+			new string[] { "画面をタッチした場所へ移動します。", "方向キーでも移動できます。", "", "オプションの「操作方法」を「パッド」に", "すると画面に方向パッドが出ます。", "パッドの位置と大きさは", "「操作位置設定」で変えられます。" },
+			new string[] { "マップの端や出入口に進むと", "次のマップへ移動します。", "", "ミニマップは現在地の周りを表示します。", "オプションで表示を切り替えられます。" },
+		},
+		new string[][] {
+			new string[] { "人の前で決定キーを押すか、", "人をタッチすると話しかけます。", "", "メッセージは画面をタッチすると", "次に進みます。", "宝箱も同じように調べると開きます。" },
+		},
+		new string[][] {
+			new string[] { "フィールドを歩いていると", "敵が現れることがあります。", "", "「たたかう」「スキル」「アイテム」", "「ぼうぎょ」「にげる」から", "行動を選んでください。" },
+			new string[] { "敵を全て倒すと経験値とゴールドを", "手に入れます。", "", "味方が全員倒れると全滅です。", "全滅したときは復活、再挑戦、", "タイトルに戻るのどれかを選びます。" },
+		},
+		new string[][] {
+			new string[] { "フィールドでメニューボタンを押すと", "メインメニューが開きます。", "", "アイテム、装備、ステータス、", "システムなどのアイコンから", "それぞれの画面に進みます。", "戻るボタンで前の画面に戻ります。" },
+		},
+		new string[][] {
+			new string[] { "メインメニューの「システム」から", "「セーブ」を選ぶとセーブできます。", "セーブ先は５つあります。", "", "ロードはタイトル画面か", "「システム」の「ロード」から行えます。" },
+		},
+		new string[][] {
+			new string[] { "音量、メッセージ速度、操作方法などを", "変更できます。", "", "変更した設定は自動で保存され、", "次に起動したときも有効です。" },
+		},
+		new string[][] {
+			new string[] { "店の人に話しかけると", "ショップが開きます。", "", "「買う」ではゴールドでアイテムを", "購入します。「売る」では持っている", "アイテムをゴールドに換えます。" },
+		},
+	};
+
+	// 初期化: タイトルからは gamPha 18, ゲーム中はメニューに積む
 	void menu_help_init(GameLib app)
 	{
-		// TODO(issue 7)
+		app.help_idx = 0;
+		app.help_sub_idx = 0;
+		app.help_idx_sta = 0;
+		app.selSubMnu = 0;
+		app.sftKeyChg = 3;
+		app.sftKeyChg2 = 0;
+		app.bk_bgm = (int)shared_data.bgm_no;
+		if (app.title_jump == 0) {
+			add_menu(menu_help_ctrl, menu_help_draw, menu_help_ret);
+			app.sub_cock_draw_cancel_flg = 1;
+		} else {
+			app.gamPha = KEY_DIR_4;
+		}
+		push_btn_mode_init(app);
 	}
 
+	// 操作: 項目一覧 (selSubMnu 0) とページ表示 (selSubMnu 1)
+	// 一覧の行はキー 14～ (1 ページ 6 行), ページ送りはキー 20 (前) / 21 (次)
 	void menu_help_ctrl(GameLib app)
 	{
-		// TODO(issue 7)
+		int i;
+		int max = help_title_tbl.Length;
+		int page_max;
+
+		if (app.menu_act_time == 0 && app.title_menu_end_flg == 0 && (app.selGrp != 0 || app.title_jump != 0)) {
+			if (app.selSubMnu == 0) {
+				if ((app.joyOldOffTrg & (0x3fL << 14)) != 0) {
+					i = app.help_idx_sta + get_sc_key_idx(app.joyOldOffTrg & (0x3fL << 14));
+					if (i < max) {
+						snd_req_sub(app, KEY_DIR_10, 1);
+						app.help_idx = (sbyte)i;
+						app.help_sub_idx = 0;
+						app.selSubMnu = 1;
+					}
+				} else if ((app.joyOldOffTrg & (1L << 20)) != 0 && app.help_idx_sta > 0) {
+					snd_req_sub(app, KEY_DIR_9, 1);
+					app.help_idx_sta -= 6;
+					app.help_idx = (sbyte)app.help_idx_sta;
+				} else if ((app.joyOldOffTrg & (1L << 21)) != 0 && app.help_idx_sta + 6 < max) {
+					snd_req_sub(app, KEY_DIR_9, 1);
+					app.help_idx_sta += 6;
+					app.help_idx = (sbyte)app.help_idx_sta;
+				} else if ((app.joyTrg & _KEY_DIR_SELECT) != 0) {
+					snd_req_sub(app, KEY_DIR_10, 1);
+					app.help_sub_idx = 0;
+					app.selSubMnu = 1;
+				} else if ((app.joyCnt & 9) != 0) {
+					snd_req_sub(app, KEY_DIR_9, 1);
+					i = app.help_idx + (((app.joyCnt & 8) != 0) ? 1 : -1);
+					if (i < 0) {
+						i = max - 1;
+					} else if (i >= max) {
+						i = 0;
+					}
+					app.help_idx = (sbyte)i;
+					app.help_idx_sta = (short)(i / 6 * 6);
+				}
+			} else {
+				page_max = help_page_tbl[app.help_idx].Length;
+				if ((app.joyOldOffTrg & (1L << 20)) != 0 || (app.joyCnt & 128) != 0) {
+					if (app.help_sub_idx > 0) {
+						snd_req_sub(app, KEY_DIR_9, 1);
+						app.help_sub_idx--;
+					}
+				} else if ((app.joyOldOffTrg & (1L << 21)) != 0 || (app.joyCnt & 64) != 0 || (app.joyTrg & _KEY_DIR_SELECT) != 0) {
+					if (app.help_sub_idx < page_max - 1) {
+						snd_req_sub(app, KEY_DIR_9, 1);
+						app.help_sub_idx++;
+					}
+				}
+			}
+		}
+
+		// タイトルから: 戻るで一覧へ, 一覧で戻るとタイトルへ (2 フレームかけて閉じる)
+		if (app.title_jump != 0 && app.menu_act_time == 0) {
+			if (app.title_menu_end_flg != 0) {
+				app.gamPha = app.bk_gamPha;
+				bgm_req(app, app.bk_bgm);
+				app.sftKeyChg = 3;
+				app.sftKeyChg2 = 7;
+				sel_ctrl_sub_init(app, 1, app.selSys, 7, 1, 1);
+				app.map_rewrite_flg = 1;
+				app.title_jump = 0;
+				app.title_menu_end_flg = 0;
+			} else if ((app.joyTrg & _KEY_DIR_SOFT1) != 0) {
+				snd_req_sub(app, KEY_DIR_10, 1);
+				if (app.selSubMnu != 0) {
+					app.selSubMnu = 0;
+				} else {
+					app.title_menu_end_flg = 1;
+					app.sftKeyChg = 0;
+					menu_bk_efe_stop(app);
+					app.menu_bk_efe_wait = 2;
+				}
+			}
+		}
 	}
 
+	// 描画
 	void menu_help_draw(GameLib app)
 	{
-		// TODO(issue 7)
+		int i, idx, k, t;
+		string[] page;
+		int page_max;
+
+		window_draw(app, 6, 8, 948, 104, 8192, 0, 100);
+		window_draw(app, 72, 117, 816, 436, KEY_DIR_18, 0, 100);
+		__setColor(app, 0xffffff);
+		setShadowColor(app, 0);
+		if (app.selSubMnu == 0) {
+			drawString_sub(app, "ヘルプ", 480, KEY_DIR_2, 9);
+			drawString_sub(app, "見たい項目を選んでください。", 480, KEY_DIR_2 + KEY_DIR_16, 9);
+			for (i = 0; i < 6; i++) {
+				idx = app.help_idx_sta + i;
+				if (idx >= help_title_tbl.Length) {
+					break;
+				}
+				k = 1;
+				t = 128;
+				setHutiColor(app, 0);
+				__setColor(app, 0x493324);
+				if (idx == app.help_idx) {
+					__setColor(app, 0xffff00);
+					k |= 4;
+					t |= 16384;
+				}
+				draw_win_cur_area(app, 160, 135 + i * 68, 640, 58, t, 1, 100, 14 + i);
+				drawString_sub_key(app, help_title_tbl[idx], 480, 150 + i * 68, k, 14 + i);
+			}
+			page = null;
+			page_max = (help_title_tbl.Length + 5) / 6;
+			setHutiColor(app, 0);
+			if (app.help_idx_sta > 0) {
+				__setColor(app, 0x493324);
+				draw_win_cur_area(app, 110, 560, 200, 56, 128, 1, 100, 20);
+				drawString_sub_key(app, "前へ", 210, 574, 1, 20);
+			}
+			if (app.help_idx_sta / 6 < page_max - 1) {
+				__setColor(app, 0x493324);
+				draw_win_cur_area(app, 650, 560, 200, 56, 128, 1, 100, 21);
+				drawString_sub_key(app, "次へ", 750, 574, 1, 21);
+			}
+		} else {
+			page = help_page_tbl[app.help_idx][app.help_sub_idx];
+			page_max = help_page_tbl[app.help_idx].Length;
+			drawString_sub(app, help_title_tbl[app.help_idx], 480, KEY_DIR_2, 9);
+			drawString_sub(app, string.Format("{0}／{1}", get_str_large_num(app, app.help_sub_idx + 1, 1), get_str_large_num(app, page_max, 1)), 480, KEY_DIR_2 + KEY_DIR_16, 9);
+			__setColor(app, 0x493324);
+			for (i = 0; i < page.Length; i++) {
+				drawString_sub(app, page[i], 110, 140 + i * 48, 0);
+			}
+			setHutiColor(app, 0);
+			if (app.help_sub_idx > 0) {
+				__setColor(app, 0x493324);
+				draw_win_cur_area(app, 110, 560, 200, 56, 128, 1, 100, 20);
+				drawString_sub_key(app, "前へ", 210, 574, 1, 20);
+			}
+			if (app.help_sub_idx < page_max - 1) {
+				__setColor(app, 0x493324);
+				draw_win_cur_area(app, 650, 560, 200, 56, 128, 1, 100, 21);
+				drawString_sub_key(app, "次へ", 750, 574, 1, 21);
+			}
+		}
 	}
 
+	// 戻る (メニューから): ページ表示なら一覧へ, 一覧ならヘルプを閉じる
+	void menu_help_ret(GameLib app)
+	{
+		if (app.selSubMnu != 0) {
+			app.selSubMnu = 0;
+			return;
+		}
+		app.selMnu = 7;
+		sel_ctrl_sub_init(app, 2, app.selSys, 7, 4, 1);
+		app.sub_cock_draw_cancel_flg = 0;
+		app.selGrp = 0;
+		kill_menu();
+	}
+
+	//-------------------------------------------------------------------------
+	// 操作位置設定: パッド (システム画像 2) を selEqu, genCnt (KEY_DIR_30, 340 からのずれ) に描き,
+	// 右の 4 項目 (キー 14～17: 決定, 元に戻す, 大きさ sys_save[KEY_DIR_30], 透明度 sys_save[141])
+	//-------------------------------------------------------------------------
 	void menu_setting_draw(GameLib app)
 	{
-		// TODO(issue 7)
+		int i, k, t, w, h, sc;
+		string[] str = {
+			"決定",
+			"元に戻す",
+			"大きさ　" + get_str_large_num(app, app.sys_save[KEY_DIR_30], 1) + "％",
+			"透明度　" + get_str_large_num(app, app.sys_save[141], 1) + "％",
+		};
+
+		window_draw(app, 6, 8, 948, 104, 8192, 0, 100);
+		__setColor(app, 0xffffff);
+		setShadowColor(app, 0);
+		drawString_sub(app, "方向パッドをドラッグして", 480, KEY_DIR_2, 9);
+		drawString_sub(app, "好きな位置に動かしてください。", 480, KEY_DIR_2 + KEY_DIR_16, 9);
+
+		// パッドを動かせる範囲 (左半分)
+		fillRectRGB(KEY_DIR_16, 170, 470 - KEY_DIR_16, 610 - 170, 0x3fffffff, 0, 1);
+		sys_key_req(KEY_DIR_ANA_ALL2, 0, 160, 480, 480, 1, 2);
+
+		sc = 100;
+		w = get_sys_image_size(2, 0);
+		h = get_sys_image_size(2, 1);
+		if (app.sys_save[KEY_DIR_14] == 3 || app.sys_save[KEY_DIR_28] == 1) {
+			sc = KEY_ALL_WORK_IDX;
+		}
+		SprReqSub(shared_data.sys_tex_font[2], KEY_DIR_30 + app.selEqu, 340 + app.genCnt, -1, -1, -1, -1, 0, 0, sc, sc, 0, -1, 0, app.sys_save[KEY_DIR_30], 100);
+		if (app.selItm != 0) {
+			// キーで移動中
+			draw_win_cur_area(app, KEY_DIR_30 + app.selEqu - 4, 340 + app.genCnt - 4, w * sc / 100 + 8, h * sc / 100 + 8, 16384, 0);
+		}
+
+		for (i = 0; i < 4; i++) {
+			k = 1;
+			t = 128;
+			setHutiColor(app, 0);
+			__setColor(app, 0x493324);
+			if (i == app.selAsk && app.selItm == 0) {
+				__setColor(app, 0xffff00);
+				k |= 4;
+				t |= 16384;
+			}
+			draw_win_cur_area(app, 540, 170 + i * 110, 360, 80, t, 1, 100, 14 + i);
+			drawString_sub_key(app, str[i], 720, 196 + i * 110, k, 14 + i);
+		}
 	}
 
+	// 戻る (メニューから): 決定 (genFlg 1) なら位置を保存して, オプションに戻る
 	void menu_setting_ret(GameLib app)
 	{
-		// TODO(issue 7)
+		if (app.genFlg != 0) {
+			key_pos_chg(app.selEqu, app.genCnt);
+			key_pos_save(app, app.selEqu, app.genCnt);
+			data_idx_save(app, app.sys_save, 0, 0, SYS_KEY_BUTTON_ON);
+		}
+		app.genFlg = 0;
+		app.genCnt = 0;
+		app.selEqu = 0;
+		app.selItm = 0;
+		app.selUse = 0;
+		kill_menu();
 	}
 
 	void menu_rireki_ctrl(GameLib app)

@@ -150,7 +150,13 @@ public partial class gameSystem {
 	//----------------------------------
 	private long game_synch_timer;							// 移動処理のフレームカウンタ
 	private long game_synch_timer_old;
-	private string[] ptk_text;								// プレミアムチケット配布の説明文
+	// プレミアムチケット配布の説明文 (GatyaTicketPhase): 1行目 ([1]) の「練成イベント」は 22文字目から
+	// 黄色で重ねて描かれる
+	private string[] ptk_text = {
+		"プレミアムチケットは、開催中のイベントで使えます。",
+		"１枚につき１回、メインメニューの練成画面から練成イベントに参加",
+		"できます。",
+	};
 	private string[] retry_str;								// 全滅時の選択肢 (逃走戦闘など)
 	private string[] retry_str2;							// 全滅時の選択肢
 	private string[][] pre_response_tbl;					// キャラ別の返答

@@ -23,7 +23,7 @@ public partial class gameSystem {
 	private int storage_mode;								// データの保存先 0:内部 1:SDカード
 	private string pack_name;								// パッケージ名
 
-	private int[] sys_sav_tbl;								// オプション項目 -> sys_save の位置
+	private int[] sys_sav_tbl = { 2, 26, 6, 54, 22, 25, -1, 27, 28, -1, 65, 55, 31, 61, 9, 51, 45, 72, 88, 63, 3 };	// オプション項目 -> sys_save の位置 (-1 なし)
 	private int save_clip_idx;								// save_clip の使用数
 	private int game_q_save_data;							// クイックセーブの有無 -1:未確認 0:無し 1:有り
 	private long game_q_save_flg;							// クイックセーブ要求 (移動フレーム数)

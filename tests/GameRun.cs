@@ -13,14 +13,15 @@ public sealed class GameRun : IDisposable
 	public readonly string save;
 	readonly bool ownSave;
 
-	public GameRun(string save = null)
+	// root: a folder holding Resources/ and data/ in place of this checkout's.
+	public GameRun(string save = null, string root = null)
 	{
 		ownSave = save == null;
 		this.save = save ?? Path.Combine(Path.GetTempPath(), "gs_" + Guid.NewGuid().ToString("N"));
-		host = new Host(Root(), this.save, null);
+		host = new Host(root ?? Root(), this.save, null);
 	}
 
-	static string Root()
+	public static string Root()
 	{
 		string dir = AppContext.BaseDirectory;
 		while (!File.Exists(Path.Combine(dir, "gameSystem.slnx"))) dir = Path.GetDirectoryName(dir);

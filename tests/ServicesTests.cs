@@ -1,144 +1,228 @@
-// Issue 9: the game's own rules around the outside services (EULA gate, rewarded video, share),
-// run on a gameSystem instance; the services behind them are the stand-ins of stubs/plugins.
+// Issue 9: the title's outside services as a player meets them (the EULA question and its view,
+// the contact, social-page and notification buttons, the ticket gift, share), run through the
+// player; the services behind them are the stand-ins of stubs/plugins, whose requests the
+// screen lists as "plugin:" and "opened:" lines.
 using System;
 using System.IO;
-using System.Reflection;
-using UnityEngine;
 using Xunit;
 
-[Collection("game")]
-public class ServicesTests : IDisposable
+public class ServicesTests
 {
-	const BindingFlags ANY = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+	const string NEW_GAME = "ＮＥＷ　ＧＡＭＥ";
+	const string EULA_QUESTION = "「同意する」を選んでください。";
+	const string DIFFICULTY = "難易度を選択してください。";
 
-	readonly gameSystem game;
-	readonly gameSystem.GameLib app;
-	readonly string save_dir;
+	// Title buttons and the choices of the EULA and notification questions (layout coordinates).
+	const string TAP_NEW_GAME = "tap 450 440";
+	const string TAP_CONTACT = "tap 850 28";
+	const string TAP_NOTIFY = "tap 850 78";
+	const string TAP_SOCIAL = "tap 60 40";
+	const string TAP_EULA_VIEW = "tap 480 330";
+	const string TAP_DISAGREE = "tap 480 500";
+	const string TAP_AGREE = "tap 480 580";
+	const string TAP_NOTIFY_ON = "tap 480 470";
+	const string TAP_TICKET_OK = "tap 480 560";
 
-	public ServicesTests()
+	// The screen after the steps, with only the requests they made (earlier ones are read off first).
+	static string After(GameRun run, params string[] steps)
 	{
-		game = new GameObject("Main Camera").AddComponent<gameSystem>();
-		gameSystem.GSYS = game;
-		Glb.Wk.game_system = game;
-		app = game.gameLibWork;
-		save_dir = Path.Combine(Path.GetTempPath(), "gs9_" + Guid.NewGuid().ToString("N")) + "/";
-		Directory.CreateDirectory(save_dir);
-		Set("mem_path", save_dir);
+		string unused = run.Screen;
+		run.Do(steps);
+		return run.Screen;
 	}
 
-	public void Dispose()
-	{
-		Directory.Delete(save_dir, true);
-	}
-
-	object Call(string name, params object[] args)
-	{
-		return typeof(gameSystem).GetMethod(name, ANY).Invoke(game, args);
-	}
-
-	object Get(string name) { return typeof(gameSystem).GetField(name, ANY).GetValue(game); }
-
-	void Set(string name, object v) { typeof(gameSystem).GetField(name, ANY).SetValue(game, v); }
-
-	// The question is asked before NEW GAME / CONTINUE / LOAD (title choices 0-2) while the
-	// accepted version in the system save is older than the current one; accepting records it.
+	// A fresh install asks the EULA question before NEW GAME; agreeing goes on to the difficulty
+	// choice, and the answer is kept: the next start goes straight there.
 	[Fact]
-	public void EulaIsAskedUntilTheCurrentVersionIsAccepted()
+	public void EulaIsAskedBeforeNewGameAndAgreeingStartsIt()
 	{
-		Assert.Equal(0, app.sys_save[gameSystem.SYS_SAVE_EULA_VER]);
-		Assert.True((bool)Call("eulaCheck"));
-		for (int sel = 0; sel < 3; sel++)
-			Assert.True((bool)Call("isChangeEulaQuestion", app, sel));
-		Assert.False((bool)Call("isChangeEulaQuestion", app, 3));
+		using (GameRun first = new GameRun())
+		{
+			first.DownloadToTitle();
+			string screen = After(first, TAP_NEW_GAME, "wait 20");
+			Assert.Contains(EULA_QUESTION, screen);
+			Assert.Contains("利用規約・プライバシーポリシー", screen);
+			Assert.Contains(DIFFICULTY, After(first, TAP_AGREE, "wait 30"));
 
-		Call("eulaCheckOK");
-		Assert.Equal(gameSystem.EULA_VER, app.sys_save[gameSystem.SYS_SAVE_EULA_VER]);
-		Assert.False((bool)Call("eulaCheck"));
-		Assert.False((bool)Call("isChangeEulaQuestion", app, 2));
-
-		// An older accepted version asks again.
-		app.sys_save[gameSystem.SYS_SAVE_EULA_VER] = (sbyte)(gameSystem.EULA_VER - 1);
-		Assert.True((bool)Call("eulaCheck"));
+			using (GameRun second = new GameRun(first.save))
+			{
+				second.Do("wait 600", TAP_NEW_GAME, "wait 30");
+				Assert.Equal(57, second.App.gamPha);
+			}
+		}
 	}
 
-	// The view opens the agreement page.
+	// The agreement's view opens its page, and the question is still there when the player comes back.
 	[Fact]
-	public void EulaViewOpensThePage()
+	public void EulaViewOpensThePageAndReturnsToTheQuestion()
 	{
-		int n = Application.openedUrls.Count;
-		Call("eulaView");
-		Assert.Equal(n + 1, Application.openedUrls.Count);
-		Assert.Contains("eula", Application.openedUrls[n]);
+		using (GameRun run = new GameRun())
+		{
+			run.DownloadToTitle();
+			run.Do(TAP_NEW_GAME, "wait 20");
+			string screen = After(run, TAP_EULA_VIEW, "wait 5");
+			Assert.Contains("opened: http://www.publisher.example/eula/eula.html", screen);
+			Assert.Contains(EULA_QUESTION, screen);
+			Assert.Equal(113, run.App.gamPha);
+		}
 	}
 
-	// No ad is available: a requested video ends in the error the game shows as its failure
-	// dialog, with nothing to pay and no request left waiting.
+	// Declining returns to the title, and NEW GAME asks again.
 	[Fact]
-	public void RewardedVideoWithoutAdEndsInErrorAndPaysNothing()
+	public void DecliningTheEulaReturnsToTheTitleAndItIsAskedAgain()
 	{
-		Assert.False(game.maio_stat_chk());
-		Call("reward_daily_bonus_chk", app);
-		app.sys_save[194] = 2;
-		Set("reward_req_stat", 1);
-		Call("reward_ctrl", app);
-		Assert.Equal(2, (int)Get("reward_req_stat"));
-		Call("reward_ctrl", app);
-		Assert.Equal(3, (int)Get("reward_req_stat"));
-
-		Assert.Equal(0, game.ad_req_wait_flg_chk());
-		Assert.False(game.maio_update());
-		Assert.NotEqual(0, game.get_adreward_err_chk());
-		Assert.Equal(2, app.sys_save[194]);
+		using (GameRun run = new GameRun())
+		{
+			run.DownloadToTitle();
+			run.Do(TAP_NEW_GAME, "wait 20");
+			string screen = After(run, TAP_DISAGREE, "wait 30");
+			Assert.Contains(NEW_GAME, screen);
+			Assert.Equal(7, run.App.gamPha);
+			Assert.Contains(EULA_QUESTION, After(run, TAP_NEW_GAME, "wait 20"));
+		}
 	}
 
-	// Six views a day: on a new day the count starts again; with the count used up the request
-	// ends at once; a device date before the recorded day refuses it.
+	// 攻略／お問い合わせ hands the contact request to the plugin.
 	[Fact]
-	public void RewardCountIsDaily()
+	public void ContactButtonReachesThePlugin()
 	{
-		DateTime y = DateTime.Now.AddDays(-1);
+		using (GameRun run = new GameRun())
+		{
+			run.DownloadToTitle();
+			string screen = After(run, TAP_CONTACT, "wait 20");
+			Assert.Contains("plugin: otoiawase:", screen);
+			Assert.Contains(NEW_GAME, screen);
+		}
+	}
+
+	// The social icon opens the page (the app link, with the web page if the app is missing).
+	[Fact]
+	public void SocialIconOpensThePage()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.DownloadToTitle();
+			string screen = After(run, TAP_SOCIAL, "wait 20");
+			Assert.Contains("plugin: fb://profile/", screen);
+			Assert.Contains("http://www.facebook.com/", screen);
+		}
+	}
+
+	// 通知設定: choosing 受け取る registers with the plugin and is kept in the system save across a
+	// restart, where the question shows it as the current setting.
+	[Fact]
+	public void NotificationChoiceIsKeptAcrossARestart()
+	{
+		using (GameRun first = new GameRun())
+		{
+			first.DownloadToTitle();
+			string screen = After(first, TAP_NOTIFY, "wait 20");
+			Assert.Contains("お知らせの通知を受け取りますか？", screen);
+			Assert.Contains("現在の設定：受け取らない", screen);
+			screen = After(first, TAP_NOTIFY_ON, "wait 30");
+			Assert.Contains("plugin: gcm: on", screen);
+
+			using (GameRun second = new GameRun(first.save))
+			{
+				second.Do("wait 600");
+				Assert.Equal(1, second.App.sys_save[81]);
+				Assert.Contains("現在の設定：受け取る", After(second, TAP_NOTIFY, "wait 20"));
+			}
+		}
+	}
+
+	// A ver.txt on the server that grants tickets (EVENT = the distribution number, DATE = how
+	// many) shows the gift after the EULA is accepted; OK goes on to the difficulty choice, the
+	// tickets are kept, and the same distribution is not given twice.
+	[Fact]
+	public void TicketGiftFromVerTxt()
+	{
+		string root = Path.Combine(Path.GetTempPath(), "gs9root_" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(Path.Combine(root, "data"));
+		try
+		{
+			Directory.CreateSymbolicLink(Path.Combine(root, "Resources"), Path.Combine(GameRun.Root(), "Resources"));
+			Directory.CreateSymbolicLink(Path.Combine(root, "data", "00"), Path.Combine(GameRun.Root(), "data", "00"));
+			File.WriteAllText(Path.Combine(root, "data", "ver.txt"), "[START]\nEVENT=1\nDATE=3\n[END]\n");
+			using (GameRun first = new GameRun(null, root))
+			{
+				first.DownloadToTitle();
+				first.Do(TAP_NEW_GAME, "wait 20");
+				string screen = After(first, TAP_AGREE, "wait 30");
+				Assert.Contains("プレミアムチケットが３枚プレゼントされました！", screen);
+				Assert.Contains(DIFFICULTY, After(first, TAP_TICKET_OK, "wait 30"));
+				Assert.Equal(3, first.host.game.GetTicket(first.App));
+
+				using (GameRun second = new GameRun(first.save, root))
+				{
+					second.Do("wait 600", TAP_NEW_GAME, "wait 30");
+					Assert.Equal(57, second.App.gamPha);
+					Assert.Equal(3, second.host.game.GetTicket(second.App));
+				}
+			}
+		}
+		finally
+		{
+			Directory.Delete(root, true);
+		}
+	}
+
+	// A damage milestone reached in play (the script's flags 224 and 227) hands its share text
+	// over once and marks it sent in the system save.
+	[Fact]
+	public void DamageMilestoneIsSharedOnce()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.DownloadToTitle();
+			run.App.scr_flg[224] = 1;
+			run.App.scr_flg[227] = 1;
+			string screen = After(run, "wait 5");
+			Assert.Contains("plugin: share: 1回の戦闘で100万ダメージを達成しました！", screen);
+			Assert.Equal(1, run.App.sys_save[78]);
+
+			run.App.scr_flg[227] = 1;
+			Assert.DoesNotContain("plugin: share:", After(run, "wait 5"));
+		}
+	}
+
+	// The rewarded-video count is daily: at the next start, a count used up on an earlier day
+	// starts again (with today's date kept in the system save), while a recorded day later than
+	// the device's date keeps the count. (Declining the EULA writes the system save.)
+	[Fact]
+	public void RewardViewCountStartsAgainOnANewDay()
+	{
 		int d = gameSystem.SYS_SAVE_REWARD_DAY;
-		app.sys_save[d] = (sbyte)(y.Year - 2000); app.sys_save[d + 1] = (sbyte)y.Month; app.sys_save[d + 2] = (sbyte)y.Day;
-		app.sys_save[194] = 6;
-		Call("reward_daily_bonus_chk", app);
-		Assert.Equal(0, app.sys_save[194]);
-		Assert.False((bool)Get("reward_daily_bonus_err"));
-		Assert.True(File.Exists(save_dir + "savedata0"));
+		DateTime y = DateTime.Now.AddDays(-1), t = DateTime.Now.AddDays(2);
+		using (GameRun first = new GameRun())
+		{
+			first.DownloadToTitle();
+			SetRewardDay(first, y, 6);
+			first.Do(TAP_NEW_GAME, "wait 20", TAP_DISAGREE, "wait 30");
+			using (GameRun second = new GameRun(first.save))
+			{
+				second.Do("wait 600");
+				Assert.Equal(0, second.App.sys_save[194]);
+				Assert.Equal(DateTime.Now.Day, second.App.sys_save[d + 2]);
 
-		app.sys_save[194] = 6;
-		Set("reward_req_stat", 1);
-		Call("reward_ctrl", app);
-		Assert.Equal(0, (int)Get("reward_req_stat"));
-		Assert.NotEqual(0, app.dialogFlg);
-
-		DateTime t = DateTime.Now.AddDays(2);
-		app.sys_save[d] = (sbyte)(t.Year - 2000); app.sys_save[d + 1] = (sbyte)t.Month; app.sys_save[d + 2] = (sbyte)t.Day;
-		app.sys_save[194] = 3;
-		Call("reward_daily_bonus_chk", app);
-		Assert.True((bool)Get("reward_daily_bonus_err"));
-		Assert.Equal(3, app.sys_save[194]);
+				SetRewardDay(second, t, 3);
+				second.Do(TAP_NEW_GAME, "wait 20", TAP_DISAGREE, "wait 30");
+			}
+			using (GameRun third = new GameRun(first.save))
+			{
+				third.Do("wait 600");
+				Assert.Equal(3, third.App.sys_save[194]);
+				Assert.Equal(t.Day, third.App.sys_save[d + 2]);
+			}
+		}
 	}
 
-	// A damage milestone share hands its text over once and is marked sent in the system save.
-	[Fact]
-	public void ShareHandsItsTextOverAndMarksTheMilestone()
+	static void SetRewardDay(GameRun run, DateTime day, int count)
 	{
-		int n = Glb.Binding.opened.Count;
-		Call("twitter_req", app, 5);
-		Assert.Equal(1, (int)Get("twitter_req_stat"));
-		Call("twitter_ctrl", app);
-		Call("twitter_ctrl", app);
-		Assert.Equal(0, (int)Get("twitter_req_stat"));
-		Assert.Contains(Glb.Binding.opened.GetRange(n, Glb.Binding.opened.Count - n), s => s.StartsWith("share: ") && s.Contains("100万"));
-		Assert.Equal(1, app.sys_save[78]);
-	}
-
-	// Sign-in never succeeds: the attempt reports failure and the game stays signed out.
-	[Fact]
-	public void SignInFailsCleanly()
-	{
-		game.gpg_sign_in();
-		Assert.Equal(-1, (int)Get("gc_authenticateLocalPlayer_result"));
-		Assert.False(game.gpg_stat_chk());
+		int d = gameSystem.SYS_SAVE_REWARD_DAY;
+		run.App.sys_save[d] = (sbyte)(day.Year - 2000);
+		run.App.sys_save[d + 1] = (sbyte)day.Month;
+		run.App.sys_save[d + 2] = (sbyte)day.Day;
+		run.App.sys_save[194] = (sbyte)count;
 	}
 }
