@@ -5,7 +5,7 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	int[] chr_name_col;
+	int[] chr_name_col = { 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff };
 	string[,] shop_sel_msg_tbl;
 
 #region event_readme.inl

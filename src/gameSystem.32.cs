@@ -29,7 +29,7 @@ public partial class gameSystem
 
 
 
-	private int[] flick_start_x;
+	private int[] flick_start_x = { -1, -1, -1, -1, -1 };
 
 
 	private int[] touch_pos_y = new int[5];

@@ -21,7 +21,7 @@ public partial class gameSystem {
 		new string[]{ "map_atr_000", "map_000", "map_000_up" },	// 9 はじまりの町
 	};
 
-	private short[] map_null_parts_idx_tbl;
+	private short[] map_null_parts_idx_tbl = { 1, 1, 1, 1, 1, 1, 1, 1, 1, 1 };
 
 	private sbyte[] map_kabuse_start_tbl;
 

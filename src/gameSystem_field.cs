@@ -32,8 +32,9 @@ public partial class gameSystem
 	// イベント配置テーブル [マップ][項目][パラメータ]
 	private short[][][] eve_field_map_tbl;
 	// ぬるぬる移動の判定位置 [向き][行][x,y,向き] 行は x=-1 で終わる
+	// 角をすべる位置は持たない (どの向きも今の位置だけを調べて終わる)
 	private short[][][] nuru_chk_tbl;
-	private short[][][] nuru_chk_tbl_base;
+	private short[][][] nuru_chk_tbl_base = { new short[][]{ new short[]{ 0, 0, 0 }, new short[]{ 0, 0, 0 }, new short[]{ 0, 0, 0 }, new short[]{ -1, -1, 0 } }, new short[][]{ new short[]{ 0, 0, 1 }, new short[]{ 0, 0, 1 }, new short[]{ 0, 0, 1 }, new short[]{ -1, -1, 0 } }, new short[][]{ new short[]{ 0, 0, 2 }, new short[]{ 0, 0, 2 }, new short[]{ 0, 0, 2 }, new short[]{ -1, -1, 0 } }, new short[][]{ new short[]{ 0, 0, 3 }, new short[]{ 0, 0, 3 }, new short[]{ 0, 0, 3 }, new short[]{ -1, -1, 0 } }, new short[][]{ new short[]{ 0, 0, 4 }, new short[]{ 0, 0, 4 }, new short[]{ 0, 0, 4 }, new short[]{ -1, -1, 0 } }, new short[][]{ new short[]{ 0, 0, 5 }, new short[]{ 0, 0, 5 }, new short[]{ 0, 0, 5 }, new short[]{ -1, -1, 0 } }, new short[][]{ new short[]{ 0, 0, 6 }, new short[]{ 0, 0, 6 }, new short[]{ 0, 0, 6 }, new short[]{ -1, -1, 0 } }, new short[][]{ new short[]{ 0, 0, 7 }, new short[]{ 0, 0, 7 }, new short[]{ 0, 0, 7 }, new short[]{ -1, -1, 0 } } };
 	// 上半分だけ表示するエリア [フラグ, マップ, 色, 透明度, alpha_mode, 番号...]
 	private short[][] top_half_area_tbl = { };
 

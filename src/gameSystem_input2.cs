@@ -729,7 +729,6 @@ public partial class gameSystem
 		x2 = y2 = -1;
 		ec = 0;
 
-		System.Console.Error.WriteLine("DBG drag in set=" + drag_set_flg[drag_id] + " st=" + drag_start_x[drag_id] + " tp0=" + touch_pos_x[0] + " f0=" + first_touch_pos_x[0] + " area=" + drag_area_x[drag_id] + "," + drag_area_y[drag_id] + "," + drag_area_wh[drag_id] + "," + drag_area_ht[drag_id]);//DBG
 		if (!flg || drag_set_flg[drag_id] == 0)
 		{
 			drag_end_set(drag_id);
@@ -762,7 +761,6 @@ public partial class gameSystem
 		}
 
 		t = drag_idx[drag_id];
-		System.Console.Error.WriteLine("DBG drag t=" + t + " tp=" + touch_pos_x[t] + "," + touch_pos_y[t] + " last=" + last_touch_pos_x[t]);//DBG
 		if (touch_pos_x[t] != -1)
 		{
 			cx = touch_pos_x[t];
@@ -862,7 +860,6 @@ public partial class gameSystem
 				}
 			}
 		}
-		System.Console.Error.WriteLine("DBG drag rel ret=" + ret + " hist=" + drag_hist_cnt[drag_id] + " still=" + drag_still[drag_id] + " mode=" + drag_mode[drag_id] + " wait=" + drag_wait[drag_id]);//DBG
 		drag_end_set(drag_id);
 		return ret;
 	}

@@ -217,6 +217,24 @@ public class ServicesTests
 		}
 	}
 
+	// With ads on (the system-save byte the story turns on), loading the field asks for a banner;
+	// no ad is ever available, so the request ends in the game's no-ad branch and the field plays:
+	// the map shows and the menu opens.
+	[Fact]
+	public void BannerWithoutAdDoesNotBlockTheField()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.DownloadToTitle();
+			run.App.sys_save[70] = 1;
+			run.Do(TAP_NEW_GAME, "wait 20", TAP_AGREE, "wait 30", "tap 300 420", "wait 5", "tap 300 420", "wait 300");
+			Assert.Equal(13, run.App.gamPha);
+			Assert.Contains("[map_000", run.Screen);
+			run.Do("key Menu", "wait 40");
+			Assert.Equal(32, run.App.mnuFlg);
+		}
+	}
+
 	static void SetRewardDay(GameRun run, DateTime day, int count)
 	{
 		int d = gameSystem.SYS_SAVE_REWARD_DAY;
