@@ -20,7 +20,7 @@ public class FieldTests
 	string Pos(GameRun run)
 	{
 		gameSystem.GameLib app = run.App;
-		return app.gamPha + " map " + app.scr_hensu[460] + " at " + app.gchr_x[app.plyIdx] + "," + app.gchr_y[app.plyIdx] + " muki " + app.gchr_muki[app.plyIdx] + " lock " + app.scr_hensu[251] + " msg " + app.scr_msg_idx + "/" + app.scr_msg_wait;
+		return app.gamPha + " map " + app.scr_hensu[460] + " at " + app.gchr_x[app.plyIdx] + "," + app.gchr_y[app.plyIdx] + " muki " + app.gchr_muki[app.plyIdx] + " lock " + app.scr_hensu[251] + " msg " + app.scr_msg_idx + "/" + app.scr_msg_wait + " [" + string.Join("|", app.scr_msg) + "] a[" + app.a_msg[0] + "|" + app.a_msg[1] + "|" + app.a_msg[2] + "] uin " + app.uin_cnt + "/" + app.uin_cnt_max + " sel " + app.sel_idx + " cptDrw " + app.cptDrw + " line " + app.scr_msg_line + " put " + app.scr_msg_put_cnt + "/" + app.scr_msg_cnt_max;
 	}
 
 	[Fact]
