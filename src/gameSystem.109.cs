@@ -1,7 +1,7 @@
 public partial class gameSystem
 {
-	private int[] b_col_par_tbl;
-	private int[] b_up_col_par_tbl;
+	private int[] b_col_par_tbl = { 100, 90, 80, 70, 60, 50, 60, 70, 80, 90, -1 };
+	private int[] b_up_col_par_tbl = { 0, 10, 20, 30, 40, 50, 40, 30, 20, 10, -1 };
 	private bool[] icade_button_selected = new bool[12];
 	private short[] icade_button_type = new short[12];
 	

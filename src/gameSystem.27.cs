@@ -6,7 +6,7 @@ using UnityEngine;
 public partial class gameSystem
 {
 	int[] chr_name_col = { 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff };
-	string[,] shop_sel_msg_tbl;
+	string[,] shop_sel_msg_tbl = { { "", "何をお求めですか？", "どの武器にしますか？", "何にしますか？" } };
 
 #region event_readme.inl
 	private void scr_name_draw(GameLib app)

@@ -114,8 +114,8 @@ public partial class gameSystem {
 	};
 	//----------------------------------
 
-	static string[] item_nam_tbl;
-	static string[] item_setumei_tbl;
+	static string[] item_nam_tbl = { "やくそう", "どくけしそう", "せいすい", "まんげつそう" };
+	static string[] item_setumei_tbl = { "ＨＰを少し回復する。", "", "毒を治す。", "", "ＭＰを少し回復する。", "", "倒れた仲間を生き返らせる。", "" };
 
 	private void menu_custom_draw(GameLib app)
 	{

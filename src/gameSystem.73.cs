@@ -32,8 +32,8 @@ public partial class gameSystem
 	/// <summary>
 	/// Default background area for each map number.
 	/// </summary>
-	private sbyte[] btl_btbg_tbl;
-	private sbyte[][] btl_btbg_chg_tbl;
+	private sbyte[] btl_btbg_tbl = new sbyte[9];
+	private sbyte[][] btl_btbg_chg_tbl = { new sbyte[]{ -1 }, new sbyte[]{ -1 }, new sbyte[]{ -1 }, new sbyte[]{ -1 }, new sbyte[]{ -1 }, new sbyte[]{ -1 }, new sbyte[]{ -1 }, new sbyte[]{ -1 }, new sbyte[]{ -1 } };
 	/// <summary>
 	/// Effect numbers that stay at their computed position on enemies instead of moving to the
 	/// "center" transform.

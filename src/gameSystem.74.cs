@@ -18,7 +18,7 @@ public partial class gameSystem
     byte[] amr_tex_chg_tbl;
 
     string[] ace_fbx_name;
-    short[] ace_fbx_chg_tbl;
+    short[] ace_fbx_chg_tbl = new short[0];
 
     int btl_chart_draw_chk(GameLib app, int chk_no)
     {

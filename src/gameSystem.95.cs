@@ -19,9 +19,12 @@ public partial class gameSystem
     /// Per skill row, index 7 holds the level at which the skill is learned. A negative value there
     /// means magic_master_chk never grants it by level.
     /// </summary>
-    private float[][][] btl_chr_pos_dat_sub;
-    private sbyte[][] bt_map_kousei_dat_sub;
-    private sbyte[][] bt_map_kousei_dat_sub2;
+    private float[][][] btl_chr_pos_dat_sub = {
+        new float[][]{ new float[]{ 3.0f, 0.0f, 0.0f, 0.0f, 270.0f, 0.0f } },
+        new float[][]{ new float[]{ 3.0f, 0.0f, -1.0f, 0.0f, 270.0f, 0.0f }, new float[]{ 3.0f, 0.0f, 1.0f, 0.0f, 270.0f, 0.0f } },
+    };	// 隊列人数ごとの味方位置 (x,y,z,回転x,y,z)
+    private sbyte[][] bt_map_kousei_dat_sub = { new sbyte[]{ 0 } };
+    private sbyte[][] bt_map_kousei_dat_sub2 = { new sbyte[]{ 0 }, new sbyte[]{ 0 }, new sbyte[]{ 0 }, new sbyte[]{ 0 }, new sbyte[]{ 0 }, new sbyte[]{ 0 }, new sbyte[]{ 0 }, new sbyte[]{ 0 }, new sbyte[]{ 0 } };
     private sbyte[] otomon_next_lv = { 10, 11, 12, 13, 14, 15, 16, 17, 18, 19, 20, 21, 22, 23, 24, 25, 26, 27, 28, 29, 30, 31, 32, 33, 34, 35, 36, 37, 38, 39, 40, 41, 42, 43, 44, 45, 46, 47, 48, 49, 50, 51, 52, 53, 54, 55, 56, 57, 58, 59, 60, 61, 62, 63, 64, 65, 66, 67, 68, 69, 70, 71, 72, 73, 74, 75, 76, 77, 78, 79, 80, 81, 82, 83, 84, 85, 86, 87, 88, 89, 90, 91, 92, 93, 94, 95, 96, 97, 98, 99, 100, 101, 102, 103, 104, 105, 106, 107, 108, 109 };
 
     /// <summary>

@@ -7,7 +7,7 @@ using System.Net.Sockets;
 public partial class gameSystem {
 
 
-	private short[][] bt_map_kousei_dat;				// 戦闘背景マップ構成データ
+	private short[][] bt_map_kousei_dat = { new short[]{ 0 } };				// 戦闘背景マップ構成データ
 	private short[] lv_toppa_bonus_taru_tbl;			// Ｖ突破宝箱ＢＯＮＵＳ
 	private short[] hanten_emy_model_tbl;				// 反転敵キャラ
 	private short[] hanten_otomo_model_tbl;				// 反転おともキャラ
