@@ -8,7 +8,7 @@ public partial class gameSystem
 
 
 
-    private float[] [] btl_chr_amb_light_col_tbl;
+    private float[] [] btl_chr_amb_light_col_tbl = { new float[]{ 1.0f, 1.0f, 1.0f, 1.0f } };
 
     /*-------------------------------------------------------------------------*/
 

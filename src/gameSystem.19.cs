@@ -19,8 +19,8 @@ public partial class gameSystem
     /// KEY_DIR_SC_UP.
     /// </summary>
     private short[] zoku_lv_idx = { 1057, 1065, 1073, 1081, 1089 };
-    private int[] skl_start_tbl;
-    private int[] skl_max_tbl;
+    private int[] skl_start_tbl = new int[10];	// 属性0..3,武器種4..9 ごとのスキル開始番号
+    private int[] skl_max_tbl = new int[10];	// 同 スキル数
     private int[] skill_start_tbl;
     private sbyte[] otomon_skill_kaihou_lv_tbl;
     private string[] otomon_name;

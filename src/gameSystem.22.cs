@@ -27,7 +27,7 @@ public partial class gameSystem{
 	};
 
 	int[] soubi_type_tbl2;
-	short[] fld_menu_idx_tbl;
+	short[] fld_menu_idx_tbl = { 653, 654, 655, 656, 657, 658, 659, 660, 661, 662, 663, 664, 665, 666, 667, 668, 669 };
 
 	// === 共有データ構造体 ===============
 

@@ -1,5 +1,5 @@
 public partial class gameSystem {
-  private string[] half_str_nannido;
+  private string[] half_str_nannido = { "EASY", "NORMAL", "HARD", "KILL" };
   private string[] eula_pp_str = { "利用規約・プライバシーポリシー", "（第{0}版）" };
   private string[] e_eula_pp_str = { "Terms of Use / Privacy Policy", "(Version {0})" };
   private void menu_load_ctrl(GameLib app) {

@@ -9,7 +9,8 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-    short[] map_bgm_tbl;
+    // [マップ番号 - 1] = 曲番号
+    short[] map_bgm_tbl = { 0, 3, 0, 0, 0, 0, 0, 0, 2 };	// 2 草原, 9 はじまりの町
 
 
      /// <summary>

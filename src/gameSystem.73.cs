@@ -5,7 +5,7 @@ using System.Text;
 
 public partial class gameSystem
 {
-	public byte[] cobj_ani_type;		// 再生しているアニメがワンショットか永続型か
+	public byte[] cobj_ani_type = new byte[500];		// 再生しているアニメがワンショットか永続型か
 	private short[] btbg00_ptn;		// チップテクスチャBTBG00用ポインタ
 	private short[] btbg01_ptn;		// チップテクスチャBTBG01用ポインタ
 	private short[] btbg02_ptn;		// チップテクスチャBTBG02用ポインタ
@@ -25,10 +25,10 @@ public partial class gameSystem
 	private short[] btbg16_ptn;		// チップテクスチャBTBG16用ポインタ
 	private short[] btbg17_ptn;		// チップテクスチャBTBG17用ポインタ
 	private short[] btbg18_ptn;		// チップテクスチャBTBG18用ポインタ
-	public string[] anime_name_tbl;		// キャラアニメーション名
-	public byte[] anime_type_tbl;		// キャラアニメーションタイプ
-	public byte[] emy_anime_type_tbl;		// 敵キャラアニメーションタイプ
-	private float[,] btl_cam_dat;		// 戦闘シーン専用　カメラデータテーブル
+	public string[] anime_name_tbl = { "Pl_motion00", "Pl_motion01", "Pl_motion02", "Pl_motion03", "Pl_motion04", "Pl_motion05", "Pl_motion06", "Pl_motion07", "Pl_motion08", "Pl_motion09", "Pl_motion10", "Pl_motion11", "Pl_motion12", "Pl_motion13", "Pl_motion14", "Pl_motion15", "Pl_motion16", "Pl_motion17", "Pl_motion18", "Pl_motion19" };		// キャラアニメーション名 (1:失敗 5:ジャンプ)
+	public byte[] anime_type_tbl = new byte[20];		// キャラアニメーションタイプ (1:永続 0:ワンショット)
+	public byte[] emy_anime_type_tbl = new byte[11];		// 敵キャラアニメーションタイプ
+	private float[,] btl_cam_dat = { { 0.0f, 2.5f, 8.0f, 15.0f, 180.0f, 0.0f, 40.0f }, { 0.0f, 2.5f, 8.0f, 15.0f, 180.0f, 0.0f, 40.0f }, { 0.0f, 2.5f, 8.0f, 15.0f, 180.0f, 0.0f, 40.0f }, { 0.0f, 2.5f, 8.0f, 15.0f, 180.0f, 0.0f, 40.0f }, { 0.0f, 2.5f, 8.0f, 15.0f, 180.0f, 0.0f, 40.0f }, { 0.0f, 2.5f, 8.0f, 15.0f, 180.0f, 0.0f, 40.0f }, { 0.0f, 2.5f, 8.0f, 15.0f, 180.0f, 0.0f, 40.0f }, { 0.0f, 2.5f, 8.0f, 15.0f, 180.0f, 0.0f, 40.0f }, { 0.0f, 2.5f, 8.0f, 15.0f, 180.0f, 0.0f, 40.0f }, { 0.0f, 2.5f, 8.0f, 15.0f, 180.0f, 0.0f, 40.0f }, { 0.0f, 2.5f, 8.0f, 15.0f, 180.0f, 0.0f, 40.0f }, { 0.0f, 2.5f, 8.0f, 15.0f, 180.0f, 0.0f, 40.0f } };		// 戦闘シーン専用　カメラデータテーブル (位置xyz,回転xyz,画角)
 	/// <summary>
 	/// Default background area for each map number.
 	/// </summary>

@@ -2,7 +2,7 @@ public partial class gameSystem {
 	/// <summary>
 	/// Each entry is a monster number; death_cnt_add_mon_no_chk does a linear search over it.
 	/// </summary>
-	private int[] mon_no_tbl;
+	private int[] mon_no_tbl = new int[0];
 	private string[] hako_name_tbl;
 	/// <summary>
 	/// Indexed by item number; column 2 is a bitmask that tag_emy_chr_chg_chk tests.

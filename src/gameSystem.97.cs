@@ -13,7 +13,7 @@ public partial class gameSystem
 	public Color[] cam_flush_col;
 
 
-	private short[,] btl_bgm_bos_tbl;
+	private short[,] btl_bgm_bos_tbl = new short[0, 2];
 
 
 

@@ -9,8 +9,8 @@ public partial class gameSystem {
 
 	private short[][] bt_map_kousei_dat = { new short[]{ 0 } };				// 戦闘背景マップ構成データ
 	private short[] lv_toppa_bonus_taru_tbl;			// Ｖ突破宝箱ＢＯＮＵＳ
-	private short[] hanten_emy_model_tbl;				// 反転敵キャラ
-	private short[] hanten_otomo_model_tbl;				// 反転おともキャラ
+	private short[] hanten_emy_model_tbl = new short[0];				// 反転敵キャラ
+	private short[] hanten_otomo_model_tbl = new short[0];				// 反転おともキャラ
 	private short[] gattai_magic_ptn_tbl;				// 合体魔法
 	private int[][] soubi_kouka_tbl;					// 装備効果テーブル
 

@@ -35,7 +35,7 @@ public partial class gameSystem{
 	};
     private short[] map_monster_lv_tbl = { 1, 1, 1, 1 };
 
-    private int[] slv_late;
+    private int[] slv_late = { 80, 100, 120, 150 };
     private short[][] equ_up_stat_tbl;
 
 

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public partial class gameSystem {
 
-    private short[] btl_mon_atk_efe_dat;
+    private short[] btl_mon_atk_efe_dat = { 88, 10, 88, 10 };	// 敵画像番号ごとの (攻撃エフェクト番号,待ち)
     /// <summary>
     /// Vertical lift per animation step of a damage digit. The last step, 0, is the final height.
     /// </summary>

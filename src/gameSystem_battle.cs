@@ -3,15 +3,15 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-    int[] stat_up_flg_list;
-    int[] stat_down_flg_list;
-    int[] stat_icon_list;
+    int[] stat_up_flg_list = { 1, 2, 4, 8 };
+    int[] stat_down_flg_list = { KEY_DIR_2, KEY_DIR_18, USER_KEY_BUTTON_MAX, 128 };
+    int[] stat_icon_list = new int[4];
     /// <summary>
     /// stat_darw_list and stat_darw_icon_tbl are parallel by index; stat_taisei_darw_list and its
     /// icon table also read stat_darw_list at the same index.
     /// </summary>
-    short[] stat_darw_icon_tbl;
-    short[] stat_taisei_darw_icon_tbl;
+    short[] stat_darw_icon_tbl = new short[24];
+    short[] stat_taisei_darw_icon_tbl = new short[27];
 
 
     /// <summary>

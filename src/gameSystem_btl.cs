@@ -66,12 +66,12 @@ public partial class gameSystem
 	public static string[] skill_setumei_tbl;			// スキル説明 (スキル番号*2+ページ)
 	public static string[] zoku_name_tbl;				// 属性名
 	string[] emy_leader_setumei_tbl;					// 敵リーダー効果説明
-	string[] monster_name_tbl;							// モンスター名
+	string[] monster_name_tbl = { "スライム", "コウモリ" };	// モンスター名
 
 	// 難易度(scr_flg[140])ごとの敵補正率
-	int[] game_lv_late;									// 攻撃
-	int[] game_lv_spd_late;								// 素早さ
-	int[] game_lv_def_late;								// 防御
+	int[] game_lv_late = { 80, 100, 150, 200 };			// 攻撃
+	int[] game_lv_spd_late = { 90, 100, 110, 120 };		// 素早さ
+	int[] game_lv_def_late = { 80, 100, 150, 200 };		// 防御
 	// 魔王レベル段階のしきい値
 	short[] maou_lv_msg_num;
 

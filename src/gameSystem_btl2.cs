@@ -137,6 +137,8 @@ public partial class gameSystem
 		}
 		else
 		{
+			// 前回のコマンド (セミオート表示)
+			semi_auto_msg_get(app, idx);
 			app.btl_pha = 2;
 			app.btl_com_pha = 0;
 			app.selBtlBk = 0;

@@ -305,6 +305,26 @@ public partial class gameSystem
 	}
 
 	/// <summary>
+	/// 別マップへのワープ要求 (scr_hensu[257] 6: %t, スクリプト 0x21, ワールドマップ) を受けてマップを読み直す。
+	/// worpMap はマップ番号 << 2 + 侵入箇所 (scr_hensu[460], [461])。イベントが終わり, フェードアウトが済んでから
+	/// phase 11 へ。主人公は gchr_Chara で worpFlg の間 worpPosX/Y (-1 ならスクリプトの位置) に置かれる。
+	/// </summary>
+	void worp_map_chg_chk(GameLib app)
+	{
+		if (app.scr_hensu[257] != 6 || Scr_lock_chk(app) || app.scr_msg_wait != 0 || app.efe_wait_pha == 1) {
+			return;
+		}
+		app.scr_hensu[257] = 0;
+		app.scr_hensu[460] = (short)(app.worpMap >> 2);
+		app.scr_hensu[461] = (short)(app.worpMap & 3);
+		app.map_name_idx = app.scr_hensu[421];
+		app.map_name_idx2 = app.scr_hensu[407];
+		app.map_name_pha = 0;
+		route_ctrl_init(1);
+		app.gamPha = 11;
+	}
+
+	/// <summary>
 	/// 経路探索のスタート位置 (ドット) を覚える
 	/// </summary>
 	public void next_map_old_set(int x, int y)

@@ -30,7 +30,12 @@ public partial class gameSystem
 	// 戻るキーを有効にする
 	int back_enable_flg;
 	// メニュー項目の名前パターンと名前枠の種類 (2 つで 1 項目)
-	int[] menu_koumoku_name_tbl;
+	// 0-9 メインメニュー (アイテム 装備 メモ 魔導ラボ 武器工房 ステータス 戦略 システム 農園 ショップ),
+	// 10-16 システムメニュー (セーブ ロード スキル オプション 図鑑 ヘルプ タイトルへ): 名前の画像は set_013 の絵の次
+	int[] menu_koumoku_name_tbl = {
+		600, 0, 601, 0, 602, 0, 603, 1, 604, 1, 605, 1, 606, 0, 607, 0, 608, 0, 609, 0,
+		610, 0, 611, 0, 612, 0, 613, 1, 614, 0, 615, 0, 616, 1,
+	};
 
 	// ウィンドウの枠 (window_draw のモード)
 	public const int SYS_WINDOW_FRAME1 = 32;		// ついたて (0x20): gameSystem.21.cs の同じ一覧枠 (71,156,818,364) が KEY_DIR_18
@@ -207,14 +212,24 @@ public partial class gameSystem
 	// タイトルの new 表示の画像パターン
 	short[] title_new_ptn = ptn_grid(1, 32, 32);
 	// アイコン番号 {アイコン, 開始アイテム番号, 終了アイテム番号}
-	int[,] item_icon_idx_tbl;
+	int[,] item_icon_idx_tbl = { { 300, 0, 100 } };
 	// 図鑑の解放条件 {種類 (0 変数, 1 フラグ), 番号, 値} 
 	int[] mon_zukan_kaihou_tbl;
 
 	// 宝箱の画像切り替え
 	int[] itemNumTbxTbl = new int[KEY_DIR_18];	// 画面内の宝箱のアイテム番号
 	int itemNumTbxTblMax;
-	private ItemTbxPicChangeTbl[] itemTbxPicChangeTbl;
+	private ItemTbxPicChangeTbl[] itemTbxPicChangeTbl = new ItemTbxPicChangeTbl[0];	// 絵の変わる宝箱の中身 (無し)
+
+	// 表の行を n 行にする: head の後ろは head[0] と同じ長さの 0 の行 (データのないアイテム番号 334, 339, 356, 361 など)
+	static int[][] tbl_rows(int n, int[][] head)
+	{
+		int[][] tbl = new int[n][];
+		for (int i = 0; i < n; i++) {
+			tbl[i] = (i < head.Length) ? head[i] : new int[head[0].Length];
+		}
+		return tbl;
+	}
 
 	//-------------------------------------------------------------------------
 	// 文字列の幅 (現在のフォント)
@@ -529,6 +544,8 @@ public partial class gameSystem
 		int flg = 0;
 		long trg;
 
+		// メニューの描画 (cock_wrt の 32 / 16)
+		app.cptDrw |= app.mnuFlg;
 		if (app.menu_act_time < 0) {
 			app.menu_act_time++;
 			app.map_rewrite_flg = 1;

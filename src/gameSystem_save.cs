@@ -211,8 +211,53 @@ public partial class gameSystem {
 	//-----------------------------------------------
 	// セーブ画面の項目描画
 	//-----------------------------------------------
+	// idx: データ番号 (0-4, save_item_make の sav_tmp_dat の行), add_x/add_y: 中の枠 (170,216 620x224) の左上,
+	// mode 0: 切り抜きの外 (上の枠に番号, 下の枠にプレイ時間・ゴールド・難易度),
+	// mode 1: 中の枠 (切り抜き): 隊列の先頭 3 人の名前と状態 (空きなら「データがありません」)
 	private void save_item_draw(GameLib app, int idx, int add_x, int add_y, int csr, int mode) {
-		// TODO(issue 7)
+		int j, chr, bk_csr, bk_chr_idx;
+
+		// ドラッグ中の隣のページが端を越えたときは描かない
+		if (idx < 0 || idx >= 5) {
+			return;
+		}
+		if (mode == 0) {
+			// 中の枠をタッチしてデータを選ぶ (menu_proc のキー 18～21: menu_idx_start からの番号 + 4)
+			if (app.menu_pos_add_x == 0 && app.genCnt == 0 && idx == csr && (app.sys_menu_pha == KEY_DIR_11 || app.sys_menu_pha == KEY_DIR_7)) {
+				sys_key_req(18 + idx - app.menu_idx_start, add_x, add_y, 620, 224, 1, 2);
+			}
+			__setColor(app, 0xffffff);
+			setShadowColor(app, 0);
+			drawString_sub(app, app.menu_one_page_data[idx], add_x + 310, add_y - 91, 9);
+			// 下の枠 (72,478): 空きは mode 1 で「-」を並べる
+			if (app.sav_tmp_dat[idx][0] != 0) {
+				menu_time_gold_draw(app, add_x - 44, add_y + 271, idx + 2);
+			} else {
+				menu_time_gold_draw(app, add_x - 44, add_y + 271, 1);
+			}
+			return;
+		}
+		if (app.sav_tmp_dat[idx][0] == 0) {
+			__setColor(app, 0x493324);
+			drawString_sub(app, "データがありません", add_x + 310, add_y + 115, 1);
+			return;
+		}
+		// ply_stat_one_draw (mode 10) は menu_csr の行と save_item_chr_idx の隊列位置を読む
+		bk_csr = app.menu_csr;
+		bk_chr_idx = app.save_item_chr_idx;
+		app.menu_csr = idx;
+		for (j = 0; j < 3; j++) {
+			chr = app.sav_tmp_dat[idx][113 + j];
+			if (chr < 0) {
+				continue;
+			}
+			__setColor(app, 0x493324);
+			drawString_sub(app, app.sav_tmp_dat_name[idx][chr], add_x + 110 + j * 200, add_y + 25, 1);
+			app.save_item_chr_idx = (short)j;
+			ply_stat_one_draw(app, add_x + 45 + j * 200, add_y + 90, chr, 10, 0);
+		}
+		app.menu_csr = bk_csr;
+		app.save_item_chr_idx = (short)bk_chr_idx;
 	}
 
 	//-----------------------------------------------
