@@ -409,7 +409,7 @@ public partial class gameSystem
 					// Input is ignored until genCnt counts down to 0, one step per call.
 					if(app.genCnt > 0){
 						app.genCnt -= 1;
-					}else if ((app.joyTrg & 0x500) != 0 || (app.joyOldOffTrg & KEY_DIR_42) != 0) {
+					}else if ((app.joyTrg & 0x500) != 0 || (app.joyOldOffTrg & _KEY_DIR_0) != 0) {
 						snd_req_sub(app, SE_DEC, 1);
 						app.selItm = 0;
 						app.kakin_gatya_flg = 1;
@@ -461,7 +461,7 @@ public partial class gameSystem
 							
 						}else if(j > 1){
 							
-							if((app.joyCnt & KEY_DOWN) != 0 || (app.joyTrg & KEY_DIR_9) != 0) {
+							if((app.joyCnt & KEY_DOWN) != 0 || (app.joyTrg & _KEY_DIR_9) != 0) {
 								snd_req_sub(app, SE_CUR, 1);
 								
 								if(app.itemIdxSta > 0){
@@ -470,7 +470,7 @@ public partial class gameSystem
 								}else{
 									menu_flick_set(app, (short)(j - 1), app.itemIdxSta, 1, 1);
 								}
-							}else if((app.joyCnt & KEY_UP) != 0 || (app.joyTrg & KEY_DIR_21) != 0) {
+							}else if((app.joyCnt & KEY_UP) != 0 || (app.joyTrg & _KEY_DIR_21) != 0) {
 								snd_req_sub(app, SE_CUR, 1);
 								
 								if(app.itemIdxSta < j - 1){
@@ -670,7 +670,7 @@ public partial class gameSystem
 						}
 						
 					}else if(app.genCnt == 1){
-						if ((app.joyTrg & 0x500) != 0 || (app.joyOldOffTrg & KEY_DIR_28) != 0) {
+						if ((app.joyTrg & 0x500) != 0 || (app.joyOldOffTrg & _KEY_DIR_0) != 0) {
 							snd_req_sub(app, SE_DEC, 1);
 							
 							
@@ -1144,7 +1144,7 @@ public partial class gameSystem
 									}
 								}
 							}
-						}else if((app.joyCnt & KEY_DOWN) != 0 || (app.joyTrg & KEY_DIR_9) != 0) {
+						}else if((app.joyCnt & KEY_DOWN) != 0 || (app.joyTrg & _KEY_DIR_9) != 0) {
 							
 							j = 0;
 							if(app.gatya_event_flg == 0){
@@ -1170,7 +1170,7 @@ public partial class gameSystem
 								snd_req_sub(app, SE_CUR, 1);
 							}
 							
-						}else if((app.joyCnt & KEY_UP) != 0 || (app.joyTrg & KEY_DIR_21) != 0) {
+						}else if((app.joyCnt & KEY_UP) != 0 || (app.joyTrg & _KEY_DIR_21) != 0) {
 							
 							j = 0;
 							if(app.gatya_event_flg == 0){

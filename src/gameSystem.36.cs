@@ -655,10 +655,10 @@ public partial class gameSystem
 							{
 								fillRectRGB( 0, 0, 960, 640, 0x7F000000, 0, 1);
 								if( app.kakin_gatya_flg == 1 ){
-									dialog_style_msg_draw(app, "武器がいっぱいなのでチケット練成を終了します。" , 480 );
+									dialog_style_msg_draw(app, "武器がいっぱいなのでチケット練成を終了します。" , 14 );
 								}
 								else{
-									dialog_style_msg_draw(app, "武器がいっぱいなので武具練成を終了します。" , 480 );
+									dialog_style_msg_draw(app, "武器がいっぱいなので武具練成を終了します。" , 14 );
 								}
 
 								if( GatyaObject != null )

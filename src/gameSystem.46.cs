@@ -11,7 +11,7 @@ public partial class gameSystem
 		new sbyte[]{2, 3},
 		new sbyte[]{0, 1},
 		new sbyte[]{1, 0},
-		new sbyte[]{0, 1},
+		new sbyte[]{2, 3},
 		new sbyte[]{0, 2},
 		new sbyte[]{2, 3},
 		new sbyte[]{1, 3},

@@ -12,7 +12,7 @@ public partial class gameSystem
 		new int[]{ BTL_KEY_SPEED, BTL_KEY_SKILL, BTL_KEY_MAGIC, BTL_KEY_ENGO },
 	};
 	// 敵ターゲットボタンのエリア (2x2)
-	int[] b_chk_area = { 6, 7, 8, 9 };
+	int[] b_chk_area = { 6, 7, 9, 10 };
 
 	/// <summary>
 	/// Queues a 2D effect into the first free slot of the 100-entry request table. Slot [0] is the

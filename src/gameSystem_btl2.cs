@@ -142,7 +142,7 @@ public partial class gameSystem
 			app.btl_pha = 2;
 			app.btl_com_pha = 0;
 			app.selBtlBk = 0;
-			app.btl_menu_move_set_flg = true;
+			app.btl_menu_move_set_flg = false;
 			app.tap_key_select = false;
 		}
 	}
@@ -309,7 +309,7 @@ public partial class gameSystem
 			app.btl_com_dat = 1;
 			app.area_check = 0;
 			app.selBtl = 4;
-			app.btl_menu_move_set_flg = false;
+			app.btl_menu_move_set_flg = true;
 			app.ret_btl_pha[app.ret_btl_pha_idx++] = app.btl_pha;
 			app.btl_pha = 7;
 			fast_tag_set(app, 1);
@@ -319,7 +319,7 @@ public partial class gameSystem
 		{
 			// 防御
 			snd_req_sub(app, KEY_DIR_10, 1);
-			app.btl_menu_move_set_flg = false;
+			app.btl_menu_move_set_flg = true;
 			btl_main_char_cmd_keep(app, idx, 1, 0, idx);
 			def_action_set(app);
 			btl_msg_log_set(app, get_chr_name(app, app.scr_hensu[1211 + app.btl_chr_area[idx]]) + "は", "身を守っている", 30);
@@ -329,7 +329,7 @@ public partial class gameSystem
 		{
 			// 逃走の確認
 			snd_req_sub(app, KEY_DIR_10, 1);
-			app.btl_menu_move_set_flg = false;
+			app.btl_menu_move_set_flg = true;
 			app.genFlg = 0;
 			app.selAsk = 0;
 			app.btl_pha = KEY_DIR_MOVE;
@@ -340,7 +340,7 @@ public partial class gameSystem
 			snd_req_sub(app, KEY_DIR_10, 1);
 			app.btl_auto_flg = app.btl_auto_flg_keep = true;
 			btl_auto_motion_chg(app);
-			app.btl_menu_move_set_flg = false;
+			app.btl_menu_move_set_flg = true;
 			btl_auto_act_set(app, idx);
 		}
 		else if ((trg & (1L << BTL_KEY_SPEED)) != 0)
@@ -373,7 +373,7 @@ public partial class gameSystem
 			btl_target_reset(app);
 			btl_chr_icade_reset(app);
 			app.btl_pha = app.ret_btl_pha_idx > 0 ? app.ret_btl_pha[--app.ret_btl_pha_idx] : 2;
-			app.btl_menu_move_set_flg = true;
+			app.btl_menu_move_set_flg = false;
 			return;
 		}
 		if (app.btl_pha == 7)
@@ -666,7 +666,7 @@ public partial class gameSystem
 		{
 			snd_req_sub(app, KEY_DIR_9, 1);
 			app.btl_pha = 2;
-			app.btl_menu_move_set_flg = true;
+			app.btl_menu_move_set_flg = false;
 		}
 	}
 

@@ -11,7 +11,7 @@ public partial class gameSystem {
 	
 	sbyte[] dam_move;
 	sbyte[] up_move;
-	sbyte[] multi_dam_pos;
+	sbyte[] multi_dam_pos = { 0, 0, 24, -24, -24, -12, 16, -48, -16, -60, 32, -36, -32, -72, 0, -84 };	// 多段ヒットごとのダメージ表示位置 (x,y)
 	
 
 	//======================================================

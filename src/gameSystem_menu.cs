@@ -471,6 +471,7 @@ public partial class gameSystem
 	// メッセージウインドウの表示処理 (ゲーム中用): 表示中なら 0 以外
 	int msg_game_ctrl(GameLib app)
 	{
+		msg_game_exec(app);		// メッセージ中のゲーム (\G)
 		// メッセージ表示中・待ち中, またはメッセージウインドウ (cptDrw bit 3) が出ている
 		if (app.scr_msg_idx != -1 || app.scr_msg_wait != 0 || (app.cptDrw & 8) != 0) {
 			return 1;

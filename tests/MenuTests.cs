@@ -86,4 +86,134 @@ public class MenuTests
 			Assert.Contains("タイトルでは変更できません。", run.Screen);
 		}
 	}
+
+	// ＮＥＷ　ＧＡＭＥ, the terms, NORMAL: the hero stands on the start map (as in FieldTests).
+	static void NewGame(GameRun run)
+	{
+		run.DownloadToTitle();
+		Press(run, 452, 444);
+		Press(run, 480, 570);
+		run.Do("tap 377 422", "wait 5", "tap 377 422", "wait 180");
+	}
+
+	// The field's menu button (soft key 1, top right) opens the 10 icons; icon 7 is the system menu.
+	static void OpenSystemMenu(GameRun run)
+	{
+		run.Do("tap 900 350", "wait 30", "tap 430 320", "wait 30");
+	}
+
+	[Fact]
+	public void TheMainMenuOpensOnTheFieldAndAnIconOpensItsScreenAndBackReturns()
+	{
+		using (GameRun run = new GameRun())
+		{
+			NewGame(run);
+			run.Do("tap 900 350", "wait 30");
+			Assert.Equal(32, run.App.mnuFlg);
+			Assert.Contains("[set_013 60,86 ", run.Screen);		// icon 0 (items)
+			Assert.Contains("[set_013 784,273 ", run.Screen);	// icon 9 (shop)
+
+			// Icon 7: the system menu's seven icons replace the grid.
+			run.Do("tap 430 320", "wait 30");
+			Assert.Equal(48, run.App.mnuFlg);
+			Assert.Contains("[set_013 150,102 ", run.Screen);
+			Assert.DoesNotContain("[set_013 60,86 ", run.Screen);
+
+			// Back: the grid again, then the field.
+			run.Do("key Escape", "wait 30");
+			Assert.Equal(32, run.App.mnuFlg);
+			Assert.Contains("[set_013 60,86 ", run.Screen);
+			run.Do("key Escape", "wait 30");
+			Assert.Equal(0, run.App.mnuFlg);
+			Assert.DoesNotContain("[set_013 ", run.Screen);
+			Assert.Equal(13, run.App.gamPha);
+		}
+	}
+
+	[Fact]
+	public void TheShopIconStaysLockedWhileTheInstallIsFlagged()
+	{
+		using (GameRun run = new GameRun())
+		{
+			NewGame(run);
+			run.Do("tap 900 350", "wait 30", "tap 790 280", "wait 30", "tap 790 280", "wait 30");
+			Assert.Equal(32, run.App.mnuFlg);
+			Assert.Equal(0, run.App.kakin_shop_flg);
+			Assert.Contains("[set_013 60,86 ", run.Screen);
+		}
+	}
+
+	[Fact]
+	public void ASaveFromTheSystemMenuIsLoadedByTitleLoadAndContinueAtTheSamePlace()
+	{
+		string save = Path.Combine(Path.GetTempPath(), "gs_" + System.Guid.NewGuid().ToString("N"));
+		try
+		{
+			int x, y;
+			using (GameRun run = new GameRun(save))
+			{
+				NewGame(run);
+				run.Do("hold RightArrow 5", "wait 10");
+				x = run.App.gchr_x[run.App.plyIdx];
+				y = run.App.gchr_y[run.App.plyIdx];
+				Assert.True(x > 300);
+
+				// System -> save: the empty slot 1, then はい on the overwrite question.
+				OpenSystemMenu(run);
+				run.Do("tap 160 110", "wait 30");
+				Assert.Contains("データ．１", run.Screen);
+				Assert.Contains("データがありません", run.Screen);
+				run.Do("tap 480 330", "wait 20");
+				Assert.Contains("データ．１にセーブしますか？", run.Screen);
+				run.Do("tap 560 350", "wait 20");
+				Assert.Contains("データ．１にセーブしました。", run.Screen);
+				Assert.Contains("アルト", run.Screen);
+				// Slot 1 is savedata2; every save also writes the quick save (savedata5).
+				Assert.Equal(19000, new FileInfo(Path.Combine(save, "savedata2")).Length);
+				Assert.Equal(19000, new FileInfo(Path.Combine(save, "savedata5")).Length);
+			}
+			using (GameRun run = new GameRun(save))
+			{
+				run.Do("wait 600");
+				Press(run, 700, 444);
+				Assert.Equal(21, run.App.gamPha);
+				Assert.Contains("アルト", run.Screen);
+				run.Do("tap 480 330", "wait 20");
+				Assert.Contains("データ．１をロードしますか？", run.Screen);
+				run.Do("tap 560 350", "wait 200");
+				Assert.Equal(13, run.App.gamPha);
+				Assert.Equal(9, run.App.scr_hensu[460]);
+				Assert.Equal(x, run.App.gchr_x[run.App.plyIdx]);
+				Assert.Equal(y, run.App.gchr_y[run.App.plyIdx]);
+			}
+			using (GameRun run = new GameRun(save))
+			{
+				run.Do("wait 600");
+				Press(run, 160, 444);
+				run.Do("wait 170");
+				Assert.Equal(13, run.App.gamPha);
+				Assert.Equal(9, run.App.scr_hensu[460]);
+				Assert.Equal(x, run.App.gchr_x[run.App.plyIdx]);
+				Assert.Equal(y, run.App.gchr_y[run.App.plyIdx]);
+			}
+		}
+		finally
+		{
+			if (Directory.Exists(save)) Directory.Delete(save, true);
+		}
+	}
+
+	[Fact]
+	public void WithoutSavesContinueAndLoadDoNothing()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.DownloadToTitle();
+			Press(run, 160, 444);
+			Assert.Equal(7, run.App.gamPha);
+			Press(run, 700, 444);
+			Assert.Equal(7, run.App.gamPha);
+			Assert.Contains(TITLE, run.Screen);
+		}
+	}
 }
