@@ -8,7 +8,7 @@ public partial class gameSystem
 		new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 12, 8 } };	// 2 草原, 9 はじまりの町
 	short[][] map_area_name_tbl = { null, null, new short[]{ -1 }, null, null, null, null, null, null, new short[]{ -1 } };
 	
-	sbyte[][] encount_hosuu_tbl = { new sbyte[]{ 12, 24 }, new sbyte[]{ 12, 24 }, new sbyte[]{ 12, 24 }, new sbyte[]{ 12, 24 } };
+	sbyte[][] encount_hosuu_tbl = { new sbyte[]{ 24, 12 }, new sbyte[]{ 24, 12 }, new sbyte[]{ 24, 12 }, new sbyte[]{ 24, 12 } };	// [マップ] = { 周期の最小歩数, 出現する最小歩数 }
 	
 	
 	/// <summary>

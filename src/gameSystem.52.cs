@@ -1299,7 +1299,7 @@ public partial class gameSystem {
 
     int[] col_idx_tbl;
 
-    int[][] soubi_wep_chk_tbl;
+    int[][] soubi_wep_chk_tbl = { new int[] { 0, 0, 0 }, new int[] { 0, 0, 0 }, new int[] { 0, 0, 0 }, new int[] { 0, 0, 0 } };	// {変数, 下限, アイテム} 0: 条件なし
 
 
 

@@ -696,7 +696,7 @@ public partial class gameSystem
     private int[][] sub_quest_item_tbl;
     private int[][,] sub_quest_clear_tbl = { };
     private int[][,] sub_quest_hensu_tbl;
-    private short[,] sub_quest_mon_cnt;
+    private short[,] sub_quest_mon_cnt = new short[0, 5];
     private int[] mayose_gauge_kijyun;
     private int[][] gauge_memori_tbl;
 

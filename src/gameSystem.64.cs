@@ -9,7 +9,10 @@ public partial class gameSystem
 	// touch_mode
 	const int KEY_TRG				= 0;
 
-	LayoutItem[][] layoutItemButtonKakinPointShop	= null;
+	LayoutItem[][] layoutItemButtonKakinPointShop	= {	// [0] 練成 [1] アイテム交換: 右下の魔精石購入ボタン (キー KEY_DIR_26)
+		new LayoutItem[] { new LayoutItem(760, 548, 100, 100, 100, 100), new LayoutItem(2048, 0, 0, 190, 60, 100, KEY_DIR_26), new LayoutItem(293, 10, 14, 100, 100, 100, 100, KEY_DIR_26), new LayoutItem("魔精石購入", 48, 18, 20, 0xFFFFFF, 0, 0) },
+		new LayoutItem[] { new LayoutItem(760, 548, 100, 100, 100, 100), new LayoutItem(2048, 0, 0, 190, 60, 100, KEY_DIR_26), new LayoutItem(293, 10, 14, 100, 100, 100, 100, KEY_DIR_26), new LayoutItem("魔精石購入", 48, 18, 20, 0xFFFFFF, 0, 0) },
+	};
 
 	int idxSaveCharMsg				= 0;
 	short[] st_bup04_ptn;

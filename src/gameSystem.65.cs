@@ -6,7 +6,7 @@ public partial class gameSystem {
     private short[] otomon_zukan_narabi_tbl;
     private float[,] zukan_cam_tbl;
     private string[] seisoku_point_name;
-    private string[] shopPointInMessageTable;
+    private string[] shopPointInMessageTable = { "魔精石を購入しますか？", "魔精石を購入しますか？" };
     private void drawPointIn(GameLib app, int type) {
         int i;
         int x;

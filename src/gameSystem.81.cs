@@ -4,7 +4,7 @@ using System.Security.Cryptography;
 
 public partial class gameSystem
 {
-	private byte[][] btl_drop_rnd_tbl;
+	private byte[][] btl_drop_rnd_tbl = { new byte[]{ 30, 30 }, new byte[]{ 30, 30 }, new byte[]{ 40, 40 }, new byte[]{ 50, 50 } };	// 難易度ごとのドロップ率 (装備,アイテム)
 
 	void btl_death_set(GameLib app, int idx, int mode)
 	{
@@ -205,9 +205,11 @@ public partial class gameSystem
 			gobj = GSYS.cobj_data_obj[app.scr_hensu[1211+app.btl_chr_area[idx]]];
 			anim = gobj.GetComponent<Animator>();
 			anim.speed = 1.5f*ply_speed;
+			if(app.scr_hensu[1211+app.btl_chr_area[idx] + 3] != -1) {
 			gobj = GSYS.cobj_data_obj[app.scr_hensu[1211+app.btl_chr_area[idx] + 3]];
 			anim = gobj.GetComponent<Animator>();
 			anim.speed = 1.5f*ply_speed;
+			}
 
 			app.btl_ply_death++;
 

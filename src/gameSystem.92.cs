@@ -2,8 +2,8 @@ using UnityEngine;
 using System.Text;
 public partial class gameSystem {
     short[][] monster_skill_tbl = { new short[]{ -1, -1, -1, -1, -1 } };
-    short[][] monster_group_tbl = { new short[]{ 0, 0, 1, 1, 1, 2, -1, -1 } };
-    short[][] monster_dat_tbl2 = { new short[]{ 0, 1, 100, 1, 0, 0 }, new short[]{ 1, 1, 100, 3, 0, 0 } };
+    short[][] monster_group_tbl = { new short[]{ 2, 2, 3, 3, 1, 2, -1, -1 } };
+    short[][] monster_dat_tbl2 = { new short[]{ 0, 1, 100, 1, 0, 0 }, new short[]{ 1, 1, 100, 3, 0, 0 }, new short[]{ 0, 1, 100, 1, 0, 0 }, new short[]{ 1, 1, 100, 3, 0, 0 } };
     short[][] ran_efe_draw_tbl;
     short[][] ran_end_efe_draw_tbl;
     short[][] ran_dam_draw_wait;

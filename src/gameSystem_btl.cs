@@ -66,7 +66,7 @@ public partial class gameSystem
 	public static string[] skill_setumei_tbl;			// スキル説明 (スキル番号*2+ページ)
 	public static string[] zoku_name_tbl;				// 属性名
 	string[] emy_leader_setumei_tbl;					// 敵リーダー効果説明
-	string[] monster_name_tbl = { "スライム", "コウモリ" };	// モンスター名
+	string[] monster_name_tbl = { "", "", "スライム", "コウモリ" };	// モンスター名 (0,1,4,8 は倒すと全体が倒れるリーダー)
 
 	// 難易度(scr_flg[140])ごとの敵補正率
 	int[] game_lv_late = { 80, 100, 150, 200 };			// 攻撃

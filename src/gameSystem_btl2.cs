@@ -32,6 +32,8 @@ public partial class gameSystem
 		app.act_chr_flg = false;
 		btl_dam_wait_cnt = 0;
 		btl_end_wait_cnt = 0;
+		// 経験値・お金の倍率 (等倍)
+		app.get_exp_late = app.get_gold_late = app.get_exp_late2 = app.get_gold_late2 = 1;
 		// 先制・不意打ちの表示が終わってから行動順へ
 		app.btl_pha = 28;
 	}

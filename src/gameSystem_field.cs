@@ -317,9 +317,6 @@ public partial class gameSystem
 		app.scr_hensu[257] = 0;
 		app.scr_hensu[460] = (short)(app.worpMap >> 2);
 		app.scr_hensu[461] = (short)(app.worpMap & 3);
-		app.map_name_idx = app.scr_hensu[421];
-		app.map_name_idx2 = app.scr_hensu[407];
-		app.map_name_pha = 0;
 		route_ctrl_init(1);
 		app.gamPha = 11;
 	}

@@ -104,16 +104,16 @@ public partial class gameSystem {
 	// メッセージ中のゲーム (\G(G=n,P=p)\: msg_game_set)
 	//-----------------------------------------------
 	// scr_hensu[437]: 2 開始待ち, 3 動作中, 1 終了 (メッセージが次へ進む). [438]: 種類, [478]: P
-	// 9 課金ショップ, 10 闘技場, 11 名前入力 (P: キャラ, -1 で選ぶ), 12 マヨーゴ
+	// 9 レビューのお願い (kakin_chk_ctrl selGrp 5), 10 闘技場, 11 名前入力 (P: キャラ, -1 で選ぶ), 12 マヨーゴ
 	void msg_game_exec(GameLib app)
 	{
 		if (app.scr_hensu[437] == 2) {
 			switch (app.scr_hensu[438]) {
-			case 9:
-				app.selSys = 0;
-				app.selGrp = 0;
+			case 9:		// レビューのお願い (タイトルの phase 80 と同じ)
+				app.selGrp = 5;
+				app.selSys = 1;
 				app.sftKeyChg = 4;
-				kakin_sel_ctrl_init(app, 0);
+				app.sftKeyChg2 = 0;
 				break;
 			case 10:
 				app.selGrp = 0;

@@ -1020,20 +1020,36 @@ public partial class gameSystem
 		kill_menu();
 	}
 
+	//-------------------------------------------------------------------------
+	// 記録・トロフィー (メインメニュー右下, キー 36): 冒険の記録と, サインイン・実績のボタン
+	// (右上, gpg_key_ctrl/draw)。genCnt は宝箱の総数 (menu_rireki_init)
+	//-------------------------------------------------------------------------
 	void menu_rireki_ctrl(GameLib app)
 	{
 		gpg_key_ctrl(app);
-		// TODO(issue 7)
 	}
 
 	void menu_rireki_draw(GameLib app)
 	{
+		window_draw(app, 6, 8, 780, 104, 8192, 0, 100);
+		window_draw(app, 72, 117, 816, 436, KEY_DIR_18, 0, 100);
+		__setColor(app, 0xffffff);
+		setShadowColor(app, 0);
+		drawString_sub(app, "記録", 396, KEY_DIR_2, 9);
+		drawString_sub(app, "これまでの冒険の記録です。", 396, KEY_DIR_2 + KEY_DIR_16, 9);
+		__setColor(app, 0x493324);
+		drawString_sub(app, "倒した敵", 110, 160, 0);
+		drawString_sub(app, get_str_large_num(app, sint_get(app, app.scr_hensu, 1260), 1), 700, 160, 1);
+		drawString_sub(app, "開けた宝箱", 110, 230, 0);
+		drawString_sub(app, get_str_large_num(app, sint_get(app, app.scr_hensu, 1267), 1) + "／" + get_str_large_num(app, app.genCnt, 1), 700, 230, 1);
 		gpg_key_draw(app);
-		// TODO(issue 7)
 	}
 
+	// 戻る (メニューから): メインメニューに戻る
 	void menu_rireki_ret(GameLib app)
 	{
-		// TODO(issue 7)
+		app.selOpt = 0;
+		app.selGrp = 0;
+		menu_quest_ret(app);
 	}
 }

@@ -15,8 +15,8 @@ public partial class gameSystem {
 	//   7-8    save slots 4-5 (slot 3 is the quick save)
 	public const int SAVE_SYS = 256;						// システムセーブのサイズ (= sys_save.Length)
 	// sys_save byte that marks the language / paid-shop save notice as seen (0 = not yet).
-	// The index is not in the sources: 210 is an unused byte of the 256-byte system save.
-	public const int SYS_SAVE_LANGUAGE = 210;
+	// kakin_menu_draw shows the same notice while sys_save[58] is 0, so the byte is 58.
+	public const int SYS_SAVE_LANGUAGE = 58;
 
 	private string mem_path;								// 内部ストレージのパス (末尾に区切り付き)
 	private string sdcard_path;								// SDカードのパス (null = 無し)

@@ -71,4 +71,63 @@ public class FieldTests
 			Assert.Contains("外は　あぶない？", run.Screen);
 		}
 	}
+
+	[Fact]
+	public void TheVillagersChoiceMovesAndBranches()
+	{
+		using (GameRun run = new GameRun())
+		{
+			NewGame(run);
+			run.Do("hold RightArrow 13", "wait 5", "hold UpArrow 9", "wait 5", "key Return", "wait 60", "key Return", "wait 30");
+			Assert.Contains("平気だよ", run.Screen);
+			run.Do("key DownArrow", "wait 5");
+			Assert.Equal(1, run.App.sel_idx);
+			run.Do("key UpArrow", "wait 5", "key Return", "wait 60");
+			Assert.Contains("東の出口から　草原に出られるよ。", run.Screen);
+			run.Do("key Return", "wait 30", "key Return", "wait 60", "key Return", "wait 30", "key DownArrow", "wait 5", "key Return", "wait 60");
+			Assert.Contains("たのもしいね。気をつけて。", run.Screen);
+		}
+	}
+
+	// The chest (15,10) below the hero: he stops on the cell above it, it gives its herb once, and he can walk on.
+	[Fact]
+	public void TheChestGivesItsItemOnce()
+	{
+		using (GameRun run = new GameRun())
+		{
+			NewGame(run);
+			run.Do("hold RightArrow 41", "wait 5", "hold DownArrow 20", "wait 5");
+			Assert.Equal(900, HeroX(run));
+			Assert.Equal(540, HeroY(run));
+			run.Do("key Return", "wait 60");
+			Assert.Contains("やくそうを　手に入れた。", run.Screen);
+			run.Do("key Return", "wait 30", "key Return", "wait 60");
+			Assert.Contains("からっぽだ。", run.Screen);
+			run.Do("key Return", "wait 30");
+			Assert.Equal(1, run.App.scr_flg[150]);
+			Assert.Equal(1, run.App.scr_flg[720 + 1]);	// やくそう (item 1)
+			run.Do("hold RightArrow 5", "wait 5");
+			Assert.True(HeroX(run) > 900);
+		}
+	}
+
+	// The east exit (19,7) leads to the grass field (map 2) with its name banner, and its west exit back to the town.
+	[Fact]
+	public void TheExitLeadsToTheFieldAndBack()
+	{
+		using (GameRun run = new GameRun())
+		{
+			NewGame(run);
+			run.Do("hold RightArrow 60", "wait 40");
+			Assert.Equal(2, run.App.scr_hensu[460]);
+			Assert.Equal(60, HeroX(run));
+			Assert.Equal(480, HeroY(run));
+			Assert.Contains("草原", run.Screen);
+			run.Do("wait 100", "hold LeftArrow 8", "wait 100");
+			Assert.Equal(13, run.App.gamPha);
+			Assert.Equal(9, run.App.scr_hensu[460]);
+			Assert.Equal(1080, HeroX(run));
+			Assert.Equal(420, HeroY(run));
+		}
+	}
 }
