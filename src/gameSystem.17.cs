@@ -12,10 +12,10 @@ public partial class gameSystem {
 	private int[] soubi_idx_tbl = { 675, 683, 691, 627, 755 };
 
 	//アイテム種別
-	private int[] soubi_type_tbl;
+	private int[] soubi_type_tbl = { 0, 1, 2, 2, 2 };
 
 	//アイテム種別
-	private int[] item_type_tbl;
+	private int[] item_type_tbl = { 0x01, 0x02, 0x04 };
 
 	//アイテムフラグテーブル
 

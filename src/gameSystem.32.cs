@@ -49,7 +49,7 @@ public partial class gameSystem
 
 	private short[] bup08_ptn;
 
-	private short[] map_mayose_dat_tbl;
+	private short[] map_mayose_dat_tbl = { -1, 0, -1, 0, -1, 0, -1, 0 };	// 出現グループごとの (魔寄せ番号,値) -1:なし
 
 
 	private string[][] menu_sel_ans_str_tbl = {

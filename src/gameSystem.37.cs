@@ -71,7 +71,9 @@ public partial class gameSystem{
 			new short[] { 46, 30, 15,  7,  2,},
 		},
 	};
-	private short[][]	 gatya_atk_tbl;			// ガチャ武器攻撃値
+	private short[][]	 gatya_atk_tbl = {		// ガチャ武器攻撃値 [rank][レア度]
+		new short[] { 5, 10, 20, 40, 80, }, new short[] { 10, 20, 40, 80, 160, }, new short[] { 20, 40, 80, 160, 320, },
+	};
 	/// <summary>
 	/// Read as [rank][category] with category 0..2, so rank must be below 3. Only the first
 	/// KEY_DIR_6 ids of a list are copied into the working table.

@@ -18,10 +18,10 @@ public partial class gameSystem
 		new short[]{ 0, 2, 0, 0, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },
 		new short[]{ 0, 0, 0, 0, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },
 	};
-    private short[] stat_bup_start_tbl;
-    private int[] job_icon_tbl;
-    private string[] personal_data_idx;
-    private string[,] personal_data;
+    private short[] stat_bup_start_tbl = { 881, 935, 989, 1043, 1097, 1150, 1203, 1256, 1309, 1363 };
+    private int[] job_icon_tbl = { 54, 59, 60 };
+    private string[] personal_data_idx = { "年齢", "出身", "好きなもの", "苦手なもの", "ひみつ" };
+    private string[,] personal_data = { {"？？？", "？？？", "？？？", "？？？"}, {"？？？", "？？？", "？？？", "？？？"}, {"？？？", "？？？", "？？？", "？？？"}, {"？？？", "？？？", "？？？", "？？？"}, {"？？？", "？？？", "？？？", "？？？"}, {"？？？", "？？？", "？？？", "？？？"} };
     private string[] maou_lv_msg;
     
     private void menu_stat_ctrl(gameSystem.GameLib app)

@@ -835,7 +835,7 @@ public partial class gameSystem
 
 
 
-	private byte[] tairetu_narabi_idx_tbl;
+	private byte[] tairetu_narabi_idx_tbl = { 0, 1, 2, 3, 4, 5 };
 
 
 

@@ -1,5 +1,5 @@
 public partial class gameSystem {
-    private LayoutItem[] layoutItemThanksDialog;
+    private LayoutItem[] layoutItemThanksDialog = { new LayoutItem(480, 320, 100, 100, 100, 100), new LayoutItem(2048, -300, -60, 600, 120, 100, 0), new LayoutItem("ご購入ありがとうございました。", -200, -12, 24, 0xFFFFFF, 0, 0) };	// 購入のお礼 (中央)
     private short[] sys04_ptn = ptn_grid(3, 32, 32);
     private short[] sys05_ptn = ptn_grid(14, 32, 32);
     private short[] mon_zukan_narabi_tbl2;

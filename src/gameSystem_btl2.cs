@@ -69,6 +69,8 @@ public partial class gameSystem
 			app.battle_end_flg = true;
 			btl_end_wait_cnt = 0;
 			btl_pha_result_ini_set(app);
+			// お金の取得
+			hen_gold_add(app, app.btl_get_gold + app.btl_get_gold_bonus);
 			// 経験値の配分 (レベルアップはリザルト画面で反映)
 			for (i = 0; i < app.btl_ply_max; i++)
 			{

@@ -613,6 +613,7 @@ public partial class gameSystem
 		} else if ((trg & (1L << 36)) != 0) {
 			snd_req_sub(app, KEY_DIR_10, 1);
 			app.mnuFlg = (short)(app.mnuFlg | KEY_DIR_2);
+			app.sftKeyChg = 3;
 			menu_rireki_init(app);
 			return;
 		} else if ((trg & (1L << 37)) != 0) {
@@ -655,6 +656,7 @@ public partial class gameSystem
 		case 8:	menu_farm_init(app);		break;	// 農園
 		case 9:	menu_kakin_init(app);		break;	// ショップ
 		}
+		app.cptDrw |= app.mnuFlg;
 	}
 
 	// メインメニューを閉じてフィールドに戻る

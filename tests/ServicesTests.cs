@@ -235,6 +235,74 @@ public class ServicesTests
 		}
 	}
 
+	// ＮＥＷ　ＧＡＭＥ, the terms, NORMAL, then the field's menu button: the main menu's icons
+	// with the reward (bottom left), share (bottom middle) and trophy (bottom right) buttons.
+	static void NewGameToMainMenu(GameRun run)
+	{
+		run.DownloadToTitle();
+		run.Do("tap 452 444", "wait 5", "tap 452 444", "wait 30");
+		run.Do("tap 480 570", "wait 5", "tap 480 570", "wait 30");
+		run.Do("tap 377 422", "wait 5", "tap 377 422", "wait 180");
+		run.Do("tap 900 350", "wait 30");
+		Assert.Equal(32, run.App.mnuFlg);
+	}
+
+	// The menu's reward button asks for a video; none is available, so the game's failure dialog
+	// shows and neither the paid points nor the day's view count change.
+	[Fact]
+	public void RewardedVideoFromTheMenuFailsAndPaysNothing()
+	{
+		using (GameRun run = new GameRun())
+		{
+			NewGameToMainMenu(run);
+			short[] paid = (short[])run.App.kakin_hensu.Clone();
+			sbyte views = run.App.sys_save[194];
+			string screen = After(run, "tap 135 510", "wait 30");
+			Assert.Contains("plugin: maio: no ad", screen);
+			Assert.Contains("動画広告を最後まで再生できませんでした。", screen);
+			Assert.Equal(paid, run.App.kakin_hensu);
+			Assert.Equal(views, run.App.sys_save[194]);
+		}
+	}
+
+	// The share button (shown while the シェアボタン option, sys_save[72], is on, as on a new
+	// install) hands the menu's share text over.
+	[Fact]
+	public void MenuShareButtonHandsItsTextOver()
+	{
+		using (GameRun run = new GameRun())
+		{
+			NewGameToMainMenu(run);
+			Assert.Equal(1, run.App.sys_save[72]);
+			string screen = After(run, "tap 503 498", "wait 30");
+			Assert.Contains("plugin: share: 冒険を楽しんでいます！", screen);
+			Assert.Equal(32, run.App.mnuFlg);
+		}
+	}
+
+	// The trophy button opens the records screen with the sign-in button (top right, the
+	// signed-out image); signing in fails, the screen stays signed out, and back returns to the menu.
+	[Fact]
+	public void RecordsScreenSignInFailsCleanly()
+	{
+		using (GameRun run = new GameRun())
+		{
+			NewGameToMainMenu(run);
+			string screen = After(run, "tap 844 494", "wait 30");
+			Assert.Equal(48, run.App.mnuFlg);
+			Assert.Contains("これまでの冒険の記録です。", screen);
+			Assert.Contains("[sys_011 794,6 ", screen);
+
+			screen = After(run, "tap 870 47", "wait 30");
+			Assert.Contains("plugin: gpg: sign-in failed", screen);
+			Assert.Contains("[sys_011 794,6 ", screen);
+			Assert.Equal(48, run.App.mnuFlg);
+
+			run.Do("key Escape", "wait 30");
+			Assert.Equal(32, run.App.mnuFlg);
+		}
+	}
+
 	static void SetRewardDay(GameRun run, DateTime day, int count)
 	{
 		int d = gameSystem.SYS_SAVE_REWARD_DAY;

@@ -1,4 +1,6 @@
-// Issue 8: the town's shop, run from the title as a user does (NEW GAME, walk to the shopkeeper, talk, buy).
+// Issue 8: the town's shop, run from the title as a user does (NEW GAME, walk to the shopkeeper, talk, buy);
+// the paid shop and its gacha, and renaming, through the guide standing above the hero's start.
+using System.Reflection;
 using Xunit;
 
 public class ShopTests
@@ -57,6 +59,89 @@ public class ShopTests
 			Assert.Equal(0, run.App.shop_sel_flg);
 			Assert.Equal(30, Held(run, 3));
 			Assert.Equal(0, Held(run, 1));
+		}
+	}
+
+	// NEW GAME -> the town; one step up to the guide, talk, take 魔精石の店 (the talk sets flag 229 and a
+	// variable, which turns on the field's paid-shop button), then the button (B) and the first-visit notice.
+	static void OpenPaidShop(GameRun run)
+	{
+		TalkToGuide(run, 0);
+		run.Do("key Return", "wait 30", "key B", "wait 60", "key Return", "wait 60");
+	}
+
+	static void TalkToGuide(GameRun run, int choice)
+	{
+		run.DownloadToTitle();
+		run.Do("tap 452 444", "wait 5", "tap 452 444", "wait 30",
+			"tap 480 570", "wait 5", "tap 480 570", "wait 30",
+			"tap 377 422", "wait 5", "tap 377 422", "wait 180",
+			"hold UpArrow 8", "wait 10", "key Return", "wait 60", "key Return", "wait 30");
+		for (int i = 0; i < choice; i++) run.Do("key DownArrow", "wait 5");
+		run.Do("key Return", "wait 60");
+	}
+
+	// The paid currency balance (kept masked in the save; read as the game reads it).
+	static int Stones(GameRun run)
+	{
+		MethodInfo get = typeof(gameSystem).GetMethod("kakin_dat_get", BindingFlags.NonPublic | BindingFlags.Instance);
+		return (int)get.Invoke(run.host.game, new object[] { run.App });
+	}
+
+	// Top menu -> 魔精石購入 -> はい: the purchase goes to the billing stand-in and comes back.
+	static void BuyStones(GameRun run)
+	{
+		run.Do("tap 312 435", "wait 5", "tap 312 435", "wait 30");
+		Assert.Contains("魔精石を購入しますか？", run.Screen);
+		run.Do("tap 470 430", "wait 5", "tap 470 430", "wait 120");
+	}
+
+	[Fact]
+	public void PaidShopOpensAndACurrencyPurchaseAddsNothing()
+	{
+		using (GameRun run = new GameRun())
+		{
+			OpenPaidShop(run);
+			Assert.Contains("アイテム交換", run.Screen);
+			Assert.Contains("魔精石購入", run.Screen);
+			BuyStones(run);
+			// Back at the top: the request was made (first visit recorded), the store answered unpaid.
+			Assert.Contains("魔精石の購入はこちらから行えます。", run.Screen);
+			Assert.Equal(1, run.App.sys_save[109] & 1);
+			Assert.Equal(0, Stones(run));
+		}
+	}
+
+	[Fact]
+	public void GachaIsRefusedWithoutCurrencyOrTickets()
+	{
+		using (GameRun run = new GameRun())
+		{
+			OpenPaidShop(run);
+			run.Do("tap 640 355", "wait 5", "tap 640 355", "wait 60", "key Return", "wait 30");
+			Assert.Contains("魔精石が足りません！", run.Screen);
+			Assert.Equal(0, run.App.genFlg);
+			Assert.Equal(0, Stones(run));
+		}
+	}
+
+	[Fact]
+	public void GachaDrawsWithPointsATestCredited()
+	{
+		using (GameRun run = new GameRun())
+		{
+			OpenPaidShop(run);
+			System.Console.WriteLine("LAYOUT " + (typeof(gameSystem).GetField("layoutItemThanksDialog", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(run.host.game) == null));
+			Glb.Binding.test_credit_points(2000);
+			BuyStones(run);
+			Assert.Equal(2000, Stones(run));
+			run.Do("wait 120", "tap 640 355", "wait 5", "tap 640 355", "wait 60", "key Return", "wait 30");
+			System.Console.WriteLine("A"+run.Screen);
+			run.Do("key Return", "wait 30");
+			System.Console.WriteLine("B"+run.Screen);
+			run.Do("key Return", "wait 300");
+			System.Console.WriteLine("C"+run.Screen);
+			Assert.Equal(0, Stones(run));
 		}
 	}
 }
