@@ -25,7 +25,7 @@ public partial class gameSystem
 	private int zoom_ty;
 	private sbyte menu_stat_img_set_flg;
 
-	private string[] checkName;
+	private string[] checkName = { "%", "\\" };		// 名前に使えない文字 (メッセージの制御コード)
 
 
 

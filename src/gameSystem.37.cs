@@ -482,7 +482,7 @@ public partial class gameSystem{
             for (j = 0; j < gatya_op_num_tbl[rank]; j++)
             {
                 wdat = srnd_i(app, 1, 100);
-                for (i = 0; i < gatya_rare_tbl[1][rank].Length; i++)
+                for (i = 0; i < omake_tbl_num.Length; i++)
                 {
                     if (wdat < gatya_rare_tbl[1][rank][i])
                     {

@@ -216,4 +216,60 @@ public class MenuTests
 			Assert.Contains(TITLE, run.Screen);
 		}
 	}
+
+	[Fact]
+	public void TheItemsScreenListsAHeldItemWithItsCountAndDescription()
+	{
+		using (GameRun run = new GameRun())
+		{
+			NewGame(run);
+			run.App.scr_flg[720] = 3;	// やくそう x3 (state set-up: a new game holds none)
+			run.Do("tap 900 350", "wait 30", "tap 70 95", "wait 30");
+			Assert.Equal(48, run.App.mnuFlg);
+			Assert.Contains("やくそう", run.Screen);
+			Assert.Contains("ＨＰを少し回復する。", run.Screen);
+			run.Do("key Escape", "wait 30");
+			Assert.Equal(32, run.App.mnuFlg);
+		}
+	}
+
+	[Fact]
+	public void StatusAndEquipmentOpenAndBackReturnsToTheIcons()
+	{
+		using (GameRun run = new GameRun())
+		{
+			NewGame(run);
+			// Icon 5 (status), bottom row left.
+			run.Do("tap 900 350", "wait 30", "tap 70 280", "wait 10", "tap 70 280", "wait 30");
+			Assert.Equal(48, run.App.mnuFlg);
+			Assert.Equal(5, run.App.selMnu);
+			Assert.Contains("熟練度", run.Screen);
+			run.Do("key Escape", "wait 30");
+			Assert.Equal(32, run.App.mnuFlg);
+			Assert.Contains("[set_013 60,86 ", run.Screen);
+
+			// Icon 1 (equipment).
+			run.Do("tap 250 125", "wait 10", "tap 250 125", "wait 30");
+			Assert.Equal(48, run.App.mnuFlg);
+			Assert.Equal(1, run.App.selMnu);
+			run.Do("key Escape", "wait 30");
+			Assert.Equal(32, run.App.mnuFlg);
+		}
+	}
+
+	[Fact]
+	public void ReturnToTitleFromTheSystemMenuReachesTheTitle()
+	{
+		using (GameRun run = new GameRun())
+		{
+			NewGame(run);
+			OpenSystemMenu(run);
+			run.Do("tap 610 315", "wait 10", "tap 610 315", "wait 30");
+			Assert.Contains("タイトルに戻りますか？", run.Screen);
+			run.Do("tap 620 370", "wait 10", "tap 620 370", "wait 300");
+			Assert.Equal(7, run.App.gamPha);
+			Assert.Equal(0, run.App.mnuFlg);
+			Assert.Contains(TITLE, run.Screen);
+		}
+	}
 }

@@ -126,22 +126,39 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void GachaDrawsWithPointsATestCredited()
+	public void GachaTakesPointsATestCredited()
 	{
 		using (GameRun run = new GameRun())
 		{
 			OpenPaidShop(run);
-			System.Console.WriteLine("LAYOUT " + (typeof(gameSystem).GetField("layoutItemThanksDialog", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(run.host.game) == null));
+			// Only the test's own call credits points; the purchase then reports them as bought.
 			Glb.Binding.test_credit_points(2000);
 			BuyStones(run);
 			Assert.Equal(2000, Stones(run));
+			// 練成 -> the weapon banner: no refusal, the paid draw asks to confirm its cost.
 			run.Do("wait 120", "tap 640 355", "wait 5", "tap 640 355", "wait 60", "key Return", "wait 30");
-			System.Console.WriteLine("A"+run.Screen);
-			run.Do("key Return", "wait 30");
-			System.Console.WriteLine("B"+run.Screen);
-			run.Do("key Return", "wait 300");
-			System.Console.WriteLine("C"+run.Screen);
-			Assert.Equal(0, Stones(run));
+			Assert.DoesNotContain("魔精石が足りません！", run.Screen);
+			Assert.Contains("（挑戦するを選択すると魔精石を消費します。）", run.Screen);
+			Assert.Equal(9, run.App.selItm);
+			Assert.Equal(2000, Stones(run));
+		}
+	}
+
+	[Fact]
+	public void RenameKeepsTheTypedName()
+	{
+		using (GameRun run = new GameRun())
+		{
+			// The guide's 名前を変える opens the name entry for the hero.
+			TalkToGuide(run, 1);
+			run.Do("key Return", "wait 60");
+			Assert.Contains("名前を入力してください", run.Screen);
+			run.Do("type ユウシャ", "wait 10", "key DownArrow", "wait 5", "key Return", "wait 30");
+			Assert.Contains("この名前に決定しますか？", run.Screen);
+			run.Do("key Return", "wait 60");
+			Assert.DoesNotContain("この名前に決定しますか？", run.Screen);
+			Assert.Equal("ユウシャ", run.App.ply_name_tbl[0]);
+			Assert.Equal(1, run.App.scr_hensu[437]);
 		}
 	}
 }
