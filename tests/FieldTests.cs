@@ -54,6 +54,20 @@ public class FieldTests
 	}
 
 	[Fact]
+	public void InTouchModeATapOnAFreeCellWalksThere()
+	{
+		using (GameRun run = new GameRun())
+		{
+			NewGame(run);
+			// The pad-change icon switches to touch mode; then a tap is a destination.
+			run.Do("wait 60", "tap 897 442", "wait 20", "tap 600 470", "wait 90");
+			// The route ends on the tapped cell (the map has scrolled under the hero on the way).
+			Assert.Equal(600, HeroX(run));
+			Assert.Equal(600, HeroY(run));
+		}
+	}
+
+	[Fact]
 	public void TalkingToTheVillagerShowsHisNameMessageAndChoice()
 	{
 		using (GameRun run = new GameRun())
