@@ -120,7 +120,7 @@ public partial class gameSystem
 		if (mode == 1) {
 			app.scr_hensu[264] = 2;
 		}
-		app.scr_hensu[254] = (short)get_byte_code(app, line + 1);
+		app.scr_hensu[254] = 0;
 		app.eve_chr_num = chr;
 		app.scr_hensu[251] = 1;
 		route_ctrl_init(1);

@@ -29,7 +29,7 @@ public class BattleTests
 
 	static int Gold(gameSystem.GameLib app) { return (app.scr_hensu[469] & 0xffff) + app.scr_hensu[470] * 65536; }
 
-	[Fact(Skip = Blocked)]
+	[Fact]
 	public void AttackingWinsAndReturnsToTheField()
 	{
 		using (GameRun run = new GameRun())
@@ -50,30 +50,39 @@ public class BattleTests
 		}
 	}
 
-	[Fact(Skip = Blocked)]
+	[Fact]
 	public void EscapeReturnsWithoutRewards()
 	{
 		using (GameRun run = new GameRun())
 		{
 			ToBattle(run);
 			int gold = Gold(run.App);
-			// 逃走 (left column, top), then はい.
-			run.Do("tap 25 257", "wait 5", "key Return", "wait 120");
+			// 逃走 (left column, top), then はい; a failed try gives the enemy a turn, so try again.
+			for (int i = 0; i < 10 && run.App.gamPha == 34; i++)
+			{
+				run.Do("tap 25 257", "wait 5", "key Return", "wait 120");
+				WaitCommand(run);
+			}
 			for (int i = 0; i < 10 && run.App.gamPha != 13; i++) run.Do("wait 30");
 			Assert.Equal(13, (int)run.App.gamPha);
 			Assert.Equal(gold, Gold(run.App));
 		}
 	}
 
-	[Fact(Skip = Blocked)]
+	[Fact]
 	public void DefeatRefusesReviveAndGivesUpToTheTitle()
 	{
 		using (GameRun run = new GameRun())
 		{
 			ToBattle(run);
 			// State set-up: the hero is down to 1 HP, so the next enemy hit ends the fight.
-			run.App.btl_chr_hp[0] = 1;
-			run.Do("tap 35 369", "wait 400");
+			run.App.btl_chr_hp[0] = run.App.btl_chr_hp_write[0] = 1;
+			for (int i = 0; i < 5 && run.App.gamPha == 34; i++)
+			{
+				run.Do("tap 25 369", "wait 60");
+				WaitCommand(run);
+			}
+			for (int i = 0; i < 10 && run.App.gamPha != 39; i++) run.Do("wait 30");
 			Assert.Equal(39, (int)run.App.gamPha);
 			Assert.Contains("ゲームオーバー", run.Screen);
 			// Revive: no item 356 and no paid currency, so it is refused and the screen stays.

@@ -158,7 +158,8 @@ public class ShopTests
 			run.Do("key Return", "wait 60");
 			Assert.DoesNotContain("この名前に決定しますか？", run.Screen);
 			Assert.Equal("ユウシャ", run.App.ply_name_tbl[0]);
-			Assert.Equal(1, run.App.scr_hensu[437]);
+			Assert.Equal(0, run.App.scr_hensu[438]);
+			Assert.Equal(0, run.App.cptDrw & 0x10000);
 		}
 	}
 }
