@@ -329,7 +329,7 @@ public partial class gameSystem
 			btl_msg_log_set(app, get_chr_name(app, app.scr_hensu[1211 + app.btl_chr_area[idx]]) + "は", "身を守っている", 30);
 			app.btl_pha = 5;
 		}
-		else if ((trg & (1L << BTL_KEY_ESCAPE)) != 0)
+		else if ((app.joyOldOffTrg & (1L << BTL_KEY_ESCAPE)) != 0)
 		{
 			// 逃走の確認
 			snd_req_sub(app, KEY_DIR_10, 1);
@@ -643,13 +643,14 @@ public partial class gameSystem
 		int idx = app.btl_act_que_tbl[0];
 		int ans = -1;
 
-		if ((app.joyOldOffTrg & 0xC000) != 0)
+		// はい/いいえ のボタンは KEY_DIR_4 から (sel_window_draw), カーソルは genFlg
+		if ((app.joyOldOffTrg & (3L << KEY_DIR_4)) != 0)
 		{
-			ans = get_sc_key_idx(app.joyOldOffTrg & 0xC000);
+			ans = (app.joyOldOffTrg & (1L << KEY_DIR_4)) != 0 ? 0 : 1;
 		}
 		else if ((app.joyTrg & _KEY_DIR_SELECT) != 0)
 		{
-			ans = app.selAsk;
+			ans = app.genFlg & 1;
 		}
 		else if ((app.joyTrg & KEY_RET) != 0)
 		{
@@ -657,7 +658,7 @@ public partial class gameSystem
 		}
 		else if ((app.joyCnt & 9) != 0)
 		{
-			app.selAsk = (sbyte)(app.selAsk + 1 & 1);
+			app.genFlg = (sbyte)(app.genFlg + 1 & 1);
 		}
 		if (ans == 0)
 		{

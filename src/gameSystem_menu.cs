@@ -72,9 +72,9 @@ public partial class gameSystem
 	string sys_dialog_msg = string.Empty;
 	// はい・いいえ
 	static string[] ask_str = { "いいえ", "はい" };	// [0] いいえ(左) [1] はい(右)
-	static string[] ask_str2;
+	static string[] ask_str2 = { "はい", "いいえ" };
 	// 戦闘から離脱の選択肢
-	static string[] esc_ask_str;
+	static string[] esc_ask_str = { "はい", "いいえ" };
 
 	// お礼ダイアログ
 	string codeThanksDialog = string.Empty;

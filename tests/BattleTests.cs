@@ -1,14 +1,10 @@
 // Issue 6: a random encounter on the grass field (map 2), the battle loop, victory, escape and game over,
 // run from the title as a user does.
-// Skipped: after the town exit scr_hensu[254] (the event kind set by script op 7) stays 1 on map 2,
-// and encounter_chk returns at once while it is nonzero, so no encounter happens yet (field data).
 using System;
 using Xunit;
 
 public class BattleTests
 {
-	const string Blocked = "no encounter on map 2 while scr_hensu[254] stays 1 after the town exit";
-
 	// New game (NORMAL), out of the town's east exit, then back and forth on the field until a battle starts.
 	static void ToBattle(GameRun run)
 	{
@@ -88,8 +84,10 @@ public class BattleTests
 			// Revive: no item 356 and no paid currency, so it is refused and the screen stays.
 			run.Do("tap 480 280", "wait 5", "tap 480 280", "wait 30");
 			Assert.Equal(39, (int)run.App.gamPha);
-			// Give up: back to the title.
-			run.Do("tap 480 444", "wait 5", "tap 480 444", "wait 300");
+			// Give up, and はい on the question: back to the title.
+			run.Do("tap 480 444", "wait 5", "tap 480 444", "wait 30");
+			Assert.Contains("タイトルへ戻ります。", run.Screen);
+			run.Do("tap 480 362", "wait 5", "tap 480 362", "wait 300");
 			Assert.Contains("ＮＥＷ　ＧＡＭＥ", run.Screen);
 		}
 	}
