@@ -474,35 +474,19 @@ public partial class gameSystem
 	/// </summary>
 	private bool Input_GetButtonDown(int no)
 	{
-		if (ama_key_str == null)
-		{
-			ama_key_str = GetPlatformPrefix();
-		}
-		if (ama_key_str == null)
-		{
-			KeyCode code = Input_key_code_get(no);
-			if (code == KeyCode.None)
-			{
-				return false;
-			}
-			return Input.GetKeyDown(code);
-		}
-		if (sys_key_clr_time > 0)
-		{
-			return false;
-		}
-		// 方向(0..3)と軸のボタン(10)は押されている間だけ取れる
-		if (no >= 4 && no != 10 && no != 11)
-		{
-			return Input.GetButtonDown(ama_key_str + ama_key[no]);
-		}
-		return false;
+		return Input_GetButtonEdge(no, true);
 	}
 
 	/// <summary>
 	/// ゲームパッドのボタンが離された瞬間
 	/// </summary>
 	private bool Input_GetButtonUp(int no)
+	{
+		return Input_GetButtonEdge(no, false);
+	}
+
+	// down: 押された瞬間, false: 離された瞬間
+	private bool Input_GetButtonEdge(int no, bool down)
 	{
 		if (ama_key_str == null)
 		{
@@ -515,15 +499,16 @@ public partial class gameSystem
 			{
 				return false;
 			}
-			return Input.GetKeyUp(code);
+			return down ? Input.GetKeyDown(code) : Input.GetKeyUp(code);
 		}
 		if (sys_key_clr_time > 0)
 		{
 			return false;
 		}
+		// 方向(0..3)と軸のボタン(10)は押されている間だけ取れる
 		if (no >= 4 && no != 10 && no != 11)
 		{
-			return Input.GetButtonUp(ama_key_str + ama_key[no]);
+			return down ? Input.GetButtonDown(ama_key_str + ama_key[no]) : Input.GetButtonUp(ama_key_str + ama_key[no]);
 		}
 		return false;
 	}
