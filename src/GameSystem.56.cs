@@ -506,6 +506,9 @@ public partial class gameSystem
 				}
 			}
 		}
+		else
+		if ( ( app.mnuFlg & 0x10000080 )!=0 && app.battle_flg == false )
+		{	menu_item_use_ctrl( app );	}		// 誰に使いますか？
 	}
 	void	menu_item_draw( GameLib app )
 	{
@@ -684,10 +687,13 @@ public partial class gameSystem
 	}
 	/// <summary>
 	/// Back closes the menu, except while the discard confirm is open, where it only cancels the
-	/// confirm, the same as answering no.
+	/// confirm, the same as answering no, and while an item is being used, where it ends the use.
 	/// </summary>
 	void menu_item_ret( GameLib app )
 	{
+		if ( ( app.mnuFlg & 0x10000080 ) != 0 )
+		{	menu_item_use_end( app );	}
+		else
 		if ( ( app.mnuFlg & 0x08000000 ) == 0 )
 		{
 			app.selSys = 0;

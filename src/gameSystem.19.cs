@@ -19,11 +19,11 @@ public partial class gameSystem
     /// KEY_DIR_SC_UP.
     /// </summary>
     private short[] zoku_lv_idx = { 1057, 1065, 1073, 1081, 1089 };
-    private int[] skl_start_tbl = new int[10];	// 属性0..3,武器種4..9 ごとのスキル開始番号
-    private int[] skl_max_tbl = new int[10];	// 同 スキル数
+    private int[] skl_start_tbl = { 0, 2, 2, 2, 2, 2, 2, 2, 2, 2 };	// 属性0..3,武器種4..9 ごとのスキル開始番号 (属性0: 0 ファイア, 1 ヒール)
+    private int[] skl_max_tbl = { 2, 0, 0, 0, 0, 0, 0, 0, 0, 0 };	// 同 スキル数
     private int[] skill_start_tbl;
     private sbyte[] otomon_skill_kaihou_lv_tbl;
-    private string[] otomon_name;
+    private string[] otomon_name = { "スラち" };	// 使い魔の名前 (使い魔番号: otomon_para_tbl の行)
 
 #region Update_Counter
     private void Update_Counter( gameSystem.GameLib app,

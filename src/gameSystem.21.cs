@@ -3,7 +3,7 @@ using UnityEngine;
 public partial class gameSystem
 {
 	private int[] btl_cmd_bup_tbl = { 180, 181, 182, 183, 184, 185, 186, 187 };	// キャラごとのコマンド用バストアップ (-7 で小)
-	private int[,] skill_icon_idx_tbl;
+	private int[,] skill_icon_idx_tbl = { { 81, 0, 72 } };	// {アイコン, 最初のスキル, 最後の次}: 属性スキル 0-71
 
 	private void chr_skill_draw(GameLib app, int m_mode)
 	{

@@ -416,8 +416,8 @@ public partial class gameSystem
 									drawString_sub( app,"出現する武具" , x+480, y+4, 1 );
 
 									// posMax is reused as the first rarity entry of this page:
-									// page p starts at p*gatya_item_page.
-									posMax = (int)((llWork1) * gatya_item_page);
+									// page p starts at p*gatya_item_draw_cnt.
+									posMax = (int)((llWork1) * gatya_item_draw_cnt);
 									drawFlg = 0;
 									for ( i = 0; i < gatya_item_draw_cnt; i++ )	//*** 内容表示
 									{

@@ -1297,7 +1297,7 @@ public partial class gameSystem {
     }
 
 
-    int[] col_idx_tbl;
+    int[] col_idx_tbl = { 0, 0, 0, 0, 0 };	// スロット数 0..4 の名前の色 (%C0 = 標準色)
 
     int[][] soubi_wep_chk_tbl = { new int[] { 0, 0, 0 }, new int[] { 0, 0, 0 }, new int[] { 0, 0, 0 }, new int[] { 0, 0, 0 } };	// {変数, 下限, アイテム} 0: 条件なし
 

@@ -690,9 +690,9 @@ public partial class gameSystem
         }
         return true;
     }
-    private string[] quest_name_tbl;
-    private string[][] quest_setumei_tbl;
-    private string[][] murabito_setumei_tbl;
+    private string[] quest_name_tbl = { "村の外へ" };	// クエスト名 [クエスト番号]: 0 のみ (ストーリークエスト０１)
+    private string[][] quest_setumei_tbl = { new string[] { "村の外の草原で", "魔物を倒してみよう。" } };	// 説明 (行ごと)
+    private string[][] murabito_setumei_tbl = { new string[] { "村人のひとこと", "草原の魔物はそれほど強くない。", "危なくなったら村に戻ろう。" } };	// 下の枠 {見出し, 2 行}
     private int[][] sub_quest_item_tbl;
     private int[][,] sub_quest_clear_tbl = { };
     private int[][,] sub_quest_hensu_tbl;

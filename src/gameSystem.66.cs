@@ -4,7 +4,7 @@ public partial class gameSystem {
 
 	private short[] bup11_ptn;
 	private short[] bup12_ptn;
-	private float[,] mon_zukan_scale_tbl;
+	private float[,] mon_zukan_scale_tbl = { { 1f, 1f }, { 1f, 1f }, { 1f, 1f }, { 1f, 1f }, { 1f, 1f }, { 1f, 1f }, { 1f, 1f }, { 1f, 1f }, { 1f, 1f }, { 1f, 1f }, { 1f, 1f }, { 1f, 1f }, { 1f, 1f }, { 1f, 1f }, { 1f, 1f }, { 1f, 1f }, { 1f, 1f }, { 1f, 1f } };	// 図鑑のモデルの大きさ {x, y} (行は zukan_mon_cam_tbl と同じモデル番号)
 	private short[] otomon_get_gcoin_tbl;
 
 	/// <summary>

@@ -18,7 +18,7 @@ public partial class gameSystem{
     private int[]                  dram_roll_height = new int[3];
     private sbyte[]                dram_roll_move_flg = new sbyte[3];
     private long[]                 key_def_tbl = sc_key_tbl_make();
-    private string[]                otomon_zukan_kasira_str;
+    private string[]                otomon_zukan_kasira_str = { "スライム系" };	// 使い魔の図鑑の見出し (-2 から)
 
 
     /// <summary>

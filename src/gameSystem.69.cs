@@ -2,7 +2,7 @@ public partial class gameSystem{
 private int[] first_touch_pos_x = new int[5];
 private int[] first_touch_pos_y = new int[5];
 private short[] sys03_ptn = ptn_grid(34, 32, 32);
-private int[] labo_next_gold;
+private int[] labo_next_gold = { 100, 200, 300, 400, 500, 600, 700, 800, 900, 1000, 1100, 1200, 1300, 1400, 1500, 1600, 1700, 1800, 1900, 2000, 2100, 2200, 2300, 2400, 2500, 2600, 2700, 2800, 2900, 3000, 3100, 3200, 3300, 3400, 3500, 3600, 3700, 3800, 3900, 4000, 4100, 4200, 4300, 4400, 4500, 4600, 4700, 4800, 4900, 5000, 5100, 5200, 5300, 5400, 5500, 5600, 5700, 5800, 5900, 6000, 6100, 6200, 6300, 6400, 6500, 6600, 6700, 6800, 6900, 7000, 7100, 7200, 7300, 7400, 7500, 7600, 7700, 7800, 7900, 8000, 8100, 8200, 8300, 8400, 8500, 8600, 8700, 8800, 8900, 9000, 9100, 9200, 9300, 9400, 9500, 9600, 9700, 9800, 9900 };	// 研究所 LV (0-98) の次の投資額: LV+1 の 100 倍 (値はチームのもの)
 private void skill_data_draw(gameSystem.GameLib app,int xw,int yw,int show_chr,int skill_no,int rgb_col,int option,int str_mode)
 {
 int skill_no2=skill_no;

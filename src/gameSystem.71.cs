@@ -305,7 +305,7 @@ y=103+((i/3) *224);
                 }
 				// The selected button is drawn 10 larger, except while it is being pressed, which
 				// shows as a tap scale other than 100.
-				if( get_tap_icon_scale(app , 100 ,USER_KEY_BUTTON_MAX+i) == 100){
+				if( get_tap_icon_scale(app , 100 ,KEY_DIR_10+i) == 100){
 					m=10;
 				}
 			}
@@ -314,7 +314,7 @@ y=103+((i/3) *224);
             j=0;
 			// Button keys use the same conditions as the plot keys, so an open dialog blocks both.
 			if( (app.mnuFlg&0X20000000)==0 && app.dialogFlg==0 && app.selOpt==0 && app.genCnt==0 ){
-	            j=USER_KEY_BUTTON_MAX+i;
+	            j=KEY_DIR_10+i;
             }
 
             menu_button_draw( app , 400+i*190 , 566 , 0 , m , app.selPos!=i?0:1 , z, j , 1, s_arry[i],0,0xFFFFFF);
@@ -353,7 +353,7 @@ y=103+((i/3) *224);
 
     if(app.genCnt!=0)
     {
-        sel_window_draw(app , 5 , 220 , menu_sel_str_tbl[36] , menu_sel_ans_str_tbl[36] , 3 ,app.selAsk, 12);//始める止める
+        sel_window_draw(app , 5 , 220 , menu_sel_str_tbl[36] , menu_sel_ans_str_tbl[36] , 3 ,app.selAsk, 26);//始める止める
     }
     else
     {
@@ -376,16 +376,16 @@ y=103+((i/3) *224);
 	                    strtbl2[0] = string.Format(menu_sel_str_tbl[37][0] , d);
 
 			            strtbl2[1] = menu_sel_str_tbl[37][1];
-			            sel_window_draw(app , 5 , 220 , strtbl2 , menu_sel_ans_str_tbl[37] , 2 ,app.selOdr, 15);
+			            sel_window_draw(app , 5 , 220 , strtbl2 , menu_sel_ans_str_tbl[37] , 2 ,app.selOdr, 29);
 		            }
 		            else
 		            {
 	                    strtbl2[0] = string.Format(menu_sel_str_tbl[59][0] , d);
 	                    strtbl2[1] = menu_sel_str_tbl[59][1];
-			            sel_window_draw(app , 5 , 220 , strtbl2 , menu_sel_ans_str_tbl[59] , 2 ,app.selOdr, 15);
+			            sel_window_draw(app , 5 , 220 , strtbl2 , menu_sel_ans_str_tbl[59] , 2 ,app.selOdr, 29);
 		            }
 		        }else if(app.selOpt == 2){
-		            sel_window_draw(app , 5 , 220 , menu_sel_str_tbl[20] , menu_sel_ans_str_tbl[20] , 2 ,app.selOdr, 15);
+		            sel_window_draw(app , 5 , 220 , menu_sel_str_tbl[20] , menu_sel_ans_str_tbl[20] , 2 ,app.selOdr, 29);
 		        }
 	        }else if(app.selAsk == 2){
 	            string strw=string.Empty;
@@ -420,13 +420,13 @@ y=103+((i/3) *224);
 			    {
                     strtbl2[0] = string.Format(menu_sel_str_tbl[41][0] , set_garden_type_name[app.selOdr]);
 			        strtbl2[1] = menu_sel_str_tbl[41][1];
-	                sel_window_draw(app , 5 , 220 , strtbl2 , menu_sel_ans_str_tbl[41] , 2 ,app.selAsk, 13);
+	                sel_window_draw(app , 5 , 220 , strtbl2 , menu_sel_ans_str_tbl[41] , 2 ,app.selAsk, 27);
 			    }
 			    else
 			    {
                     strtbl2[0] = string.Format(menu_sel_str_tbl[57][0] , set_garden_type_name[app.selOdr]);
 			        strtbl2[1] = menu_sel_str_tbl[57][1];
-	                sel_window_draw(app , 5 , 220 , strtbl2 , menu_sel_ans_str_tbl[57] , 2 ,app.selAsk, 13);
+	                sel_window_draw(app , 5 , 220 , strtbl2 , menu_sel_ans_str_tbl[57] , 2 ,app.selAsk, 27);
 			    }
 	        }else{
 		        draw_ptn(app , 486 , 5 , 220 );//半透明ウィンドウ
@@ -498,7 +498,7 @@ else
     	item_list_draw2( app , 77 , 196 , 400 , 72 , 403 , 75 ,   app.have_item_list ,  item_nam_tbl ,  app.itemIdxSta ,  8 ,  app.have_item_list_max ,  2 , app.itemIdx , 2 , 0 , 0 , -1);
 
         fillRectRGB(0,0,960,640, 0X7F000000, 0 , 1);
-        sel_window_draw(app , 5 , 220 , menu_sel_str_tbl[13] , menu_sel_ans_str_tbl[13] , 2 ,app.selOdr, 15);
+        sel_window_draw(app , 5 , 220 , menu_sel_str_tbl[13] , menu_sel_ans_str_tbl[13] , 2 ,app.selOdr, 29);
         app.clrDrw |= 0X20000000;
     }else{
 	    item_list_draw2( app , 77 , 196 , 400 , 72 , 403 , 75 ,   app.have_item_list ,  item_nam_tbl ,  app.itemIdxSta ,  8 ,  app.have_item_list_max ,  2 , app.itemIdx , 0 , 0 , 0 ,14);

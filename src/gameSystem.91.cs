@@ -5,7 +5,7 @@ public partial class gameSystem
 {
     private int[] mon_icon_tbl = { 0x0231, 0x0231 };	// 敵画像番号ごとの行動順アイコン
     private int[] mon_irregular_icon_tbl = new int[0];
-    private short[] item_heal_hp_add_tbl;
+    private short[] item_heal_hp_add_tbl = { 30 };	// 効果の種類 1.. ごとのHP回復量 (やくそう 30)
     private short[] item_heal_mp_add_tbl;
 
     private void btl_chr_img_init(GameLib app)

@@ -61,7 +61,7 @@ public partial class gameSystem
               if (app.btl_chr_area[app.btl_act_que_tbl[0]] < 3)
               {
                 int area_chr = this.btl_area_chr_get(app, app.btl_chr_area[app.btl_act_que_tbl[0]] + 3);
-                if (app.skill_cool_time[area_chr, index] > 0)
+                if (area_chr != -1 && app.skill_cool_time[area_chr, index] > 0)
                   --app.skill_cool_time[area_chr, index];
               }
             }

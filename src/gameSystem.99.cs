@@ -7,12 +7,12 @@ using System.Net.Sockets;
 public partial class gameSystem {
 
 
-	private short[][] bt_map_kousei_dat = { new short[]{ 0 } };				// 戦闘背景マップ構成データ
+	private short[][] bt_map_kousei_dat = { new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 } };				// 戦闘背景マップ構成データ
 	private short[] lv_toppa_bonus_taru_tbl;			// Ｖ突破宝箱ＢＯＮＵＳ
 	private short[] hanten_emy_model_tbl = new short[0];				// 反転敵キャラ
 	private short[] hanten_otomo_model_tbl = new short[0];				// 反転おともキャラ
 	private short[] gattai_magic_ptn_tbl;				// 合体魔法
-	private int[][] soubi_kouka_tbl;					// 装備効果テーブル
+	private int[][] soubi_kouka_tbl = { new int[]{ 0, 0, 0, 0 } };					// 装備効果テーブル [装備番号-100] = {効果, 効果2, 値, 値2} (100 どうのつるぎ: 効果なし)
 
 	/**
 	 * @param ofs_x X位置

@@ -190,7 +190,7 @@ string[] zukan_zoku_name_tbl2 = {
 	"陰陽道",
 	"古代術"
 };
-string[] otomon_memo;
+string[] otomon_memo = { "草原で仲間になったスライム。", "" };	// 使い魔の説明 (1 匹 2 行: 番号*2, 番号*2+1)
 
 	void menu_zukan_draw(GameLib app)
 	{

@@ -62,9 +62,9 @@ public partial class gameSystem
 
 	// 名前・説明テーブル
 	// GameLib の配列長に使うので null にしない (データは未設定)
-	public static string[] skill_name_tbl = new string[0];	// スキル名
-	public static string[] skill_setumei_tbl;			// スキル説明 (スキル番号*2+ページ)
-	public static string[] zoku_name_tbl;				// 属性名
+	public static string[] skill_name_tbl = { "ファイア", "ヒール", "", "", "", "", "", "", "", "", "", "", "", "" };	// スキル名 (skill_data_tbl と同じ行数)
+	public static string[] skill_setumei_tbl = { "敵１体に炎のダメージを与える。", "", "味方１人のＨＰを回復する。", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "" };	// スキル説明 (スキル番号*2+ページ)
+	public static string[] zoku_name_tbl = { "炎", "水", "風", "光", "闇" };	// 属性名 (zoku_lv_idx と同じ 5 つ)
 	string[] emy_leader_setumei_tbl;					// 敵リーダー効果説明
 	string[] monster_name_tbl = { "", "", "スライム", "コウモリ" };	// モンスター名 (0,1,4,8 は倒すと全体が倒れるリーダー)
 
@@ -86,7 +86,7 @@ public partial class gameSystem
 	short[][] ini_zoku_data = { new short[]{ 0, 0, 0 }, new short[]{ 0, 0, 0 }, new short[]{ 0, 0, 0 }, new short[]{ 0, 0, 0 } };							// キャラごとの属性レベル初期値
 
 	// 闘技場専用モンスター
-	short[] tougijyou_senyou_monster;
+	short[] tougijyou_senyou_monster = { };	// (このデータの闘技場には専用モンスターなし)
 	// 武器アイコン (外見変更装備)
 	short[] rwep_icon_tbl;
 

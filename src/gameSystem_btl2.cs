@@ -68,9 +68,8 @@ public partial class gameSystem
 			app.zenmetu_flg = false;
 			app.battle_end_flg = true;
 			btl_end_wait_cnt = 0;
+			// お金の取得は btl_pha_result_ini_set が行う
 			btl_pha_result_ini_set(app);
-			// お金の取得
-			hen_gold_add(app, app.btl_get_gold + app.btl_get_gold_bonus);
 			// 経験値の配分 (レベルアップはリザルト画面で反映)
 			for (i = 0; i < app.btl_ply_max; i++)
 			{
@@ -108,6 +107,11 @@ public partial class gameSystem
 		{
 			return;
 		}
+		// ゲームオーバーから復活した (q_select が全滅フラグを下ろして btl_pha 5 に戻す)
+		if (app.btl_end_flg && !app.zenmetu_flg && !app.battle_end_flg)
+		{
+			btl_zenmetu_revival(app);
+		}
 		if (btl_end_chk(app) != 0)
 		{
 			return;
@@ -134,13 +138,19 @@ public partial class gameSystem
 			// 詠唱していたスキルの発動
 			btl_ply_skill_exec(app, idx);
 		}
-		else if (app.btl_auto_flg || berserker_chk(app, idx) != 0)
+		else if ((app.btl_auto_flg && app.btl_auto_flg_keep) || berserker_chk(app, idx) != 0)
 		{
 			// オート・セミオート
 			btl_auto_act_set(app, idx);
 		}
 		else
 		{
+			if (app.btl_auto_flg)
+			{
+				// オート解除キーが押されていた → この味方の番からコマンド入力に戻る
+				app.btl_auto_flg = false;
+				btl_auto_motion_chg(app);
+			}
 			// 前回のコマンド (セミオート表示)
 			semi_auto_msg_get(app, idx);
 			app.btl_pha = 2;
@@ -255,6 +265,7 @@ public partial class gameSystem
 	{
 		int i;
 		int tag;
+		int sp;
 
 		app.have_item_list_max = 0;
 		app.have_item_list[0] = app.btl_chr_skill[idx];
@@ -277,6 +288,17 @@ public partial class gameSystem
 			app.btl_chr_flg[idx] &= ~4;
 			app.btl_pha = 5;
 			return;
+		}
+		// 消費MP (物理スキルはブレインポイント)
+		sp = ace_shouhi_sp_get(app, idx, skill_data_tbl[app.btl_chr_skill[idx]][0], app.btl_chr_skill[idx]);
+		if (app.btl_chr_skill[idx] >= 72 && app.btl_chr_skill[idx] < KEY_ALL_WORK_IDX)
+		{
+			app.btl_chr_bp_write[idx] = Mathf.Max(app.btl_chr_bp_write[idx] - sp, 0);
+		}
+		else
+		{
+			app.btl_chr_sp[idx] = Mathf.Max(app.btl_chr_sp[idx] - sp, 0);
+			app.btl_chr_sp_write[idx] = app.btl_chr_sp[idx];
 		}
 		app.selUse = (short)tag;
 		btl_target_set(app, tag);
@@ -318,6 +340,18 @@ public partial class gameSystem
 			app.btl_pha = 7;
 			fast_tag_set(app, 1);
 			app.not_flip_cnt = 1;
+		}
+		else if ((trg & (1L << BTL_KEY_MAGIC)) != 0 || (trg & (1L << BTL_KEY_SKILL)) != 0)
+		{
+			// 魔法スキル・物理スキル → スキルメニュー (btl_pha 9)
+			snd_req_sub(app, KEY_DIR_10, 1);
+			btl_skill_menu_init(app, idx, (trg & (1L << BTL_KEY_MAGIC)) != 0 ? 0 : 1);
+		}
+		else if ((trg & (1L << BTL_KEY_ITEM)) != 0)
+		{
+			// アイテム → アイテムメニュー (btl_pha 8)
+			snd_req_sub(app, KEY_DIR_10, 1);
+			btl_item_menu_init(app, idx);
 		}
 		else if ((trg & (1L << BTL_KEY_GUARD)) != 0)
 		{
@@ -376,6 +410,11 @@ public partial class gameSystem
 			snd_req_sub(app, KEY_DIR_9, 1);
 			btl_target_reset(app);
 			btl_chr_icade_reset(app);
+			// スキルメニューで付けた詠唱フラグを外す
+			if (app.btl_com_dat == 2)
+			{
+				app.btl_chr_flg[idx] &= ~4;
+			}
 			app.btl_pha = app.ret_btl_pha_idx > 0 ? app.ret_btl_pha[--app.ret_btl_pha_idx] : 2;
 			app.btl_menu_move_set_flg = false;
 			return;
@@ -400,6 +439,7 @@ public partial class gameSystem
 			}
 			snd_req_sub(app, KEY_DIR_10, 1);
 			btl_chr_icade_reset(app);
+			btl_menu_close(app);
 			app.selUse = (short)(tag - app.btl_ply_max);
 			if (app.btl_com_dat == 1)
 			{
@@ -426,7 +466,16 @@ public partial class gameSystem
 		}
 		else
 		{
-			if ((app.joyTrg & _KEY_DIR_SELECT) == 0)
+			// 味方の枠 (キー 14～16 が前列 0～2) か決定キー
+			for (i = 0; i < 3; i++)
+			{
+				if ((app.joyOldOffTrg & (1L << (14 + i))) != 0)
+				{
+					app.selUse = (short)btl_area_chr_get(app, i);
+					break;
+				}
+			}
+			if (i == 3 && (app.joyTrg & _KEY_DIR_SELECT) == 0)
 			{
 				return;
 			}
@@ -437,6 +486,7 @@ public partial class gameSystem
 			}
 			snd_req_sub(app, KEY_DIR_10, 1);
 			btl_chr_icade_reset(app);
+			btl_menu_close(app);
 			if (app.btl_com_dat == 3)
 			{
 				btl_target_set(app, tag);
@@ -495,6 +545,18 @@ public partial class gameSystem
 				}
 			}
 		}
+		// アイテムはエフェクトが終わるまで btl_efe_draw を呼び続ける (終われば btl_efe_draw が進める)
+		// エフェクトの出る待ち (0x44) を過ぎても終わらないエフェクト (絵の無いもの) はここで消す
+		if (app.btl_effect == 0x0e && app.battle_efe_idx != -1 && shared_data.efe_buff_data_efe_no[app.battle_efe_idx] != -1)
+		{
+			btl_dam_wait_cnt += (int)ply_speed;
+			if (btl_dam_wait_cnt >= 0x44)
+			{
+				efe_kill(app.battle_efe_idx);
+				app.battle_efe_idx = -1;
+			}
+			return;
+		}
 		if (app.btl_pha == 4)
 		{
 			app.btl_pha = KEY_DIR_18;
@@ -503,7 +565,7 @@ public partial class gameSystem
 	}
 
 	/// <summary>
-	/// スキルのダメージ (攻撃スキルは威力を通常攻撃に掛ける、回復スキルは威力分回復)
+	/// スキルのダメージ (攻撃スキルは威力を通常攻撃に掛ける、回復スキル(種類10)は精神×威力分回復)
 	/// </summary>
 	void btl_skl_dam_set(GameLib app)
 	{
@@ -524,7 +586,7 @@ public partial class gameSystem
 			{
 				continue;
 			}
-			if (skill_data_tbl[app.skillIdxSta][3] == 11)
+			if (skill_data_tbl[app.skillIdxSta][3] == 10)
 			{
 				// 回復
 				dam = (long)app.btl_chr_mnd[att] * pw / 100;
@@ -594,6 +656,10 @@ public partial class gameSystem
 		case 2:		// コマンド入力
 			btl_pha_command(app);
 			break;
+		case 8:		// アイテムメニュー
+		case 9:		// スキルメニュー
+			btl_pha_menu(app);
+			break;
 		case 6:		// 味方の選択
 		case 7:		// 敵の選択
 			btl_pha_target(app);
@@ -633,6 +699,163 @@ public partial class gameSystem
 			btl_pha_result(app);
 			break;
 		}
+	}
+
+	/// <summary>
+	/// スキルメニューを開く grp 0:魔法スキル(属性のタグ) 1:物理スキル
+	/// メニューの操作は menu_skill_ctrl、描画は cock_wrt の 4 (btl_skill_item_menu)
+	/// </summary>
+	void btl_skill_menu_init(GameLib app, int idx, int grp)
+	{
+		int i;
+		int chr = app.scr_hensu[1211 + app.btl_chr_area[idx]];
+		int type_cnt = 1;
+
+		// 効果範囲の表示に使う敵 (まだ選んでいなければ生きている最初の敵)
+		if (app.com_set_selUse == -1)
+		{
+			for (i = app.btl_ply_max; i < app.btl_chr_max; i++)
+			{
+				if (app.btl_chr_hp[i] > 0)
+				{
+					app.com_set_selUse = i - app.btl_ply_max;
+					app.com_set_area_check = (sbyte)(app.btl_chr_area[i] - 6);
+					break;
+				}
+			}
+		}
+		app.show_chr = (sbyte)idx;
+		app.selSys = 0;
+		app.itemIdx = 0;
+		app.itemIdxSta = 0;
+		use_zoku_set(app, chr, 0);
+		if (grp == 0 && app.use_zoku_max > 0)
+		{
+			app.selGrp = 0;
+			use_skill_list_set(app, 1 << app.use_zoku_tbl[0], chr, 1);
+			app.item_show_mode = 2;
+		}
+		else
+		{
+			app.selGrp = app.use_zoku_max;
+			use_skill_list_set(app, 0, chr, 5);
+			app.item_show_mode = 3;
+		}
+		// 属性のタグ + 物理 (+ アイテムスキル)
+		if (app.scr_hensu[1] >= 145)
+		{
+			app.use_skl_type_tbl[0] = 1;
+			type_cnt++;
+		}
+		sel_ctrl_init(app, 1, app.selGrp, app.use_zoku_max + type_cnt);
+		if (app.have_item_list_max > 0)
+		{
+			app.selSys = 1;
+		}
+		menu_flick_init(app);
+		page_window_touch_init(app);
+		add_menu(menu_skill_ctrl, menu_skill_draw, btl_menu_ret);
+		app.sftKeyChg = 3;		// 戻る
+		app.ret_btl_pha_idx = 0;
+		app.btl_menu_move_set_flg = true;
+		app.btl_pha = 9;
+	}
+
+	/// <summary>
+	/// アイテムメニューを開く (道具のみ)
+	/// </summary>
+	void btl_item_menu_init(GameLib app, int idx)
+	{
+		app.show_chr = (sbyte)idx;
+		app.selGrp = 0;
+		app.selSys = 0;
+		app.itemIdx = 0;
+		app.itemIdxSta = 0;
+		app.item_dust_flg = 0;
+		app.item_chg_flg = 0;
+		app.item_use_mode = 0;
+		item_list_make(app, item_grp_tbl[app.selGrp]);
+		if (app.have_item_list_max > 0)
+		{
+			app.selSys = 1;
+		}
+		sel_ctrl_init(app, 1, app.selGrp, 1);
+		menu_flick_init(app);
+		page_window_touch_init(app);
+		add_menu(menu_item_ctrl, menu_item_draw, btl_menu_ret);
+		app.sftKeyChg = 3;		// 戻る
+		app.item_show_mode = 1;
+		app.ret_btl_pha_idx = 0;
+		app.btl_menu_move_set_flg = true;
+		app.btl_pha = 8;
+	}
+
+	/// <summary>
+	/// スキル・アイテムメニュー (btl_pha 8/9)
+	/// 決定するとメニュー側がターゲット選択 (btl_pha 6/7) に進む。戻るでコマンドへ
+	/// </summary>
+	void btl_pha_menu(GameLib app)
+	{
+		app.cptDrw |= 4;
+		if (app.dialogFlg == 0 && (app.joyTrg & KEY_RET) != 0)
+		{
+			snd_req_sub(app, KEY_DIR_9, 1);
+			menu_exec(app, 2);
+			app.btl_pha = 2;
+			app.btl_menu_move_set_flg = false;
+			return;
+		}
+		menu_exec(app, 0);
+	}
+
+	/// <summary>
+	/// スキル・アイテムメニューの戻り (積んだ画面を下ろす)
+	/// </summary>
+	void btl_menu_ret(GameLib app)
+	{
+		kill_menu();
+		app.sftKeyChg = 0;
+	}
+
+	/// <summary>
+	/// ターゲットが決まったらメニューを閉じる
+	/// </summary>
+	void btl_menu_close(GameLib app)
+	{
+		if (delegate_idx > 0)
+		{
+			app.sftKeyChg = 0;
+		}
+		kill_menu_all();
+		app.ret_btl_pha_idx = 0;
+	}
+
+	/// <summary>
+	/// 全滅からの復活 (全快復活の宝玉・魔精石): 前列の味方を全回復して戦闘を続ける
+	/// </summary>
+	void btl_zenmetu_revival(GameLib app)
+	{
+		int i;
+
+		for (i = 0; i < app.btl_ply_max; i++)
+		{
+			if (app.btl_chr_area[i] >= 3)
+			{
+				continue;
+			}
+			if (app.btl_chr_hp[i] <= 0)
+			{
+				revival_set(app, i, 100);
+			}
+			else
+			{
+				app.btl_chr_hp[i] = app.btl_chr_hp_write[i] = app.btl_chr_hp_max[i];
+			}
+			app.btl_chr_sp[i] = app.btl_chr_sp_write[i] = app.btl_chr_sp_max[i];
+		}
+		app.btl_end_flg = false;
+		btl_end_wait_cnt = 0;
+		que_tbl_reset(app);
 	}
 
 	/// <summary>

@@ -212,9 +212,9 @@ public partial class gameSystem
 	// タイトルの new 表示の画像パターン
 	short[] title_new_ptn = ptn_grid(1, 32, 32);
 	// アイコン番号 {アイコン, 開始アイテム番号, 終了アイテム番号}
-	int[,] item_icon_idx_tbl = { { 300, 0, 100 } };
+	int[,] item_icon_idx_tbl = { { 300, 0, 100 }, { 300, 100, 180 } };
 	// 図鑑の解放条件 {種類 (0 変数, 1 フラグ), 番号, 値} 
-	int[] mon_zukan_kaihou_tbl;
+	int[] mon_zukan_kaihou_tbl = { 2, 0, 0 };	// 草原 (見出し -2): いつも解放
 
 	// 宝箱の画像切り替え
 	int[] itemNumTbxTbl = new int[KEY_DIR_18];	// 画面内の宝箱のアイテム番号
@@ -567,6 +567,7 @@ public partial class gameSystem
 		// 積まれた画面 (一番上) の操作, 戻るでその画面の ret
 		if ((app.mnuFlg & KEY_DIR_2) != 0) {
 			if (delegate_idx > 0) {
+				if ((app.mnuFlg & 0x2000) != 0) { menu_item_use_ctrl(app); return; }	// 技能の使用 (gameSystem_menu_item.cs)
 				if (((app.joyTrg & _KEY_DIR_SOFT1) != 0 || menu_ret_req_flg != 0) && menu_ret_cancel_flg == 0) {
 					menu_ret_req_flg = 0;
 					menu_ret_snd_cancel_flg = 0;

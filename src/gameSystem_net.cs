@@ -137,7 +137,7 @@ public partial class gameSystem {
 	private int trppy_data_ana_ach_hidx;
 	private int trppy_data_ana_ach_fidx;
 	private int trppy_data_ana_ach_fmem;
-	private int[] trophy_housyuu_get_hen_tbl;				// トロフィー報酬 -> 変数番号
+	private int[] trophy_housyuu_get_hen_tbl = { };				// トロフィー報酬 -> 変数番号 (このデータには報酬のあるトロフィーなし)
 
 	//----------------------------------
 	// シェア
@@ -276,13 +276,23 @@ public partial class gameSystem {
 	//-----------------------------------------------
 	// トロフィー
 	//-----------------------------------------------
+	// 獲得条件を満たして報酬を受け取っていない最初のトロフィー (1 から: 5 つで 1 グループ), なければ 0
+	// 報酬 hidx のトロフィーは番号 hidx + 1 (game_center_save のビット), 受け取り済みは変数 trophy_housyuu_hen_get(hidx) が 0 以外
 	private int trophy_jyouken_clear_chk(GameLib app) {
-		// TODO(issue 7)
+		int hidx;
+		for (hidx = 0; hidx < trophy_housyuu_get_hen_tbl.Length; hidx++) {
+			if (bit_data_get(game_center_save, hidx + 1, 32) != 0 && app.scr_hensu[trophy_housyuu_hen_get(hidx)] == 0) {
+				return hidx + 1;
+			}
+		}
 		return 0;
 	}
 
+	// クリアリスト・トロフィー情報の蓄積開始 (ニューゲーム・ロードの後): トロフィー解析の状態を空にする
 	private void rireki_trophy_housyuu_init(GameLib app) {
-		// TODO(issue 7)
+		trppy_data_ana_ach_hidx = -1;
+		trppy_data_ana_ach_fidx = 0;
+		trppy_data_ana_ach_fmem = 0;
 	}
 
 	//-----------------------------------------------

@@ -1,5 +1,5 @@
 // Issue 6: a random encounter on the grass field (map 2), the battle loop, victory, escape and game over,
-// run from the title as a user does.
+// skills, items, auto, level up and drops, retry and revive, run from the title as a user does.
 using System;
 using Xunit;
 
@@ -24,6 +24,40 @@ public class BattleTests
 	}
 
 	static int Gold(gameSystem.GameLib app) { return (app.scr_hensu[469] & 0xffff) + app.scr_hensu[470] * 65536; }
+
+	// The hero's base max HP (563/1284) and total exp (969/970), as the game keeps them.
+	static int BaseHp(gameSystem.GameLib app) { return (app.scr_hensu[563] & 0xffff) | (app.scr_hensu[1284] & 0xffff) << 16; }
+	static int TotalExp(gameSystem.GameLib app) { return (app.scr_hensu[969] & 0xffff) | (app.scr_hensu[970] & 0xffff) << 16; }
+
+	// Frame by frame until the condition holds (at most n frames).
+	static void Until(GameRun run, Func<bool> cond, int n = 900)
+	{
+		for (int i = 0; i < n && !cond(); i++) run.Do("wait 1");
+	}
+
+	static int EnemyHp(gameSystem.GameLib app)
+	{
+		int hp = 0;
+		for (int i = app.btl_ply_max; i < app.btl_chr_max; i++) hp += Math.Max(app.btl_chr_hp[i], 0);
+		return hp;
+	}
+
+	// The hero (battle slot 0) starts a chosen skill's action: its MP is spent then.
+	static bool HeroCasts(gameSystem.GameLib app) { return app.btl_pha == 4 && app.btl_act_que_tbl[0] == 0 && app.btl_effect == 0x18; }
+
+	// All heroes down: the hero is left with 1 HP and guards until the enemies finish him.
+	static void ToGameOver(GameRun run)
+	{
+		ToBattle(run);
+		run.App.btl_chr_hp[0] = run.App.btl_chr_hp_write[0] = 1;
+		for (int i = 0; i < 5 && run.App.gamPha == 34; i++)
+		{
+			run.Do("tap 25 369", "wait 60");
+			WaitCommand(run);
+		}
+		for (int i = 0; i < 10 && run.App.gamPha != 39; i++) run.Do("wait 30");
+		Assert.Equal(39, (int)run.App.gamPha);
+	}
 
 	[Fact]
 	public void AttackingWinsAndReturnsToTheField()
@@ -89,6 +123,171 @@ public class BattleTests
 			Assert.Contains("タイトルへ戻ります。", run.Screen);
 			run.Do("tap 480 362", "wait 5", "tap 480 362", "wait 300");
 			Assert.Contains("ＮＥＷ　ＧＡＭＥ", run.Screen);
+		}
+	}
+
+	[Fact]
+	public void SkillsHealAndHurtForTheirMp()
+	{
+		using (GameRun run = new GameRun())
+		{
+			ToBattle(run);
+			gameSystem.GameLib app = run.App;
+			int mp = app.btl_chr_sp[0];
+			// 魔法スキル (the second button of the right column) lists what the hero has learnt.
+			run.Do("wait 10", "tap 885 327", "wait 10");
+			Assert.Equal(9, app.btl_pha);
+			Assert.Contains("ファイア", run.Screen);
+			Assert.Contains("ヒール", run.Screen);
+			// ヒール (right of ファイア) on himself: it is cast on his next turn for 4 MP and heals him.
+			run.Do("key RightArrow", "wait 5", "key Return", "wait 5");
+			Assert.Equal(6, app.btl_pha);
+			run.Do("key Return", "wait 5");
+			Until(run, () => HeroCasts(app));
+			Assert.Equal(mp - 4, app.btl_chr_sp[0]);
+			int hp = app.btl_chr_hp[0];
+			Until(run, () => app.btl_pha == 5);
+			Assert.True(app.btl_chr_hp[0] > hp || hp == app.btl_chr_hp_max[0]);
+			// ファイア (the first row) on an enemy: 3 MP, and the enemies' HP goes down.
+			WaitCommand(run);
+			run.Do("wait 10", "tap 885 327", "wait 10", "key Return", "wait 5");
+			Assert.Equal(7, app.btl_pha);
+			run.Do("key Return", "wait 5");
+			Until(run, () => HeroCasts(app));
+			Assert.Equal(mp - 7, app.btl_chr_sp[0]);
+			int emy = EnemyHp(app);
+			Until(run, () => app.btl_pha == 5 || app.btl_end_flg);
+			Assert.True(EnemyHp(app) < emy);
+			// Too little MP left (1) for either skill: choosing one is refused and the menu stays.
+			WaitCommand(run);
+			if (app.gamPha == 34 && app.btl_pha == 2)
+			{
+				run.Do("wait 10", "tap 885 327", "wait 10", "key Return", "wait 5");
+				Assert.Equal(9, app.btl_pha);
+				run.Do("key Escape", "wait 5");
+				Assert.Equal(2, app.btl_pha);
+			}
+		}
+	}
+
+	[Fact]
+	public void AnItemHealsAndIsUsedUp()
+	{
+		using (GameRun run = new GameRun())
+		{
+			ToBattle(run);
+			gameSystem.GameLib app = run.App;
+			// State set-up: two やくそう (item 0, as the town chest gives one) and a hurt hero.
+			app.scr_flg[720] = 2;
+			app.btl_chr_hp[0] = app.btl_chr_hp_write[0] = 5;
+			// アイテム (the third button of the right column), やくそう, the hero.
+			run.Do("wait 10", "tap 885 439", "wait 10");
+			Assert.Equal(8, app.btl_pha);
+			Assert.Contains("やくそう", run.Screen);
+			run.Do("key Return", "wait 5");
+			Assert.Equal(6, app.btl_pha);
+			run.Do("key Return", "wait 2");
+			Assert.Equal(1, (int)app.scr_flg[720]);
+			Until(run, () => app.btl_pha == 5);
+			Assert.Equal(Math.Min(5 + 30, app.btl_chr_hp_max[0]), app.btl_chr_hp[0]);
+		}
+	}
+
+	[Fact]
+	public void AutoWinsWithLevelUpAndDrop()
+	{
+		using (GameRun run = new GameRun())
+		{
+			ToBattle(run);
+			gameSystem.GameLib app = run.App;
+			int lv = app.scr_hensu[899];
+			int hp = BaseHp(app);
+			int exp = TotalExp(app);
+			int gold = Gold(app);
+			int herbs = app.scr_flg[720];
+			// State set-up: a kill drops only on a 20% roll; the rare-drop bonus (given by items and
+			// support skills in the game) makes the first kill drop from the monster's table.
+			app.rare_percentage_up = 100;
+			// オート (the bottom button of the left column): the hero's turns run through auto_brain_set.
+			run.Do("wait 10", "tap 25 481", "wait 5");
+			Assert.True(app.btl_auto_flg);
+			Until(run, () => app.btl_end_flg || app.btl_pha == 2, 3000);
+			Assert.True(app.btl_end_flg);
+			Assert.False(app.zenmetu_flg);
+			Assert.True(app.get_item_cnt > 0);
+			Assert.Equal(0, (int)app.getItem[0]);
+			// The rewards are added once: gold at the end of the fight, exp to the hero.
+			Assert.Equal(gold + app.btl_get_gold + app.btl_get_gold_bonus, Gold(app));
+			Assert.Equal(exp + app.btl_get_exp + app.btl_get_exp_bonus, TotalExp(app));
+			// The result screen: EXP, level up (one slime gives 20, enough for level 2), the drop.
+			Until(run, () => app.result_start_flg, 300);
+			run.Do("wait 60");
+			Assert.Contains("レベルＵＰ！", run.Screen);
+			for (int i = 0; i < 10 && app.gamPha != 13; i++) run.Do("tap 480 320", "wait 30");
+			Assert.Equal(13, (int)app.gamPha);
+			Assert.True(app.scr_hensu[899] > lv);
+			Assert.True(BaseHp(app) > hp);
+			Assert.True(app.scr_flg[720] > herbs);
+			Assert.True(app.btl_auto_flg_keep);
+		}
+	}
+
+	[Fact]
+	public void AutoIsCancelledAtTheHerosNextTurn()
+	{
+		using (GameRun run = new GameRun())
+		{
+			ToBattle(run);
+			gameSystem.GameLib app = run.App;
+			// オート, then its cancel key (top left of the left column while auto runs).
+			run.Do("wait 10", "tap 25 481", "wait 5", "tap 40 420", "wait 5");
+			Assert.True(app.btl_auto_flg);
+			Assert.False(app.btl_auto_flg_keep);
+			WaitCommand(run);
+			Assert.Equal(2, app.btl_pha);
+			Assert.False(app.btl_auto_flg);
+		}
+	}
+
+	[Fact]
+	public void RetryRestartsTheBattle()
+	{
+		using (GameRun run = new GameRun())
+		{
+			ToGameOver(run);
+			// リトライ (the middle row), then はい on its question.
+			run.Do("tap 480 362", "wait 5", "tap 480 362", "wait 30");
+			Assert.Contains("この戦闘の始めから再挑戦します。", run.Screen);
+			run.Do("tap 480 362", "wait 5", "tap 480 362", "wait 60");
+			WaitCommand(run);
+			gameSystem.GameLib app = run.App;
+			Assert.Equal(34, (int)app.gamPha);
+			Assert.Equal(2, app.btl_pha);
+			Assert.Equal(app.btl_chr_hp_max[0], app.btl_chr_hp[0]);
+			Assert.False(app.btl_end_flg);
+		}
+	}
+
+	[Fact]
+	public void TheOrbRevivesThePartyInTheBattle()
+	{
+		using (GameRun run = new GameRun())
+		{
+			ToGameOver(run);
+			gameSystem.GameLib app = run.App;
+			// State set-up: one 全快復活の宝玉 (item 356); nothing in the data gives it.
+			app.scr_flg[651] = 1;
+			run.Do("wait 2");
+			Assert.Contains("「全快復活の宝玉」の所持数：", run.Screen);
+			run.Do("tap 480 280", "wait 5", "tap 480 280", "wait 30");
+			Assert.Contains("「全快復活の宝玉」で全回復し、途中から戦闘を再開します。", run.Screen);
+			run.Do("tap 480 362", "wait 5", "tap 480 362", "wait 60");
+			Assert.Equal(34, (int)app.gamPha);
+			Assert.Equal(0, (int)app.scr_flg[651]);
+			WaitCommand(run);
+			Assert.Equal(2, app.btl_pha);
+			Assert.True(app.btl_chr_hp[0] > 0);
+			Assert.False(app.zenmetu_flg);
 		}
 	}
 }

@@ -119,7 +119,7 @@ public class FieldTests
 			Assert.Contains("からっぽだ。", run.Screen);
 			run.Do("key Return", "wait 30");
 			Assert.Equal(1, run.App.scr_flg[150]);
-			Assert.Equal(1, run.App.scr_flg[720 + 1]);	// やくそう (item 1)
+			Assert.Equal(1, run.App.scr_flg[720 + 0]);	// やくそう (item 0)
 			run.Do("hold RightArrow 5", "wait 5");
 			Assert.True(HeroX(run) > 900);
 		}

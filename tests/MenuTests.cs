@@ -272,4 +272,127 @@ public class MenuTests
 			Assert.Contains(TITLE, run.Screen);
 		}
 	}
+
+	// State set-up: no data path gives a weapon without paid currency (the gacha), so the test adds
+	// どうのつるぎ (100) as a found weapon is added.
+	static void GiveWeapon(GameRun run)
+	{
+		typeof(gameSystem).GetMethod("add_have_wep_item", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+			.Invoke(run.host.game, new object[] { run.App, 100, 0, new short[0] });
+	}
+
+	static int HeldWeapons(GameRun run)
+	{
+		int n = 0;
+		for (int i = 0; i < 150; i++) if (run.App.scr_hensu[1860 + i] != -1) n++;
+		return n;
+	}
+
+	// The hero's HP (scr_hensu 555/1276).
+	static int HeroHp(GameRun run) { return (run.App.scr_hensu[555] & 0xffff) | (run.App.scr_hensu[1276] << 16); }
+
+	[Fact]
+	public void AnItemUsedFromTheItemsScreenHealsTheChosenHeroAndItsCountGoesDown()
+	{
+		using (GameRun run = new GameRun())
+		{
+			NewGame(run);
+			// State set-up: a new game holds no herbs and starts at full HP (27).
+			run.App.scr_flg[720] = 2;
+			run.App.scr_hensu[555] = 5;
+			run.Do("tap 900 350", "wait 30", "tap 70 95", "wait 30");
+			// The selected row taken again, then the hero's button.
+			run.Do("tap 250 240", "wait 20");
+			Assert.Contains("誰に使いますか？", run.Screen);
+			run.Do("tap 330 348", "wait 20");
+			Assert.Contains("アルトのＨＰが２２回復した。", run.Screen);
+			Assert.Equal(27, HeroHp(run));
+			Assert.Equal(1, run.App.scr_flg[720]);
+
+			// At full HP the herb does nothing and is kept; back ends the use and keeps the list.
+			run.Do("tap 480 320", "wait 20", "tap 330 348", "wait 20");
+			Assert.Contains("使用できませんでした。", run.Screen);
+			Assert.Equal(1, run.App.scr_flg[720]);
+			run.Do("tap 480 320", "wait 20", "key Escape", "wait 20");
+			Assert.Equal(48, run.App.mnuFlg);
+			Assert.Equal(0, run.App.item_use_mode);
+			Assert.Contains("やくそう", run.Screen);
+
+			// The last herb: the use ends after its message and the list is empty.
+			run.App.scr_hensu[555] = 20;
+			run.Do("tap 250 240", "wait 20", "tap 330 348", "wait 20");
+			Assert.Contains("アルトのＨＰが７回復した。", run.Screen);
+			run.Do("tap 480 320", "wait 20");
+			Assert.Equal(0, run.App.scr_flg[720]);
+			Assert.Equal(0, run.App.mnuFlg & 0x80);
+			Assert.Equal(48, run.App.mnuFlg);
+			Assert.DoesNotContain("やくそう", run.Screen);
+			Assert.Contains("[set_012 0,0 ", run.Screen);	// the items screen is still drawn
+		}
+	}
+
+	[Fact]
+	public void AWeaponIsDiscardedThroughItsConfirm()
+	{
+		using (GameRun run = new GameRun())
+		{
+			NewGame(run);
+			GiveWeapon(run);
+			// Items -> the weapons tab; taking the row marks it, then the discard button and はい.
+			run.Do("tap 900 350", "wait 30", "tap 70 95", "wait 30", "tap 340 129", "wait 20");
+			Assert.Contains("どうのつるぎ", run.Screen);
+			run.Do("tap 250 240", "wait 10");
+			Assert.Equal(1, run.App.shop_price_list[0]);
+			run.Do("tap 40 570", "wait 20");
+			Assert.Contains("このアイテムを捨てますか？", run.Screen);
+			run.Do("tap 640 348", "wait 10", "tap 640 348", "wait 20");
+			Assert.Contains("武器を捨てました。", run.Screen);
+			Assert.Equal(0, HeldWeapons(run));
+			run.Do("key Return", "wait 20");
+			Assert.DoesNotContain("どうのつるぎ", run.Screen);
+		}
+	}
+
+	[Fact]
+	public void EquippingAWeaponChangesTheStatsRemovingRestoresThemAndTheCardSlotStaysLocked()
+	{
+		using (GameRun run = new GameRun())
+		{
+			NewGame(run);
+			GiveWeapon(run);
+			run.Do("tap 900 350", "wait 30", "tap 250 125", "wait 10", "tap 250 125", "wait 30");
+			Assert.Contains("何も装備されていません。", run.Screen);
+			Assert.Matches(@"483, 167  3\n", run.Screen);		// ATK 3
+
+			// The weapon slot (taken again by a second tap) opens its list one level up the menu
+			// stack: back returns to the slots only.
+			run.Do("tap 200 250", "wait 20");
+			Assert.Contains("どうのつるぎ", run.Screen);
+			Assert.DoesNotContain("武　器", run.Screen);
+			run.Do("key Escape", "wait 20");
+			Assert.Equal(48, run.App.mnuFlg);
+			Assert.Contains("武　器", run.Screen);
+
+			// Equip: ATK 3 -> 13 (どうのつるぎ +10).
+			run.Do("tap 200 250", "wait 20", "tap 250 250", "wait 20");
+			Assert.Equal(100, run.App.scr_hensu[675]);
+			Assert.Matches(@"473, 167  13\n", run.Screen);
+			Assert.Contains("133, 259  どうのつるぎ", run.Screen);
+			Assert.Equal(0, HeldWeapons(run));
+
+			// Remove (装備を外す, the list's first row): ATK 3 again, the weapon back in the bag.
+			run.Do("tap 200 250", "wait 20");
+			Assert.Contains("装備を外す", run.Screen);
+			run.Do("tap 250 250", "wait 20");
+			Assert.Equal(-1, run.App.scr_hensu[675]);
+			Assert.Matches(@"483, 167  3\n", run.Screen);
+			Assert.Equal(1, HeldWeapons(run));
+
+			// The third card slot is paid: with no currency (the billing stand-in sells none) it stays locked.
+			run.Do("tap 600 460", "wait 10", "tap 600 460", "wait 20");
+			Assert.Equal(4, run.App.selEqu);
+			Assert.Contains("所持している魔精石が足りません！", run.Screen);
+			Assert.Equal(0, run.App.sys_save[135]);
+		}
+	}
 }

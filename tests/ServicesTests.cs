@@ -311,4 +311,35 @@ public class ServicesTests
 		run.App.sys_save[d + 2] = (sbyte)day.Day;
 		run.App.sys_save[194] = (sbyte)count;
 	}
+
+	// With ads on (the guide's talk turns sys_save[70] on), a save from the system menu requests an
+	// interstitial after its countdown: the stand-in loads none, the game takes its no-ad branch
+	// at once, and play goes on (the menus close and the hero walks).
+	[Fact]
+	public void InterstitialAfterASaveEndsInItsNoAdBranch()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.DownloadToTitle();
+			run.Do("tap 452 444", "wait 5", "tap 452 444", "wait 30", "tap 480 570", "wait 5", "tap 480 570", "wait 30",
+				"tap 377 422", "wait 5", "tap 377 422", "wait 180",
+				"hold UpArrow 8", "wait 10", "key Return", "wait 60", "key Return", "wait 30", "key Return", "wait 60",
+				"key Return", "wait 30");
+			Assert.Equal(1, run.App.sys_save[70]);
+			// System -> save -> slot 1 -> はい.
+			string screen = After(run, "tap 900 350", "wait 30", "tap 430 320", "wait 30", "tap 160 110", "wait 30",
+				"tap 480 330", "wait 20", "tap 560 350", "wait 60");
+			Assert.Contains("データ．１にセーブしました。", screen);
+			Assert.Contains("plugin: ad: interstitial load 0", screen);
+			Assert.Contains("plugin: ad: interstitial show request: none loaded", screen);
+			Assert.DoesNotContain("plugin: ad: interstitial show 0", screen);
+			Assert.Equal(0, (int)typeof(gameSystem).GetField("admob_show_interstitial_flg",
+				System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(run.host.game));
+			int y = run.App.gchr_y[run.App.plyIdx];
+			run.Do("key Escape", "wait 30", "key Escape", "wait 30", "key Escape", "wait 30", "key Escape", "wait 30");
+			Assert.Equal(0, run.App.mnuFlg);
+			run.Do("hold DownArrow 5", "wait 10");
+			Assert.True(run.App.gchr_y[run.App.plyIdx] > y);
+		}
+	}
 }

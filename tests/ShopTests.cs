@@ -162,4 +162,191 @@ public class ShopTests
 			Assert.Equal(0, run.App.cptDrw & 0x10000);
 		}
 	}
+
+	// Buy one どくけしそう (12 gold), leave, talk again and take 売る: the list offers it at half its price
+	// (6), and selling it gives that gold back and removes it.
+	[Fact]
+	public void SellingGivesHalfThePriceAndRemovesTheItem()
+	{
+		using (GameRun run = new GameRun())
+		{
+			OpenShop(run);
+			run.Do("key Return", "wait 20", "key Return", "wait 20", "key RightArrow", "wait 5", "key Return", "wait 20",
+				"key Escape", "wait 30", "key Escape", "wait 30");
+			Assert.Equal(1, Held(run, 1));
+			// Talk again, 売る (the second choice).
+			run.Do("key Return", "wait 60", "key Return", "wait 30", "key DownArrow", "wait 10", "key Return", "wait 30");
+			Assert.Contains("何を売ってくれるの？", run.Screen);
+			run.Do("key Return", "wait 60");
+			Assert.Contains("売　却", run.Screen);
+			Assert.Contains("どくけしそう", run.Screen);
+			Assert.DoesNotContain("まんげつそう", run.Screen);
+			Assert.Equal(6, run.App.shop_price_list[0]);
+			run.Do("key Return", "wait 20", "key Return", "wait 20");
+			Assert.Contains("売却しますか？", run.Screen);
+			run.Do("key RightArrow", "wait 5", "key Return", "wait 20");
+			Assert.Contains("売却しました。", run.Screen);
+			Assert.Contains(" 2994", run.Screen);
+			Assert.Equal(0, Held(run, 1));
+		}
+	}
+
+	static int Weapons(GameRun run)
+	{
+		MethodInfo get = typeof(gameSystem).GetMethod("get_have_wep_num", BindingFlags.NonPublic | BindingFlags.Instance,
+			null, new System.Type[] { typeof(gameSystem.GameLib) }, null);
+		return (int)get.Invoke(run.host.game, new object[] { run.App });
+	}
+
+	// 練成 -> the weapon banner -> 挑戦する: one paid draw.
+	static void DrawOnce(GameRun run)
+	{
+		run.Do("wait 120", "tap 640 355", "wait 5", "tap 640 355", "wait 60", "key Return", "wait 30");
+		Assert.Equal(9, run.App.selItm);
+		run.Do("key Return", "wait 120");
+	}
+
+	// With 2000 points credited by the test's own call, one draw shows the weapon it gave and takes
+	// its cost (2000); the next one is refused, as the balance is below the price.
+	[Fact]
+	public void ACreditedGachaDrawShowsItsResultAndTakesTheCost()
+	{
+		using (GameRun run = new GameRun())
+		{
+			OpenPaidShop(run);
+			Glb.Binding.test_credit_points(2000);
+			BuyStones(run);
+			Assert.Equal(2000, Stones(run));
+			DrawOnce(run);
+			Assert.Contains("どうのつるぎ", run.Screen);
+			Assert.Contains("を手に入れました！攻撃値", run.Screen);
+			Assert.Equal(0, Stones(run));
+			Assert.Equal(1, Weapons(run));
+			// 続けて挑戦 -> はい: refused.
+			run.Do("key Return", "wait 120", "key Return", "wait 60");
+			Assert.Contains("魔精石が足りません！", run.Screen);
+			Assert.Equal(0, Stones(run));
+			Assert.Equal(1, Weapons(run));
+		}
+	}
+
+	// A premium ticket (given by ver.txt, as the title's gift does) pays for a draw in place of
+	// currency: with no currency at all the draw runs, uses the ticket and leaves the balance at 0.
+	[Fact]
+	public void AGachaDrawWithATicketUsesTheTicket()
+	{
+		string root = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "gs8root_" + System.Guid.NewGuid().ToString("N"));
+		System.IO.Directory.CreateDirectory(System.IO.Path.Combine(root, "data"));
+		try
+		{
+			System.IO.Directory.CreateSymbolicLink(System.IO.Path.Combine(root, "Resources"), System.IO.Path.Combine(GameRun.Root(), "Resources"));
+			System.IO.Directory.CreateSymbolicLink(System.IO.Path.Combine(root, "data", "00"), System.IO.Path.Combine(GameRun.Root(), "data", "00"));
+			System.IO.File.WriteAllText(System.IO.Path.Combine(root, "data", "ver.txt"), "[START]\nEVENT=1\nDATE=1\n[END]\n");
+			using (GameRun run = new GameRun(null, root))
+			{
+				run.DownloadToTitle();
+				run.Do("tap 450 440", "wait 20", "tap 480 580", "wait 30", "tap 480 560", "wait 30",
+					"tap 377 422", "wait 5", "tap 377 422", "wait 180",
+					"hold UpArrow 8", "wait 10", "key Return", "wait 60", "key Return", "wait 30", "key Return", "wait 60",
+					"key Return", "wait 30", "key B", "wait 60", "key Return", "wait 60");
+				Assert.Equal(1, run.host.game.GetTicket(run.App));
+				Assert.Equal(0, Stones(run));
+				DrawOnce(run);
+				Assert.Contains("どうのつるぎ", run.Screen);
+				Assert.Equal(0, run.host.game.GetTicket(run.App));
+				Assert.Equal(0, Stones(run));
+				Assert.Equal(1, Weapons(run));
+			}
+		}
+		finally
+		{
+			System.IO.Directory.Delete(root, true);
+		}
+	}
+
+	// The paid shop's アイテム交換 (exchange for currency): with 2000 points credited by the test's own
+	// call, せいすい (30) is exchanged: the item is added and 30 taken from the balance.
+	[Fact]
+	public void PaidShopExchangeTakesItsPriceFromCreditedPoints()
+	{
+		using (GameRun run = new GameRun())
+		{
+			OpenPaidShop(run);
+			Glb.Binding.test_credit_points(2000);
+			BuyStones(run);
+			run.Do("wait 120", "tap 300 355", "wait 5", "tap 300 355", "wait 60");
+			Assert.Contains("交　換", run.Screen);
+			Assert.Contains("まんげつそうｘ５", run.Screen);
+			run.Do("key Return", "wait 30", "key Return", "wait 30");
+			Assert.Contains("せいすい x1", run.Screen);
+			run.Do("key RightArrow", "wait 5", "key Return", "wait 30");
+			Assert.Contains("交換しました。", run.Screen);
+			Assert.Equal(1, Held(run, 2));
+			Assert.Equal(1970, Stones(run));
+		}
+	}
+
+	// The weapon banner's リスト pages through the lineup two rarities a page: every rarity the draw
+	// can give is listed once with its rate (46, 30, 15, 7, 2 %).
+	[Fact]
+	public void GachaLineupListsEveryRarityWithItsRate()
+	{
+		using (GameRun run = new GameRun())
+		{
+			OpenPaidShop(run);
+			run.Do("tap 640 355", "wait 5", "tap 640 355", "wait 60",
+				"key DownArrow", "wait 10", "key DownArrow", "wait 10", "key DownArrow", "wait 10", "key RightArrow", "wait 10",
+				"key Return", "wait 30");
+			Assert.Equal(4, run.App.selItm);
+			string pages = run.Screen;
+			run.Do("key RightArrow", "wait 30");
+			pages += run.Screen;
+			run.Do("key RightArrow", "wait 30");
+			pages += run.Screen;
+			foreach (string rate in new[] { "【４６％】", "【３０％】", "【１５％】", "【７％】", "【２％】" })
+			{
+				Assert.Single(System.Text.RegularExpressions.Regex.Matches(pages, rate));
+			}
+			Assert.Contains("どうのつるぎ", pages);
+		}
+	}
+
+	static T Field<T>(gameSystem game, string name)
+	{
+		return (T)typeof(gameSystem).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static).GetValue(game);
+	}
+
+	// The gacha rule as gatya_item_generate reads it: a rarity roll walks the weights of
+	// gatya_rare_tbl[0][rank] (summing to 100), and the slot it lands on indexes
+	// gatya_item_tbl[rank][type]; every slot a roll can reach must hold items that the item
+	// tables name (weapons 100..179 with an attack value).
+	[Fact]
+	public void EveryGachaRollLandsOnANamedItem()
+	{
+		gameSystem game = (gameSystem)System.Activator.CreateInstance(typeof(gameSystem), true);
+		short[][][] rare = Field<short[][][]>(game, "gatya_rare_tbl");
+		short[][][][] items = Field<short[][][][]>(game, "gatya_item_tbl");
+		string[] names = Field<string[]>(game, "item_nam_tbl");
+		short[] atk = Field<short[]>(game, "wep_str_tbl");
+		for (int rank = 0; rank < rare[0].Length; rank++)
+		{
+			int sum = 0;
+			foreach (short w in rare[0][rank]) sum += w;
+			Assert.Equal(100, sum);
+			foreach (short[][] type in items[rank])
+			{
+				Assert.True(type.Length >= rare[0][rank].Length, "rank " + rank + ": a rarity with no item list");
+				foreach (short[] list in type)
+				{
+					Assert.NotEmpty(list);
+					foreach (short id in list)
+					{
+						Assert.InRange((int)id, 100, 179);
+						Assert.NotEqual("", names[id]);
+						Assert.True(id - 100 < atk.Length);
+					}
+				}
+			}
+		}
+	}
 }

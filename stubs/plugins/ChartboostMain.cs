@@ -41,9 +41,10 @@ public class ChartboostMain
 	public void clr_ad_banner_event() { }
 
 	// ---- interstitials ----
-	public void RequestInterstitial(int scene) { }
-	public void ShowReqInterstitial() { }
-	public void ShowInterstitial(int scene) { }
+	// Requests are recorded (the player lists them as "plugin:" lines); none loads.
+	public void RequestInterstitial(int scene) { Glb.Binding.opened.Add("ad: interstitial load " + scene); }
+	public void ShowReqInterstitial() { Glb.Binding.opened.Add("ad: interstitial show request: none loaded"); }
+	public void ShowInterstitial(int scene) { Glb.Binding.opened.Add("ad: interstitial show " + scene); }
 	// 1 would mean loaded; 0: nothing loaded.
 	public int get_ad_interstitial_stat() { return 0; }
 	public void cb_cache_interstitial() { }

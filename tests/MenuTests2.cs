@@ -1,0 +1,266 @@
+// Issue 7: the main menu's other screens, from a new game - memo/quests, magic lab, weapon workshop,
+// tactics, farm, records, and the system menu's load, skills, options, encyclopedia and help.
+using Xunit;
+
+public class MenuTests2
+{
+	static void Press(GameRun run, int x, int y)
+	{
+		run.Do($"tap {x} {y}", "wait 5", $"tap {x} {y}", "wait 30");
+	}
+
+	// ＮＥＷ　ＧＡＭＥ, the terms, NORMAL, then the field's menu button: the 10 icons.
+	static void NewGameMenu(GameRun run)
+	{
+		run.DownloadToTitle();
+		Press(run, 452, 444);
+		Press(run, 480, 570);
+		run.Do("tap 377 422", "wait 5", "tap 377 422", "wait 180");
+		run.Do("tap 900 350", "wait 30");
+		Assert.Equal(32, run.App.mnuFlg);
+	}
+
+	// An icon's touch area is its 32x32 frame at the grid position (menu_main_draw / menu_sys_draw).
+	static void Open(GameRun run, int x, int y, int selMnu)
+	{
+		run.Do($"tap {x} {y}", "wait 30");
+		Assert.Equal(48, run.App.mnuFlg);
+		Assert.Equal(selMnu, run.App.selMnu);
+	}
+
+	static void BackToIcons(GameRun run)
+	{
+		run.Do("key Escape", "wait 30");
+		Assert.Equal(32, run.App.mnuFlg);
+	}
+
+	[Fact]
+	public void MemoListsATakenQuestAndBacksOut()
+	{
+		using (GameRun run = new GameRun())
+		{
+			NewGameMenu(run);
+			Open(run, 435, 140, 2);
+			Assert.Contains("ストーリークエスト", run.Screen);
+			Assert.Contains("受注しているクエストがありません。", run.Screen);
+			BackToIcons(run);
+
+			// State set-up: no script of this data hands out a quest, so quest 0 is taken here.
+			run.App.scr_flg[400] = 1;
+			Open(run, 435, 140, 2);
+			Assert.Contains("ストーリークエスト０１", run.Screen);
+			Assert.Contains("村の外へ", run.Screen);
+			Assert.Contains("魔物を倒してみよう。", run.Screen);
+			Assert.Contains("草原の魔物はそれほど強くない。", run.Screen);
+			BackToIcons(run);
+		}
+	}
+
+	[Fact]
+	public void MagicLabTakesAnInvestmentAndTheWorkshopOpens()
+	{
+		using (GameRun run = new GameRun())
+		{
+			NewGameMenu(run);
+			// Locked below story 120 (icon drawn dim, tap refused).
+			run.Do("tap 615 130", "wait 30");
+			Assert.Equal(32, run.App.mnuFlg);
+
+			// State set-up: this data's story never reaches 120.
+			run.App.scr_hensu[1] = 120;
+			Open(run, 615, 130, 3);
+			Assert.Contains("物理スキル研究所", run.Screen);
+			Assert.Contains("魔法スキル研究所", run.Screen);
+			Assert.Contains("投資する", run.Screen);
+			// 投資する on the physical lab: 100 gold for LV 2.
+			run.Do("tap 225 465", "wait 30");
+			Assert.Equal(1, run.App.scr_hensu[3481]);
+			Assert.Contains("2900", run.Screen);
+			BackToIcons(run);
+
+			// Icon 4, the weapon workshop: its three jobs and the character question.
+			Open(run, 795, 100, 4);
+			Assert.Contains("武器の強化", run.Screen);
+			Assert.Contains("誰を選びますか？", run.Screen);
+			BackToIcons(run);
+		}
+	}
+
+	[Fact]
+	public void TacticsShowsFormationAndPlansAndFarmAndRecordsOpen()
+	{
+		using (GameRun run = new GameRun())
+		{
+			NewGameMenu(run);
+			// Icon 6: the formation tab first, then the plans tab (touch key 35).
+			Open(run, 250, 310, 18);
+			Assert.Contains("移動させたいキャラを選んでください。", run.Screen);
+			Assert.Contains("FRONT", run.Screen);
+			// The hero (slot 0, FRONT cell) is taken and put in the BACK cell of the same line.
+			Assert.Equal(0, run.App.scr_hensu[699]);
+			run.Do("tap 360 270", "wait 20", "tap 568 270", "wait 30");
+			Assert.Equal(1, run.App.scr_hensu[699]);
+			run.Do("tap 480 100", "wait 30");
+			Assert.Equal(19, run.App.selMnu);
+			Assert.Contains("作戦を変更するキャラを選んでください。", run.Screen);
+			Assert.Contains("バランス重視で！", run.Screen);
+			BackToIcons(run);
+
+			// Icon 8, the farm (story 75; state set-up as for the lab).
+			run.App.scr_hensu[1] = 75;
+			Open(run, 615, 315, 8);
+			Assert.Contains("空きエリア", run.Screen);
+			// 設備編集 (button key 25), the first plot, 畑, then はい: the plot holds a field.
+			run.Do("tap 600 575", "wait 30");
+			Assert.Contains("設備をセット", run.Screen);
+			run.Do("tap 100 290", "wait 30");
+			Assert.Contains("何を設置しますか？", run.Screen);
+			run.Do("tap 110 365", "wait 30");
+			Assert.Contains("畑を設置しますか？", run.Screen);
+			run.Do("tap 620 363", "wait 30");
+			Assert.Equal(1, run.App.scr_hensu[3690]);
+			Assert.Contains("畑　をセットした！", run.Screen);
+			run.Do("tap 480 320", "wait 30");
+			// 使い魔小屋 on the second plot; under 管理 (key 24) it opens the familiar book.
+			run.Do("tap 360 290", "wait 30", "tap 360 290", "wait 30", "tap 400 365", "wait 30", "tap 620 363", "wait 30");
+			Assert.Equal(2, run.App.scr_hensu[3691]);
+			run.Do("tap 480 320", "wait 30", "tap 410 575", "wait 30");
+			Assert.Contains("使い魔を配置", run.Screen);
+			run.Do("tap 360 290", "wait 30", "tap 360 290", "wait 30");
+			Assert.Contains("【スライム系】", run.Screen);
+			run.Do("key Escape", "wait 30");
+			Assert.Equal(8, run.App.selMnu);
+			Assert.Contains("管　理", run.Screen);
+			BackToIcons(run);
+
+			// The records button (key 36, bottom right).
+			run.Do("tap 840 490", "wait 30");
+			Assert.Equal(48, run.App.mnuFlg);
+			Assert.Contains("これまでの冒険の記録です。", run.Screen);
+			BackToIcons(run);
+		}
+	}
+
+	[Fact]
+	public void SystemMenuSkillsOptionsEncyclopediaHelpAndLoadFromTheField()
+	{
+		using (GameRun run = new GameRun())
+		{
+			NewGameMenu(run);
+			Open(run, 430, 320, 7);
+			// Load with no save: dimmed and refused (ttlDsp 0 from menu_sys_init).
+			run.Do("tap 340 135", "wait 30");
+			Assert.Equal(7, run.App.selMnu);
+
+			run.App.scr_hensu[1] = 25;	// State set-up: skills unlock at story 25.
+			Press(run, 520, 135);
+			Assert.Equal(12, run.App.selMnu);
+			Assert.Contains("ファイア", run.Screen);
+			run.Do("key Escape", "wait 30");
+			Assert.Equal(7, run.App.selMnu);
+
+			run.Do("tap 703 115", "wait 30");
+			Assert.Equal(13, run.App.selMnu);
+			Assert.Contains("メッセージ速度", run.Screen);
+			run.Do("key Escape", "wait 30");
+
+			run.Do("tap 250 310", "wait 30");
+			Assert.Equal(14, run.App.selMnu);
+			Assert.Contains("｢草原｣", run.Screen);
+			Assert.Contains("？？？？？？？？？", run.Screen);
+			run.Do("key Escape", "wait 30");
+
+			Press(run, 432, 322);
+			Assert.Equal(15, run.App.selMnu);
+			Assert.Contains("見たい項目を選んでください。", run.Screen);
+			run.Do("key Escape", "wait 30");
+			Assert.Equal(7, run.App.selMnu);
+			Assert.Equal(48, run.App.mnuFlg);
+
+			// Save to slot 1, then the system menu opened again offers load; it loads on the field.
+			run.Do("tap 160 110", "wait 30", "tap 480 330", "wait 20", "tap 560 350", "wait 20");
+			run.Do("key Escape", "wait 30", "key Escape", "wait 30", "key Escape", "wait 30");
+			Assert.Equal(32, run.App.mnuFlg);
+			Open(run, 430, 320, 7);
+			run.Do("tap 340 135", "wait 30");
+			Assert.Equal(11, run.App.selMnu);
+			run.Do("tap 480 330", "wait 20");
+			Assert.Contains("データ．１をロードしますか？", run.Screen);
+			run.Do("tap 560 350", "wait 200");
+			Assert.Equal(13, run.App.gamPha);
+			Assert.Equal(0, run.App.mnuFlg);
+			Assert.Equal(9, run.App.scr_hensu[460]);
+		}
+	}
+	[Fact]
+	public void ASaveWritesTheLabLevelWhereTheLoadReadsItBack()
+	{
+		using (GameRun run = new GameRun())
+		{
+			NewGameMenu(run);
+			run.App.scr_hensu[1] = 120;	// State set-up as in the lab test.
+			Open(run, 615, 130, 3);
+			run.Do("tap 225 465", "wait 30");
+			Assert.Equal(1, run.App.scr_hensu[3481]);
+			BackToIcons(run);
+
+			// System -> save to slot 1 (savedata2): 7000 flag bytes, then the variables as
+			// little-endian shorts from byte 7000.
+			Open(run, 430, 320, 7);
+			run.Do("tap 160 110", "wait 30", "tap 480 330", "wait 20", "tap 560 350", "wait 20");
+			byte[] file = System.IO.File.ReadAllBytes(System.IO.Path.Combine(run.save, "savedata2"));
+			Assert.Equal(19000, file.Length);
+			Assert.Equal(1, file[7000 + 3481 * 2] | file[7000 + 3481 * 2 + 1] << 8);
+			Assert.Equal(9, file[7000 + 460 * 2] | file[7000 + 460 * 2 + 1] << 8);
+			run.Do("key Escape", "wait 30", "key Escape", "wait 30", "key Escape", "wait 30");
+
+			// A second investment after the save, then load from the field: LV back to the saved one.
+			Open(run, 615, 130, 3);
+			run.Do("tap 225 465", "wait 30");
+			Assert.Equal(2, run.App.scr_hensu[3481]);
+			BackToIcons(run);
+			Open(run, 430, 320, 7);
+			run.Do("tap 340 135", "wait 30", "tap 480 330", "wait 20", "tap 560 350", "wait 200");
+			Assert.Equal(13, run.App.gamPha);
+			Assert.Equal(1, run.App.scr_hensu[3481]);
+		}
+	}
+	[Fact]
+	public void TheEncyclopediaListsTheMonsterDefeatedInABattle()
+	{
+		using (GameRun run = new GameRun())
+		{
+			// A random encounter on the grass field, won by attacking (as in BattleTests).
+			run.DownloadToTitle();
+			Press(run, 452, 444);
+			Press(run, 480, 570);
+			run.Do("tap 377 422", "wait 5", "tap 377 422", "wait 180", "hold RightArrow 70", "wait 40", "hold DownArrow 20");
+			for (int i = 0; i < 20 && run.App.gamPha == 13; i++) run.Do(i % 2 == 0 ? "hold RightArrow 100" : "hold LeftArrow 100");
+			for (int i = 0; i < 400 && !(run.App.gamPha == 34 && run.App.btl_pha == 2); i++) run.Do("wait 1");
+			for (int i = 0; i < 15 && run.App.gamPha == 34 && !run.App.btl_end_flg; i++)
+			{
+				run.Do("tap 885 215", "wait 5", "key Return", "wait 5");
+				for (int j = 0; j < 400 && !(run.App.gamPha == 34 && run.App.btl_pha == 2) && !run.App.btl_end_flg; j++) run.Do("wait 1");
+			}
+			for (int i = 0; i < 10 && run.App.gamPha != 13; i++) run.Do("tap 480 320", "wait 30");
+			Assert.Equal(13, run.App.gamPha);
+
+			// System -> encyclopedia: the habitat heading, then スライム (No.1) and コウモリ (No.2).
+			run.Do("wait 30", "tap 900 350", "wait 30");
+			Open(run, 430, 320, 7);
+			run.Do("tap 250 310", "wait 60");
+			Assert.Equal(14, run.App.selMnu);
+			Assert.Contains("｢草原｣", run.Screen);
+			string screen = run.Screen;
+			Assert.True(screen.Contains("スライム") || screen.Contains("コウモリ"));
+			int row = screen.Contains("スライム") ? 1 : 2;
+			for (int i = 0; i < row; i++) run.Do("key DownArrow", "wait 20");
+			run.Do("wait 30");
+			Assert.Contains("No.00" + row, run.Screen);
+			Assert.Contains("ドロップアイテム", run.Screen);
+			run.Do("key Escape", "wait 30");
+			Assert.Equal(7, run.App.selMnu);
+			Assert.Equal(48, run.App.mnuFlg);
+		}
+	}
+}
