@@ -3,13 +3,17 @@ using UnityEngine;
 public partial class gameSystem
 {
     private short[][] map_monster_group_tbl = { new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 } };
-    private int[,] tougijyou_info_tbl;
-    private int[] tougijyou_souki_icon_tbl;
-    private string[] tougijyou_emy_grp_name;
-    private short[] tougijyou_syouhin_coin_num;
-    private int[] tougijyou_souki_coin_num;
-    private string[,] tougijyou_souki_list;
-    private string[] tougijyou_jyouken_list;
+    private int[,] tougijyou_info_tbl = { { 1, 10 }, { 5, 50 }, { 10, 100 } };	// [カップ*3+ランク] {レベル, 参加費} (このデータはカップ 0 のみ)
+    private int[] tougijyou_souki_icon_tbl = { -1, 0, -1, 0, -1, 0 };	// [(カップ*3+ランク)*2] 早期特典のアイコン, 大きさ
+    private string[] tougijyou_emy_grp_name = {	// [カップ*9+ランク*3+回戦] 相手チーム名
+        "スライムたち", "スライムたち", "スライムたち",
+        "スライムたち", "スライムたち", "スライムたち",
+        "スライムたち", "スライムたち", "スライムたち",
+    };
+    private short[] tougijyou_syouhin_coin_num = { 0, 0, 0 };	// [カップ*3+ランク] 獲得コイン
+    private int[] tougijyou_souki_coin_num = { 0, 0, 0 };		// [カップ*3+ランク] 早期特典のコイン
+    private string[,] tougijyou_souki_list = { { "なし" }, { "なし" }, { "なし" } };	// [カップ*3+ランク, 0] 早期特典
+    private string[] tougijyou_jyouken_list = { "なし", "なし", "なし" };	// [カップ*3+ランク] 特殊ルール
     private void mayose_ctrl(GameLib app)
     {
         int idx;

@@ -933,6 +933,7 @@ public partial class gameSystem
 		{
 			app.result_start_flg = false;
 			app.btl_result_flg = false;
+			efe_all_reset(0, 0);	// 逃走 (btl_escape_set) と同じくエフェクトを片付ける
 			app.gamPha = 47;
 		}
 	}

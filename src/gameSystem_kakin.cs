@@ -104,11 +104,18 @@ public partial class gameSystem {
 	// メッセージ中のゲーム (\G(G=n,P=p)\: msg_game_set)
 	//-----------------------------------------------
 	// scr_hensu[437]: 2 開始待ち, 3 動作中, 1 終了 (メッセージが次へ進む). [438]: 種類, [478]: P
+	// 0, 2 戦闘 (P: モンスターグループ scr_hensu[478]. 逃げられず, 終われば pha_btl_end が 437 を 1 にする.
+	//   2 はあきらめても全滅のまま戦闘を終える, 0 はタイトルへ: pha_btl_ini_map2, q_select の 437/438),
 	// 9 レビューのお願い (kakin_chk_ctrl selGrp 5), 10 闘技場, 11 名前入力 (P: キャラ, -1 で選ぶ), 12 マヨーゴ
 	void msg_game_exec(GameLib app)
 	{
 		if (app.scr_hensu[437] == 2) {
 			switch (app.scr_hensu[438]) {
+			case 0:
+			case 2:		// 戦闘へ (エンカウントと同じ音)
+				snd_req_sub(app, 30, 1);
+				app.gamPha = 32;
+				break;
 			case 9:		// レビューのお願い (タイトルの phase 80 と同じ)
 				app.selGrp = 5;
 				app.selSys = 1;

@@ -349,4 +349,52 @@ public class ShopTests
 			}
 		}
 	}
+
+	// The arena clerk stands two cells left of the hero's start (3,7): talking opens the arena (message game 10),
+	// the first cup's first rank (fee 10 gold) -> 挑戦しますか？ -> はい; the talk goes on to its fight
+	// (message game 2, monster group 0) and the arena battle starts: not escapable, flag 142 set;
+	// after the win the talk shows its closing page.
+	[Fact]
+	public void TheArenaLeadsIntoItsBattle()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.DownloadToTitle();
+			run.Do("tap 452 444", "wait 5", "tap 452 444", "wait 30",
+				"tap 480 570", "wait 5", "tap 480 570", "wait 30",
+				"tap 377 422", "wait 5", "tap 377 422", "wait 180",
+				"hold LeftArrow 8", "wait 10", "key Return", "wait 60");
+			Assert.Contains("挑戦したいランクを選ぶがよいぞ。", run.Screen);
+			run.Do("key Return", "wait 40");
+			Assert.Contains("スライムたち", run.Screen);
+			Assert.Contains("参加費：10Ｇ", run.Screen);
+			run.Do("key Return", "wait 40");
+			Assert.Contains("挑戦しますか？", run.Screen);
+			run.Do("key RightArrow", "wait 5", "key Return", "wait 30");
+			Assert.Equal(2990, (run.App.scr_hensu[469] & 0xffff) + run.App.scr_hensu[470] * 65536);
+			Assert.Equal(0, run.App.scr_hensu[269]);
+			run.Do("key Return", "wait 5");
+			for (int i = 0; i < 60 && run.App.gamPha != 34; i++) run.Do("wait 5");
+			Assert.Equal(34, (int)run.App.gamPha);
+			Assert.Equal(2, run.App.scr_flg[142]);
+			Assert.Equal(2, run.App.scr_hensu[438]);
+			Assert.Equal(0, run.App.scr_hensu[478]);
+			Assert.False(run.App.btl_esc_flg);
+			// Won by attacks (as in BattleTests): the result, then the talk goes on to its closing page
+			// and ends, and the hero walks again.
+			for (int i = 0; i < 30 && run.App.gamPha == 34 && !run.App.btl_end_flg; i++)
+			{
+				run.Do("tap 885 215", "wait 5", "key Return", "wait 5");
+				for (int j = 0; j < 400 && run.App.gamPha == 34 && run.App.btl_pha != 2; j++) run.Do("wait 1");
+			}
+			for (int i = 0; i < 20 && run.App.gamPha != 13; i++) run.Do("tap 480 320", "wait 30");
+			Assert.Equal(13, (int)run.App.gamPha);
+			run.Do("wait 60");
+			Assert.Contains("試合終了。", run.Screen);
+			run.Do("key Return", "wait 30");
+			int x = run.App.gchr_x[run.App.plyIdx];
+			run.Do("hold RightArrow 10", "wait 10");
+			Assert.True(run.App.gchr_x[run.App.plyIdx] > x);
+		}
+	}
 }
