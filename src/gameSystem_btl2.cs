@@ -647,8 +647,8 @@ public partial class gameSystem
 		case 0:		// 戦闘開始
 			btl_pha_start(app);
 			break;
-		case 28:	// 開始メッセージ
-			if (app.moji_time <= 0 || (app.joyTrg & (_KEY_DIR_SELECT | (1L << KEY_DIR_5))) != 0)
+		case 28:	// 開始メッセージ (リトライ中は表示されないので待たない)
+			if (app.moji_time <= 0 || app.btl_retry_flg != 0 || (app.joyTrg & (_KEY_DIR_SELECT | (1L << KEY_DIR_5))) != 0)
 			{
 				app.btl_pha = 5;
 			}

@@ -255,6 +255,8 @@ public class BattleTests
 		using (GameRun run = new GameRun())
 		{
 			ToGameOver(run);
+			// The lost battle opened with a first strike (a roll): the retry replays its message, which a retry does not show.
+			run.App.sensei_flg = true;
 			// リトライ (the middle row), then はい on its question.
 			run.Do("tap 480 362", "wait 5", "tap 480 362", "wait 30");
 			Assert.Contains("この戦闘の始めから再挑戦します。", run.Screen);
