@@ -8,11 +8,8 @@ public class BattleTests
 	// New game (NORMAL), out of the town's east exit, then back and forth on the field until a battle starts.
 	static void ToBattle(GameRun run)
 	{
-		run.DownloadToTitle();
-		run.Do("tap 452 444", "wait 5", "tap 452 444", "wait 30",
-			"tap 480 570", "wait 5", "tap 480 570", "wait 30",
-			"tap 377 422", "wait 5", "tap 377 422", "wait 180",
-			"hold RightArrow 70", "wait 40", "hold DownArrow 20");
+		run.NewGame();
+		run.Do(			"hold RightArrow 70", "wait 40", "hold DownArrow 20");
 		for (int i = 0; i < 20 && run.App.gamPha == 13; i++) run.Do(i % 2 == 0 ? "hold RightArrow 100" : "hold LeftArrow 100");
 		Assert.NotEqual(13, (int)run.App.gamPha);
 		WaitCommand(run);
@@ -104,16 +101,7 @@ public class BattleTests
 	{
 		using (GameRun run = new GameRun())
 		{
-			ToBattle(run);
-			// State set-up: the hero is down to 1 HP, so the next enemy hit ends the fight.
-			run.App.btl_chr_hp[0] = run.App.btl_chr_hp_write[0] = 1;
-			for (int i = 0; i < 5 && run.App.gamPha == 34; i++)
-			{
-				run.Do("tap 25 369", "wait 60");
-				WaitCommand(run);
-			}
-			for (int i = 0; i < 10 && run.App.gamPha != 39; i++) run.Do("wait 30");
-			Assert.Equal(39, (int)run.App.gamPha);
+			ToGameOver(run);
 			Assert.Contains("ゲームオーバー", run.Screen);
 			// Revive: no item 356 and no paid currency, so it is refused and the screen stays.
 			run.Do("tap 480 280", "wait 5", "tap 480 280", "wait 30");

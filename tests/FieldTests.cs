@@ -5,15 +5,6 @@ using Xunit;
 
 public class FieldTests
 {
-	// ＮＥＷ　ＧＡＭＥ (the first tap moves the cursor, the second takes it), accept the terms, NORMAL.
-	static void NewGame(GameRun run)
-	{
-		run.DownloadToTitle();
-		run.Do("tap 452 444", "wait 5", "tap 452 444", "wait 30",
-			"tap 480 570", "wait 5", "tap 480 570", "wait 30",
-			"tap 377 422", "wait 5", "tap 377 422", "wait 180");
-	}
-
 	static int HeroX(GameRun run) { return run.App.gchr_x[run.App.plyIdx]; }
 	static int HeroY(GameRun run) { return run.App.gchr_y[run.App.plyIdx]; }
 
@@ -22,7 +13,7 @@ public class FieldTests
 	{
 		using (GameRun run = new GameRun())
 		{
-			NewGame(run);
+			run.NewGame();
 			Assert.Equal(13, run.App.gamPha);
 			Assert.Equal(9, run.App.scr_hensu[460]);
 			Assert.Equal(300, HeroX(run));
@@ -37,7 +28,7 @@ public class FieldTests
 	{
 		using (GameRun run = new GameRun())
 		{
-			NewGame(run);
+			run.NewGame();
 			// The on-screen pad (centre 144,440): dragging right walks right.
 			run.Do("drag 144 440 230 440 40", "wait 10");
 			int x = HeroX(run);
@@ -58,7 +49,7 @@ public class FieldTests
 	{
 		using (GameRun run = new GameRun())
 		{
-			NewGame(run);
+			run.NewGame();
 			// The pad-change icon switches to touch mode; then a tap is a destination.
 			run.Do("wait 60", "tap 897 442", "wait 20", "tap 600 470", "wait 90");
 			// The route ends on the tapped cell (the map has scrolled under the hero on the way).
@@ -72,7 +63,7 @@ public class FieldTests
 	{
 		using (GameRun run = new GameRun())
 		{
-			NewGame(run);
+			run.NewGame();
 			// Below the villager, facing up.
 			run.Do("hold RightArrow 13", "wait 5", "hold UpArrow 9", "wait 5");
 			Assert.Equal(480, HeroX(run));
@@ -91,7 +82,7 @@ public class FieldTests
 	{
 		using (GameRun run = new GameRun())
 		{
-			NewGame(run);
+			run.NewGame();
 			run.Do("hold RightArrow 13", "wait 5", "hold UpArrow 9", "wait 5", "key Return", "wait 60", "key Return", "wait 30");
 			Assert.Contains("平気だよ", run.Screen);
 			run.Do("key DownArrow", "wait 5");
@@ -109,7 +100,7 @@ public class FieldTests
 	{
 		using (GameRun run = new GameRun())
 		{
-			NewGame(run);
+			run.NewGame();
 			run.Do("hold RightArrow 41", "wait 5", "hold DownArrow 20", "wait 5");
 			Assert.Equal(900, HeroX(run));
 			Assert.Equal(540, HeroY(run));
@@ -131,7 +122,7 @@ public class FieldTests
 	{
 		using (GameRun run = new GameRun())
 		{
-			NewGame(run);
+			run.NewGame();
 			run.Do("hold RightArrow 60", "wait 40");
 			Assert.Equal(2, run.App.scr_hensu[460]);
 			Assert.Equal(60, HeroX(run));

@@ -44,6 +44,16 @@ public sealed class GameRun : IDisposable
 		Do("wait 60", "tap 480 340", "wait 60", "tap 480 440", "wait 600");
 	}
 
+	// ＮＥＷ　ＧＡＭＥ (the first tap moves the cursor, the second takes it), accept the terms, NORMAL:
+	// the hero stands on the start map.
+	public void NewGame()
+	{
+		DownloadToTitle();
+		Do("tap 452 444", "wait 5", "tap 452 444", "wait 30",
+			"tap 480 570", "wait 5", "tap 480 570", "wait 30",
+			"tap 377 422", "wait 5", "tap 377 422", "wait 180");
+	}
+
 	public void Dispose()
 	{
 		host.Stop();

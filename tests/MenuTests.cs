@@ -87,15 +87,6 @@ public class MenuTests
 		}
 	}
 
-	// ＮＥＷ　ＧＡＭＥ, the terms, NORMAL: the hero stands on the start map (as in FieldTests).
-	static void NewGame(GameRun run)
-	{
-		run.DownloadToTitle();
-		Press(run, 452, 444);
-		Press(run, 480, 570);
-		run.Do("tap 377 422", "wait 5", "tap 377 422", "wait 180");
-	}
-
 	// The field's menu button (soft key 1, top right) opens the 10 icons; icon 7 is the system menu.
 	static void OpenSystemMenu(GameRun run)
 	{
@@ -107,7 +98,7 @@ public class MenuTests
 	{
 		using (GameRun run = new GameRun())
 		{
-			NewGame(run);
+			run.NewGame();
 			run.Do("tap 900 350", "wait 30");
 			Assert.Equal(32, run.App.mnuFlg);
 			Assert.Contains("[set_013 60,86 ", run.Screen);		// icon 0 (items)
@@ -135,7 +126,7 @@ public class MenuTests
 	{
 		using (GameRun run = new GameRun())
 		{
-			NewGame(run);
+			run.NewGame();
 			run.Do("tap 900 350", "wait 30", "tap 790 280", "wait 30", "tap 790 280", "wait 30");
 			Assert.Equal(32, run.App.mnuFlg);
 			Assert.Equal(0, run.App.kakin_shop_flg);
@@ -152,7 +143,7 @@ public class MenuTests
 			int x, y;
 			using (GameRun run = new GameRun(save))
 			{
-				NewGame(run);
+				run.NewGame();
 				run.Do("hold RightArrow 5", "wait 10");
 				x = run.App.gchr_x[run.App.plyIdx];
 				y = run.App.gchr_y[run.App.plyIdx];
@@ -222,7 +213,7 @@ public class MenuTests
 	{
 		using (GameRun run = new GameRun())
 		{
-			NewGame(run);
+			run.NewGame();
 			run.App.scr_flg[720] = 3;	// やくそう x3 (state set-up: a new game holds none)
 			run.Do("tap 900 350", "wait 30", "tap 70 95", "wait 30");
 			Assert.Equal(48, run.App.mnuFlg);
@@ -238,7 +229,7 @@ public class MenuTests
 	{
 		using (GameRun run = new GameRun())
 		{
-			NewGame(run);
+			run.NewGame();
 			// Icon 5 (status), bottom row left.
 			run.Do("tap 900 350", "wait 30", "tap 70 280", "wait 10", "tap 70 280", "wait 30");
 			Assert.Equal(48, run.App.mnuFlg);
@@ -262,7 +253,7 @@ public class MenuTests
 	{
 		using (GameRun run = new GameRun())
 		{
-			NewGame(run);
+			run.NewGame();
 			OpenSystemMenu(run);
 			run.Do("tap 610 315", "wait 10", "tap 610 315", "wait 30");
 			Assert.Contains("タイトルに戻りますか？", run.Screen);
@@ -296,7 +287,7 @@ public class MenuTests
 	{
 		using (GameRun run = new GameRun())
 		{
-			NewGame(run);
+			run.NewGame();
 			// State set-up: a new game holds no herbs and starts at full HP (27).
 			run.App.scr_flg[720] = 2;
 			run.App.scr_hensu[555] = 5;
@@ -336,7 +327,7 @@ public class MenuTests
 	{
 		using (GameRun run = new GameRun())
 		{
-			NewGame(run);
+			run.NewGame();
 			GiveWeapon(run);
 			// Items -> the weapons tab; taking the row marks it, then the discard button and はい.
 			run.Do("tap 900 350", "wait 30", "tap 70 95", "wait 30", "tap 340 129", "wait 20");
@@ -358,7 +349,7 @@ public class MenuTests
 	{
 		using (GameRun run = new GameRun())
 		{
-			NewGame(run);
+			run.NewGame();
 			GiveWeapon(run);
 			run.Do("tap 900 350", "wait 30", "tap 250 125", "wait 10", "tap 250 125", "wait 30");
 			Assert.Contains("何も装備されていません。", run.Screen);

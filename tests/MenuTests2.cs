@@ -12,10 +12,7 @@ public class MenuTests2
 	// ＮＥＷ　ＧＡＭＥ, the terms, NORMAL, then the field's menu button: the 10 icons.
 	static void NewGameMenu(GameRun run)
 	{
-		run.DownloadToTitle();
-		Press(run, 452, 444);
-		Press(run, 480, 570);
-		run.Do("tap 377 422", "wait 5", "tap 377 422", "wait 180");
+		run.NewGame();
 		run.Do("tap 900 350", "wait 30");
 		Assert.Equal(32, run.App.mnuFlg);
 	}
@@ -231,10 +228,8 @@ public class MenuTests2
 		using (GameRun run = new GameRun())
 		{
 			// A random encounter on the grass field, won by attacking (as in BattleTests).
-			run.DownloadToTitle();
-			Press(run, 452, 444);
-			Press(run, 480, 570);
-			run.Do("tap 377 422", "wait 5", "tap 377 422", "wait 180", "hold RightArrow 70", "wait 40", "hold DownArrow 20");
+			run.NewGame();
+			run.Do("hold RightArrow 70", "wait 40", "hold DownArrow 20");
 			for (int i = 0; i < 20 && run.App.gamPha == 13; i++) run.Do(i % 2 == 0 ? "hold RightArrow 100" : "hold LeftArrow 100");
 			for (int i = 0; i < 400 && !(run.App.gamPha == 34 && run.App.btl_pha == 2); i++) run.Do("wait 1");
 			for (int i = 0; i < 15 && run.App.gamPha == 34 && !run.App.btl_end_flg; i++)

@@ -239,10 +239,7 @@ public class ServicesTests
 	// with the reward (bottom left), share (bottom middle) and trophy (bottom right) buttons.
 	static void NewGameToMainMenu(GameRun run)
 	{
-		run.DownloadToTitle();
-		run.Do("tap 452 444", "wait 5", "tap 452 444", "wait 30");
-		run.Do("tap 480 570", "wait 5", "tap 480 570", "wait 30");
-		run.Do("tap 377 422", "wait 5", "tap 377 422", "wait 180");
+		run.NewGame();
 		run.Do("tap 900 350", "wait 30");
 		Assert.Equal(32, run.App.mnuFlg);
 	}
@@ -320,10 +317,8 @@ public class ServicesTests
 	{
 		using (GameRun run = new GameRun())
 		{
-			run.DownloadToTitle();
-			run.Do("tap 452 444", "wait 5", "tap 452 444", "wait 30", "tap 480 570", "wait 5", "tap 480 570", "wait 30",
-				"tap 377 422", "wait 5", "tap 377 422", "wait 180",
-				"hold UpArrow 8", "wait 10", "key Return", "wait 60", "key Return", "wait 30", "key Return", "wait 60",
+			run.NewGame();
+			run.Do("hold UpArrow 8", "wait 10", "key Return", "wait 60", "key Return", "wait 30", "key Return", "wait 60",
 				"key Return", "wait 30");
 			Assert.Equal(1, run.App.sys_save[70]);
 			// System -> save -> slot 1 -> はい.

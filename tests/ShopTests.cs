@@ -8,11 +8,8 @@ public class ShopTests
 	// NEW GAME -> the town; walk to the shopkeeper (tile 12,4), talk, take 買う and wait for the list.
 	static void OpenShop(GameRun run)
 	{
-		run.DownloadToTitle();
-		run.Do("tap 452 444", "wait 5", "tap 452 444", "wait 30",
-			"tap 480 570", "wait 5", "tap 480 570", "wait 30",
-			"tap 377 422", "wait 5", "tap 377 422", "wait 180",
-			"hold RightArrow 13", "wait 5", "hold UpArrow 9", "wait 5",
+		run.NewGame();
+		run.Do("hold RightArrow 13", "wait 5", "hold UpArrow 9", "wait 5",
 			"hold RightArrow 17", "wait 5", "hold UpArrow 3", "wait 5",
 			"key Return", "wait 60", "key Return", "wait 30",
 			"tap 100 240", "wait 5", "tap 100 240", "wait 30",
@@ -72,11 +69,8 @@ public class ShopTests
 
 	static void TalkToGuide(GameRun run, int choice)
 	{
-		run.DownloadToTitle();
-		run.Do("tap 452 444", "wait 5", "tap 452 444", "wait 30",
-			"tap 480 570", "wait 5", "tap 480 570", "wait 30",
-			"tap 377 422", "wait 5", "tap 377 422", "wait 180",
-			"hold UpArrow 8", "wait 10", "key Return", "wait 60", "key Return", "wait 30");
+		run.NewGame();
+		run.Do("hold UpArrow 8", "wait 10", "key Return", "wait 60", "key Return", "wait 30");
 		for (int i = 0; i < choice; i++) run.Do("key DownArrow", "wait 5");
 		run.Do("key Return", "wait 60");
 	}
@@ -359,11 +353,8 @@ public class ShopTests
 	{
 		using (GameRun run = new GameRun())
 		{
-			run.DownloadToTitle();
-			run.Do("tap 452 444", "wait 5", "tap 452 444", "wait 30",
-				"tap 480 570", "wait 5", "tap 480 570", "wait 30",
-				"tap 377 422", "wait 5", "tap 377 422", "wait 180",
-				"hold LeftArrow 8", "wait 10", "key Return", "wait 60");
+			run.NewGame();
+			run.Do("hold LeftArrow 8", "wait 10", "key Return", "wait 60");
 			Assert.Contains("挑戦したいランクを選ぶがよいぞ。", run.Screen);
 			run.Do("key Return", "wait 40");
 			Assert.Contains("スライムたち", run.Screen);
