@@ -22,6 +22,9 @@ public partial class gameSystem
 		Glb.Wk.touch_particle = (ParticleScript2)GameObject.Find("Particle2").GetComponent("ParticleScript2");
 		set_screen_size();
 		game_sys_init();
+		// 起動画面 (最初のフレームから描く; init_start_end が解放する)
+		image_set_tbl(KEY_DIR_1);
+		image_set_tbl(KEY_DIR_2);
 	}
 
 	//----------------------------------------------------------------
