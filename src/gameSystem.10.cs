@@ -41,7 +41,20 @@ int get_muki_atr( GameLib app, int hit, int muki ){
 /// asebi06.c 7057
 /// </summary>
 void set_hit_atr( GameLib app, short x, short y, int sizX, int sizY, bool flg ){
-return;
+	int mx,my;
+	// 足元の升 (60 ドット) にキャラあり (0x2000) を付ける / 外す。数は run_scr_work_clr が毎フレーム戻す
+	for( mx = x/60; mx <= (x+sizX-1)/60; mx++ ){
+		for( my = y/60; my <= (y+sizY-1)/60; my++ ){
+			if( mx<0 || my<0 || mx>=app.map_size_x || my>=app.map_size_y ) continue;
+			if( flg ){
+				app.map_data[mx][my] |= 0x2000;
+				app.map_atr_cnt[mx][my]++;
+			}
+			else if( app.map_atr_cnt[mx][my] == 0 ){
+				app.map_data[mx][my] &= ~0x2000;
+			}
+		}
+	}
 }
 /// <summary>
 /// キャラクターへの接触判定を処理する

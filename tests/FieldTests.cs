@@ -58,6 +58,18 @@ public class FieldTests
 		}
 	}
 
+	// A tap on the villager (8,4) plans the route round the guide standing at (5,5) and starts his talk.
+	[Fact]
+	public void InTouchModeATapOnTheVillagerWalksRoundTheGuideAndTalks()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.NewGame();
+			run.Do("wait 60", "tap 897 442", "wait 20", "tap 510 140", "wait 200");
+			Assert.Contains("ようこそ、はじまりの町へ。", run.Screen);
+		}
+	}
+
 	[Fact]
 	public void TalkingToTheVillagerShowsHisNameMessageAndChoice()
 	{
