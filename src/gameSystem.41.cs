@@ -14,11 +14,11 @@ public partial class gameSystem {
 
 	private short[][] map_over_ptn_tbl = { null, null, new short[]{ }, null, null, null, null, null, null, new short[]{ } };
 
-	// マップ番号ごとの { 属性ファイル, パーツ画像 (50), 上のパーツ画像 (51) }
+	// マップ番号ごとの { 属性ファイル, パーツ画像 (50), 上のパーツ画像 (51), ミニマップ画像 (56, 1 升 2 ドット) }
 	private string[][] map_atr_file_table = { null, null,
-		new string[]{ "map_atr_000", "map_000", "map_000_up" },	// 2 草原
+		new string[]{ "map_atr_000", "map_000", "map_000_up", "map_002_mini" },	// 2 草原
 		null, null, null, null, null, null,
-		new string[]{ "map_atr_000", "map_000", "map_000_up" },	// 9 はじまりの町
+		new string[]{ "map_atr_000", "map_000", "map_000_up", "map_009_mini" },	// 9 はじまりの町
 	};
 
 	private short[] map_null_parts_idx_tbl = { 1, 1, 1, 1, 1, 1, 1, 1, 1, 1 };

@@ -70,6 +70,24 @@ public class FieldTests
 		}
 	}
 
+	// The town's mini-map (map_009_mini, 2 dots a cell drawn twice the size): a tap on it switches
+	// the whole-map view (sys_save[65] 2) and the view round the hero (1), both drawn.
+	[Fact]
+	public void TheMiniMapIsDrawnAndATapSwitchesItsView()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.NewGame();
+			Assert.Contains("[map_009_mini 0,0 80x56]", run.Screen);
+			Assert.Equal(1, run.App.sys_save[65]);
+			run.Do("tap 40 40", "wait 10");
+			Assert.Equal(2, run.App.sys_save[65]);
+			Assert.Contains("[map_009_mini 0,0 80x56]", run.Screen);
+			run.Do("tap 40 40", "wait 10");
+			Assert.Equal(1, run.App.sys_save[65]);
+		}
+	}
+
 	[Fact]
 	public void TalkingToTheVillagerShowsHisNameMessageAndChoice()
 	{
