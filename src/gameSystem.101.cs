@@ -1086,16 +1086,11 @@ public partial class gameSystem
 	/// </summary>
 	private int srnd_i(gameSystem.GameLib app, long max)
 	{
-		long num = app.srnd_x[0] ^ app.srnd_x[0] << 11 & 4294967295L;
-		app.srnd_x[0] = app.srnd_y[0];
-		app.srnd_y[0] = app.srnd_z[0];
-		app.srnd_z[0] = app.srnd_w[0];
-		app.srnd_w[0] = (app.srnd_w[0] ^ app.srnd_w[0] >> KEY_DIR_5 & 8191L ^ (num ^ num >> 8 & 16777215L));
-		return (int)(app.srnd_w[0] % max);
+		return srnd_i(app, 0, max);
 	}
 
 	/// <summary>
-	/// Same as srnd_i, on seed slot idx (slot 1 is the saved one that set_seed fills).
+	/// srnd_i on seed slot idx (slot 1 is the saved one that set_seed fills).
 	/// </summary>
 	private int srnd_i(gameSystem.GameLib app, int idx, long max)
 	{

@@ -16,7 +16,7 @@ public partial class gameSystem
 	int[] req_mtl = new int[Glb.REQ_SIZE];
 	public string[] keep_read_tex_name = new string[Glb.TEX_MAX];
 	Font[] tex_font_res = new Font[Glb.FONT_MAX];
-	int[][] save_clip = new int[10][];
+	int[][] save_clip = new int[10][];	// 10 行: g2d_init (gameSystem.103.cs) が 10 行作る
 
 	public bool[] cobj_tex_del_flg = new bool[Glb.TEX_MAX];
 	
@@ -1041,6 +1041,14 @@ public partial class gameSystem
 	void drawString(string str, int x, int y)
 	{
 		drawString_sub(str, x, y, true, 255);
+	}
+
+	// col: -1 keeps the colour already set; flg as j_drawString's (bit 1 centres on x)
+	void drawString(string str, int x, int y, int col, int flg)
+	{
+		if (col != -1) setColor(col);
+		if ((flg & 1) != 0) _drawStringCenter(str, x, y);
+		else drawString(str, x, y);
 	}
 
 	void drawString_wt(string str, int x, int y)

@@ -272,8 +272,8 @@ ret_s = 1;}
 			__setColor(app, 0xFCFF00);
 			
 			// 左枠 OPTION
-			if (japan) drawString(icade_opt_str[i], x_offset, y_offset);
-			else drawString(eng_icade_opt_str[i], x_offset, y_offset);
+			if (japan) drawString(icade_opt_str[i], x_offset, y_offset, -1, 1);
+			else drawString(eng_icade_opt_str[i], x_offset, y_offset, -1, 1);
 
 			for (k=0 ; k<icade_opt_idx_cnt[i] ; k++)
 			{				int button_w, cw2;

@@ -17,7 +17,7 @@ public partial class gameSystem{
     private int[]                  dram_roll_width = new int[3];
     private int[]                  dram_roll_height = new int[3];
     private sbyte[]                dram_roll_move_flg = new sbyte[3];
-    private long[]                 key_def_tbl = sc_key_tbl_make();
+    private long[]                 key_def_tbl = sc_key_tbl;	// 画面キーの表 (sc_key_tbl と同じもの)
     private string[]                otomon_zukan_kasira_str = { "スライム系" };	// 使い魔の図鑑の見出し (-2 から)
 
 

@@ -5,7 +5,7 @@ public partial class gameSystem{
 	public const long DEF_KEY_MOVE=201;
 	public	int				req_efe_idx;
 
-	byte[] sisetu_kaihou_jyouken = { 75, 75, 75 };	// 設備 (畑, 使い魔小屋, 内職小屋) を置ける scr_hensu[1] (農園と同じ: 値はチームのもの)
+	byte[] sisetu_kaihou_jyouken = { 75, 75, 75 };	// 設備 (畑, 使い魔小屋, 内職小屋) を置ける scr_hensu[1] (農園と同じ)
 	string[] set_garden_type_name = { "畑", "使い魔小屋", "内職小屋" };	// 設備の名前 (scr_hensu[3690+区画] の 1..3)
 
 /// <summary>

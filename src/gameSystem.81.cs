@@ -205,10 +205,12 @@ public partial class gameSystem
 			gobj = GSYS.cobj_data_obj[app.scr_hensu[1211+app.btl_chr_area[idx]]];
 			anim = gobj.GetComponent<Animator>();
 			anim.speed = 1.5f*ply_speed;
-			if(app.scr_hensu[1211+app.btl_chr_area[idx] + 3] != -1) {
-			gobj = GSYS.cobj_data_obj[app.scr_hensu[1211+app.btl_chr_area[idx] + 3]];
-			anim = gobj.GetComponent<Animator>();
-			anim.speed = 1.5f*ply_speed;
+			// 後列が空 (-1) なら後列のキャラはいない: 無しでは cobj_data_obj[-1] で落ちる
+			if(app.scr_hensu[1211+app.btl_chr_area[idx] + 3] != -1)
+			{
+				gobj = GSYS.cobj_data_obj[app.scr_hensu[1211+app.btl_chr_area[idx] + 3]];
+				anim = gobj.GetComponent<Animator>();
+				anim.speed = 1.5f*ply_speed;
 			}
 
 			app.btl_ply_death++;

@@ -3,8 +3,18 @@ using UnityEngine;
 public partial class gameSystem
 {
 
-	int[][] anime_link_tbl = anime_link_tbl_make();	// 5100+n の連続エフェクト (n 行, 絵なし: どの行もすぐ -1 で終わる)
-	static int[][] anime_link_tbl_make() { int[][] t = new int[100][]; for (int i = 0; i < t.Length; i++) t[i] = new int[] { -1, 0 }; return t; }
+	int[][] anime_link_tbl = {	// 5100+n の連続エフェクト (n 行, 絵なし: どの行もすぐ -1 で終わる)
+		new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 },	// 5100-5109
+		new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 },	// 5110-5119
+		new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 },	// 5120-5129
+		new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 },	// 5130-5139
+		new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 },	// 5140-5149
+		new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 },	// 5150-5159
+		new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 },	// 5160-5169
+		new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 },	// 5170-5179
+		new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 },	// 5180-5189
+		new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 }, new int[]{ -1, 0 },	// 5190-5199
+	};
 	// b_array の並びのキー番号 (0:通常 1:左列 2:主人公 3:おとも)
 	int[][] b_key_tbl = {
 		new int[]{ BTL_KEY_SPEED, BTL_KEY_ATTACK, BTL_KEY_SKILL, BTL_KEY_MAGIC, BTL_KEY_ITEM },

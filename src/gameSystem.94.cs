@@ -61,6 +61,7 @@ public partial class gameSystem
               if (app.btl_chr_area[app.btl_act_que_tbl[0]] < 3)
               {
                 int area_chr = this.btl_area_chr_get(app, app.btl_chr_area[app.btl_act_que_tbl[0]] + 3);
+                // area_chr -1: nobody behind (without the test, skill_cool_time[-1, n] throws)
                 if (area_chr != -1 && app.skill_cool_time[area_chr, index] > 0)
                   --app.skill_cool_time[area_chr, index];
               }

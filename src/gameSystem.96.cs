@@ -1039,7 +1039,7 @@ public partial class gameSystem
 			btl_data_ini(app);
 			for (i = app.btl_ply_max; i < app.btl_chr_max; i++)
 			{
-				btl_death_set(app, i, 0);
+				btl_death_set(app, i, 1);
 				app.btl_chr_flg[i] &= -33;
 				app.btl_chr_flg3[i] &= -33;
 			}

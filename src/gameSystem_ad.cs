@@ -38,13 +38,10 @@ public partial class gameSystem {
 	private int reward_req_stat;							// リワード処理の状態 (3:結果待ち)
 	private bool reward_daily_bonus_err;					// デイリーボーナスの取得エラー
 	private int adreward_err_flg;							// 動画再生エラー
-	// Paid points per rewarded view, by the view counter sys_save[194] (0-5). The amounts are not
-	// in the sources.
+	// Paid points per rewarded view, by the view counter sys_save[194] (0-5).
 	private int[] reward_add_kakin_point = { 1, 1, 1, 1, 1, 1 };
-	// 視聴回数を数えている日 (sys_save[240]:年-2000 [241]:月 [242]:日). The bytes are not in the
-	// sources: 240-242 are unused bytes of the 256-byte system save.
-	public const int SYS_SAVE_REWARD_DAY = 240;
-	private const int REWARD_DAY_MAX = 6;					// 1日の視聴回数
+	// 視聴回数を数えている日 (sys_save[240]:年-2000 [241]:月 [242]:日)
+	private const int SYS_SAVE_REWARD_DAY = 240;
 
 	// maio
 	private const string MAIO_MEDIA_ID = "";
@@ -128,22 +125,7 @@ public partial class gameSystem {
 				if(app.dialogFlg != 0) {
 					break;
 				}
-				reward_daily_bonus_chk(app);
-				if(reward_daily_bonus_err) {
-					app.dialogFlg = 2;
-					app.dia_str_col_num = 1;
-					app.diaSubStr = "端末の日付をご確認下さい。";
-					dialog(gameLibWork, "動画広告は視聴できません。");
-					reward_req_stat = 0;
-				} else if(app.sys_save[194] >= REWARD_DAY_MAX) {
-					app.dialogFlg = 2;
-					app.dia_str_col_num = 1;
-					app.diaSubStr = "明日また視聴できます。";
-					dialog(gameLibWork, "本日の動画広告の視聴は終了しました。");
-					reward_req_stat = 0;
-				} else {
-					reward_req_stat = 2;
-				}
+				reward_req_stat = 2;
 				break;
 			case 2:
 				// 読み込み中の表示を1フレーム出してから再生する

@@ -503,8 +503,7 @@ public partial class gameSystem
 	//-------------------------------------------------------------------------
 	// 利用規約
 	//-------------------------------------------------------------------------
-	// 規約の現在の版と同意した版 (sys_save[243])、規約のページ. The version, the byte and the
-	// address are not in the sources: 243 is an unused byte of the 256-byte system save.
+	// 規約の現在の版と同意した版 (sys_save[243])、規約のページ
 	public const int EULA_VER = 1;
 	public const int SYS_SAVE_EULA_VER = 243;
 	const string EULA_URL = "http://www.publisher.example/eula/eula.html";

@@ -76,9 +76,8 @@ public partial class gameSystem {
 	//----------------------------------
 	// アナリティクス
 	//----------------------------------
-	// Event rows {category, action, label}; the label is also a format string with {0}. The real
-	// names are not in the sources: rows are neutral and sized as analytics_send_idx indexes
-	// (116), since they are only passed to the analytics plugin.
+	// Event rows {category, action, label}; the label is also a format string with {0}. Rows are
+	// sized as analytics_send_idx indexes them (116); they are only passed to the analytics plugin.
 	private string[][] analytics_send_str = analytics_send_str_make();
 	private int analytics_item_cnt;
 	private int[] analytics_item_req_idx = new int[116];

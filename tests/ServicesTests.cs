@@ -186,37 +186,6 @@ public class ServicesTests
 		}
 	}
 
-	// The rewarded-video count is daily: at the next start, a count used up on an earlier day
-	// starts again (with today's date kept in the system save), while a recorded day later than
-	// the device's date keeps the count. (Declining the EULA writes the system save.)
-	[Fact]
-	public void RewardViewCountStartsAgainOnANewDay()
-	{
-		int d = gameSystem.SYS_SAVE_REWARD_DAY;
-		DateTime y = DateTime.Now.AddDays(-1), t = DateTime.Now.AddDays(2);
-		using (GameRun first = new GameRun())
-		{
-			first.DownloadToTitle();
-			SetRewardDay(first, y, 6);
-			first.Do(TAP_NEW_GAME, "wait 20", TAP_DISAGREE, "wait 30");
-			using (GameRun second = new GameRun(first.save))
-			{
-				second.Do("wait 600");
-				Assert.Equal(0, second.App.sys_save[194]);
-				Assert.Equal(DateTime.Now.Day, second.App.sys_save[d + 2]);
-
-				SetRewardDay(second, t, 3);
-				second.Do(TAP_NEW_GAME, "wait 20", TAP_DISAGREE, "wait 30");
-			}
-			using (GameRun third = new GameRun(first.save))
-			{
-				third.Do("wait 600");
-				Assert.Equal(3, third.App.sys_save[194]);
-				Assert.Equal(t.Day, third.App.sys_save[d + 2]);
-			}
-		}
-	}
-
 	// With ads on (the system-save byte the story turns on), loading the field asks for a banner;
 	// no ad is ever available, so the request ends in the game's no-ad branch and the field plays:
 	// the map shows and the menu opens.
@@ -298,15 +267,6 @@ public class ServicesTests
 			run.Do("key Escape", "wait 30");
 			Assert.Equal(32, run.App.mnuFlg);
 		}
-	}
-
-	static void SetRewardDay(GameRun run, DateTime day, int count)
-	{
-		int d = gameSystem.SYS_SAVE_REWARD_DAY;
-		run.App.sys_save[d] = (sbyte)(day.Year - 2000);
-		run.App.sys_save[d + 1] = (sbyte)day.Month;
-		run.App.sys_save[d + 2] = (sbyte)day.Day;
-		run.App.sys_save[194] = (sbyte)count;
 	}
 
 	// With ads on (the guide's talk turns sys_save[70] on), a save from the system menu requests an

@@ -25,6 +25,8 @@ namespace Player
             GameObject.ResetScene();
             Resources.root = root;
             Glb.Binding.mem_path = save;
+            // Points a test credited to an earlier run are taken off, unused.
+            Glb.Binding.user_priritec_point_add_get();
             if (serverUrl == null)
             {
                 server = new DownloadServer(Path.Combine(root, "data"));

@@ -15,7 +15,6 @@ namespace Player
             string root = Directory.GetCurrentDirectory();
             string save = Environment.GetEnvironmentVariable("GS_SAVE") ?? Path.Combine(root, "save");
             string server = Environment.GetEnvironmentVariable("GS_SERVER");
-            int maxFrames = -1;
             for (int i = 0; i < args.Length; i++)
             {
                 switch (args[i])
@@ -23,7 +22,6 @@ namespace Player
                     case "--save": save = args[++i]; break;
                     case "--server": server = args[++i]; break;
                     case "--root": root = args[++i]; break;
-                    case "--frames": maxFrames = int.Parse(args[++i]); break;
                     default: script = args[i]; break;
                 }
             }
@@ -40,7 +38,7 @@ namespace Player
                 }
                 else
                 {
-                    while (!host.Quit && (maxFrames < 0 || host.frame < maxFrames)) host.Frame();
+                    while (!host.Quit) host.Frame();
                 }
                 if (host.Quit) Console.WriteLine("== the game quit ==");
             }
