@@ -10,9 +10,9 @@ public partial class gameSystem
         "スライムたち", "スライムたち", "スライムたち",
         "スライムたち", "スライムたち", "スライムたち",
     };
-    private short[] tougijyou_syouhin_coin_num = { 0, 0, 0 };	// [カップ*3+ランク] 獲得コイン
-    private int[] tougijyou_souki_coin_num = { 0, 0, 0 };		// [カップ*3+ランク] 早期特典のコイン
-    private string[,] tougijyou_souki_list = { { "なし" }, { "なし" }, { "なし" } };	// [カップ*3+ランク, 0] 早期特典
+    private short[] tougijyou_syouhin_coin_num = { 10, 30, 50 };	// [カップ*3+ランク] 獲得コイン (勝てば tougijyou_win_set が渡す)
+    private int[] tougijyou_souki_coin_num = { 5, 15, 25 };		// [カップ*3+ランク] 早期特典のコイン
+    private string[,] tougijyou_souki_list = { { "コイン" }, { "コイン" }, { "コイン" } };	// [カップ*3+ランク, 0] 早期特典
     private string[] tougijyou_jyouken_list = { "なし", "なし", "なし" };	// [カップ*3+ランク] 特殊ルール
     private void mayose_ctrl(GameLib app)
     {

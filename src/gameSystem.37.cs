@@ -75,8 +75,8 @@ public partial class gameSystem{
 		new short[] { 5, 10, 20, 40, 80, }, new short[] { 10, 20, 40, 80, 160, }, new short[] { 20, 40, 80, 160, 320, },
 	};
 	/// <summary>
-	/// Read as [rank][category] with category 0..2, so rank must be below 3. Only the first
-	/// KEY_DIR_6 ids of a list are copied into the working table.
+	/// Read as [rank][category] with category 0..4 (the five weights of gatya_rare_tbl[1][rank]), so
+	/// rank must be below 3. Only the first KEY_DIR_6 ids of a list are copied into the working table.
 	/// </summary>
 	private short[][][]	gatya_op_tbl = {			// ガチャオマケ値
 		new short[][] {									// リンクスキル
@@ -84,21 +84,21 @@ public partial class gameSystem{
 			new short[] { 14, 16, 17, 11, 13,  },
 			new short[] { 15, 17, 11, 13,  },
 			new short[] { 11, 17,  },
-			new short[] { },
+			new short[] { 11, 17,  },
 		},
 		new short[][] {									// 武器特殊能力
 			new short[] { 20, 22, 23, 24, 25, 27, 26, 28, 29, 21, 30, 32, 36, 37, 82, 83, 84, 85, },
 			new short[] { 20, 23, 27, 30, 32, 36, 83, 84, 85,  },
 			new short[] { 22, 25, 26, 29, 21, 37, 82,  },
 			new short[] { 24, 28, },
-			new short[] { },
+			new short[] { 24, 28, },
 		},
 		new short[][] {									// リンクスキル
 			new short[] { 6, 7, 2, 3, 9, 4, 5, 33, 31, 8, 43, 34, 35, },
 			new short[] { 6, 7, 2, 3, 33, 8, 34, 35,  },
 			new short[] { 9, 31, 43, },
 			new short[] { 4, 5,  },
-			new short[] { },
+			new short[] { 4, 5,  },
 		},
 	};
 	/// <summary>
@@ -118,42 +118,42 @@ public partial class gameSystem{
 	};
 
 	// [rank][wep_type][rarity]: item numbers as gatya_play reads them (100..179 weapon, 180 and up armour);
-	// a list for each of the five rarity weights of gatya_rare_tbl[0]. Here every draw gives weapon 100.
+	// a list for each of the five rarity weights of gatya_rare_tbl[0]: rarity 0..4 gives weapon 100..104.
 	private short[][][][] gatya_item_tbl = {	// ガチャアイテム
 		new short[][][] {								// 出現
-			new short[][] { new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, },
-			new short[][] { new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, },
-			new short[][] { new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, },
-			new short[][] { new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, },
-			new short[][] { new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, },
+			new short[][] { new short[]{100,}, new short[]{101,}, new short[]{102,}, new short[]{103,}, new short[]{104,}, },
+			new short[][] { new short[]{100,}, new short[]{101,}, new short[]{102,}, new short[]{103,}, new short[]{104,}, },
+			new short[][] { new short[]{100,}, new short[]{101,}, new short[]{102,}, new short[]{103,}, new short[]{104,}, },
+			new short[][] { new short[]{100,}, new short[]{101,}, new short[]{102,}, new short[]{103,}, new short[]{104,}, },
+			new short[][] { new short[]{100,}, new short[]{101,}, new short[]{102,}, new short[]{103,}, new short[]{104,}, },
 		},
 		new short[][][] {								// 一例
-			new short[][] { new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, },
-			new short[][] { new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, },
-			new short[][] { new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, },
-			new short[][] { new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, },
-			new short[][] { new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, },
+			new short[][] { new short[]{100,}, new short[]{101,}, new short[]{102,}, new short[]{103,}, new short[]{104,}, },
+			new short[][] { new short[]{100,}, new short[]{101,}, new short[]{102,}, new short[]{103,}, new short[]{104,}, },
+			new short[][] { new short[]{100,}, new short[]{101,}, new short[]{102,}, new short[]{103,}, new short[]{104,}, },
+			new short[][] { new short[]{100,}, new short[]{101,}, new short[]{102,}, new short[]{103,}, new short[]{104,}, },
+			new short[][] { new short[]{100,}, new short[]{101,}, new short[]{102,}, new short[]{103,}, new short[]{104,}, },
 		},
 		new short[][][] {								// エフ
-			new short[][] { new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, },
-			new short[][] { new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, },
-			new short[][] { new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, },
-			new short[][] { new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, },
-			new short[][] { new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, },
+			new short[][] { new short[]{100,}, new short[]{101,}, new short[]{102,}, new short[]{103,}, new short[]{104,}, },
+			new short[][] { new short[]{100,}, new short[]{101,}, new short[]{102,}, new short[]{103,}, new short[]{104,}, },
+			new short[][] { new short[]{100,}, new short[]{101,}, new short[]{102,}, new short[]{103,}, new short[]{104,}, },
+			new short[][] { new short[]{100,}, new short[]{101,}, new short[]{102,}, new short[]{103,}, new short[]{104,}, },
+			new short[][] { new short[]{100,}, new short[]{101,}, new short[]{102,}, new short[]{103,}, new short[]{104,}, },
 		},
 		new short[][][] {								// 火
-			new short[][] { new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, },
-			new short[][] { new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, },
-			new short[][] { new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, },
-			new short[][] { new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, },
-			new short[][] { new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, },
+			new short[][] { new short[]{100,}, new short[]{101,}, new short[]{102,}, new short[]{103,}, new short[]{104,}, },
+			new short[][] { new short[]{100,}, new short[]{101,}, new short[]{102,}, new short[]{103,}, new short[]{104,}, },
+			new short[][] { new short[]{100,}, new short[]{101,}, new short[]{102,}, new short[]{103,}, new short[]{104,}, },
+			new short[][] { new short[]{100,}, new short[]{101,}, new short[]{102,}, new short[]{103,}, new short[]{104,}, },
+			new short[][] { new short[]{100,}, new short[]{101,}, new short[]{102,}, new short[]{103,}, new short[]{104,}, },
 		},
 		new short[][][] {								// 花
-			new short[][] { new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, },
-			new short[][] { new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, },
-			new short[][] { new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, },
-			new short[][] { new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, },
-			new short[][] { new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, new short[]{100,}, },
+			new short[][] { new short[]{100,}, new short[]{101,}, new short[]{102,}, new short[]{103,}, new short[]{104,}, },
+			new short[][] { new short[]{100,}, new short[]{101,}, new short[]{102,}, new short[]{103,}, new short[]{104,}, },
+			new short[][] { new short[]{100,}, new short[]{101,}, new short[]{102,}, new short[]{103,}, new short[]{104,}, },
+			new short[][] { new short[]{100,}, new short[]{101,}, new short[]{102,}, new short[]{103,}, new short[]{104,}, },
+			new short[][] { new short[]{100,}, new short[]{101,}, new short[]{102,}, new short[]{103,}, new short[]{104,}, },
 		},
 		new short[][][] {								// 煙
 			new short[][] { new short[]{10100,}, new short[]{10101,}, new short[]{10102,}, new short[]{10103,}, },
@@ -425,8 +425,8 @@ public partial class gameSystem{
         int     temp;
         short   idx, swap, dmg;
         short[,]   omake       = new short[4, 2];
-        short[,]   omake_tbl   = new short[3, KEY_DIR_6 ];
-        int[]   omake_tbl_num  = new int[3];
+        short[,]   omake_tbl   = new short[5, KEY_DIR_6 ];
+        int[]   omake_tbl_num  = new int[5];
         short  t2;
 
         //	ガチャ当たり生成
@@ -458,7 +458,7 @@ public partial class gameSystem{
             dmg = gatya_atk_tbl[rank][ret];
 
             //  オマケテーブルの初期化
-            for (k = 0; k < 3; k++)
+            for (k = 0; k < 5; k++)
             {
                 i = gatya_op_tbl[rank][k].Length;
                 omake_tbl_num[k] = 0;
@@ -478,13 +478,12 @@ public partial class gameSystem{
 
             //  オマケ生成
             temp = 0;
-            // Each rank gets gatya_op_num_tbl[rank] bonus attempts. An attempt whose roll matches
-            // no category adds nothing and leaves temp unchanged, so wep_data[2] can end below the
-            // attempt count.
+            // Each rank gets gatya_op_num_tbl[rank] bonus attempts. The category weights sum to
+            // 100, so every attempt lands on one of the five categories and adds a bonus.
             for (j = 0; j < gatya_op_num_tbl[rank]; j++)
             {
                 wdat = srnd_i(app, 1, 100);
-                for (i = 0; i < omake_tbl_num.Length; i++)
+                for (i = 0; i < gatya_rare_tbl[1][rank].Length; i++)
                 {
                     if (wdat < gatya_rare_tbl[1][rank][i])
                     {
@@ -492,9 +491,9 @@ public partial class gameSystem{
                         omake[temp, 0] = omake_tbl[i, k];
                         t2 = omake_tbl[i, k];
 
-                        // Remove the chosen bonus id from all three category lists so that later
+                        // Remove the chosen bonus id from all five category lists so that later
                         // attempts in the same draw cannot pick it again.
-                        for (n = 0; n < 3; n++)
+                        for (n = 0; n < 5; n++)
                         {
                             for (k = 0; k < omake_tbl_num[n]; k++)
                             {

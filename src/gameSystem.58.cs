@@ -67,10 +67,10 @@ public partial class gameSystem {
 		new string[] { "よろしいですか？" },	// 17
 		new string[] { "購入しますか？" },	// 18
 		new string[] { "売却しますか？" },	// 19
-		new string[] { "交換しますか？" },	// 20
-		new string[] { "ガチャを引きますか？" },	// 21
+		new string[] { "" },	// 20 ガチャ: 問いは呼ぶ側が書く (続けて、挑戦しますか？)
+		new string[] { "" },	// 21 ガチャ: 問いは呼ぶ側が書く
 		new string[] { "よろしいですか？" },	// 22
-		new string[] { "ガチャを引きますか？" },	// 23
+		new string[] { "" },	// 23 ガチャ: 問いは呼ぶ側が書く (チケットを消費して１回挑戦します。など)
 		new string[] { "このアイテムを捨てますか？" },	// 24
 		new string[] { "挑戦しますか？" },	// 25
 		new string[] { "挑戦しますか？" },	// 26
@@ -114,8 +114,8 @@ public partial class gameSystem {
 	};
 	//----------------------------------
 
-	static string[] item_nam_tbl = str_rows(340, str_rows(101, new string[] { "やくそう", "どくけしそう", "せいすい", "まんげつそう" }, 100, "どうのつるぎ"), 339, "プレミアムチケット");	// 100 武器 (ガチャ), 339 プレミアムチケット (GetTicket の枚数を写す)
-	static string[] item_setumei_tbl = str_rows(202, new string[] { "ＨＰを少し回復する。", "", "毒を治す。", "", "ＭＰを少し回復する。", "", "倒れた仲間を生き返らせる。", "" }, 200, "銅でできた剣。", "");	// 2 行ずつ
+	static string[] item_nam_tbl = str_rows(340, str_rows(105, new string[] { "やくそう", "どくけしそう", "せいすい", "まんげつそう" }, 100, "どうのつるぎ", "てつのつるぎ", "はがねのつるぎ", "ぎんのつるぎ", "ひかりのつるぎ"), 339, "プレミアムチケット");	// 100～104 武器 (ガチャのレア度 0～4), 339 プレミアムチケット (GetTicket の枚数を写す)
+	static string[] item_setumei_tbl = str_rows(210, new string[] { "ＨＰを少し回復する。", "", "毒を治す。", "", "ＭＰを少し回復する。", "", "倒れた仲間を生き返らせる。", "" }, 200, "銅でできた剣。", "", "鉄でできた剣。", "", "鋼でできた剣。", "", "銀でできた剣。", "", "光を放つ剣。", "");	// 2 行ずつ
 
 	private void menu_custom_draw(GameLib app)
 	{

@@ -14,7 +14,7 @@ public partial class gameSystem
 
     int[][] chart_chk_tbl;
     float[,] btl_atk_snd_req_tbl;
-    byte[] wep_tex_chg_tbl = { 0 };	// 武器 100: 絵の切り替え無し
+    byte[] wep_tex_chg_tbl = { 0, 0, 0, 0, 0 };	// 武器 100～104: 絵の切り替え無し
     byte[] amr_tex_chg_tbl;
 
     string[] ace_fbx_name;

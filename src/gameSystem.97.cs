@@ -437,6 +437,10 @@ public partial class gameSystem
 		app.genCnt = 5;
 		app.player_max = (sbyte)player_num_get(app);
 		app.battle_end_flg = false;
+		if (app.scr_flg[142] != 0)
+		{
+			tougijyou_win_set(app);
+		}
 		// Either flag requests a save, but only flag 198 is cleared.
 		if (app.scr_flg[142] != 0 || app.scr_flg[198] != 0)
 		{

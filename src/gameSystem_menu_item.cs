@@ -3,10 +3,22 @@ using UnityEngine;
 public partial class gameSystem
 {
 	//-------------------------------------------------------------------------
-	// 表の飛び番号: 表の idx 行目を row にする (tbl_rows で作った表の武器 100 番台など)
-	static int[][] tbl_row_set(int[][] tbl, int idx, int[] row)
+	// 表の飛び番号: 表の idx 行目から rows を置く (tbl_rows で作った表の武器 100 番台など)
+	static int[][] tbl_row_set(int[][] tbl, int idx, params int[][] rows)
 	{
-		tbl[idx] = row;
+		for (int i = 0; i < rows.Length; i++) {
+			tbl[idx + i] = rows[i];
+		}
+		return tbl;
+	}
+
+	// 数値表を n 個にして、head の後ろを fill で埋める
+	static int[] int_rows(int n, int fill, params int[] head)
+	{
+		int[] tbl = new int[n];
+		for (int i = 0; i < n; i++) {
+			tbl[i] = (i < head.Length) ? head[i] : fill;
+		}
 		return tbl;
 	}
 

@@ -9,6 +9,11 @@ public class ShopTests
 	static void OpenShop(GameRun run)
 	{
 		run.NewGame();
+		WalkToShop(run);
+	}
+
+	static void WalkToShop(GameRun run)
+	{
 		run.Do("hold RightArrow 13", "wait 5", "hold UpArrow 9", "wait 5",
 			"hold RightArrow 17", "wait 5", "hold UpArrow 3", "wait 5",
 			"key Return", "wait 60", "key Return", "wait 30",
@@ -103,6 +108,9 @@ public class ShopTests
 			Assert.Contains("魔精石の購入はこちらから行えます。", run.Screen);
 			Assert.Equal(1, run.App.sys_save[109] & 1);
 			Assert.Equal(0, Stones(run));
+			// 魔精石の確認 asks its own question (shopPointInMessageTable[2]).
+			run.Do("wait 120", "tap 640 435", "wait 5", "tap 640 435", "wait 60");
+			Assert.Contains("魔精石の所持数を確認しますか？", run.Screen);
 		}
 	}
 
@@ -157,14 +165,15 @@ public class ShopTests
 		}
 	}
 
-	// Buy one どくけしそう (12 gold), leave, talk again and take 売る: the list offers it at half its price
-	// (6), and selling it gives that gold back and removes it.
+	// With the title's premium ticket in the bag (item 339, not for sale): buy one どくけしそう (12 gold),
+	// leave, talk again and take 売る: the list offers it at half its price (6) and not the ticket, and
+	// selling it gives that gold back and removes it.
 	[Fact]
 	public void SellingGivesHalfThePriceAndRemovesTheItem()
 	{
-		using (GameRun run = new GameRun())
+		WithTickets(run =>
 		{
-			OpenShop(run);
+			WalkToShop(run);
 			run.Do("key Return", "wait 20", "key Return", "wait 20", "key RightArrow", "wait 5", "key Return", "wait 20",
 				"key Escape", "wait 30", "key Escape", "wait 30");
 			Assert.Equal(1, Held(run, 1));
@@ -175,6 +184,7 @@ public class ShopTests
 			Assert.Contains("売　却", run.Screen);
 			Assert.Contains("どくけしそう", run.Screen);
 			Assert.DoesNotContain("まんげつそう", run.Screen);
+			Assert.DoesNotContain("プレミアムチケット", run.Screen);
 			Assert.Equal(6, run.App.shop_price_list[0]);
 			run.Do("key Return", "wait 20", "key Return", "wait 20");
 			Assert.Contains("売却しますか？", run.Screen);
@@ -182,7 +192,7 @@ public class ShopTests
 			Assert.Contains("売却しました。", run.Screen);
 			Assert.Contains(" 2994", run.Screen);
 			Assert.Equal(0, Held(run, 1));
-		}
+		});
 	}
 
 	static int Weapons(GameRun run)
@@ -197,6 +207,8 @@ public class ShopTests
 	{
 		run.Do("wait 120", "tap 640 355", "wait 5", "tap 640 355", "wait 60", "key Return", "wait 30");
 		Assert.Equal(9, run.App.selItm);
+		// Its own question alone (the window's table line is blank): ...を消費して１回挑戦します。
+		Assert.Contains("を消費して１回挑戦します。", run.Screen);
 		run.Do("key Return", "wait 120");
 	}
 
@@ -212,7 +224,6 @@ public class ShopTests
 			BuyStones(run);
 			Assert.Equal(2000, Stones(run));
 			DrawOnce(run);
-			Assert.Contains("どうのつるぎ", run.Screen);
 			Assert.Contains("を手に入れました！攻撃値", run.Screen);
 			Assert.Equal(0, Stones(run));
 			Assert.Equal(1, Weapons(run));
@@ -224,10 +235,8 @@ public class ShopTests
 		}
 	}
 
-	// A premium ticket (given by ver.txt, as the title's gift does) pays for a draw in place of
-	// currency: with no currency at all the draw runs, uses the ticket and leaves the balance at 0.
-	[Fact]
-	public void AGachaDrawWithATicketUsesTheTicket()
+	// NEW GAME from a first start whose ver.txt grants a premium ticket (the title's gift screen), then body.
+	static void WithTickets(System.Action<GameRun> body)
 	{
 		string root = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "gs8root_" + System.Guid.NewGuid().ToString("N"));
 		System.IO.Directory.CreateDirectory(System.IO.Path.Combine(root, "data"));
@@ -240,22 +249,33 @@ public class ShopTests
 			{
 				run.DownloadToTitle();
 				run.Do("tap 450 440", "wait 20", "tap 480 580", "wait 30", "tap 480 560", "wait 30",
-					"tap 377 422", "wait 5", "tap 377 422", "wait 180",
-					"hold UpArrow 8", "wait 10", "key Return", "wait 60", "key Return", "wait 30", "key Return", "wait 60",
-					"key Return", "wait 30", "key B", "wait 60", "key Return", "wait 60");
-				Assert.Equal(1, run.host.game.GetTicket(run.App));
-				Assert.Equal(0, Stones(run));
-				DrawOnce(run);
-				Assert.Contains("どうのつるぎ", run.Screen);
-				Assert.Equal(0, run.host.game.GetTicket(run.App));
-				Assert.Equal(0, Stones(run));
-				Assert.Equal(1, Weapons(run));
+					"tap 377 422", "wait 5", "tap 377 422", "wait 180");
+				body(run);
 			}
 		}
 		finally
 		{
 			System.IO.Directory.Delete(root, true);
 		}
+	}
+
+	// A premium ticket pays for a draw in place of currency: with no currency at all the draw runs,
+	// uses the ticket and leaves the balance at 0.
+	[Fact]
+	public void AGachaDrawWithATicketUsesTheTicket()
+	{
+		WithTickets(run =>
+		{
+			run.Do("hold UpArrow 8", "wait 10", "key Return", "wait 60", "key Return", "wait 30", "key Return", "wait 60",
+				"key Return", "wait 30", "key B", "wait 60", "key Return", "wait 60");
+			Assert.Equal(1, run.host.game.GetTicket(run.App));
+			Assert.Equal(0, Stones(run));
+			DrawOnce(run);
+			Assert.Contains("を手に入れました！攻撃値", run.Screen);
+			Assert.Equal(0, run.host.game.GetTicket(run.App));
+			Assert.Equal(0, Stones(run));
+			Assert.Equal(1, Weapons(run));
+		});
 	}
 
 	// The paid shop's アイテム交換 (exchange for currency): with 2000 points credited by the test's own
@@ -310,44 +330,38 @@ public class ShopTests
 		return (T)typeof(gameSystem).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static).GetValue(game);
 	}
 
-	// The gacha rule as gatya_item_generate reads it: a rarity roll walks the weights of
-	// gatya_rare_tbl[0][rank] (summing to 100), and the slot it lands on indexes
-	// gatya_item_tbl[rank][type]; every slot a roll can reach must hold items that the item
-	// tables name (weapons 100..179 with an attack value).
+	// Draws through gatya_play (its test mode: generate only) on a new game's weapon banner (rank 1): the
+	// weapon follows the rarity rolled (rarity r gives weapon 100 + r, named, with an attack value), and every
+	// bonus attempt (2 at rank 1) lands on one of the five bonus categories.
 	[Fact]
-	public void EveryGachaRollLandsOnANamedItem()
+	public void AGachaDrawGivesTheWeaponOfItsRarity()
 	{
-		gameSystem game = (gameSystem)System.Activator.CreateInstance(typeof(gameSystem), true);
-		short[][][] rare = Field<short[][][]>(game, "gatya_rare_tbl");
-		short[][][][] items = Field<short[][][][]>(game, "gatya_item_tbl");
-		string[] names = Field<string[]>(game, "item_nam_tbl");
-		short[] atk = Field<short[]>(game, "wep_str_tbl");
-		for (int rank = 0; rank < rare[0].Length; rank++)
+		using (GameRun run = new GameRun())
 		{
-			int sum = 0;
-			foreach (short w in rare[0][rank]) sum += w;
-			Assert.Equal(100, sum);
-			foreach (short[][] type in items[rank])
+			run.NewGame();
+			MethodInfo play = typeof(gameSystem).GetMethod("gatya_play", BindingFlags.NonPublic | BindingFlags.Instance);
+			string[] names = Field<string[]>(run.host.game, "item_nam_tbl");
+			short[] atk = Field<short[]>(run.host.game, "wep_str_tbl");
+			bool[] seen = new bool[5];
+			for (int i = 0; i < 400; i++)
 			{
-				Assert.True(type.Length >= rare[0][rank].Length, "rank " + rank + ": a rarity with no item list");
-				foreach (short[] list in type)
-				{
-					Assert.NotEmpty(list);
-					foreach (short id in list)
-					{
-						Assert.InRange((int)id, 100, 179);
-						Assert.NotEqual("", names[id]);
-						Assert.True(id - 100 < atk.Length);
-					}
-				}
+				object[] args = { run.App, (byte)0, 0, true };
+				int rarity = (short)play.Invoke(run.host.game, args);
+				short weapon = run.App.generate_data[0];
+				Assert.Equal(100 + rarity, weapon);
+				Assert.NotEqual("", names[weapon]);
+				Assert.True(weapon - 100 < atk.Length);
+				Assert.Equal(2, run.App.generate_data[2]);
+				seen[rarity] = true;
 			}
+			Assert.DoesNotContain(false, seen);
 		}
 	}
 
 	// The arena clerk stands two cells left of the hero's start (3,7): talking opens the arena (message game 10),
 	// the first cup's first rank (fee 10 gold) -> 挑戦しますか？ -> はい; the talk goes on to its fight
 	// (message game 2, monster group 0) and the arena battle starts: not escapable, flag 142 set;
-	// after the win the talk shows its closing page.
+	// after the win the talk shows its closing page, the prize is paid and the next rank opens.
 	[Fact]
 	public void TheArenaLeadsIntoItsBattle()
 	{
@@ -383,9 +397,11 @@ public class ShopTests
 			run.Do("wait 60");
 			Assert.Contains("試合終了。", run.Screen);
 			run.Do("key Return", "wait 30");
-			int x = run.App.gchr_x[run.App.plyIdx];
-			run.Do("hold RightArrow 10", "wait 10");
-			Assert.True(run.App.gchr_x[run.App.plyIdx] > x);
+			// The win paid the rank's prize (10 coins) and its early bonus (5: the party's level was within
+			// the rank's) and unlocked rank 2: talking again, rank 2 asks 挑戦しますか？.
+			Assert.Equal(15, run.App.scr_hensu[416]);
+			run.Do("key Return", "wait 60", "key Return", "wait 40", "key RightArrow", "wait 10", "key Return", "wait 40");
+			Assert.Contains("挑戦しますか？", run.Screen);
 		}
 	}
 }
