@@ -415,6 +415,8 @@ public partial class gameSystem
 				_code_drawString(app, app.scr_msg[i7], 0, 0xFFFF, (x_tmp + nodetop_pl), (posi + (i7 * (work7 + work2))) + 0, 0, idx2, 0, 0);
 				work15 += app.scr_msg_cnt[i7];
 				tmp1 = (app.scr_msg_put_cnt / KEY_DIR_6);
+				// 履歴用 (msg_rireki_set が now_scr_msg[1..3] を記録する)
+				app.now_scr_msg[app.scr_keep_msg_idx2] = app.a_msg[i7].ToString();
 				app.scr_keep_msg_idx2++;
 			}
 			// Once all text is out, the countdown is cut to 4, so the history write below comes

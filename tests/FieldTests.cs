@@ -108,7 +108,7 @@ public class FieldTests
 	}
 
 	[Fact]
-	public void TheVillagersChoiceMovesAndBranches()
+	public void TheVillagersChoiceMovesAndBranchesAndTheLogKeepsItsLines()
 	{
 		using (GameRun run = new GameRun())
 		{
@@ -121,6 +121,16 @@ public class FieldTests
 			Assert.Contains("東の出口から　草原に出られるよ。", run.Screen);
 			run.Do("key Return", "wait 30", "key Return", "wait 60", "key Return", "wait 30", "key DownArrow", "wait 5", "key Return", "wait 60");
 			Assert.Contains("たのもしいね。気をつけて。", run.Screen);
+			// The message log (main menu -> memo -> L) lists both talks line by line, in order.
+			run.Do("key Return", "wait 30", "tap 900 350", "wait 30", "tap 435 140", "wait 30", "key L", "wait 30");
+			string[] lines = { "村人", "ようこそ、はじまりの町へ。", "外は　あぶない？", "平気だよ", "東の出口から　草原に出られるよ。",
+				"ようこそ、はじまりの町へ。", "外は　あぶない？", "平気だよ", "たのもしいね。気をつけて。" };
+			string log = run.Screen;
+			int at = 0;
+			foreach (string line in lines) {
+				at = log.IndexOf("  " + line + "\n", at);
+				Assert.True(at >= 0, line);
+			}
 		}
 	}
 
