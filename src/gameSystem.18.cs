@@ -6,7 +6,7 @@ public partial class gameSystem
 	// [scr_hensu[421] - 1] = { ワールドマップ上の x, y (升) }
 	short[][] map_pos_tbl = { new short[]{ 0, 0 }, new short[]{ 10, 8 }, new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 },
 		new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 12, 8 } };	// 2 草原, 9 はじまりの町
-	short[][] map_area_name_tbl = { null, null, new short[]{ -1 }, null, null, null, null, null, null, new short[]{ -1 } };
+	short[][] map_area_name_tbl = { new short[]{ -1 }, null, new short[]{ -1 }, null, null, null, null, null, null, new short[]{ -1 } };
 	
 	sbyte[][] encount_hosuu_tbl = { new sbyte[]{ 24, 12 }, new sbyte[]{ 24, 12 }, new sbyte[]{ 24, 12 }, new sbyte[]{ 24, 12 } };	// [マップ] = { 周期の最小歩数, 出現する最小歩数 }
 	

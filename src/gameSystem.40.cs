@@ -570,8 +570,8 @@ if (((app.joyTrg & _KEY_DIR_SOFT1) !=0))
 			sbyte[] icade_opt_typ_tbl;
 		sbyte[] icade_opt_idx_cnt;
 		sbyte[] icade_opt_syssave_idx;
-			// マップ番号ごとの場所の数 (map_ptn_file_tbl の行): マップ 2 草原が行 0, マップ 9 はじまりの町が行 1
-			sbyte[] map_pla_cnt_tbl = { 0, 0, 1, 0, 0, 0, 0, 0, 0, 1 };
+			// マップ番号ごとの場所の数 (map_ptn_file_tbl の行): マップ 0 ワールドマップが行 0, マップ 2 草原が行 1, マップ 9 はじまりの町が行 2
+			sbyte[] map_pla_cnt_tbl = { 1, 0, 1, 0, 0, 0, 0, 0, 0, 1 };
 			
 			// ワープファイル (種類 4) の 11 バイトを map_worp の同じ位置へ
 			short[] worp_data_get_tbl = { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10 };

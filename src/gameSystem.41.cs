@@ -15,7 +15,9 @@ public partial class gameSystem {
 	private short[][] map_over_ptn_tbl = { null, null, new short[]{ }, null, null, null, null, null, null, new short[]{ } };
 
 	// マップ番号ごとの { 属性ファイル, パーツ画像 (50), 上のパーツ画像 (51), ミニマップ画像 (56, 1 升 2 ドット) }
-	private string[][] map_atr_file_table = { null, null,
+	private string[][] map_atr_file_table = {
+		new string[]{ "map_atr_000", "map_000", "map_000_up" },	// 0 ワールドマップ (ミニマップ無し)
+		null,
 		new string[]{ "map_atr_000", "map_000", "map_000_up", "map_002_mini" },	// 2 草原
 		null, null, null, null, null, null,
 		new string[]{ "map_atr_000", "map_000", "map_000_up", "map_009_mini" },	// 9 はじまりの町

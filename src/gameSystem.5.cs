@@ -3,11 +3,19 @@ using UnityEngine;
 #pragma warning disable 0219,0168
 public partial class gameSystem
 {
-	private int[][][] world_point_tbl2;
-	private int[][] world_point_tbl_sub;
-	private short[,] world_map_data_tbl;
-	private short[][] world_obj_data_tbl;
-	private short[] world_obj_parts_tbl;
+	// [ページ][地点] = { x, y, 向き表示 (0 表示), 行き先 (マップ<<2|場所), 出現フラグ (-1 いつも), 行き先一覧 (-1 無し), 0, 0, world_map_data_tbl の行 }
+	private int[][][] world_point_tbl2 = { new int[][] {
+		new int[] { 300, 320, 0, 9 << 2, -1, -1, 0, 0, 0 },	// はじまりの町
+		new int[] { 640, 320, 0, 2 << 2, -1, -1, 0, 0, 1 },	// 草原
+	} };
+	private int[][] world_point_tbl_sub = { };
+	// { マップ, x, y (升), 向き, 地点 }
+	private short[,] world_map_data_tbl = {
+		{ 9, 18, 7, 2, 0 },	// はじまりの町 東の出口の前
+		{ 2, 1, 14, 1, 1 },	// 草原 南の出口の前
+	};
+	private short[][] world_obj_data_tbl = { new short[] { } };
+	private short[] world_obj_parts_tbl = { };
 
 	/// <summary>
 	/// This handles per-frame input on the travel screen. It returns early while a move plays or a

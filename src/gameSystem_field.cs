@@ -46,6 +46,7 @@ public partial class gameSystem
 	// マップパターンファイル名 [番号][種類]
 	// 種類 0 配置, 1 ギミック, 2 エンカウント, 3 スクロール停止, 4 ワープ, 7 高さ (5, 6 は使わない)
 	private string[][] map_ptn_file_tbl = {
+		new string[]{ "m002_0", "", "", "m002_3", "m002_4", "", "", "m002_7" },	// 0 ワールドマップ (升目は使わない: 草原のものを置く)
 		new string[]{ "m002_0", "", "m002_2", "m002_3", "m002_4", "", "", "m002_7" },	// 2 草原
 		new string[]{ "m009_0", "", "", "m009_3", "m009_4", "", "", "m009_7" },	// 9 はじまりの町
 	};
@@ -60,13 +61,13 @@ public partial class gameSystem
 	// ミニマップ
 	public int mini_map_posi = -1;
 	public int mini_map_posi_w = -1;
-	private string[] mini_map_str;
+	private string[] mini_map_str = { "はじまりの町", "草原" };	// world_map_data_tbl の行ごと
 	private string[] mini_map_str2;
 	// マップ名
 	private string[] map_str = { "", "", "草原", "", "", "", "", "", "", "はじまりの町" };
 	private string[][] map_str_sub = { null, null, new string[]{ "" }, null, null, null, null, null, null, new string[]{ "" } };
 	// ワールド名
-	private string[] world_map_name;
+	private string[] world_map_name = { "ワールドマップ" };
 
 	// 経路移動 (30 ドット単位の升目)
 	// route_x/route_y はスタートの次の升からゴールまでの升目, route_idx は次に目指す升
@@ -484,6 +485,7 @@ public partial class gameSystem
 	void world_data_init(GameLib app)
 	{
 		app.genFlg = (sbyte)get_now_world_sub(app, -1);
+		image_ptn_set_name_png(app, "set", 1, null, -1, 26 + app.genFlg, KEY_ALL_WORK_IDX);
 		world_point_list_set(app);
 		app.selUse = 0;
 		world_obj_init(app, app.genFlg);
@@ -542,6 +544,9 @@ public partial class gameSystem
 	{
 		int i, j;
 		if (map_no == -1) {
+			if (app.scr_hensu[420] == -1) {
+				return 0;
+			}
 			map_no = world_map_data_tbl[app.scr_hensu[420], 0];
 		}
 		for (i = 0; i < world_point_tbl2.Length; i++) {

@@ -175,4 +175,25 @@ public class FieldTests
 			Assert.Equal(420, HeroY(run));
 		}
 	}
+
+	// The field's south exit (1,15) leads onto the world map (map 0) with a point for each map;
+	// the town's point asks and takes the hero to the town, in front of its east exit (18,7).
+	[Fact]
+	public void TheFieldsSouthExitLeadsOntoTheWorldMapAndItsTownPointToTheTown()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.NewGame();
+			run.Do("hold RightArrow 60", "wait 130", "hold DownArrow 40", "wait 200");
+			Assert.Equal(0, run.App.scr_hensu[460]);
+			Assert.Contains("ワールドマップ", run.Screen);
+			Assert.Contains("  草原", run.Screen);
+			run.Do("tap 300 320", "wait 20");
+			Assert.Contains("ここへ移動しますか？", run.Screen);
+			run.Do("tap 480 360", "wait 200");
+			Assert.Equal(9, run.App.scr_hensu[460]);
+			Assert.Equal(1080, HeroX(run));
+			Assert.Equal(420, HeroY(run));
+		}
+	}
 }
