@@ -301,6 +301,7 @@ public partial class gameSystem
 			app.btl_chr_sp_write[idx] = app.btl_chr_sp[idx];
 		}
 		app.selUse = (short)tag;
+		btl_target_reset(app);
 		btl_target_set(app, tag);
 		btl_skill_use_dat_set(app, 0, tag);
 		app.btl_chr_flg[idx] &= ~4;
@@ -565,7 +566,7 @@ public partial class gameSystem
 	}
 
 	/// <summary>
-	/// スキルのダメージ (攻撃スキルは威力を通常攻撃に掛ける、回復スキル(種類10)は精神×威力分回復)
+	/// スキルのダメージ (回復スキル(種類10)は heel_hp_damage_get、攻撃スキルは btl_damage_get: 魔法は魔法の計算)
 	/// </summary>
 	void btl_skl_dam_set(GameLib app)
 	{
@@ -573,12 +574,7 @@ public partial class gameSystem
 		int tag;
 		int att = app.btl_act_que_tbl[0];
 		long dam;
-		int pw = skill_data_tbl[app.skillIdxSta][8];
 
-		if (pw <= 0)
-		{
-			pw = 100;
-		}
 		for (i = 0; i < app.tag_set_idx_max; i++)
 		{
 			tag = app.btl_tag_set_tbl[i];
@@ -589,18 +585,15 @@ public partial class gameSystem
 			if (skill_data_tbl[app.skillIdxSta][3] == 10)
 			{
 				// 回復
-				dam = (long)app.btl_chr_mnd[att] * pw / 100;
-				if (dam < 1)
-				{
-					dam = 1;
-				}
+				dam = heel_hp_damage_get(app, app.btl_chr_mnd[att] + app.btl_chr_mnd2[att], app.skillIdxSta, att);
 				dam_draw_req(app, tag, dam, 0, KEY_DIR_14, 0);
 			}
 			else
 			{
 				app.attack_hit_flg = true;
-				dam = btl_damage_get(app, att, tag, 1) * pw / 100;
-				if (dam < 1)
+				dam = btl_damage_get(app, att, tag, btl_com_dat_get(app, app.skillIdxSta) == 2 ? 1 : 0);
+				// 当たれば最低 1 (外れ: btl_damage_get が attack_hit_flg を下ろす)
+				if (dam < 1 && app.attack_hit_flg)
 				{
 					dam = 1;
 				}

@@ -133,9 +133,10 @@ public class BattleTests
 			run.Do("key Return", "wait 5");
 			Until(run, () => HeroCasts(app));
 			Assert.Equal(mp - 4, app.btl_chr_sp[0]);
-			int hp = app.btl_chr_hp[0];
+			// State set-up: 1 HP, so the heal is not cut at max HP. ヒール (power 100%) heals once by the caster's MND.
+			app.btl_chr_hp[0] = app.btl_chr_hp_write[0] = 1;
 			Until(run, () => app.btl_pha == 5);
-			Assert.True(app.btl_chr_hp[0] > hp || hp == app.btl_chr_hp_max[0]);
+			Assert.Equal(1 + app.btl_chr_mnd[0] + app.btl_chr_mnd2[0], app.btl_chr_hp[0]);
 			// ファイア (the first row) on an enemy: 3 MP, and the enemies' HP goes down.
 			WaitCommand(run);
 			run.Do("wait 10", "tap 885 327", "wait 10", "key Return", "wait 5");
@@ -144,8 +145,11 @@ public class BattleTests
 			Until(run, () => HeroCasts(app));
 			Assert.Equal(mp - 7, app.btl_chr_sp[0]);
 			int emy = EnemyHp(app);
+			int hp = app.btl_chr_hp[0];
 			Until(run, () => app.btl_pha == 5 || app.btl_end_flg);
 			Assert.True(EnemyHp(app) < emy);
+			// It hits only its target: the hero (the enemies' last target) keeps his HP.
+			Assert.Equal(hp, app.btl_chr_hp[0]);
 			// Too little MP left (1) for either skill: choosing one is refused and the menu stays.
 			WaitCommand(run);
 			if (app.gamPha == 34 && app.btl_pha == 2)
