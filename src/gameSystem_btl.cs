@@ -137,6 +137,8 @@ public partial class gameSystem
 		{
 			app.btldeathTime--;
 		}
+		// 待ちの明けたエフェクトを発生させる (フィールドの paint_scr と同じ)
+		draw_req_effect(0, 500);
 	}
 
 	/// <summary>

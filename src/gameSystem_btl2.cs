@@ -547,15 +547,8 @@ public partial class gameSystem
 			}
 		}
 		// アイテムはエフェクトが終わるまで btl_efe_draw を呼び続ける (終われば btl_efe_draw が進める)
-		// エフェクトの出る待ち (0x44) を過ぎても終わらないエフェクト (絵の無いもの) はここで消す
 		if (app.btl_effect == 0x0e && app.battle_efe_idx != -1 && shared_data.efe_buff_data_efe_no[app.battle_efe_idx] != -1)
 		{
-			btl_dam_wait_cnt += (int)ply_speed;
-			if (btl_dam_wait_cnt >= 0x44)
-			{
-				efe_kill(app.battle_efe_idx);
-				app.battle_efe_idx = -1;
-			}
 			return;
 		}
 		if (app.btl_pha == 4)

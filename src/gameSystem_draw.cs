@@ -123,7 +123,7 @@ public partial class gameSystem
 	Vector3[] efe_buff_hatudou_pos = new Vector3[200];
 	Vector3[] efe_buff_target_pos = new Vector3[200];
 	int req_efe_idx2;					// 継続中の技エフェクト数
-	float req_efe_delay;
+	public float req_efe_delay;			// 次のエフェクトの発生の遅れ (秒, ParticleScript2 が読む)
 	float req_efe_size;
 	string efe_2d_name = string.Empty;
 	int efe_2d_name_idx;

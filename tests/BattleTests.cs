@@ -215,7 +215,15 @@ public class BattleTests
 			Until(run, () => app.result_start_flg, 300);
 			run.Do("wait 60");
 			Assert.Contains("レベルＵＰ！", run.Screen);
-			for (int i = 0; i < 10 && app.gamPha != 13; i++) run.Do("tap 480 320", "wait 30");
+			// Each tap moves the result on; one step shows the drop window with the item's name.
+			bool dropShown = false;
+			for (int i = 0; i < 10 && app.gamPha != 13; i++)
+			{
+				run.Do("tap 480 320", "wait 30");
+				string screen = run.Screen;
+				dropShown |= screen.Contains("おたからドロップ") && screen.Contains("やくそう");
+			}
+			Assert.True(dropShown);
 			Assert.Equal(13, (int)app.gamPha);
 			Assert.True(app.scr_hensu[899] > lv);
 			Assert.True(BaseHp(app) > hp);
