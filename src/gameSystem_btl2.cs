@@ -636,6 +636,8 @@ public partial class gameSystem
 		case 28:	// 開始メッセージ (リトライ中は表示されないので待たない)
 			if (app.moji_time <= 0 || app.btl_retry_flg != 0 || (app.joyTrg & (_KEY_DIR_SELECT | (1L << KEY_DIR_5))) != 0)
 			{
+				// リトライの開始はここまで: 以後は戦闘メッセージを出す
+				app.btl_retry_flg = 0;
 				app.btl_pha = 5;
 			}
 			break;
@@ -919,7 +921,9 @@ public partial class gameSystem
 		{
 			app.result_start_flg = false;
 			app.btl_result_flg = false;
-			efe_all_reset(0, 0);	// 逃走 (btl_escape_set) と同じくエフェクトを片付ける
+			// 逃走 (btl_escape_set) と同じくエフェクトを片付けて戦闘中フラグを下ろす
+			efe_all_reset(0, 0);
+			app.battle_flg = false;
 			app.gamPha = 47;
 		}
 	}

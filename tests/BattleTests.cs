@@ -267,6 +267,9 @@ public class BattleTests
 			Assert.Equal(2, app.btl_pha);
 			Assert.Equal(app.btl_chr_hp_max[0], app.btl_chr_hp[0]);
 			Assert.False(app.btl_end_flg);
+			// The retried fight shows its battle messages: 防御 (left column, middle).
+			run.Do("wait 10", "tap 25 369", "wait 5");
+			Assert.Contains("身を守っている", run.Screen);
 		}
 	}
 
