@@ -212,7 +212,7 @@ public partial class gameSystem
 	// タイトルの new 表示の画像パターン
 	short[] title_new_ptn = ptn_grid(1, 32, 32);
 	// アイコン番号 {アイコン, 開始アイテム番号, 終了アイテム番号}
-	int[,] item_icon_idx_tbl = { { 300, 0, 100 }, { 300, 100, 180 } };
+	int[,] item_icon_idx_tbl = { { 300, 0, 100 }, { 300, 100, 180 }, { 300, 180, 365 } };
 	// 図鑑の解放条件 {種類 (0 変数, 1 フラグ), 番号, 値} 
 	int[] mon_zukan_kaihou_tbl = { 2, 0, 0 };	// 草原 (見出し -2): いつも解放
 
