@@ -49,7 +49,7 @@ public partial class gameSystem
 
 	private short[] bup08_ptn;
 
-	private short[] map_mayose_dat_tbl = { -1, 0, -1, 0, -1, 0, -1, 0 };	// 出現グループごとの (魔寄せ番号,値) -1:なし
+	private short[] map_mayose_dat_tbl = { 0, 0, -1, 0, -1, 0, -1, 0 };	// 出現グループごとの (魔寄せ番号,値) -1:なし (グループ 0 草原: 魔寄せ 0)
 
 
 	private string[][] menu_sel_ans_str_tbl = {

@@ -697,7 +697,7 @@ public partial class gameSystem
     private int[][,] sub_quest_clear_tbl = { };
     private int[][,] sub_quest_hensu_tbl;
     private short[,] sub_quest_mon_cnt = new short[0, 5];
-    private int[] mayose_gauge_kijyun;
+    private int[] mayose_gauge_kijyun = { 100, 50, 0, 50, 100 };	// 魔寄せの段階 (無し～３倍) を選べるゲージの値 (mayose_lv_min_get / max_get と同じ: 50 で半分～２倍, 100 で全部)
     private int[][] gauge_memori_tbl;
 
     private void memori_gauge_draw(GameLib app, int x, int y, int width, long num, int memori_tbl_idx, int cmp_draw_flg)

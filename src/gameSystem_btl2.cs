@@ -636,8 +636,9 @@ public partial class gameSystem
 		case 28:	// 開始メッセージ (リトライ中は表示されないので待たない)
 			if (app.moji_time <= 0 || app.btl_retry_flg != 0 || (app.joyTrg & (_KEY_DIR_SELECT | (1L << KEY_DIR_5))) != 0)
 			{
-				// リトライの開始はここまで: 以後は戦闘メッセージを出す
+				// リトライ・連続戦闘の次の戦闘の開始はここまで: 以後は戦闘メッセージを出す
 				app.btl_retry_flg = 0;
+				app.btl_mayose_next_btl_flg = 0;
 				app.btl_pha = 5;
 			}
 			break;
@@ -925,6 +926,16 @@ public partial class gameSystem
 			efe_all_reset(0, 0);
 			app.battle_flg = false;
 			app.gamPha = 47;
+			// 連続戦闘 (魔寄せ・闘技場の mayose_btl_num 戦) の途中: 次の戦闘へ (pha_btl_retry_ini から, 味方はそのまま)
+			if (app.mayose_btl_flg && app.mayose_btl_chk + 1 < app.mayose_btl_num)
+			{
+				for (int i = 0; i < app.btl_ply_max; i++)
+				{
+					app.btl_chr_flg[i] &= ~16777216;	// リザルトのレベルアップ表示の印 (残ると行動順に入らない)
+				}
+				app.btl_mayose_next_btl_flg = 1;
+				app.gamPha = KEY_DIR_MOVE;
+			}
 		}
 	}
 }

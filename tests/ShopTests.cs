@@ -358,6 +358,48 @@ public class ShopTests
 		}
 	}
 
+	// Wins the battle in course and any that the chain (mayose_btl_num) starts after it, by attacks and
+	// taps through each result (as in BattleTests), until the field; returns the battles fought.
+	static int WinToField(GameRun run)
+	{
+		bool[] fought = new bool[3];
+		for (int i = 0; i < 3000 && run.App.gamPha != 13; i++)
+		{
+			if (run.App.gamPha != 34) { run.Do("wait 5"); continue; }
+			fought[run.App.mayose_btl_flg ? run.App.mayose_btl_chk : 0] = true;
+			if (run.App.btl_pha == 2) run.Do("tap 885 215", "wait 5");
+			else if (run.App.btl_pha == 7) run.Do("key Return", "wait 5");
+			else if (run.App.btl_pha == 19) run.Do("tap 480 320", "wait 30");
+			else run.Do("wait 5");
+		}
+		Assert.Equal(13, (int)run.App.gamPha);
+		return System.Array.FindAll(fought, f => f).Length;
+	}
+
+	// The lure keeper stands on the grass field, two cells right of where the town's exit leads: talking
+	// opens the lure screen (message game 12) with a full gauge; すぐに戦闘開始！ -> はい calls a group of
+	// the field's monsters, and its three battles are fought one after another, back to the field.
+	[Fact]
+	public void TheLureCallsThreeBattlesInARow()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.NewGame();
+			run.Do("hold RightArrow 70", "wait 120", "hold RightArrow 12", "wait 10", "key Return", "wait 60");
+			Assert.Equal(12, run.App.scr_hensu[438]);
+			Assert.Contains("ゲージが満タンになった！", run.Screen);
+			Assert.Contains("すぐに戦闘開始！", run.Screen);
+			run.Do("key Return", "wait 30", "key Return", "wait 30");
+			Assert.Contains("挑戦しますか？", run.Screen);
+			run.Do("key RightArrow", "wait 5", "key Return", "wait 60", "key Return", "wait 5");
+			for (int i = 0; i < 60 && run.App.gamPha != 34; i++) run.Do("wait 5");
+			Assert.Equal(3, run.App.mayose_btl_num);
+			Assert.Equal(3, WinToField(run));
+			run.Do("wait 60");
+			Assert.Contains("静かになった。", run.Screen);
+		}
+	}
+
 	// The arena clerk stands two cells left of the hero's start (3,7): talking opens the arena (message game 10),
 	// the first cup's first rank (fee 10 gold) -> 挑戦しますか？ -> はい; the talk goes on to its fight
 	// (message game 2, monster group 0) and the arena battle starts: not escapable, flag 142 set;
@@ -385,15 +427,8 @@ public class ShopTests
 			Assert.Equal(2, run.App.scr_hensu[438]);
 			Assert.Equal(0, run.App.scr_hensu[478]);
 			Assert.False(run.App.btl_esc_flg);
-			// Won by attacks (as in BattleTests): the result, then the talk goes on to its closing page
-			// and ends, and the hero walks again.
-			for (int i = 0; i < 30 && run.App.gamPha == 34 && !run.App.btl_end_flg; i++)
-			{
-				run.Do("tap 885 215", "wait 5", "key Return", "wait 5");
-				for (int j = 0; j < 400 && run.App.gamPha == 34 && run.App.btl_pha != 2; j++) run.Do("wait 1");
-			}
-			for (int i = 0; i < 20 && run.App.gamPha != 13; i++) run.Do("tap 480 320", "wait 30");
-			Assert.Equal(13, (int)run.App.gamPha);
+			// Its three rounds are won one after another, then the talk goes on to its closing page.
+			Assert.Equal(3, WinToField(run));
 			run.Do("wait 60");
 			Assert.Contains("試合終了。", run.Screen);
 			run.Do("key Return", "wait 30");
