@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Text;
 public partial class gameSystem {
-    short[][] monster_skill_tbl = { new short[]{ -1, -1, -1, -1, -1 } };
+    short[][] monster_skill_tbl = { new short[]{ 14, -1, -1, -1, -1 } };	// 0 コウモリ: にらみ (5 つの欄から 1 つ引く)
     short[][] monster_group_tbl = { new short[]{ 2, 2, 3, 3, 1, 2, -1, -1 } };
     short[][] monster_dat_tbl2 = { new short[]{ 0, 1, 100, 1, 0, 0 }, new short[]{ 1, 1, 100, 3, 0, 0 }, new short[]{ 0, 1, 100, 1, 0, 0 }, new short[]{ 1, 1, 100, 3, 0, 0 } };
     short[][] ran_efe_draw_tbl;

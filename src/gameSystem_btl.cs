@@ -62,8 +62,8 @@ public partial class gameSystem
 
 	// 名前・説明テーブル
 	// GameLib の配列長に使うので null にしない (データは未設定)
-	public static string[] skill_name_tbl = { "ファイア", "ヒール", "", "", "", "", "", "", "", "", "", "", "", "" };	// スキル名 (skill_data_tbl と同じ行数)
-	public static string[] skill_setumei_tbl = { "敵１体に炎のダメージを与える。", "", "味方１人のＨＰを回復する。", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "" };	// スキル説明 (スキル番号*2+ページ)
+	public static string[] skill_name_tbl = { "ファイア", "ヒール", "", "", "", "", "", "", "", "", "", "", "", "", "にらみ" };	// スキル名 (skill_data_tbl と同じ行数)
+	public static string[] skill_setumei_tbl = { "敵１体に炎のダメージを与える。", "", "味方１人のＨＰを回復する。", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "敵１体の力を下げる。", "" };	// スキル説明 (スキル番号*2+ページ)
 	public static string[] zoku_name_tbl = { "炎", "水", "風", "光", "闇" };	// 属性名 (zoku_lv_idx と同じ 5 つ)
 	string[] emy_leader_setumei_tbl;					// 敵リーダー効果説明
 	string[] monster_name_tbl = { "", "", "スライム", "コウモリ" };	// モンスター名 (0,1,4,8 は倒すと全体が倒れるリーダー)

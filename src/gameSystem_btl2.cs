@@ -124,6 +124,7 @@ public partial class gameSystem
 		}
 		idx = app.btl_act_que_tbl[0];
 		btl_data_ini(app);
+		btl_stat_time_chk(app, idx);
 		app.keep_act_chr_idx = (sbyte)idx;
 		app.com_set_selUse = -1;
 		btl_dam_wait_cnt = 0;
@@ -227,12 +228,16 @@ public partial class gameSystem
 
 	/// <summary>
 	/// 敵の行動決定
+	/// 狙う相手: 前衛の生きている味方。ターゲットを取る力 (btl_mst_tag_thk, %) で一番ＨＰの低い相手、外れればランダム
+	/// 行動: スキル欄 (btl_emy_skill の 5 つ) から 1 つ引く。空き (名前表の外の番号) かＭＰ不足なら通常攻撃
 	/// </summary>
 	void btl_emy_act_set(GameLib app, int idx)
 	{
 		int i;
 		int n;
+		int skl;
 		int tag = -1;
+		int emy = idx - app.btl_ply_max;
 		int[] list = new int[12];
 
 		// 行動できない状態 (石化・停止)
@@ -241,20 +246,38 @@ public partial class gameSystem
 			app.btl_pha = 5;
 			return;
 		}
-		// 狙う相手: 前衛の生きているキャラからランダム
 		n = 0;
 		for (i = 0; i < app.btl_ply_max; i++)
 		{
 			if (app.btl_chr_hp[i] > 0 && app.btl_chr_area[i] < 3)
 			{
 				list[n++] = i;
+				if (tag == -1 || app.btl_chr_hp[i] < app.btl_chr_hp[tag])
+				{
+					tag = i;
+				}
 			}
 		}
-		if (n != 0)
+		if (n != 0 && srnd(app) % 100 >= app.btl_mst_tag_thk[emy])
 		{
 			tag = list[srnd(app) % n];
 		}
-		btl_atk_set(app, idx, tag);
+		i = srnd(app) % 5;
+		skl = app.btl_emy_skill[emy][i];
+		if (tag != -1 && skl >= 0 && skl < skill_name_tbl.Length && app.btl_chr_sp[idx] >= skill_data_tbl[skl][0])
+		{
+			// 回復スキルは自分に
+			if (skill_data_tbl[skl][3] == 10)
+			{
+				tag = idx;
+			}
+			app.btl_mst_skl_tbl_no[emy] = (sbyte)i;
+			btl_skill_exec(app, idx, skl, tag);
+		}
+		else
+		{
+			btl_atk_set(app, idx, tag);
+		}
 		app.btlemyTime = 1;
 	}
 
@@ -265,11 +288,7 @@ public partial class gameSystem
 	{
 		int i;
 		int tag;
-		int sp;
 
-		app.have_item_list_max = 0;
-		app.have_item_list[0] = app.btl_chr_skill[idx];
-		app.have_item_list_max = 1;
 		tag = app.btl_chr_skill_tag[idx];
 		if (tag < 0 || tag >= app.btl_chr_max || app.btl_chr_hp[tag] <= 0)
 		{
@@ -289,9 +308,20 @@ public partial class gameSystem
 			app.btl_pha = 5;
 			return;
 		}
-		// 消費MP (物理スキルはブレインポイント)
-		sp = ace_shouhi_sp_get(app, idx, skill_data_tbl[app.btl_chr_skill[idx]][0], app.btl_chr_skill[idx]);
-		if (app.btl_chr_skill[idx] >= 72 && app.btl_chr_skill[idx] < KEY_ALL_WORK_IDX)
+		btl_skill_exec(app, idx, app.btl_chr_skill[idx], tag);
+	}
+
+	/// <summary>
+	/// スキルの発動 (味方・敵): 消費ＭＰ (物理スキルはブレインポイント) を払い、前の行動の対象を消して tag だけを狙う
+	/// </summary>
+	void btl_skill_exec(GameLib app, int idx, int skl, int tag)
+	{
+		int sp;
+
+		app.have_item_list[0] = (short)skl;
+		app.have_item_list_max = 1;
+		sp = ace_shouhi_sp_get(app, idx, skill_data_tbl[skl][0], skl);
+		if (skl >= 72 && skl < KEY_ALL_WORK_IDX)
 		{
 			app.btl_chr_bp_write[idx] = Mathf.Max(app.btl_chr_bp_write[idx] - sp, 0);
 		}
@@ -559,11 +589,14 @@ public partial class gameSystem
 	}
 
 	/// <summary>
-	/// スキルのダメージ (回復スキル(種類10)は heel_hp_damage_get、攻撃スキルは btl_damage_get: 魔法は魔法の計算)
+	/// スキルのダメージ (回復スキル(種類10)は heel_hp_damage_get、攻撃スキルは btl_damage_get: 魔法は魔法の計算、種類9 (状態変化) はダメージなし)
+	/// 追加効果: 列 9/10 が状態変化の種類 (4～7 能力ダウン, 9～13 状態異常) なら kyoutuu_stat_set (値は列 12/13: 下げる量・成功率)
 	/// </summary>
 	void btl_skl_dam_set(GameLib app)
 	{
 		int i;
+		int j;
+		int k;
 		int tag;
 		int att = app.btl_act_que_tbl[0];
 		long dam;
@@ -581,7 +614,7 @@ public partial class gameSystem
 				dam = heel_hp_damage_get(app, app.btl_chr_mnd[att] + app.btl_chr_mnd2[att], app.skillIdxSta, att);
 				dam_draw_req(app, tag, dam, 0, KEY_DIR_14, 0);
 			}
-			else
+			else if (skill_data_tbl[app.skillIdxSta][3] != 9)
 			{
 				app.attack_hit_flg = true;
 				dam = btl_damage_get(app, att, tag, btl_com_dat_get(app, app.skillIdxSta) == 2 ? 1 : 0);
@@ -592,8 +625,37 @@ public partial class gameSystem
 				}
 				dam_draw_req(app, tag, -dam, 0, KEY_DIR_14, 0);
 			}
+			for (j = 0; j < 2; j++)
+			{
+				k = skill_data_tbl[app.skillIdxSta][9 + j];
+				if ((k >= 4 && k <= 7) || (k >= 9 && k <= KEY_DIR_SC_DN))
+				{
+					kyoutuu_stat_set(app, tag, k, skill_data_tbl[app.skillIdxSta][12 + j], skill_data_tbl[app.skillIdxSta][12 + j], 0, 1);
+				}
+			}
 		}
 		btl_moji_flg_skl_name(app);
+	}
+
+	// 状態変化のカウンター番号と状態のビット (btl_statu_reset が同じ組で消す)
+	static readonly int[][] btl_stat_cnt_tbl = {
+		new int[]{ 1, 0x200 }, new int[]{ 2, 0x400 }, new int[]{ 4, 0x800 }, new int[]{ 5, 0x8000 }, new int[]{ 6, 0x1000 }, new int[]{ KEY_DIR_18, 0x2000 },
+		new int[]{ 8, KEY_DIR_20 }, new int[]{ 9, 0x44 }, new int[]{ 10, KEY_DIR_3 }, new int[]{ 11, 0x88 } };
+
+	/// <summary>
+	/// 行動の番が来たキャラの状態変化を 1 つ進める: かかっている状態ごとに stat_counter_reset が数えて、切れれば消す
+	/// </summary>
+	void btl_stat_time_chk(GameLib app, int idx)
+	{
+		int i;
+
+		for (i = 0; i < btl_stat_cnt_tbl.Length; i++)
+		{
+			if ((app.btl_chr_stat[idx] & btl_stat_cnt_tbl[i][1]) != 0)
+			{
+				stat_counter_reset(app, idx, btl_stat_cnt_tbl[i][0], btl_stat_cnt_tbl[i][1], 0);
+			}
+		}
 	}
 
 	/// <summary>

@@ -163,6 +163,43 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void EnemySkillLowersPowerUntilItWearsOff()
+	{
+		using (GameRun run = new GameRun())
+		{
+			ToBattle(run);
+			gameSystem.GameLib app = run.App;
+			// State set-up: every enemy's five skill slots hold the bat's にらみ (one slot in the data), and
+			// the hero can take a long fight.
+			for (int e = 0; e < app.btl_chr_max - app.btl_ply_max; e++)
+				for (int i = 0; i < 5; i++) app.btl_emy_skill[e][i] = 14;
+			app.btl_chr_hp[0] = app.btl_chr_hp_write[0] = app.btl_chr_hp_max[0] = 999;
+			// 防御 (left column, middle) each turn: the enemies cast にらみ, the hero's power goes down.
+			bool named = false;
+			for (int i = 0; i < 3 && app.btl_chr_add_str[0] == 0; i++)
+			{
+				run.Do("wait 10", "tap 25 369");
+				for (int j = 0; j < 400 && !(app.btl_pha == 2 && app.btl_act_que_tbl[0] == 0); j++)
+				{
+					run.Do("wait 1");
+					named |= run.Screen.Contains("にらみ");
+				}
+			}
+			Assert.True(named);
+			Assert.True(app.btl_chr_add_str[0] < 0);
+			Assert.NotEqual(0, app.btl_chr_stat[0] & 0x22);
+			// It wears off after a few of the hero's turns (the enemies' MP allows one cast each).
+			for (int i = 0; i < 8 && app.btl_chr_add_str[0] < 0; i++)
+			{
+				run.Do("wait 10", "tap 25 369");
+				WaitCommand(run);
+			}
+			Assert.Equal(0, (int)app.btl_chr_add_str[0]);
+			Assert.Equal(0, app.btl_chr_stat[0] & 0x22);
+		}
+	}
+
+	[Fact]
 	public void AnItemHealsAndIsUsedUp()
 	{
 		using (GameRun run = new GameRun())
