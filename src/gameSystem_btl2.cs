@@ -367,6 +367,7 @@ public partial class gameSystem
 			app.area_check = 0;
 			app.selBtl = 4;
 			app.btl_menu_move_set_flg = true;
+			app.sftKeyChg = 3;		// 戻る
 			app.ret_btl_pha[app.ret_btl_pha_idx++] = app.btl_pha;
 			app.btl_pha = 7;
 			fast_tag_set(app, 1);
@@ -401,6 +402,7 @@ public partial class gameSystem
 			app.btl_menu_move_set_flg = true;
 			app.genFlg = 0;
 			app.selAsk = 0;
+			app.sftKeyChg = 3;		// 戻る (いいえ)
 			app.btl_pha = KEY_DIR_MOVE;
 		}
 		else if ((trg & (1L << BTL_KEY_AUTO)) != 0)
@@ -448,6 +450,11 @@ public partial class gameSystem
 			}
 			app.btl_pha = app.ret_btl_pha_idx > 0 ? app.ret_btl_pha[--app.ret_btl_pha_idx] : 2;
 			app.btl_menu_move_set_flg = false;
+			// コマンドに戻るなら戻るキーも外す (スキル・アイテムメニューに戻るならメニューの戻る)
+			if (app.btl_pha == 2)
+			{
+				app.sftKeyChg = 0;
+			}
 			return;
 		}
 		if (app.btl_pha == 7)
@@ -869,14 +876,11 @@ public partial class gameSystem
 	}
 
 	/// <summary>
-	/// ターゲットが決まったらメニューを閉じる
+	/// ターゲットが決まったらメニューと戻るキーを閉じる
 	/// </summary>
 	void btl_menu_close(GameLib app)
 	{
-		if (delegate_idx > 0)
-		{
-			app.sftKeyChg = 0;
-		}
+		app.sftKeyChg = 0;
 		kill_menu_all();
 		app.ret_btl_pha_idx = 0;
 	}
@@ -933,6 +937,10 @@ public partial class gameSystem
 		else if ((app.joyCnt & 9) != 0)
 		{
 			app.genFlg = (sbyte)(app.genFlg + 1 & 1);
+		}
+		if (ans != -1)
+		{
+			app.sftKeyChg = 0;
 		}
 		if (ans == 0)
 		{

@@ -97,6 +97,27 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void BackCancelsTheTargetChoiceAndTheEscapeQuestion()
+	{
+		using (GameRun run = new GameRun())
+		{
+			ToBattle(run);
+			gameSystem.GameLib app = run.App;
+			// 通常攻撃's target choice, then back (Escape): the commands again, not the quit question.
+			run.Do("wait 10", "tap 885 215", "wait 5");
+			Assert.Equal(7, app.btl_pha);
+			run.Do("key Escape", "wait 10");
+			Assert.Equal(2, app.btl_pha);
+			Assert.Equal(0, (int)app.game_end_flg);
+			// 逃走's question, then back: answered いいえ.
+			run.Do("tap 25 257", "wait 5", "key Escape", "wait 10");
+			Assert.Equal(2, app.btl_pha);
+			Assert.Equal(0, (int)app.game_end_flg);
+			Assert.Equal(34, (int)app.gamPha);
+		}
+	}
+
+	[Fact]
 	public void DefeatRefusesReviveAndGivesUpToTheTitle()
 	{
 		using (GameRun run = new GameRun())
