@@ -886,6 +886,11 @@ public partial class gameSystem
 	//-----------------------------------------------
 	public void kakin_dat_read(GameLib app) {
 		data_idx_load_short(app, app.kakin_hensu, 6, app.kakin_hensu.Length*2);
+		// 記録が無い (書いた印の kakin_hensu[2] が 0 のまま): 初回起動と同じく 0 個で書いておく
+		if(app.kakin_hensu[2] == 0) {
+			app.kakin_hensu[2] = 1;
+			kakin_dat_set(app,0,1);
+		}
 		int num=sint_get(app, app.kakin_hensu, 0)^273;
 		int i=0;
 		for(; i<app.kakin_hensuD.Length/2; i++) {

@@ -1,14 +1,15 @@
 // Issue 6: a random encounter on the grass field (map 2), the battle loop, victory, escape and game over,
 // skills, items, auto, level up and drops, retry and revive, run from the title as a user does.
 using System;
+using System.IO;
 using Xunit;
 
 public class BattleTests
 {
 	// New game (NORMAL), out of the town's east exit, then back and forth on the field until a battle starts.
-	static void ToBattle(GameRun run)
+	static void ToBattle(GameRun run, bool download = true)
 	{
-		run.NewGame();
+		run.NewGame(download);
 		run.Do(			"hold RightArrow 70", "wait 40", "hold DownArrow 20");
 		for (int i = 0; i < 20 && run.App.gamPha == 13; i++) run.Do(i % 2 == 0 ? "hold RightArrow 100" : "hold LeftArrow 100");
 		Assert.NotEqual(13, (int)run.App.gamPha);
@@ -43,9 +44,9 @@ public class BattleTests
 	static bool HeroCasts(gameSystem.GameLib app) { return app.btl_pha == 4 && app.btl_act_que_tbl[0] == 0 && app.btl_effect == 0x18; }
 
 	// All heroes down: the hero is left with 1 HP and guards until the enemies finish him.
-	static void ToGameOver(GameRun run)
+	static void ToGameOver(GameRun run, bool download = true)
 	{
-		ToBattle(run);
+		ToBattle(run, download);
 		run.App.btl_chr_hp[0] = run.App.btl_chr_hp_write[0] = 1;
 		for (int i = 0; i < 5 && run.App.gamPha == 34; i++)
 		{
@@ -120,18 +121,25 @@ public class BattleTests
 	[Fact]
 	public void DefeatRefusesReviveAndGivesUpToTheTitle()
 	{
-		using (GameRun run = new GameRun())
+		using (GameRun first = new GameRun())
 		{
-			ToGameOver(run);
-			Assert.Contains("ゲームオーバー", run.Screen);
-			// Revive: no item 356 and no paid currency, so it is refused and the screen stays.
-			run.Do("tap 480 280", "wait 5", "tap 480 280", "wait 30");
-			Assert.Equal(39, (int)run.App.gamPha);
-			// Give up, and はい on the question: back to the title.
-			run.Do("tap 480 444", "wait 5", "tap 480 444", "wait 30");
-			Assert.Contains("タイトルへ戻ります。", run.Screen);
-			run.Do("tap 480 362", "wait 5", "tap 480 362", "wait 300");
-			Assert.Contains("ＮＥＷ　ＧＡＭＥ", run.Screen);
+			// The currency record deleted after the first start: the next start reads the game's initial 0.
+			first.DownloadToTitle();
+			File.Delete(Path.Combine(first.save, "savedata6"));
+			using (GameRun run = new GameRun(first.save))
+			{
+				ToGameOver(run, false);
+				Assert.Contains("ゲームオーバー", run.Screen);
+				Assert.Contains("現在の所持魔精石：0", run.Screen);
+				// Revive: no item 356 and no paid currency, so it is refused and the screen stays.
+				run.Do("tap 480 280", "wait 5", "tap 480 280", "wait 30");
+				Assert.Equal(39, (int)run.App.gamPha);
+				// Give up, and はい on the question: back to the title.
+				run.Do("tap 480 444", "wait 5", "tap 480 444", "wait 30");
+				Assert.Contains("タイトルへ戻ります。", run.Screen);
+				run.Do("tap 480 362", "wait 5", "tap 480 362", "wait 300");
+				Assert.Contains("ＮＥＷ　ＧＡＭＥ", run.Screen);
+			}
 		}
 	}
 

@@ -45,10 +45,10 @@ public sealed class GameRun : IDisposable
 	}
 
 	// ＮＥＷ　ＧＡＭＥ (the first tap moves the cursor, the second takes it), accept the terms, NORMAL:
-	// the hero stands on the start map.
-	public void NewGame()
+	// the hero stands on the start map. download: false when the save folder already holds the data.
+	public void NewGame(bool download = true)
 	{
-		DownloadToTitle();
+		if (download) DownloadToTitle(); else Do("wait 600");
 		Do("tap 452 444", "wait 5", "tap 452 444", "wait 30",
 			"tap 480 570", "wait 5", "tap 480 570", "wait 30",
 			"tap 377 422", "wait 5", "tap 377 422", "wait 180");
