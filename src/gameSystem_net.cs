@@ -156,8 +156,8 @@ public partial class gameSystem {
 		"１枚につき１回、メインメニューの練成画面から練成イベントに参加",
 		"できます。",
 	};
-	private string[] retry_str = { "120ジェムで復活", "リトライ", "タイトルに戻る", "復活の薬で復活" };	// 全滅時の選択肢 (逃走戦闘など)
-	private string[] retry_str2 = { "120ジェムで復活", "リトライ", "あきらめる", "復活の薬で復活" };	// 全滅時の選択肢
+	private string[] retry_str = { "魔精石120個で復活", "リトライ", "タイトルに戻る", "復活の薬で復活" };	// 全滅時の選択肢 (逃走戦闘など)
+	private string[] retry_str2 = { "魔精石120個で復活", "リトライ", "あきらめる", "復活の薬で復活" };	// 全滅時の選択肢
 	private string[][] pre_response_tbl;					// キャラ別の返答
 
 	private static string[][] analytics_send_str_make() {
