@@ -990,6 +990,53 @@ public partial class gameSystem
 			return;
 		}
 	}
+	// The bust loader of the rename and status screens: menu_stat_img_set_flg counts the frames of
+	// loading text and the bust (image 4) is loaded on the frame it reaches 0. The rename screen asks
+	// with a count (20) for the bust of show_chr; the status screen asks with chr | 0xA0
+	// (menu_stat_img_set), a negative value that names the character in its low bits and is
+	// served on the next frame.
+	private void menu_stat_img_load(gameSystem.GameLib app)
+	{
+		int chr = (int)app.show_chr;
+		if (this.menu_stat_img_set_flg < 0)
+		{
+			chr = this.menu_stat_img_set_flg & 0x1f;
+			this.menu_stat_img_set_flg = 1;
+		}
+		this.menu_stat_img_set_flg -= 1;
+		if (this.menu_stat_img_set_flg == 0)
+		{
+			if (chr != 0)
+			{
+				if (chr != 1)
+				{
+					if (chr != 2)
+					{
+						if (chr == 3)
+						{
+							this.image_ptn_set_name_png(app, "set1", 4, this.bup03_ptn, 1043, 3, 120);
+						}
+					}
+					else
+					{
+						this.image_ptn_set_name_png(app, "set1", 4, this.bup02_ptn, 989, 2, 120);
+					}
+				}
+				else if ((int)app.scr_hensu[2] >= 85 && (int)app.scr_hensu[460] != 1 && (int)app.scr_hensu[460] != 31)
+				{
+					this.image_ptn_set_name_png(app, "set1", 4, this.bup08_ptn, 1309, 8, 120);
+				}
+				else
+				{
+					this.image_ptn_set_name_png(app, "set1", 4, this.bup01_ptn, 935, 1, 120);
+				}
+			}
+			else
+			{
+				this.image_ptn_set_name_png(app, "set1", 4, this.bup00_ptn, 881, 0, 120);
+			}
+		}
+	}
 	private void name_input_draw1(gameSystem.GameLib app)
 	{
 		this.draw_menu_back(app);
@@ -1008,47 +1055,13 @@ public partial class gameSystem
 			136,
 			-128
 		};
-		// menu_stat_img_set_flg counts the frames of loading text; the bust image is loaded on the
-		// frame it reaches 0.
+		// menu_stat_img_set_flg != 0: the bust is loading (menu_stat_img_load).
 		if (this.menu_stat_img_set_flg != 0)
 		{
-			this.menu_stat_img_set_flg -= 1;
 			this.__setColor(app, 16777215);
 			this.setHutiColor(app, 0);
 			this.drawString_sub(app, "Now Loading...", 720, 302, 9);
-			if (this.menu_stat_img_set_flg == 0)
-			{
-				int chr = (int)app.show_chr;
-				if (chr != 0)
-				{
-					if (chr != 1)
-					{
-						if (chr != 2)
-						{
-							if (chr == 3)
-							{
-								this.image_ptn_set_name_png(app, "set1", 4, this.bup03_ptn, 1043, 3, 120);
-							}
-						}
-						else
-						{
-							this.image_ptn_set_name_png(app, "set1", 4, this.bup02_ptn, 989, 2, 120);
-						}
-					}
-					else if ((int)app.scr_hensu[2] >= 85 && (int)app.scr_hensu[460] != 1 && (int)app.scr_hensu[460] != 31)
-					{
-						this.image_ptn_set_name_png(app, "set1", 4, this.bup08_ptn, 1309, 8, 120);
-					}
-					else
-					{
-						this.image_ptn_set_name_png(app, "set1", 4, this.bup01_ptn, 935, 1, 120);
-					}
-				}
-				else
-				{
-					this.image_ptn_set_name_png(app, "set1", 4, this.bup00_ptn, 881, 0, 120);
-				}
-			}
+			this.menu_stat_img_load(app);
 		}
 		else if ((int)app.show_chr == 1 && (int)app.scr_hensu[2] >= 85 && (int)app.scr_hensu[460] != 1 && (int)app.scr_hensu[460] != 31)
 		{

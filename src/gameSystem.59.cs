@@ -206,6 +206,7 @@ public partial class gameSystem
             setHutiColor(app, 0);
 
             drawString_sub(app, "Now Loading...", 720, 302, 9);
+            menu_stat_img_load(app);
         }
         else
         {

@@ -267,6 +267,7 @@ public partial class gameSystem
 					app.selGrp = 0;
 					app.selSys = 0;
 					app.selOpt = 0;
+					app.selEqu = 0;
 				}
 			}
 			// 戦闘中の呼出しか

@@ -782,6 +782,7 @@ public partial class gameSystem
 		app.selSubMnu = 0;
 		app.sftKeyChg = 3;
 		app.sftKeyChg2 = 0;
+		app.selGrp = 1;
 		app.bk_bgm = (int)shared_data.bgm_no;
 		if (app.title_jump == 0) {
 			add_menu(menu_help_ctrl, menu_help_draw, menu_help_ret);

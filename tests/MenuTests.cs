@@ -235,6 +235,7 @@ public class MenuTests
 			Assert.Equal(48, run.App.mnuFlg);
 			Assert.Equal(5, run.App.selMnu);
 			Assert.Contains("熟練度", run.Screen);
+			Assert.DoesNotContain("Now Loading...", run.Screen);	// the portrait's load is served
 			run.Do("key Escape", "wait 30");
 			Assert.Equal(32, run.App.mnuFlg);
 			Assert.Contains("[set_013 60,86 ", run.Screen);
@@ -249,12 +250,13 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void ReturnToTitleFromTheSystemMenuReachesTheTitle()
+	public void ReturnToTitleFromTheSystemMenuAfterTheTacticsScreenReachesTheTitle()
 	{
 		using (GameRun run = new GameRun())
 		{
 			run.NewGame();
-			OpenSystemMenu(run);
+			// After the tactics screen's plans tab (icon 6, then its tab), one はい still reaches the title.
+			run.Do("tap 900 350", "wait 30", "tap 250 310", "wait 30", "tap 480 100", "wait 30", "key Escape", "wait 30", "tap 430 320", "wait 30");
 			run.Do("tap 610 315", "wait 10", "tap 610 315", "wait 30");
 			Assert.Contains("タイトルに戻りますか？", run.Screen);
 			run.Do("tap 620 370", "wait 10", "tap 620 370", "wait 300");

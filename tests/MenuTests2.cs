@@ -167,8 +167,15 @@ public class MenuTests2
 			Assert.Contains("？？？？？？？？？", run.Screen);
 			run.Do("key Escape", "wait 30");
 
-			Press(run, 432, 322);
+			run.Do("tap 432 322", "wait 30");
 			Assert.Equal(15, run.App.selMnu);
+			Assert.Contains("見たい項目を選んでください。", run.Screen);
+			// A topic's page, then the next one; back returns to the list, then to the system menu.
+			run.Do("tap 480 220", "wait 10");
+			Assert.Contains("１／２", run.Screen);
+			run.Do("tap 750 590", "wait 10");
+			Assert.Contains("２／２", run.Screen);
+			run.Do("key Escape", "wait 10");
 			Assert.Contains("見たい項目を選んでください。", run.Screen);
 			run.Do("key Escape", "wait 30");
 			Assert.Equal(7, run.App.selMnu);
