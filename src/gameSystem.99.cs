@@ -8,7 +8,7 @@ public partial class gameSystem {
 
 
 	private short[][] bt_map_kousei_dat = { new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 } };				// 戦闘背景マップ構成データ
-	private short[] lv_toppa_bonus_taru_tbl;			// Ｖ突破宝箱ＢＯＮＵＳ
+	private short[] lv_toppa_bonus_taru_tbl = { 999, 0, 0 };			// Ｖ突破宝箱ＢＯＮＵＳ {レベル, アイテム, 個数}: このデータには無し (届かないレベル 999 の 1 段だけ)
 	private short[] hanten_emy_model_tbl = new short[0];				// 反転敵キャラ
 	private short[] hanten_otomo_model_tbl = new short[0];				// 反転おともキャラ
 	private short[] gattai_magic_ptn_tbl;				// 合体魔法

@@ -203,8 +203,8 @@ public partial class gameSystem
 	//----------------------------------------------------------
 	//	表・文字列
 	//----------------------------------------------------------
-	// 仲間の初期名 (0-3), 話し手の名前 (%N の番号: 11 村人, 12 道具屋)
-	string[] chr_name_tbl = { "アルト", "リナ", "ガルド", "ミオ", "", "", "", "", "", "", "", "村人", "道具屋" };
+	// 仲間の初期名 (0-3), 話し手の名前 (%N の番号: 11 村人, 12 道具屋, 13 長老)
+	string[] chr_name_tbl = { "アルト", "リナ", "ガルド", "ミオ", "", "", "", "", "", "", "", "村人", "道具屋", "長老" };
 	// プロローグ {行の種類, 文字列}
 	string[][] prologue2_str;
 	// 紹介文
@@ -549,6 +549,9 @@ public partial class gameSystem
 		if (app.menu_act_time < 0) {
 			app.menu_act_time++;
 			app.map_rewrite_flg = 1;
+			if (app.menu_act_time == 0) {
+				app.sftKeyChg = 3;	// 出きったら ソフトキー 1 が「戻る」: 戻るで閉じる (積んだ画面から戻った時と同じ)
+			}
 			return;
 		}
 		if (app.menu_act_time > 0) {
@@ -1024,16 +1027,91 @@ public partial class gameSystem
 	}
 
 	//-------------------------------------------------------------------------
-	// 記録・トロフィー (メインメニュー右下, キー 36): 冒険の記録と, サインイン・実績のボタン
-	// (右上, gpg_key_ctrl/draw)。genCnt は宝箱の総数 (menu_rireki_init)
+	// 記録・トロフィー (メインメニュー右下, キー 36): 冒険の記録, トロフィー (trophy_set が game_center_save に
+	// 記録する モード 0 の番号 1～: 5 つで 1 ページ, ページ selGrp, 行 selOpt) と報酬の受け取り,
+	// サインイン・実績のボタン (右上, gpg_key_ctrl/draw)。genCnt は宝箱の総数 (menu_rireki_init)
 	//-------------------------------------------------------------------------
+	// トロフィーの数 (trophy_tbl の先頭のモード 0 の行)
+	int rireki_trophy_num()
+	{
+		int i;
+		for (i = 0; trophy_tbl[i][0] == 0; i++) {
+		}
+		return i;
+	}
+
+	// トロフィー n (1～) の状態: 0 未獲得, 1 報酬待ち, 2 受け取り済み・報酬なし
+	int rireki_trophy_stat(GameLib app, int n)
+	{
+		if (bit_data_get(game_center_save, n, 32) == 0) {
+			return 0;
+		}
+		if (n - 1 < trophy_housyuu_get_hen_tbl.Length && app.scr_hensu[trophy_housyuu_hen_get(n - 1)] == 0) {
+			return 1;
+		}
+		return 2;
+	}
+
 	void menu_rireki_ctrl(GameLib app)
 	{
+		int i, n;
+		int max = (rireki_trophy_num() + 4) / 5;
+		int ret = menu_flick_chk(app, app.selGrp, max - 1);
+
+		if (ret == 0) {
+			ret = page_window_touch_ctrl(app, 480, 286, KEY_DIR_14, KEY_DIR_22, max, app.selGrp);
+			if (ret > 0) {
+				if (ret - 1 != app.selGrp) {
+					snd_req_sub(app, KEY_DIR_10, 1);
+					menu_flick_set(app, ret - 1, app.selGrp, 1, 0);
+				} else {
+					page_window_touch_init(app);
+				}
+			} else if ((app.joyCnt & 1225L) == 0L && (app.joyOldOffTrg & (0x1fL << 14)) != 0L || (app.joyTrg & _KEY_DIR_SELECT) != 0L) {
+				// 行のタッチはその行を選び, 選んだ行 (決定も) の報酬が待っていれば受け取る
+				if ((app.joyTrg & _KEY_DIR_SELECT) == 0L) {
+					app.selOpt = get_sc_key_idx(app.joyOldOffTrg & (0x1fL << 14));
+				}
+				n = app.selGrp * 5 + app.selOpt + 1;
+				if (n <= rireki_trophy_num() && rireki_trophy_stat(app, n) == 1) {
+					snd_req_sub(app, KEY_DIR_10, 1);
+					app.scr_hensu[trophy_housyuu_hen_get(n - 1)] = 1;
+					hen_gold_add(app, trophy_housyuu_gold_tbl[n - 1]);
+					dialog(app, "報酬として" + get_str_large_num(app, trophy_housyuu_gold_tbl[n - 1], 1) + "ゴールドを受け取った！");
+				}
+			} else if ((app.joyCnt & 9L) != 0L) {
+				// 上 (1)・下 (8) で行, 右 (64)・左 (128) でページ
+				snd_req_sub(app, KEY_DIR_9, 1);
+				app.selOpt = (app.selOpt + (((app.joyCnt & 8L) != 0L) ? 1 : 4)) % 5;
+			} else if ((app.joyCnt & 192L) != 0L) {
+				i = ((app.joyCnt & 64L) != 0L) ? 1 : -1;
+				if (app.selGrp + i >= 0 && app.selGrp + i < max) {
+					snd_req_sub(app, KEY_DIR_9, 1);
+					app.menu_pos_add_x = 0;
+					app.menu_pos_spd_x = -i;
+				}
+			}
+		} else if (ret == 2) {
+			menu_flick_set(app, 0, app.selGrp, 1, 1);
+		} else if (ret == 3) {
+			menu_flick_set(app, max - 1, app.selGrp, 1, 1);
+		}
+		if (menu_flick_ctrl(app, ref app.selGrp, 1) != 0) {
+			if (app.menu_flick_jump_idx >= 0) {
+				app.selGrp = app.menu_flick_jump_idx;
+				app.menu_flick_jump_idx = -1;
+			}
+			app.selOpt = 0;
+		}
 		gpg_key_ctrl(app);
 	}
 
 	void menu_rireki_draw(GameLib app)
 	{
+		int i, n, t, y, stat;
+		int max = (rireki_trophy_num() + 4) / 5;
+		int x = app.menu_pos_add_x;
+
 		window_draw(app, 6, 8, 780, 104, 8192, 0, 100);
 		window_draw(app, 72, 117, 816, 436, KEY_DIR_18, 0, 100);
 		__setColor(app, 0xffffff);
@@ -1044,7 +1122,30 @@ public partial class gameSystem
 		drawString_sub(app, "倒した敵", 110, 160, 0);
 		drawString_sub(app, get_str_large_num(app, sint_get(app, app.scr_hensu, 1260), 1), 700, 160, 1);
 		drawString_sub(app, "開けた宝箱", 110, 230, 0);
-		drawString_sub(app, get_str_large_num(app, sint_get(app, app.scr_hensu, 1267), 1) + "／" + get_str_large_num(app, app.genCnt, 1), 700, 230, 1);
+		drawString_sub(app, get_str_large_num(app, app.scr_hensu[1267], 1) + "／" + get_str_large_num(app, app.genCnt, 1), 700, 230, 1);
+		drawString_sub(app, "トロフィー", 110, 280, 0);
+		page_window_draw(app, 480, 286, KEY_DIR_14, KEY_DIR_22, max, app.selGrp, app.menu_pos_add_x, 960);
+		for (i = 0; i < 5; i++) {
+			n = app.selGrp * 5 + i + 1;
+			if (n > rireki_trophy_num()) {
+				break;
+			}
+			y = 330 + i * 42;
+			stat = rireki_trophy_stat(app, n);
+			t = 128;
+			if (i == app.selOpt) {
+				t |= 16384;
+			}
+			draw_win_cur_area(app, 100 + x, y - 6, 760, 40, t, 1, 100, 14 + i);
+			__setColor(app, 0x493324);
+			drawString_sub(app, stat == 0 ? "？？？？？？" : notify_achievement_tbl[n - 1][0], 120 + x, y, 0);
+			if (stat == 1) {
+				__setColor(app, 0xff0000);
+				drawString_sub(app, "報酬を受け取る", 840 + x, y, 1);
+			} else if (stat == 2 && n - 1 < trophy_housyuu_get_hen_tbl.Length) {
+				drawString_sub(app, "受け取り済み", 840 + x, y, 1);
+			}
+		}
 		gpg_key_draw(app);
 	}
 

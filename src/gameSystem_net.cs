@@ -136,7 +136,8 @@ public partial class gameSystem {
 	private int trppy_data_ana_ach_hidx;
 	private int trppy_data_ana_ach_fidx;
 	private int trppy_data_ana_ach_fmem;
-	private int[] trophy_housyuu_get_hen_tbl = { };				// トロフィー報酬 -> 変数番号 (このデータには報酬のあるトロフィーなし)
+	private int[] trophy_housyuu_get_hen_tbl = { 4600, 4601, 4602, 4603, 4604, 4605, 4606, 4607, 4608 };	// トロフィー 1～9 の報酬 -> 受け取り済みの変数番号
+	private int[] trophy_housyuu_gold_tbl = { 100, 100, 100, 100, 100, 100, 100, 100, 100 };	// トロフィー 1～9 の報酬 (ゴールド)
 
 	//----------------------------------
 	// シェア

@@ -266,6 +266,43 @@ public class MenuTests
 		}
 	}
 
+	static int Gold(GameRun run) { return (run.App.scr_hensu[469] & 0xffff) + run.App.scr_hensu[470] * 65536; }
+
+	[Fact]
+	public void TheRecordsScreenCountsTheChestAndPaysATrophysRewardOnce()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.NewGame();
+			// The town chest (15,10), then back up to row 7; the elder's talk after the first won
+			// battle records trophy 1, and the menu's records button shows its alert.
+			run.Do("hold RightArrow 41", "wait 5", "hold DownArrow 20", "wait 5", "key Return", "wait 60", "key Return", "wait 30", "hold UpArrow 8", "wait 10");
+			run.Story(77);
+			run.Do("tap 900 350", "wait 30");
+			Assert.Contains("[set_005 862,", run.Screen);
+			run.Do("tap 840 490", "wait 30");
+			Assert.Contains("開けた宝箱", run.Screen);
+			Assert.Contains("１／１", run.Screen);
+			Assert.Contains("はじめのいっぽ", run.Screen);
+			Assert.Contains("報酬を受け取る", run.Screen);
+
+			// Its row taken: the reward once, then the row says so and the alert is gone.
+			int gold = Gold(run);
+			run.Do("tap 500 350", "wait 30");
+			Assert.Contains("報酬として１００ゴールドを受け取った！", run.Screen);
+			run.Do("tap 480 320", "wait 20", "tap 500 350", "wait 30");
+			Assert.Equal(gold + 100, Gold(run));
+			Assert.Contains("受け取り済み", run.Screen);
+
+			// The second page: trophies 6 to 9, not yet earned.
+			run.Do("key RightArrow", "wait 40");
+			Assert.Equal(4, System.Text.RegularExpressions.Regex.Matches(run.Screen, "？？？？？？").Count);
+			run.Do("key Escape", "wait 30");
+			Assert.Equal(32, run.App.mnuFlg);
+			Assert.DoesNotContain("[set_005 862,", run.Screen);
+		}
+	}
+
 	// State set-up: no data path gives a weapon without paid currency (the gacha), so the test adds
 	// どうのつるぎ (100) as a found weapon is added.
 	static void GiveWeapon(GameRun run)

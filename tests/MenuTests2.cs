@@ -9,10 +9,12 @@ public class MenuTests2
 		run.Do($"tap {x} {y}", "wait 5", $"tap {x} {y}", "wait 30");
 	}
 
-	// ＮＥＷ　ＧＡＭＥ, the terms, NORMAL, then the field's menu button: the 10 icons.
-	static void NewGameMenu(GameRun run)
+	// ＮＥＷ　ＧＡＭＥ, the terms, NORMAL, the story played to story (GameRun.Story), then the field's
+	// menu button: the 10 icons.
+	static void NewGameMenu(GameRun run, int story = 0)
 	{
 		run.NewGame();
+		if (story > 0) run.Story(story);
 		run.Do("tap 900 350", "wait 30");
 		Assert.Equal(32, run.App.mnuFlg);
 	}
@@ -58,21 +60,24 @@ public class MenuTests2
 	{
 		using (GameRun run = new GameRun())
 		{
-			NewGameMenu(run);
-			// Locked below story 120 (icon drawn dim, tap refused).
+			// Locked below story 120 (icon drawn dim, tap refused); the elder's next talk gives 120.
+			NewGameMenu(run, 77);
 			run.Do("tap 615 130", "wait 30");
 			Assert.Equal(32, run.App.mnuFlg);
-
-			// State set-up: this data's story never reaches 120.
-			run.App.scr_hensu[1] = 120;
+			run.Do("key Escape", "wait 30");
+			Assert.Equal(0, run.App.mnuFlg);
+			run.Elder(2);
+			run.Do("tap 900 350", "wait 30");
 			Open(run, 615, 130, 3);
 			Assert.Contains("物理スキル研究所", run.Screen);
 			Assert.Contains("魔法スキル研究所", run.Screen);
 			Assert.Contains("投資する", run.Screen);
-			// 投資する on the physical lab: 100 gold for LV 2.
-			run.Do("tap 225 465", "wait 30");
+			// 投資する on the physical lab: 100 gold for LV 2 (confirm: after the walk the game is in key
+			// mode, where the selected lab's button takes no touch).
+			int gold = run.App.scr_hensu[469];
+			run.Do("key Return", "wait 30");
 			Assert.Equal(1, run.App.scr_hensu[3481]);
-			Assert.Contains("2900", run.Screen);
+			Assert.Contains("  " + (gold - 100) + "\n", run.Screen);
 			BackToIcons(run);
 
 			// Icon 4, the weapon workshop: its three jobs and the character question.
@@ -88,7 +93,7 @@ public class MenuTests2
 	{
 		using (GameRun run = new GameRun())
 		{
-			NewGameMenu(run);
+			NewGameMenu(run, 77);
 			// Icon 6: the formation tab first, then the plans tab (touch key 35).
 			Open(run, 250, 310, 18);
 			Assert.Contains("移動させたいキャラを選んでください。", run.Screen);
@@ -103,8 +108,7 @@ public class MenuTests2
 			Assert.Contains("バランス重視で！", run.Screen);
 			BackToIcons(run);
 
-			// Icon 8, the farm (story 75; state set-up as for the lab).
-			run.App.scr_hensu[1] = 75;
+			// Icon 8, the farm (story 75).
 			Open(run, 615, 315, 8);
 			Assert.Contains("空きエリア", run.Screen);
 			// 設備編集 (button key 25), the first plot, 畑, then はい: the plot holds a field.
@@ -143,14 +147,13 @@ public class MenuTests2
 	{
 		using (GameRun run = new GameRun())
 		{
-			NewGameMenu(run);
+			NewGameMenu(run, 25);
 			Open(run, 430, 320, 7);
 			// Load with no save: dimmed and refused (ttlDsp 0 from menu_sys_init).
 			run.Do("tap 340 135", "wait 30");
 			Assert.Equal(7, run.App.selMnu);
 
-			run.App.scr_hensu[1] = 25;	// State set-up: skills unlock at story 25.
-			Press(run, 520, 135);
+			Press(run, 520, 135);	// skills: story 25
 			Assert.Equal(12, run.App.selMnu);
 			Assert.Contains("ファイア", run.Screen);
 			run.Do("key Escape", "wait 30");
@@ -201,10 +204,9 @@ public class MenuTests2
 	{
 		using (GameRun run = new GameRun())
 		{
-			NewGameMenu(run);
-			run.App.scr_hensu[1] = 120;	// State set-up as in the lab test.
+			NewGameMenu(run, 120);
 			Open(run, 615, 130, 3);
-			run.Do("tap 225 465", "wait 30");
+			run.Do("key Return", "wait 30");
 			Assert.Equal(1, run.App.scr_hensu[3481]);
 			BackToIcons(run);
 
@@ -220,7 +222,7 @@ public class MenuTests2
 
 			// A second investment after the save, then load from the field: LV back to the saved one.
 			Open(run, 615, 130, 3);
-			run.Do("tap 225 465", "wait 30");
+			run.Do("key Return", "wait 30");
 			Assert.Equal(2, run.App.scr_hensu[3481]);
 			BackToIcons(run);
 			Open(run, 430, 320, 7);
