@@ -15,7 +15,7 @@ public partial class gameSystem
     int[][] chart_chk_tbl;
     float[,] btl_atk_snd_req_tbl;
     byte[] wep_tex_chg_tbl = { 0, 0, 0, 0, 0 };	// 武器 100～104: 絵の切り替え無し
-    byte[] amr_tex_chg_tbl;
+    byte[] amr_tex_chg_tbl = { 0 };	// 鎧 180: 絵の切り替え無し (p0)
 
     string[] ace_fbx_name;
     short[] ace_fbx_chg_tbl = new short[0];

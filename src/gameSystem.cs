@@ -36,7 +36,7 @@ public partial class gameSystem{
     private short[] map_monster_lv_tbl = { 1, 1, 1, 1 };
 
     private int[] slv_late = { 80, 100, 120, 150 };
-    private short[][] equ_up_stat_tbl = { new short[8], new short[8], new short[8], new short[8], new short[8] };	// 装備の能力上昇 (%) [装備番号-100][HP, MP, 力, 体力, 魔力, すばやさ, 6, 7] (100～104 つるぎ: 無し)
+    private short[][] equ_up_stat_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 205), i => new short[8]));	// 装備の能力上昇 (%) [装備番号-100][HP, MP, 力, 体力, 魔力, すばやさ, 6, 7] (装備 100～304: みな無し)
 
 
     private void id_drawImageNum(GameLib app,int idx,int x,int y)

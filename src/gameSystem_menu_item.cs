@@ -22,6 +22,15 @@ public partial class gameSystem
 		return tbl;
 	}
 
+	// 数値表の idx から vals を置く (int_rows で作った表の飛び番号)
+	static int[] int_set(int[] tbl, int idx, params int[] vals)
+	{
+		for (int i = 0; i < vals.Length; i++) {
+			tbl[idx + i] = vals[i];
+		}
+		return tbl;
+	}
+
 	// 文字列表を n 個にして (足りない所は "")、idx から rows を置く
 	static string[] str_rows(int n, string[] head, int idx, params string[] rows)
 	{

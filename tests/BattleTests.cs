@@ -7,9 +7,10 @@ using Xunit;
 public class BattleTests
 {
 	// New game (NORMAL), out of the town's east exit, then back and forth on the field until a battle starts.
-	static void ToBattle(GameRun run, bool download = true)
+	static void ToBattle(GameRun run, bool download = true, int story = 0)
 	{
 		run.NewGame(download);
+		if (story > 0) run.Story(story);
 		run.Do(			"hold RightArrow 70", "wait 40", "hold DownArrow 20");
 		for (int i = 0; i < 20 && run.App.gamPha == 13; i++) run.Do(i % 2 == 0 ? "hold RightArrow 100" : "hold LeftArrow 100");
 		Assert.NotEqual(13, (int)run.App.gamPha);
@@ -44,9 +45,9 @@ public class BattleTests
 	static bool HeroCasts(gameSystem.GameLib app) { return app.btl_pha == 4 && app.btl_act_que_tbl[0] == 0 && app.btl_effect == 0x18; }
 
 	// All heroes down: the hero is left with 1 HP and guards until the enemies finish him.
-	static void ToGameOver(GameRun run, bool download = true)
+	static void ToGameOver(GameRun run, bool download = true, int story = 0)
 	{
-		ToBattle(run, download);
+		ToBattle(run, download, story);
 		run.App.btl_chr_hp[0] = run.App.btl_chr_hp_write[0] = 1;
 		for (int i = 0; i < 5 && run.App.gamPha == 34; i++)
 		{
@@ -344,11 +345,10 @@ public class BattleTests
 	{
 		using (GameRun run = new GameRun())
 		{
-			ToGameOver(run);
+			// The elder's story step after the first won battle gives one 全快復活の宝玉 (item 356).
+			ToGameOver(run, true, 77);
 			gameSystem.GameLib app = run.App;
-			// State set-up: one 全快復活の宝玉 (item 356); nothing in the data gives it.
-			app.scr_flg[651] = 1;
-			run.Do("wait 2");
+			Assert.Equal(1, (int)app.scr_flg[651]);
 			Assert.Contains("「全快復活の宝玉」の所持数：", run.Screen);
 			run.Do("tap 480 280", "wait 5", "tap 480 280", "wait 30");
 			Assert.Contains("「全快復活の宝玉」で全回復し、途中から戦闘を再開します。", run.Screen);

@@ -303,12 +303,17 @@ public class MenuTests
 		}
 	}
 
-	// State set-up: no data path gives a weapon without paid currency (the gacha), so the test adds
-	// どうのつるぎ (100) as a found weapon is added.
-	static void GiveWeapon(GameRun run)
+	// From the town's row 7: the weapon and armour seller (17,8), his 買う list; どうのつるぎ (80) and
+	// かわのよろい (60) bought, one each (a row, one unit, はい), and the shop left.
+	static void BuyEquipment(GameRun run)
 	{
-		typeof(gameSystem).GetMethod("add_have_wep_item", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-			.Invoke(run.host.game, new object[] { run.App, 100, 0, new short[0] });
+		for (int i = 0; i < 120 && run.App.gchr_x[run.App.plyIdx] != 1020; i++) run.Do("hold RightArrow 1", "wait 4");
+		run.Do("hold DownArrow 4", "wait 5", "key Return", "wait 60", "key Return", "wait 30", "key Return", "wait 60", "key Return", "wait 60");
+		Assert.Contains("かわのよろい", run.Screen);
+		run.Do("key Return", "wait 20", "key Return", "wait 20", "key RightArrow", "wait 5", "key Return", "wait 20", "key Return", "wait 20",
+			"key RightArrow", "wait 10", "key Return", "wait 20", "key Return", "wait 20", "key RightArrow", "wait 5", "key Return", "wait 20", "key Return", "wait 20",
+			"key Escape", "wait 30");
+		Assert.Equal(2860, run.App.scr_hensu[469]);
 	}
 
 	static int HeldWeapons(GameRun run)
@@ -367,7 +372,7 @@ public class MenuTests
 		using (GameRun run = new GameRun())
 		{
 			run.NewGame();
-			GiveWeapon(run);
+			BuyEquipment(run);
 			// Items -> the weapons tab; taking the row marks it, then the discard button and はい.
 			run.Do("tap 900 350", "wait 30", "tap 70 95", "wait 30", "tap 340 129", "wait 20");
 			Assert.Contains("どうのつるぎ", run.Screen);
@@ -389,7 +394,7 @@ public class MenuTests
 		using (GameRun run = new GameRun())
 		{
 			run.NewGame();
-			GiveWeapon(run);
+			BuyEquipment(run);
 			run.Do("tap 900 350", "wait 30", "tap 250 125", "wait 10", "tap 250 125", "wait 30");
 			Assert.Contains("何も装備されていません。", run.Screen);
 			Assert.Matches(@"483, 167  3\n", run.Screen);		// ATK 3
@@ -417,6 +422,11 @@ public class MenuTests
 			Assert.Equal(-1, run.App.scr_hensu[675]);
 			Assert.Matches(@"483, 167  3\n", run.Screen);
 			Assert.Equal(1, HeldWeapons(run));
+
+			// The armour slot (taken, then its list): かわのよろい, DEF 6 -> 11.
+			run.Do("tap 200 400", "wait 20", "tap 200 400", "wait 20", "tap 250 250", "wait 20");
+			Assert.Equal(180, run.App.scr_hensu[683]);
+			Assert.Matches(@"6\d\d, 167  11\n", run.Screen);
 
 			// The third card slot is paid: with no currency (the billing stand-in sells none) it stays locked.
 			run.Do("tap 600 460", "wait 10", "tap 600 460", "wait 20");
