@@ -76,7 +76,7 @@ public sealed class GameRun : IDisposable
 	}
 
 	// From the town's row 7: out through its east exit onto the grass field (1,8), down to row 9
-	// (below the lure keeper at 4,8) and back and forth there until a random encounter, won; then
+	// and back and forth there until a random encounter, won; then
 	// west along row 9 and up to the field's west exit (0,8) into the town again (any later
 	// encounter won as well).
 	public void WinABattle()

@@ -376,7 +376,7 @@ public class ShopTests
 		return System.Array.FindAll(fought, f => f).Length;
 	}
 
-	// The lure keeper stands on the grass field, two cells right of where the town's exit leads: talking
+	// The lure keeper stands on the grass field at (4,7), above the row the town's exit leads to: talking
 	// opens the lure screen (message game 12) with a full gauge; すぐに戦闘開始！ -> はい calls a group of
 	// the field's monsters, and its three battles are fought one after another, back to the field.
 	[Fact]
@@ -385,7 +385,7 @@ public class ShopTests
 		using (GameRun run = new GameRun())
 		{
 			run.NewGame();
-			run.Do("hold RightArrow 70", "wait 120", "hold RightArrow 12", "wait 10", "key Return", "wait 60");
+			run.Do("hold RightArrow 70", "wait 120", "hold RightArrow 12", "wait 10", "hold UpArrow 4", "wait 5", "key Return", "wait 60");
 			Assert.Equal(12, run.App.scr_hensu[438]);
 			Assert.Contains("ゲージが満タンになった！", run.Screen);
 			Assert.Contains("すぐに戦闘開始！", run.Screen);
