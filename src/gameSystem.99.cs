@@ -12,7 +12,7 @@ public partial class gameSystem {
 	private short[] hanten_emy_model_tbl = new short[0];				// 反転敵キャラ
 	private short[] hanten_otomo_model_tbl = new short[0];				// 反転おともキャラ
 	private short[] gattai_magic_ptn_tbl;				// 合体魔法
-	private int[][] soubi_kouka_tbl = tbl_rows(5, new int[][] { new int[]{ 0, 0, 0, 0 } });	// 装備効果テーブル [装備番号-100] = {効果, 効果2, 値, 値2} (100～104 つるぎ: 効果なし)
+	private int[][] soubi_kouka_tbl = { new int[]{ 0, 0, 0, 0 }, new int[]{ 0, 0, 0, 0 }, new int[]{ 0, 0, 0, 0 }, new int[]{ 0, 0, 0, 0 }, new int[]{ 0, 0, 0, 0 } };	// 装備効果テーブル [装備番号-100] = {効果, 効果2, 値, 値2} (100～104 つるぎ: 効果なし)
 
 	/**
 	 * @param ofs_x X位置

@@ -221,16 +221,6 @@ public partial class gameSystem
 	int itemNumTbxTblMax;
 	private ItemTbxPicChangeTbl[] itemTbxPicChangeTbl = new ItemTbxPicChangeTbl[0];	// 絵の変わる宝箱の中身 (無し)
 
-	// 表の行を n 行にする: head の後ろは head[0] と同じ長さの 0 の行 (データのないアイテム番号 334, 339, 356, 361 など)
-	static int[][] tbl_rows(int n, int[][] head)
-	{
-		int[][] tbl = new int[n][];
-		for (int i = 0; i < n; i++) {
-			tbl[i] = (i < head.Length) ? head[i] : new int[head[0].Length];
-		}
-		return tbl;
-	}
-
 	//-------------------------------------------------------------------------
 	// 文字列の幅 (現在のフォント)
 	//-------------------------------------------------------------------------

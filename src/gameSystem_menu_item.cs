@@ -3,48 +3,6 @@ using UnityEngine;
 public partial class gameSystem
 {
 	//-------------------------------------------------------------------------
-	// 表の飛び番号: 表の idx 行目から rows を置く (tbl_rows で作った表の武器 100 番台など)
-	static int[][] tbl_row_set(int[][] tbl, int idx, params int[][] rows)
-	{
-		for (int i = 0; i < rows.Length; i++) {
-			tbl[idx + i] = rows[i];
-		}
-		return tbl;
-	}
-
-	// 数値表を n 個にして、head の後ろを fill で埋める
-	static int[] int_rows(int n, int fill, params int[] head)
-	{
-		int[] tbl = new int[n];
-		for (int i = 0; i < n; i++) {
-			tbl[i] = (i < head.Length) ? head[i] : fill;
-		}
-		return tbl;
-	}
-
-	// 数値表の idx から vals を置く (int_rows で作った表の飛び番号)
-	static int[] int_set(int[] tbl, int idx, params int[] vals)
-	{
-		for (int i = 0; i < vals.Length; i++) {
-			tbl[idx + i] = vals[i];
-		}
-		return tbl;
-	}
-
-	// 文字列表を n 個にして (足りない所は "")、idx から rows を置く
-	static string[] str_rows(int n, string[] head, int idx, params string[] rows)
-	{
-		string[] tbl = new string[n];
-		for (int i = 0; i < n; i++) {
-			tbl[i] = (i < head.Length) ? head[i] : "";
-		}
-		for (int i = 0; i < rows.Length; i++) {
-			tbl[idx + i] = rows[i];
-		}
-		return tbl;
-	}
-
-	//-------------------------------------------------------------------------
 	// フィールドの道具・技能の使用: menu_item_ctrl が item_use_mode 1/2, mnuFlg 0x80 (0x10000000) に,
 	// menu_skill_ctrl が item_use_mode 5/6, mnuFlg 0x2000 にした後 (技能は menu_ctrl から呼ぶ, 戻るもここ)
 	// 描画は cock_wrt の単品メニュー (gameSystem.13.cs): 1/5 誰に使いますか？ (キー 14～), 2/6 使いますか？ (キー 14 いいえ 15 はい),

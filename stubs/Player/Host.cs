@@ -33,7 +33,8 @@ namespace Player
                 serverUrl = server.Url;
             }
             string baseUrl = serverUrl.TrimEnd('/') + "/";
-            // The code's own URL stays in the code; only its host part is pointed at this machine.
+            // The code's own URL stays in the code; a request goes to this server under the URL's
+            // file name (its host and path are replaced).
             WWW.urlRewrite = url =>
             {
                 Uri u;
