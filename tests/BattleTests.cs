@@ -80,26 +80,7 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void EscapeReturnsWithoutRewards()
-	{
-		using (GameRun run = new GameRun())
-		{
-			ToBattle(run);
-			int gold = Gold(run.App);
-			// 逃走 (left column, top), then はい; a failed try gives the enemy a turn, so try again.
-			for (int i = 0; i < 10 && run.App.gamPha == 34; i++)
-			{
-				run.Do("tap 25 257", "wait 5", "key Return", "wait 120");
-				WaitCommand(run);
-			}
-			for (int i = 0; i < 10 && run.App.gamPha != 13; i++) run.Do("wait 30");
-			Assert.Equal(13, (int)run.App.gamPha);
-			Assert.Equal(gold, Gold(run.App));
-		}
-	}
-
-	[Fact]
-	public void BackCancelsTheTargetChoiceAndTheEscapeQuestion()
+	public void BackCancelsTheTargetChoiceAndTheEscapeQuestionAndEscapeReturnsWithoutRewards()
 	{
 		using (GameRun run = new GameRun())
 		{
@@ -116,6 +97,16 @@ public class BattleTests
 			Assert.Equal(2, app.btl_pha);
 			Assert.Equal(0, (int)app.game_end_flg);
 			Assert.Equal(34, (int)app.gamPha);
+			int gold = Gold(run.App);
+			// 逃走 (left column, top), then はい; a failed try gives the enemy a turn, so try again.
+			for (int i = 0; i < 10 && run.App.gamPha == 34; i++)
+			{
+				run.Do("tap 25 257", "wait 5", "key Return", "wait 120");
+				WaitCommand(run);
+			}
+			for (int i = 0; i < 10 && run.App.gamPha != 13; i++) run.Do("wait 30");
+			Assert.Equal(13, (int)run.App.gamPha);
+			Assert.Equal(gold, Gold(run.App));
 		}
 	}
 
@@ -152,6 +143,8 @@ public class BattleTests
 			ToBattle(run);
 			gameSystem.GameLib app = run.App;
 			int mp = app.btl_chr_sp[0];
+			// State set-up: the enemies outlast the ファイア, so the fight goes on to the refusal at the end.
+			for (int e = app.btl_ply_max; e < app.btl_chr_max; e++) app.btl_chr_hp[e] = app.btl_chr_hp_write[e] = app.btl_chr_hp_max[e] = 999;
 			// 魔法スキル (the second button of the right column) lists what the hero has learnt.
 			run.Do("wait 10", "tap 885 327", "wait 10");
 			Assert.Equal(9, app.btl_pha);
@@ -163,10 +156,12 @@ public class BattleTests
 			run.Do("key Return", "wait 5");
 			Until(run, () => HeroCasts(app));
 			Assert.Equal(mp - 4, app.btl_chr_sp[0]);
-			// State set-up: 1 HP, so the heal is not cut at max HP. ヒール (power 100%) heals once by the caster's MND.
-			app.btl_chr_hp[0] = app.btl_chr_hp_write[0] = 1;
+			// State set-up: one HP more than the heal below max HP, so it is not cut there. ヒール (power 100%)
+			// heals once by the caster's MND.
+			int heal = app.btl_chr_mnd[0] + app.btl_chr_mnd2[0];
+			app.btl_chr_hp[0] = app.btl_chr_hp_write[0] = app.btl_chr_hp_max[0] - heal - 1;
 			Until(run, () => app.btl_pha == 5);
-			Assert.Equal(1 + app.btl_chr_mnd[0] + app.btl_chr_mnd2[0], app.btl_chr_hp[0]);
+			Assert.Equal(app.btl_chr_hp_max[0] - 1, app.btl_chr_hp[0]);
 			// ファイア (the first row) on an enemy: 3 MP, and the enemies' HP goes down.
 			WaitCommand(run);
 			run.Do("wait 10", "tap 885 327", "wait 10", "key Return", "wait 5");
@@ -182,13 +177,12 @@ public class BattleTests
 			Assert.Equal(hp, app.btl_chr_hp[0]);
 			// Too little MP left (1) for either skill: choosing one is refused and the menu stays.
 			WaitCommand(run);
-			if (app.gamPha == 34 && app.btl_pha == 2)
-			{
-				run.Do("wait 10", "tap 885 327", "wait 10", "key Return", "wait 5");
-				Assert.Equal(9, app.btl_pha);
-				run.Do("key Escape", "wait 5");
-				Assert.Equal(2, app.btl_pha);
-			}
+			Assert.Equal(34, (int)app.gamPha);
+			Assert.Equal(2, app.btl_pha);
+			run.Do("wait 10", "tap 885 327", "wait 10", "key Return", "wait 5");
+			Assert.Equal(9, app.btl_pha);
+			run.Do("key Escape", "wait 5");
+			Assert.Equal(2, app.btl_pha);
 		}
 	}
 

@@ -89,7 +89,7 @@ public class FieldTests
 	}
 
 	[Fact]
-	public void TalkingToTheVillagerShowsHisNameMessageAndChoice()
+	public void TalkingToTheVillagerShowsHisNameMessageAndChoiceWhichBranchesAndTheLogKeepsItsLines()
 	{
 		using (GameRun run = new GameRun())
 		{
@@ -104,16 +104,6 @@ public class FieldTests
 			run.Do("key Return", "wait 30");
 			Assert.Equal(2, run.App.scr_msg_wait);
 			Assert.Contains("外は　あぶない？", run.Screen);
-		}
-	}
-
-	[Fact]
-	public void TheVillagersChoiceMovesAndBranchesAndTheLogKeepsItsLines()
-	{
-		using (GameRun run = new GameRun())
-		{
-			run.NewGame();
-			run.Do("hold RightArrow 13", "wait 5", "hold UpArrow 9", "wait 5", "key Return", "wait 60", "key Return", "wait 30");
 			Assert.Contains("平気だよ", run.Screen);
 			run.Do("key DownArrow", "wait 5");
 			Assert.Equal(1, run.App.sel_idx);

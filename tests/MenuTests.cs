@@ -249,27 +249,10 @@ public class MenuTests
 		}
 	}
 
-	[Fact]
-	public void ReturnToTitleFromTheSystemMenuAfterTheTacticsScreenReachesTheTitle()
-	{
-		using (GameRun run = new GameRun())
-		{
-			run.NewGame();
-			// After the tactics screen's plans tab (icon 6, then its tab), one はい still reaches the title.
-			run.Do("tap 900 350", "wait 30", "tap 250 310", "wait 30", "tap 480 100", "wait 30", "key Escape", "wait 30", "tap 430 320", "wait 30");
-			run.Do("tap 610 315", "wait 10", "tap 610 315", "wait 30");
-			Assert.Contains("タイトルに戻りますか？", run.Screen);
-			run.Do("tap 620 370", "wait 10", "tap 620 370", "wait 300");
-			Assert.Equal(7, run.App.gamPha);
-			Assert.Equal(0, run.App.mnuFlg);
-			Assert.Contains(TITLE, run.Screen);
-		}
-	}
-
 	static int Gold(GameRun run) { return (run.App.scr_hensu[469] & 0xffff) + run.App.scr_hensu[470] * 65536; }
 
 	[Fact]
-	public void TheRecordsScreenCountsTheChestAndPaysATrophysRewardOnce()
+	public void TheRecordsScreenCountsTheChestPaysATrophysRewardOnceAndSignInFails()
 	{
 		using (GameRun run = new GameRun())
 		{
@@ -281,10 +264,19 @@ public class MenuTests
 			run.Do("tap 900 350", "wait 30");
 			Assert.Contains("[set_005 862,", run.Screen);
 			run.Do("tap 840 490", "wait 30");
+			Assert.Equal(48, run.App.mnuFlg);
+			Assert.Contains("これまでの冒険の記録です。", run.Screen);
 			Assert.Contains("開けた宝箱", run.Screen);
 			Assert.Contains("１／１", run.Screen);
 			Assert.Contains("はじめのいっぽ", run.Screen);
 			Assert.Contains("報酬を受け取る", run.Screen);
+
+			// The sign-in button (top right, the signed-out image): signing in fails and the screen stays signed out.
+			Assert.Contains("[sys_011 794,6 ", run.Screen);
+			run.Do("tap 870 47", "wait 30");
+			Assert.Contains("plugin: gpg: sign-in failed", run.Screen);
+			Assert.Contains("[sys_011 794,6 ", run.Screen);
+			Assert.Equal(48, run.App.mnuFlg);
 
 			// Its row taken: the reward once, then the row says so and the alert is gone.
 			int gold = Gold(run);

@@ -1,5 +1,5 @@
 // Issue 7: the main menu's other screens, from a new game - memo/quests, magic lab, weapon workshop,
-// tactics, farm, records, and the system menu's load, skills, options, encyclopedia and help.
+// tactics, farm, and the system menu's save and load, skills, options, encyclopedia, help and return to title.
 using Xunit;
 
 public class MenuTests2
@@ -56,7 +56,7 @@ public class MenuTests2
 	}
 
 	[Fact]
-	public void MagicLabTakesAnInvestmentAndTheWorkshopOpens()
+	public void MagicLabTakesAnInvestmentTheWorkshopOpensAndALoadFromTheFieldRestoresTheSavedLevel()
 	{
 		using (GameRun run = new GameRun())
 		{
@@ -85,29 +85,44 @@ public class MenuTests2
 			Assert.Contains("武器の強化", run.Screen);
 			Assert.Contains("誰を選びますか？", run.Screen);
 			BackToIcons(run);
+
+			// System -> save to slot 1 (savedata2): 7000 flag bytes, then the variables as
+			// little-endian shorts from byte 7000.
+			Open(run, 430, 320, 7);
+			run.Do("tap 160 110", "wait 30", "tap 480 330", "wait 20", "tap 560 350", "wait 20");
+			byte[] file = System.IO.File.ReadAllBytes(System.IO.Path.Combine(run.save, "savedata2"));
+			Assert.Equal(19000, file.Length);
+			Assert.Equal(1, file[7000 + 3481 * 2] | file[7000 + 3481 * 2 + 1] << 8);
+			Assert.Equal(9, file[7000 + 460 * 2] | file[7000 + 460 * 2 + 1] << 8);
+			run.Do("key Escape", "wait 30", "key Escape", "wait 30", "key Escape", "wait 30");
+			Assert.Equal(32, run.App.mnuFlg);
+
+			// A second investment after the save, then the system menu opened again offers load: it
+			// loads on the field, LV back to the saved one.
+			Open(run, 615, 130, 3);
+			run.Do("key Return", "wait 30");
+			Assert.Equal(2, run.App.scr_hensu[3481]);
+			BackToIcons(run);
+			Open(run, 430, 320, 7);
+			run.Do("tap 340 135", "wait 30");
+			Assert.Equal(11, run.App.selMnu);
+			run.Do("tap 480 330", "wait 20");
+			Assert.Contains("データ．１をロードしますか？", run.Screen);
+			run.Do("tap 560 350", "wait 200");
+			Assert.Equal(13, run.App.gamPha);
+			Assert.Equal(0, run.App.mnuFlg);
+			Assert.Equal(9, run.App.scr_hensu[460]);
+			Assert.Equal(1, run.App.scr_hensu[3481]);
 		}
 	}
 
+	// Story 77 (GameRun.Story): the elder's talks and a battle won on the grass field.
 	[Fact]
-	public void TacticsShowsFormationAndPlansAndFarmAndRecordsOpen()
+	public void FarmEncyclopediaAndTacticsOpenAndReturnToTitleAfterTheTacticsScreenTakesOneYes()
 	{
 		using (GameRun run = new GameRun())
 		{
 			NewGameMenu(run, 77);
-			// Icon 6: the formation tab first, then the plans tab (touch key 35).
-			Open(run, 250, 310, 18);
-			Assert.Contains("移動させたいキャラを選んでください。", run.Screen);
-			Assert.Contains("FRONT", run.Screen);
-			// The hero (slot 0, FRONT cell) is taken and put in the BACK cell of the same line.
-			Assert.Equal(0, run.App.scr_hensu[699]);
-			run.Do("tap 360 270", "wait 20", "tap 568 270", "wait 30");
-			Assert.Equal(1, run.App.scr_hensu[699]);
-			run.Do("tap 480 100", "wait 30");
-			Assert.Equal(19, run.App.selMnu);
-			Assert.Contains("作戦を変更するキャラを選んでください。", run.Screen);
-			Assert.Contains("バランス重視で！", run.Screen);
-			BackToIcons(run);
-
 			// Icon 8, the farm (story 75).
 			Open(run, 615, 315, 8);
 			Assert.Contains("空きエリア", run.Screen);
@@ -134,16 +149,50 @@ public class MenuTests2
 			Assert.Contains("管　理", run.Screen);
 			BackToIcons(run);
 
-			// The records button (key 36, bottom right).
-			run.Do("tap 840 490", "wait 30");
+			// System -> encyclopedia: the habitat heading, then the monster defeated in the story's battle,
+			// スライム (No.1) or コウモリ (No.2).
+			Open(run, 430, 320, 7);
+			run.Do("tap 250 310", "wait 60");
+			Assert.Equal(14, run.App.selMnu);
+			Assert.Contains("｢草原｣", run.Screen);
+			string screen = run.Screen;
+			Assert.True(screen.Contains("スライム") || screen.Contains("コウモリ"));
+			int row = screen.Contains("スライム") ? 1 : 2;
+			for (int i = 0; i < row; i++) run.Do("key DownArrow", "wait 20");
+			run.Do("wait 30");
+			Assert.Contains("No.00" + row, run.Screen);
+			Assert.Contains("ドロップアイテム", run.Screen);
+			run.Do("key Escape", "wait 30");
+			Assert.Equal(7, run.App.selMnu);
 			Assert.Equal(48, run.App.mnuFlg);
-			Assert.Contains("これまでの冒険の記録です。", run.Screen);
 			BackToIcons(run);
+
+			// Icon 6: the formation tab first, then the plans tab (touch key 35).
+			Open(run, 250, 310, 18);
+			Assert.Contains("移動させたいキャラを選んでください。", run.Screen);
+			Assert.Contains("FRONT", run.Screen);
+			// The hero (slot 0, FRONT cell) is taken and put in the BACK cell of the same line.
+			Assert.Equal(0, run.App.scr_hensu[699]);
+			run.Do("tap 360 270", "wait 20", "tap 568 270", "wait 30");
+			Assert.Equal(1, run.App.scr_hensu[699]);
+			run.Do("tap 480 100", "wait 30");
+			Assert.Equal(19, run.App.selMnu);
+			Assert.Contains("作戦を変更するキャラを選んでください。", run.Screen);
+			Assert.Contains("バランス重視で！", run.Screen);
+			BackToIcons(run);
+
+			// System -> タイトルに戻る: after the tactics screen, one はい still reaches the title.
+			run.Do("tap 430 320", "wait 30", "tap 610 315", "wait 10", "tap 610 315", "wait 30");
+			Assert.Contains("タイトルに戻りますか？", run.Screen);
+			run.Do("tap 620 370", "wait 10", "tap 620 370", "wait 300");
+			Assert.Equal(7, run.App.gamPha);
+			Assert.Equal(0, run.App.mnuFlg);
+			Assert.Contains("ＮＥＷ　ＧＡＭＥ", run.Screen);
 		}
 	}
 
 	[Fact]
-	public void SystemMenuSkillsOptionsEncyclopediaHelpAndLoadFromTheField()
+	public void SystemMenuSkillsOptionsEncyclopediaAndHelpOpenAndLoadWithoutASaveIsRefused()
 	{
 		using (GameRun run = new GameRun())
 		{
@@ -180,88 +229,6 @@ public class MenuTests2
 			Assert.Contains("２／２", run.Screen);
 			run.Do("key Escape", "wait 10");
 			Assert.Contains("見たい項目を選んでください。", run.Screen);
-			run.Do("key Escape", "wait 30");
-			Assert.Equal(7, run.App.selMnu);
-			Assert.Equal(48, run.App.mnuFlg);
-
-			// Save to slot 1, then the system menu opened again offers load; it loads on the field.
-			run.Do("tap 160 110", "wait 30", "tap 480 330", "wait 20", "tap 560 350", "wait 20");
-			run.Do("key Escape", "wait 30", "key Escape", "wait 30", "key Escape", "wait 30");
-			Assert.Equal(32, run.App.mnuFlg);
-			Open(run, 430, 320, 7);
-			run.Do("tap 340 135", "wait 30");
-			Assert.Equal(11, run.App.selMnu);
-			run.Do("tap 480 330", "wait 20");
-			Assert.Contains("データ．１をロードしますか？", run.Screen);
-			run.Do("tap 560 350", "wait 200");
-			Assert.Equal(13, run.App.gamPha);
-			Assert.Equal(0, run.App.mnuFlg);
-			Assert.Equal(9, run.App.scr_hensu[460]);
-		}
-	}
-	[Fact]
-	public void ASaveWritesTheLabLevelWhereTheLoadReadsItBack()
-	{
-		using (GameRun run = new GameRun())
-		{
-			NewGameMenu(run, 120);
-			Open(run, 615, 130, 3);
-			run.Do("key Return", "wait 30");
-			Assert.Equal(1, run.App.scr_hensu[3481]);
-			BackToIcons(run);
-
-			// System -> save to slot 1 (savedata2): 7000 flag bytes, then the variables as
-			// little-endian shorts from byte 7000.
-			Open(run, 430, 320, 7);
-			run.Do("tap 160 110", "wait 30", "tap 480 330", "wait 20", "tap 560 350", "wait 20");
-			byte[] file = System.IO.File.ReadAllBytes(System.IO.Path.Combine(run.save, "savedata2"));
-			Assert.Equal(19000, file.Length);
-			Assert.Equal(1, file[7000 + 3481 * 2] | file[7000 + 3481 * 2 + 1] << 8);
-			Assert.Equal(9, file[7000 + 460 * 2] | file[7000 + 460 * 2 + 1] << 8);
-			run.Do("key Escape", "wait 30", "key Escape", "wait 30", "key Escape", "wait 30");
-
-			// A second investment after the save, then load from the field: LV back to the saved one.
-			Open(run, 615, 130, 3);
-			run.Do("key Return", "wait 30");
-			Assert.Equal(2, run.App.scr_hensu[3481]);
-			BackToIcons(run);
-			Open(run, 430, 320, 7);
-			run.Do("tap 340 135", "wait 30", "tap 480 330", "wait 20", "tap 560 350", "wait 200");
-			Assert.Equal(13, run.App.gamPha);
-			Assert.Equal(1, run.App.scr_hensu[3481]);
-		}
-	}
-	[Fact]
-	public void TheEncyclopediaListsTheMonsterDefeatedInABattle()
-	{
-		using (GameRun run = new GameRun())
-		{
-			// A random encounter on the grass field, won by attacking (as in BattleTests).
-			run.NewGame();
-			run.Do("hold RightArrow 70", "wait 40", "hold DownArrow 20");
-			for (int i = 0; i < 20 && run.App.gamPha == 13; i++) run.Do(i % 2 == 0 ? "hold RightArrow 100" : "hold LeftArrow 100");
-			for (int i = 0; i < 400 && !(run.App.gamPha == 34 && run.App.btl_pha == 2); i++) run.Do("wait 1");
-			for (int i = 0; i < 15 && run.App.gamPha == 34 && !run.App.btl_end_flg; i++)
-			{
-				run.Do("tap 885 215", "wait 5", "key Return", "wait 5");
-				for (int j = 0; j < 400 && !(run.App.gamPha == 34 && run.App.btl_pha == 2) && !run.App.btl_end_flg; j++) run.Do("wait 1");
-			}
-			for (int i = 0; i < 10 && run.App.gamPha != 13; i++) run.Do("tap 480 320", "wait 30");
-			Assert.Equal(13, run.App.gamPha);
-
-			// System -> encyclopedia: the habitat heading, then スライム (No.1) and コウモリ (No.2).
-			run.Do("wait 30", "tap 900 350", "wait 30");
-			Open(run, 430, 320, 7);
-			run.Do("tap 250 310", "wait 60");
-			Assert.Equal(14, run.App.selMnu);
-			Assert.Contains("｢草原｣", run.Screen);
-			string screen = run.Screen;
-			Assert.True(screen.Contains("スライム") || screen.Contains("コウモリ"));
-			int row = screen.Contains("スライム") ? 1 : 2;
-			for (int i = 0; i < row; i++) run.Do("key DownArrow", "wait 20");
-			run.Do("wait 30");
-			Assert.Contains("No.00" + row, run.Screen);
-			Assert.Contains("ドロップアイテム", run.Screen);
 			run.Do("key Escape", "wait 30");
 			Assert.Equal(7, run.App.selMnu);
 			Assert.Equal(48, run.App.mnuFlg);

@@ -186,24 +186,6 @@ public class ServicesTests
 		}
 	}
 
-	// With ads on (the system-save byte the story turns on), loading the field asks for a banner;
-	// no ad is ever available, so the request ends in the game's no-ad branch and the field plays:
-	// the map shows and the menu opens.
-	[Fact]
-	public void BannerWithoutAdDoesNotBlockTheField()
-	{
-		using (GameRun run = new GameRun())
-		{
-			run.DownloadToTitle();
-			run.App.sys_save[70] = 1;
-			run.Do(TAP_NEW_GAME, "wait 20", TAP_AGREE, "wait 30", "tap 300 420", "wait 5", "tap 300 420", "wait 300");
-			Assert.Equal(13, run.App.gamPha);
-			Assert.Contains("[map_000", run.Screen);
-			run.Do("key Menu", "wait 40");
-			Assert.Equal(32, run.App.mnuFlg);
-		}
-	}
-
 	// ＮＥＷ　ＧＡＭＥ, the terms, NORMAL, then the field's menu button: the main menu's icons
 	// with the reward (bottom left), share (bottom middle) and trophy (bottom right) buttons.
 	static void NewGameToMainMenu(GameRun run)
@@ -246,34 +228,13 @@ public class ServicesTests
 		}
 	}
 
-	// The trophy button opens the records screen with the sign-in button (top right, the
-	// signed-out image); signing in fails, the screen stays signed out, and back returns to the menu.
+	// With ads on (the guide's talk turns sys_save[70] on), loading a map asks for a banner: no ad is
+	// ever available, so the request ends in the game's no-ad branch and the field plays (the map
+	// shows and the menu opens). A save from the system menu then requests an interstitial after its
+	// countdown: the stand-in loads none, the game takes its no-ad branch at once, and play goes on
+	// (the menus close and the hero walks).
 	[Fact]
-	public void RecordsScreenSignInFailsCleanly()
-	{
-		using (GameRun run = new GameRun())
-		{
-			NewGameToMainMenu(run);
-			string screen = After(run, "tap 844 494", "wait 30");
-			Assert.Equal(48, run.App.mnuFlg);
-			Assert.Contains("これまでの冒険の記録です。", screen);
-			Assert.Contains("[sys_011 794,6 ", screen);
-
-			screen = After(run, "tap 870 47", "wait 30");
-			Assert.Contains("plugin: gpg: sign-in failed", screen);
-			Assert.Contains("[sys_011 794,6 ", screen);
-			Assert.Equal(48, run.App.mnuFlg);
-
-			run.Do("key Escape", "wait 30");
-			Assert.Equal(32, run.App.mnuFlg);
-		}
-	}
-
-	// With ads on (the guide's talk turns sys_save[70] on), a save from the system menu requests an
-	// interstitial after its countdown: the stand-in loads none, the game takes its no-ad branch
-	// at once, and play goes on (the menus close and the hero walks).
-	[Fact]
-	public void InterstitialAfterASaveEndsInItsNoAdBranch()
+	public void BannerAndInterstitialEndInTheirNoAdBranches()
 	{
 		using (GameRun run = new GameRun())
 		{
@@ -281,8 +242,15 @@ public class ServicesTests
 			run.Do("hold UpArrow 8", "wait 10", "key Return", "wait 60", "key Return", "wait 30", "key Return", "wait 60",
 				"key Return", "wait 30");
 			Assert.Equal(1, run.App.sys_save[70]);
+			// Back down to row 7, out of the town's east exit onto the grass field and back into the town.
+			run.Do("hold DownArrow 4", "wait 10", "hold RightArrow 60", "wait 140", "hold LeftArrow 8", "wait 300");
+			Assert.Equal(13, run.App.gamPha);
+			Assert.Equal(9, run.App.scr_hensu[460]);
+			Assert.Contains("[map_000", run.Screen);
+			run.Do("key Menu", "wait 40");
+			Assert.Equal(32, run.App.mnuFlg);
 			// System -> save -> slot 1 -> はい.
-			string screen = After(run, "tap 900 350", "wait 30", "tap 430 320", "wait 30", "tap 160 110", "wait 30",
+			string screen = After(run, "tap 430 320", "wait 30", "tap 160 110", "wait 30",
 				"tap 480 330", "wait 20", "tap 560 350", "wait 60");
 			Assert.Contains("データ．１にセーブしました。", screen);
 			Assert.Contains("plugin: ad: interstitial load 0", screen);
@@ -290,11 +258,11 @@ public class ServicesTests
 			Assert.DoesNotContain("plugin: ad: interstitial show 0", screen);
 			Assert.Equal(0, (int)typeof(gameSystem).GetField("admob_show_interstitial_flg",
 				System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(run.host.game));
-			int y = run.App.gchr_y[run.App.plyIdx];
+			int x = run.App.gchr_x[run.App.plyIdx];
 			run.Do("key Escape", "wait 30", "key Escape", "wait 30", "key Escape", "wait 30", "key Escape", "wait 30");
 			Assert.Equal(0, run.App.mnuFlg);
-			run.Do("hold DownArrow 5", "wait 10");
-			Assert.True(run.App.gchr_y[run.App.plyIdx] > y);
+			run.Do("hold LeftArrow 5", "wait 10");
+			Assert.True(run.App.gchr_x[run.App.plyIdx] < x);
 		}
 	}
 }

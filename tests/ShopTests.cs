@@ -24,24 +24,6 @@ public class ShopTests
 	static int Held(GameRun run, int item) { return run.App.scr_flg[720 + item]; }
 
 	[Fact]
-	public void BuyingTakesThePriceAndAddsTheItem()
-	{
-		using (GameRun run = new GameRun())
-		{
-			OpenShop(run);
-			Assert.Contains("どくけしそう", run.Screen);
-			Assert.Contains(" 3000", run.Screen);
-			// どくけしそう (12): one unit, then 購入しますか？ -> はい.
-			run.Do("key Return", "wait 20", "key Return", "wait 20");
-			Assert.Contains("購入しますか？", run.Screen);
-			run.Do("key RightArrow", "wait 5", "key Return", "wait 20");
-			Assert.Contains("購入しました。", run.Screen);
-			Assert.Contains(" 2988", run.Screen);
-			Assert.Equal(1, Held(run, 1));
-		}
-	}
-
-	[Fact]
 	public void NotEnoughGoldIsRefused()
 	{
 		using (GameRun run = new GameRun())
@@ -128,25 +110,6 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void GachaTakesPointsATestCredited()
-	{
-		using (GameRun run = new GameRun())
-		{
-			OpenPaidShop(run);
-			// Only the test's own call credits points; the purchase then reports them as bought.
-			Glb.Binding.test_credit_points(2000);
-			BuyStones(run);
-			Assert.Equal(2000, Stones(run));
-			// 練成 -> the weapon banner: no refusal, the paid draw asks to confirm its cost.
-			run.Do("wait 120", "tap 640 355", "wait 5", "tap 640 355", "wait 60", "key Return", "wait 30");
-			Assert.DoesNotContain("魔精石が足りません！", run.Screen);
-			Assert.Contains("（挑戦するを選択すると魔精石を消費します。）", run.Screen);
-			Assert.Equal(9, run.App.selItm);
-			Assert.Equal(2000, Stones(run));
-		}
-	}
-
-	[Fact]
 	public void RenameKeepsTheTypedName()
 	{
 		using (GameRun run = new GameRun())
@@ -165,18 +128,24 @@ public class ShopTests
 		}
 	}
 
-	// With the title's premium ticket in the bag (item 339, not for sale): buy one どくけしそう (12 gold),
-	// leave, talk again and take 売る: the list offers it at half its price (6) and not the ticket, and
-	// selling it gives that gold back and removes it.
+	// With the title's premium ticket in the bag (item 339, not for sale): buy one どくけしそう (12 gold:
+	// one unit, 購入しますか？ -> はい), leave, talk again and take 売る: the list offers it at half its
+	// price (6) and not the ticket, and selling it gives that gold back and removes it.
 	[Fact]
-	public void SellingGivesHalfThePriceAndRemovesTheItem()
+	public void BuyingTakesThePriceAndSellingGivesHalfBackAndRemovesTheItem()
 	{
 		WithTickets(run =>
 		{
 			WalkToShop(run);
-			run.Do("key Return", "wait 20", "key Return", "wait 20", "key RightArrow", "wait 5", "key Return", "wait 20",
-				"key Escape", "wait 30", "key Escape", "wait 30");
+			Assert.Contains("どくけしそう", run.Screen);
+			Assert.Contains(" 3000", run.Screen);
+			run.Do("key Return", "wait 20", "key Return", "wait 20");
+			Assert.Contains("購入しますか？", run.Screen);
+			run.Do("key RightArrow", "wait 5", "key Return", "wait 20");
+			Assert.Contains("購入しました。", run.Screen);
+			Assert.Contains(" 2988", run.Screen);
 			Assert.Equal(1, Held(run, 1));
+			run.Do("key Escape", "wait 30", "key Escape", "wait 30");
 			// Talk again, 売る (the second choice).
 			run.Do("key Return", "wait 60", "key Return", "wait 30", "key DownArrow", "wait 10", "key Return", "wait 30");
 			Assert.Contains("何を売ってくれるの？", run.Screen);
@@ -202,18 +171,24 @@ public class ShopTests
 		return (int)get.Invoke(run.host.game, new object[] { run.App });
 	}
 
-	// 練成 -> the weapon banner -> 挑戦する: one paid draw.
-	static void DrawOnce(GameRun run)
+	// 練成 -> the weapon banner -> 挑戦する: one draw paid with pay (チケット or 魔精石), its confirm first
+	// (no refusal, nothing taken yet).
+	static void DrawOnce(GameRun run, string pay)
 	{
+		int stones = Stones(run);
 		run.Do("wait 120", "tap 640 355", "wait 5", "tap 640 355", "wait 60", "key Return", "wait 30");
+		Assert.DoesNotContain("魔精石が足りません！", run.Screen);
+		Assert.Contains("（挑戦するを選択すると" + pay + "を消費します。）", run.Screen);
 		Assert.Equal(9, run.App.selItm);
+		Assert.Equal(stones, Stones(run));
 		// Its own question alone (the window's table line is blank): ...を消費して１回挑戦します。
 		Assert.Contains("を消費して１回挑戦します。", run.Screen);
 		run.Do("key Return", "wait 120");
 	}
 
-	// With 2000 points credited by the test's own call, one draw shows the weapon it gave and takes
-	// its cost (2000); the next one is refused, as the balance is below the price.
+	// With 2000 points credited by the test's own call (only that call credits: the purchase then reports
+	// them as bought), one draw shows the weapon it gave and takes its cost (2000); the next one is
+	// refused, as the balance is below the price.
 	[Fact]
 	public void ACreditedGachaDrawShowsItsResultAndTakesTheCost()
 	{
@@ -223,7 +198,7 @@ public class ShopTests
 			Glb.Binding.test_credit_points(2000);
 			BuyStones(run);
 			Assert.Equal(2000, Stones(run));
-			DrawOnce(run);
+			DrawOnce(run, "魔精石");
 			Assert.Contains("を手に入れました！攻撃値", run.Screen);
 			Assert.Equal(0, Stones(run));
 			Assert.Equal(1, Weapons(run));
@@ -270,7 +245,7 @@ public class ShopTests
 				"key Return", "wait 30", "key B", "wait 60", "key Return", "wait 60");
 			Assert.Equal(1, run.host.game.GetTicket(run.App));
 			Assert.Equal(0, Stones(run));
-			DrawOnce(run);
+			DrawOnce(run, "チケット");
 			Assert.Contains("を手に入れました！攻撃値", run.Screen);
 			Assert.Equal(0, run.host.game.GetTicket(run.App));
 			Assert.Equal(0, Stones(run));
