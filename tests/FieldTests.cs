@@ -44,29 +44,21 @@ public class FieldTests
 		}
 	}
 
+	// The pad-change icon switches to touch mode; then a tap is a destination. A tap on the villager (8,4)
+	// plans the route round the guide standing at (5,5) and starts his talk; a tap on a free cell walks there.
 	[Fact]
-	public void InTouchModeATapOnAFreeCellWalksThere()
-	{
-		using (GameRun run = new GameRun())
-		{
-			run.NewGame();
-			// The pad-change icon switches to touch mode; then a tap is a destination.
-			run.Do("wait 60", "tap 897 442", "wait 20", "tap 600 470", "wait 90");
-			// The route ends on the tapped cell (the map has scrolled under the hero on the way).
-			Assert.Equal(600, HeroX(run));
-			Assert.Equal(600, HeroY(run));
-		}
-	}
-
-	// A tap on the villager (8,4) plans the route round the guide standing at (5,5) and starts his talk.
-	[Fact]
-	public void InTouchModeATapOnTheVillagerWalksRoundTheGuideAndTalks()
+	public void InTouchModeATapOnTheVillagerWalksRoundTheGuideAndTalksAndOnAFreeCellWalksThere()
 	{
 		using (GameRun run = new GameRun())
 		{
 			run.NewGame();
 			run.Do("wait 60", "tap 897 442", "wait 20", "tap 510 140", "wait 200");
 			Assert.Contains("ようこそ、はじまりの町へ。", run.Screen);
+			// His talk closed (the first choice), a tap on the free cell (12,8): the route ends there (the map
+			// has scrolled under the hero on the way).
+			run.Do("key Return", "wait 30", "key Return", "wait 60", "key Return", "wait 30", "tap 720 500", "wait 120");
+			Assert.Equal(720, HeroX(run));
+			Assert.Equal(480, HeroY(run));
 		}
 	}
 
