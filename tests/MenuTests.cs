@@ -209,22 +209,6 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void TheItemsScreenListsAHeldItemWithItsCountAndDescription()
-	{
-		using (GameRun run = new GameRun())
-		{
-			run.NewGame();
-			run.App.scr_flg[720] = 3;	// やくそう x3 (state set-up: a new game holds none)
-			run.Do("tap 900 350", "wait 30", "tap 70 95", "wait 30");
-			Assert.Equal(48, run.App.mnuFlg);
-			Assert.Contains("やくそう", run.Screen);
-			Assert.Contains("ＨＰを少し回復する。", run.Screen);
-			run.Do("key Escape", "wait 30");
-			Assert.Equal(32, run.App.mnuFlg);
-		}
-	}
-
-	[Fact]
 	public void StatusAndEquipmentOpenAndBackReturnsToTheIcons()
 	{
 		using (GameRun run = new GameRun())
@@ -328,6 +312,7 @@ public class MenuTests
 			run.App.scr_flg[720] = 2;
 			run.App.scr_hensu[555] = 5;
 			run.Do("tap 900 350", "wait 30", "tap 70 95", "wait 30");
+			Assert.Contains("ＨＰを少し回復する。", run.Screen);
 			// The selected row taken again, then the hero's button.
 			run.Do("tap 250 240", "wait 20");
 			Assert.Contains("誰に使いますか？", run.Screen);
@@ -355,6 +340,8 @@ public class MenuTests
 			Assert.Equal(48, run.App.mnuFlg);
 			Assert.DoesNotContain("やくそう", run.Screen);
 			Assert.Contains("[set_012 0,0 ", run.Screen);	// the items screen is still drawn
+			run.Do("key Escape", "wait 30");
+			Assert.Equal(32, run.App.mnuFlg);
 		}
 	}
 
