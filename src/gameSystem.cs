@@ -36,7 +36,29 @@ public partial class gameSystem{
     private short[] map_monster_lv_tbl = { 1, 1, 1, 1 };
 
     private int[] slv_late = { 80, 100, 120, 150 };
-    private short[][] equ_up_stat_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 205), i => new short[8]));	// 装備の能力上昇 (%) [装備番号-100][HP, MP, 力, 体力, 魔力, すばやさ, 6, 7] (装備 100～304: みな無し)
+    private short[][] equ_up_stat_tbl = {	// 装備の能力上昇 (%) [装備番号-100][HP, MP, 力, 体力, 魔力, すばやさ, 6, 7] (装備 100～304: みな無し)
+        new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8],	// 100-109
+        new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8],	// 110-119
+        new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8],	// 120-129
+        new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8],	// 130-139
+        new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8],	// 140-149
+        new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8],	// 150-159
+        new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8],	// 160-169
+        new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8],	// 170-179
+        new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8],	// 180-189
+        new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8],	// 190-199
+        new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8],	// 200-209
+        new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8],	// 210-219
+        new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8],	// 220-229
+        new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8],	// 230-239
+        new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8],	// 240-249
+        new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8],	// 250-259
+        new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8],	// 260-269
+        new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8],	// 270-279
+        new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8],	// 280-289
+        new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8], new short[8],	// 290-299
+        new short[8], new short[8], new short[8], new short[8], new short[8],	// 300-304
+    };
 
 
     private void id_drawImageNum(GameLib app,int idx,int x,int y)

@@ -281,7 +281,7 @@ public partial class gameSystem {
 	private int trophy_jyouken_clear_chk(GameLib app) {
 		int hidx;
 		for (hidx = 0; hidx < trophy_housyuu_get_hen_tbl.Length; hidx++) {
-			if (bit_data_get(game_center_save, hidx + 1, 32) != 0 && app.scr_hensu[trophy_housyuu_hen_get(hidx)] == 0) {
+			if (rireki_trophy_stat(app, hidx + 1) == 1) {
 				return hidx + 1;
 			}
 		}
