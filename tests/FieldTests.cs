@@ -178,4 +178,32 @@ public class FieldTests
 			Assert.Equal(420, HeroY(run));
 		}
 	}
+
+	// リレミト (story 77, button JoystickButton2): いいえ leaves the hero on the grass field; from the
+	// field reached through the world map, はい takes him to the town, in front of its east exit (18,7).
+	[Fact]
+	public void RiremitoOnTheGrassFieldLeadsToTheTown()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.NewGame();
+			run.Story(77);
+			run.Do("hold RightArrow 80", "wait 60", "key JoystickButton2", "wait 20");
+			Assert.Contains("ダンジョンから脱出しますか？", run.Screen);
+			int x = HeroX(run);
+			run.Do("tap 310 370", "wait 60");
+			Assert.Equal(2, run.App.scr_hensu[460]);
+			Assert.Equal(x, HeroX(run));
+			// West to the field's column 1, then down through its south exit (1,15); encounters won.
+			for (int i = 0; i < 200 && run.App.scr_hensu[460] != 0; i++) {
+				if (run.App.gamPha != 13) run.Win(); else run.Do(HeroX(run) > 60 ? "hold LeftArrow 4" : "hold DownArrow 4", "wait 4");
+			}
+			run.Do("wait 200", "tap 640 320", "wait 20", "tap 480 360", "wait 200");
+			Assert.Equal(2, run.App.scr_hensu[460]);
+			run.Do("key JoystickButton2", "wait 20", "key Return", "wait 200");
+			Assert.Equal(9, run.App.scr_hensu[460]);
+			Assert.Equal(1080, HeroX(run));
+			Assert.Equal(420, HeroY(run));
+		}
+	}
 }

@@ -67,7 +67,7 @@ public sealed class GameRun : IDisposable
 	}
 
 	// A battle on the field: オート until it ends, then the result screen tapped through.
-	void Win()
+	public void Win()
 	{
 		for (int i = 0; i < 400 && !(App.gamPha == 34 && App.btl_pha == 2); i++) Do("wait 1");
 		Do("tap 25 481", "wait 5");
