@@ -378,9 +378,10 @@ public class ShopTests
 	// The arena clerk stands two cells left of the hero's start (3,7): talking opens the arena (message game 10),
 	// the first cup's first rank (fee 10 gold) -> 挑戦しますか？ -> はい; the talk goes on to its fight
 	// (message game 2, monster group 0) and the arena battle starts: not escapable, flag 142 set;
-	// after the win the talk shows its closing page, the prize is paid and the next rank opens.
+	// after the win the talk shows its closing page, the prize is paid and the next rank opens; the coins
+	// buy at the exchange (shop 7) of the clerk left of him (2,7).
 	[Fact]
-	public void TheArenaLeadsIntoItsBattle()
+	public void TheArenaLeadsIntoItsBattleAndItsCoinsBuyAtTheExchange()
 	{
 		using (GameRun run = new GameRun())
 		{
@@ -412,6 +413,25 @@ public class ShopTests
 			Assert.Equal(15, run.App.scr_hensu[416]);
 			run.Do("key Return", "wait 60", "key Return", "wait 40", "key RightArrow", "wait 10", "key Return", "wait 40");
 			Assert.Contains("挑戦しますか？", run.Screen);
+			// いいえ, out of the ranks and the talk; below the exchange clerk (2,8), talk facing up, 交換する: 29 goods
+			// at their coin prices. まんげつそう (8 of the 15 coins) is bought; すいしょう (10 > 7) is refused.
+			run.Do("key Return", "wait 30", "key Escape", "wait 30", "key Escape", "wait 30", "key Return", "wait 30", "key Return", "wait 30",
+				"hold DownArrow 4", "wait 5", "hold LeftArrow 8", "wait 5", "hold UpArrow 4", "wait 10", "key Return", "wait 60", "key Return", "wait 30",
+				"key Return", "wait 60", "key Return", "wait 60");
+			Assert.Contains("合計枚数", run.Screen);
+			Assert.Equal(29, run.App.mnuMax);
+			Assert.Equal(3, run.App.shop_item_list[3]);
+			Assert.Equal(8, run.App.shop_price_list[3]);
+			run.Do("key RightArrow", "wait 10", "key DownArrow", "wait 10", "key Return", "wait 20", "key Return", "wait 20",
+				"key RightArrow", "wait 5", "key Return", "wait 20");
+			Assert.Contains("交換しました。", run.Screen);
+			Assert.Equal(7, run.App.scr_hensu[416]);
+			Assert.Equal(1, Held(run, 3));
+			run.Do("key Escape", "wait 10", "key DownArrow", "wait 10", "key DownArrow", "wait 10", "key Return", "wait 10");
+			Assert.Equal(7, run.App.menu_csr);
+			Assert.Equal(0, run.App.shop_sel_flg);
+			Assert.Equal(0, run.App.shop_buy_num_list[7]);
+			Assert.Equal(7, run.App.scr_hensu[416]);
 		}
 	}
 }
