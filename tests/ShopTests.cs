@@ -378,8 +378,8 @@ public class ShopTests
 	// The arena clerk stands two cells left of the hero's start (3,7): talking opens the arena (message game 10),
 	// the first cup's first rank (fee 10 gold) -> 挑戦しますか？ -> はい; the talk goes on to its fight
 	// (message game 2, monster group 0) and the arena battle starts: not escapable, flag 142 set;
-	// after the win the talk shows its closing page, the prize is paid and the next rank opens; the coins
-	// buy at the exchange (shop 7) of the clerk left of him (2,7).
+	// after the win the talk shows its closing page, the town's music comes back when it closes, the prize is
+	// paid and the next rank opens; the coins buy at the exchange (shop 7) of the clerk left of him (2,7).
 	[Fact]
 	public void TheArenaLeadsIntoItsBattleAndItsCoinsBuyAtTheExchange()
 	{
@@ -408,6 +408,7 @@ public class ShopTests
 			run.Do("wait 60");
 			Assert.Contains("試合終了。", run.Screen);
 			run.Do("key Return", "wait 30");
+			Assert.Contains("sound: bgm 2", run.Screen);
 			// The win paid the rank's prize (10 coins) and its early bonus (5: the party's level was within
 			// the rank's) and unlocked rank 2: talking again, rank 2 asks 挑戦しますか？.
 			Assert.Equal(15, run.App.scr_hensu[416]);
