@@ -37,11 +37,11 @@ float[,] zukan_mon_cam_tbl = {
 	{-0.2f,0}
 };
 /// <summary>
-/// One row per familiar number. Column 7 is the rarity in half stars; the other columns are read
-/// through otomon_para_get.
+/// One row per familiar number. Column 0 is the attribute (-1 none), 1-6 HP..SPD in percent, 7 the
+/// rarity in half stars, 8-13 the skills (-1 ends them); read through otomon_para_get.
 /// </summary>
 short[][] otomon_para_tbl = {
-	new short[]{	    50,	    50,	    50,	    50,	    50,	    50,	    50,	     6, 1, 240}, 
+	new short[]{	     0,	    50,	    50,	    50,	    50,	    50,	    50,	     6, 1, 14, 0, 1, 14, 0},	// スラち: 属性 0, スキル欄 ヒール にらみ (残りはＬＶで解放: otomon_skill_kaihou_lv_tbl)
 	new short[]{	    75,	    75,	    75,	    75,	    75,	    75,	    75,	     0, 2,1080}, 
 	new short[]{	    75,	    75,	    75,	    75,	    75,	    75,	    75,	     0, 4,2160}, 
 	new short[]{	   125,	   125,	   125,	   125,	   125,	   125,	   125,	     9, 3,  10}, 

@@ -93,6 +93,15 @@ public sealed class GameRun : IDisposable
 		Do("wait 60");
 	}
 
+	// The slime on the grass field (2,5): from the town's row 7 east through its exit onto the field
+	// (1,8), up column 1 to (1,5), facing right, a talk; confirm turns its pages.
+	public void Slime(int pages)
+	{
+		for (int i = 0; i < 120 && App.scr_hensu[460] != 2; i++) Do("hold RightArrow 1", "wait 4");
+		Do("wait 120", "hold UpArrow 12", "wait 10", "hold RightArrow 2", "wait 10", "key Return", "wait 60");
+		for (int i = 0; i < pages; i++) Do("key Return", "wait 60");
+	}
+
 	// The story (scr_hensu[1]) as a player moves it, from the town's row 7: the elder's first talk
 	// gives 25; after a won battle his talk gives 77 (and trophy 1), the next one 120.
 	public void Story(int value)

@@ -191,6 +191,45 @@ public class MenuTests2
 		}
 	}
 
+	// The slime's talk on the grass field: スラち (companion 5, kind 0) joins the hero's line in the
+	// formation (slot 3) and the monster book (scr_hensu[3751]); a second talk adds nothing.
+	[Fact]
+	public void SuraChiJoinsOnceByTheSlimesTalkAndTacticsTheBookAndStatusShowIt()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.NewGame();
+			run.Slime(0);
+			Assert.Contains("ぷるぷる。　ぼく　スラち。", run.Screen);
+			run.Do("key Return", "wait 60");
+			Assert.Contains("スラちが　仲間になった！", run.Screen);
+			run.Do("key Return", "wait 60", "key Return", "wait 60");
+			Assert.Contains("いっしょに　いこうね。", run.Screen);
+			run.Do("key Return", "wait 60");
+			Assert.Equal(new short[] { 0, -1, -1, 5, -1, -1 }, run.App.scr_hensu[1211..1217]);
+			Assert.Equal(1, run.App.scr_hensu[3751]);
+
+			// Tactics: its sprite in the hero's line; the book tab (third, open with a companion) lists
+			// it, and the entry shows its text.
+			run.Do("tap 900 350", "wait 30");
+			Open(run, 250, 310, 18);
+			Assert.Contains("[set1_020 ", run.Screen);
+			run.Do("tap 660 100", "wait 60");
+			Assert.Equal(20, run.App.selMnu);
+			Assert.Contains("スラち", run.Screen);
+			run.Do("key RightArrow", "wait 30", "key DownArrow", "wait 30");
+			Assert.Contains("草原で仲間になったスライム。", run.Screen);
+			Assert.Contains("属性：業", run.Screen);
+			run.Do("key Escape", "wait 30");
+			BackToIcons(run);
+
+			// Status -> skills: the companion's cell (beside the hero's) lists its skill slots.
+			run.Do("tap 70 280", "wait 10", "tap 70 280", "wait 30", "key Return", "wait 30", "tap 540 600", "wait 30");
+			Assert.Contains("にらみ", run.Screen);
+			Assert.Contains("アルトがＬＶ２０で解放", run.Screen);
+		}
+	}
+
 	[Fact]
 	public void SystemMenuSkillsOptionsEncyclopediaAndHelpOpenAndLoadWithoutASaveIsRefused()
 	{
