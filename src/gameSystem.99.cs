@@ -11,7 +11,12 @@ public partial class gameSystem {
 	private short[] lv_toppa_bonus_taru_tbl = { 999, 0, 0 };			// Ｖ突破宝箱ＢＯＮＵＳ {レベル, アイテム, 個数}: このデータには無し (届かないレベル 999 の 1 段だけ)
 	private short[] hanten_emy_model_tbl = new short[0];				// 反転敵キャラ
 	private short[] hanten_otomo_model_tbl = new short[0];				// 反転おともキャラ
-	private short[] gattai_magic_ptn_tbl;				// 合体魔法
+	// 合体魔法 (スキル 48+組) の 2 つのスキルの組 24 組: このデータに合体魔法はない (-1)
+	private short[] gattai_magic_ptn_tbl = {
+		-1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1,
+		-1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1,
+		-1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1,
+	};
 	private int[][] soubi_kouka_tbl = { new int[]{ 0, 0, 0, 0 }, new int[]{ 0, 0, 0, 0 }, new int[]{ 0, 0, 0, 0 }, new int[]{ 0, 0, 0, 0 }, new int[]{ 0, 0, 0, 0 } };	// 装備効果テーブル [装備番号-100] = {効果, 効果2, 値, 値2} (100～104 つるぎ: 効果なし)
 
 	/**

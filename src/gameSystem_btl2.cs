@@ -116,6 +116,26 @@ public partial class gameSystem
 		{
 			return;
 		}
+		// 主の行動の後はおともが覚えた行動 (btl_otomo_input_end)、おともの行動の後は行動順の先頭を主に戻す
+		idx = app.btl_act_que_tbl[0];
+		if (idx < app.btl_ply_max && app.btl_chr_area[idx] >= 3)
+		{
+			app.btl_act_que_tbl[0] = (short)btl_main_chr_get(app, idx);
+		}
+		else if (idx < app.btl_ply_max && app.btl_chr_area[idx] < 3 && app.scr_hensu[1211 + app.btl_chr_area[idx] + 3] != -1 && (app.btl_chr_flg[btl_sub_chr_get(app, idx)] & 4) != 0)
+		{
+			idx = btl_sub_chr_get(app, idx);
+			app.btl_act_que_tbl[0] = (short)idx;
+			btl_data_ini(app);
+			if (app.btl_chr_skill[idx] >= 0)
+			{
+				btl_ply_skill_exec(app, idx);
+				return;
+			}
+			app.btl_chr_flg[idx] &= ~4;
+			btl_atk_set(app, idx, app.btl_chr_skill_tag[idx]);
+			return;
+		}
 		app.act_chr_flg = false;
 		que_tbl_move_chk(app);
 		if (!app.act_chr_flg)
@@ -167,7 +187,17 @@ public partial class gameSystem
 	/// </summary>
 	void btl_auto_act_set(GameLib app, int idx)
 	{
+		// おともは主の後に通常攻撃
+		if (app.koudou_nyuuryoku_idx == 1)
+		{
+			btl_otomo_input_end(app, -1, -1);
+			return;
+		}
 		auto_brain_set(app, idx);
+		if (app.koudou_nyuuryoku_idx == 1)
+		{
+			return;
+		}
 		// auto_brain_set が行動を決めきれず待ちになった場合は通常攻撃
 		if (app.btl_pha != 4 && app.btl_pha != 5 && app.btl_pha != KEY_DIR_18)
 		{
@@ -338,6 +368,25 @@ public partial class gameSystem
 	}
 
 	/// <summary>
+	/// おともの入力の終わり: おともの行動 (skl、-1 は通常攻撃; 相手 tag) を覚えて主の番に戻し、主が通常攻撃なら
+	/// それを先に。おともは主の行動の後に btl_pha_next が行動させる
+	/// </summary>
+	void btl_otomo_input_end(GameLib app, int skl, int tag)
+	{
+		int idx = app.btl_act_que_tbl[0];
+
+		app.btl_chr_flg[idx] |= 4;
+		app.btl_chr_skill[idx] = (short)skl;
+		app.btl_chr_skill_tag[idx] = (sbyte)tag;
+		btl_main_char_ret(app, 1);
+		app.btl_pha = 5;
+		if (app.main_koudou_data[0, 1] == 4)
+		{
+			btl_atk_set(app, app.btl_act_que_tbl[0], app.main_koudou_data[0, 2]);
+		}
+	}
+
+	/// <summary>
 	/// コマンド入力 (btl_pha 2)
 	/// </summary>
 	void btl_pha_command(GameLib app)
@@ -385,15 +434,25 @@ public partial class gameSystem
 			snd_req_sub(app, KEY_DIR_10, 1);
 			btl_item_menu_init(app, idx);
 		}
-		else if ((trg & (1L << BTL_KEY_GUARD)) != 0)
+		else if ((trg & (1L << BTL_KEY_GUARD)) != 0 && app.koudou_nyuuryoku_idx == 0)	// おともの列に防御はない (主の防御のタップの離しも届く)
 		{
 			// 防御
 			snd_req_sub(app, KEY_DIR_10, 1);
 			app.btl_menu_move_set_flg = true;
-			btl_main_char_cmd_keep(app, idx, 1, 0, idx);
 			def_action_set(app);
 			btl_msg_log_set(app, get_chr_name(app, app.scr_hensu[1211 + app.btl_chr_area[idx]]) + "は", "身を守っている", 30);
 			app.btl_pha = 5;
+			// おともがいればその入力へ
+			btl_main_char_cmd_keep(app, idx, 1, 0, idx);
+			app.btl_menu_move_set_flg = app.btl_pha != 2;
+		}
+		else if ((trg & (1L << BTL_KEY_ENGO)) != 0)
+		{
+			// 援護 (おとも): 主が通常攻撃なら相手を選んで (btl_pha 7) 後から攻撃、防御なら一緒に守る
+			snd_req_sub(app, KEY_DIR_10, 1);
+			app.btl_menu_move_set_flg = true;
+			app.sftKeyChg = 3;		// 戻る
+			ouen_com_set(app);
 		}
 		else if ((app.joyOldOffTrg & (1L << BTL_KEY_ESCAPE)) != 0)
 		{
@@ -484,10 +543,20 @@ public partial class gameSystem
 				btl_main_char_cmd_keep(app, idx, 4, 0, tag);
 				if (app.btl_pha == 2)
 				{
-					// おともの入力へ移った
+					// おともの入力へ移った: コマンドを出し直す
+					app.btl_menu_move_set_flg = false;
+					return;
+				}
+				if (app.koudou_nyuuryoku_idx == 1)
+				{
+					btl_otomo_input_end(app, -1, tag);
 					return;
 				}
 				btl_atk_set(app, idx, tag);
+			}
+			else if (app.koudou_nyuuryoku_idx == 1)
+			{
+				btl_otomo_input_end(app, app.skillIdxSta, tag);
 			}
 			else if (app.btl_com_dat == 2)
 			{
@@ -529,6 +598,10 @@ public partial class gameSystem
 			{
 				btl_target_set(app, tag);
 				btl_item_use_dat_set(app, app.itemIdx, 1, tag);
+			}
+			else if (app.koudou_nyuuryoku_idx == 1)
+			{
+				btl_otomo_input_end(app, app.skillIdxSta, tag);
 			}
 			else
 			{

@@ -58,6 +58,53 @@ public class BattleTests
 		Assert.Equal(39, (int)run.App.gamPha);
 	}
 
+	// スラち (joined by the grass field slime's talk, GameRun.Slime) stands behind the hero (battle slot 1):
+	// after his 通常攻撃 its own row takes the input, and whatever it chooses, the hero acts first and スラち next.
+	[Fact]
+	public void SuraChiTakesItsRowsCommandsAndActsAfterTheHero()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.NewGame();
+			run.Slime(2);
+			run.Do("hold DownArrow 16", "wait 10");
+			for (int i = 0; i < 60 && run.App.gamPha == 13; i++) run.Do(i % 2 == 0 ? "hold RightArrow 20" : "hold LeftArrow 16");
+			WaitCommand(run);
+			gameSystem.GameLib app = run.App;
+			Assert.Equal(2, app.btl_ply_max);
+			// State set-up: the enemies outlast both turns.
+			for (int e = app.btl_ply_max; e < app.btl_chr_max; e++) app.btl_chr_hp[e] = app.btl_chr_hp_write[e] = app.btl_chr_hp_max[e] = 999;
+			for (int turn = 0; turn < 2; turn++)
+			{
+				WaitCommand(run);
+				for (int i = 0; i < 5 && app.koudou_nyuuryoku_idx == 0; i++) run.Do("wait 10", "tap 885 215", "wait 5", "key Return", "wait 20");
+				Assert.Equal(1, app.btl_act_que_tbl[0]);
+				Assert.Contains("援護", run.Screen);
+				int mp = app.btl_chr_sp[1];
+				if (turn == 0)
+				{
+					// 援護 (its row's bottom button): its target, then its attack after the hero's.
+					run.Do("wait 10", "tap 885 439", "wait 10");
+				}
+				else
+				{
+					// 物理スキル (its row's top button): its skill slots; にらみ (the second) on an enemy, for its MP.
+					run.Do("wait 10", "tap 885 215", "wait 10");
+					Assert.Equal(9, app.btl_pha);
+					Assert.Contains("にらみ", run.Screen);
+					run.Do("key RightArrow", "wait 5", "key Return", "wait 10");
+				}
+				Assert.Equal(7, app.btl_pha);
+				run.Do("key Return");
+				Until(run, () => app.btl_pha == 4);
+				Assert.Equal(0, app.btl_act_que_tbl[0]);
+				Until(run, () => app.btl_pha == 4 && app.btl_act_que_tbl[0] != 0);
+				Assert.Equal(1, app.btl_act_que_tbl[0]);
+				Assert.Equal(turn == 0 ? mp : mp - 2, app.btl_chr_sp[1]);	// にらみ: 2 MP
+			}
+		}
+	}
+
 	[Fact]
 	public void AttackingWinsAndReturnsToTheField()
 	{
