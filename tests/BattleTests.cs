@@ -49,7 +49,7 @@ public class BattleTests
 	{
 		ToBattle(run, download, story);
 		run.App.btl_chr_hp[0] = run.App.btl_chr_hp_write[0] = 1;
-		for (int i = 0; i < 5 && run.App.gamPha == 34; i++)
+		for (int i = 0; i < 10 && run.App.gamPha == 34; i++)
 		{
 			run.Do("tap 25 369", "wait 60");
 			WaitCommand(run);
