@@ -438,7 +438,6 @@ public partial class gameSystem
 		{
 			// 防御
 			snd_req_sub(app, KEY_DIR_10, 1);
-			app.btl_menu_move_set_flg = true;
 			def_action_set(app);
 			btl_msg_log_set(app, get_chr_name(app, app.scr_hensu[1211 + app.btl_chr_area[idx]]) + "は", "身を守っている", 30);
 			app.btl_pha = 5;

@@ -1045,7 +1045,8 @@ public partial class gameSystem
 	void menu_rireki_ctrl(GameLib app)
 	{
 		int i, n;
-		int max = (rireki_trophy_num() + 4) / 5;
+		int num = rireki_trophy_num();
+		int max = (num + 4) / 5;
 		int ret = menu_flick_chk(app, app.selGrp, max - 1);
 
 		if (ret == 0) {
@@ -1063,7 +1064,7 @@ public partial class gameSystem
 					app.selOpt = get_sc_key_idx(app.joyOldOffTrg & (0x1fL << 14));
 				}
 				n = app.selGrp * 5 + app.selOpt + 1;
-				if (n <= rireki_trophy_num() && rireki_trophy_stat(app, n) == 1) {
+				if (n <= num && rireki_trophy_stat(app, n) == 1) {
 					snd_req_sub(app, KEY_DIR_10, 1);
 					app.scr_hensu[trophy_housyuu_hen_get(n - 1)] = 1;
 					hen_gold_add(app, trophy_housyuu_gold_tbl[n - 1]);
@@ -1099,7 +1100,8 @@ public partial class gameSystem
 	void menu_rireki_draw(GameLib app)
 	{
 		int i, n, t, y, stat;
-		int max = (rireki_trophy_num() + 4) / 5;
+		int num = rireki_trophy_num();
+		int max = (num + 4) / 5;
 		int x = app.menu_pos_add_x;
 
 		window_draw(app, 6, 8, 780, 104, 8192, 0, 100);
@@ -1117,7 +1119,7 @@ public partial class gameSystem
 		page_window_draw(app, 480, 286, KEY_DIR_14, KEY_DIR_22, max, app.selGrp, app.menu_pos_add_x, 960);
 		for (i = 0; i < 5; i++) {
 			n = app.selGrp * 5 + i + 1;
-			if (n > rireki_trophy_num()) {
+			if (n > num) {
 				break;
 			}
 			y = 330 + i * 42;
