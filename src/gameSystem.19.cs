@@ -23,7 +23,7 @@ public partial class gameSystem
     private int[] skl_max_tbl = { 2, 0, 0, 0, 0, 0, 0, 0, 0, 0 };	// 同 スキル数
     private int[] skill_start_tbl;
     private sbyte[] otomon_skill_kaihou_lv_tbl = { 0, 0, 20, 40, 60, 80 };	// 使い魔のスキル欄 (otomon_para_tbl の列 8-13) が使える主のＬＶ (ステータスの「ＬＶ(欄-1)*20で解放」)
-    private string[] otomon_name = { "スラち" };	// 使い魔の名前 (使い魔番号: otomon_para_tbl の行)
+    private string[] otomon_name = { "スラち", "", "スラすけ" };	// 使い魔の名前 (使い魔番号: otomon_para_tbl の行)
 
 #region Update_Counter
     private void Update_Counter( gameSystem.GameLib app,

@@ -7,12 +7,12 @@ public partial class gameSystem
 	/// <summary>
 	/// Indexed by the familiar action values in scr_hensu[409] to [411].
 	/// </summary>
-	short[] btl_otomo_act_icon = { 406 };	// 使い魔番号ごとの行動アイコン (パターン: 仲間の顔 0x191+番号 の続き)
+	short[] btl_otomo_act_icon = { 406, 406, 406 };	// 使い魔番号ごとの行動アイコン (パターン: 仲間の顔 0x191+番号 の続き)
 	/// <summary>
 	/// Two entries per support value: heading, then body.
 	/// </summary>
-	string[] support_setumei = { "サポート効果", "タンクゲージの　たまる量が増える。" };	// 使い魔番号ごと
-	string[] tagenergy_name = { "タンクアップ" };	// 使い魔番号ごとのサポート効果の名前
+	string[] support_setumei = { "サポート効果", "タンクゲージの　たまる量が増える。", "", "", "サポート効果", "タンクゲージの　たまる量が増える。" };	// 使い魔番号ごと
+	string[] tagenergy_name = { "タンクアップ", "", "タンクアップ" };	// 使い魔番号ごとのサポート効果の名前
 	
 	/// <summary>
 	/// Formation input. scr_hensu[1211 + slot] holds the member id of slot 0 to 5 (-1 empty, 5 and

@@ -3,7 +3,7 @@ public partial class gameSystem {
     private short[] sys04_ptn = ptn_grid(3, 32, 32);
     private short[] sys05_ptn = ptn_grid(14, 32, 32);
     private short[] mon_zukan_narabi_tbl2 = { -2, 2, 3 };	// 図鑑の並び: -2 は生息地の見出し (seisoku_point_name[0]), 2 スライム, 3 コウモリ
-    private short[] otomon_zukan_narabi_tbl = { -2, 0 };	// 使い魔の図鑑の並び: -2 見出し (otomon_zukan_kasira_str[0]), 0 スラち
+    private short[] otomon_zukan_narabi_tbl = { -2, 0, 2 };	// 使い魔の図鑑の並び: -2 見出し (otomon_zukan_kasira_str[0]), 0 スラち, 2 スラすけ
     private float[,] zukan_cam_tbl = { { 0f, 1f, -10f, 0f, 0f, 0f, 30f }, { 0f, 10f, -10f, 45f, 0f, 0f, 30f } };	// 図鑑 (0)・農園 (1) のカメラ {位置 x,y,z, 角度 x,y,z, 画角}
     private string[] seisoku_point_name = { "草原" };	// 生息地 (見出し -2 から)
     private string[] shopPointInMessageTable = { "魔精石を購入しますか？", "魔精石を購入しますか？", "魔精石の所持数を確認しますか？" };	// 0/1 購入 (広告あり/なし), 2 確認 (priritec_point_chk)

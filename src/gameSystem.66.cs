@@ -5,7 +5,7 @@ public partial class gameSystem {
 	private short[] bup11_ptn;
 	private short[] bup12_ptn;
 	private float[,] mon_zukan_scale_tbl = { { 1f, 1f }, { 1f, 1f }, { 1f, 1f }, { 1f, 1f }, { 1f, 1f }, { 1f, 1f }, { 1f, 1f }, { 1f, 1f }, { 1f, 1f }, { 1f, 1f }, { 1f, 1f }, { 1f, 1f }, { 1f, 1f }, { 1f, 1f }, { 1f, 1f }, { 1f, 1f }, { 1f, 1f }, { 1f, 1f } };	// 図鑑のモデルの大きさ {x, y} (行は zukan_mon_cam_tbl と同じモデル番号)
-	private short[] otomon_get_gcoin_tbl;
+	private short[] otomon_get_gcoin_tbl = { 10, 20, 30, 40, 50 };	// 派遣の報酬の基本額 (レア度 otomon_para_tbl[7] の (半星-1)/2 ごと)
 
 	/// <summary>
 	/// Handles one frame of encyclopedia and companion-book input. First it completes a pending

@@ -230,6 +230,45 @@ public class MenuTests2
 		}
 	}
 
+	// The second slime on the grass field (2,7) gives スラすけ (kind 2) to the book only; put in
+	// スラち's party slot through the book, it frees スラち for the farm's companion hut, which
+	// refuses a kind the party holds (otomon_use_chk).
+	[Fact]
+	public void SuraSukeTakesSuraChisPlaceInThePartyAndTheFarmsHutTakesSuraChi()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.NewGame();
+			run.Story(77);
+			run.Slime(0);
+			run.Do("key Return", "wait 60", "key Return", "wait 60");
+			run.Do("hold DownArrow 8", "wait 10", "hold RightArrow 2", "wait 10", "key Return", "wait 60", "key Return", "wait 60");
+			Assert.Contains("スラすけが　仲間になった！", run.Screen);
+			run.Do("key Return", "wait 60");
+			Assert.Equal(new short[] { 0, -1, -1, 5, -1, -1 }, run.App.scr_hensu[1211..1217]);
+
+			// Tactics -> book: スラすけ (third row) into the first companion slot.
+			run.Do("tap 900 350", "wait 30");
+			Open(run, 250, 310, 18);
+			run.Do("tap 660 100", "wait 60", "key RightArrow", "wait 30", "key DownArrow", "wait 30", "key DownArrow", "wait 30", "key Return", "wait 30");
+			Assert.Contains("誰と入れ替えますか？", run.Screen);
+			run.Do("key Return", "wait 30");
+			Assert.Equal(2, run.App.scr_hensu[409]);
+			run.Do("key Escape", "wait 30", "key Escape", "wait 30");
+
+			// Farm: 使い魔小屋 on the first plot; under 管理 its book refuses スラすけ and places スラち.
+			Open(run, 615, 315, 8);
+			run.Do("tap 600 575", "wait 30", "tap 100 290", "wait 30", "tap 400 365", "wait 30", "tap 620 363", "wait 30", "tap 480 320", "wait 30");
+			run.Do("tap 410 575", "wait 30", "tap 100 290", "wait 30", "key RightArrow", "wait 30", "key DownArrow", "wait 30", "key DownArrow", "wait 30", "key Return", "wait 30");
+			Assert.Contains("この使い魔はパーティメンバーに入っています。", run.Screen);
+			run.Do("tap 480 320", "wait 30", "key UpArrow", "wait 30", "key Return", "wait 30");
+			Assert.Contains("配置しますか？", run.Screen);
+			run.Do("tap 620 363", "wait 30");
+			Assert.Contains("スラち　を配置した！", run.Screen);
+			Assert.Equal(1, run.App.scr_hensu[3696]);
+		}
+	}
+
 	[Fact]
 	public void SystemMenuSkillsOptionsEncyclopediaAndHelpOpenAndLoadWithoutASaveIsRefused()
 	{
