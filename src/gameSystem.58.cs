@@ -105,7 +105,7 @@ public partial class gameSystem {
 		new string[] { "誰と入れ替えますか？" },	// 55
 		new string[] { "よろしいですか？" },	// 56
 		new string[] { "{0}を撤去しますか？", "" },	// 57
-		new string[] { "派遣しますか？" },	// 58 畑への派遣
+		new string[] { "派遣しますか？" },	// 58 内職小屋への派遣
 		new string[] { "{0}日後に成長します。", "植えますか？" },	// 59
 		new string[] { "よろしいですか？" },	// 60
 		new string[] { "この使い魔はまだ仲間にしていません。" },	// 61
