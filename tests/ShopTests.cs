@@ -433,6 +433,10 @@ public class ShopTests
 			Assert.Equal(0, run.App.shop_sel_flg);
 			Assert.Equal(0, run.App.shop_buy_num_list[7]);
 			Assert.Equal(7, run.App.scr_hensu[416]);
+			// Back (Escape) leaves the exchange and the clerk's talk: the hero walks the town with his まんげつそう.
+			int y = run.App.gchr_y[run.App.plyIdx];
+			run.Do("key Escape", "wait 30", "hold DownArrow 4", "wait 20");
+			Assert.True(run.App.scr_hensu[462] == 0 && run.App.gamPha == 13 && run.App.gchr_y[run.App.plyIdx] > y && Held(run, 3) == 1);
 		}
 	}
 }
