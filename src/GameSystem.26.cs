@@ -654,7 +654,7 @@ public partial class gameSystem {
 											snd_req_sub(app, KEY_DIR_10, 1);
 										}
 										app.tap_key_select = false;
-										if (n != 0 || (app.joyTrg & _KEY_DIR_SELECT) != 0) {
+										if (n != 0 || (app.joyTrg & _KEY_DIR_SELECT) != 0 || (app.kaiwa_sel_flg != 0 && app.kaiwa_time >= 270)) {
 											if (app.scr_msg_shop_msg_flg == 1) {
 												if (app.scr_hensu[0x1d0] == 0x0000 || app.scr_hensu[0x1d0] == 0x0001 || app.scr_hensu[0x1d0] == 0x0003) {
 													app.scr_msg_sel_wait = 1;
@@ -988,7 +988,9 @@ public partial class gameSystem {
 							j = 0;
 						}
 					}
-					app.scr_hensu[i] = (short)j;
+					if (i >= 0) {
+						app.scr_hensu[i] = (short)j;
+					}
 					if (i == 439) {
 						// Writing 439 runs an event check: 0 resets 436 to 9999, 1 runs a full
 						// check, and 2 rechecks the stored event.
@@ -1433,7 +1435,7 @@ public partial class gameSystem {
 						itemtype = 1;
 					} else if (lex == 4001) {
 						itemtype = 2;
-					} else if (item_dat_tbl.Length < lex) {
+					} else if (item_dat_tbl.Length <= lex) {
 						num = 1;
 					}
 					
