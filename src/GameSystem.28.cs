@@ -533,7 +533,7 @@ using UnityStandardAssets.ImageEffects;
                                         kk = num;
                                         if( kk > 3 )
                                         {
-                                            kk = kk % 3;
+                                            kk = ( kk - 4 ) % 3;
                                         }
                                         app.face_type[kk] = 0;
                                         app.mouth_type[kk] = 0;
@@ -2559,7 +2559,7 @@ using UnityStandardAssets.ImageEffects;
                             // %mw(n) sets scr_msg_wait_time, but only in the draw_y pass. Any
                             // other %m is a movement script for the character whose number comes
                             // before '('.
-                            if( app.str_num_idx+1 < len && menustr.Substring(app.str_num_idx+1, 1) == "w" )
+                            if( app.str_num_idx+1 < num7 && menustr.Substring(app.str_num_idx+1, 1) == "w" )
                             {
                                 app.str_num_idx += 2;
                                 if( draw_y != 0 )
