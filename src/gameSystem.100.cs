@@ -897,9 +897,9 @@ public partial class  gameSystem
 
 			case 3:
 				// 2013/02/20 ステータスに合わせて文字の色も調整
-				col  = getRGBColorCalc(col,  rgb);
-				cols = getRGBColorCalc(cols, rgb);
-				drawLayoutStr(app, li, lir, ref rect, sca, col, cols, dtype, ofsx);
+				int colr  = getRGBColorCalc(col,  rgb);
+				int colsr = getRGBColorCalc(cols, rgb);
+				drawLayoutStr(app, li, lir, ref rect, sca, colr, colsr, dtype, ofsx);
 				break;
 
 			case 4:
