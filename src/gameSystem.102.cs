@@ -312,11 +312,9 @@ public partial class gameSystem
         if(Glb.Wk.mv_nexus_flg == 0)
         {
             UnityEngine.Handheld.PlayFullScreenMovie(fname, UnityEngine.Color.black, UnityEngine.FullScreenMovieControlMode.CancelOnInput, UnityEngine.FullScreenMovieScalingMode.AspectFill);
-            UnityEngine.Handheld.PlayFullScreenMovie(fname, UnityEngine.Color.black, UnityEngine.FullScreenMovieControlMode.CancelOnInput, UnityEngine.FullScreenMovieScalingMode.AspectFill);
         }
         else
         {
-            UnityEngine.Handheld.PlayFullScreenMovie(fname, UnityEngine.Color.black, UnityEngine.FullScreenMovieControlMode.CancelOnInput, UnityEngine.FullScreenMovieScalingMode.Fill);
             UnityEngine.Handheld.PlayFullScreenMovie(fname, UnityEngine.Color.black, UnityEngine.FullScreenMovieControlMode.CancelOnInput, UnityEngine.FullScreenMovieScalingMode.Fill);
         }
     }
