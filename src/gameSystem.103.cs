@@ -904,8 +904,12 @@ public partial class gameSystem {
 		{
 			return -1;
 		}
-		// Returns the smaller of KEY_DIR_2 and the file length; the copies below always take 16
-		// bytes.
+		if (bWork.Length < 16)
+		{
+			return -1;
+		}
+		// A file shorter than the 16 bytes the copies below take was refused above, so this
+		// returns KEY_DIR_2.
 		if (size > bWork.Length)
 		{
 			size = bWork.Length;

@@ -35,6 +35,21 @@ public class BootTests
 		}
 	}
 
+	// A trophy file left empty by a failed write is read as no trophies; the start goes on.
+	[Fact]
+	public void AnEmptyTrophyFileStillReachesTheTitle()
+	{
+		string save = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+		Directory.CreateDirectory(save);
+		File.WriteAllBytes(Path.Combine(save, "gc_save"), new byte[0]);
+		using (GameRun run = new GameRun(save))
+		{
+			run.DownloadToTitle();
+			Assert.Contains(NEW_GAME, run.Screen);
+		}
+		Directory.Delete(save, true);
+	}
+
 	[Fact]
 	public void CancellingTheDownloadEndsInTheQuitScreen()
 	{
