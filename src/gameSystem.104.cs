@@ -704,7 +704,7 @@ public partial class gameSystem
 		float roll = (float)(Math.Atan2 (y0 - y1, x1 - x0) / 0.017453292519943295);
 
 		//クリッピングチェック
-		if(clip_enable_flg){
+		if(clip_enable_flg && roll == 0){
 			if (x0 < clip_x) {
 				w -= clip_x - x0;
 				x0 = clip_x;
