@@ -166,7 +166,7 @@ public partial class gameSystem
 							idx = key_newidx[k];
 							if (idx != -1)
 							{
-								key_flgp[k] = 0;
+								key_flgp[idx] = 0;
 							}
 						}
 						if (key_newidx[cur_no] != -1)
@@ -175,9 +175,9 @@ public partial class gameSystem
 						}
 						for (int k = 0; k < 3; k++)
 						{
-							if (key_flgp[k] != 0 && key_newidx[k] != -1 && old_mv_x[key_newidx[k]] != -1)
+							if (key_flgp[k] != 0 && old_mv_x[k] != -1)
 							{
-								onTouchEventSub(key_newidx[k], old_mv_x[k], old_mv_y[k], 1);
+								onTouchEventSub(k, old_mv_x[k], old_mv_y[k], 1);
 								// touch_num drops once per release, and the remainder becomes
 								// sys_key_old_cnt. save_num restores touch_num for the move loop
 								// below.
@@ -192,7 +192,7 @@ public partial class gameSystem
 						idx = key_newidx[cur_no];
 						if (idx != -1 && old_mv_x[idx] != -1)
 						{
-							onTouchEventSub(idx, old_mv_x[cur_no], old_mv_y[cur_no], 1);
+							onTouchEventSub(idx, old_mv_x[idx], old_mv_y[idx], 1);
 						}
 					}
 					set_last_touch_pos(key_newidx[i], key_newx[i], key_newy[i]);
