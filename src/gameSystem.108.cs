@@ -227,7 +227,10 @@ public partial class gameSystem {
                 sys_menu_csr_select_idx = i = check_key_dim_tbl[check_dim_key_csr_x][check_dim_key_csr_y];
                 // The press is delivered as a hit test at the stored top-left corner of the
                 // selected button.
-                sys_key_chk((int)sys_button_key[i, 0], (int)sys_button_key[i, 1], 1);
+                if (i != -1)
+                {
+                    sys_key_chk((int)sys_button_key[i, 0], (int)sys_button_key[i, 1], 1);
+                }
             }
             else
             {
@@ -248,7 +251,7 @@ public partial class gameSystem {
             sys_key_flg = 0;
             sys_menu_csr_select = 0;
             // Action 2 only reruns the resize and hit test in sys_key_chk; it sets no joy bits.
-            if (dim_key_flg_tmp != 0)
+            if (dim_key_flg_tmp != 0 && sys_menu_csr_select_idx != -1)
             {
                 //--------------------
                 // ダイアログ処理
@@ -1026,7 +1029,7 @@ public partial class gameSystem {
                                     if (keyAct && icade_not_flip_flg == 0)
                                     {
                                         // Column 11 holds the button's bit number.
-                                        long ret_joy = 1 << (int)sys_button_key[i, 11];
+                                        long ret_joy = 1L << (int)sys_button_key[i, 11];
                                         if (icade_btn_on_cnt > 0)
                                         {
                                             gameLibWork.joy |= ret_joy;
@@ -1383,7 +1386,7 @@ public partial class gameSystem {
                 // A bit number of 0 yields nothing rather than bit 1.
                 if (key_id != 0)
                 {
-                    myret = 1 << key_id;
+                    myret = 1L << key_id;
                 }
             }
         }
