@@ -30,6 +30,7 @@ public partial class gameSystem {
 		if(flg == 1 || flg == 4) {
 			if(num == 0) {
 				num = app.scr_hensu[463];
+				num2 = num;
 				app.scr_hensu[463] = 0;
 			}
 		}
