@@ -817,12 +817,12 @@ public partial class gameSystem
 	}
 
 	void have_item_list_reset(GameLib app) {
-		short[] no_get_tmp = new short[245];
+		short[] no_get_tmp = new short[450];
 		int item_idx, idx = 0;
 		int chk_flg;
 		// Compacts the list in place, keeping the original order.
 		for (item_idx=0;item_idx<app.scr_hensu[1498];item_idx++){
-			if (app.scr_hensu[1499 + item_idx] < 100) {
+			if (app.scr_hensu[1499 + item_idx] < 305) {
 				chk_flg = app.scr_flg[720 + app.scr_hensu[1499 + item_idx]];
 			} else {
 				chk_flg = app.scr_flg[600 + (app.scr_hensu[1499 + item_idx] - 305)];
