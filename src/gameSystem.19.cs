@@ -609,7 +609,7 @@ public partial class gameSystem
             new int[]{1264, 18},            //クリア回数
             new int[]{1239, 21},            //名探検家
             new int[]{1210, 24},            //宝箱集め
-            new int[]{1209, 25},            //鑑定の回数
+            new int[]{1209, 26},            //鑑定の回数
             new int[]{-1, -1},              //番兵
         };
 #endregion
