@@ -881,10 +881,10 @@ public partial class gameSystem
 
                 str_work = str_work + get_str_large_num(app, v, 1);
 
-                // Moves past the closing '&'. cur marks where the plain text resumes, so the tail
-                // is appended after the loop.
-                i = i + cur + 1;
-                cur = i;
+                // i is left on the closing '&' for the loop's i++. cur marks where the plain text
+                // resumes, so the tail is appended after the loop.
+                i = i + cur;
+                cur = i + 1;
             }
         }
 
