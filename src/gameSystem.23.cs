@@ -659,6 +659,7 @@ public partial class gameSystem {
 				num = 0L;
 				gold = (long)(sint_get(app, app.scr_hensu, 469) * -1);
 			}
+			sint_add(app, app.scr_hensu, 1166, (int)(gold * -1L));
 			if (sint_get(app, app.scr_hensu, 1166) > 99999999)
 			{
 				sint_set(app, app.scr_hensu, 1166, 99999999);
