@@ -561,6 +561,7 @@ public partial class gameSystem
 			start = chk_scr_dat(app,start,'\\');
 			if(start >= 0){
 				i = 1;
+				num_str.Length = 0;
 				end_flg = 0;
 				do{
 					cod = get_scr_code(app,start+i,0);
