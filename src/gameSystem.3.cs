@@ -1567,7 +1567,7 @@ private void paint_sub(gameSystem.GameLib app) {
 									if(File.Exists(s2) == true) {
 										data_download_sub_tbl[i, data_download_sub_max[i]++] = 0;
 									} else {
-										if(sub_download_file_make(s1, data_download_tbl[data_download_idx]) != 0) {
+										if(sub_download_file_make(s1, data_download_tbl[data_download_max]) != 0) {
 											app.gamModBack = app.gamMod;
 											app.gamMod = KEY_DIR_16;
 											data_download_end_flg = 3;
@@ -3201,7 +3201,7 @@ private void paint_sub(gameSystem.GameLib app) {
 			
 			app.gamPha = KEY_DIR_29;
 			
-			app.proPha = 1;
+			app.proPha = 0;
 			goto case 43;
 		
 		case 43:
