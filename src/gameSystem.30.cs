@@ -177,11 +177,11 @@ public partial class gameSystem : MonoBehaviour
                                 // total always shows the rolled quantity.
                                 app.itemIdx = dram_item_list_ctrl(app, 2, (app.selMnu != 0) ? app.joyCnt : ((long)0));
                                 if (app.shop_mode == 8) {
-                                    app.shop_buy_num_list[app.menu_csr] = app.have_item_list2[app.itemIdx];
+                                    app.shop_buy_num_list[app.menu_csr] = (short)(app.have_item_list2[app.itemIdx] / num13);
                                     // In mode 8 each roll entry is a unit count in steps of the
-                                    // bundle size num13, so it is divided back into bundles before
-                                    // pricing. With a bundle of 5 and an entry of 15, the total is
-                                    // 3 times the row price.
+                                    // bundle size num13, so it is divided back into bundles for the
+                                    // row count and the price. With a bundle of 5 and an entry of 15,
+                                    // the row holds 3 and the total is 3 times the row price.
                                     app.shop_all_price = app.shop_price_list[app.menu_csr] * (app.have_item_list2[app.itemIdx] / num13);
                                 } 
                                 else {
@@ -229,8 +229,8 @@ public partial class gameSystem : MonoBehaviour
                                     if (app.selAsk == 1) {
                                         int salesItems = 0;
                                         int qty = 0;
-                                        if (((app.shop_mode == 0) || (app.shop_mode == 4)) || (app.shop_mode == 8)) {
-                                            // Buying in modes 0, 4 and 8 makes the total negative,
+                                        if (((app.shop_mode == 0) || (app.shop_mode == 4)) || ((app.shop_mode == 6) || (app.shop_mode == 8))) {
+                                            // Buying in modes 0, 4, 6 and 8 makes the total negative,
                                             // so the single balance add further down takes the
                                             // cost away. Sell totals stay positive and are paid
                                             // out by the same add.

@@ -254,7 +254,8 @@ public class ShopTests
 	}
 
 	// The paid shop's アイテム交換 (exchange for currency): with 2000 points credited by the test's own
-	// call, せいすい (30) is exchanged: the item is added and 30 taken from the balance.
+	// call, せいすい (30) is exchanged: the item is added and 30 taken from the balance. One bundle of
+	// まんげつそうｘ５ (100) gives five.
 	[Fact]
 	public void PaidShopExchangeTakesItsPriceFromCreditedPoints()
 	{
@@ -272,6 +273,11 @@ public class ShopTests
 			Assert.Contains("交換しました。", run.Screen);
 			Assert.Equal(1, Held(run, 2));
 			Assert.Equal(1970, Stones(run));
+			run.Do("key Return", "wait 30", "key RightArrow", "wait 10", "key Return", "wait 30", "key Return", "wait 30");
+			Assert.Contains("まんげつそう x1", run.Screen);
+			run.Do("key RightArrow", "wait 5", "key Return", "wait 30");
+			Assert.Equal(5, Held(run, 3));
+			Assert.Equal(1870, Stones(run));
 		}
 	}
 
