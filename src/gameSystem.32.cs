@@ -1243,14 +1243,17 @@ public partial class gameSystem
 			}
 			// With scr_hensu[438] at 12, this entry's value is forced to 100 and selSubMnu flags
 			// it.
-			if ((int)app.scr_hensu[438] == 12 && (int)app.scr_hensu[1436 + (int)mayose_idx] != 100)
+			if ((int)app.scr_hensu[438] == 12 && mayose_idx >= 0 && (int)app.scr_hensu[1436 + (int)mayose_idx] != 100)
 			{
 				app.scr_hensu[1436 + (int)mayose_idx] = 100;
 				app.selSubMnu = 1;
 			}
 		}
 		// selGrp starts from the stored choice for this lure index.
-		app.selGrp = app.scr_hensu[1396 + (int)mayose_idx];
+		if (mayose_idx >= 0)
+		{
+			app.selGrp = app.scr_hensu[1396 + (int)mayose_idx];
+		}
 		this.sel_ctrl_init(app, 1, (int)app.selEqu, 3);
 		app.sftKeyChg = 3;
 		this.shared_data.key_spr_not_draw = 1;
