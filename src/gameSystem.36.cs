@@ -30,6 +30,7 @@ public partial class gameSystem
 			"Google Playにアクセスします。",
 			"",
 			"",
+			"",
 		};
 
 		string[]	title2 = new string[] {
