@@ -604,7 +604,7 @@ public partial class gameSystem
 					}
 				}
 				data_download_end_flg=1;
-				if(i==9999) {
+				if(i==9999 || org.Length != data.Length) {
 					File.WriteAllBytes(path , data );
 				}
 		} catch( Exception err ) {
