@@ -125,7 +125,7 @@ public partial class gameSystem
 				movesize = 0;
 				speed = 0;
 			}
-			code = app.gchr_old_move[num];
+			muki = code = app.gchr_old_move[num];
 		}
 		app.gchr_spd[num] = (short)speed;
 
