@@ -92,7 +92,7 @@ public partial class gameSystem
             {
                 hm = gm * 65536;
             }
-            if ((app.chg_key_flg == 0) && ((app.ply_efe_num < 3 && app.ply_efe_num > 5) || app.ply_efe_cnt < 0))
+            if ((app.chg_key_flg == 0) && ((app.ply_efe_num < 3 || app.ply_efe_num > 5) || app.ply_efe_cnt < 0))
             {
                 // For a move on both axes the step is scaled by 3/4 and divided by _KEY_DIR_2. It
                 // is floored at 49152, which is 0.75 in 16.16 fixed point, so the player never
