@@ -657,7 +657,7 @@ public partial class gameSystem {
                 app.ply_sub_mov_flg = 0;
             }
             // When not following, players 0 and 1 trade current, object and old positions and
-            // facings. Only player 0's ply_fmov is resynced here.
+            // facings. Both players' ply_fmov are resynced here.
             if ( ( app.scr_hensu[ 4084 ] & 2 ) == 0 )
             {
                 temp = app.gchr_object_x[ 0 ];
@@ -673,6 +673,9 @@ public partial class gameSystem {
                 app.ply_fmov_x[ 0 ] = app.gchr_x[ 0 ] * 65536;
                 app.ply_fmov_y[ 0 ] = app.gchr_y[ 0 ] * 65536;
                 app.ply_fmov_muki[ 0 ] = app.gchr_muki[ 0 ];
+                app.ply_fmov_x[ 1 ] = app.gchr_x[ 1 ] * 65536;
+                app.ply_fmov_y[ 1 ] = app.gchr_y[ 1 ] * 65536;
+                app.ply_fmov_muki[ 1 ] = app.gchr_muki[ 1 ];
             }
             else
             {
