@@ -583,7 +583,7 @@ public partial class gameSystem
 			  && map_num <= app.atrWlk[7] )
 				|| (app.atrWlk[7] == 0
 				 && map_num >= app.atrWlk[21]
-				 && map_num <= app.atrWlk[3] ) ) {
+				 && map_num <= app.atrWlk[5] ) ) {
 				if( map_num <= app.atrWlk[3] ) {
 					continue;
 				}
