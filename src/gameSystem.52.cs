@@ -142,14 +142,15 @@ public partial class gameSystem {
 
                         for (k = 0; k < chk_stock.GetLength(0); k++)
                         {
-                            // && binds tighter than ||, so a row matches in two cases. Either it
-                            // already holds this id with a smaller count, which is then raised, or
-                            // it is a free row.
-                            if ((chk_stock[k, 0] == gatya_seed_item_tbl[mode][wrk][i][j]) && (chk_stock[k, 1] < gatya_seed_item_tbl[mode][wrk][i][j + 1]) ||
-                                (chk_stock[k, 0] != gatya_seed_item_tbl[mode][wrk][i][j]) && (chk_stock[k, 0] == -1))
+                            // A row matches in two cases. Either it already holds this id, whose
+                            // count is raised if smaller, or it is a free row.
+                            if ((chk_stock[k, 0] == gatya_seed_item_tbl[mode][wrk][i][j]) || (chk_stock[k, 0] == -1))
                             {
-                                chk_stock[k, 0] = gatya_seed_item_tbl[mode][wrk][i][j];
-                                chk_stock[k, 1] = gatya_seed_item_tbl[mode][wrk][i][j + 1];
+                                if ((chk_stock[k, 0] == -1) || (chk_stock[k, 1] < gatya_seed_item_tbl[mode][wrk][i][j + 1]))
+                                {
+                                    chk_stock[k, 0] = gatya_seed_item_tbl[mode][wrk][i][j];
+                                    chk_stock[k, 1] = gatya_seed_item_tbl[mode][wrk][i][j + 1];
+                                }
                                 break;
                             }
 
