@@ -4,7 +4,7 @@ using System;
 public partial class gameSystem {
 	/// <summary>
 	/// wep_para_use_tbl lists the filter values cycled by the filter button. wep_atk_upper_idx2 is
-	/// searched with Array.IndexOf when experience is scaled.
+	/// searched with Array.FindIndex when experience is scaled.
 	/// </summary>
 	private int[]	wep_para_use_tbl;
 	private byte[]	wep_atk_upper_idx2;
@@ -237,12 +237,12 @@ public partial class gameSystem {
 										} else {
 											n = (ushort)(app.scr_hensu[ 1860 + (ushort)(app.have_item_list[ app.itemIdx ]) ] & 0x00ff) + 100;
 										}
-										// Array.IndexOf gives -1 when the value is absent, and
+										// Array.FindIndex gives -1 when the value is absent, and
 										// that -1 still feeds the difference. wep_atk_upper_idx
 										// has four entries, so scr_hensu[430 + show_chr] must be
 										// 0..3 here.
-										p = Array.IndexOf( wep_atk_upper_idx2, m - wep_atk_upper_idx[ app.scr_hensu[ 430 + (int)app.show_chr] ] );
-										r = Array.IndexOf( wep_atk_upper_idx2, n - wep_atk_upper_idx[ app.scr_hensu[ 430 + (int)app.show_chr]] );
+										p = Array.FindIndex( wep_atk_upper_idx2, b => b == m - wep_atk_upper_idx[ app.scr_hensu[ 430 + (int)app.show_chr] ] );
+										r = Array.FindIndex( wep_atk_upper_idx2, b => b == n - wep_atk_upper_idx[ app.scr_hensu[ 430 + (int)app.show_chr]] );
 									
 										l = r - p;
 										if( l > 0 ){
