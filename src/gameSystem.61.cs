@@ -146,7 +146,7 @@ public partial class gameSystem
 		this.drawString_sub(app, "DEF", x + 150 + 10 + 406, y + 42 + 5, 8, 10);
 		if (chr < 5)
 		{
-			num6 = app.scr_hensu[651 + chr] + app.scr_hensu[731 + chr] + app.scr_hensu[1105 + chr];
+			num6 = app.scr_hensu[651 + chr] + app.scr_hensu[731 + chr] + app.scr_hensu[1105 + chr] + app.scr_hensu[1137 + chr];
 			// Armour ids from 180 upward add a bonus from `amr_def_tbl`, indexed from 0 at id 180.
 			if (app.scr_hensu[683 + chr] >= 180)
 			{
