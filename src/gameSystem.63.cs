@@ -152,7 +152,7 @@ public partial class gameSystem
 							app.scr_hensu[699 + app.scr_hensu[1211 + app.selCurPos]] = app.selSubPos;
 							// A first-row holder drags its second-row partner into the new column
 							// with it.
-							if(app.selCurPos < 3) {
+							if(app.selCurPos < 3 && app.scr_hensu[1211 + app.selCurPos + 3] != -1) {
 								app.scr_hensu[699 + app.scr_hensu[1211 + app.selCurPos + 3]] = app.selSubPos;
 							}
 							// Moving into the first row swaps whole lines. When the holder is also
@@ -201,9 +201,9 @@ public partial class gameSystem
 							app.scr_hensu[699 + app.scr_hensu[1211 + app.selCurPos]] = app.selSubPos;
 						}
 						// Before scr_hensu[2] reaches 85, member 2 keeps its second-row partner:
-						// when it takes part in a swap, the second-row slots trade too.
+						// when it swaps with another first-row slot, the second-row slots trade too.
 						if(app.scr_hensu[2] < 85) {
-							if(app.scr_hensu[1211 + app.selPos] == 2 || app.scr_hensu[1211 + app.selCurPos] == 2) {
+							if((app.scr_hensu[1211 + app.selPos] == 2 || app.scr_hensu[1211 + app.selCurPos] == 2) && app.selPos < 3 && app.selCurPos < 3) {
 								k = app.scr_hensu[1211 + app.selCurPos + 3];
 								app.scr_hensu[1211 + app.selCurPos + 3] = app.scr_hensu[1211 + app.selPos + 3];
 								app.scr_hensu[1211 + app.selPos + 3] = (short)k;

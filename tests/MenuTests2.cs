@@ -175,6 +175,8 @@ public class MenuTests2
 			Assert.Equal(0, run.App.scr_hensu[699]);
 			run.Do("tap 360 270", "wait 20", "tap 568 270", "wait 30");
 			Assert.Equal(1, run.App.scr_hensu[699]);
+			// Its empty second-row cell has no partner to drag along: slot 698 is not written.
+			Assert.Equal(-1, run.App.scr_hensu[698]);
 			run.Do("tap 480 100", "wait 30");
 			Assert.Equal(19, run.App.selMnu);
 			Assert.Contains("作戦を変更するキャラを選んでください。", run.Screen);
