@@ -787,7 +787,10 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 									app.scr_hensu[3708+app.selCurPos]+=3;
 								}
 				            }
-							app.scr_hensu[3750]++;     /*  花10株以上作った回数 */
+							if(app.scr_hensu[3708+app.selCurPos]>=10)
+							{
+								app.scr_hensu[3750]++;     /*  花10株以上作った回数 */
+							}
 							set_ueki_time(app,app.selCurPos);
 							app.itemIdx=0;
 							app.joy_wait=5;	/*　間違えて植えないようにする　*/
