@@ -806,11 +806,11 @@ public partial class gameSystem
 				{
 					if ((app.btl_chr_flg[i] & 524288) == 0) 
 					{
-						g3d_col_set_chr(app, app.btl_chr_area[(int)app.btl_act_que_tbl[0]], app.btl_chr_col[(int)app.btl_act_que_tbl[0], 0], app.btl_chr_col[(int)app.btl_act_que_tbl[0], 1], 1.0f, 1.0f, 0);
+						g3d_col_set_chr(app, app.btl_chr_area[i], app.btl_chr_col[i, 0], app.btl_chr_col[i, 1], app.btl_chr_col[i, 2], 1.0f, 0);
 					}
 					else 
 					{
-						g3d_col_set_chr(app, app.btl_chr_area[(int)app.btl_act_que_tbl[0]], app.btl_chr_col[(int)app.btl_act_que_tbl[0], 0], app.btl_chr_col[(int)app.btl_act_que_tbl[0], 1], 0.0f, 1.0f, 0);
+						g3d_col_set_chr(app, app.btl_chr_area[i], app.btl_chr_col[i, 0], app.btl_chr_col[i, 1], app.btl_chr_col[i, 2], 0.0f, 0);
 					}
 					if ((app.btl_chr_flg[i] & 16777216) == 0) 
 					{
