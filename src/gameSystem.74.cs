@@ -435,9 +435,16 @@ public partial class gameSystem
                 }
                 else
                 {
-                    Animator chr_ani = GSYS.cobj_data_obj[i].GetComponent<Animator>();
+                    Animator chr_ani = GSYS.cobj_data_obj[idx].GetComponent<Animator>();
                     chr_ani.runtimeAnimatorController = null;
-                    chr_ani.runtimeAnimatorController = GameObject.Instantiate(Resources.Load("cha/player0" + i)) as RuntimeAnimatorController;
+                    if (img_idx < 5)
+                    {
+                        chr_ani.runtimeAnimatorController = GameObject.Instantiate(Resources.Load("cha/player0" + idx)) as RuntimeAnimatorController;
+                    }
+                    else
+                    {
+                        chr_ani.runtimeAnimatorController = GameObject.Instantiate(Resources.Load("otomo/otomon" + string.Format("{0:D2}", app.scr_hensu[409 + (img_idx - 5)]) + "a")) as RuntimeAnimatorController;
+                    }
                     chr_ani.speed = 1.5f * ply_speed;
 
                     if (GSYS.cobj_data_obj[idx] != null)
@@ -853,7 +860,7 @@ public partial class gameSystem
         Animator cobj_animator = GSYS.cobj_data_obj[img_no].GetComponent<Animator>();
         AnimatorStateInfo cobj_state = cobj_animator.GetCurrentAnimatorStateInfo(0);
 
-        float cobj_normalized_time = cobj_state.length;
+        float cobj_normalized_time = cobj_state.normalizedTime;
 
         // Column 1 of btl_atk_snd_req_tbl is -1 when a model has no second flag. Each flag pair is
         // set at most once; this method never clears the _chk flags.
