@@ -46,6 +46,7 @@ public partial class gameSystem {
 		}while(atk_emy == -1);
 
 		atk_emy = app.Attack_Target = target_reset(app, atk_emy, 0);
+		bool combo2_set = false;
 
 		// Runs until an action is committed with koudou still set. A failed action drops to the
 		// fallback below, which picks attack or guard, and the loop runs again.
@@ -102,9 +103,10 @@ public partial class gameSystem {
 					}
 				}
 			}
-			// Under bcombo_ply_flg2 the choice is replaced: 3 at KEY_DIR_ANA_ALL percent, 1
-			// otherwise, always aimed at stan_target.
-			if(app.bcombo_ply_flg2){
+			// Under bcombo_ply_flg2 the first pass's choice is replaced: 3 at KEY_DIR_ANA_ALL
+			// percent, 1 otherwise, always aimed at stan_target.
+			if(app.bcombo_ply_flg2 && !combo2_set){
+				combo2_set = true;
 				rand = srnd(app) % 100;
 				if(rand < gameSystem.KEY_DIR_ANA_ALL){
 					koudou = 3;
