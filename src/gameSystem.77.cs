@@ -112,7 +112,7 @@ public partial class gameSystem {
 
                 if ( app.btl_chr_area[ idx ] < 3 && app.scr_hensu[ 1211 + app.btl_chr_area[ idx ] + 3 ] != -1 ) {
                     int upper = btl_area_chr_get( app, app.btl_chr_area[ idx ] + 3 );
-                    btl_chr_scale_req_set2( app, upper, app.btl_chr_scale_kp[ idx, 0 ] * 0.3f * -1.0f, app.btl_chr_scale_kp[ idx, 1 ] * 0.3f, app.btl_chr_scale[ idx, 2 ], skill_spd, 0 );
+                    btl_chr_scale_req_set2( app, upper, app.btl_chr_scale_kp[ upper, 0 ] * 0.3f * -1.0f, app.btl_chr_scale_kp[ upper, 1 ] * 0.3f, app.btl_chr_scale[ upper, 2 ], skill_spd, 0 );
                 }
             }
         }
