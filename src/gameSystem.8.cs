@@ -43,7 +43,7 @@ public partial class gameSystem {
 			draw_x = app.gchr_x[num] - app.scr_x + app.map_write_ofx + app.map_stop_err_ofx - this.screen_ofx;
 			draw_y = app.gchr_y[num] - app.scr_y + app.map_write_ofy - this.screen_ofy;
 			draw_y -= (int)((float)((float)app.gchr_z[num] / 4096f));
-			draw_y = draw_y - (int)((float)((float)app.gchr_z[num] / 4096f)) - (int)app.gchr_ofy[num];
+			draw_y = draw_y - (int)app.gchr_ofy[num];
 			// The offset is used this frame and cleared once the timer runs out.
 			if ((int)app.gchr_ofy_tim[num] > 0) {
 				app.gchr_ofy_tim[num] -= 1;
@@ -168,10 +168,11 @@ public partial class gameSystem {
 					int jump_cnt = (int)app.gchr_old_z[num] % 10;
 					app.gchr_object_z[num] -= this.pyon_spd_tbl[jump_idx][1];
 					app.gchr_z[num] += app.gchr_object_z[num];
-					// On landing the height is clamped to 0. With bounces left, the speed restarts
-					// from gchr_make_z; otherwise row and count are cleared.
+					// On landing the height is clamped to 0 and one bounce is used up. With bounces
+					// left, the speed restarts from gchr_make_z; otherwise row and count are cleared.
 					if ((int)app.gchr_z[num] <= 0) {
 						app.gchr_z[num] = 0;
+						jump_cnt -= 1;
 						if (jump_cnt > 0) {
 							app.gchr_object_z[num] = app.gchr_make_z[num];
 						} else {
