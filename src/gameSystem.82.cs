@@ -27,6 +27,7 @@ public partial class gameSystem
 		app.btl_chr_add_mnd2[idx] = 0;
 		app.btl_chr_add_mdef2[idx] = 0;
 		app.btl_chr_atk2[idx] = 0;
+		app.btl_chr_def2[idx] = 0;
 		app.btl_chr_mnd2[idx] = 0;
 		app.btl_chr_mdef2[idx] = 0;
 		app.btl_chr_alpha[idx] = 100;
