@@ -142,8 +142,8 @@ public partial class gameSystem {
 					for (i = app.btl_ply_max; i < app.btl_chr_max; i++) {
 						app.nor_atk_hit_flg[i] = false;
 						
-						if ((app.btl_chr_area[app.btl_act_que_tbl[0]] - 6) % 4 ==
-							(app.btl_chr_area[i] - 6) % 4 && zen_tag_chk(app, i) != 0) {
+						if ((app.btl_chr_area[app.btl_act_que_tbl[0]] - 6) % 3 ==
+							(app.btl_chr_area[i] - 6) % 3 && zen_tag_chk(app, i) != 0) {
 							atk_hit_chk(app, idx, i, 1);
 							app.nor_atk_hit_flg[i] = app.attack_hit_flg;
 						}
