@@ -754,7 +754,7 @@ public partial class gameSystem {
 					else
 					{
 						atr = hit_chk2(app, posX, posY, 0, 0);
-						if (atr >= 60 && atr <= 60)
+						if (atr != 60)
 						{
 							atr = 85;
 						}
