@@ -77,7 +77,7 @@ public partial class gameSystem
 					}
 					else
 					{
-						per = soubi_kouka_chk_sub(app, i + 3, 218, 3);
+						per = soubi_kouka_chk_sub(app, i - 3, 218, 3);
 					}
 					if (btl_support_skl_chk(app) == 1 && no == 2)
 					{
