@@ -297,7 +297,7 @@ public partial class gameSystem {
 		ret = 1;
 
 		// スキルが魔法の場合は×
-		if( ( skill_no >= KEY_ALL_WORK_IDX ) && ( skill_no < KEY_ALL_WORK_IDX ) ) {	
+		if( ( skill_no >= 0 ) && ( skill_no < 72 ) ) {	
 			ret = 0;
 		} else {
 			for( i = 0, lp = skill_tbl.Length; i < lp; i++ ) {
@@ -500,7 +500,7 @@ public partial class gameSystem {
 		// 三段目取得済みでなければ
 		if( app.scr_flg[218] < 10 ) {
 			// レベルの一番大きいキャラのレベルを取得
-			par = app.scr_hensu[899 + app.scr_hensu[1211]] + app.btl_chr_area[1];
+			par = app.scr_hensu[899 + app.scr_hensu[1211]] + 1;
 			// Party levels are compared plus 1.
 			for( i = 1; i < app.btl_ply_max; i++ ) {
 				if( par < (app.scr_hensu[899 + app.scr_hensu[1211+app.btl_chr_area[i]]] + 1) ) {
@@ -826,7 +826,7 @@ public partial class gameSystem {
 
 		// キャラもしくは相方が移動指定を受けていたなら
 		if( app.btl_chr_vector[idx] != 0 
-		 || ( ( ( app.btl_chr_area[idx] >= 3 ) && ( app.btl_chr_area[idx] < 6 ) ) && ( app.btl_chr_vector[ btl_area_chr_get( app, ( app.btl_chr_area[idx] - 3 ) ) ] != 0 ) ) ) {
+		 || ( ( ( app.btl_chr_area[idx] >= 3 ) && ( app.btl_chr_area[idx] < 6 ) ) && ( btl_area_chr_get( app, ( app.btl_chr_area[idx] - 3 ) ) != -1 ) && ( app.btl_chr_vector[ btl_area_chr_get( app, ( app.btl_chr_area[idx] - 3 ) ) ] != 0 ) ) ) {
 			ret = 1;
 		}
 
@@ -1062,7 +1062,9 @@ public partial class gameSystem {
 		ret = -1;
 
 		if( app.btl_chr_area[act_idx] < 3 ) {
-			ret = app.btl_ply_zoku[btl_area_chr_get(app,app.btl_chr_area[act_idx]+3)];
+			if( btl_area_chr_get(app,app.btl_chr_area[act_idx]+3) != -1 ) {
+				ret = app.btl_ply_zoku[btl_area_chr_get(app,app.btl_chr_area[act_idx]+3)];
+			}
 		} else if( app.scr_hensu[1211+ app.btl_chr_area[act_idx] -3] != -1 ) {
 			// 主がセットされているか？
 			ret = app.btl_ply_zoku[btl_area_chr_get(app,app.btl_chr_area[act_idx]-3)];
