@@ -111,7 +111,7 @@ public partial class gameSystem
             }
             sp10 = ply_act_go(app, num);
         }
-        else if ((app.ply_efe_num >= 3 || app.ply_efe_num <= 5) && app.ply_efe_cnt >= 0)
+        else if ((app.ply_efe_num >= 3 && app.ply_efe_num <= 5) && app.ply_efe_cnt >= 0)
         {
             if (num != app.plyIdx)
             {
