@@ -443,8 +443,8 @@ public partial class gameSystem
 								// another eighth: 800 becomes 900, 1000 or 800.
 								damage += org_damage / 8;//　弱点補正
 								tmp = btl_area_chr_get(app,app.btl_chr_area[target_idx]+3);	//補正をとりあえず、
-								target_side_zoku = target_zoku_get(app,tmp);
 								if(tmp != -1){//かばう相手がいる場合は補正を確保しておく
+									target_side_zoku = target_zoku_get(app,tmp);
 									if(target_side_zoku == zoku_pw_chk[i][1]){	//かばうヒトはこの攻撃に弱い
 										damage += org_damage / 8;
 									}else if(target_side_zoku == zoku_pw_chk[i][0]){		//かばうヒトはこの攻撃に強い
@@ -459,8 +459,8 @@ public partial class gameSystem
 							if(target_idx < app.btl_ply_max){
 								damage -= org_damage / 8;//　耐性補正
 								tmp = btl_area_chr_get(app,app.btl_chr_area[target_idx]+3);	//補正をとりあえず、
-								target_side_zoku = target_zoku_get(app,tmp);
 								if(tmp != -1){//かばう相手がいる場合は補正を確保しておく
+									target_side_zoku = target_zoku_get(app,tmp);
 									if(target_side_zoku == zoku_pw_chk[i][1]){	//かばうヒトはこの攻撃に弱い
 										damage += org_damage / 8;
 									}else if(target_side_zoku == zoku_pw_chk[i][0]){		//かばうヒトはこの攻撃に強い
