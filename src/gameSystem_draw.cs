@@ -360,7 +360,7 @@ public partial class gameSystem
 
 	/// <summary>
 	/// Common body of the SprReq family: one textured quad through drawImage. u == -1 takes the
-	/// whole texture. Like the other draw entries of gameSystem.101.cs, coordinates are doubled by
+	/// whole texture. Like the other draw entries of gameSystem_efe_req.cs, coordinates are doubled by
 	/// draw_pos_bai_flg, the source by draw_cut_bai_flg, and the 2D offset is added. blend 4096
 	/// draws additively; shared_data.sprite_hanten_flg mirrors the sprite.
 	/// </summary>
@@ -483,7 +483,7 @@ public partial class gameSystem
 	/// <summary>
 	/// Pattern ptn with scale, mirror, alpha and brightness in percent. ofs_x/ofs_y move the cut
 	/// inside the image and ofs_w/ofs_h widen it (negative trims), as the face parts of
-	/// gameSystem.51.cs use them. rot turns the pattern about its centre in degrees. The last
+	/// gameSystem_menu_stack.cs use them. rot turns the pattern about its centre in degrees. The last
 	/// argument is 0 at every call.
 	/// </summary>
 	void draw_ptn_sub2(GameLib app, int ptn, int x, int y, int scalex, int scaley, int hanten, int alpha, int rgb_alpha,

@@ -5,7 +5,7 @@ public partial class gameSystem
 	//-------------------------------------------------------------------------
 	// フィールドの道具・技能の使用: menu_item_ctrl が item_use_mode 1/2, mnuFlg 0x80 (0x10000000) に,
 	// menu_skill_ctrl が item_use_mode 5/6, mnuFlg 0x2000 にした後 (技能は menu_ctrl から呼ぶ, 戻るもここ)
-	// 描画は cock_wrt の単品メニュー (gameSystem.13.cs): 1/5 誰に使いますか？ (キー 14～), 2/6 使いますか？ (キー 14 いいえ 15 はい),
+	// 描画は cock_wrt の単品メニュー (gameSystem_cock_wrt.cs): 1/5 誰に使いますか？ (キー 14～), 2/6 使いますか？ (キー 14 いいえ 15 はい),
 	// 単品使用 (キー KEY_DIR_20)・全品使用 (キー KEY_DIR_21), 使い切り (use_item_wait_cnt, 画面全体がキー KEY_DIR_1)
 	void menu_item_use_ctrl(GameLib app)
 	{

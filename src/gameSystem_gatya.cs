@@ -20,7 +20,7 @@ public partial class gameSystem{
 		new short[]{ 5, },
 		new short[]{ 0, },
 		new short[]{ 21, },
-        new short[]{ 0, },	// マップ 9 (開始マップ): gameSystem.10.cs が [0] を読むので空にできない
+        new short[]{ 0, },	// マップ 9 (開始マップ): gameSystem_run_scr.cs が [0] を読むので空にできない
         new short[]{ 20, },
         new short[]{ 50, },
         new short[]{ 30, },

@@ -16,7 +16,7 @@ public partial class gameSystem
 	int[] req_mtl = new int[Glb.REQ_SIZE];
 	public string[] keep_read_tex_name = new string[Glb.TEX_MAX];
 	Font[] tex_font_res = new Font[Glb.FONT_MAX];
-	int[][] save_clip = new int[10][];	// 10 行: g2d_init (gameSystem.103.cs) が 10 行作る
+	int[][] save_clip = new int[10][];	// 10 行: g2d_init (gameSystem_trophy_g2d_init.cs) が 10 行作る
 
 	public bool[] cobj_tex_del_flg = new bool[Glb.TEX_MAX];
 	
