@@ -1,4 +1,4 @@
-// Issue 6: a random encounter on the grass field (map 2), the battle loop, victory, escape and game over,
+// A random encounter on the grass field (map 2), the battle loop, victory, escape and game over,
 // skills, items, auto, level up and drops, retry and revive, run from the title as a user does.
 using System;
 using System.IO;

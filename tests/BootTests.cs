@@ -1,4 +1,4 @@
-// Issue 3: the start - the data check and download at the first start, then the title.
+// The start - the data check and download at the first start, then the title.
 using System.IO;
 using Xunit;
 

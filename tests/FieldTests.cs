@@ -1,4 +1,4 @@
-// Issue 5: new game, the field and its events, run from the title as a user does.
+// New game, the field and its events, run from the title as a user does.
 // The start map (9, はじまりの町, 20x14 cells of 60 dots, walls around it) puts the hero at (5,7)
 // and the villager at (8,4) (data/00/m009_0, mstr_010).
 using Xunit;

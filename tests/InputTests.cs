@@ -1,4 +1,4 @@
-// Issue 4: taps, keys and drags reach the screens through the player's input, as a device's would:
+// Taps, keys and drags reach the screens through the player's input, as a device's would:
 // touches hit the rectangles the drawing code registers, the keyboard goes through the code's own
 // key paths (arrows move the key cursor over those rectangles, Return confirms, Escape is back),
 // and swipes go through the drag helpers.

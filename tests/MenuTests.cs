@@ -1,4 +1,4 @@
-// Issue 7: the menus - help, options and load reached from the title, and the field's main menu.
+// The menus - help, options and load reached from the title, and the field's main menu.
 using System.IO;
 using Xunit;
 

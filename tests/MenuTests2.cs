@@ -1,4 +1,4 @@
-// Issue 7: the main menu's other screens, from a new game - memo/quests, magic lab, weapon workshop,
+// The main menu's other screens, from a new game - memo/quests, magic lab, weapon workshop,
 // tactics, farm, and the system menu's save and load, skills, options, encyclopedia, help and return to title.
 using Xunit;
 

@@ -1,4 +1,4 @@
-// Issue 9: the title's outside services as a player meets them (the EULA question and its view,
+// The title's outside services as a player meets them (the EULA question and its view,
 // the contact, social-page and notification buttons, the ticket gift, share), run through the
 // player; the services behind them are the stand-ins of stubs/plugins, whose requests the
 // screen lists as "plugin:" and "opened:" lines.

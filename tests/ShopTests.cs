@@ -1,4 +1,4 @@
-// Issue 8: the town's shop, run from the title as a user does (NEW GAME, walk to the shopkeeper, talk, buy);
+// The town's shop, run from the title as a user does (NEW GAME, walk to the shopkeeper, talk, buy);
 // the paid shop and its gacha, and renaming, through the guide standing above the hero's start.
 using System.Reflection;
 using Xunit;
