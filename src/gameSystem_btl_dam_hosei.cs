@@ -167,7 +167,7 @@ public partial class gameSystem{
 							if(dmg_add != 0)
 								dmg_work += dmg_work * dmg_add / 100;
 						}
-						if(app.skillIdxSta >= KEY_DIR_SHARP && app.skillIdxSta < 72){
+						if(app.skillIdxSta >= 48 && app.skillIdxSta < 72){
 							dmg_add = soubi_kouka_chk_sub(app, use_idx, 160, 1);
 							dmg_work += dmg_work * dmg_add / 100;
 						}
@@ -202,7 +202,7 @@ public partial class gameSystem{
 						if(dmg_add != 0)
 							dmg_work += dmg_work * dmg_add / 100;
 					}
-					dmg_add = soubi_kouka_chk(app,use_idx,KEY_DIR_9);
+					dmg_add = soubi_kouka_chk(app,use_idx,23);
 					if(dmg_add != 0)
 						dmg_work += dmg_work * dmg_add / 100;
 					if(btl_stat_chk(app,use_idx,0x1e00) != 0 || btl_flg_chk(app,use_idx,0x4000000,1) != 0 || btl_flg_chk(app,use_idx,0x2000000,2) != 0){
@@ -421,14 +421,14 @@ public partial class gameSystem{
 				}
 
 				//どうほうUP装備
-				if(app.skillIdxSta >= 104 && app.skillIdxSta < KEY_ALL_WORK_IDX){
+				if(app.skillIdxSta >= 104 && app.skillIdxSta < 120){
 					dmg_add = soubi_kouka_chk_sub(app,use_idx,220,1);
 					if(dmg_add != 0)
 						dmg_work += dmg_work * dmg_add / 100;
 				}
 
 				//共鳴、単体攻撃技のrefパーツダメージアップ
-				if(app.skillIdxSta >= KEY_DIR_SHARP && app.skillIdxSta < 72
+				if(app.skillIdxSta >= 48 && app.skillIdxSta < 72
 				 && app.btl_chr_area[use_idx] < 3 && app.scr_hensu[1211 + app.btl_chr_area[use_idx] + 3] != -1){
 					int ref_idx = btl_tidx_get(app, app.scr_hensu[1211 + app.btl_chr_area[use_idx] + 3]);
 					dmg_add = soubi_kouka_chk(app,ref_idx,140);
@@ -449,7 +449,7 @@ public partial class gameSystem{
 				}
 
 				//共鳴、必殺技使用時に所持しているパーツで攻撃
-				if(app.skillIdxSta >= KEY_ALL_WORK_IDX && app.skillIdxSta < KEY_ALL_WORK_IDX){
+				if(app.skillIdxSta >= 120 && app.skillIdxSta < 120){
 					
 					dmg_add = soubi_kouka_chk_sub(app,use_idx,138,1);
 					if(dmg_add != 0)

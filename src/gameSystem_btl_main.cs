@@ -199,7 +199,7 @@ public partial class gameSystem
 			return;
 		}
 		// auto_brain_set が行動を決めきれず待ちになった場合は通常攻撃
-		if (app.btl_pha != 4 && app.btl_pha != 5 && app.btl_pha != KEY_DIR_18)
+		if (app.btl_pha != 4 && app.btl_pha != 5 && app.btl_pha != 32)
 		{
 			btl_atk_set(app, idx, -1);
 		}
@@ -351,7 +351,7 @@ public partial class gameSystem
 		app.have_item_list[0] = (short)skl;
 		app.have_item_list_max = 1;
 		sp = ace_shouhi_sp_get(app, idx, skill_data_tbl[skl][0], skl);
-		if (skl >= 72 && skl < KEY_ALL_WORK_IDX)
+		if (skl >= 72 && skl < 120)
 		{
 			app.btl_chr_bp_write[idx] = Mathf.Max(app.btl_chr_bp_write[idx] - sp, 0);
 		}
@@ -411,7 +411,7 @@ public partial class gameSystem
 		if ((trg & (1L << BTL_KEY_ATTACK)) != 0 || (app.joyTrg & _KEY_DIR_SELECT) != 0)
 		{
 			// 通常攻撃 → ターゲット選択へ
-			snd_req_sub(app, KEY_DIR_10, 1);
+			snd_req_sub(app, 24, 1);
 			app.btl_com_dat = 1;
 			app.area_check = 0;
 			app.selBtl = 4;
@@ -425,19 +425,19 @@ public partial class gameSystem
 		else if ((trg & (1L << BTL_KEY_MAGIC)) != 0 || (trg & (1L << BTL_KEY_SKILL)) != 0)
 		{
 			// 魔法スキル・物理スキル → スキルメニュー (btl_pha 9)
-			snd_req_sub(app, KEY_DIR_10, 1);
+			snd_req_sub(app, 24, 1);
 			btl_skill_menu_init(app, idx, (trg & (1L << BTL_KEY_MAGIC)) != 0 ? 0 : 1);
 		}
 		else if ((trg & (1L << BTL_KEY_ITEM)) != 0)
 		{
 			// アイテム → アイテムメニュー (btl_pha 8)
-			snd_req_sub(app, KEY_DIR_10, 1);
+			snd_req_sub(app, 24, 1);
 			btl_item_menu_init(app, idx);
 		}
 		else if ((trg & (1L << BTL_KEY_GUARD)) != 0 && app.koudou_nyuuryoku_idx == 0)	// おともの列に防御はない (主の防御のタップの離しも届く)
 		{
 			// 防御
-			snd_req_sub(app, KEY_DIR_10, 1);
+			snd_req_sub(app, 24, 1);
 			def_action_set(app);
 			btl_msg_log_set(app, get_chr_name(app, app.scr_hensu[1211 + app.btl_chr_area[idx]]) + "は", "身を守っている", 30);
 			app.btl_pha = 5;
@@ -448,7 +448,7 @@ public partial class gameSystem
 		else if ((trg & (1L << BTL_KEY_ENGO)) != 0)
 		{
 			// 援護 (おとも): 主が通常攻撃なら相手を選んで (btl_pha 7) 後から攻撃、防御なら一緒に守る
-			snd_req_sub(app, KEY_DIR_10, 1);
+			snd_req_sub(app, 24, 1);
 			app.btl_menu_move_set_flg = true;
 			app.sftKeyChg = 3;		// 戻る
 			ouen_com_set(app);
@@ -456,17 +456,17 @@ public partial class gameSystem
 		else if ((app.joyOldOffTrg & (1L << BTL_KEY_ESCAPE)) != 0)
 		{
 			// 逃走の確認
-			snd_req_sub(app, KEY_DIR_10, 1);
+			snd_req_sub(app, 24, 1);
 			app.btl_menu_move_set_flg = true;
 			app.genFlg = 0;
 			app.selAsk = 0;
 			app.sftKeyChg = 3;		// 戻る (いいえ)
-			app.btl_pha = KEY_DIR_MOVE;
+			app.btl_pha = 49;
 		}
 		else if ((trg & (1L << BTL_KEY_AUTO)) != 0)
 		{
 			// オートに切り替え
-			snd_req_sub(app, KEY_DIR_10, 1);
+			snd_req_sub(app, 24, 1);
 			app.btl_auto_flg = app.btl_auto_flg_keep = true;
 			btl_auto_motion_chg(app);
 			app.btl_menu_move_set_flg = true;
@@ -475,7 +475,7 @@ public partial class gameSystem
 		else if ((trg & (1L << BTL_KEY_SPEED)) != 0)
 		{
 			// 戦闘スピード 1→2→3→1
-			snd_req_sub(app, KEY_DIR_10, 1);
+			snd_req_sub(app, 24, 1);
 			ply_speed += 1f;
 			if (ply_speed > 3f)
 			{
@@ -498,7 +498,7 @@ public partial class gameSystem
 		if ((app.joyTrg & KEY_RET) != 0)
 		{
 			// キャンセル → コマンドへ
-			snd_req_sub(app, KEY_DIR_9, 1);
+			snd_req_sub(app, 23, 1);
 			btl_target_reset(app);
 			btl_chr_icade_reset(app);
 			// スキルメニューで付けた詠唱フラグを外す
@@ -533,7 +533,7 @@ public partial class gameSystem
 			{
 				return;
 			}
-			snd_req_sub(app, KEY_DIR_10, 1);
+			snd_req_sub(app, 24, 1);
 			btl_chr_icade_reset(app);
 			btl_menu_close(app);
 			app.selUse = (short)(tag - app.btl_ply_max);
@@ -590,7 +590,7 @@ public partial class gameSystem
 			{
 				tag = idx;
 			}
-			snd_req_sub(app, KEY_DIR_10, 1);
+			snd_req_sub(app, 24, 1);
 			btl_chr_icade_reset(app);
 			btl_menu_close(app);
 			if (app.btl_com_dat == 3)
@@ -662,7 +662,7 @@ public partial class gameSystem
 		}
 		if (app.btl_pha == 4)
 		{
-			app.btl_pha = KEY_DIR_18;
+			app.btl_pha = 32;
 		}
 		btl_dam_wait_cnt = 0;
 	}
@@ -691,7 +691,7 @@ public partial class gameSystem
 			{
 				// 回復
 				dam = heel_hp_damage_get(app, app.btl_chr_mnd[att] + app.btl_chr_mnd2[att], app.skillIdxSta, att);
-				dam_draw_req(app, tag, dam, 0, KEY_DIR_14, 0);
+				dam_draw_req(app, tag, dam, 0, 28, 0);
 			}
 			else if (skill_data_tbl[app.skillIdxSta][3] != 9)
 			{
@@ -702,12 +702,12 @@ public partial class gameSystem
 				{
 					dam = 1;
 				}
-				dam_draw_req(app, tag, -dam, 0, KEY_DIR_14, 0);
+				dam_draw_req(app, tag, -dam, 0, 28, 0);
 			}
 			for (j = 0; j < 2; j++)
 			{
 				k = skill_data_tbl[app.skillIdxSta][9 + j];
-				if ((k >= 4 && k <= 7) || (k >= 9 && k <= KEY_DIR_SC_DN))
+				if ((k >= 4 && k <= 7) || (k >= 9 && k <= 13))
 				{
 					kyoutuu_stat_set(app, tag, k, skill_data_tbl[app.skillIdxSta][12 + j], skill_data_tbl[app.skillIdxSta][12 + j], 0, 1);
 				}
@@ -718,8 +718,8 @@ public partial class gameSystem
 
 	// 状態変化のカウンター番号と状態のビット (btl_statu_reset が同じ組で消す)
 	static readonly int[][] btl_stat_cnt_tbl = {
-		new int[]{ 1, 0x200 }, new int[]{ 2, 0x400 }, new int[]{ 4, 0x800 }, new int[]{ 5, 0x8000 }, new int[]{ 6, 0x1000 }, new int[]{ KEY_DIR_18, 0x2000 },
-		new int[]{ 8, KEY_DIR_20 }, new int[]{ 9, 0x44 }, new int[]{ 10, KEY_DIR_3 }, new int[]{ 11, 0x88 } };
+		new int[]{ 1, 0x200 }, new int[]{ 2, 0x400 }, new int[]{ 4, 0x800 }, new int[]{ 5, 0x8000 }, new int[]{ 6, 0x1000 }, new int[]{ 32, 0x2000 },
+		new int[]{ 8, 34 }, new int[]{ 9, 0x44 }, new int[]{ 10, 17 }, new int[]{ 11, 0x88 } };
 
 	/// <summary>
 	/// 行動の番が来たキャラの状態変化を 1 つ進める: かかっている状態ごとに stat_counter_reset が数えて、切れれば消す
@@ -797,7 +797,7 @@ public partial class gameSystem
 		case 4:		// 行動
 			btl_pha_action(app);
 			break;
-		case KEY_DIR_18:	// ダメージ表示待ち
+		case 32:	// ダメージ表示待ち
 			btl_dam_wait_cnt += (int)ply_speed;
 			if (btl_dam_wait_cnt >= 30)
 			{
@@ -808,7 +808,7 @@ public partial class gameSystem
 		case 5:		// 次の行動キャラ
 			btl_pha_next(app);
 			break;
-		case KEY_DIR_MOVE:	// 逃走の確認
+		case 49:	// 逃走の確認
 			btl_pha_escape_ask(app);
 			break;
 		case 0x10:	// 逃走成功
@@ -822,10 +822,10 @@ public partial class gameSystem
 				app.q_active = 0;
 				app.q_active2 = 0;
 				app.genCnt = 0;
-				app.gamPha = KEY_DIR_24;
+				app.gamPha = 38;
 			}
 			break;
-		case KEY_DIR_5:	// リザルト
+		case 19:	// リザルト
 			btl_pha_result(app);
 			break;
 		}
@@ -929,7 +929,7 @@ public partial class gameSystem
 		app.cptDrw |= 4;
 		if (app.dialogFlg == 0 && (app.joyTrg & KEY_RET) != 0)
 		{
-			snd_req_sub(app, KEY_DIR_9, 1);
+			snd_req_sub(app, 23, 1);
 			menu_exec(app, 2);
 			app.btl_pha = 2;
 			app.btl_menu_move_set_flg = false;
@@ -1016,21 +1016,21 @@ public partial class gameSystem
 		}
 		if (ans == 0)
 		{
-			snd_req_sub(app, KEY_DIR_10, 1);
+			snd_req_sub(app, 24, 1);
 			app.btl_com_dat = 0x0c;
 			app.btl_pha = 4;
 			btl_escape_set(app, 0);
 		}
 		else if (ans == 1)
 		{
-			snd_req_sub(app, KEY_DIR_9, 1);
+			snd_req_sub(app, 23, 1);
 			app.btl_pha = 2;
 			app.btl_menu_move_set_flg = false;
 		}
 	}
 
 	/// <summary>
-	/// リザルト画面 (btl_pha KEY_DIR_5)
+	/// リザルト画面 (btl_pha 19)
 	/// </summary>
 	void btl_pha_result(GameLib app)
 	{
@@ -1050,7 +1050,7 @@ public partial class gameSystem
 		{
 			return;
 		}
-		snd_req_sub(app, KEY_DIR_10, 1);
+		snd_req_sub(app, 24, 1);
 		if ((app.result_phase & 1) == 0)
 		{
 			app.result_phase |= 1;
@@ -1076,7 +1076,7 @@ public partial class gameSystem
 					app.btl_chr_flg[i] &= ~16777216;	// リザルトのレベルアップ表示の印 (残ると行動順に入らない)
 				}
 				app.btl_mayose_next_btl_flg = 1;
-				app.gamPha = KEY_DIR_MOVE;
+				app.gamPha = 49;
 			}
 		}
 	}

@@ -124,54 +124,54 @@ public partial class gameSystem {
 		btl_animation_req( char_model, 2, 0, 0 );
 
 		// Only leaders (areas 0 to 2) get equipment buffs on guard. Each buff is skipped when that
-		// stat is already at KEY_DIR_ANA_ALL.
+		// stat is already at 50.
 		if( app.btl_chr_area[(int)app.btl_act_que_tbl[0]] < 3 ) {
 			// 「超気合」装備時
-			if( app.btl_chr_add_str[(int)app.btl_act_que_tbl[0]] != KEY_DIR_ANA_ALL ) {
-				item_idx = soubi_kouka_chk( app, app.btl_act_que_tbl[0], KEY_DIR_17 );
+			if( app.btl_chr_add_str[(int)app.btl_act_que_tbl[0]] != 50 ) {
+				item_idx = soubi_kouka_chk( app, app.btl_act_que_tbl[0], 31 );
 				if( item_idx != 0 ) {
 					// 攻撃バフ延長
-					para_chg_dat_set( app, app.btl_act_que_tbl[0], item_idx, 0, 1, 5, 5, KEY_DIR_SC_UP, KEY_DIR_ANA_ALL, 1 );
+					para_chg_dat_set( app, app.btl_act_que_tbl[0], item_idx, 0, 1, 5, 5, 12, 50, 1 );
 					flg = true;
-					dat += KEY_DIR_SC_UP;
+					dat += 12;
 				}
 			}
 			// 「超堅守」装備時
-			if( app.btl_chr_add_def[(int)app.btl_act_que_tbl[0]] != KEY_DIR_ANA_ALL ) {
-				item_idx = soubi_kouka_chk( app, app.btl_act_que_tbl[0], KEY_DIR_18 );
+			if( app.btl_chr_add_def[(int)app.btl_act_que_tbl[0]] != 50 ) {
+				item_idx = soubi_kouka_chk( app, app.btl_act_que_tbl[0], 32 );
 				if( item_idx != 0 ) {
 					// 守備バフ延長
-					para_chg_dat_set( app, app.btl_act_que_tbl[0], item_idx, dat, 2, 5, 5, KEY_DIR_SC_DN, KEY_DIR_ANA_ALL, 1 );
+					para_chg_dat_set( app, app.btl_act_que_tbl[0], item_idx, dat, 2, 5, 5, 13, 50, 1 );
 					flg = true;
-					dat += KEY_DIR_SC_UP;
+					dat += 12;
 				}
 			}
 			// 「超魔攻」装備時
-			if( app.btl_chr_add_mnd[(int)app.btl_act_que_tbl[0]] != KEY_DIR_ANA_ALL ) {
-				item_idx = soubi_kouka_chk( app, app.btl_act_que_tbl[0], KEY_DIR_19 );
+			if( app.btl_chr_add_mnd[(int)app.btl_act_que_tbl[0]] != 50 ) {
+				item_idx = soubi_kouka_chk( app, app.btl_act_que_tbl[0], 33 );
 				if( item_idx != 0 ) {
 					// ＭＮＤバフ延長
-					para_chg_dat_set( app, app.btl_act_que_tbl[0], item_idx, dat, 3, 5, 5, 14, KEY_DIR_ANA_ALL, 1 );
+					para_chg_dat_set( app, app.btl_act_que_tbl[0], item_idx, dat, 3, 5, 5, 14, 50, 1 );
 					flg = true;
-					dat += KEY_DIR_SC_UP;
+					dat += 12;
 				}
 			}
 			// 「超敏捷」装備時
-			if( app.btl_chr_add_agl[(int)app.btl_act_que_tbl[0]] != KEY_DIR_ANA_ALL ) {
-				item_idx = soubi_kouka_chk( app, app.btl_act_que_tbl[0], KEY_DIR_20 );
+			if( app.btl_chr_add_agl[(int)app.btl_act_que_tbl[0]] != 50 ) {
+				item_idx = soubi_kouka_chk( app, app.btl_act_que_tbl[0], 34 );
 				if( item_idx != 0 ) {
 					// ＡＧＬバフ延長
-					para_chg_dat_set( app, app.btl_act_que_tbl[0], item_idx, dat, 0, 5, 5, 11, KEY_DIR_ANA_ALL, 1 );
+					para_chg_dat_set( app, app.btl_act_que_tbl[0], item_idx, dat, 0, 5, 5, 11, 50, 1 );
 					flg = true;
 				}
 			}
-			if( app.btl_chr_add_agl[(int)app.btl_act_que_tbl[0]] != KEY_DIR_ANA_ALL 
-				|| app.btl_chr_add_str[(int)app.btl_act_que_tbl[0]] != KEY_DIR_ANA_ALL
-				|| app.btl_chr_add_def[(int)app.btl_act_que_tbl[0]] != KEY_DIR_ANA_ALL
-				|| app.btl_chr_add_mnd[(int)app.btl_act_que_tbl[0]] != KEY_DIR_ANA_ALL ) {
+			if( app.btl_chr_add_agl[(int)app.btl_act_que_tbl[0]] != 50 
+				|| app.btl_chr_add_str[(int)app.btl_act_que_tbl[0]] != 50
+				|| app.btl_chr_add_def[(int)app.btl_act_que_tbl[0]] != 50
+				|| app.btl_chr_add_mnd[(int)app.btl_act_que_tbl[0]] != 50 ) {
 				// Mode 1 also counts the partner's equipment, unlike the single-stat checks above,
 				// which use mode 0.
-				item_idx = soubi_kouka_chk_sub( app, app.btl_act_que_tbl[0], KEY_DIR_21, 1 );
+				item_idx = soubi_kouka_chk_sub( app, app.btl_act_que_tbl[0], 35, 1 );
 				if( item_idx != 0 ) {
 					// ＡＬＬバフ延長
 					para_all_up_set( app, app.btl_act_que_tbl[0], item_idx, 0 );
@@ -254,23 +254,23 @@ public partial class gameSystem {
 				ret = 0;
 			} else if( item_effect_no_tbl[item_no][3] == 0 ) { 
 				// 経験値２倍化の場合
-				if( ( item_no == KEY_DIR_SHARP ) && ( app.exp_up_item_use ) ) {
+				if( ( item_no == 48 ) && ( app.exp_up_item_use ) ) {
 					ret = 0;
-				} else if( ( item_no == KEY_DIR_MOVE ) && ( app.exp_up_item_use2 ) ) {
+				} else if( ( item_no == 49 ) && ( app.exp_up_item_use2 ) ) {
 					ret = 0;
 				}
 			} else if( item_effect_no_tbl[item_no][3] == 1 ) { 
 				// スキルpt UP
-				if( ( item_no == KEY_DIR_ANA_ALL ) && ( app.sp_up_item_use ) ) {
+				if( ( item_no == 50 ) && ( app.sp_up_item_use ) ) {
 					ret = 0;
-				} else if( ( item_no == KEY_DIR_ANA_ALL2 ) && ( app.sp_up_item_use2 ) ) {
+				} else if( ( item_no == 51 ) && ( app.sp_up_item_use2 ) ) {
 					ret = 0;
 				}
 			} else if( item_effect_no_tbl[item_no][3] == 2 ) {	
 				// 金額２倍
-				if( ( item_no == KEY_DIR_ANA_ALL3 ) && ( app.gold_up_item_use ) ) {
+				if( ( item_no == 52 ) && ( app.gold_up_item_use ) ) {
 					ret = 0;
-				} else if( ( item_no == KEY_DIR_ANA_ALL4 ) && ( app.gold_up_item_use2 ) ) {
+				} else if( ( item_no == 53 ) && ( app.gold_up_item_use2 ) ) {
 					ret = 0;
 				}
 			}
@@ -361,7 +361,7 @@ public partial class gameSystem {
 		// mode 0, so no partner is checked.
 		if( mode != 4 ) {
 			if( mode == 2 ) {
-				if( ( app.skillIdxSta >= KEY_DIR_SHARP ) && ( app.skillIdxSta < 72 ) ) {
+				if( ( app.skillIdxSta >= 48 ) && ( app.skillIdxSta < 72 ) ) {
 					mode = 1;
 				} else {
 					mode = 0;
@@ -961,7 +961,7 @@ public partial class gameSystem {
 							break;
 						}
 					}
-					if( ( skill_data_tbl[skl_idx][9]==KEY_DIR_10 )&&( skill_data_tbl[skl_idx][12]==1 ) ) {
+					if( ( skill_data_tbl[skl_idx][9]==24 )&&( skill_data_tbl[skl_idx][12]==1 ) ) {
 						ret = 1;
 						break;
 					}

@@ -273,12 +273,12 @@ public partial class gameSystem
 	}
 
 	/// <summary>
-	/// Stores the (effect, wait) pair in the first free pair of entries. When all KEY_DIR_3 pairs
+	/// Stores the (effect, wait) pair in the first free pair of entries. When all 17 pairs
 	/// are taken, the request is dropped.
 	/// </summary>
 	private void one_draw_efe_no_set(int no, int wait)
 	{
-		for (int i = 0; i < KEY_DIR_3; i++)
+		for (int i = 0; i < 17; i++)
 		{
 			if (shared_data.one_draw_efe_idx[i * 2] == -1)
 			{
@@ -292,7 +292,7 @@ public partial class gameSystem
 	private int one_draw_efe_chk(int no, int wait)
 	{
 		int result = 0;
-		for (int i = 0; i < KEY_DIR_3; i++)
+		for (int i = 0; i < 17; i++)
 		{
 			if ((int)shared_data.one_draw_efe_idx[i * 2] == no && (int)shared_data.one_draw_efe_idx[i * 2 + 1] == wait)
 			{
@@ -519,7 +519,7 @@ public partial class gameSystem
 		tag2.x = tag2.x;
 		tag2.y = tag2.y;
 		tag2.z = tag2.z;
-		particleScript.make_particle2("efe/ef" + string.Format("{0:D3}", no), x, y, z, 1f * size, 1f * size, 1f * size, rot_y, x_vec, tag, tag2, base_pos, this.gameLibWork.sys_save[KEY_DIR_12] / 100f, par_name, mode, mo_flg);
+		particleScript.make_particle2("efe/ef" + string.Format("{0:D3}", no), x, y, z, 1f * size, 1f * size, 1f * size, rot_y, x_vec, tag, tag2, base_pos, this.gameLibWork.sys_save[26] / 100f, par_name, mode, mo_flg);
 	}
 
 	private void _setColor(int col)
@@ -752,13 +752,13 @@ public partial class gameSystem
 		// draws nothing.
 		if (flg == 1)
 		{
-			this.fillRectRGB(x, y, wh, ht, ((color & 255 & 255) | ((color >> 8 & 255 & 255) << 8 | (color >> KEY_DIR_2 & 255 & 255) << KEY_DIR_2)) | int.MinValue, 0, 1);
+			this.fillRectRGB(x, y, wh, ht, ((color & 255 & 255) | ((color >> 8 & 255 & 255) << 8 | (color >> 16 & 255 & 255) << 16)) | int.MinValue, 0, 1);
 			return;
 		}
 		if (flg == 2)
 		{
 			shared_data.alpha_mode = 1;
-			this.fillRectRGB(x, y, wh, ht, ((color & 255 & 255) | ((color >> 8 & 255 & 255) << 8 | (color >> KEY_DIR_2 & 255 & 255) << KEY_DIR_2)) | -16777216, 0, 1);
+			this.fillRectRGB(x, y, wh, ht, ((color & 255 & 255) | ((color >> 8 & 255 & 255) << 8 | (color >> 16 & 255 & 255) << 16)) | -16777216, 0, 1);
 			shared_data.alpha_mode = 0;
 		}
 	}
@@ -767,13 +767,13 @@ public partial class gameSystem
 	{
 		if (blend_mode == 1)
 		{
-			this.fillRectRGB(x, y, szx, szy, ((col[0] & 255 & 255) | ((col[0] >> 8 & 255 & 255) << 8 | (col[0] >> KEY_DIR_2 & 255 & 255) << KEY_DIR_2)) | int.MinValue, 0, 1);
+			this.fillRectRGB(x, y, szx, szy, ((col[0] & 255 & 255) | ((col[0] >> 8 & 255 & 255) << 8 | (col[0] >> 16 & 255 & 255) << 16)) | int.MinValue, 0, 1);
 			return;
 		}
 		if (blend_mode == 2)
 		{
 			shared_data.alpha_mode = 1;
-			this.fillRectRGB(x, y, szx, szy, ((col[0] & 255 & 255) | ((col[0] >> 8 & 255 & 255) << 8 | (col[0] >> KEY_DIR_2 & 255 & 255) << KEY_DIR_2)) | -16777216, 0, 1);
+			this.fillRectRGB(x, y, szx, szy, ((col[0] & 255 & 255) | ((col[0] >> 8 & 255 & 255) << 8 | (col[0] >> 16 & 255 & 255) << 16)) | -16777216, 0, 1);
 			shared_data.alpha_mode = 0;
 		}
 	}
@@ -792,7 +792,7 @@ public partial class gameSystem
 		}
 		if (blend_mode == 1)
 		{
-			num = KEY_DIR_ANA_ALL;
+			num = 50;
 		}
 		else
 		{
@@ -801,13 +801,13 @@ public partial class gameSystem
 				blend_mode2 = Glb.Def.SPR_BLEND_ADD;
 			}
 		}
-		Color col2 = new Color((float)(col[0] >> KEY_DIR_2 & 255) / 255f, (float)(col[0] >> 8 & 255) / 255f, (float)(col[0] & 255) / 255f, (float)num / 100f);
+		Color col2 = new Color((float)(col[0] >> 16 & 255) / 255f, (float)(col[0] >> 8 & 255) / 255f, (float)(col[0] & 255) / 255f, (float)num / 100f);
 		this.fillTriangle((float)point[0], (float)point[1], (float)point[2], (float)point[3], (float)point[4], (float)point[5], blend_mode2, col2, col2, col2);
 	}
 
 	private void setColor(int r, int g, int b, int a)
 	{
-		this.setColor((r & 255) << KEY_DIR_2 | (g & 255) << 8 | (b & 255));
+		this.setColor((r & 255) << 16 | (g & 255) << 8 | (b & 255));
 	}
 
 	public long currentTimeMillis()
@@ -842,7 +842,7 @@ public partial class gameSystem
 			app.soft_label[0] = msg;
 			if (this.japan)
 			{
-				for (int i = 0; i < KEY_DIR_28; i++)
+				for (int i = 0; i < 42; i++)
 				{
 					if (msg == this.sftKeyTbl[i])
 					{
@@ -853,7 +853,7 @@ public partial class gameSystem
 			}
 			else
 			{
-				for (int i = 0; i < KEY_DIR_28; i++)
+				for (int i = 0; i < 42; i++)
 				{
 					if (msg == this.e_sftKeyTbl[i])
 					{
@@ -868,7 +868,7 @@ public partial class gameSystem
 			app.soft_label[1] = msg;
 			if (this.japan)
 			{
-				for (int i = 0; i < KEY_DIR_28; i++)
+				for (int i = 0; i < 42; i++)
 				{
 					if (msg == this.sftKeyTbl[i])
 					{
@@ -879,7 +879,7 @@ public partial class gameSystem
 			}
 			else
 			{
-				for (int i = 0; i < KEY_DIR_28; i++)
+				for (int i = 0; i < 42; i++)
 				{
 					if (msg == this.e_sftKeyTbl[i])
 					{
@@ -893,14 +893,14 @@ public partial class gameSystem
 
 	private void snd_req_sub(gameSystem.GameLib app, int no, int ch)
 	{
-		// BGM is gated by sys_save[2] and every other channel by sys_save[KEY_DIR_12]. A nonzero
-		// sys_save[KEY_DIR_6] mutes both.
+		// BGM is gated by sys_save[2] and every other channel by sys_save[26]. A nonzero
+		// sys_save[20] mutes both.
 		int index = 2;
 		if (ch != Slb.AudioTable.CH_BGM)
 		{
-			index = KEY_DIR_12;
+			index = 26;
 		}
-		if (app.sys_save[index] != 0 && app.sys_save[KEY_DIR_6] == 0)
+		if (app.sys_save[index] != 0 && app.sys_save[20] == 0)
 		{
 			Slb.SndDrv.se_req(no, ch);
 		}
@@ -932,10 +932,10 @@ public partial class gameSystem
 		sy += shared_data.sys_2d_ofs_y;
 		if (shared_data.alpha_mode == 1)
 		{
-			this.fillRect_halfRGB(sx, sy, szx, szy, col & 16777215, col >> KEY_DIR_10 & 255, Glb.Def.SPR_BLEND_ADD);
+			this.fillRect_halfRGB(sx, sy, szx, szy, col & 16777215, col >> 24 & 255, Glb.Def.SPR_BLEND_ADD);
 			return;
 		}
-		this.fillRect_halfRGB(sx, sy, szx, szy, col & 16777215, col >> KEY_DIR_10 & 255, Glb.Def.SPR_BLEND_NORMAL);
+		this.fillRect_halfRGB(sx, sy, szx, szy, col & 16777215, col >> 24 & 255, Glb.Def.SPR_BLEND_NORMAL);
 	}
 
 	private void fillRectGradationRGB(int sx, int sy, int szx, int szy, int rgb0, int rgb1, int alpha0, int alpha1, int vec)
@@ -973,7 +973,7 @@ public partial class gameSystem
 
 	private void bgm_req(gameSystem.GameLib app, int no)
 	{
-		if (app.sys_save[2] != 0 && app.sys_save[KEY_DIR_6] == 0)
+		if (app.sys_save[2] != 0 && app.sys_save[20] == 0)
 		{
 			Slb.SndDrv.bgm_req(no);
 		}
@@ -983,7 +983,7 @@ public partial class gameSystem
 
 	private void jingle_play_chk()
 	{
-		if (this.gameLibWork.sys_save[KEY_DIR_12] != 0 && this.gameLibWork.sys_save[KEY_DIR_6] == 0)
+		if (this.gameLibWork.sys_save[26] != 0 && this.gameLibWork.sys_save[20] == 0)
 		{
 			Slb.SndDrv.jingle_play_chk();
 		}
@@ -1077,7 +1077,7 @@ public partial class gameSystem
 		app.srnd_x[0] = app.srnd_y[0];
 		app.srnd_y[0] = app.srnd_z[0];
 		app.srnd_z[0] = app.srnd_w[0];
-		app.srnd_w[0] = (app.srnd_w[0] ^ app.srnd_w[0] >> KEY_DIR_5 & 8191L ^ (num ^ num >> 8 & 16777215L));
+		app.srnd_w[0] = (app.srnd_w[0] ^ app.srnd_w[0] >> 19 & 8191L ^ (num ^ num >> 8 & 16777215L));
 		return (int)(app.srnd_w[0] & 2147483647L);
 	}
 
@@ -1098,7 +1098,7 @@ public partial class gameSystem
 		app.srnd_x[idx] = app.srnd_y[idx];
 		app.srnd_y[idx] = app.srnd_z[idx];
 		app.srnd_z[idx] = app.srnd_w[idx];
-		app.srnd_w[idx] = (app.srnd_w[idx] ^ app.srnd_w[idx] >> KEY_DIR_5 & 8191L ^ (num ^ num >> 8 & 16777215L));
+		app.srnd_w[idx] = (app.srnd_w[idx] ^ app.srnd_w[idx] >> 19 & 8191L ^ (num ^ num >> 8 & 16777215L));
 		return (int)(app.srnd_w[idx] % max);
 	}
 

@@ -69,7 +69,7 @@ public partial class gameSystem
 			
 			for (i = 0; i < req_cnt; i++) {
 				sort = 0;
-				ept3 = (req_flg[i] & KEY_DIR_1);
+				ept3 = (req_flg[i] & 15);
 				ept2 = (req_flg[i] & 0xF0);
 				for (j = 0; j < req_vcnt[i]; j++) {
 					// One vertex with alpha other than 1 is enough to move the whole request into
@@ -79,7 +79,7 @@ public partial class gameSystem
 						break;
 					}
 				}
-				if (ept2 == KEY_DIR_2) { 
+				if (ept2 == 16) { 
 					sort |= 0x02000000;
 				} 
 				//テキストを後回し
@@ -103,7 +103,7 @@ public partial class gameSystem
 				sm_curr = i;
 				sm_next = i + 1;
 			}
-			ept4 = (req_flg[sm_curr] & KEY_DIR_1);
+			ept4 = (req_flg[sm_curr] & 15);
 			req_mtl[sm_curr] = mtl_cnt;
 			vert_idx += req_vcnt[sm_curr];
 			// A quad (4 vertices) needs 6 indices, a triangle 3.
@@ -150,7 +150,7 @@ public partial class gameSystem
 			}else{
 				i = k;
 			}
-			ept6 = (req_flg[i] & KEY_DIR_1);
+			ept6 = (req_flg[i] & 15);
 			ept7 = req_flg[i] & 0xF0;
 			// This pass visits requests in the same order, so one submesh's requests still come in
 			// a row and its index list is filled from 0.
@@ -192,7 +192,7 @@ public partial class gameSystem
 		me.colors = col_work;
 
 		for (i = 0; i < mtl_cnt; i++) {
-			ept0 = (mtl_flg[i] & KEY_DIR_1);
+			ept0 = (mtl_flg[i] & 15);
 			ept1 = (mtl_flg[i] & 0xF0);
 			ept2 = ept1 >> 4;
 
@@ -663,8 +663,8 @@ public partial class gameSystem
 	{
 		//ブレンド浅水
 		if(flg == Glb.Def.SPR_BLEND_ADD) {
-			// Additive blend becomes KEY_DIR_2, which req_flush sorts with translucent requests.
-			flg = KEY_DIR_2;
+			// Additive blend becomes 16, which req_flush sorts with translucent requests.
+			flg = 16;
 		}
 		
 		// The fourth vertex is written but unused, since only three are counted.
@@ -681,7 +681,7 @@ public partial class gameSystem
 	{
 		//ブレンド浅水
 		if(flg == Glb.Def.SPR_BLEND_ADD) {
-			flg = KEY_DIR_2;
+			flg = 16;
 		}
 		drawLine(x0, y0, x1, y1, col, 1.0f, flg);
 		drawLine(x1, y1, x2, y2, col, 1.0f, flg);
@@ -913,7 +913,7 @@ public partial class gameSystem
 		Color col = new Color(r, g, b, alpha / 255.0f);
 		int tmp = 0;
 		if(blend == Glb.Def.SPR_BLEND_ADD) {
-			tmp = KEY_DIR_2;
+			tmp = 16;
 		}
 		fillRect(x, y, w, h, tmp, col, col, col, col);
 	}
@@ -930,7 +930,7 @@ public partial class gameSystem
 		
 		int tmp = 0;
 		if(blend == Glb.Def.SPR_BLEND_ADD) {
-			tmp = KEY_DIR_2;
+			tmp = 16;
 		}
 		if(blend == Glb.Def.SPR_BLEND_YOKO) {
 			// YOKO always runs left to right, whatever vec is.
@@ -979,16 +979,16 @@ public partial class gameSystem
 		switch (type) {
 		case 0:
 			if(japan){
-				font_size = KEY_DIR_6;
+				font_size = 20;
 			}else{
-				font_size = KEY_DIR_4;
+				font_size = 18;
 			}
 			break;
 		case 1:
 			if(japan){
 				font_size = 14;
 			}else{
-				font_size = KEY_DIR_SC_DN;
+				font_size = 13;
 			}
 			break;
 		}

@@ -424,7 +424,7 @@ public partial class gameSystem
 					
 					k = menu_flick_chk(app, app.itemIdxSta, (short)(j - 1));
 					if(k == 0){
-						k = page_window_touch_ctrl(app, 480, KEY_DIR_19, KEY_DIR_20, KEY_DIR_28, j, app.itemIdxSta);
+						k = page_window_touch_ctrl(app, 480, 33, 34, 42, j, app.itemIdxSta);
 						
 						if(k > 0){
 							// k is a 1-based page number. Tapping the page already shown only

@@ -319,7 +319,7 @@ public partial class gameSystem
             }
             else if (alpha_flg == 1)
             {	// half
-                alpha = KEY_DIR_ANA_ALL;
+                alpha = 50;
             }
             else if (alpha_flg == 5)
             {	// パターンパレット
@@ -376,7 +376,7 @@ public partial class gameSystem
             }
             else if (alpha_flg == 1)
             {	// half
-                alpha = KEY_DIR_ANA_ALL;
+                alpha = 50;
             }
             else if (alpha_flg == 5)
             {	// パターンパレット
@@ -675,11 +675,11 @@ public partial class gameSystem
         @long = dat[0];
         sum = @long & 0xffff;
         @long = dat[1];
-        sum |= (@long & 0xffff) << ((int)KEY_DIR_2);
+        sum |= (@long & 0xffff) << ((int)16);
         @long = dat[2];
-        sum |= (@long & 0xffff) << ((int)KEY_DIR_18);
+        sum |= (@long & 0xffff) << ((int)32);
         @long = dat[3];
-        sum |= (@long & 0xffff) << ((int)KEY_DIR_SHARP);
+        sum |= (@long & 0xffff) << ((int)48);
 
         return (sum);
     }
@@ -742,7 +742,7 @@ public partial class gameSystem
     }
 
      /// <summary>
-     /// bit numbers start at 1 here, unlike byte_bit_set. Words hold KEY_DIR_2 bits each, and bits
+     /// bit numbers start at 1 here, unlike byte_bit_set. Words hold 16 bits each, and bits
      /// past len words are ignored.
      /// </summary>
      void sint_bit_set(GameLib app, short[] sdat, int idx, int len, int bit, int set)
@@ -750,8 +750,8 @@ public partial class gameSystem
         int i = 0;
         bit -= 1;
         len -= 1;
-        i = bit / ((int)KEY_DIR_2);
-        bit %= ((int)KEY_DIR_2);
+        i = bit / ((int)16);
+        bit %= ((int)16);
         if (len < i) return;
         if (set == 0)
         {
@@ -768,8 +768,8 @@ public partial class gameSystem
         int i = 0;
         bit -= 1;
         len -= 1;
-        i = bit / ((int)KEY_DIR_2);
-        bit %= ((int)KEY_DIR_2);
+        i = bit / ((int)16);
+        bit %= ((int)16);
         if (len < i) return 0;
         if ((sdat[idx + i] & (1 << bit)) != 0)
         {
@@ -796,7 +796,7 @@ public partial class gameSystem
      void sint_set(GameLib app, short[] sdat, int idx, int dat)
     {
         sdat[idx + 0] = (short)(dat & 0xffff);
-        sdat[idx + 1] = (short)((dat >> (int)KEY_DIR_2) & 0xffff);
+        sdat[idx + 1] = (short)((dat >> (int)16) & 0xffff);
 
     }
 
@@ -807,7 +807,7 @@ public partial class gameSystem
         d += (sdat[idx + 1] * 65536);
         d += add;
         sdat[idx + 0] = (short)(d & 0xffff);
-        sdat[idx + 1] = (short)((d >> (int)KEY_DIR_2) & 0xffff);
+        sdat[idx + 1] = (short)((d >> (int)16) & 0xffff);
     }
 
      /// <summary>
@@ -838,11 +838,11 @@ public partial class gameSystem
         @long = l[0];
         sum = @long & 0xffff;
         @long = l[1];
-        sum |= (@long & 0xffff) << ((int)KEY_DIR_2);
+        sum |= (@long & 0xffff) << ((int)16);
         @long = l[2];
-        sum |= (@long & 0xffff) << ((int)KEY_DIR_18);
+        sum |= (@long & 0xffff) << ((int)32);
         @long = l[3];
-        sum |= (@long & 0xffff) << ((int)KEY_DIR_SHARP);
+        sum |= (@long & 0xffff) << ((int)48);
 
         return sum;
 
@@ -859,9 +859,9 @@ public partial class gameSystem
         @long = l[0];
         sum = @long & 0xffff;
         @long = l[1];
-        sum |= (@long & 0xffff) << ((int)KEY_DIR_2);
+        sum |= (@long & 0xffff) << ((int)16);
         @long = l[2];
-        sum |= (@long & 0xffff) << ((int)KEY_DIR_18);
+        sum |= (@long & 0xffff) << ((int)32);
         return sum;
     }
 
@@ -869,27 +869,27 @@ public partial class gameSystem
     {
         int d;
         d = (sdat[idx + 0] & 0xffff);
-        d |= (sdat[idx2] & 0xffff) << (int)KEY_DIR_2;
+        d |= (sdat[idx2] & 0xffff) << (int)16;
         return d;
     }
 
      void sint_set2(GameLib app, short[] sdat, int idx, int idx2, int idx3, int idx4, long dat)
     {
         sdat[idx] = (short)(dat & 0xffff);
-        sdat[idx2] = (short)((dat >> (int)KEY_DIR_2) & 0xffff);
-        sdat[idx3] = (short)((dat >> (int)KEY_DIR_18) & 0xffff);
-        sdat[idx4] = (short)((dat >> (int)KEY_DIR_SHARP) & 0xffff);
+        sdat[idx2] = (short)((dat >> (int)16) & 0xffff);
+        sdat[idx3] = (short)((dat >> (int)32) & 0xffff);
+        sdat[idx4] = (short)((dat >> (int)48) & 0xffff);
     }
      void sint_set2(GameLib app, short[] sdat, int idx, int idx2, int idx3, long dat)
     {
         sdat[idx] = (short)(dat & 0xffff);
-        sdat[idx2] = (short)((dat >> (int)KEY_DIR_2) & 0xffff);
-        sdat[idx3] = (short)((dat >> (int)KEY_DIR_18) & 0xffff);
+        sdat[idx2] = (short)((dat >> (int)16) & 0xffff);
+        sdat[idx3] = (short)((dat >> (int)32) & 0xffff);
     }
      void sint_set2(GameLib app, short[] sdat, int idx, int idx2, int dat)
     {
         sdat[idx] = (short)(dat & 0xffff);
-        sdat[idx2] = (short)((dat >> (int)KEY_DIR_2) & 0xffff);
+        sdat[idx2] = (short)((dat >> (int)16) & 0xffff);
     }
 
      void sint_add2(GameLib app, short[] sdat, int idx, int idx2, int idx3, int idx4, int add)
@@ -904,17 +904,17 @@ public partial class gameSystem
         @long = l[0];
         sum = @long & 0xffff;
         @long = l[1];
-        sum |= (@long & 0xffff) << ((int)KEY_DIR_2);
+        sum |= (@long & 0xffff) << ((int)16);
         @long = l[2];
-        sum |= (@long & 0xffff) << ((int)KEY_DIR_18);
+        sum |= (@long & 0xffff) << ((int)32);
         @long = l[3];
-        sum |= (@long & 0xffff) << ((int)KEY_DIR_SHARP);
+        sum |= (@long & 0xffff) << ((int)48);
 
         sum += add;
         sdat[idx] = (short)(sum & 0xffff);
-        sdat[idx2] = (short)((sum >> ((int)KEY_DIR_2)) & 0xffff);
-        sdat[idx3] = (short)((sum >> ((int)KEY_DIR_18)) & 0xffff);
-        sdat[idx4] = (short)((sum >> ((int)KEY_DIR_SHARP)) & 0xffff);
+        sdat[idx2] = (short)((sum >> ((int)16)) & 0xffff);
+        sdat[idx3] = (short)((sum >> ((int)32)) & 0xffff);
+        sdat[idx4] = (short)((sum >> ((int)48)) & 0xffff);
 
     }
      void sint_add2(GameLib app, short[] sdat, int idx, int idx2, int idx3, int add)
@@ -928,25 +928,25 @@ public partial class gameSystem
         @long = l[0];
         sum = @long & 0xffff;
         @long = l[1];
-        sum |= (@long & 0xffff) << ((int)KEY_DIR_2);
+        sum |= (@long & 0xffff) << ((int)16);
         @long = l[2];
-        sum |= (@long & 0xffff) << ((int)KEY_DIR_18);
+        sum |= (@long & 0xffff) << ((int)32);
 
         sum += add;
         sdat[idx] = (short)(sum & 0xffff);
-        sdat[idx2] = (short)((sum >> ((int)KEY_DIR_2)) & 0xffff);
-        sdat[idx3] = (short)((sum >> ((int)KEY_DIR_18)) & 0xffff);
+        sdat[idx2] = (short)((sum >> ((int)16)) & 0xffff);
+        sdat[idx3] = (short)((sum >> ((int)32)) & 0xffff);
     }
 
      void sint_add2(GameLib app, short[] sdat, int idx, int idx2, int add)
     {
         long sum;
         sum = (long)(sdat[idx + 0] & 0xffff);
-        sum |= (long)((sdat[idx2] & 0xffff) << ((int)KEY_DIR_2));
+        sum |= (long)((sdat[idx2] & 0xffff) << ((int)16));
 
         sum += add;
         sdat[idx + 0] = (short)(sum & 0xffff);
-        sdat[idx2] = (short)((sum >> ((int)KEY_DIR_2)) & 0xffff);
+        sdat[idx2] = (short)((sum >> ((int)16)) & 0xffff);
     }
 
      long sint_cmp2(GameLib app, short[] sdat, int idx, int idx2, int idx3, int idx4, long chk)
@@ -961,11 +961,11 @@ public partial class gameSystem
         @long = l[0];
         sum = @long & 0xffff;
         @long = l[1];
-        sum |= (@long & 0xffff) << ((int)KEY_DIR_2);
+        sum |= (@long & 0xffff) << ((int)16);
         @long = l[2];
-        sum |= (@long & 0xffff) << ((int)KEY_DIR_18);
+        sum |= (@long & 0xffff) << ((int)32);
         @long = l[3];
-        sum |= (@long & 0xffff) << ((int)KEY_DIR_SHARP);
+        sum |= (@long & 0xffff) << ((int)48);
 
         sum -= chk;
         return sum;
@@ -982,9 +982,9 @@ public partial class gameSystem
         @long = l[0];
         sum = @long & 0xffff;
         @long = l[1];
-        sum |= (@long & 0xffff) << ((int)KEY_DIR_2);
+        sum |= (@long & 0xffff) << ((int)16);
         @long = l[2];
-        sum |= (@long & 0xffff) << ((int)KEY_DIR_18);
+        sum |= (@long & 0xffff) << ((int)32);
         sum -= chk;
         return sum;
     }
@@ -993,7 +993,7 @@ public partial class gameSystem
     {
         int d = 0;
         d = (sdat[idx + 0] & 0xffff);
-        d |= (((sdat[idx2]) & 0xffff)) << ((int)KEY_DIR_2);
+        d |= (((sdat[idx2]) & 0xffff)) << ((int)16);
         d -= chk;
         return d;
     }
@@ -1077,7 +1077,7 @@ public partial class gameSystem
         l[0] = sdat[idx];
         l[1] = sdat[idx + 1];
         l[2] = sdat[idx + 2];
-        sum = (l[0] & 0xffff) + ((l[1] & 0xffff) << ((int)KEY_DIR_2)) + ((l[2] & 0xffff) << ((int)KEY_DIR_18));
+        sum = (l[0] & 0xffff) + ((l[1] & 0xffff) << ((int)16)) + ((l[2] & 0xffff) << ((int)32));
         return sum;
     }
 
@@ -1085,8 +1085,8 @@ public partial class gameSystem
     {
 
          sdat[idx] = (short)(dat & 0xffff);
-         sdat[idx + 1] = (short)((dat >> (int)KEY_DIR_2) & 0xffff);
-         sdat[idx + 2] = (short)((dat >> (int)KEY_DIR_18) & 0xffff);
+         sdat[idx + 1] = (short)((dat >> (int)16) & 0xffff);
+         sdat[idx + 2] = (short)((dat >> (int)32) & 0xffff);
     }
 
      void slong_add(GameLib app, short[] sdat, int idx, int add)
@@ -1096,12 +1096,12 @@ public partial class gameSystem
         l[0] = sdat[idx];
         l[1] = sdat[idx + 1];
         l[2] = sdat[idx + 2];
-        sum = (l[0] & 0xffff) + ((l[1] & 0xffff) << ((int)KEY_DIR_2)) + ((l[2] & 0xffff) << ((int)KEY_DIR_18));
+        sum = (l[0] & 0xffff) + ((l[1] & 0xffff) << ((int)16)) + ((l[2] & 0xffff) << ((int)32));
 
         sum += add;
         sdat[idx] = (short)(sum & 0xffff);
-        sdat[idx + 1] = (short)((sum >> ((int)KEY_DIR_2)) & 0xffff);
-        sdat[idx + 2] = (short)((sum >> ((int)KEY_DIR_18)) & 0xffff);
+        sdat[idx + 1] = (short)((sum >> ((int)16)) & 0xffff);
+        sdat[idx + 2] = (short)((sum >> ((int)32)) & 0xffff);
 
     }
 

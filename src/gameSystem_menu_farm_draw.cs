@@ -84,7 +84,7 @@ y=103+((i/3) *224);
     }
     else
     {
-        draw_ptn_sub2(app,606,x , y , 100 , 100,0,KEY_DIR_ANA_ALL , 100,0,0,0,0,0,0);
+        draw_ptn_sub2(app,606,x , y , 100 , 100,0,50 , 100,0,0,0,0,0,0);
     }
 
 
@@ -99,8 +99,8 @@ y=103+((i/3) *224);
       j |= SYS_FS_BIT14;
       w |= 4;
       __setColor(app, 0XFFFF00);
-      // The pulsing colour is used only while sys_save[KEY_DIR_17] is set and selSys is 0.
-      if( app.selSys==0 && app.sys_save[KEY_DIR_17]!=0 ){
+      // The pulsing colour is used only while sys_save[31] is set and selSys is 0.
+      if( app.selSys==0 && app.sys_save[31]!=0 ){
       	z = icade_col_par_get();
       }
 		}
@@ -300,7 +300,7 @@ y=103+((i/3) *224);
 			m = 0;
 			if(app.selPos==i)
 			{
-                if( app.selSys!=0 && app.sys_save[KEY_DIR_17]!=0 ){
+                if( app.selSys!=0 && app.sys_save[31]!=0 ){
                 	z = icade_col_par_get();
                 }
 				// The selected button is drawn 10 larger, except while it is being pressed, which
@@ -449,7 +449,7 @@ y=103+((i/3) *224);
                     draw_ptn_center3(app , 614+d , 188+d*288 , 294 , z2 );
                     menu_button_draw( app , 188+d*288-87 , 354 , 0 , 0 , d!=app.selOdr?0:1 , z2 , y , 0 ,set_garden_type_name[d]);
 
-                    if(d==app.selOdr && app.sys_save[KEY_DIR_17]!=0 ){
+                    if(d==app.selOdr && app.sys_save[31]!=0 ){
                			window_draw(app ,  188 + d*288  - 115, 228,  230  , 126 , 0X40000 , 0xb , 100);
 		            }
 				}
@@ -732,9 +732,9 @@ private int menu_button_draw( GameLib app , int x , int y , int str_ofs_x , int 
     int ss_zoom = get_tap_icon_scale(app , 100 ,  key);
 
     __setColor(app, def_font_col );
-	// When sys_save[KEY_DIR_17] or key_non_chk is set, act_flg picks the highlight. Otherwise only
+	// When sys_save[31] or key_non_chk is set, act_flg picks the highlight. Otherwise only
 	// a press does, seen as a tap scale other than 100.
-	if( (app.sys_save[KEY_DIR_17]!=0 || key_non_chk!=0) && act_flg!=0 ){
+	if( (app.sys_save[31]!=0 || key_non_chk!=0) && act_flg!=0 ){
 			d=draw_ptn_tbl[btn_mode*2+1];
 			if(col>100){
 				__setColor(app, 0XFFFF00);

@@ -31,15 +31,15 @@ public partial class gameSystem
 		}
 		if (app.menu_act_time == 0 && app.title_menu_end_flg == 0) {
 			int flick_ret;
-			if (app.sys_menu_pha == KEY_DIR_11) {
+			if (app.sys_menu_pha == 25) {
 				flick_ret = menu_flick_chk (app, app.menu_csr, app.selEqu - 1);
 				if (flick_ret == 0) {
-					flick_ret = page_window_touch_ctrl (app, 480, 186, KEY_DIR_14, KEY_DIR_22, app.selEqu, app.menu_csr);
+					flick_ret = page_window_touch_ctrl (app, 480, 186, 28, 36, app.selEqu, app.menu_csr);
 					if (flick_ret > 0) {
 						// flick_ret - 1 is the touched page. Touching the current page only resets
 						// the touch state.
 						if (flick_ret - 1 != app.menu_idx_start) {
-							snd_req_sub (app, KEY_DIR_10, 1);
+							snd_req_sub (app, 24, 1);
 							menu_flick_set (app, flick_ret - 1, app.menu_idx_start, 1, 0);
 						} else {
 							page_window_touch_init (app);
@@ -78,13 +78,13 @@ public partial class gameSystem
 					// shown so unchanged images are not reloaded.
 					if (app.sav_tmp_dat [app.menu_csr] [0] != 0) {
 						if (app.menu_save_otomo_img_keep [0] != app.sav_tmp_dat [app.menu_csr] [122]) {
-							Iimage_free (KEY_DIR_ANA_ALL3);
+							Iimage_free (52);
 						}
 						if (app.menu_save_otomo_img_keep [1] != app.sav_tmp_dat [app.menu_csr] [123]) {
-							Iimage_free (KEY_DIR_ANA_ALL4);
+							Iimage_free (53);
 						}
 						if (app.menu_save_otomo_img_keep [2] != app.sav_tmp_dat [app.menu_csr] [124]) {
-							Iimage_free (KEY_SENSOR_INIT);
+							Iimage_free (54);
 						}
 						if (app.menu_save_otomo_img_keep [0] != app.sav_tmp_dat [app.menu_csr] [122]) {
 							menu_mbup_img_set (app, app.sav_tmp_dat [app.menu_csr] [122], 0);
@@ -106,7 +106,7 @@ public partial class gameSystem
 					if (app.menu_sel != -1 && (app.joyTrg & 0x300L) == 0L && app.genCnt == 0) {
 						app.selAsk = 0;
 						sel_ctrl_init (app, 1, app.selAsk, 2);
-						app.sys_menu_pha = KEY_DIR_12;
+						app.sys_menu_pha = 26;
 						app.sftKeyChg = 3;
 						app.sftKeyChg2 = 0;
 						app.joy_wait = 3L;
@@ -121,7 +121,7 @@ public partial class gameSystem
 									if (app.genFlg != ret) {
 										app.genFlg = (sbyte)ret;
 										if (touch_mode == 0) {
-											snd_req_sub (app, KEY_DIR_9, 1);
+											snd_req_sub (app, 23, 1);
 										} else {
 											touch_kettei_flg = 1;
 										}
@@ -132,7 +132,7 @@ public partial class gameSystem
 							}
 							if ((app.joyTrg & 0x500L) != 0L || touch_kettei_flg != 0) {
 								if ((app.joyTrg & 0x400L) != 0L || touch_kettei_flg != 0) {
-									snd_req_sub (app, KEY_DIR_10, 1);
+									snd_req_sub (app, 24, 1);
 									// Only answer 0 on the first prompt level leaves for the
 									// title. Every other confirm or cancel steps genCnt down,
 									// never below 0.
@@ -157,7 +157,7 @@ public partial class gameSystem
 										}
 									}
 								} else {
-									snd_req_sub (app, KEY_DIR_10, 1);
+									snd_req_sub (app, 24, 1);
 									if (app.clr_save_flg == 0) {
 										app.sftKeyChg = 3;
 									} else {
@@ -177,7 +177,7 @@ public partial class gameSystem
 								if ((app.joyCnt & 192L) != 0L && app.genCnt <= 2) {
 									// Toggles between 0 and 1: (genFlg + 1) & 1.
 									app.genFlg = (sbyte)(app.genFlg + 1 & 1);
-									snd_req_sub (app, KEY_DIR_9, 1);
+									snd_req_sub (app, 23, 1);
 								}
 							}
 							// Ends the frame unless the title prompt is still at level 1.
@@ -188,7 +188,7 @@ public partial class gameSystem
 					}
 				}
 			} else {
-				if (app.sys_menu_pha == KEY_DIR_12) {
+				if (app.sys_menu_pha == 26) {
 					// Sampled once so both game_save calls below store the same time.
 					touch_game_time = now_game_time = now_get_game_time (app);
 					if ((app.joyOldOffTrg & 0x600000L) != 0L) {
@@ -197,7 +197,7 @@ public partial class gameSystem
 							app.selAsk = ret;
 							sel_ctrl_init (app, 1, app.selAsk, 2);
 							if (touch_mode == 0) {
-								snd_req_sub (app, KEY_DIR_9, 1);
+								snd_req_sub (app, 23, 1);
 							} else {
 								touch_kettei_flg = 1;
 							}
@@ -208,8 +208,8 @@ public partial class gameSystem
 						app.selAsk = sel_ctrl (app);
 					}
 					if ((app.joyTrg & 0x100L) != 0L) {
-						snd_req_sub (app, KEY_DIR_10, 1);
-						app.sys_menu_pha = KEY_DIR_11;
+						snd_req_sub (app, 24, 1);
+						app.sys_menu_pha = 25;
 						save_result = 1;
 						if (app.clr_save_flg != 0) {
 							app.sftKeyChg = 9;
@@ -217,10 +217,10 @@ public partial class gameSystem
 						app.sftKeyChg2 = 0;
 					} else {
 						if ((app.joyTrg & 0x400L) != 0L || touch_kettei_flg != 0) {
-							app.sys_menu_pha = KEY_DIR_11;
+							app.sys_menu_pha = 25;
 							save_result = 1;
 							app.joy_wait = 3L;
-							snd_req_sub (app, KEY_DIR_10, 1);
+							snd_req_sub (app, 24, 1);
 							if (app.clr_save_flg != 0 || app.taiken_save_flg != 0) {
 								app.sftKeyChg = 9;
 							}
@@ -243,7 +243,7 @@ public partial class gameSystem
 									} else {
 										this.indexAutoSaveKakinShop = app.menu_sel + 1;
 									}
-									app.sys_menu_pha = KEY_DIR_13;
+									app.sys_menu_pha = 27;
 								}
 								app.startGameTime = currentTimeMillis ();
 								// Slot 3 is never offered directly: picks 0 to 2 save to the same
@@ -258,7 +258,7 @@ public partial class gameSystem
 								game_save (app, now_game_time, 3);
 								save_item_make (app);
 								if (save_result > 0L) {
-									app.sys_menu_pha = KEY_DIR_13;
+									app.sys_menu_pha = 27;
 									analytics_item_send (app);
 									if (app.kakin_shop_flg == 2 && this.menu_func_exec_idx == 2) {
 										interstitial_request_cancel_flg = 1;
@@ -272,11 +272,11 @@ public partial class gameSystem
 										}
 									}
 									// With no cancel the interstitial waits for the
-									// KEY_DIR_1-frame countdown at the top of the ctrl method.
+									// 15-frame countdown at the top of the ctrl method.
 									// With cancel set it is requested at once.
 									if (app.save_admob_req_flg != 0) {
 										if (interstitial_request_cancel_flg == 0) {
-											app.save_admob_req_wait = KEY_DIR_1;
+											app.save_admob_req_wait = 15;
 										} else {
 											interstitial_request_flg = 1;
 											interstitial_req (app, -1, 0);
@@ -286,13 +286,13 @@ public partial class gameSystem
 									app.save_admob_req_flg = 0;
 									if (app.sav_tmp_dat [app.menu_csr] [0] != 0) {
 										if (app.menu_save_otomo_img_keep [0] != app.sav_tmp_dat [app.menu_csr] [122]) {
-											Iimage_free (KEY_DIR_ANA_ALL3);
+											Iimage_free (52);
 										}
 										if (app.menu_save_otomo_img_keep [1] != app.sav_tmp_dat [app.menu_csr] [123]) {
-											Iimage_free (KEY_DIR_ANA_ALL4);
+											Iimage_free (53);
 										}
 										if (app.menu_save_otomo_img_keep [2] != app.sav_tmp_dat [app.menu_csr] [124]) {
-											Iimage_free (KEY_SENSOR_INIT);
+											Iimage_free (54);
 										}
 										if (app.menu_save_otomo_img_keep [0] != app.sav_tmp_dat [app.menu_csr] [122]) {
 											menu_mbup_img_set (app, app.sav_tmp_dat [app.menu_csr] [122], 0);
@@ -310,7 +310,7 @@ public partial class gameSystem
 								} else {
 									// A failed write shows the error screen. Its confirm returns
 									// to the slot page with genCnt reset.
-									app.sys_menu_pha = KEY_DIR_14;
+									app.sys_menu_pha = 28;
 								}
 								// Runs on both success and failure. When kakin_shop_flg is nonzero
 								// the values above were never overridden, so the shop flag moves
@@ -329,12 +329,12 @@ public partial class gameSystem
 						}
 					}
 				} else {
-					if (app.sys_menu_pha == KEY_DIR_14) {
+					if (app.sys_menu_pha == 28) {
 						if ((app.joyTrg & 0x4500L) != 0L) {
 							if ((app.joyTrg & 0x100L) != 0L) {
-								snd_req_sub (app, KEY_DIR_10, 1);
+								snd_req_sub (app, 24, 1);
 							} else {
-								snd_req_sub (app, KEY_DIR_10, 1);
+								snd_req_sub (app, 24, 1);
 							}
 							if (app.clr_save_flg == 0) {
 								app.sftKeyChg = 3;
@@ -346,7 +346,7 @@ public partial class gameSystem
 							}
 							app.genCnt = 0;
 							app.sftKeyChg2 = 0;
-							app.sys_menu_pha = KEY_DIR_11;
+							app.sys_menu_pha = 25;
 							app.joy_wait = 3L;
 							menu_ret_cancel_flg = 0;
 							save_result = 1;
@@ -361,9 +361,9 @@ public partial class gameSystem
 						// the save menu through menu_save_ret and resets the shop selection.
 						if ((app.joyTrg & 0x500L) != 0L || (app.joyOldOffTrg & 0x4000L) != 0L) {
 							if ((app.joyTrg & 0x100L) != 0L) {
-								snd_req_sub (app, KEY_DIR_10, 1);
+								snd_req_sub (app, 24, 1);
 							} else {
-								snd_req_sub (app, KEY_DIR_10, 1);
+								snd_req_sub (app, 24, 1);
 							}
 							if (app.clr_save_flg == 0) {
 								app.sftKeyChg = 3;
@@ -375,7 +375,7 @@ public partial class gameSystem
 							}
 							app.genCnt = 0;
 							app.sftKeyChg2 = 0;
-							app.sys_menu_pha = KEY_DIR_11;
+							app.sys_menu_pha = 25;
 							app.joy_wait = 3L;
 							menu_ret_cancel_flg = 0;
 							save_result = 1;
@@ -423,8 +423,8 @@ public partial class gameSystem
 		// Cancel on the slot page, when opened with title_jump, returns straight to the saved
 		// title state. After a clear or trial save it instead opens the return-to-title prompt
 		// with genFlg 1 selected.
-		if (app.title_jump != 0 && app.menu_act_time == 0 && save_result == 0 && app.sys_menu_pha == KEY_DIR_11 && app.genCnt == 0 && (app.joyTrg & 0x100L) != 0L) {
-			snd_req_sub (app, KEY_DIR_10, 1);
+		if (app.title_jump != 0 && app.menu_act_time == 0 && save_result == 0 && app.sys_menu_pha == 25 && app.genCnt == 0 && (app.joyTrg & 0x100L) != 0L) {
+			snd_req_sub (app, 24, 1);
 			if (app.clr_save_flg == 0 && app.taiken_save_flg == 0) {
 				app.selNum = app.bk_selNum;
 				app.selVec = app.bk_selVec;
@@ -436,8 +436,8 @@ public partial class gameSystem
 				app.sftKeyChg = 3;
 				app.sftKeyChg2 = 0;
 				if (app.title_jump != 0) {
-					app.sftKeyChg2 = KEY_DIR_6;
-					app.sync_time = KEY_DIR_ALL;
+					app.sftKeyChg2 = 20;
+					app.sync_time = 55;
 					app.mnuFlg &= ~0x30;
 					app.map_rewrite_flg = 1;
 					app.scr_hensu[258] = 0;
@@ -469,11 +469,11 @@ public partial class gameSystem
 		int add_x_n = 1;
 		gameSystem.RectInt s_rect =  new gameSystem.RectInt (6, 66, 948, 456);
 		idx = app.menu_csr;
-		this.setFont (0, KEY_DIR_10);
+		this.setFont (0, 24);
 		if (!isKakinShop (app) && app.clr_save_flg == 0) {
 			for (i = 0; i < 2; i++) {
 				// The last two frame styles apply when the system flag and genCnt2 are both set.
-				if (app.sys_save [KEY_DIR_17] != 0 && app.genCnt2 != 0) {
+				if (app.sys_save [31] != 0 && app.genCnt2 != 0) {
 					this.window_draw (app, 230 + i * 260, 56, 240, 54, win_pt_tbl [i + 2], 0, 100);
 				} else {
 					this.window_draw (app, 230 + i * 260, 56, 240, 54, win_pt_tbl [i], 0, 100);
@@ -483,23 +483,23 @@ public partial class gameSystem
 				this.drawString_sub (app, mode_str_tbl [i], 242 + 50 + i * 260, 78, 8);
 			}
 		}
-		// && binds tighter than ||, so gamPha == KEY_DIR_2 alone shows the key.
-		if ((app.gamPha == KEY_DIR_11 || app.gamPha == KEY_DIR_SC_DN) && app.sys_menu_pha == KEY_DIR_11 || app.gamPha == KEY_DIR_2) {
+		// && binds tighter than ||, so gamPha == 16 alone shows the key.
+		if ((app.gamPha == 25 || app.gamPha == 13) && app.sys_menu_pha == 25 || app.gamPha == 16) {
 			if (app.genCnt == 0 && !isKakinShop (app)) {
 				sys_key_req (KEY_DIR_10, 480 + 10, 56, 240, 54, 1, 2);
 			}
 		}
-		this.setFont (0, KEY_DIR_6);
-		this.window_draw (app, 72, 110, 816, 62, KEY_DIR_18, 0, 100);
-		this.window_draw (app, 72, 176, 816, 296, KEY_DIR_18, 0, 100);
+		this.setFont (0, 20);
+		this.window_draw (app, 72, 110, 816, 62, 32, 0, 100);
+		this.window_draw (app, 72, 176, 816, 296, 32, 0, 100);
 		this.window_draw (app, 170, 216, 620, 224, 2048, 0, 100);
-		this.window_draw (app, 72, 478, 816, KEY_DIR_SHARP, KEY_DIR_18, 0, 100);
+		this.window_draw (app, 72, 478, 816, 48, 32, 0, 100);
 		this.window_draw (app, 0, 640 - 110, 960, 110, 4, 2, 100);
 		this.draw_ptn (app, 480 + 30, 240 + 12, 117);
 		if (app.menu_flick_jump_idx >= 0) {
-			page_window_draw (app, 480, 186, KEY_DIR_14, KEY_DIR_22, app.selEqu, app.menu_flick_jump_idx, 0, 960);
+			page_window_draw (app, 480, 186, 28, 36, app.selEqu, app.menu_flick_jump_idx, 0, 960);
 		} else {
-			page_window_draw (app, 480, 186, KEY_DIR_14, KEY_DIR_22, app.selEqu, app.menu_csr, app.menu_pos_add_x, 960);
+			page_window_draw (app, 480, 186, 28, 36, app.selEqu, app.menu_csr, app.menu_pos_add_x, 960);
 		}
 		drag_area_set (0, -this.screen_ofx, -this.screen_ofy, this.screen_width, this.screen_height, 0, 0, 0, 0, 0, 0, 0, 0);
 		// A drag flushes the 2D batch, re-inits it at the camera zoom, and turns clipping off
@@ -563,7 +563,7 @@ public partial class gameSystem
 		if (isKakinShop (app)) {
 			drawSaveChar (app, 0, 0, s_rect, 0, KEY_DIR_11);
 		}
-		if (app.sys_menu_pha == KEY_DIR_11) {
+		if (app.sys_menu_pha == 25) {
 			if (app.genCnt != 0 && app.genCnt == 1) {
 				buf [0] = "タイトルに戻りますか？";
 				buf [1] = string.Empty;
@@ -572,7 +572,7 @@ public partial class gameSystem
 				this.sel_window_draw (app, 5, 220, buf, ask_str, 2, app.genFlg + 1 & 1, KEY_DIR_8, 1);
 			}
 		} else {
-			if (app.sys_menu_pha == KEY_DIR_12) {
+			if (app.sys_menu_pha == 26) {
 				int win_idx = 6;
 				if (isKakinShop (app)) {
 					win_idx = USER_KEY_BUTTON_MAX;
@@ -593,7 +593,7 @@ public partial class gameSystem
 					drawString_sub (app, "（挑戦１回ごとに、このデータに自動でセーブされます）", 480, (266), 9);
 				}
 			} else {
-				if (app.sys_menu_pha == KEY_DIR_14) {
+				if (app.sys_menu_pha == 28) {
 					this.fillRectRGB (0, 0, 960, 640, 0x7f000000, 0, 1);
 					this.draw_ptn (app, 486, 5, 220);
 					this.__setColor (app, 4797220);
@@ -643,7 +643,7 @@ public partial class gameSystem
 			app.cptDrw |= 0x4000000;
 		}
 		if (app.save_admob_req_wait == 0) {
-			if (app.sys_menu_pha == KEY_DIR_11) {
+			if (app.sys_menu_pha == 25) {
 				// Restores the selector state backed up in menu_load_init.
 				app.selNum = app.bk_selNum;
 				app.selVec = app.bk_selVec;
@@ -697,13 +697,13 @@ public partial class gameSystem
 				// Puts back the in-game images held in script values 409 to 411 wherever the menu
 				// showed others.
 				if (app.menu_save_otomo_img_keep [0] != app.scr_hensu [409]) {
-					Iimage_free (KEY_DIR_ANA_ALL3);
+					Iimage_free (52);
 				}
 				if (app.menu_save_otomo_img_keep [1] != app.scr_hensu [410]) {
-					Iimage_free (KEY_DIR_ANA_ALL4);
+					Iimage_free (53);
 				}
 				if (app.menu_save_otomo_img_keep [2] != app.scr_hensu [411]) {
-					Iimage_free (KEY_SENSOR_INIT);
+					Iimage_free (54);
 				}
 				if (app.menu_save_otomo_img_keep [0] != app.scr_hensu [409]) {
 					menu_mbup_img_set (app, app.scr_hensu [409], 0);
@@ -720,8 +720,8 @@ public partial class gameSystem
 				app.menu_save_otomo_img_keep [1] = -1;
 				app.menu_save_otomo_img_keep [2] = -1;
 			} else {
-				if (app.sys_menu_pha == KEY_DIR_12) {
-					app.sys_menu_pha = KEY_DIR_11;
+				if (app.sys_menu_pha == 26) {
+					app.sys_menu_pha = 25;
 					if (app.clr_save_flg != 0) {
 						app.sftKeyChg = 9;
 					}
@@ -746,9 +746,9 @@ public partial class gameSystem
 		app.menu_idx_start = app.menu_csr;
 		save_item_make (app);
 		push_btn_mode_init (app);
-		Iimage_free (KEY_DIR_ANA_ALL3);
-		Iimage_free (KEY_DIR_ANA_ALL4);
-		Iimage_free (KEY_SENSOR_INIT);
+		Iimage_free (52);
+		Iimage_free (53);
+		Iimage_free (54);
 		menu_mbup_img_set (app, app.sav_tmp_dat [app.menu_csr] [122], 0);
 		menu_mbup_img_set (app, app.sav_tmp_dat [app.menu_csr] [123], 1);
 		menu_mbup_img_set (app, app.sav_tmp_dat [app.menu_csr] [124], 2);
@@ -768,7 +768,7 @@ public partial class gameSystem
 			app.sub_cock_draw_cancel_flg = 1;
 		} else {
 			app.sftKeyChg2 = 0;
-			app.gamPha = KEY_DIR_7;
+			app.gamPha = 21;
 		}
 		app.selEqu = 5;
 		// Only five slots are paged. A stored cursor of 5 or more falls back to 0.
@@ -777,6 +777,6 @@ public partial class gameSystem
 		}
 		menu_flick_init (app);
 		page_window_touch_init (app);
-		app.sys_menu_pha = KEY_DIR_7;
+		app.sys_menu_pha = 21;
 	}
 }

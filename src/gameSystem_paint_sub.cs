@@ -120,7 +120,7 @@ private void paint_sub(gameSystem.GameLib app) {
 		return;
 	}
 	
-	setFont(0, KEY_DIR_6);
+	setFont(0, 20);
 	
 
 	key_proc(app);
@@ -154,7 +154,7 @@ private void paint_sub(gameSystem.GameLib app) {
 	// Resource loading mode. Row get_res_mode-1 of get_res_mode_tbl lists the steps. A step value
 	// of 4 ends the sequence. sysTim is frozen while this runs.
 	if(app.get_res_mode != 0) {
-		shared_data.sys_window_flg = KEY_DIR_18;
+		shared_data.sys_window_flg = 32;
 			
 			switch(get_res_mode_tbl[app.get_res_mode-1][app.get_res_mode_idx]) {
 				// Steps 1, 2, 3, 7 and 9 chain through goto in one frame. Each step advances the
@@ -312,7 +312,7 @@ private void paint_sub(gameSystem.GameLib app) {
 				case 0 :
 					
 					shared_data.sys_window_flg = 2;
-					app.gamMod = KEY_DIR_6;
+					app.gamMod = 20;
 					
 					goto case 20;
 				case 20 :
@@ -422,11 +422,11 @@ private void paint_sub(gameSystem.GameLib app) {
 					
 					{
 						// A scene object named Particle2 with a ParticleScript2 component must
-						// exist here. sys_save[KEY_DIR_8] selects which menu background effect is
+						// exist here. sys_save[22] selects which menu background effect is
 						// requested.
 						ParticleScript2		ps2 = (ParticleScript2)GameObject.Find("Particle2").GetComponent("ParticleScript2");
 						
-						if(app.sys_save[KEY_DIR_8] != 1) {
+						if(app.sys_save[22] != 1) {
 							app.menu_bk_efe_obj = ps2.particle_obj_req("efe/menu_bk2");
 						} else {
 							app.menu_bk_efe_obj = ps2.particle_obj_req("efe/menu_bk");
@@ -478,18 +478,18 @@ private void paint_sub(gameSystem.GameLib app) {
 			
 		case 79 :
 			
-			x = KEY_DIR_ANA_ALL;
+			x = 50;
 			y = 160;
 			clip_enable_flg = false;
-			SprReqSubF(shared_data.sys_tex_font[KEY_DIR_1],
+			SprReqSubF(shared_data.sys_tex_font[15],
 				-88, -64, -1, -1, -1, -1, 
 				0, 0, 
-				(float)(1136.0f / Iget_image_width(shared_data.sys_tex_font[KEY_DIR_1])), 
-				(float)(768.0f / Iget_image_height(shared_data.sys_tex_font[KEY_DIR_1])), 
+				(float)(1136.0f / Iget_image_width(shared_data.sys_tex_font[15])), 
+				(float)(768.0f / Iget_image_height(shared_data.sys_tex_font[15])), 
 				0, -1, 0, 100, 100);
 			clip_enable_flg = true;
-			fillRectGradationRGB(x + 6, y + 5, 848, 155, 0x220000, 0, KEY_DIR_ANA_ALL,KEY_DIR_ANA_ALL,0);
-			fillRectGradationRGB(x + 6, y + 160, 848, 155, 0, 0x220000, KEY_DIR_ANA_ALL,KEY_DIR_ANA_ALL,0);
+			fillRectGradationRGB(x + 6, y + 5, 848, 155, 0x220000, 0, 50,50,0);
+			fillRectGradationRGB(x + 6, y + 160, 848, 155, 0, 0x220000, 50,50,0);
 			window_draw(app, x, y, 860, 320, 0x1,11,100);
 			__setColor(app, 0xffff00);
 			setShadowColor(app, 0);
@@ -500,7 +500,7 @@ private void paint_sub(gameSystem.GameLib app) {
 				if(j >= 10) {
 					__setColor(app, 0xffff00);
 				}
-				drawString_sub(app, shokai_msg_str[j],480,154 + j*KEY_DIR_22,9);
+				drawString_sub(app, shokai_msg_str[j],480,154 + j*36,9);
 			}
 			// Input is ignored for the first 3 seconds, timed with Time.time from the phase entry.
 			// After that a tap starts a 5-frame fade-out.
@@ -518,7 +518,7 @@ private void paint_sub(gameSystem.GameLib app) {
 										
 					// Fade-out opacity is 255*(5-genCnt)/5. genCnt 5, 4, 3, 2 and 1 give 0, 51,
 					// 102, 153 and 204. Reaching 0 moves on to phase 110.
-					fillRectRGB(0,0,960,640, 0 | (255 * (5-app.genCnt)/5 & 0xff) << KEY_DIR_10, 0, 1);
+					fillRectRGB(0,0,960,640, 0 | (255 * (5-app.genCnt)/5 & 0xff) << 24, 0, 1);
 
 					app.genCnt--;
 					if(app.genCnt == 0) {
@@ -537,7 +537,7 @@ private void paint_sub(gameSystem.GameLib app) {
 			
 			// The consent screens at 111, 113 and 115 share a genFlg state machine. 1 fades in
 			// over 5 frames. 2 waits for the first input. 0 is normal cursor control. A value of 3
-			// or more flashes the confirmed item until it reaches KEY_DIR_2 and drops to 0.
+			// or more flashes the confirmed item until it reaches 16 and drops to 0.
 			// Because genCnt is then 5 again, the next frames take the fade-out branch and leave
 			// the phase.
 			app.gamPha = 111;
@@ -560,22 +560,22 @@ private void paint_sub(gameSystem.GameLib app) {
 			
 
 			clip_enable_flg = false;
-			SprReqSubF(shared_data.sys_tex_font[KEY_DIR_1],
+			SprReqSubF(shared_data.sys_tex_font[15],
 				-88, -64, -1, -1, -1, -1, 
 				0, 0, 
-				(float)(1136.0f / Iget_image_width(shared_data.sys_tex_font[KEY_DIR_1])), 
-				(float)(768.0f / Iget_image_height(shared_data.sys_tex_font[KEY_DIR_1])), 
+				(float)(1136.0f / Iget_image_width(shared_data.sys_tex_font[15])), 
+				(float)(768.0f / Iget_image_height(shared_data.sys_tex_font[15])), 
 				0, -1, 0, 100, 100);
 			clip_enable_flg = true;
 			
 			
-			fillRectGradationRGB(x + 6, y + 5, w - KEY_DIR_SC_UP, h/2 - 5, 0x220000, 0, KEY_DIR_ANA_ALL,KEY_DIR_ANA_ALL,0);
-			fillRectGradationRGB(x + 6, y + h/2, w - KEY_DIR_SC_UP, h/2 - 5, 0, 0x220000, KEY_DIR_ANA_ALL,KEY_DIR_ANA_ALL,0);
+			fillRectGradationRGB(x + 6, y + 5, w - 12, h/2 - 5, 0x220000, 0, 50,50,0);
+			fillRectGradationRGB(x + 6, y + h/2, w - 12, h/2 - 5, 0, 0x220000, 50,50,0);
 			
 			window_draw(app, x, y, w, h, 0x1,11,100);
 			
-			cy = KEY_DIR_ANA_ALL;
-			n = KEY_DIR_22;
+			cy = 50;
+			n = 36;
 			__setColor(app, 0xffffff);
 			setShadowColor(app, 0);
 			str = analytics_qes_msg_str;
@@ -614,7 +614,7 @@ private void paint_sub(gameSystem.GameLib app) {
 			
 			for(j = 0; j < app.selMax; j++) {
 				
-				type = KEY_DIR_2;
+				type = 16;
 				sz = 0;
 				__setColor(app, 0xffffff);
 				
@@ -646,7 +646,7 @@ private void paint_sub(gameSystem.GameLib app) {
 				w = 684;
 				h = 60;
 				x = (960 - w)/2;
-				y = 460 + (h + KEY_DIR_6) * j;
+				y = 460 + (h + 20) * j;
 				
 				draw_win_cur_area(app, x, y, w, h, type, sz, 100, sub3);
 				
@@ -667,7 +667,7 @@ private void paint_sub(gameSystem.GameLib app) {
 					if(i == app.selAsk) {
 						sub2 = 1;
 					} else {
-						snd_req_sub(app,KEY_DIR_9,1);
+						snd_req_sub(app,23,1);
 						sel_ctrl_init(app, 0, app.selAsk, app.selMax);
 						if(app.genFlg == 2) {
 							sub2 = 1;
@@ -684,17 +684,17 @@ private void paint_sub(gameSystem.GameLib app) {
 				}
 				
 				if(sub2 != 0) {
-					snd_req_sub(app, KEY_DIR_10,1);
+					snd_req_sub(app, 24,1);
 					
-					// Item 0 stores 0 and any other item stores 1. sys_save[KEY_DIR_MOVE] records
+					// Item 0 stores 0 and any other item stores 1. sys_save[49] records
 					// that the question was answered. The choice is saved before analytics_setting
 					// applies it.
 					if(app.selAsk == 0) {
-						app.sys_save[KEY_DIR_SHARP] = (sbyte)0;
+						app.sys_save[48] = (sbyte)0;
 					} else {
-						app.sys_save[KEY_DIR_SHARP] = (sbyte)1;
+						app.sys_save[48] = (sbyte)1;
 					}
-					app.sys_save[KEY_DIR_MOVE] = (sbyte)1;
+					app.sys_save[49] = (sbyte)1;
 
 					data_idx_save(app, app.sys_save, 0, 0, SYS_KEY_BUTTON_ON);
 					
@@ -721,7 +721,7 @@ private void paint_sub(gameSystem.GameLib app) {
 							app.genFlg = 0;
 						}
 						if(app.genFlg == 0) {
-							snd_req_sub(app,KEY_DIR_9,1);
+							snd_req_sub(app,23,1);
 							sel_ctrl_init(app, 0, app.selAsk, 2);
 						}
 						
@@ -733,7 +733,7 @@ private void paint_sub(gameSystem.GameLib app) {
 				
 			} else if(app.genFlg == 1) {
 				// Fade-in opacity is 255*genCnt/5, which falls from 255 to 51 and then clears.
-				fillRectRGB(0,0,960,640, 0 | (255 * app.genCnt/5 & 0xff) << KEY_DIR_10, 0, 1);
+				fillRectRGB(0,0,960,640, 0 | (255 * app.genCnt/5 & 0xff) << 24, 0, 1);
 				
 				app.genCnt--;
 				if(app.genCnt == 0) {
@@ -742,11 +742,11 @@ private void paint_sub(gameSystem.GameLib app) {
 			
 			} else if(app.genFlg >= 3) {
 				app.genFlg++;
-				if(app.genFlg >= KEY_DIR_2) {
+				if(app.genFlg >= 16) {
 					app.genFlg = 0;
 				}
 			} else {
-				fillRectRGB(0,0,960,640, 0 | (255 * (5-app.genCnt)/5 & 0xff) << KEY_DIR_10, 0, 1);
+				fillRectRGB(0,0,960,640, 0 | (255 * (5-app.genCnt)/5 & 0xff) << 24, 0, 1);
 				
 				app.genCnt--;
 				if(app.genCnt == 0) {
@@ -789,10 +789,10 @@ private void paint_sub(gameSystem.GameLib app) {
 			fillRectGradationRGB(x, y, w, h/2, ex, ey, 100,100,0);
 			fillRectGradationRGB(x, y + h/2, w, h/2, ey, ex, 100,100,0);
 			
-			window_draw(app, 74, KEY_DIR_1, 812, 610, 0x2000,0, 100);
+			window_draw(app, 74, 15, 812, 610, 0x2000,0, 100);
 			
-			cy = KEY_DIR_16;
-			n = KEY_DIR_18;
+			cy = 30;
+			n = 32;
 			__setColor(app, 0xffffff);
 			
 			
@@ -839,7 +839,7 @@ private void paint_sub(gameSystem.GameLib app) {
 				w = 684;
 				h = 60;
 				x = (960 - w)/2;
-				y = 460 + (h + KEY_DIR_6) * j;
+				y = 460 + (h + 20) * j;
 				
 				draw_win_cur_area(app, x, y, w, h, type, sub3);
 				
@@ -895,7 +895,7 @@ private void paint_sub(gameSystem.GameLib app) {
 						if(app.genFlg == 2) {
 							sub2 = 1;
 						} else {
-							snd_req_sub(app,KEY_DIR_9,1);
+							snd_req_sub(app,23,1);
 						}
 					}
 				}
@@ -913,10 +913,10 @@ private void paint_sub(gameSystem.GameLib app) {
 				}
 				
 				if(sub2 != 0) {
-					snd_req_sub(app, KEY_DIR_10,1);
+					snd_req_sub(app, 24,1);
 					
 					// Item 0 declines and stores 0. Any other item calls eulaCheckOK and stores 1.
-					// The same value is copied into sys_save[KEY_DIR_SHARP] so analytics follows
+					// The same value is copied into sys_save[48] so analytics follows
 					// the answer.
 					if(app.selAsk == 0) {
 						app.sys_save[199] = (sbyte)0;
@@ -924,7 +924,7 @@ private void paint_sub(gameSystem.GameLib app) {
 						GSYS.eulaCheckOK();
 						app.sys_save[199] = (sbyte)1;
 					}
-					app.sys_save[KEY_DIR_SHARP] = app.sys_save[199];
+					app.sys_save[48] = app.sys_save[199];
 
 					analytics_setting(app);
 					data_idx_save(app, app.sys_save, 0, 0, SYS_KEY_BUTTON_ON);
@@ -943,7 +943,7 @@ private void paint_sub(gameSystem.GameLib app) {
 							app.genFlg = 0;
 						}
 						if(app.genFlg == 0) {
-							snd_req_sub(app,KEY_DIR_9,1);
+							snd_req_sub(app,23,1);
 							sel_ctrl_init(app, 0, app.selAsk, 2);
 						}
 						
@@ -954,7 +954,7 @@ private void paint_sub(gameSystem.GameLib app) {
 				
 				
 			} else if(app.genFlg == 1) {
-				fillRectRGB(0,0,960,640, 0 | (255 * app.genCnt/5 & 0xff) << KEY_DIR_10, 0, 1);
+				fillRectRGB(0,0,960,640, 0 | (255 * app.genCnt/5 & 0xff) << 24, 0, 1);
 				
 				app.genCnt--;
 				if(app.genCnt == 0) {
@@ -963,12 +963,12 @@ private void paint_sub(gameSystem.GameLib app) {
 			
 			} else if(app.genFlg >= 3) {
 				app.genFlg++;
-				if(app.genFlg >= KEY_DIR_2) {
+				if(app.genFlg >= 16) {
 					app.genFlg = 0;
 				}
 			} else {
 				
-				fillRectRGB(0,0,960,640, 0 | (255 * (5-app.genCnt)/5 & 0xff) << KEY_DIR_10, 0, 1);
+				fillRectRGB(0,0,960,640, 0 | (255 * (5-app.genCnt)/5 & 0xff) << 24, 0, 1);
 				
 				app.genCnt--;
 				if(app.genCnt == 0) {
@@ -983,7 +983,7 @@ private void paint_sub(gameSystem.GameLib app) {
 							app.gamPha = 116;
 							app.rainbow_loop = 0;
 							
-							image_ptn_set_name_png(app, "set", KEY_DIR_23, sys10_ptn, 650, KEY_DIR_SC_DN, KEY_ALL_WORK_IDX);
+							image_ptn_set_name_png(app, "set", 37, sys10_ptn, 650, 13, 120);
 							string		crack_str = string.Empty;
 							
 							if(shared_data.crack_flg != 0) {
@@ -1030,7 +1030,7 @@ private void paint_sub(gameSystem.GameLib app) {
 			window_draw(app, x, y, w, h, 0x2000,0, 100);
 			
 			cy = 80;
-			n = KEY_DIR_22;
+			n = 36;
 			__setColor(app, 0xffffff);
 			
 			
@@ -1082,7 +1082,7 @@ private void paint_sub(gameSystem.GameLib app) {
 				}
 				
 				w = 684;
-				h = KEY_DIR_28;
+				h = 42;
 				x = (960 - w)/2;
 				y = 440 + (h + 8) * j;
 				
@@ -1102,7 +1102,7 @@ private void paint_sub(gameSystem.GameLib app) {
 					if(i == app.selAsk) {
 						sub2 = 1;
 					} else {
-						snd_req_sub(app,KEY_DIR_9,1);
+						snd_req_sub(app,23,1);
 						sel_ctrl_init(app, 0, app.selAsk, app.selMax);
 						if(app.genFlg == 2) {
 							sub2 = 1;
@@ -1117,7 +1117,7 @@ private void paint_sub(gameSystem.GameLib app) {
 				}
 				
 				if(sub2 != 0) {
-					snd_req_sub(app, KEY_DIR_10,1);
+					snd_req_sub(app, 24,1);
 					
 					// Item 0 turns notifications on (1). Any other item turns them off.
 					// sys_save[89] records that the question was asked. gcm_setting runs after the
@@ -1149,7 +1149,7 @@ private void paint_sub(gameSystem.GameLib app) {
 							app.genFlg = 0;
 						}
 						if(app.genFlg == 0) {
-							snd_req_sub(app,KEY_DIR_9,1);
+							snd_req_sub(app,23,1);
 							sel_ctrl_init(app, 0, app.selAsk, 2);
 						}
 						
@@ -1159,7 +1159,7 @@ private void paint_sub(gameSystem.GameLib app) {
 				}
 				
 			} else if(app.genFlg == 1) {
-				fillRectRGB(0,0,960,640, 0 | (255 * app.genCnt/5 & 0xff) << KEY_DIR_10, 0, 1);
+				fillRectRGB(0,0,960,640, 0 | (255 * app.genCnt/5 & 0xff) << 24, 0, 1);
 				
 				app.genCnt--;
 				if(app.genCnt == 0) {
@@ -1168,11 +1168,11 @@ private void paint_sub(gameSystem.GameLib app) {
 			
 			} else if(app.genFlg >= 3) {
 				app.genFlg++;
-				if(app.genFlg >= KEY_DIR_2) {
+				if(app.genFlg >= 16) {
 					app.genFlg = 0;
 				}
 			} else {
-				fillRectRGB(0,0,960,640, 0 | (255 * (5-app.genCnt)/5 & 0xff) << KEY_DIR_10, 0, 1);
+				fillRectRGB(0,0,960,640, 0 | (255 * (5-app.genCnt)/5 & 0xff) << 24, 0, 1);
 				
 				app.genCnt--;
 				if(app.genCnt == 0) {
@@ -1182,7 +1182,7 @@ private void paint_sub(gameSystem.GameLib app) {
 			break;
 		case 60 :
 			
-			app.gamMod = KEY_DIR_8;
+			app.gamMod = 22;
 			app.gamPha = 61;
 			
 			Binding.exe_plugin_init();
@@ -1209,12 +1209,12 @@ private void paint_sub(gameSystem.GameLib app) {
 					
 					sub2 = 1;
 					
-					// Fade state. After 5 frames it goes to gamModNext, and KEY_DIR_20 as the
+					// Fade state. After 5 frames it goes to gamModNext, and 34 as the
 					// target leaves to phase 2. A queued coroutine request starts only now, so its
 					// work begins after the fade.
 					app.fade_cnt++;
 					if(app.fade_cnt >= 5) {
-						if(app.gamModNext == KEY_DIR_20) {
+						if(app.gamModNext == 34) {
 							app.gamPha = 2;
 						} else {
 							app.gamMod = app.gamModNext;
@@ -1251,7 +1251,7 @@ private void paint_sub(gameSystem.GameLib app) {
 					}
 					final_gage_len = 0;
 					
-					app.gamMod = KEY_DIR_9;
+					app.gamMod = 23;
 					
 					break;
 				
@@ -1305,8 +1305,8 @@ private void paint_sub(gameSystem.GameLib app) {
 						// No data anywhere leads to the download prompt. The prompt offers 3
 						// choices when the SD card is readable and has a path, otherwise 2.
 						if(j == 0) {
-							app.gamModNext = KEY_DIR_12;
-							app.gamMod = KEY_DIR_19;
+							app.gamModNext = 26;
+							app.gamMod = 33;
 							
 							app.selAsk = 0;
 							k = 0x03;
@@ -1320,7 +1320,7 @@ private void paint_sub(gameSystem.GameLib app) {
 							sel_ctrl_init(app, 0, app.selAsk, k);
 						} else {
 							// Data in one place only sets storage_mode from where it was found. A
-							// stored version marker that differs from KEY_DIR_SC_UP starts the
+							// stored version marker that differs from 12 starts the
 							// version check (coroutine 4) after a fade. A matching marker goes
 							// straight to the hash check.
 							if((j & 1) != 0) {
@@ -1328,18 +1328,18 @@ private void paint_sub(gameSystem.GameLib app) {
 							} else {
 								storage_mode = 0;
 							}
-							if(bdat_get(app, app.sys_save, KEY_DIR_19, 4) != KEY_DIR_SC_UP) {
-								app.gamModNext = KEY_DIR_18;
-								app.gamMod = KEY_DIR_19;
+							if(bdat_get(app, app.sys_save, 33, 4) != 12) {
+								app.gamModNext = 32;
+								app.gamMod = 33;
 								coroutine_make_flg_req = 4;
 							} else {
-								app.gamMod = KEY_DIR_11;
+								app.gamMod = 25;
 							}
 						}
 					} else {
 						// Data in both places leads to a 3-way choice about which copy to delete.
-						app.gamModNext = KEY_DIR_10;
-						app.gamMod = KEY_DIR_19;
+						app.gamModNext = 24;
+						app.gamMod = 33;
 						
 						app.selAsk = 0;
 						sel_ctrl_init(app, 0, app.selAsk, 0x03);
@@ -1372,9 +1372,9 @@ private void paint_sub(gameSystem.GameLib app) {
 							sz |= 4;
 						}
 						
-						draw_win_cur_area(app, 138, 238 + j * KEY_ALL_WORK_IDX, 684, 80, type, 14 + j);
+						draw_win_cur_area(app, 138, 238 + j * 120, 684, 80, type, 14 + j);
 					
-						drawString_sub_key(app, res_del_str[j],480,266 + j * KEY_ALL_WORK_IDX,sz, 14 + j);
+						drawString_sub_key(app, res_del_str[j],480,266 + j * 120,sz, 14 + j);
 					}
 						
 					
@@ -1386,13 +1386,13 @@ private void paint_sub(gameSystem.GameLib app) {
 						if(i == app.selAsk) {
 							sub1 = 1;
 						} else {
-							snd_req_sub(app,KEY_DIR_9,1);
+							snd_req_sub(app,23,1);
 							sel_ctrl_init(app, 0, app.selAsk, app.selMax);
 						}
 					}
 					
 					if((app.joyTrg & _KEY_DIR_SELECT) != 0 || sub1 != 0) {
-						snd_req_sub(app, KEY_DIR_10,1);
+						snd_req_sub(app, 24,1);
 						
 						// The last item cancels and keeps internal storage. Item 0 keeps the SD
 						// copy and deletes the internal files. Item 1 keeps internal and deletes
@@ -1428,11 +1428,11 @@ private void paint_sub(gameSystem.GameLib app) {
 								}
 							}
 						}
-						if(bdat_get(app, app.sys_save, KEY_DIR_19, 4) != KEY_DIR_SC_UP) {
-							app.gamMod = KEY_DIR_18;
+						if(bdat_get(app, app.sys_save, 33, 4) != 12) {
+							app.gamMod = 32;
 							coroutine_make_flg = 4;
 						} else {
-							app.gamMod = KEY_DIR_11;
+							app.gamMod = 25;
 						}
 					} else {
 						app.selAsk = sel_ctrl(app);
@@ -1457,11 +1457,11 @@ private void paint_sub(gameSystem.GameLib app) {
 					}
 					final_gage_len = i;
 					
-					fillRectGradationRGB(200,300,560,KEY_DIR_ANA_ALL, 0xff5500, 0xffff00, 100,100,1);
+					fillRectGradationRGB(200,300,560,50, 0xff5500, 0xffff00, 100,100,1);
 					j = i * 560 / 65536;
 					if(j < 560) {
 						__setColor(app, 0);
-						_fillRect(200 + j, 300, 560 - j, KEY_DIR_ANA_ALL);
+						_fillRect(200 + j, 300, 560 - j, 50);
 					}
 					window_draw(app, 195,295,570,60,0x2000,11,100);
 					
@@ -1483,9 +1483,9 @@ private void paint_sub(gameSystem.GameLib app) {
 							app.not_flip_cnt = 2;
 							
 							if(data_download_idx >= sub_download_file_tbl.Length) {
-								app.gamMod = KEY_DIR_11;
+								app.gamMod = 25;
 								
-								bdat_set(app, app.sys_save, KEY_DIR_19, KEY_DIR_SC_UP,4);
+								bdat_set(app, app.sys_save, 33, 12,4);
 								data_idx_save(app, app.sys_save, 0, 0, SYS_KEY_BUTTON_ON);
 							} else {
 								coroutine_make_flg = 4;
@@ -1501,7 +1501,7 @@ private void paint_sub(gameSystem.GameLib app) {
 							
 							if(data_download_retry_cnt > 3) {
 								app.gamModBack = app.gamMod;
-								app.gamMod = KEY_DIR_16;
+								app.gamMod = 30;
 							} else {
 								coroutine_make_flg = 4;
 								data_download_end_flg = 0;
@@ -1569,7 +1569,7 @@ private void paint_sub(gameSystem.GameLib app) {
 									} else {
 										if(sub_download_file_make(s1, data_download_tbl[data_download_max]) != 0) {
 											app.gamModBack = app.gamMod;
-											app.gamMod = KEY_DIR_16;
+											app.gamMod = 30;
 											data_download_end_flg = 3;
 											
 											return;
@@ -1624,10 +1624,10 @@ private void paint_sub(gameSystem.GameLib app) {
 						Binding.exe_plugin_end();
 					} else {
 						if(app.fade_cnt >= 5) {
-							app.gamMod = KEY_DIR_13;
+							app.gamMod = 27;
 						} else {
-							app.gamModNext = KEY_DIR_13;
-							app.gamMod = KEY_DIR_19;
+							app.gamModNext = 27;
+							app.gamMod = 33;
 							sub2 = 1;
 						}
 						app.selAsk = 0;
@@ -1669,9 +1669,9 @@ private void paint_sub(gameSystem.GameLib app) {
 							sz |= 4;
 						}
 						
-						draw_win_cur_area(app, 138, 238 + k * 60 + j * KEY_ALL_WORK_IDX + z, 684, 80, type, 14 + j);
+						draw_win_cur_area(app, 138, 238 + k * 60 + j * 120 + z, 684, 80, type, 14 + j);
 					
-						drawString_sub_key(app, res_down_str[k + j],480,238 + k * 60 + KEY_DIR_14 + j * KEY_ALL_WORK_IDX + z,sz, 14 + j);
+						drawString_sub_key(app, res_down_str[k + j],480,238 + k * 60 + 28 + j * 120 + z,sz, 14 + j);
 					}
 						
 					
@@ -1683,15 +1683,15 @@ private void paint_sub(gameSystem.GameLib app) {
 						if(i == app.selAsk) {
 							sub1 = 1;
 						} else {
-							snd_req_sub(app,KEY_DIR_9,1);
+							snd_req_sub(app,23,1);
 							sel_ctrl_init(app, 0, app.selAsk, app.selMax);
 						}
 					}
 					
 					if((app.joyTrg & _KEY_DIR_SELECT) != 0 || sub1 != 0) {
-						snd_req_sub(app, KEY_DIR_10,1);
+						snd_req_sub(app, 24,1);
 						
-						app.gamMod = KEY_DIR_14;
+						app.gamMod = 28;
 						
 						for(i = 0; i < sub_download_file_tbl.Length; i++) {
 							
@@ -1710,7 +1710,7 @@ private void paint_sub(gameSystem.GameLib app) {
 						
 						if(app.selAsk == app.selMax-1) {
 							
-							app.gamMod = KEY_DIR_15;
+							app.gamMod = 29;
 							
 							
 						} else {
@@ -1767,9 +1767,9 @@ private void paint_sub(gameSystem.GameLib app) {
 							sz |= 4;
 						}
 						
-						draw_win_cur_area(app, 138, 270 + j * KEY_ALL_WORK_IDX + z, 684, 80, type, 14 + j);
+						draw_win_cur_area(app, 138, 270 + j * 120 + z, 684, 80, type, 14 + j);
 					
-						drawString_sub_key(app, res_redown_str[j],480, 298 + j * KEY_ALL_WORK_IDX + z ,sz, 14 + j);
+						drawString_sub_key(app, res_redown_str[j],480, 298 + j * 120 + z ,sz, 14 + j);
 					}
 						
 					
@@ -1781,18 +1781,18 @@ private void paint_sub(gameSystem.GameLib app) {
 						if(i == app.selAsk) {
 							sub1 = 1;
 						} else {
-							snd_req_sub(app,KEY_DIR_9,1);
+							snd_req_sub(app,23,1);
 							sel_ctrl_init(app, 0, app.selAsk, app.selMax);
 						}
 					}
 					
 					if((app.joyTrg & _KEY_DIR_SELECT) != 0 || sub1 != 0) {
-						snd_req_sub(app, KEY_DIR_10,1);
+						snd_req_sub(app, 24,1);
 						
 						if(app.selAsk == 1) {
-							app.gamMod = KEY_DIR_15;
+							app.gamMod = 29;
 						} else {
-							app.gamMod = KEY_DIR_14;
+							app.gamMod = 28;
 							coroutine_make_flg = 3;
 							data_download_end_flg = 0;
 							data_download_progress_add = 0;
@@ -1823,11 +1823,11 @@ private void paint_sub(gameSystem.GameLib app) {
 					}
 					final_gage_len = i;
 					
-					fillRectGradationRGB(200,300,560,KEY_DIR_ANA_ALL, 0xff5500, 0xffff00, 100,100,1);
+					fillRectGradationRGB(200,300,560,50, 0xff5500, 0xffff00, 100,100,1);
 					j = i * 560 / 65536;
 					if(j < 560) {
 						__setColor(app, 0);
-						_fillRect(200 + j, 300, 560 - j, KEY_DIR_ANA_ALL);
+						_fillRect(200 + j, 300, 560 - j, 50);
 					}
 					window_draw(app, 195,295,570,60,0x2000,11,100);
 					
@@ -1880,7 +1880,7 @@ private void paint_sub(gameSystem.GameLib app) {
 								if(data_download_sub_idx[data_download_tbl[data_download_idx]] >= data_download_sub_max[data_download_tbl[data_download_idx]]) {
 									if(sub_download_file_make(s1, data_download_tbl[data_download_idx]) != 0) {
 										app.gamModBack = app.gamMod;
-										app.gamMod = KEY_DIR_16;
+										app.gamMod = 30;
 										data_download_end_flg = 3;
 									}
 									
@@ -1933,8 +1933,8 @@ private void paint_sub(gameSystem.GameLib app) {
 							// before the completion screen.
 							if(j >= k) {
 								
-								app.gamMod = KEY_DIR_17;
-								bdat_set(app, app.sys_save, KEY_DIR_19, KEY_DIR_SC_UP,4);
+								app.gamMod = 31;
+								bdat_set(app, app.sys_save, 33, 12,4);
 								data_idx_save(app, app.sys_save, 0, 0, SYS_KEY_BUTTON_ON);
 							} else {
 								coroutine_make_flg = 3;
@@ -1958,7 +1958,7 @@ private void paint_sub(gameSystem.GameLib app) {
 							
 							if(data_download_retry_cnt > 3) {
 								app.gamModBack = app.gamMod;
-								app.gamMod = KEY_DIR_16;
+								app.gamMod = 30;
 							} else {
 								coroutine_make_flg = 3;
 								data_download_end_flg = 0;
@@ -1975,7 +1975,7 @@ private void paint_sub(gameSystem.GameLib app) {
 					
 					// Modes 29 and 30 share this exit screen. Pressing the button ends the plugin
 					// and quits the application.
-					if(app.gamMod == KEY_DIR_16) {
+					if(app.gamMod == 30) {
 						drawStringCenter("エラーが発生しました。", 480, 100);
 						drawStringCenter("本体に充分な空き容量があるか、", 480, 128);
 						drawStringCenter("また、通信状態が良好であるかご確認ください。",480, 156);
@@ -1993,7 +1993,7 @@ private void paint_sub(gameSystem.GameLib app) {
 					if((app.joyTrg & _KEY_DIR_SELECT) != 0 ||
 						(app.joyOldOffTrg & _KEY_DIR_0) != 0)
 					{
-						snd_req_sub(app, KEY_DIR_10,1);
+						snd_req_sub(app, 24,1);
 						
 						Binding.exe_plugin_end();
 						UnityEngine.Application.Quit();
@@ -2017,7 +2017,7 @@ private void paint_sub(gameSystem.GameLib app) {
 					if((app.joyTrg & _KEY_DIR_SELECT) != 0 ||
 						(app.joyOldOffTrg & _KEY_DIR_0) != 0)
 					{
-						snd_req_sub(app, KEY_DIR_10,1);
+						snd_req_sub(app, 24,1);
 						
 						app.gamPha = 9;
 						app.fade_cnt = -1;
@@ -2037,7 +2037,7 @@ private void paint_sub(gameSystem.GameLib app) {
 				init_start_draw(1);
 				
 				if(app.fade_cnt > 0) {
-					fillRectRGB(0, 0, 960, 640, 0 | (255 * app.fade_cnt/5 & 0xff) << KEY_DIR_10, 0, 1);
+					fillRectRGB(0, 0, 960, 640, 0 | (255 * app.fade_cnt/5 & 0xff) << 24, 0, 1);
 				}
 			}
 			break;
@@ -2116,7 +2116,7 @@ private void paint_sub(gameSystem.GameLib app) {
 				}
 				
 				if(app.fade_cnt > 0) {
-					fillRectRGB(0, 0, 960, 640, 0 | (255 * app.fade_cnt/5 & 0xff) << KEY_DIR_10, 0, 1);
+					fillRectRGB(0, 0, 960, 640, 0 | (255 * app.fade_cnt/5 & 0xff) << 24, 0, 1);
 				}
 			}
 			
@@ -2142,13 +2142,13 @@ private void paint_sub(gameSystem.GameLib app) {
 			
 			app.gamPha = 5;
 			
-			// sys_save[KEY_DIR_23] counts down when it is 2 or less and wraps 0 back to 2, giving
+			// sys_save[37] counts down when it is 2 or less and wraps 0 back to 2, giving
 			// 0, 2, 1, 0, 2 and so on. Values above 2 are left as they are. Each change is saved.
-			if(app.sys_save[KEY_DIR_23] <= 2) {
-				if(app.sys_save[KEY_DIR_23] == 0) {
-					app.sys_save[KEY_DIR_23] = 2;
+			if(app.sys_save[37] <= 2) {
+				if(app.sys_save[37] == 0) {
+					app.sys_save[37] = 2;
 				} else {
-					app.sys_save[KEY_DIR_23]--;
+					app.sys_save[37]--;
 				}
 				data_idx_save(app, app.sys_save, 0, 0, SYS_KEY_BUTTON_ON);
 			}
@@ -2170,7 +2170,7 @@ private void paint_sub(gameSystem.GameLib app) {
 				0, -1, 0, 100, 100);
 			clip_enable_flg = true;
 			
-			fillRectRGB(0, 0, 960, 640, 0 | (255 * app.fade_cnt/5 & 0xff) << KEY_DIR_10, 0, 1);
+			fillRectRGB(0, 0, 960, 640, 0 | (255 * app.fade_cnt/5 & 0xff) << 24, 0, 1);
 			
 			if(app.logo_cnt == 0) {
 				app.gamPha = logo_pha_chg[app.logo_idx];
@@ -2178,11 +2178,11 @@ private void paint_sub(gameSystem.GameLib app) {
 				
 				if(app.gamPha == 5) {
 				
-					if(app.sys_save[KEY_DIR_23] <= 2) {
-						if(app.sys_save[KEY_DIR_23] == 0) {
-							app.sys_save[KEY_DIR_23] = 2;
+					if(app.sys_save[37] <= 2) {
+						if(app.sys_save[37] == 0) {
+							app.sys_save[37] = 2;
 						} else {
-							app.sys_save[KEY_DIR_23]--;
+							app.sys_save[37]--;
 						}
 						data_idx_save(app, app.sys_save, 0, 0, SYS_KEY_BUTTON_ON);
 					}
@@ -2202,8 +2202,8 @@ private void paint_sub(gameSystem.GameLib app) {
 				if(app.logo_cnt == logo_cnt_tim[app.logo_idx]) {
 					btl_chr_material_load();
 					
-					app.def_chr_obj_num = app.sys_save[KEY_DIR_29]; 
-					for(i = 0; i < app.sys_save[KEY_DIR_29]; i++) {
+					app.def_chr_obj_num = app.sys_save[43]; 
+					for(i = 0; i < app.sys_save[43]; i++) {
 						
 						GSYS.fbx_data_read(i, "cha/cha0"+i);
 						
@@ -2260,7 +2260,7 @@ private void paint_sub(gameSystem.GameLib app) {
 			w = 700;
 			h = 250;
 			x = (960 - w)/2;
-			y = 640 - h - KEY_DIR_2;
+			y = 640 - h - 16;
 			
 			fillRectRGB(x,y,w,h, unchecked((int)0x80046fbc), 0, 1);
 			__setColor(app, 0x252525);
@@ -2270,8 +2270,8 @@ private void paint_sub(gameSystem.GameLib app) {
 			__setColor(app, 0x777491);
 			_drawRect(x+ 2, y + 2, w - 4, h - 4);
 			
-			sub2 = y + KEY_DIR_2;
-			n = KEY_DIR_16;
+			sub2 = y + 16;
+			n = 30;
 			
 			__setColor(app, 0xffffff);
 			setHutiColor(app, 0);
@@ -2305,9 +2305,9 @@ private void paint_sub(gameSystem.GameLib app) {
 				}
 				
 				if(j == 0) {
-					drawString_sub(app, "KEMCOのFacebookページへ", 480, y+j*sy + (type-KEY_DIR_6)/2, sz);
+					drawString_sub(app, "KEMCOのFacebookページへ", 480, y+j*sy + (type-20)/2, sz);
 				} else {
-					drawString_sub(app, "戻る", 480, y+j*sy + (type-KEY_DIR_6)/2, sz);
+					drawString_sub(app, "戻る", 480, y+j*sy + (type-20)/2, sz);
 				}
 			}
 			
@@ -2329,7 +2329,7 @@ private void paint_sub(gameSystem.GameLib app) {
 					}
 				} else {
 					app.selNum = i;
-					snd_req_sub(app,KEY_DIR_9,1);
+					snd_req_sub(app,23,1);
 				}
 			} else if((app.joyTrg & _KEY_DIR_SOFT1) != 0) {
 				sub1 = 1;
@@ -2346,7 +2346,7 @@ private void paint_sub(gameSystem.GameLib app) {
 			}
 			
 			if(sub1 != 0) {
-				snd_req_sub(app, KEY_DIR_10,1);
+				snd_req_sub(app, 24,1);
 			
 				if(app.selNum == 2) {
 					app.gamPha = 102;
@@ -2395,8 +2395,8 @@ private void paint_sub(gameSystem.GameLib app) {
 			
 		
 		case 122 :
-			// Shows KEY_DIR_2 black frames before returning to the title setup.
-			app.genCnt = KEY_DIR_2;
+			// Shows 16 black frames before returning to the title setup.
+			app.genCnt = 16;
 			app.gamPha = 123;
 			goto case 123;
 		
@@ -2429,9 +2429,9 @@ private void paint_sub(gameSystem.GameLib app) {
 					kakin_point_update(app);
 					app.btl_shouhi_agp_num = 0;
 				}
-				image_ptn_set_name_png(app, "set1", KEY_DIR_25, null, -1, KEY_DIR_11, KEY_ALL_WORK_IDX);
-				image_ptn_set_name_png(app, "set", KEY_DIR_31, sys02_ptn, 590, KEY_DIR_4, KEY_ALL_WORK_IDX);
-				image_ptn_set_name_png(app, "set", 8, null, -1, KEY_DIR_SC_UP, KEY_ALL_WORK_IDX);
+				image_ptn_set_name_png(app, "set1", 39, null, -1, 25, 120);
+				image_ptn_set_name_png(app, "set", 45, sys02_ptn, 590, 18, 120);
+				image_ptn_set_name_png(app, "set", 8, null, -1, 12, 120);
 				app_image_load();
 				
 				app.map_op_del_flg = false;
@@ -2513,11 +2513,11 @@ private void paint_sub(gameSystem.GameLib app) {
 			
 			app.keep_data_chk_start = 0;
 			
-			image_ptn_set_name_png(app, "set", 1, title_new_ptn, 675, 0, KEY_ALL_WORK_IDX);
-			image_ptn_set_name_png(app, "set", 2, null, -1, 3, KEY_ALL_WORK_IDX);
-			image_ptn_set_name_png(app, "set", 9, kumo03_ptn, 680, 7, KEY_ALL_WORK_IDX);
-			image_ptn_set_name_png(app, "set", 3, null, -1, 10, KEY_ALL_WORK_IDX);
-			image_ptn_set_name_png(app, "set", 10, null, -1, 8, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png(app, "set", 1, title_new_ptn, 675, 0, 120);
+			image_ptn_set_name_png(app, "set", 2, null, -1, 3, 120);
+			image_ptn_set_name_png(app, "set", 9, kumo03_ptn, 680, 7, 120);
+			image_ptn_set_name_png(app, "set", 3, null, -1, 10, 120);
+			image_ptn_set_name_png(app, "set", 10, null, -1, 8, 120);
 			
 			app.title_bg_cnt = 0;
 			app.title_bg_cnt2 = 0;
@@ -2647,7 +2647,7 @@ private void paint_sub(gameSystem.GameLib app) {
 			app.gamPha = 7;
 			app.keep_data_chk_start = 0;
 
-			shared_data.sys_window_flg = KEY_DIR_2;
+			shared_data.sys_window_flg = 16;
 			shared_data.key_spr_not_draw = 1;
 			
 			app.menu_act_time = 0;
@@ -2738,7 +2738,7 @@ private void paint_sub(gameSystem.GameLib app) {
 					selNumMemEula = 6;
 					app.gamPha = 116;
 					
-					image_ptn_set_name_png(app, "set", KEY_DIR_23, sys10_ptn, 650, KEY_DIR_SC_DN, KEY_ALL_WORK_IDX);
+					image_ptn_set_name_png(app, "set", 37, sys10_ptn, 650, 13, 120);
 					app.rainbow_loop = 0;
 					break;
 				}
@@ -2769,14 +2769,14 @@ private void paint_sub(gameSystem.GameLib app) {
 					sub2 = 0;
 					
 					w = 186;
-					h = KEY_DIR_26;
-					x = screen_ofx + (960 - (w + 4 + KEY_DIR_1));
+					h = 40;
+					x = screen_ofx + (960 - (w + 4 + 15));
 					y = 3 - screen_ofy;
 					sz = 0x2000;
 					sy = 0;
 					__setColor(app, 0xffffff);
 					setShadowColor(app, 0);
-					if(app.selNum == 6 && app.sys_save[KEY_DIR_17] != 0) {
+					if(app.selNum == 6 && app.sys_save[31] != 0) {
 						sz = 0x2000 | 0x4000;
 						sy = 3;
 						__setColor(app, 0xffff00);
@@ -2791,13 +2791,13 @@ private void paint_sub(gameSystem.GameLib app) {
 					
 					draw_win_cur_area(app, x, y, w, h, sz, sy, 100, KEY_DIR_10);
 					
-					setFont(0, KEY_DIR_4);
+					setFont(0, 18);
 					if((app.joyTrg & 16777216) == 0 && (app.joy & 16777216) != 0) {
 						sub2 = 3;
 					}
 					drawString_sub(app, "攻略／お問い合わせ",x + w/2 + sub2,y+(h-font_size)/2 + sub2, 9);
 					
-					setFont(0, KEY_DIR_6);
+					setFont(0, 20);
 				} else {
 					otoiawase_wait--;
 					
@@ -2805,15 +2805,15 @@ private void paint_sub(gameSystem.GameLib app) {
 				}
 				
 				w = 180;
-				h = KEY_DIR_26;
-				x = KEY_DIR_5 - screen_ofx;
+				h = 40;
+				x = 19 - screen_ofx;
 				y = 2 - screen_ofy;
-				type = KEY_DIR_2;
+				type = 16;
 				
 				__setColor(app, 0xffffff);
 				setShadowColor(app, 0);
 				sz = 100;
-				if(app.selNum == 7 && app.sys_save[KEY_DIR_17] != 0) {
+				if(app.selNum == 7 && app.sys_save[31] != 0) {
 					type = 0x4010;
 					sz = icade_col_par_get();
 					__setColor(app, 0xffff00);
@@ -2825,20 +2825,20 @@ private void paint_sub(gameSystem.GameLib app) {
 					0, 0, 100, 100, 
 					0, -1, 0, 100, sz);
 				
-				sys_key_req(KEY_DIR_11, x, y, 150, KEY_DIR_ANA_ALL, 1, 2);
+				sys_key_req(KEY_DIR_11, x, y, 150, 50, 1, 2);
 										
 				sub2 = 0;
 				
 				w = 186;
-				h = KEY_DIR_26;
-				x = screen_ofx + (960 - (w + 4 + KEY_DIR_1));
-				y = KEY_DIR_ANA_ALL4 - screen_ofy;
+				h = 40;
+				x = screen_ofx + (960 - (w + 4 + 15));
+				y = 53 - screen_ofy;
 				sz = 0x2000;
 				sy = 0;
 				__setColor(app, 0xffffff);
 				setShadowColor(app, 0);
 				
-				if(app.selNum == 9 && app.sys_save[KEY_DIR_17] != 0) {
+				if(app.selNum == 9 && app.sys_save[31] != 0) {
 					sz = 0x2000 | 0x4000;
 					sy = 3;
 					__setColor(app, 0xffff00);
@@ -2853,13 +2853,13 @@ private void paint_sub(gameSystem.GameLib app) {
 				
 				draw_win_cur_area(app, x, y, w, h, sz, sy, 100, KEY_DIR_13);
 				
-				setFont(0, KEY_DIR_4);
+				setFont(0, 18);
 				if((app.joyTrg & 134217728) == 0 && (app.joy & 134217728) != 0) {
 					sub2 = 3;
 				}
 				drawString_sub(app, "通知設定",x + w/2 + sub2,y+(h-font_size)/2 + sub2, 9);
 				
-				setFont(0, KEY_DIR_6);
+				setFont(0, 20);
 			} else {
 				
 				k = 1;
@@ -2954,7 +2954,7 @@ private void paint_sub(gameSystem.GameLib app) {
 					if(isChangeEulaQuestion(app, app.selNum)) {
 						selNumMemEula = app.selNum;
 						app.gamPha = 112;
-						snd_req_sub(app, KEY_DIR_10,1);
+						snd_req_sub(app, 24,1);
 					} else {
 						bool		act = true;
 						if(app.selNum == 1) {
@@ -2965,27 +2965,27 @@ private void paint_sub(gameSystem.GameLib app) {
 							}
 						}
 						if(act) {
-							snd_req_sub(app, KEY_DIR_10,1);
+							snd_req_sub(app, 24,1);
 						}
 						changeNextPhasePhaTit(app, app.selNum, true);
 					}
 				} else if(i == 1) {
-					snd_req_sub(app, KEY_DIR_9,1);
+					snd_req_sub(app, 23,1);
 				}
 				
 			} else {
 				if(app.fade_cnt == 0) {
 				if(app.gamPha == 7) {
 					if((app.joyOldOffTrg & 16777216) != 0 || (app.selNum == 6 && (app.joyTrg & _KEY_DIR_SELECT) != 0 && daily_bonus_flg == 0)) {
-						snd_req_sub(app, KEY_DIR_10,1);
+						snd_req_sub(app, 24,1);
 						
 						app.gamPha = 106;
 					} else if((app.joyTrg & 33554432) != 0 || (app.selNum == 7 && (app.joyTrg & _KEY_DIR_SELECT) != 0 && daily_bonus_flg == 0)) {
-						snd_req_sub(app, KEY_DIR_10,1);
+						snd_req_sub(app, 24,1);
 						
 						app.gamPha = 100;
 					} else if((app.joyOldOffTrg & 134217728) != 0) {
-						snd_req_sub(app, KEY_DIR_10,1);
+						snd_req_sub(app, 24,1);
 						app.gamPha = 114;
 					}
 				}
@@ -2995,10 +2995,10 @@ private void paint_sub(gameSystem.GameLib app) {
 				// 0, and reaching 0 sets it to 9999.
 				if(app.fade_cnt != 0) {
 					if(app.fade_cnt > 0) {
-						fillRectRGB(0, 0, 960, 640, 0 | (255 * app.fade_cnt/5 & 0xff) << KEY_DIR_10, 0, 1);
+						fillRectRGB(0, 0, 960, 640, 0 | (255 * app.fade_cnt/5 & 0xff) << 24, 0, 1);
 						app.fade_cnt--;
 					} else {
-						fillRectRGB(0, 0, 960, 640, 0 | (255 * (5+app.fade_cnt)/5 & 0xff) << KEY_DIR_10, 0, 1);
+						fillRectRGB(0, 0, 960, 640, 0 | (255 * (5+app.fade_cnt)/5 & 0xff) << 24, 0, 1);
 						app.fade_cnt++;
 						
 						if(app.fade_cnt == 0) {
@@ -3075,11 +3075,11 @@ private void paint_sub(gameSystem.GameLib app) {
 				}
 				
 				if(i == 0) {
-					snd_req_sub(app, KEY_DIR_10, 1);
+					snd_req_sub(app, 24, 1);
 					snd_stop(app, 0);
 					
 					image_delete(app, 1);
-					app.sync_time = KEY_DIR_ALL;
+					app.sync_time = 55;
 					image_delete(app, 2);
 					image_delete(app, 9);
 					image_delete(app, 3);
@@ -3093,7 +3093,7 @@ private void paint_sub(gameSystem.GameLib app) {
 					// The difficulty index from 0 to 3 is stored in script flag 140 and the system
 					// save, and it is written after game_data_init.
 					app.scr_flg[140] = (sbyte)app.selNum;
-					app.sys_save[KEY_DIR_11] = app.scr_flg[140];
+					app.sys_save[25] = app.scr_flg[140];
 					data_idx_save(app, app.sys_save, 0, 0, SYS_KEY_BUTTON_ON);
 					analytics_gameLV_change(app, app.selNum, 0, 0);
 					
@@ -3117,10 +3117,10 @@ private void paint_sub(gameSystem.GameLib app) {
 					
 					msg_rireki_init(app);
 				} else if(i == 1) {
-					snd_req_sub(app, KEY_DIR_9, 1);
+					snd_req_sub(app, 23, 1);
 				}
 			} else if((app.joyTrg & _KEY_DIR_SOFT1) != 0) {
-				snd_req_sub(app, KEY_DIR_10, 1);
+				snd_req_sub(app, 24, 1);
 				app.gamPha = 6;
 				app.sftKeyChg = 0;
 			}
@@ -3135,11 +3135,11 @@ private void paint_sub(gameSystem.GameLib app) {
 			
 			msg_window_draw2(app, -screen_ofx, -screen_ofy, 0, screen_height);
 			
-			setFont(0, KEY_DIR_6);
+			setFont(0, 20);
 			__setColor(app, 0x493324);
 			
 			// Credit page 0, then page 1. Advancing from page 1 creates the clear save and marks
-			// sys_save[KEY_DIR_5].
+			// sys_save[19].
 			if(app.credit_idx == 0) {
 				drawStringCenter("クリアデータをセーブすると「◆」マークがつきます。", 480, 160);
 				drawStringCenter("「◆」マークのついたセーブデータをロードすると、", 480, 190);
@@ -3170,25 +3170,25 @@ private void paint_sub(gameSystem.GameLib app) {
 				drawStringCenter(" ", 480, 580);
 			}
 			
-			draw_ptn(app, 225, 929 + screen_ofx, 494 + screen_ofy + 94 - KEY_DIR_SC_UP + app.sysTim/4%5);
+			draw_ptn(app, 225, 929 + screen_ofx, 494 + screen_ofy + 94 - 12 + app.sysTim/4%5);
 			
 			sys_key_req(10, -screen_ofx, -screen_ofy, screen_width, screen_height, 1, 2);
 			
 			if(app.genCnt > 0) {
 				app.genCnt--;
 			} else if((app.joyTrg & _KEY_DIR_SELECT) != 0) {
-				snd_req_sub(app, KEY_DIR_10, 1);
+				snd_req_sub(app, 24, 1);
 				
 				app.credit_idx++;
 				if(app.credit_idx == 2) {
-					app.gamPha = KEY_DIR_10;
+					app.gamPha = 24;
 					
 					app.clr_save_flg = 1;
 					app.title_jump = 1;
 					
 					clear_save_make(app);
 					
-					app.sys_save[KEY_DIR_5] = 1;
+					app.sys_save[19] = 1;
 					data_idx_save(app, app.sys_save, 0, 0, SYS_KEY_BUTTON_ON);
 					
 					app.sftKeyChg = 9;
@@ -3199,7 +3199,7 @@ private void paint_sub(gameSystem.GameLib app) {
 		case 42 :
 			
 			
-			app.gamPha = KEY_DIR_29;
+			app.gamPha = 43;
 			
 			app.proPha = 0;
 			goto case 43;
@@ -3230,8 +3230,8 @@ private void paint_sub(gameSystem.GameLib app) {
 				
 				bgm_req(app, 8);
 				app.proPha = 5;
-				app.pro_fill_ht = KEY_DIR_26;
-				efe_set(app, KEY_DIR_SC_DN, 10, 0, 0, 0);
+				app.pro_fill_ht = 40;
+				efe_set(app, 13, 10, 0, 0, 0);
 				goto case 5;
 			case 5:
 				
@@ -3266,9 +3266,9 @@ private void paint_sub(gameSystem.GameLib app) {
 				
 				
 				// pro_str_idx starts at -9, so the first line comes in from the bottom. It moves
-				// up one line every KEY_DIR_12 frames. The y term takes genCnt modulo KEY_DIR_12
+				// up one line every 26 frames. The y term takes genCnt modulo 26
 				// and doubles it for a smooth scroll.
-				if(app.genCnt >= (app.pro_str_idx + 10)*KEY_DIR_12) {
+				if(app.genCnt >= (app.pro_str_idx + 10)*26) {
 					app.pro_str_idx++;
 				}
 				
@@ -3279,14 +3279,14 @@ private void paint_sub(gameSystem.GameLib app) {
 						// int.Parse throws on anything else.
 						f = int.Parse(prologue2_str[j + app.pro_str_idx][0]);
 						__setColor(app, col_tbl[f]);
-						drawString_sub(app, prologue2_str[j + app.pro_str_idx][1],480,(USER_KEY_BUTTON_MAX + j * KEY_DIR_12 - app.genCnt % KEY_DIR_12) * 2, 1);
+						drawString_sub(app, prologue2_str[j + app.pro_str_idx][1],480,(USER_KEY_BUTTON_MAX + j * 26 - app.genCnt % 26) * 2, 1);
 					}
 				}
 				
 				setClipPop();
 				// The text ends once all lines plus 8 more slots have scrolled past, with
-				// KEY_DIR_16 extra frames.
-				if(app.genCnt > (prologue2_str.Length+8)*KEY_DIR_12+KEY_DIR_16) {
+				// 30 extra frames.
+				if(app.genCnt > (prologue2_str.Length+8)*26+30) {
 					app.proPha = 7;
 				
 					efe_set(app, 14, 10, 0, 0, 0);
@@ -3310,24 +3310,24 @@ private void paint_sub(gameSystem.GameLib app) {
 					// scr_hensu[371] 0 goes to the credits. Any other value skips them and goes
 					// straight to the clear save.
 					if(app.scr_hensu[371] == 0) {
-						app.gamPha = KEY_DIR_30;
+						app.gamPha = 44;
 						
 						app.credit_idx = 0;
 						
-						app.sftKeyChg = KEY_DIR_4;
+						app.sftKeyChg = 18;
 						app.sftKeyChg2 = 0;
 						
 						
 						
 					} else {
-						app.gamPha = KEY_DIR_10;
+						app.gamPha = 24;
 						
 						app.clr_save_flg = 1;
 						app.title_jump = 1;
 						
 						clear_save_make(app);
 						
-						app.sys_save[KEY_DIR_5] = 1;
+						app.sys_save[19] = 1;
 						data_idx_save(app, app.sys_save, 0, 0, SYS_KEY_BUTTON_ON);
 						
 						app.sftKeyChg = 9;
@@ -3377,7 +3377,7 @@ private void paint_sub(gameSystem.GameLib app) {
 			
 			// The ctrl call may change gamPha. Drawing happens only while the phase stays the
 			// same, so a screen that has just closed is not drawn for one more frame.
-			if(app.gamPha == KEY_DIR_7) {
+			if(app.gamPha == 21) {
 				
 				title_menu_back(app);
 				
@@ -3404,7 +3404,7 @@ private void paint_sub(gameSystem.GameLib app) {
 			
 			menu_save_ctrl(app);
 			
-			if(app.gamPha == KEY_DIR_11) {
+			if(app.gamPha == 25) {
 				
 				title_menu_back(app);
 				
@@ -3428,11 +3428,11 @@ private void paint_sub(gameSystem.GameLib app) {
 			btl_voi_all_release();
 			map_chr_img_free(app);
 			
-			image_delete(app, KEY_DIR_ANA_ALL);
-			image_delete(app, KEY_DIR_ANA_ALL2);
-			image_delete(app, KEY_DIR_MAX);
+			image_delete(app, 50);
+			image_delete(app, 51);
+			image_delete(app, 56);
 			image_delete(app, 11);
-			image_delete(app, KEY_DIR_MOVE);
+			image_delete(app, 49);
 			
 			if(app.continue_flg != 0 && app.scr_flg[60] == 0) {
 				app.worpWalk = 0;
@@ -3445,7 +3445,7 @@ private void paint_sub(gameSystem.GameLib app) {
 			app.get_res_mode_idx = 0;
 			app.draw_gage_len = 0;
 			
-			app.gamPha = KEY_DIR_SC_UP;
+			app.gamPha = 12;
 			app.sftKeyChg = 0;
 			app.bk_sftKeyChg = app.bk_sftKeyChg2 = -1;
 			
@@ -3501,8 +3501,8 @@ private void paint_sub(gameSystem.GameLib app) {
 				GSYS.route_ctrl_init(1);
 				zoom_tx = zoom_ty = -1;
 				
-				app.gamPha = KEY_DIR_SC_DN;
-				app.scr_flg[KEY_DIR_14] = (sbyte)KEY_DIR_2;
+				app.gamPha = 13;
+				app.scr_flg[28] = (sbyte)16;
 				app.scr_flg[63] = 0;
 				app.now_loading_type = 0;
 				
@@ -3520,7 +3520,7 @@ private void paint_sub(gameSystem.GameLib app) {
 				
 				if(app.map_warp_fade_in_req != 0) {
 					app.map_warp_fade_in_req = 0;
-					efe_set(app, KEY_DIR_SC_DN, 10, 0, 0, 0);
+					efe_set(app, 13, 10, 0, 0, 0);
 				}
 				
 				key_buf_clear();
@@ -3529,7 +3529,7 @@ private void paint_sub(gameSystem.GameLib app) {
 				app.joyNowTrg = app.joyPad = app.joyOldOffTrg = 0;
 			}
 			
-			shared_data.sys_window_flg = KEY_DIR_2;
+			shared_data.sys_window_flg = 16;
 			break;
 		
 		case 32 :
@@ -3571,7 +3571,7 @@ private void paint_sub(gameSystem.GameLib app) {
 		case 75 :
 			
 			GSYS.game_btl_flg = true;
-			char_font_set(app, KEY_DIR_2);
+			char_font_set(app, 16);
 			
 			__setColor(app, 0);
 			_fillRect(0,0,960,640);
@@ -3610,8 +3610,8 @@ private void paint_sub(gameSystem.GameLib app) {
 		case 13 :
 			
 			player_move_flg = 0;
-			shared_data.sys_window_flg |= KEY_DIR_2;
-			app.sync_time = KEY_DIR_ALL;
+			shared_data.sys_window_flg |= 16;
+			app.sync_time = 55;
 			
 			if(app.rireki_disp_flg != 0) {
 				
@@ -3621,10 +3621,10 @@ private void paint_sub(gameSystem.GameLib app) {
 					app.cptDrw |= app.msgFlg;
 				}
 				
-				// During effects 1 to 3, or while new effects are waiting outside KEY_DIR_MAX, the
+				// During effects 1 to 3, or while new effects are waiting outside 56, the
 				// 0x208 draw bits are cleared unless mov_next_flg is set.
 				if((app.efe_draw_flg & 127) == 2 || (app.efe_draw_flg & 127) == 3 || (app.efe_draw_flg & 127) == 1 ||
-					(shared_data.effect_req_cnt > app.tefe_lock_cnt && app.gamPha != KEY_DIR_MAX)
+					(shared_data.effect_req_cnt > app.tefe_lock_cnt && app.gamPha != 56)
 				) {
 					if(!app.mov_next_flg) {
 						app.cptDrw &= ~0x208;
@@ -3649,7 +3649,7 @@ private void paint_sub(gameSystem.GameLib app) {
 				) {
 					GSYS.route_ctrl_exec();
 					
-					if(app.sys_save[KEY_DIR_17] == 0) {
+					if(app.sys_save[31] == 0) {
 						app.key_pad_chg_draw = 1;
 					}
 					
@@ -3682,10 +3682,10 @@ private void paint_sub(gameSystem.GameLib app) {
 			paint_scr(app);
 			game_end_chk(app);
 			
-			// cock_half_wait counts idle frames up to KEY_DIR_26. It resets on any movement key or
+			// cock_half_wait counts idle frames up to 40. It resets on any movement key or
 			// pending route target.
 			if(player_move_flg == 0 && shared_data.key_deg == -1 && !icade_move_key_on()) {
-				if(app.cock_half_wait < KEY_DIR_26) {
+				if(app.cock_half_wait < 40) {
 					app.cock_half_wait++;
 				}
 			} else if(shared_data.key_deg != -1 || icade_move_key_on() || app.ply_next_pos_x >= 0 || app.ply_next_pos_y >= 0) {
@@ -3723,7 +3723,7 @@ private void paint_sub(gameSystem.GameLib app) {
 			
 			if(app.map_op_del_flg) {
 				if(app.scr_hensu[460] <= 0) {
-					char_font_set(app, KEY_DIR_18);
+					char_font_set(app, 32);
 				} else {
 					char_font_set(app, USER_KEY_BUTTON_MAX);
 				}
@@ -3733,14 +3733,14 @@ private void paint_sub(gameSystem.GameLib app) {
 			
 			if(app.scr_hensu[422] == 2) {
 				app.scr_hensu[422] = 0;
-				efe_set(app, KEY_DIR_SC_DN, 5, 0, 0, 0);
+				efe_set(app, 13, 5, 0, 0, 0);
 			}
 			
 			app.mnuFlg = 0;
 			app.selMnu = 0;
 			app.map_rewrite_flg = 1;
-			app.gamPha = KEY_DIR_SC_DN;
-			app.bk_gamPha = KEY_DIR_SC_DN;
+			app.gamPha = 13;
+			app.bk_gamPha = 13;
 			
 			shared_data.sys_window_flg &= ~0x20;
 			shared_data.key_spr_not_draw = 0;
@@ -3769,7 +3769,7 @@ private void paint_sub(gameSystem.GameLib app) {
 		case 38 :
 			
 			
-			app.gamPha = KEY_DIR_25;
+			app.gamPha = 39;
 			app.genCnt = 0;
 			
 			app.sftKeyChg = 0;
@@ -3806,10 +3806,10 @@ private void paint_sub(gameSystem.GameLib app) {
 				disp_efe_ctrl(app);
 				if((app.efe_draw_flg & 128) != 0) {
 					if(app.map_effect_mode == 1) {
-						app.gamPha = KEY_DIR_18;
+						app.gamPha = 32;
 					}
 					app.map_effect_mode = 0;
-					if((app.efe_draw_flg & 127) == KEY_DIR_SC_DN) {
+					if((app.efe_draw_flg & 127) == 13) {
 						app.efe_draw_flg = 0;
 					}
 				} else {
@@ -3854,7 +3854,7 @@ private void paint_sub(gameSystem.GameLib app) {
 			
 			menu_help_ctrl(app);
 			
-			if(app.gamPha == KEY_DIR_4) {
+			if(app.gamPha == 18) {
 				
 				title_menu_back(app);
 				
@@ -3888,7 +3888,7 @@ private void paint_sub(gameSystem.GameLib app) {
 				menu_setting_ctrl(app);
 			}
 			
-			if(app.gamPha == KEY_DIR_5) {
+			if(app.gamPha == 19) {
 			
 				title_menu_back(app);
 			
@@ -3934,8 +3934,8 @@ private void paint_sub(gameSystem.GameLib app) {
 		case 50 :
 			
 			
-			app.gamPha = KEY_DIR_30;
-			app.sftKeyChg = KEY_DIR_4;
+			app.gamPha = 44;
+			app.sftKeyChg = 18;
 			app.sftKeyChg2 = 0;
 			
 			app.credit_timer = -6;
@@ -3948,7 +3948,7 @@ private void paint_sub(gameSystem.GameLib app) {
 			
 			bgm_stop(app);
 			
-			app.genCnt = KEY_DIR_16;
+			app.genCnt = 30;
 			break;
 		default :
 			break;

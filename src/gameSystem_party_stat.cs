@@ -513,7 +513,7 @@ public partial class gameSystem {
 						//leader以降はシルエットオーバーレイ型になるので一律108しか取れない
 						str_ofsx = 115 - 63;
 
-						fillRectHalf(app, x + 6 + ofx1, y + 6, 0, KEY_ALL_WORK_IDX, 85, 0);
+						fillRectHalf(app, x + 6 + ofx1, y + 6, 0, 120, 85, 0);
 
 						__setColor(app, 0xFFFF00);
 
@@ -542,7 +542,7 @@ public partial class gameSystem {
 					}else if( sel_ptn == 31 || sel_ptn == 75 ) {
 						str_ofsx = 115 - 73;
 
-						fillRectHalf(app, x + 6 + ofx1, y + 6, 0, KEY_ALL_WORK_IDX, 85, 0);
+						fillRectHalf(app, x + 6 + ofx1, y + 6, 0, 120, 85, 0);
 						par_ofsy = y + 6;
 
 						__setColor(app, 0xFFFF00);

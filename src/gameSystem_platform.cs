@@ -82,7 +82,7 @@ public partial class gameSystem
 
             if(gameLibWork.game_end_flg > 2)
             {
-                setFont(0,KEY_DIR_6);
+                setFont(0,20);
                 menu_bk_efe_stop(app);
 
                 __setColor(app,0x00000000);
@@ -91,7 +91,7 @@ public partial class gameSystem
                 window_draw(app,8,205,944,230,8192,2,100);
                 app.end_idx = (byte)icade_key_csr_get(app.end_idx);
 
-                setFont(0,KEY_DIR_16);
+                setFont(0,30);
                 __setColor(app,0x00ffffff);
 
                 // Phases 5, 6 and 7 ask to end the game and quit the application. Every other
@@ -122,7 +122,7 @@ public partial class gameSystem
 
 
                 {
-                    setFont(0,KEY_DIR_6);
+                    setFont(0,20);
                     for(i = 0; i < 2;i++) // 0 1
                     {
                         color = 1;
@@ -130,9 +130,9 @@ public partial class gameSystem
 
                         __setColor(app,0x00493324);
                         setHutiColor(app,0x00000000);
-                        // The cursor highlight is drawn only when sys_save[KEY_DIR_17] is
+                        // The cursor highlight is drawn only when sys_save[31] is
                         // non-zero.
-                        if(i == app.end_idx && app.sys_save[KEY_DIR_17] != 0)
+                        if(i == app.end_idx && app.sys_save[31] != 0)
                         {
                             color |= 4;
                             wincol |= 16384;
@@ -165,13 +165,13 @@ public partial class gameSystem
                             icade_key_csr_set(app.end_idx);
                             if(touch_mode == 0)
                             {
-                                snd_req_sub(app, KEY_DIR_9,1);
+                                snd_req_sub(app, 23,1);
                                 mode = 1;
                             }
                         }
                         if(app.end_idx == pos && mode == 0)
                         {
-                            snd_req_sub(app,KEY_DIR_10,1);
+                            snd_req_sub(app,24,1);
 
                             if( pos == 0 )
                             {
@@ -276,7 +276,7 @@ public partial class gameSystem
             _fillRect(0, 0, 960, 640);
 
             clip_enable_flg = false;
-            SprReqSubF(shared_data.sys_tex_font[KEY_DIR_1], -88, -64, -1, -1, -1, -1, 0, 0, 1136f / Iget_image_width(shared_data.sys_tex_font[KEY_DIR_1]), 768f / Iget_image_height(shared_data.sys_tex_font[KEY_DIR_1]), 0, -1, 0, 100, 100);
+            SprReqSubF(shared_data.sys_tex_font[15], -88, -64, -1, -1, -1, -1, 0, 0, 1136f / Iget_image_width(shared_data.sys_tex_font[15]), 768f / Iget_image_height(shared_data.sys_tex_font[15]), 0, -1, 0, 100, 100);
             clip_enable_flg = true;
         }
         else
@@ -287,7 +287,7 @@ public partial class gameSystem
             clip_enable_flg = false;
             // The fixed x scale 1.109375 equals 1136/1024. Unlike the other mode, this one does
             // not read the texture size.
-            SprReqSubF(shared_data.sys_tex_font[KEY_DIR_2], -88, 0, -1, -1, -1, -1, 0, 0, 1.109375f, 1.25f, 0, -1, 0, 100, 100);
+            SprReqSubF(shared_data.sys_tex_font[16], -88, 0, -1, -1, -1, -1, 0, 0, 1.109375f, 1.25f, 0, -1, 0, 100, 100);
             clip_enable_flg = true;
         }
     }
@@ -295,11 +295,11 @@ public partial class gameSystem
     /*===========================================*/
     public void init_start_end()
     {
-        deleteTexture2(shared_data.sys_tex_font[KEY_DIR_1]);
+        deleteTexture2(shared_data.sys_tex_font[15]);
         // -1 marks the slot as empty so later code does not reuse a deleted handle.
-        shared_data.sys_tex_font[KEY_DIR_1] = -1;
-        deleteTexture2(shared_data.sys_tex_font[KEY_DIR_2]);
-        shared_data.sys_tex_font[KEY_DIR_2] = -1;
+        shared_data.sys_tex_font[15] = -1;
+        deleteTexture2(shared_data.sys_tex_font[16]);
+        shared_data.sys_tex_font[16] = -1;
         GSYS.res_unload_req_flg = 1;
     }
 
@@ -500,13 +500,13 @@ public partial class gameSystem
         // failed condition hides the banner.
         if(app.sys_save[70] != 0 && ad_disable_chk() == false)
         {
-            if(app.gamPha == KEY_DIR_SC_DN || app.gamPha == KEY_DIR_20 || app.gamPha == KEY_DIR_SC_UP)
+            if(app.gamPha == 13 || app.gamPha == 34 || app.gamPha == 12)
             {
-                // In the KEY_DIR_20 and KEY_DIR_SC_UP phases the script lock and message wait are
+                // In the 34 and 12 phases the script lock and message wait are
                 // not checked.
-                if (app.gamPha == KEY_DIR_20 || app.gamPha == KEY_DIR_SC_UP || (Scr_lock_chk(app) == false && app.scr_msg_wait == 0))
+                if (app.gamPha == 34 || app.gamPha == 12 || (Scr_lock_chk(app) == false && app.scr_msg_wait == 0))
                 {
-                    if(app.mnuFlg == 0 || app.mnuFlg == KEY_DIR_18)
+                    if(app.mnuFlg == 0 || app.mnuFlg == 32)
                     {
                         if(app.dialogFlg == 0 && app.game_end_flg == 0 && app.heal_auto_pha == 0
                            && app.riremito_pha == 0 && twitter_req_stat == 0 && reward_req_stat == 0)
@@ -525,7 +525,7 @@ public partial class gameSystem
                                         ad_banner_request_dat = ad_banner_request_flg - 1;
                                         ChartboostMain.GetInstance().RequestBanner(ad_banner_request_dat,ad_banner_request_size,ad_banner_request_scene);
                                         ad_banner_request_flg = 0;
-                                    } else if (app.gamPha != KEY_DIR_20 && app.gamPha != KEY_DIR_SC_UP) {
+                                    } else if (app.gamPha != 34 && app.gamPha != 12) {
                                         // A banner stat of 2 triggers a new request with the last
                                         // settings instead of showing, and only while the network
                                         // is reachable.
@@ -610,7 +610,7 @@ public partial class gameSystem
     {
         GameLib app = Glb.Wk.game_system.gameLibWork;
 
-        if(app.scr_hensu[KEY_DIR_24]==1)
+        if(app.scr_hensu[38]==1)
         {
             setResultRewardBasedVideo(3);
         }
@@ -620,26 +620,26 @@ public partial class gameSystem
     {
         GameLib app = Glb.Wk.game_system.gameLibWork;
 
-        // Setting any result also clears the loaded flag in KEY_DIR_21.
-        app.scr_hensu[KEY_DIR_24] = (short)data;
+        // Setting any result also clears the loaded flag in 35.
+        app.scr_hensu[38] = (short)data;
         setLoadedRewardBasedVideo(0);
     }
     public static void setLoadedRewardBasedVideo(int data)
     {
         GameLib app = Glb.Wk.game_system.gameLibWork;
 
-        app.scr_hensu[KEY_DIR_21] = (short)data;
+        app.scr_hensu[35] = (short)data;
     }
 
     /// <summary>
-    /// True only for KEY_DIR_24 holding 1, the value that closeRewardBasedVideo also treats as
+    /// True only for 38 holding 1, the value that closeRewardBasedVideo also treats as
     /// pending.
     /// </summary>
     bool isRequestRewardBasedVideo(int idx,int data)
     {
         bool ret=false;
 
-        if(idx==KEY_DIR_24)
+        if(idx==38)
         {
             if(data == 1)
             {
@@ -836,7 +836,7 @@ public partial class gameSystem
             case 3:
                 // d is reused as the vertical offset that centres the message line. x 480 is the
                 // middle of the 960-wide screen.
-                d = KEY_DIR_SC_UP;
+                d = 12;
 
                 w = web_view_window_w;
                 h = web_view_window_h;
@@ -1027,13 +1027,13 @@ public partial class gameSystem
             return;
         }
 
-        if(app.sys_save[KEY_DIR_14] == 2)
+        if(app.sys_save[28] == 2)
         {
             analytics_send_idx(app,97,1);
-        }else if(app.sys_save[KEY_DIR_14] == 3)
+        }else if(app.sys_save[28] == 3)
         {
             analytics_send_idx(app,98,1);
-        }else if(app.sys_save[KEY_DIR_14] == 0)
+        }else if(app.sys_save[28] == 0)
         {
             analytics_send_idx(app,99,1);
         }else
@@ -1239,7 +1239,7 @@ public partial class gameSystem
     }
     void analytics_setting(GameLib app)
     {
-        if(app.sys_save[KEY_DIR_SHARP] != 0)
+        if(app.sys_save[48] != 0)
         {
 
             analytics_on();
@@ -1280,7 +1280,7 @@ public partial class gameSystem
     void analytics_send(GameLib app,string category, string action, string label, long value)
     {
         // Checks the same setting that analytics_setting uses, so nothing is sent while it is off.
-        if(app.sys_save[KEY_DIR_SHARP] != 0)
+        if(app.sys_save[48] != 0)
         {
             Binding.analytics_send(category,action,label,value);
         }
@@ -1399,9 +1399,9 @@ public partial class gameSystem
                             loop_flg = 1;
                             game_center_access = 11;
                             idx_trophy++;
-                            // After KEY_DIR_18 indices the working copies are written back and
+                            // After 32 indices the working copies are written back and
                             // saved before the boards are shown.
-                            if(idx_trophy >= KEY_DIR_18)
+                            if(idx_trophy >= 32)
                             {
 
                                 System.Buffer.BlockCopy(game_center_save_back,0,game_center_save,0,game_center_save.Length);

@@ -879,20 +879,20 @@ void bonus_status_up( GameLib app, int up_no ,int idx){
 /// </summary>
 void char_font_set( GameLib app, int flg ){
 	if( (flg&1) != 0  ){
-		image_ptn_set_name_png( app, "set", 31, sys00_ptn, 0, 5,(int)KEY_ALL_WORK_IDX );	// 0 sysmess_message_window0
+		image_ptn_set_name_png( app, "set", 31, sys00_ptn, 0, 5,(int)120 );	// 0 sysmess_message_window0
 	}
 	if( (flg&256) != 0 ){
-		image_ptn_set_name_png( app, "set", 44, sys01_ptn, 399, 6,(int)KEY_ALL_WORK_IDX );    // 1 dir
-		image_ptn_set_name_png( app, "set", 45, sys02_ptn, 590, 18,(int)KEY_ALL_WORK_IDX );    // 2 show1
-		image_ptn_set_name_png( app, "set", 60, sys07_ptn, 647, 23,(int)KEY_ALL_WORK_IDX );    // 59 cursor (camp)
+		image_ptn_set_name_png( app, "set", 44, sys01_ptn, 399, 6,(int)120 );    // 1 dir
+		image_ptn_set_name_png( app, "set", 45, sys02_ptn, 590, 18,(int)120 );    // 2 show1
+		image_ptn_set_name_png( app, "set", 60, sys07_ptn, 647, 23,(int)120 );    // 59 cursor (camp)
 		//////// ナチュラルヒール
-		image_ptn_set_name_png( app, "set", 8, null, -1, 12, (int)KEY_ALL_WORK_IDX);
+		image_ptn_set_name_png( app, "set", 8, null, -1, 12, (int)120);
 		app.sys_img_read = true;
 		if( ad_disable_chk() == false ){
-			image_ptn_set_name_png( app, "set", 59, sys06_ptn, 646, 22,(int)KEY_ALL_WORK_IDX ); // 3 cur32
-			image_ptn_set_name_png( app, "set", 38, null, -1, 9 ,(int)KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png( app, "set", 59, sys06_ptn, 646, 22,(int)120 ); // 3 cur32
+			image_ptn_set_name_png( app, "set", 38, null, -1, 9 ,(int)120);
 		}
-		image_ptn_set_name_png( app, "set1", 39, null, -1, 25,(int)KEY_ALL_WORK_IDX  );
+		image_ptn_set_name_png( app, "set1", 39, null, -1, 25,(int)120  );
 	}
 	if( (flg&128) != 0 ){
 		// Counts round up, so a width of 1000 gives (1000+59)/60 = 17 cells.
@@ -931,24 +931,24 @@ void char_font_set( GameLib app, int flg ){
 		app.image_ptn[1]=45;	// 主人公
 	}
 	if( (flg & 32) != 0 && app.map_op_del_flg ){
-		image_ptn_set_name_png( app, "set1", 39, null, -1, 25,(int)KEY_ALL_WORK_IDX  );
-		image_ptn_set_name_png( app, "set", 45, sys02_ptn, 590, 18,(int)KEY_ALL_WORK_IDX );    // 2 show1
-		image_ptn_set_name_png( app, "set", 8, null, -1, 12,(int)KEY_ALL_WORK_IDX );
+		image_ptn_set_name_png( app, "set1", 39, null, -1, 25,(int)120  );
+		image_ptn_set_name_png( app, "set", 45, sys02_ptn, 590, 18,(int)120 );    // 2 show1
+		image_ptn_set_name_png( app, "set", 8, null, -1, 12,(int)120 );
 		app_image_load();
 	}
 	if( (flg & 64)!=0 ){		//<= ネームドエフェクト用キャラ作成
-		image_ptn_set_name_png( app, "set1", 11, null, -1, 19 ,(int)KEY_ALL_WORK_IDX);	// 11.cpkによびだし
+		image_ptn_set_name_png( app, "set1", 11, null, -1, 19 ,(int)120);	// 11.cpkによびだし
 		// Requires scr_hensu[460] of at least 1 to index the table.
 		if( top_obj_make_area_tbl[app.scr_hensu[460]-1][0] == 2 ){
-			image_ptn_set_name_png( app, "set1", 49, kumo02_ptn, 679, 26 ,(int)KEY_ALL_WORK_IDX);     	// この画像をごうせいする。49.cpkによびだし
+			image_ptn_set_name_png( app, "set1", 49, kumo02_ptn, 679, 26 ,(int)120);     	// この画像をごうせいする。49.cpkによびだし
 		}
 		else{
-			image_ptn_set_name_png( app, "set1", 49, kumo00_ptn, 676, 23 ,(int)KEY_ALL_WORK_IDX);     	// この画像をごうせいする。49.cpkによびだし
+			image_ptn_set_name_png( app, "set1", 49, kumo00_ptn, 676, 23 ,(int)120);     	// この画像をごうせいする。49.cpkによびだし
 		}
 		if( app.map_op_del_flg ){
-			image_ptn_set_name_png( app, "set1", 39, null, -1, 25,(int)KEY_ALL_WORK_IDX  );
-			image_ptn_set_name_png( app, "set", 45, sys02_ptn, 590, 18,(int)KEY_ALL_WORK_IDX );    // 2 show1
-			image_ptn_set_name_png( app, "set", 8, null, -1, 12 ,(int)KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png( app, "set1", 39, null, -1, 25,(int)120  );
+			image_ptn_set_name_png( app, "set", 45, sys02_ptn, 590, 18,(int)120 );    // 2 show1
+			image_ptn_set_name_png( app, "set", 8, null, -1, 12 ,(int)120);
 			app_image_load();
 		}
 	}

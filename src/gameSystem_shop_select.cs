@@ -4,8 +4,8 @@ public partial class gameSystem : MonoBehaviour
 {
         /// <summary>
         /// Per-frame input handler for the shop screen. shop_sel_flg drives the steps: 0 is the
-        /// item list, 1 to 10 is the quantity roll, 11 up to below KEY_DIR_7 is the yes/no
-        /// confirmation, and KEY_DIR_7 or above is the state after a deal. The roll goes to the
+        /// item list, 1 to 10 is the quantity roll, 11 up to below 21 is the yes/no
+        /// confirmation, and 21 or above is the state after a deal. The roll goes to the
         /// confirmation by adding 10 and comes back by subtracting 10, so roll steps must stay
         /// below 11. shop_all_price is the running total and shop_buy_num_list the count per row,
         /// and both must change together.
@@ -21,22 +21,22 @@ public partial class gameSystem : MonoBehaviour
             int num10 = 2;
             int num9 = 5;
             int num8 = 8;
-            int num12 = KEY_DIR_6;
+            int num12 = 20;
             int num11 = 0;
             int num13;
             int num14 = 0;
             int height;
             int num15 = 96;
-            int num16 = KEY_DIR_14;
-            int num17 = KEY_DIR_22;
+            int num16 = 28;
+            int num17 = 36;
 
             // num8 is the number of rows per page: 6 in the weapon sell list and in mode 0 when
             // scr_hensu[464] is 1, otherwise 8. It must match the 3 or 4 passed to item_csr_ctrl3
             // below, because the list has two columns (3 × 2 = 6, 4 × 2 = 8).
             if (app.shop_mode == 1) {
                 if (app.shop_sell_type != 0) {
-                    num16 = KEY_DIR_7;
-                    num17 = KEY_DIR_12;
+                    num16 = 21;
+                    num17 = 26;
                 } 
                 else {
                     num8 = 6;
@@ -74,12 +74,12 @@ public partial class gameSystem : MonoBehaviour
                         // choice. A second tap on the same one, or any tap when touch_mode is not
                         // 0, sets num14 = 1, which acts like the select key.
                         if ((app.joyOldOffTrg & 0xC00000000L) != 0L) { 
-                            num6 = get_sc_key_idx(app.joyOldOffTrg & 0xC00000000L) - KEY_DIR_6;
+                            num6 = get_sc_key_idx(app.joyOldOffTrg & 0xC00000000L) - 20;
                             if (app.selMnu != num6) {
                                 app.selMnu = num6;
                                 sel_ctrl_init(app, 1, app.selMnu, 2);
                                 if (touch_mode == 0) {
-                                    snd_req_sub(app, KEY_DIR_9, 1);
+                                    snd_req_sub(app, 23, 1);
                                 } else {
                                     num14 = 1;
                                 }
@@ -90,10 +90,10 @@ public partial class gameSystem : MonoBehaviour
                         }
 
                     } 
-                    else if ((app.shop_sel_flg < KEY_DIR_7) && ((app.joyOldOffTrg & 0xC00000000L) != 0L)) {
+                    else if ((app.shop_sel_flg < 21) && ((app.joyOldOffTrg & 0xC00000000L) != 0L)) {
                         // In the confirmation, a tap picks the answer and it is acted on in the
                         // same frame.
-                        app.selAsk = get_sc_key_idx(app.joyOldOffTrg & 0xC00000000L) - KEY_DIR_6;
+                        app.selAsk = get_sc_key_idx(app.joyOldOffTrg & 0xC00000000L) - 20;
                         num14 = 1;
                     }
                 }
@@ -101,8 +101,8 @@ public partial class gameSystem : MonoBehaviour
                 // Back key. In the list it leaves the shop. In the roll or the confirmation it
                 // steps back. In the post-deal state it returns to the list.
                 if (((app.joyTrg & _KEY_DIR_SOFT1) != 0L) && (app.menu_pos_spd_x == 0)) {
-                    snd_req_sub(app, KEY_DIR_10, 1);
-                    if (app.shop_sel_flg < KEY_DIR_7) {
+                    snd_req_sub(app, 24, 1);
+                    if (app.shop_sel_flg < 21) {
                         if (app.shop_sel_flg == 0) {
                             if (app.shop_mode == 8) {
                                 returnKakinTopMenu(app);
@@ -118,16 +118,16 @@ public partial class gameSystem : MonoBehaviour
                                 app.not_flip_cnt = 1;
                             } 
                             else if ((((app.shop_mode == 4) || (app.shop_mode == 5)) || ((app.shop_mode == 6) || (app.shop_mode == 7))) || (((app.shop_mode == 3) || (app.shop_mode == 2)))) {
-                                app.scr_hensu[0xfe] = KEY_DIR_18;
+                                app.scr_hensu[0xfe] = 32;
                                 app.scr_hensu[0xfb] = 1;
                                 app.not_flip_cnt = 3;
                             } 
                             else {
-                                app.scr_hensu[0xfe] = KEY_DIR_11;
+                                app.scr_hensu[0xfe] = 25;
                                 app.scr_hensu[0xfb] = 1;
                                 app.not_flip_cnt = 3;
                                 app.shop_sel_wait = 3;
-                                app.scr_flg[KEY_DIR_12] = 0;
+                                app.scr_flg[26] = 0;
                             }
                             // These exit steps are shared by every shop mode and run after the
                             // mode-specific ones above.
@@ -136,7 +136,7 @@ public partial class gameSystem : MonoBehaviour
                             app.cptDrw &= ~0x1000;
                             menu_bk_efe_stop(app);
                         } 
-                        else if (((app.shop_mode != 1) || (app.shop_sell_type != 0)) && ((app.shop_sel_flg >= 11) && (app.shop_sel_flg < KEY_DIR_7)) && app.tap_key_select) {
+                        else if (((app.shop_mode != 1) || (app.shop_sell_type != 0)) && ((app.shop_sel_flg >= 11) && (app.shop_sel_flg < 21)) && app.tap_key_select) {
                             app.shop_sel_flg -= 10;
                         }
                         else {
@@ -150,7 +150,7 @@ public partial class gameSystem : MonoBehaviour
                                     app.shop_all_price = 0;
                                 }
                             } 
-                            else if ((app.selOdr != 0) && (app.sys_save[KEY_DIR_17] == 0)) {
+                            else if ((app.selOdr != 0) && (app.sys_save[31] == 0)) {
                                 app.selOdr = 0;
                             }
                         }
@@ -170,7 +170,7 @@ public partial class gameSystem : MonoBehaviour
                     }
 
                     if (app.shop_sel_flg != 0) {
-                        if (app.shop_sel_flg < KEY_DIR_7) {
+                        if (app.shop_sel_flg < 21) {
                             if (app.shop_sel_flg < 11) {
                                 // The roll only moves while selMnu is 1. Its current entry is
                                 // copied into the row count and the total every frame, so the
@@ -190,7 +190,7 @@ public partial class gameSystem : MonoBehaviour
                                 }
                                 if (((app.joyTrg & _KEY_DIR_SELECT) != 0L) || (num14 != 0))
                                 {
-                                    snd_req_sub(app, KEY_DIR_10, 1);
+                                    snd_req_sub(app, 24, 1);
                                     // Confirming with selMnu 0 cancels: the row is cleared and the
                                     // list comes back.
                                     if (app.selMnu == 0) {
@@ -217,7 +217,7 @@ public partial class gameSystem : MonoBehaviour
                                         sel_ctrl_init(app, 1, app.selMnu, 2);
                                     }
                                     if (num6 != app.selMnu) {
-                                        snd_req_sub(app, KEY_DIR_9, 1);
+                                        snd_req_sub(app, 23, 1);
                                     }
                                 }
                             } 
@@ -225,7 +225,7 @@ public partial class gameSystem : MonoBehaviour
                                 // selAsk 1 commits the deal and any other value backs out. A
                                 // negative selAsk ignores the key.
                                 if (app.selAsk >= 0) {
-                                    snd_req_sub(app, KEY_DIR_10, 1);
+                                    snd_req_sub(app, 24, 1);
                                     if (app.selAsk == 1) {
                                         int salesItems = 0;
                                         int qty = 0;
@@ -257,7 +257,7 @@ public partial class gameSystem : MonoBehaviour
                                                         int index = app.have_item_list[num6] - 150;
                                                         num30 = (short) ((app.scr_hensu[0x7da + index] >> 8) & 0xff);
                                                         add_have_wep_item(app, app.shop_item_list[num6], 0, new short[] {
-                                                            (short) get_wep_param(app, num30, 1), (short) get_wep_param(app, num30, 10), (short) get_wep_param(app, num30, 2), (short) get_wep_param(app, num30, 11), (short) get_wep_param(app, num30, 3), (short) get_wep_param(app, num30, KEY_DIR_SC_UP), (short) get_wep_param(app, num30, 4), (short) get_wep_param(app, num30, KEY_DIR_SC_DN),
+                                                            (short) get_wep_param(app, num30, 1), (short) get_wep_param(app, num30, 10), (short) get_wep_param(app, num30, 2), (short) get_wep_param(app, num30, 11), (short) get_wep_param(app, num30, 3), (short) get_wep_param(app, num30, 12), (short) get_wep_param(app, num30, 4), (short) get_wep_param(app, num30, 13),
                                                             (short) get_wep_param(app, num30, 5)
                                                         });
                                                         // Three flags share one word. Index 7 sets bit 1 (7
@@ -355,7 +355,7 @@ public partial class gameSystem : MonoBehaviour
                                         // The step after the deal depends on the mode. Mode 1
                                         // rebuilds its list first.
                                         if (app.shop_mode == 0) {
-                                            app.shop_sel_flg = KEY_DIR_7;
+                                            app.shop_sel_flg = 21;
                                         } 
                                         else if (app.shop_mode == 1) {
                                             if ((app.shop_mode == 1) && (app.shop_sell_type == 0)) {
@@ -471,13 +471,13 @@ public partial class gameSystem : MonoBehaviour
                                                 app.menu_csr--;
                                             }
 
-                                            app.shop_sel_flg = KEY_DIR_8;
+                                            app.shop_sel_flg = 22;
                                         } 
                                         else if (app.shop_mode == 4) {
-                                            app.shop_sel_flg = KEY_DIR_10;
+                                            app.shop_sel_flg = 24;
                                         } 
                                         else if (app.shop_mode == 8) {
-                                            app.shop_sel_flg = KEY_DIR_14;
+                                            app.shop_sel_flg = 28;
                                         }
 
 
@@ -498,13 +498,13 @@ public partial class gameSystem : MonoBehaviour
                             else if ((app.joyTrg & 0xc0L) != 0L) {
                                 // Toggles selAsk between 0 and 1.
                                 app.selAsk = (app.selAsk + 1) & 1;
-                                snd_req_sub(app, KEY_DIR_9, 1);
+                                snd_req_sub(app, 23, 1);
                             }
 
                         } 
                         else if (((app.joyTrg & _KEY_DIR_SELECT) != 0L) || ((app.joyOldOffTrg & _KEY_DIR_20) != 0L)) {
                             app.sftKeyChg = 3;
-                            snd_req_sub(app, KEY_DIR_10, 1);
+                            snd_req_sub(app, 24, 1);
                             app.shop_sel_flg = 0;
                         }
 
@@ -536,7 +536,7 @@ public partial class gameSystem : MonoBehaviour
                                 // Tapping another page starts a flick to it; tapping the current
                                 // page only resets the page control.
                                 if ((scrollHeight - 1) != (app.menu_idx_start / num8)) {
-                                    snd_req_sub(app, KEY_DIR_10, 1);
+                                    snd_req_sub(app, 24, 1);
                                     menu_flick_set(app, scrollHeight - 1, app.menu_idx_start, num8, 0);
                                 } 
                                 else {
@@ -560,7 +560,7 @@ public partial class gameSystem : MonoBehaviour
                                     // cursor sets num14 = 1, which acts as the select key below.
                                     num6 = get_sc_key_idx(app.joyOldOffTrg & 0x3fc000L) + app.menu_idx_start;
                                     if (app.menu_csr != num6) {
-                                        snd_req_sub(app, KEY_DIR_9, 1);
+                                        snd_req_sub(app, 23, 1);
                                         app.menu_csr = num6;
                                     } 
                                     else {
@@ -574,7 +574,7 @@ public partial class gameSystem : MonoBehaviour
                                     // allowed.
                                     if (app.shop_buy_num_list[app.menu_csr] > 0)
                                     {
-                                        snd_req_sub(app, KEY_DIR_10, 1);
+                                        snd_req_sub(app, 24, 1);
                                         app.shop_buy_num_list[app.menu_csr] = (short)(app.shop_buy_num_list[app.menu_csr] - 1);
                                         app.shop_all_price -= app.shop_price_list[app.menu_csr];
                                     }
@@ -640,7 +640,7 @@ public partial class gameSystem : MonoBehaviour
                                         }
                                         // The sound plays only when the row ends up non-zero.
                                         if (app.shop_buy_num_list[app.menu_csr] != 0) {
-                                            snd_req_sub(app, KEY_DIR_10, 1);
+                                            snd_req_sub(app, 24, 1);
                                         }
                                     }
 
@@ -669,7 +669,7 @@ public partial class gameSystem : MonoBehaviour
                                             num24 = sint_cmp(app, app.scr_hensu, 0x1d5, app.shop_all_price + app.shop_price_list[app.menu_csr]);
                                         }
                                     }
-                                    snd_req_sub(app, KEY_DIR_10, 1);
+                                    snd_req_sub(app, 24, 1);
                                     if (((app.shop_mode != 1) && (num24 >= 0)) && ((((item_dat_tbl[app.shop_item_list[app.menu_csr]][0] & 1) == 0) && ((get_have_item_num(app, app.shop_item_list[app.menu_csr], 0) + (app.shop_buy_num_list[app.menu_csr] * num25)) < num23)) || ((((item_dat_tbl[app.shop_item_list[app.menu_csr]][0] & 1) != 0) && ((num23 == 0x63) && ((get_have_wep_num(app) + app.shop_buy_num_list[app.menu_csr]) < get_now_wep_have_max(app)))) || ((((item_dat_tbl[app.shop_item_list[app.menu_csr]][0] & 1) != 0) && (num23 != 0x63)) && ((app.shop_buy_num_list[app.menu_csr] * num25) < num23)))))
                                     {
                                         app.shop_buy_num_list[app.menu_csr] = (short)(app.shop_buy_num_list[app.menu_csr] + 1);
@@ -690,10 +690,10 @@ public partial class gameSystem : MonoBehaviour
                                     }
                                 } 
                                 else if (((app.joyOldOffTrg & 0x4000000L) != 0L) && (app.shop_all_price != 0)) {
-                                    snd_req_sub(app, KEY_DIR_10, 1);
+                                    snd_req_sub(app, 24, 1);
                                     app.shop_sel_flg = 11;
                                     if (app.shop_mode == 1) {
-                                        app.shop_sel_flg = KEY_DIR_SC_UP;
+                                        app.shop_sel_flg = 12;
                                     }
                                     app.selAsk = 0;
                                     app.selGrp = 0;
@@ -716,7 +716,7 @@ public partial class gameSystem : MonoBehaviour
                                     if (((app.shop_mode == 1) && (app.shop_sell_type == 0)) && ((app.selOdr != 0) || (num14 == 10))) {
                                         if (app.selGrp == 1) {
                                             if (app.mnuMax > 0) {
-                                                snd_req_sub(app, KEY_DIR_10, 1);
+                                                snd_req_sub(app, 24, 1);
                                                 // When all_wep_sell_chk returns 0, every unmarked
                                                 // row with a price of 0 or more and weapon parameter
                                                 // 14 at 0 gets a count of 1. Any other result clears
@@ -757,8 +757,8 @@ public partial class gameSystem : MonoBehaviour
                                         } 
                                         else if ((app.selGrp == 0) 
                                             && (app.shop_all_price > 0)) {
-                                            app.shop_sel_flg = KEY_DIR_SC_UP;
-                                            snd_req_sub(app, KEY_DIR_10, 1);
+                                            app.shop_sel_flg = 12;
+                                            snd_req_sub(app, 24, 1);
                                             app.selMnu = 1;
                                             sel_ctrl_init(app, 1, 
                                                 app.selMnu, 2);
@@ -815,7 +815,7 @@ public partial class gameSystem : MonoBehaviour
                                             if (get_wep_param(app, 
                                                 num5, 14) == 0) {
                                                 snd_req_sub(app, 
-                                                    KEY_DIR_10, 1);
+                                                    24, 1);
                                                 if (app.shop_buy_num_list[
                                                     app.menu_csr] == 0) {
                                                     app
@@ -842,7 +842,7 @@ public partial class gameSystem : MonoBehaviour
                                         else {
                                             // The quantity roll starts at 1 unit, with the total
                                             // set to one unit's price and selMnu 1 active.
-                                            snd_req_sub(app, KEY_DIR_10, 1);
+                                            snd_req_sub(app, 24, 1);
                                             app
                                                 .shop_buy_num_list[
                                                     app.menu_csr] = 1;
@@ -931,7 +931,7 @@ public partial class gameSystem : MonoBehaviour
                                             app.menu_csr] < 0)) {
                                         // Items with a negative price cannot be sold, so a dialog
                                         // is shown instead.
-                                        snd_req_sub(app, KEY_DIR_10, 1);
+                                        snd_req_sub(app, 24, 1);
                                         app.dialogFlg = 3;
                                         dialog(app, 
                                             "このアイテムは売却できません！");
@@ -951,7 +951,7 @@ public partial class gameSystem : MonoBehaviour
                                         // with a plain comparison and a fixed cap of 99.
                                         num6 = 0;
                                         app.shop_sel_flg = 4;
-                                        snd_req_sub(app, KEY_DIR_10, 1);
+                                        snd_req_sub(app, 24, 1);
                                         app.selMnu = 1;
                                         sel_ctrl_init(app, 1, 
                                             app.selMnu, 2);
@@ -1022,7 +1022,7 @@ public partial class gameSystem : MonoBehaviour
                                             0 || app.menu_csr 
                                             < kakin_item_para.GetLength(0)) {
                                             app.shop_sel_flg = 8;
-                                            snd_req_sub(app, KEY_DIR_10, 1);
+                                            snd_req_sub(app, 24, 1);
                                             app.selMnu = 1;
                                             sel_ctrl_init(app, 1, 
                                                 app.selMnu, 2);
@@ -1091,18 +1091,18 @@ public partial class gameSystem : MonoBehaviour
                                 if ((app.joyCnt & 0x80L) != 0L) {
                                     if (app.selGrp > 0) {
                                         app.selGrp--;
-                                        snd_req_sub(app, KEY_DIR_9, 1);
+                                        snd_req_sub(app, 23, 1);
                                     }
                                 } 
                                 else if ((app.joyCnt & 0x40L) != 0L) {
                                     if (app.selGrp < 1) {
                                         app.selGrp++;
-                                        snd_req_sub(app, KEY_DIR_9, 1);
+                                        snd_req_sub(app, 23, 1);
                                     }
                                 } 
                                 else if ((app.joyCnt & 1L) != 0L) {
                                     app.selOdr = 0;
-                                    snd_req_sub(app, KEY_DIR_9, 1);
+                                    snd_req_sub(app, 23, 1);
                                     app.menu_csr = app.menu_idx_start + (num8 - 2);
                                     // Stepping back by 2 keeps the column while landing on an
                                     // existing row. For a page starting at row 8 with 11 rows in
@@ -1113,7 +1113,7 @@ public partial class gameSystem : MonoBehaviour
                                 } 
                                 else if ((app.joyCnt & 8L) != 0L) {
                                     app.selOdr = 0;
-                                    snd_req_sub(app, KEY_DIR_9, 1);
+                                    snd_req_sub(app, 23, 1);
                                     app.menu_csr = app.menu_idx_start;
                                 }
 
@@ -1123,7 +1123,7 @@ public partial class gameSystem : MonoBehaviour
                                 {
                                     if (app.selGrp > 0) {
                                         app.selGrp--;
-                                        snd_req_sub(app, KEY_DIR_9, 1);
+                                        snd_req_sub(app, 23, 1);
                                     }
                                 } 
                                 else if ((app.joyCnt & 0x40L) != 0L)
@@ -1134,7 +1134,7 @@ public partial class gameSystem : MonoBehaviour
                                 else if ((app.joyCnt & 1L) != 0L)
                                 {
                                     app.selOdr = 0;
-                                    snd_req_sub(app, KEY_DIR_9, 1);
+                                    snd_req_sub(app, 23, 1);
                                     app.menu_csr = app.menu_idx_start + (num8 - 2);
                                     while (app.menu_csr >= app.mnuMax) {
                                         app.menu_csr -= 2;
@@ -1143,7 +1143,7 @@ public partial class gameSystem : MonoBehaviour
                                 else if ((app.joyCnt & 8L) != 0L)
                                 {
                                     app.selOdr = 0;
-                                    snd_req_sub(app, KEY_DIR_9, 1);
+                                    snd_req_sub(app, 23, 1);
                                     app.menu_csr = app.menu_idx_start;
                                 }
 
@@ -1151,7 +1151,7 @@ public partial class gameSystem : MonoBehaviour
                             else if (app.selOdr != 0) {
                                 if ((app.joyCnt & 1L) != 0L) {
                                     app.selOdr = 0;
-                                    snd_req_sub(app, KEY_DIR_9, 1);
+                                    snd_req_sub(app, 23, 1);
                                     app.menu_csr = app.menu_idx_start + (num8 - 2);
                                     while (app.menu_csr >= app.mnuMax) {
                                         app.menu_csr -= 2;
@@ -1159,7 +1159,7 @@ public partial class gameSystem : MonoBehaviour
                                 } 
                                 else if ((app.joyCnt & 8L) != 0L) {
                                     app.selOdr = 0;
-                                    snd_req_sub(app, KEY_DIR_9, 1);
+                                    snd_req_sub(app, 23, 1);
                                     app.menu_csr = app.menu_idx_start;
                                 }
                             } 
@@ -1184,7 +1184,7 @@ public partial class gameSystem : MonoBehaviour
                                         && ((app.joyCnt & 9L) != 0L) 
                                         && (num2 == app.menu_csr)) {
                                         if (num2 == app.menu_csr) {
-                                            snd_req_sub(app, KEY_DIR_9, 1);
+                                            snd_req_sub(app, 23, 1);
                                         }
                                         app.selOdr = 1;
                                         app.selGrp = 0;
@@ -1196,7 +1196,7 @@ public partial class gameSystem : MonoBehaviour
                                         && ((app.joyCnt & 9L) != 0L) 
                                         && (num2 == app.menu_csr)) {
                                         if (num2 == app.menu_csr) {
-                                            snd_req_sub(app, KEY_DIR_9, 1);
+                                            snd_req_sub(app, 23, 1);
                                         }
                                         app.selOdr = 1;
                                         app.selGrp = 0;
@@ -1208,7 +1208,7 @@ public partial class gameSystem : MonoBehaviour
                                         && ((app.joyCnt & 9L) != 0L) 
                                         && (num2 == app.menu_csr)) {
                                         if (num2 == app.menu_csr) {
-                                            snd_req_sub(app, KEY_DIR_9, 1);
+                                            snd_req_sub(app, 23, 1);
                                         }
                                         app.selOdr = 1;
                                         app.selGrp = 0;
@@ -1221,7 +1221,7 @@ public partial class gameSystem : MonoBehaviour
                                     // page while keeping the column. Page starts are multiples of
                                     // 6 or 8, so they are even and menu_csr % 2 gives the column.
                                     if ((app.joyCnt & 1L) != 0L) {
-                                        snd_req_sub(app, KEY_DIR_9, 1);
+                                        snd_req_sub(app, 23, 1);
                                         app.menu_csr = app.menu_csr + 
                                             (num8 - 2);
                                         while (app.menu_csr >= 
@@ -1230,7 +1230,7 @@ public partial class gameSystem : MonoBehaviour
                                         }
                                     } 
                                     else if ((app.joyCnt & 8L) != 0L) {
-                                        snd_req_sub(app, KEY_DIR_9, 1);
+                                        snd_req_sub(app, 23, 1);
                                         app.menu_csr = app.menu_idx_start + 
                                             (app.menu_csr % 2);
                                     }

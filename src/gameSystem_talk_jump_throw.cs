@@ -266,9 +266,9 @@ public partial class gameSystem
 						// tiles are measured from the lower part of the body.
 						og2 += (hamX + 1) / 4;
 						disX = sub_dis_get2( app, og, 0,
-							n * 60 + KEY_DIR_16, 0 );
+							n * 60 + 30, 0 );
 						disY = sub_dis_get2( app, 0, og2,
-							0, m * 60 + KEY_DIR_16 );
+							0, m * 60 + 30 );
 						if( map_num_store3 <= app.atrWlk[3] ) {
 							app.worp_on_flg = 1;
 							if( j == 1 && m_num > 0 ) {
@@ -279,14 +279,14 @@ public partial class gameSystem
 								wko_w, wko_h;
 							if( num < 2 ) {
 								if( app.now_mov_flg > 0 ) {
-									wko_w = KEY_DIR_16 - 60 / cel_move_cnt;
-									wko_h = KEY_DIR_16 - 60 / cel_move_cnt;
+									wko_w = 30 - 60 / cel_move_cnt;
+									wko_h = 30 - 60 / cel_move_cnt;
 								} else {
-									wko_w = KEY_DIR_16;
-									wko_h = KEY_DIR_16;
+									wko_w = 30;
+									wko_h = 30;
 								}
 							} else {
-								wko_w = wko_h = KEY_DIR_16;
+								wko_w = wko_h = 30;
 							}
 							// Once one corner has been accepted (emit_num > 0), later corners in
 							// the same tile range are accepted without the distance test.

@@ -29,9 +29,9 @@ public partial class gameSystem
                 if (app.map_top_obj_type == 0 || app.map_top_obj_type == 3) {								//通常or移動タイプ
                     if ((app.map_top_obj_make_time%600) == 0 && app.scr_flg[182] == 0) {
                         // For type 3, map_top_obj_mode steps 0 -> 1 (10 frames) -> 2 -> 3
-                        // (KEY_DIR_6 frames) -> 0. Leaving 0 is only tried on the 600-frame tick,
+                        // (20 frames) -> 0. Leaving 0 is only tried on the 600-frame tick,
                         // and only when there is no script lock and no message wait.
-                        if (app.map_top_obj_type == 3 && app.map_top_obj_mode == 0 && ((int)srnd(app)%100) < KEY_DIR_16 && !Scr_lock_chk(app) && app.scr_msg_wait == 0) {
+                        if (app.map_top_obj_type == 3 && app.map_top_obj_mode == 0 && ((int)srnd(app)%100) < 30 && !Scr_lock_chk(app) && app.scr_msg_wait == 0) {
                             app.map_top_obj_mode = 1;
                         }
                         // While a type-3 sequence is running (mode not 0), no cloud is spawned.
@@ -39,10 +39,10 @@ public partial class gameSystem
                             sx = (int)srnd(app) & 7;
                             kumo_dat = top_obj_make_tbl[sx, 1] + (int)(srnd(app)%3);
                             if (layer_zoom[1] != 1f || zoom_normal_flg != 0) {
-                                x = app.scr_x - screen_width/2 + top_obj_make_tbl[sx, 0]*2 + (int)srnd(app)%KEY_ALL_WORK_IDX - 60;
+                                x = app.scr_x - screen_width/2 + top_obj_make_tbl[sx, 0]*2 + (int)srnd(app)%120 - 60;
                                 y = app.scr_y - 320 - get_ptn_height(app, kumo_dat)*2;
                             } else {
-                                x = app.scr_x + top_obj_make_tbl[sx, 0] + (int)srnd(app)%KEY_ALL_WORK_IDX - 60;
+                                x = app.scr_x + top_obj_make_tbl[sx, 0] + (int)srnd(app)%120 - 60;
                                 y = app.scr_y - get_ptn_height(app, kumo_dat)*2;
                             }
                             map_top_obj_make(app, 0, x*65535, y*65535, kumo_dat, top_obj_make_tbl[sx, 2], top_obj_make_tbl[sx, 3]);
@@ -51,7 +51,7 @@ public partial class gameSystem
                     if (app.map_top_obj_type == 3 && app.map_top_obj_mode >= 1) {
                         if (app.map_top_obj_mode == 3) {
                             app.map_top_obj_sub_time += 1;
-                            if (app.map_top_obj_sub_time >= KEY_DIR_6) {
+                            if (app.map_top_obj_sub_time >= 20) {
                                 app.map_top_obj_mode = 0;
                                 app.map_top_obj_sub_time = 0;
                             }
@@ -67,7 +67,7 @@ public partial class gameSystem
                             if (Scr_lock_chk(app) || app.scr_msg_wait != 0) {
                                 app.map_top_obj_mode = 3;
                                 app.map_top_obj_sub_time = 0;
-                            } else if ((app.map_top_obj_make_time%300) == 0 && (srnd(app)%100) < KEY_DIR_26) {
+                            } else if ((app.map_top_obj_make_time%300) == 0 && (srnd(app)%100) < 40) {
                                 app.map_top_obj_mode = 3;
                                 app.map_top_obj_sub_time = 0;
                             }
@@ -78,11 +78,11 @@ public partial class gameSystem
                             // spacing.
                             if ((app.map_top_obj_make_time%5) == 0) {
                                 col = app.map_top_obj_make_time%10;
-                                scale = KEY_DIR_10;
+                                scale = 24;
                                 for (i = 0; i < scale; i++) {
-                                    x = -screen_ofx - screen_width/2 + (screen_width + screen_width/2)/scale*i + ((int)srnd(app)%KEY_DIR_6 - 10) - (screen_width + screen_width/2)/scale/10*col;
-                                    y = -screen_ofy - KEY_DIR_ANA_ALL + (int)srnd(app)%KEY_DIR_16;
-                                    j = map_top_obj_make(app, 3, x*65535, y*65535, -1, (KEY_DIR_6-((int)srnd(app)%KEY_DIR_6 - 10))*65535, (KEY_DIR_26-((int)srnd(app)%KEY_DIR_6 - 10))*65535);
+                                    x = -screen_ofx - screen_width/2 + (screen_width + screen_width/2)/scale*i + ((int)srnd(app)%20 - 10) - (screen_width + screen_width/2)/scale/10*col;
+                                    y = -screen_ofy - 50 + (int)srnd(app)%30;
+                                    j = map_top_obj_make(app, 3, x*65535, y*65535, -1, (20-((int)srnd(app)%20 - 10))*65535, (40-((int)srnd(app)%20 - 10))*65535);
                                     // A negative result means no slot was free; that object is
                                     // skipped.
                                     if (j >= 0) {
@@ -98,12 +98,12 @@ public partial class gameSystem
                         // The pattern number sits in the low 24 bits and a random wave index is
                         // packed above it. Any lookup must mask with 0xffffff first, as done here
                         // and when drawing.
-                        kumo_dat = top_obj_make_tbl[sx, 1] | (((int)srnd(app)&7) << KEY_DIR_10);	//パターンデータ＋波パターン
+                        kumo_dat = top_obj_make_tbl[sx, 1] | (((int)srnd(app)&7) << 24);	//パターンデータ＋波パターン
                         if (layer_zoom[1] != 1f || zoom_normal_flg != 0) {
-                            x = app.scr_x - screen_width/2 + top_obj_make_tbl[sx, 0]*2 + (int)srnd(app)%KEY_ALL_WORK_IDX - 60;
+                            x = app.scr_x - screen_width/2 + top_obj_make_tbl[sx, 0]*2 + (int)srnd(app)%120 - 60;
                             y = app.scr_y - 320 - get_ptn_height(app, kumo_dat & 0xffffff);
                         } else {
-                            x = app.scr_x + top_obj_make_tbl[sx, 0] + (int)srnd(app)%KEY_ALL_WORK_IDX - 60;
+                            x = app.scr_x + top_obj_make_tbl[sx, 0] + (int)srnd(app)%120 - 60;
                             y = app.scr_y - get_ptn_height(app, kumo_dat & 0xffffff);
                         }
                         map_top_obj_make(app, 2, x*65535, y*65535, kumo_dat, top_obj_make_tbl[sx, 2], top_obj_make_tbl[sx, 3]);
@@ -177,7 +177,7 @@ public partial class gameSystem
                         app.map_top_obj_use[k] = -1;
                     } else if (app.map_top_obj_ptn[k] >= 0) {
                         if (app.map_top_obj_use[k] == 2) {		//積雲：全体に下降運動みたいなの追加
-                            type = app.map_top_obj_ptn[k]>> KEY_DIR_10 & 0xff;
+                            type = app.map_top_obj_ptn[k]>> 24 & 0xff;
                             kumo_dat = app.map_top_obj_ptn[k] & 0xffffff;
                             // Each d[j] (alpha, y scale %, x scale % in that order of use) swings
                             // linearly from column 0 to column 1 and back over column 2 frames.
@@ -231,13 +231,13 @@ public partial class gameSystem
         if (app.map_top_obj_on != 0 && app.scr_flg[139] == 0) {
             if (app.map_top_obj_mode == 1) {
                 alpha = app.map_top_obj_sub_time/2;
-                fillRectRGB(-screen_ofx, -screen_ofy, screen_width, screen_height, ((10*alpha)*255/100)<<KEY_DIR_10, 0, 1);
+                fillRectRGB(-screen_ofx, -screen_ofy, screen_width, screen_height, ((10*alpha)*255/100)<<24, 0, 1);
             } else if (app.map_top_obj_mode == 3) {
                 alpha = 0;
                 if (app.map_top_obj_sub_time >= 10) {
                     alpha = (app.map_top_obj_sub_time - 10)/2;
                 }
-                fillRectRGB(-screen_ofx, -screen_ofy, screen_width, screen_height, (((5-alpha)*10)*255/100)<<KEY_DIR_10, 0, 1);
+                fillRectRGB(-screen_ofx, -screen_ofy, screen_width, screen_height, (((5-alpha)*10)*255/100)<<24, 0, 1);
             } else if (app.map_top_obj_mode == 2) {
                 fillRectRGB(-screen_ofx, -screen_ofy, screen_width, screen_height, 127<<24, 0, 1);
             }
@@ -292,7 +292,7 @@ public partial class gameSystem
 
                         fillRectRGB(-screen_ofx, -screen_ofy, screen_width, screen_height
                                 , (top_half_area_tbl[i][2]) |
-                                ((top_half_area_tbl[i][3]*255/100)<< KEY_DIR_10),0, 1 );
+                                ((top_half_area_tbl[i][3]*255/100)<< 24),0, 1 );
 
                         // alpha_mode is reset right after the fill so later draws use the default
                         // mode.
@@ -306,7 +306,7 @@ public partial class gameSystem
 
     private short get_ply_ptn(GameLib app, int chr)
     {
-        short ptn = (short)(KEY_DIR_31 + chr);
+        short ptn = (short)(45 + chr);
 
         return ptn;
     }
@@ -347,7 +347,7 @@ public partial class gameSystem
         for (i = 0; i < 3; i++) {
             app.title_bg_use[i] = 1;
             // x is stored times 65535, but title_bg_y holds plain pixels and is drawn unscaled.
-            app.title_bg_x[i] = (y[srnd(app) % 4] + i*KEY_DIR_16)*65535;
+            app.title_bg_x[i] = (y[srnd(app) % 4] + i*30)*65535;
             app.title_bg_y[i] = title_bg_y_tbl[(int)srnd(app) % 4];
             app.title_bg_spd[i] = title_bg_spd_tbl[(int)srnd(app) % 3];
         }
@@ -453,9 +453,9 @@ public partial class gameSystem
         //プレイ時間計算
         app.startGameTime = currentTimeMillis();
         app.scr_hensu[441] = (short)(timew&0xffff);
-        app.scr_hensu[442] = (short)((timew>>KEY_DIR_2)&0xffff);
-        app.scr_hensu[443] = (short)((timew>>KEY_DIR_18)&0xffff);
-        app.scr_hensu[444] = (short)((timew>>KEY_DIR_SHARP)&0xffff);
+        app.scr_hensu[442] = (short)((timew>>16)&0xffff);
+        app.scr_hensu[443] = (short)((timew>>32)&0xffff);
+        app.scr_hensu[444] = (short)((timew>>48)&0xffff);
         // After the raw millisecond value is stored, it becomes whole hours plus leftover seconds.
         // For example, 5,000,000 ms is 5000 s, giving 1 h and 1400 s. scr_hensu[446] holds seconds
         // within the hour, not minutes.
@@ -526,7 +526,7 @@ public partial class gameSystem
         } else if (save_no == 3) {
             // The quick-save marker in sys_save is set only when the write succeeded.
             if (success > 0) {
-                app.sys_save[KEY_DIR_3] = 1;
+                app.sys_save[17] = 1;
                 data_idx_save(app, app.sys_save, 0, 0, SYS_KEY_BUTTON_ON);
             }
         }
@@ -579,16 +579,16 @@ public partial class gameSystem
 
         // These values are set after the record is loaded, so they always override the saved ones.
         if (shared_data.crack_flg == 0) {
-            app.scr_flg[KEY_DIR_15] = 0;
+            app.scr_flg[29] = 0;
         } else {
-            app.scr_flg[KEY_DIR_15] = 1;
+            app.scr_flg[29] = 1;
         }
 
-        app.scr_hensu[KEY_DIR_25] = 0;
+        app.scr_hensu[39] = 0;
         app.scr_flg[185] = 0;
         if (shared_data.crack_flg != 0) {
             app.scr_flg[185] = 2;
-        } else if (app.sys_save[KEY_DIR_18] != 0) {
+        } else if (app.sys_save[32] != 0) {
             app.scr_flg[185] = 1;
         }
 
@@ -632,7 +632,7 @@ public partial class gameSystem
         if (shared_data.key_deg != -1 || icade_move_key_on()) {
             app.cock_half_wait = 0;
         } else {
-            app.cock_half_wait = KEY_DIR_26;
+            app.cock_half_wait = 40;
             app.cock_draw_alpha = 100;
         }
     }
@@ -661,7 +661,7 @@ public partial class gameSystem
 
         if (app.key_pad_chg_draw != 0) {
             if (app.pad_chg_wait > 0) {
-                draw_ptn_sub2(app, 182, /*x_pos*/ 870 + 20 + screen_ofx, /*y_pos*/ 415 + 20 - screen_ofy, /* SCALE */ KEY_DIR_ANA_ALL, KEY_DIR_ANA_ALL, /* ANGLE */ 0, alpha, 100, /* ROTATE_X */ 0, /* ROTATE_Y */ 0, /* ROTATE_CENTER */ 0, 0, 0, 0);
+                draw_ptn_sub2(app, 182, /*x_pos*/ 870 + 20 + screen_ofx, /*y_pos*/ 415 + 20 - screen_ofy, /* SCALE */ 50, 50, /* ANGLE */ 0, alpha, 100, /* ROTATE_X */ 0, /* ROTATE_Y */ 0, /* ROTATE_CENTER */ 0, 0, 0, 0);
             } else {
                 scale = get_tap_icon_scale(app, 100, KEY_DIR_24);
                 if (scale != 100) {
@@ -672,7 +672,7 @@ public partial class gameSystem
                     x = (w - w*scale/100)/2;
                     y = (h - h*scale/100)/2;
                 }
-                draw_ptn_sub2(app, 181, /*x_pos*/ 870+ 20 + screen_ofx + x, /*y_pos*/ 415+ 20 - screen_ofy + y, /* SCALE */ KEY_DIR_ANA_ALL*scale/100, KEY_DIR_ANA_ALL*scale/100, /* ANGLE */ 0, alpha, 100, /* ROTATE_X */ 0, /* ROTATE_Y */ 0, /* ROTATE_CENTER */ 0, 0, 0, 0);
+                draw_ptn_sub2(app, 181, /*x_pos*/ 870+ 20 + screen_ofx + x, /*y_pos*/ 415+ 20 - screen_ofy + y, /* SCALE */ 50*scale/100, 50*scale/100, /* ANGLE */ 0, alpha, 100, /* ROTATE_X */ 0, /* ROTATE_Y */ 0, /* ROTATE_CENTER */ 0, 0, 0, 0);
                 // The touch area uses the unscaled size, so it does not shrink while the icon
                 // pulses.
                 sys_key_req(KEY_DIR_24, /*x_pos*/ 870+ 20 + screen_ofx, /*y_pos*/ 415+ 20 - screen_ofy, get_ptn_width(app, 181)/2, get_ptn_height(app, 181)/2, 1, 2);
@@ -687,16 +687,16 @@ public partial class gameSystem
         if (app.key_pad_chg_draw != 0 && (app.joyTrg & _KEY_DIR_24) != 0) {
             // A switch starts only when no wait is running and no move target is pending.
             if (app.pad_chg_wait == 0 && app.ply_next_pos_x == -1 && app.ply_next_pos_y == -1) {
-                snd_req_sub(app, KEY_DIR_10, 1);
+                snd_req_sub(app, 24, 1);
 
                 ply_next_pos_init(app);
                 GSYS.route_ctrl_init(1);
                 zoom_tx = zoom_ty =-1;
 
-                if (app.sys_save[KEY_DIR_14] <= 1) {
-                    app.sys_save[KEY_DIR_14] = (sbyte)(app.sys_save[KEY_DIR_28] + 2);
+                if (app.sys_save[28] <= 1) {
+                    app.sys_save[28] = (sbyte)(app.sys_save[42] + 2);
                 } else {
-                    app.sys_save[KEY_DIR_14] = app.sys_save[62];
+                    app.sys_save[28] = app.sys_save[62];
                 }
 
                 app.pad_chg_wait = (short)skip_time;
@@ -789,13 +789,13 @@ public partial class gameSystem
             // cycle repeats. It holds until now_loading_type is reset to 0.
             app.now_loading_type = (byte)(DateTime.Now.Second/10 % 3 + 1);
         }
-        draw_ptn_sub2(app, KEY_DIR_17, 685, 608 + screen_ofy, 100, 100, 0, alpha, 100, 0, 0, 0, 0, 0, 0);
+        draw_ptn_sub2(app, 31, 685, 608 + screen_ofy, 100, 100, 0, alpha, 100, 0, 0, 0, 0, 0, 0);
         if (app.now_loading_type == 1) {
-            draw_ptn_sub2(app, 159, 600 - (time&1)*5, 610 + screen_ofy -KEY_DIR_26+10, 100, 100, 0, 100, 100, 0, 0, 0, 0, 0, 0);
+            draw_ptn_sub2(app, 159, 600 - (time&1)*5, 610 + screen_ofy -40+10, 100, 100, 0, 100, 100, 0, 0, 0, 0, 0, 0);
         } else if (app.now_loading_type == 2) {
-            draw_ptn_sub2(app, 159, 600, 610 + screen_ofy -KEY_DIR_26+10 -(time&1)*5, 100, 100, 0, 100, 100, 0, 0, 0, 0, 0, 0);
+            draw_ptn_sub2(app, 159, 600, 610 + screen_ofy -40+10 -(time&1)*5, 100, 100, 0, 100, 100, 0, 0, 0, 0, 0, 0);
         } else {
-            draw_ptn_sub2(app, 159, 600, 610 + screen_ofy -KEY_DIR_26, 100, 100, 0, 100, 100, 0, 0, 0, 0, (time%8)*KEY_DIR_31, 0);
+            draw_ptn_sub2(app, 159, 600, 610 + screen_ofy -40, 100, 100, 0, 100, 100, 0, 0, 0, 0, (time%8)*45, 0);
         }
 
         return;
@@ -813,7 +813,7 @@ public partial class gameSystem
         int ptn = -1;
         int ptn2 = -1;
         if (tere_type != 0) {
-            ptn = base_ptn + face_ptn_ofs_tbl[KEY_DIR_22 + face_type];
+            ptn = base_ptn + face_ptn_ofs_tbl[36 + face_type];
         } else if (face_type > 0) {
             ptn = base_ptn + face_ptn_ofs_tbl[face_type - 1];
         }
@@ -841,7 +841,7 @@ public partial class gameSystem
         }
 
         if (mouth_type > 0) {
-            ptn2 = base_ptn + face_ptn_ofs_tbl[KEY_DIR_4 + (mouth_type-1)];
+            ptn2 = base_ptn + face_ptn_ofs_tbl[18 + (mouth_type-1)];
         }
 
         if (ptn2 >= 0) {

@@ -34,8 +34,8 @@ public partial class gameSystem {
 				continue;
 		   	}
 
-			if( gchr_chk_life( app , ccnt ) == true && (app.gchr_flg[ccnt] & KEY_DIR_18) == 0 ){
-				cx = app.gchr_x[ccnt] + KEY_DIR_16 ;
+			if( gchr_chk_life( app , ccnt ) == true && (app.gchr_flg[ccnt] & 32) == 0 ){
+				cx = app.gchr_x[ccnt] + 30 ;
 				cy = app.gchr_y[ccnt] + 60 - 60 / cel_move_cnt ;
 				if( cx >= app.gchr_x[num] && cx <= cru && cy >= app.gchr_y[num] && cy <= ccu ){
 					// A non-zero mode only reports the first rider found; nothing is moved.
@@ -139,7 +139,7 @@ public partial class gameSystem {
 			ix = app.gchr_x[idx] + (cols_x / 2) ;
 			iy = app.gchr_y[idx] + (cols_y / 2) ;
 			ds = sub_dis_get( app , nx , ny , ix , iy );
-			if(ds <= KEY_DIR_2 )
+			if(ds <= 16 )
             {
                 return 1;
 			}
@@ -149,7 +149,7 @@ public partial class gameSystem {
 			// Inclusive box overlap: boxes that share an edge pixel count as touching.
 			nx = app.gchr_x[num] + ( app.gchr_atr_size_x[num] - 1 ) ;
 			ny = app.gchr_y[num] + ( app.gchr_atr_size_y[num] - 1  );
-			if( gchr_chk_life( app , idx ) == true && (app.gchr_flg[idx] & KEY_DIR_18) == 0 )
+			if( gchr_chk_life( app , idx ) == true && (app.gchr_flg[idx] & 32) == 0 )
 			{
 				ix = app.gchr_x[idx] + (app.gchr_atr_size_x[idx]  - 1 );
 				iy = app.gchr_y[idx] + ( app.gchr_atr_size_y[idx]  - 1  );
@@ -164,10 +164,10 @@ public partial class gameSystem {
 
     //プレイヤーの状態フラグのチェック
     private bool ply_status_chk( GameLib app , int flg ){
-		// Flags 0 to 4 map to bits KEY_DIR_SC_UP, 4, 8, 2 and 0x80 of scr_hensu[4084]. Any other
+		// Flags 0 to 4 map to bits 12, 4, 8, 2 and 0x80 of scr_hensu[4084]. Any other
 		// value returns false.
 		if(flg == 0 ){
-			if((app.scr_hensu[4084] & KEY_DIR_SC_UP) != 0 ){
+			if((app.scr_hensu[4084] & 12) != 0 ){
 				return true;
 			}
 		}else
@@ -283,7 +283,7 @@ public partial class gameSystem {
 		if(kx == 1 && ky == 1 ){
 			rtn = true;
 		}else
-		if(kx != 0 && iy == app.worp_y[i] - KEY_DIR_16)
+		if(kx != 0 && iy == app.worp_y[i] - 30)
         {		//  丁度足元をチェック
 			wlk = app.atrWlk[9] ;
 			wlk_cnt = app.atrWlkCnt[9] ;
@@ -310,7 +310,7 @@ public partial class gameSystem {
 		int cnt, i, k, cru;
 		if( num != app.plyIdx && app.gchr_char_type[num] != 1 )
         {
-			app.gchr_flg[app.worp_chr_idx] = KEY_DIR_3;
+			app.gchr_flg[app.worp_chr_idx] = 17;
 			return    -1;
 		}
 		for (cnt = app.worp_chr_cnt - 1 ; cnt >= 0; cnt--)
@@ -319,10 +319,10 @@ public partial class gameSystem {
             {
 				continue;
 			}
-			if ((x < app.worp_x[cnt] - KEY_DIR_1
-                 || x >= app.worp_x[cnt] + app.worp_atr_size_x[cnt] + KEY_DIR_1
-                 || y < app.worp_y[cnt] - KEY_DIR_1
-                 || y >= app.worp_y[cnt] + app.worp_atr_size_y[cnt] + KEY_DIR_1
+			if ((x < app.worp_x[cnt] - 15
+                 || x >= app.worp_x[cnt] + app.worp_atr_size_x[cnt] + 15
+                 || y < app.worp_y[cnt] - 15
+                 || y >= app.worp_y[cnt] + app.worp_atr_size_y[cnt] + 15
                  || (app.worp_para_cnt[cnt] != 3 && (app.scr_hensu[4084] & 8) != 0 && app.gchr_char_type[num] != 1))
 				&& (mode != 1 || !worp_hani_chk(app, x, y, cnt)))
             {
@@ -342,18 +342,18 @@ public partial class gameSystem {
 
             int idx;
 
-            // With scr_flg[KEY_DIR_23] set and scr_hensu[4031] > 0, a live special-2 character
+            // With scr_flg[37] set and scr_hensu[4031] > 0, a live special-2 character
             // (index 2 and up) covering the point can veto the player's warp. Only the first such
             // character, by descending index, is consulted.
             if (num == app.plyIdx
-                && (app.scr_flg[KEY_DIR_23] != 0)
+                && (app.scr_flg[37] != 0)
                 && (app.scr_hensu[4031] > 0))
             {
                 for (i = app.eveChrCnt - 1; i >= 2; i--)
                 {
                     if (app.gchr_spc[i] != 2
                          || !gchr_chk_life(app, i)
-                         || (app.gchr_flg[i] & KEY_DIR_18) != 0
+                         || (app.gchr_flg[i] & 32) != 0
                          || x < app.gchr_x[i]
                          || x >= app.gchr_x[i] + app.gchr_atr_size_x[i]
                          || y < app.gchr_y[i]
@@ -591,8 +591,8 @@ public partial class gameSystem {
 		mx = x;
 		my = y;
 		mmode = mode;
-		wx = app.gchr_x[num] + KEY_DIR_16 ;
-		hy = app.gchr_y[num] + KEY_DIR_16 ;
+		wx = app.gchr_x[num] + 30 ;
+		hy = app.gchr_y[num] + 30 ;
 		// Bits 128 (point probe, no box) and SYS_KEY_BUTTON_ON (skip the warp test) are stripped
 		// first, so the mode == 1 test below sees only the remaining bits.
 		if(( mode & 128 ) != 0 ){
@@ -654,9 +654,9 @@ public partial class gameSystem {
 
 		do
         {
-			// The caller, the active player, the warp character, dead or KEY_DIR_18-flagged
+			// The caller, the active player, the warp character, dead or 32-flagged
 			// characters and type 14 are never returned.
-			if(cnt != num && cnt != app.ply_act_num && cnt != app.worp_chr_idx && gchr_chk_life( app , cnt ) == true && (app.gchr_flg[cnt] & KEY_DIR_18) == 0 && app.gchr_char_type[cnt] != 14)
+			if(cnt != num && cnt != app.ply_act_num && cnt != app.worp_chr_idx && gchr_chk_life( app , cnt ) == true && (app.gchr_flg[cnt] & 32) == 0 && app.gchr_char_type[cnt] != 14)
             {
 				//  イベントキャラ
 				if( app.gchr_move_type[cnt] == 5 )
@@ -668,7 +668,7 @@ public partial class gameSystem {
 					}
 				}
 				else
-				if(app.gchr_char_type[cnt] == 2 || app.gchr_char_type[cnt] == 9 || app.gchr_char_type[cnt] == 11 || app.gchr_char_type[cnt] == KEY_DIR_SC_UP )
+				if(app.gchr_char_type[cnt] == 2 || app.gchr_char_type[cnt] == 9 || app.gchr_char_type[cnt] == 11 || app.gchr_char_type[cnt] == 12 )
 	            {
 					if(num < 2 )
 	                {	//  PC
@@ -795,7 +795,7 @@ public partial class gameSystem {
 			}
 			if((app.gchr_height[j][app.gchr_muki[j]  & 0x0003] == app.gchr_height[num][app.gchr_muki[num]  & 0x0003])
                && chk_scr_area( app , j , app.gchr_x[j] , app.gchr_y[j] , 0 , 0 ) == true
-			    && gchr_chk_life( app , j ) == true && (app.gchr_flg[j] & KEY_DIR_18) == 0
+			    && gchr_chk_life( app , j ) == true && (app.gchr_flg[j] & 32) == 0
 			    && chr_wid_range_chk( app , num , j , 127 , tarDis ) != 0 )
                 break ;
 		}
