@@ -94,7 +94,7 @@ public partial class gameSystem{
 			num = stat_tbl[98][get_stat] * lvup_par_tbl[chr_up_rank[idx][get_stat]] / 100;
 			num += chr_stat_hosei[idx][get_stat];
 			if(get_stat == 0 )
-				num += ( lv + 1 - 99 ) * KEY_DIR_ANA_ALL;		//50ずつ上昇
+				num += ( lv + 1 - 99 ) * 50;		//50ずつ上昇
 			else if(get_stat == 1 )
 				num += ( lv + 1 - 99 ) * 7;		//７ずつ上昇
 			else
@@ -479,10 +479,10 @@ public partial class gameSystem{
 	    px = app.gchr_x[app.plyIdx] / app.map_cel_size;
 	    py = app.gchr_y[app.plyIdx] / app.map_cel_size;
 	    map_num = monster_group_get(app,px,py);
-	    if( map_num >= 0 || app.scr_flg[KEY_DIR_23] == 1 )
+	    if( map_num >= 0 || app.scr_flg[37] == 1 )
 	    {
 	    	// The sea lookup yields area 49 or 50, and both are -1 in this table.
-	    	if( app.scr_flg[KEY_DIR_23] == 1 )
+	    	if( app.scr_flg[37] == 1 )
 	    		map_num = sea_monster_group_get(app,px,py);
 
 		    // Each area has a pair: a starting tier (-1 gives nothing) and a count copied to
@@ -531,9 +531,9 @@ public partial class gameSystem{
 	    px = app.gchr_x[app.plyIdx] / app.map_cel_size;
 	    py = app.gchr_y[app.plyIdx] / app.map_cel_size;
 	    map_num = app.map_emy_data[px][py];
-	    if(map_num >= 0 || app.scr_flg[KEY_DIR_23] == 1 )
+	    if(map_num >= 0 || app.scr_flg[37] == 1 )
 	    {
-	    	if( app.scr_flg[KEY_DIR_23] == 1 )
+	    	if( app.scr_flg[37] == 1 )
 	    		map_num = sea_monster_group_get(app,px,py);
 		    sbyte wtmp = table_haichi_num[map_num*2];
 		    ret = wtmp;
@@ -560,7 +560,7 @@ public partial class gameSystem{
 	    int num = 0;		//現在のパーティの人数を数える
 	    
 	    //海パシヘリにおいては海のフィールド上なら別の場所からその地点の値を探す
-	    if( app.scr_flg[KEY_DIR_23] == 1 && app.scr_hensu[460] <= 0 )
+	    if( app.scr_flg[37] == 1 && app.scr_hensu[460] <= 0 )
 	    	area = sea_monster_group_get(app,app.gchr_x[app.plyIdx]/app.map_cel_size,app.gchr_y[app.plyIdx]/app.map_cel_size);
 
 	    //範囲
@@ -594,7 +594,7 @@ public partial class gameSystem{
 	    int num = 0;		//現在のパーティの人数を数える
 	    
 	    //海パシヘリにおいては海のフィールド上なら別の場所からその地点の値を探す
-	    if( app.scr_flg[KEY_DIR_23] == 1 && app.scr_hensu[460] <= 0 )
+	    if( app.scr_flg[37] == 1 && app.scr_hensu[460] <= 0 )
 	    	area = sea_monster_group_get(app,app.gchr_x[app.plyIdx]/app.map_cel_size,app.gchr_y[app.plyIdx]/app.map_cel_size);
 
 	    //範囲
@@ -671,12 +671,12 @@ public partial class gameSystem{
 	{
 		// The product and the shifted dividend are computed in long before the cast back to int. A
 		// y of zero throws DivideByZeroException.
-		return (int)((x * y) >> KEY_DIR_2);
+		return (int)((x * y) >> 16);
 	}
 
 	private int fixdiv(GameLib app,long x,long y)
 	{
-		return (int)((x<<KEY_DIR_2) / y);
+		return (int)((x<<16) / y);
 	}
 
 
@@ -949,7 +949,7 @@ public partial class gameSystem{
 		    y1 = (int)(sin_get((int)acus)*ry/_KEY_DIR_2);
 		    x2 = (int)(cos_get((int)aend)*rx/_KEY_DIR_2);
 		    y2 = (int)(sin_get((int)aend)*ry/_KEY_DIR_2);		    
-		    fillTrianglePoly(x1+cen_x,y1+cen_y,x2+cen_x,y2+cen_y,cen_x,cen_y,z,(wr<<KEY_DIR_2)+(wg<<8)+(wb<<0),flg);
+		    fillTrianglePoly(x1+cen_x,y1+cen_y,x2+cen_x,y2+cen_y,cen_x,cen_y,z,(wr<<16)+(wg<<8)+(wb<<0),flg);
 		    i++;
 		}
 	}

@@ -50,61 +50,61 @@ public partial class gameSystem
 	private void btl_map_png_set(gameSystem.GameLib app, int field_num)
 	{
 		if (field_num == 0) {
-			image_ptn_set_name_png(app, "set", 32, btbg00_ptn, 1528, 50, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png(app, "set", 32, btbg00_ptn, 1528, 50, 120);
 		}
 		else if (field_num == 1) {
-			image_ptn_set_name_png(app, "set", 32, btbg01_ptn, 1528, 51, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png(app, "set", 32, btbg01_ptn, 1528, 51, 120);
 		}
 		else if (field_num == 2) {
-			image_ptn_set_name_png(app, "set", 32, btbg02_ptn, 1528, 52, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png(app, "set", 32, btbg02_ptn, 1528, 52, 120);
 		}
 		else if (field_num == 3) {
-			image_ptn_set_name_png(app, "set", 32, btbg03_ptn, 1528, 53, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png(app, "set", 32, btbg03_ptn, 1528, 53, 120);
 		}
 		else if (field_num == 4) {
-			image_ptn_set_name_png(app, "set", 32, btbg04_ptn, 1528, 54, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png(app, "set", 32, btbg04_ptn, 1528, 54, 120);
 		}
 		else if (field_num == 5) {
-			image_ptn_set_name_png(app, "set", 32, btbg05_ptn, 1528, 55, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png(app, "set", 32, btbg05_ptn, 1528, 55, 120);
 		}
 		else if (field_num == 6) {
-			image_ptn_set_name_png(app, "set", 32, btbg06_ptn, 1528, 56, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png(app, "set", 32, btbg06_ptn, 1528, 56, 120);
 		}
 		else if (field_num == 7) {
-			image_ptn_set_name_png(app, "set", 32, btbg07_ptn, 1528, 57, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png(app, "set", 32, btbg07_ptn, 1528, 57, 120);
 		}
 		else if (field_num == 8) {
-			image_ptn_set_name_png(app, "set", 32, btbg08_ptn, 1528, 58, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png(app, "set", 32, btbg08_ptn, 1528, 58, 120);
 		}
 		else if (field_num == 9) {
-			image_ptn_set_name_png(app, "set", 32, btbg09_ptn, 1528, 59, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png(app, "set", 32, btbg09_ptn, 1528, 59, 120);
 		}
 		else if (field_num == 10) {
-			image_ptn_set_name_png(app, "set", 32, btbg10_ptn, 1528, 60, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png(app, "set", 32, btbg10_ptn, 1528, 60, 120);
 		}
 		else if (field_num == 11) {
-			image_ptn_set_name_png(app, "set", 32, btbg11_ptn, 1528, 61, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png(app, "set", 32, btbg11_ptn, 1528, 61, 120);
 		}
 		else if (field_num == 12) {
-			image_ptn_set_name_png(app, "set", 32, btbg12_ptn, 1528, 62, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png(app, "set", 32, btbg12_ptn, 1528, 62, 120);
 		}
 		else if (field_num == 13) {
-			image_ptn_set_name_png(app, "set", 32, btbg13_ptn, 1528, 63, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png(app, "set", 32, btbg13_ptn, 1528, 63, 120);
 		}
 		else if (field_num == 14) {
-			image_ptn_set_name_png(app, "set", 32, btbg14_ptn, 1528, 64, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png(app, "set", 32, btbg14_ptn, 1528, 64, 120);
 		}
 		else if (field_num == 15) {
-			image_ptn_set_name_png(app, "set", 32, btbg15_ptn, 1528, 65, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png(app, "set", 32, btbg15_ptn, 1528, 65, 120);
 		}
 		else if (field_num == 16) {
-			image_ptn_set_name_png(app, "set", 32, btbg16_ptn, 1528, 66, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png(app, "set", 32, btbg16_ptn, 1528, 66, 120);
 		}
 		else if (field_num == 17) {
-			image_ptn_set_name_png(app, "set", 32, btbg17_ptn, 1528, 67, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png(app, "set", 32, btbg17_ptn, 1528, 67, 120);
 		}
 		else if (field_num == 18) {
-			image_ptn_set_name_png(app, "set", 32, btbg18_ptn, 1528, 68, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png(app, "set", 32, btbg18_ptn, 1528, 68, 120);
 		}
 	}
 	
@@ -169,12 +169,12 @@ public partial class gameSystem
 	
 	/// <summary>
 	/// Queues a delayed end of a held animation in the first free slot (obj_idx -1). When all
-	/// KEY_DIR_SHARP slots are busy, the request is dropped.
+	/// 48 slots are busy, the request is dropped.
 	/// </summary>
 	private void obj_ani_end_set2(gameSystem.GameLib app, int obj_idx, string ani_name, int wait)
 	{
 		int i;
-		for (i = 0; i < gameSystem.KEY_DIR_SHARP; i++) 
+		for (i = 0; i < 48; i++) 
 		{
 			if (app.obj_ani_end_req_dat[i, 0] == -1) 
 			{
@@ -193,7 +193,7 @@ public partial class gameSystem
 	private void obj_ani_end_set_chk(gameSystem.GameLib app)
 	{
 		int i;
-		for (i = 0; i < gameSystem.KEY_DIR_SHARP; i++) 
+		for (i = 0; i < 48; i++) 
 		{
 			if (app.obj_ani_end_req_dat[i, 0] != -1) 
 			{
@@ -253,7 +253,7 @@ public partial class gameSystem
 	private void obj_ani_end_chk(gameSystem.GameLib app)
 	{
 		int i;
-		for (i = 0; i < gameSystem.KEY_DIR_SHARP; i++) 
+		for (i = 0; i < 48; i++) 
 		{
 			if (app.chr_ani_end_req[i, 0] != -1) 
 			{
@@ -278,7 +278,7 @@ public partial class gameSystem
 	private void obj_ani_end_set(gameSystem.GameLib app, int no, int obj_idx, int wait)
 	{
 		int i;
-		for (i = 0; i < gameSystem.KEY_DIR_SHARP; i++) 
+		for (i = 0; i < 48; i++) 
 		{
 			if (app.chr_ani_end_req[i, 0] == -1) 
 			{
@@ -319,7 +319,7 @@ public partial class gameSystem
 	private void btl_obj_animation_req_clear(gameSystem.GameLib app, int obj_idx)
 	{
 		int i;
-		for (i = 0; i < gameSystem.KEY_DIR_SHARP; i++) 
+		for (i = 0; i < 48; i++) 
 		{
 			if (app.btl_obj_ani_req[i].obj_idx == obj_idx) 
 			{
@@ -338,7 +338,7 @@ public partial class gameSystem
 	private void btl_obj_animation_req2(gameSystem.GameLib app, int obj_idx, string ani_name, float fade_time, int mode, int wait)
 	{
 		int i;
-		for (i = 0; i < gameSystem.KEY_DIR_SHARP; i++) 
+		for (i = 0; i < 48; i++) 
 		{
 			if (app.btl_obj_ani_req[i].obj_idx == -1) 
 			{
@@ -358,7 +358,7 @@ public partial class gameSystem
 	private void btl_obj_animation_chk(gameSystem.GameLib app)
 	{
 		int i;
-		for (i = 0; i < gameSystem.KEY_DIR_SHARP; i++) 
+		for (i = 0; i < 48; i++) 
 		{
 			if (app.btl_obj_ani_req[i].obj_idx != -1) 
 			{
@@ -900,11 +900,11 @@ public partial class gameSystem
 		{
 			int now_def_type = app.now_def_cam_type;
 			i = btl_default_cam_type_get(app, 1);
-			// While the roll flag is set, a rotation request for KEY_DIR_8 towards the default
+			// While the roll flag is set, a rotation request for 22 towards the default
 			// camera's columns 3 to 5 replaces set_3d_camera, and the flag is cleared.
 			if (app.btl_efe_cam_roll_flg) 
 			{
-				btl_chr_rotate_req_set(app, gameSystem.KEY_DIR_8, new Vector3(btl_cam_dat[i, 3], btl_cam_dat[i, 4], btl_cam_dat[i, 5]), 8, 0);
+				btl_chr_rotate_req_set(app, 22, new Vector3(btl_cam_dat[i, 3], btl_cam_dat[i, 4], btl_cam_dat[i, 5]), 8, 0);
 				app.btl_efe_cam_roll_flg = false;
 				app.btl_gcam_type = i;
 			}

@@ -218,7 +218,7 @@ public partial class gameSystem
 					break;
 				}
 			}
-		} else if( app.scr_hensu[1153+char_idx] < KEY_ALL_WORK_IDX ){
+		} else if( app.scr_hensu[1153+char_idx] < 120 ){
 			use_skill_list_set( app, 0, char_idx, 0x5 );
 		} else {
 			use_skill_list_set( app, 0, char_idx, 0xe );
@@ -261,7 +261,7 @@ public partial class gameSystem
 			err_chk_flg = false;
 
 			zoku_chk = 0;
-			if( app.scr_hensu[1153+char_idx] < KEY_ALL_WORK_IDX ){
+			if( app.scr_hensu[1153+char_idx] < 120 ){
 				if( app.scr_hensu[1153+char_idx] < 72 ){
 					use_zoku_set( app, char_idx, 0 );
 
@@ -273,18 +273,18 @@ public partial class gameSystem
 					use_skill_list_set( app, zoku_chk, char_idx, 1 );
 				} else if( app.scr_hensu[1153+char_idx] < 100+0x4 ){
 					use_skill_list_set( app, zoku_chk, char_idx, 0x5 );
-				} else if( app.scr_hensu[1153+char_idx] < KEY_ALL_WORK_IDX ){
-					use_skill_list_set( app, zoku_chk, char_idx, KEY_DIR_5 );
+				} else if( app.scr_hensu[1153+char_idx] < 120 ){
+					use_skill_list_set( app, zoku_chk, char_idx, 19 );
 				} else {
 					use_skill_list_set( app, 0, char_idx, 0xe );
 				}
 
 				i = have_item_list_idx_get( app, app.scr_hensu[1153+char_idx] );
 				if( i != -1 ){
-					// The stored skill counts as unusable for type KEY_DIR_8 when living_chr_get
+					// The stored skill counts as unusable for type 22 when living_chr_get
 					// plus jyogai_chk for side 0 equals btl_ply_max. It is also unusable for type
 					// 117 while btl_esc_flg is false.
-					if( skill_data_tbl[app.have_item_list[i]][9] == KEY_DIR_8
+					if( skill_data_tbl[app.have_item_list[i]][9] == 22
 								&& living_chr_get( app, 0 ) + jyogai_chk( app, 0 ) == app.btl_ply_max ){
 						err_chk_flg = true;
 					} else if( skill_data_tbl[app.have_item_list[i]][9] == 117
@@ -295,9 +295,9 @@ public partial class gameSystem
 
 						magic_power = app.btl_chr_sp_write[idx];
 						app.btl_com_dat = btl_com_dat_get( app, app.have_item_list[i] );
-						// Skills from 72 up to KEY_ALL_WORK_IDX are checked against bp instead of
+						// Skills from 72 up to 120 are checked against bp instead of
 						// sp.
-						if( app.have_item_list[i] >= 72 &&  app.have_item_list[i] < KEY_ALL_WORK_IDX ){
+						if( app.have_item_list[i] >= 72 &&  app.have_item_list[i] < 120 ){
 							magic_power = app.btl_chr_bp_write[idx];
 						}
 						if( skill_use_chk( app, 
@@ -308,7 +308,7 @@ public partial class gameSystem
 							
 							// When koudou_nyuuryoku_idx is non-zero and main_koudou_data[0,1] is
 							// 3, gattai_magic_chk may replace the skill. A replacement whose flag
-							// scr_hensu[4238+(j-KEY_DIR_SHARP)] is 0 is shown masked.
+							// scr_hensu[4238+(j-48)] is 0 is shown masked.
 							if( app.koudou_nyuuryoku_idx != 0 ){
 								if( app.main_koudou_data[0,1] == 3 ){
 									j = gattai_magic_chk( app, app.scr_hensu[1153+char_idx], app.main_koudou_data[0,3] );
@@ -316,7 +316,7 @@ public partial class gameSystem
 									j = app.scr_hensu[1153+char_idx];
 								}
 								if( j != app.scr_hensu[1153+char_idx] ){
-									if( app.scr_hensu[4238+(j-KEY_DIR_SHARP)] == 0 ){
+									if( app.scr_hensu[4238+(j-48)] == 0 ){
 										app.semi_auto_msg += "？？？？？？？？？";
 									} else {
 										app.semi_auto_msg += skill_name_tbl[j];
@@ -343,7 +343,7 @@ public partial class gameSystem
 					}
 				}
 			} else {
-				if( app.scr_hensu[1153+char_idx] < KEY_ALL_WORK_IDX ){
+				if( app.scr_hensu[1153+char_idx] < 120 ){
 					if( app.scr_hensu[554] == 99 ){
 						app.semi_auto_msg += skill_name_tbl[app.scr_hensu[1153+char_idx]];
 					} else {
@@ -353,7 +353,7 @@ public partial class gameSystem
 					// The name is shown only if both target checks pass and the skill is usable
 					// and present in the list. If either target check fails, the caption stays
 					// empty.
-					if( skill_data_tbl[app.scr_hensu[1153+char_idx]][9] != KEY_DIR_8
+					if( skill_data_tbl[app.scr_hensu[1153+char_idx]][9] != 22
 								|| living_chr_get( app, 0 ) + jyogai_chk( app, 0 ) != app.btl_ply_max ){
 						if( skill_data_tbl[app.scr_hensu[1153+char_idx]][9] != 117
 									|| app.btl_esc_flg ){
@@ -395,7 +395,7 @@ public partial class gameSystem
 	void btl_com_back_bar( gameSystem.GameLib app, int x, int y, int hei ) 
 	{
 		setColor( 0 );
-		fillRect_half( x+4, y+3, KEY_DIR_SC_DN, hei-6, 50 );
+		fillRect_half( x+4, y+3, 13, hei-6, 50 );
 
 		draw_ptn_sub( app, SYS_KEY_BUTTON_ON, x, y+6, 100, 100*(hei-40)/6, 0 );
 
@@ -421,24 +421,24 @@ public partial class gameSystem
 		int[][]	b_array
 			={
 			new int[] { 58, 875+screen_ofx, 2-screen_ofy,
-						66, 870+screen_ofx, 130+screen_ofy-KEY_DIR_28,
-						61, 870+screen_ofx, 242+screen_ofy-KEY_DIR_28,
-						65, 870+screen_ofx, 354+screen_ofy-KEY_DIR_28,
-						63, 870+screen_ofx, 466+screen_ofy-KEY_DIR_28 },
+						66, 870+screen_ofx, 130+screen_ofy-42,
+						61, 870+screen_ofx, 242+screen_ofy-42,
+						65, 870+screen_ofx, 354+screen_ofy-42,
+						63, 870+screen_ofx, 466+screen_ofy-42 },
 
 			new int[] { 67, 10-screen_ofx, 242+screen_ofy,
 						74, 10-screen_ofx, 354+screen_ofy,
 						73, 10-screen_ofx, 466+screen_ofy },
 
 			new int[] { 58, 875+screen_ofx, 2-screen_ofy,
-						66, 870+screen_ofx, 242+screen_ofy-KEY_DIR_28,
-						65, 870+screen_ofx, 354+screen_ofy-KEY_DIR_28,
-						63, 870+screen_ofx, 466+screen_ofy-KEY_DIR_28 },
+						66, 870+screen_ofx, 242+screen_ofy-42,
+						65, 870+screen_ofx, 354+screen_ofy-42,
+						63, 870+screen_ofx, 466+screen_ofy-42 },
 
 			new int[] { 58, 875+screen_ofx, 2-screen_ofy,
-						61, 870+screen_ofx, 242+screen_ofy-KEY_DIR_28,
-						65, 870+screen_ofx, 354+screen_ofy-KEY_DIR_28,
-						88, 870+screen_ofx, 466+screen_ofy-KEY_DIR_28 },
+						61, 870+screen_ofx, 242+screen_ofy-42,
+						65, 870+screen_ofx, 354+screen_ofy-42,
+						88, 870+screen_ofx, 466+screen_ofy-42 },
 			};
 
 		// Bit 2048 of cptDrw hides everything this method draws, including the auto and
@@ -472,32 +472,32 @@ public partial class gameSystem
 								// 81 pixels per step, 486 pixels at 6. The mirrored layout
 								// reverses the direction.
 								mov_x = app.btl_menu_move_time * 81 * -1;
-								btl_com_back_bar( app, 960+screen_ofx-KEY_DIR_MAX - mov_x, 189+screen_ofy, 320 ); 
-								btl_com_back_bar( app, KEY_SENSOR_INIT-screen_ofx + mov_x - 10, 202+screen_ofy-KEY_DIR_SC_DN, 320 ); 
+								btl_com_back_bar( app, 960+screen_ofx-56 - mov_x, 189+screen_ofy, 320 ); 
+								btl_com_back_bar( app, 54-screen_ofx + mov_x - 10, 202+screen_ofy-13, 320 ); 
 
 
 								draw_ptn_sub( app, 10, 
 										10-screen_ofx - mov_x - bef_x - (str_getWidth( app.semi_auto_msg ) + 70),
-										465+screen_ofy + KEY_DIR_26-KEY_DIR_15,
+										465+screen_ofy + 40-29,
 										( str_getWidth( app.semi_auto_msg ) + 70 + 30)*100/184,
 										100,
 										0 );
 
 								setFont( 0, 6 );
 								__setColor( app, 0xFFFFFF );
-								_drawString( app.semi_auto_msg, 10-screen_ofx - mov_x - bef_x - str_getWidth( app.semi_auto_msg ) + 10, 467+screen_ofy + KEY_DIR_26-KEY_DIR_15);
+								_drawString( app.semi_auto_msg, 10-screen_ofx - mov_x - bef_x - str_getWidth( app.semi_auto_msg ) + 10, 467+screen_ofy + 40-29);
 
 								draw_ptn_center2( app, btl_cmd_bup_tbl[app.scr_hensu[1211+app.btl_chr_area[app.btl_act_que_tbl[0]]]],
-										7-screen_ofx + mov_x + KEY_DIR_SHARP,
-										162+screen_ofy+6 - KEY_DIR_23 );
+										7-screen_ofx + mov_x + 48,
+										162+screen_ofy+6 - 37 );
 
 								draw_ptn( app, 172, 
 										7-screen_ofx + mov_x,
-										162+screen_ofy - KEY_DIR_23 );
+										162+screen_ofy - 37 );
 
 								draw_ptn_center2( app, 173 + app.koudou_nyuuryoku_idx,
-										7-screen_ofx + mov_x + KEY_DIR_MENU,
-										162+screen_ofy + KEY_DIR_SHARP - KEY_DIR_23 ); 
+										7-screen_ofx + mov_x + 46,
+										162+screen_ofy + 48 - 37 ); 
 
 								if( app.koudou_nyuuryoku_idx != 0 ){
 									int kp_wid;
@@ -508,25 +508,25 @@ public partial class gameSystem
 
 									draw_ptn_sub( app, 11,
 											-screen_ofx + mov_x + 86,
-											85+screen_ofy - KEY_DIR_SC_DN,
+											85+screen_ofy - 13,
 											kp_wid,
 											165,
 											0 );
 
 											draw_ptn( app, btl_cmd_bup_tbl[app.scr_hensu[1211+app.btl_chr_area[app.main_koudou_data[0,0]]]]-7, 
 														-screen_ofx + mov_x + 5, 
-														85+screen_ofy-KEY_DIR_SC_DN + 4 ); 
+														85+screen_ofy-13 + 4 ); 
 									setFont( 0,  6 ); 
-									_drawString( app.kp_semi_auto_msg, 94-screen_ofx + mov_x, 85+screen_ofy+KEY_DIR_SC_UP-KEY_DIR_SC_DN );
+									_drawString( app.kp_semi_auto_msg, 94-screen_ofx + mov_x, 85+screen_ofy+12-13 );
 
 									setFont( 0, 6 );
 									draw_ptn( app, 260, 
 											-screen_ofx + mov_x, 
-											85+screen_ofy-KEY_DIR_SC_DN );
+											85+screen_ofy-13 );
 
 									draw_ptn_center2( app, 173,
-											-screen_ofx + mov_x + 86-KEY_DIR_29,
-											85+screen_ofy+KEY_DIR_MENU-KEY_DIR_3 + 8-KEY_DIR_SC_DN
+											-screen_ofx + mov_x + 86-43,
+											85+screen_ofy+46-17 + 8-13
 											);
 								} 
 
@@ -549,33 +549,33 @@ public partial class gameSystem
 								} 
 							} else {
 								mov_x = app.btl_menu_move_time * 81;
-								btl_com_back_bar( app, 960+screen_ofx - KEY_DIR_MAX - 10 + mov_x,  202+screen_ofy - KEY_DIR_SC_DN, 320  ); 
-								btl_com_back_bar( app, KEY_SENSOR_INIT-screen_ofx - 6 - mov_x, 231+screen_ofy, 320  ); 
+								btl_com_back_bar( app, 960+screen_ofx - 56 - 10 + mov_x,  202+screen_ofy - 13, 320  ); 
+								btl_com_back_bar( app, 54-screen_ofx - 6 - mov_x, 231+screen_ofy, 320  ); 
 
 
 								draw_ptn_sub( app, 11, 
 										10-screen_ofx + 68 - mov_x + bef_x,
-										465+screen_ofy + KEY_DIR_26,
+										465+screen_ofy + 40,
 										( str_getWidth( app.semi_auto_msg ) + 100)*100/184, 100, 0 );
 
 								setFont( 0, 6 );
 								__setColor( app, 0xFFFFFF );
 								_drawString( app.semi_auto_msg, 
 										10-screen_ofx + 68 + 4 - mov_x + bef_x,
-										467+screen_ofy+KEY_DIR_26
+										467+screen_ofy+40
 										);
 
 								draw_ptn_center2( app, btl_cmd_bup_tbl[app.scr_hensu[1211+app.btl_chr_area[app.btl_act_que_tbl[0]]]],
-										858+screen_ofx + mov_x + bef_x + 5 + KEY_DIR_21 + 8,
-										162+screen_ofy+6 - KEY_DIR_23 );
+										858+screen_ofx + mov_x + bef_x + 5 + 35 + 8,
+										162+screen_ofy+6 - 37 );
 
 								draw_ptn( app, 172, 
 										858+screen_ofx + mov_x + bef_x,
-										162+screen_ofy - KEY_DIR_23 );
+										162+screen_ofy - 37 );
 
 								draw_ptn_center2( app, 173 + app.koudou_nyuuryoku_idx, 
-										858+screen_ofx + mov_x + bef_x + KEY_DIR_MENU,
-										162+screen_ofy+KEY_DIR_SHARP - KEY_DIR_23 );
+										858+screen_ofx + mov_x + bef_x + 46,
+										162+screen_ofy+48 - 37 );
 
 								if( app.koudou_nyuuryoku_idx != 0 ){
 									int kp_wid;
@@ -589,24 +589,24 @@ public partial class gameSystem
 
 									draw_ptn_sub( app, 10,
 											960+screen_ofx + mov_x + bef_x - (kp_wid * 184/100), 
-											85+screen_ofy-KEY_DIR_SC_DN,
+											85+screen_ofy-13,
 											kp_wid, 
 											165,
 											0 );
 
 									draw_ptn( app, btl_cmd_bup_tbl[app.scr_hensu[1211+app.btl_chr_area[app.main_koudou_data[0,0]]]]-7,
 											874+screen_ofx + mov_x + bef_x + 5,
-											85+screen_ofy-KEY_DIR_SC_DN + 4 );
+											85+screen_ofy-13 + 4 );
 									setFont( 0,  6 );
 									_drawString( app.kp_semi_auto_msg, 
 											870+screen_ofx + mov_x + bef_x - str_getWidth( app.kp_semi_auto_msg ),
-											85+screen_ofy+KEY_DIR_SC_UP-KEY_DIR_SC_DN );
+											85+screen_ofy+12-13 );
 
 									setFont( 0, 6 );
-									draw_ptn( app, 260, 874+screen_ofx + mov_x + bef_x, 85+screen_ofy-KEY_DIR_SC_DN );
+									draw_ptn( app, 260, 874+screen_ofx + mov_x + bef_x, 85+screen_ofy-13 );
 									draw_ptn_center2( app, 173, 
-											874+screen_ofx + mov_x + bef_x + 86-KEY_DIR_29, 
-											85+screen_ofy+KEY_DIR_MENU-KEY_DIR_3 + 8-KEY_DIR_SC_DN
+											874+screen_ofx + mov_x + bef_x + 86-43, 
+											85+screen_ofy+46-17 + 8-13
 											);
 								}
 
@@ -663,10 +663,10 @@ public partial class gameSystem
 												&& b_array[idx][i*3] != 73
 												&& b_array[idx][i*3] != 88 
 												&& btl_flg_chk( app, app.btl_act_que_tbl[0], 0x40000000, 2 ) != 0 ){
-									alpha = KEY_DIR_ANA_ALL;
+									alpha = 50;
 								} else if( b_array[idx][i*3] == 65 
 										&& btl_stat_chk( app, app.btl_act_que_tbl[0], 0x00000800 ) != 0 ){
-									alpha = KEY_DIR_ANA_ALL;
+									alpha = 50;
 								}
 
 								ptn = b_array[idx][i*3];
@@ -703,8 +703,8 @@ public partial class gameSystem
 									// must fall in 0 to 2.
 									draw_ptn_sub( app, 
 											sp_mode_ptn[(int)(ply_speed-1)], 
-											b_array[idx][i*3 + 1] + mov_x + bef_x + 68-KEY_DIR_17-app.zoom_ofs[0], 
-											b_array[idx][i*3 + 2] + 68 + ay-KEY_DIR_13-app.zoom_ofs[1],
+											b_array[idx][i*3 + 1] + mov_x + bef_x + 68-31-app.zoom_ofs[0], 
+											b_array[idx][i*3 + 2] + 68 + ay-27-app.zoom_ofs[1],
 											flv, flv, 0 );
 								}
 							}
@@ -721,12 +721,12 @@ public partial class gameSystem
 								// false.
 								if( app.btl_esc_flg == false
 											&& i == 0 ){
-									alpha = KEY_DIR_ANA_ALL;
+									alpha = 50;
 								}
 
 								if( app.sys_save[61] != 0 ){
 									btl_button_draw( app, b_array[1][i*3 + 1] - mov_x + x, 
-											b_array[1][i*3 + 2] - KEY_DIR_15,
+											b_array[1][i*3 + 2] - 29,
 											app.selBtlBk == i && app.btl_com_pha == 1 && app.btl_fever_sel_flg == false ? 1 : 0, 
 											alpha,
 											alpha == 100 ? b_key_tbl[1][i] : 0, 
@@ -759,7 +759,7 @@ public partial class gameSystem
 					// drawn.
 					app.btl_menu_move_time = 0;
 				}
-			} else if( app.btl_pha == KEY_DIR_MOVE ){
+			} else if( app.btl_pha == 49 ){
 				string[]	set_dat
 							={ "戦闘から離脱しますか？", "" };
 	
@@ -803,51 +803,51 @@ public partial class gameSystem
 						ay = 216+screen_ofy + i * 108 + (3-leader_idx) * 108;
 
 						cmd = btl_cmd_bup_tbl[app.scr_hensu[1211+char_idx]] + 5;
-						// A KEY_DIR_25 item dims members with flag 0x80000. KEY_DIR_13 or
-						// KEY_DIR_14 items and KEY_DIR_8 skills dim members with hp above 0 or
+						// A 39 item dims members with flag 0x80000. 27 or
+						// 28 items and 22 skills dim members with hp above 0 or
 						// that flag. Otherwise members at hp 0 are dimmed unless the skill type is
 						// 92.
 						if( app.btl_com_dat == 3
-									&& item_dat_tbl[app.have_item_list[app.itemIdx]][2] == KEY_DIR_25 ){
+									&& item_dat_tbl[app.have_item_list[app.itemIdx]][2] == 39 ){
 							if( ( app.btl_chr_flg[char_idx] & 0x00080000 ) != 0 ){
-								alpha = KEY_DIR_ANA_ALL;
+								alpha = 50;
 							}
 						} else if( app.btl_com_dat == 3
-									&& ( item_dat_tbl[app.have_item_list[app.itemIdx]][2] == KEY_DIR_13
-											|| item_dat_tbl[app.have_item_list[app.itemIdx]][2] == KEY_DIR_14 ) 
+									&& ( item_dat_tbl[app.have_item_list[app.itemIdx]][2] == 27
+											|| item_dat_tbl[app.have_item_list[app.itemIdx]][2] == 28 ) 
 								|| app.btl_com_dat != 3 
-									&& skill_data_tbl[app.skillIdxSta][9] == KEY_DIR_8 ){
+									&& skill_data_tbl[app.skillIdxSta][9] == 22 ){
 							if( app.btl_chr_hp[char_idx] > 0
 										|| ( app.btl_chr_flg[char_idx] & 0x00080000 ) != 0 ){
-								alpha = KEY_DIR_ANA_ALL;
+								alpha = 50;
 							}
 						} else {
 							if( app.btl_chr_hp[char_idx] <= 0
 										&& skill_data_tbl[app.skillIdxSta][9] != 92 ){
-								alpha = KEY_DIR_ANA_ALL;
-							} else if( skill_data_tbl[app.skillIdxSta][KEY_DIR_SC_UP] == -6
+								alpha = 50;
+							} else if( skill_data_tbl[app.skillIdxSta][12] == -6
 										&& act_chr_chk( app, char_idx ) != 0 ){
-								alpha = KEY_DIR_ANA_ALL;
+								alpha = 50;
 							}
 						}
 
-						draw_ptn( app, 290, ax + KEY_DIR_1, ay + 8 );
-						draw_ptn_sub2( app, cmd, ax + KEY_DIR_1 + 5, ay + 8 + 6, 100, 100, 0, 100, alpha, 0, 0, 0, 0, 0, 0 );
+						draw_ptn( app, 290, ax + 15, ay + 8 );
+						draw_ptn_sub2( app, cmd, ax + 15 + 5, ay + 8 + 6, 100, 100, 0, 100, alpha, 0, 0, 0, 0, 0, 0 );
 
 						if( char_idx < 3 ){
 							if( app.scr_hensu[1211+3+char_idx] != -1 ){
 								cmd = btl_cmd_bup_tbl[app.scr_hensu[1211+3+char_idx]] + 5;
 								// Characters from 5 up use pattern +3 or +7, chosen by comparing
-								// scr_hensu[409+(char-5)] with KEY_DIR_17.
+								// scr_hensu[409+(char-5)] with 31.
 								if( app.scr_hensu[1211+3+char_idx] >= 5 ){
-									if( app.scr_hensu[409+(app.scr_hensu[1211+3+char_idx]-5)] < KEY_DIR_17 ){
+									if( app.scr_hensu[409+(app.scr_hensu[1211+3+char_idx]-5)] < 31 ){
 										cmd = btl_cmd_bup_tbl[app.scr_hensu[1211+3+char_idx]] + 3;
 									} else {
 										cmd = btl_cmd_bup_tbl[app.scr_hensu[1211+3+char_idx]] + 7;
 									}
 								}
 
-								draw_ptn_sub2( app, cmd, ax + KEY_DIR_1 + 5 + 62, ay + 8 + 6, 100, 100, 0, 100, alpha, 0, 0, 0, 0, 0, 0 );
+								draw_ptn_sub2( app, cmd, ax + 15 + 5 + 62, ay + 8 + 6, 100, 100, 0, 100, alpha, 0, 0, 0, 0, 0, 0 );
 							}
 						}
 
@@ -855,7 +855,7 @@ public partial class gameSystem
 						// 14 to 16 map to slots 0 to 2.
 						if( alpha == 100 ){
 							if( target_set_chk( app, char_idx ) != 0 ){
-								window_draw( app, ax + KEY_DIR_1 - 3, ay + 8 - 3, 136, 74, 262144, 3, 100 );
+								window_draw( app, ax + 15 - 3, ay + 8 - 3, 136, 74, 262144, 3, 100 );
 							}
 
 							sys_key_req( 14+i, 

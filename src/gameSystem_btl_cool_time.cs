@@ -46,7 +46,7 @@ public partial class gameSystem : MonoBehaviour
 				ret--;
 			}
 			else
-			if( btl_support_skl_chk(app) == KEY_DIR_15 )
+			if( btl_support_skl_chk(app) == 29 )
 			{
 				ret= (short)(ret - 3);
 			}

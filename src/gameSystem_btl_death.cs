@@ -42,7 +42,7 @@ public partial class gameSystem
 				// effects.
 				if(idx == app.btl_act_que_tbl[0])
 				{
-					app.other_flg |= KEY_DIR_2;
+					app.other_flg |= 16;
 					
 					app.bcombo_ply_flg = false;
 					/* コンボバーフラグをオフにする */
@@ -50,7 +50,7 @@ public partial class gameSystem
 					{
 						/* 死んだらフィーバーモードは解除する */
 						app.btl_fever_mode_flg = false; 
-						app.scr_hensu[554] -= KEY_DIR_19;
+						app.scr_hensu[554] -= 33;
 						Update_Counter(app, 1236, 1); /* [カウンタ]フィーバーモードアウト */
 						if(app.limit_burst_efe[0] != null)
 						{
@@ -617,9 +617,9 @@ public partial class gameSystem
 	}
 }
 else{
-		// With btl_esc_flg, the percent chance is KEY_DIR_6 plus one per extra overkill. The
+		// With btl_esc_flg, the percent chance is 20 plus one per extra overkill. The
 		// btl_drop_rnd_tbl row is chosen by rank, so a row must exist for every rank value.
-		drop_rnd = KEY_DIR_6;
+		drop_rnd = 20;
 		if(app.over_kill_num[idx] > 1)
 		{
 			drop_rnd += app.over_kill_num[idx] - 1;

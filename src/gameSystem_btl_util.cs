@@ -109,7 +109,7 @@ public partial class  gameSystem
 			app.btl_pha     = 7;
 			new_flg         = 0;
 			btl_main_char_cmd_keep( app, app.btl_act_que_tbl[0],app.selBtl,0 , app.main_koudou_data[0,2]);
-			app.cr_rnd_ofs = KEY_DIR_6;
+			app.cr_rnd_ofs = 20;
 		} else if( app.main_koudou_data[0,1] == 1 ){
 			//王子が防御
 			app.main_koudou_data[1,1] = 7;
@@ -117,8 +117,8 @@ public partial class  gameSystem
 			app.btl_pha = 5;
 			i = soubi_kouka_chk_sub(app,app.btl_act_que_tbl[0],166,1);
 			if( i != 0 ){
-				app.btl_pha     = KEY_DIR_18;
-				this.dam_draw_req( app, this.btl_area_chr_get(app,app.btl_chr_area[app.btl_act_que_tbl[0]]-3), this.btl_chr_hpmax_get(app,app.btl_act_que_tbl[0]), 0, KEY_DIR_14, 0 );
+				app.btl_pha     = 32;
+				this.dam_draw_req( app, this.btl_area_chr_get(app,app.btl_chr_area[app.btl_act_que_tbl[0]]-3), this.btl_chr_hpmax_get(app,app.btl_act_que_tbl[0]), 0, 28, 0 );
 			}
 		} else {
 			this.btl_main_char_cmd_keep( app, app.btl_act_que_tbl[0] , app.selBtl , 0 , (app.selUse+app.btl_ply_max) );
@@ -154,13 +154,13 @@ public partial class  gameSystem
 
 				btl_mini_pos_reset( app, idx );
 				// The saved scale is passed as a percentage. 1.5 becomes 150.
-				btl_chr_scale_req_set( app, idx, (int)(app.btl_chr_scale_kp[idx,0]*100), 60, KEY_DIR_6 );
+				btl_chr_scale_req_set( app, idx, (int)(app.btl_chr_scale_kp[idx,0]*100), 60, 20 );
 				// The paired character in area+3 is reset too, but only when that slot is not -1.
 				if( app.btl_chr_area[idx] < 3 && app.scr_hensu[1211+(app.btl_chr_area[idx]+3)] != -1 ){
 					int	no = btl_area_chr_get( app, app.btl_chr_area[idx]+3 );
 
 					btl_mini_pos_reset( app, no );
-					btl_chr_scale_req_set( app, no, (int)(app.btl_chr_scale_kp[no,0]*100), 60, KEY_DIR_6 );
+					btl_chr_scale_req_set( app, no, (int)(app.btl_chr_scale_kp[no,0]*100), 60, 20 );
 				}
 			}
 		}
@@ -175,9 +175,9 @@ public partial class  gameSystem
 		for( i=0 ; i<app.btl_ply_max ; i++ ){
 			chr_idx = app.scr_hensu[1211+app.btl_chr_area[i]];
 			if( app.btl_auto_flg ){
-				btl_animation_req( chr_idx, KEY_DIR_5, 0f, 0 );
+				btl_animation_req( chr_idx, 19, 0f, 0 );
 			} else {
-				obj_ani_end_set( app, chr_idx , anime_name_tbl[KEY_DIR_5] );
+				obj_ani_end_set( app, chr_idx , anime_name_tbl[19] );
 			}
 		}
 		// Enemy k uses object 8+k.
@@ -205,7 +205,7 @@ public partial class  gameSystem
 		}
 		for( i=app.btl_ply_max ; i<app.btl_chr_max ; i++ ){
 			anim = GSYS.cobj_data_obj[8+(i-app.btl_ply_max)].GetComponent< Animator >();
-			if( app.btl_chr_img_no[i] < KEY_DIR_14 ){
+			if( app.btl_chr_img_no[i] < 28 ){
 				//通常		1.5倍速
 				anim.speed = 1.5f*ply_speed;
 			} else {
@@ -221,9 +221,9 @@ public partial class  gameSystem
 		float	sca = 1.5f;
 
 		// Negative entries become -1 before the low byte is compared. Scale is 1.0 for type 8 or
-		// the KEY_DIR_19 byte, 1.3 for type 3, 1.3 for type 2 (1.2 when mode is non-zero), and 1.5
+		// the 33 byte, 1.3 for type 3, 1.3 for type 2 (1.2 when mode is non-zero), and 1.5
 		// otherwise.
-		if( app.monster_dat_tbl[mon_idx][1] == 8 || (app.monster_dat_tbl[mon_idx][0] < 0 ? -1 : app.monster_dat_tbl[mon_idx][0]&0xff) == KEY_DIR_19 ){
+		if( app.monster_dat_tbl[mon_idx][1] == 8 || (app.monster_dat_tbl[mon_idx][0] < 0 ? -1 : app.monster_dat_tbl[mon_idx][0]&0xff) == 33 ){
 			sca = 1.0f;
 		} else {
 			//大きさを修正する
@@ -282,7 +282,7 @@ public partial class  gameSystem
 		GameObject	look_obj;
 		int[]	effe_tbl = 
 		{
-			KEY_DIR_4,400,403,    KEY_DIR_5,401,404,    KEY_DIR_6,402,405,
+			18,400,403,    19,401,404,    20,402,405,
 			6,
 		};
 
@@ -333,23 +333,23 @@ public partial class  gameSystem
 		int	ret = 100;
 		int	now;
 
-		// Level is capped at KEY_DIR_11. When scr_flg[140] > 1, levels below 3 return 100, and
-		// levels from 3 up to KEY_DIR_1 are raised to KEY_DIR_1. The rate then climbs linearly
+		// Level is capped at 25. When scr_flg[140] > 1, levels below 3 return 100, and
+		// levels from 3 up to 15 are raised to 15. The rate then climbs linearly
 		// from table entry 1 and reaches the full difference at the cap. A g_mode outside 0..2
 		// returns 100.
-		if( emy_lv > KEY_DIR_11 ){
-			emy_lv = KEY_DIR_11;
+		if( emy_lv > 25 ){
+			emy_lv = 25;
 		}
 
 		if( g_mode == 0 ){
 			if( app.scr_flg[140] > 1 ){
 				if( emy_lv >= 3 ){
-					if( emy_lv < KEY_DIR_1 ){
-						emy_lv = KEY_DIR_1;
+					if( emy_lv < 15 ){
+						emy_lv = 15;
 					}
 					ret = game_lv_late[1];	//とりあえず最低値を入れる
-					ret+= ( game_lv_late[app.scr_flg[140]] - game_lv_late[1] ) * emy_lv / KEY_DIR_11;
-					if( emy_lv == KEY_DIR_1 && uwanose_flg != 0 ){
+					ret+= ( game_lv_late[app.scr_flg[140]] - game_lv_late[1] ) * emy_lv / 25;
+					if( emy_lv == 15 && uwanose_flg != 0 ){
 						ret += 100;	//上位属性
 					}
 				}
@@ -359,13 +359,13 @@ public partial class  gameSystem
 		} else if( g_mode == 1 ){
 			if( app.scr_flg[140] > 1 ){
 				if( emy_lv >= 3 ){
-					if( emy_lv < KEY_DIR_1 ){
-						emy_lv = KEY_DIR_1;
+					if( emy_lv < 15 ){
+						emy_lv = 15;
 					}
 					ret = game_lv_late[1];	//とりあえず最低値を入れる
-					ret+= ( game_lv_spd_late[app.scr_flg[140]] - game_lv_spd_late[1] ) * emy_lv / KEY_DIR_11;
-					if( emy_lv == KEY_DIR_1 && uwanose_flg != 0 ){
-						ret += KEY_DIR_ANA_ALL;	//上位属性
+					ret+= ( game_lv_spd_late[app.scr_flg[140]] - game_lv_spd_late[1] ) * emy_lv / 25;
+					if( emy_lv == 15 && uwanose_flg != 0 ){
+						ret += 50;	//上位属性
 					}
 				}
 			} else {
@@ -374,12 +374,12 @@ public partial class  gameSystem
 		} else if( g_mode == 2 ){
 			if( app.scr_flg[140] > 1 ){
 				if( emy_lv >= 3 ){
-					if( emy_lv < KEY_DIR_1 ){
-						emy_lv = KEY_DIR_1;
+					if( emy_lv < 15 ){
+						emy_lv = 15;
 					}
 					ret = game_lv_late[1];	//とりあえず最低値を入れる
-					ret+= ( game_lv_def_late[app.scr_flg[140]] - game_lv_def_late[1] ) * emy_lv / KEY_DIR_11;
-					if( emy_lv == KEY_DIR_1 && uwanose_flg != 0 ){
+					ret+= ( game_lv_def_late[app.scr_flg[140]] - game_lv_def_late[1] ) * emy_lv / 25;
+					if( emy_lv == 15 && uwanose_flg != 0 ){
 						ret += 75;	//上位属性
 					}
 				}
@@ -414,27 +414,27 @@ public partial class  gameSystem
 		int	sta,end;
 		int	i,j,new1;
 		int	we_num;
-		// -1 walks every skill below KEY_DIR_SHARP. A skill already set in block 808 is skipped.
+		// -1 walks every skill below 48. A skill already set in block 808 is skipped.
 		// Otherwise it is set when any of the three blocks from 763 has it. Only a single
-		// requested skill is also appended to the party list, up to KEY_DIR_16 entries.
+		// requested skill is also appended to the party list, up to 30 entries.
 		if( skl_idx != -1 ){
 			sta = skl_idx;
 			end = skl_idx+1;
 		} else {
 			sta = 0;
-			end = KEY_DIR_SHARP;
+			end = 48;
 		}
 
 		for( j=sta ; j<end ; j++ ){
-			if( sint_bit_get( app, app.scr_hensu,808,KEY_DIR_1,j+1 ) == 0 ){
+			if( sint_bit_get( app, app.scr_hensu,808,15,j+1 ) == 0 ){
 				for( i=0 ; i<=2 ; i++ ){
-					if( sint_bit_get(app,app.scr_hensu,763+(i*KEY_DIR_1),KEY_DIR_1,j+1) != 0 ){
-						sint_bit_set(app,app.scr_hensu,808,KEY_DIR_1,j+1,1);
+					if( sint_bit_get(app,app.scr_hensu,763+(i*15),15,j+1) != 0 ){
+						sint_bit_set(app,app.scr_hensu,808,15,j+1,1);
 						if( skl_idx != -1 ){
 							new1  = btl_tairetu_idx_get2( app, 3 );	//魔王
 							if( new1 != -1 ){
 								we_num = now_get_skill_max( app, new1 );
-								if( we_num < KEY_DIR_16 ){
+								if( we_num < 30 ){
 									app.btl_get_skill[new1][we_num] = (short)(j+1);
 								}
 							}
@@ -469,7 +469,7 @@ public partial class  gameSystem
 	{
 		int btn_icon_size = this.get_tap_icon_scale( app, 100, key );
 		// Color is scaled only when the sys_save flag and act_flg are both set.
-		if( app.sys_save[KEY_DIR_17] != 0 && act_flg != 0 ){
+		if( app.sys_save[31] != 0 && act_flg != 0 ){
 			col = this.icade_col_par_get() * col / 100;
 		}
 		set_ptn_zoom_ofs( app, btn_icon, 100, btn_icon_size );
@@ -516,7 +516,7 @@ public partial class  gameSystem
 	// 画像切り替え用のアイテム番号テーブルをクリアする
 	private void clearTbxPicChange()
 	{
-		for (int i = 0; i < KEY_DIR_18; i++) {
+		for (int i = 0; i < 32; i++) {
 			itemNumTbxTbl[i] = 0;
 		}
 		itemNumTbxTblMax = 0;
@@ -530,7 +530,7 @@ public partial class  gameSystem
 		
 		no = 0;
 		// The low 16 bits give the script start. Scanning stops at the 254 terminator. Items past
-		// KEY_DIR_18 are read over but not stored.
+		// 32 are read over but not stored.
 		i = app.scr_hensu[266] & 0xFFFF;
 		do {
 			i = getIdxScrCode(app, i, 255);
@@ -539,13 +539,13 @@ public partial class  gameSystem
 			}
 
 			j = get_byte_code(app, i);
-			if ( j == KEY_DIR_SC_DN ) {
+			if ( j == 13 ) {
 				i = getIdxScrCode(app, i, 236);
 				if ( i == -1 ) {
 					break;
 				}
 
-				if (no < KEY_DIR_18) {
+				if (no < 32) {
 					val = getItemNumScrData(app, i);
 					itemNumTbxTbl[no] = val;
 					no++;
@@ -842,10 +842,10 @@ public partial class  gameSystem
 	{
 		// rgb is a percentage per channel. Green 0x40 at 50 becomes 0x20. Alpha is always forced
 		// to 0xff.
-		int r = ((col >> KEY_DIR_2) & 0xff) * rgb / 100;
+		int r = ((col >> 16) & 0xff) * rgb / 100;
 		int g = ((col >> 8) & 0xff) * rgb / 100;
 		int b = (col & 0xff) * rgb / 100;
-		return (b & 0xff) | ((g & 0xff) << 8) | ((r & 0xff) << KEY_DIR_2) | unchecked((int)0xff000000);
+		return (b & 0xff) | ((g & 0xff) << 8) | ((r & 0xff) << 16) | unchecked((int)0xff000000);
 	}
 
 	// 2012/08/20(src: item_menu templ)
@@ -1203,12 +1203,12 @@ public partial class  gameSystem
 		{
 			int	ans , j;
 
-			j = fix_mul( cnt << KEY_DIR_SC_UP  , cnt << KEY_DIR_SC_UP  );
+			j = fix_mul( cnt << 12  , cnt << 12  );
 			j = fix_mul( j , x );
 
 			j = fix_mul(  j , x );
 
-			ans = fix_mul( 2*FIXED_NUM , cnt << KEY_DIR_SC_UP  ) + FIXED_NUM + dv;
+			ans = fix_mul( 2*FIXED_NUM , cnt << 12  ) + FIXED_NUM + dv;
 			dv = fix_div( j , ans );
 		}
 		if( flg > 0 ) {
@@ -1275,7 +1275,7 @@ public partial class  gameSystem
 		int max = 100;
 		// Rounds the angle to the nearest step and clamps it to 0..4095. Multiplying both
 		// differences by 10 leaves their ratio unchanged.
-		int add = search_fixpi * max / 128 / KEY_DIR_2;
+		int add = search_fixpi * max / 128 / 16;
 		deg = _atan2( (y2-y1)*10 , (x2-x1)*10 );
 		if( deg < 0 ){
 			deg = (search_fixpi*2)+deg;
@@ -1327,7 +1327,7 @@ public partial class  gameSystem
 	void btl_chr_work_init()
 	{
 		int i;
-		for( i=0 ; i<KEY_DIR_SC_UP ; i++ ){
+		for( i=0 ; i<12 ; i++ ){
 			gameLibWork.btl_chr_pos[i]    = 0;
 			gameLibWork.btl_chr_down_x[i] = 0;
 			gameLibWork.btl_chr_down_y[i] = 0;
@@ -1342,9 +1342,9 @@ public partial class  gameSystem
 	int pos_x_get( int idx , int x)
 	{
 		if( idx < gameLibWork.btl_ply_max ){
-			// Position 2 shifts player x by KEY_DIR_29. Enemies are unchanged.
+			// Position 2 shifts player x by 43. Enemies are unchanged.
 			if( gameLibWork.btl_chr_pos[idx] == 2 ){
-				x += KEY_DIR_29;
+				x += 43;
 			}
 		}
 		return x;

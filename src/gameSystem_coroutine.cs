@@ -83,15 +83,15 @@ public partial class gameSystem
 					app.map_put_size_y = (short)((screen_height+(60-1))/60);
 					app.map_cel_size=60;
 					app.map_cel_line_x=(short)((screen_width+(app.map_cel_size-1))/app.map_cel_size);
-					app.mini_map_put_size_x=KEY_DIR_10;
-					app.mini_map_put_size_y=KEY_DIR_10;
+					app.mini_map_put_size_x=24;
+					app.mini_map_put_size_y=24;
 				}else{
 					app.map_put_size_x = (short)((screen_width+(60-1))/60);
 					app.map_put_size_y = (short)((screen_height+(60-1))/60);
 					app.map_cel_size=60;
 					app.map_cel_line_x=(short)((screen_width+(app.map_cel_size-1))/app.map_cel_size);
-					app.mini_map_put_size_x=KEY_DIR_SHARP;
-					app.mini_map_put_size_y=KEY_DIR_SHARP;
+					app.mini_map_put_size_x=48;
+					app.mini_map_put_size_y=48;
 				}
 				mov_yuka_chk_init(app);
 				//--------------------------------------
@@ -117,7 +117,7 @@ public partial class gameSystem
 
 					// マップ上画像フォントセット
 					if( app.scr_hensu[460] <= 0 ){
-						char_font_set( app, KEY_DIR_18 );
+						char_font_set( app, 32 );
 					}else{
 						char_font_set( app, USER_KEY_BUTTON_MAX );
 					}
@@ -127,7 +127,7 @@ public partial class gameSystem
 					//--------------------------------------
 					// マップ上画像フォントセット
 					if( app.scr_hensu[460] <= 0 ){
-						char_font_set( app, KEY_DIR_18 );
+						char_font_set( app, 32 );
 					}else{
 						char_font_set( app, USER_KEY_BUTTON_MAX );
 					}
@@ -142,7 +142,7 @@ public partial class gameSystem
 			yield return 0;
 			//--------------------------------------
 			// ＳＥＴ
-			image_ptn_set_name_png(app, "set", 0, null, -1, 2, KEY_ALL_WORK_IDX );
+			image_ptn_set_name_png(app, "set", 0, null, -1, 2, 120 );
 			GC.Collect();
 			GC.WaitForPendingFinalizers();
 			GC.Collect();
@@ -151,7 +151,7 @@ public partial class gameSystem
 
 			//--------------------------------------
 			// ＳＥＴ１
-			image_ptn_set_name_png(app, "set1", KEY_DIR_SC_UP, null, -1, KEY_DIR_6, KEY_ALL_WORK_IDX );
+			image_ptn_set_name_png(app, "set1", 12, null, -1, 20, 120 );
 			//--------------------------------------
 			GC.Collect();
 			GC.WaitForPendingFinalizers();
@@ -198,18 +198,18 @@ public partial class gameSystem
 		app.air_ship_ofy=0;
 		app.air_ship_addy=0;
 		if( app.scr_flg[62]!=0 && app.scr_hensu[460] <= 0 ){
-			app.air_ship_ofy=KEY_DIR_4;
+			app.air_ship_ofy=18;
 			app.scr_flg[62]=0;
-			app.scr_flg[KEY_DIR_23]=(sbyte)airship_typ_get(app);
+			app.scr_flg[37]=(sbyte)airship_typ_get(app);
 			app.scr_flg[58]=0;
-			if( app.scr_flg[KEY_DIR_ANA_ALL4]==3 ){
+			if( app.scr_flg[53]==3 ){
 				efe_set(app, 11, 4, 480, 320, 0);
-				app.scr_flg[KEY_DIR_ANA_ALL4]=0;
+				app.scr_flg[53]=0;
 			}
 		}
 		if( app.continue_flg!=0 ){
-			if( app.scr_flg[KEY_DIR_23]==2 || app.scr_flg[KEY_DIR_23]==5 ){
-				app.air_ship_ofy=KEY_DIR_4;
+			if( app.scr_flg[37]==2 || app.scr_flg[37]==5 ){
+				app.air_ship_ofy=18;
 			}
 			if( app.scr_flg[60]!=0 ){
 				app.map_name_cancel=1;
@@ -224,10 +224,10 @@ public partial class gameSystem
 
 		// ゲームをはじめから始める処理（CONTINUE継続でない場合）
 		if( app.continue_flg==0 ) {
-			for(int i=0; i<KEY_DIR_6; i++) {
+			for(int i=0; i<20; i++) {
 				// ニクの実結果が有る場合は何もしない
 				if( app.niku_reset_cancel_flg!=0 && i<2 ) continue;
-				app.scr_hensu[KEY_DIR_26+i]=0;
+				app.scr_hensu[40+i]=0;
 			}
 			// リログ対策 20130622
 			app.encounter_init_flg=1;
@@ -255,7 +255,7 @@ public partial class gameSystem
  		//--------------------------------------
 		int idx=app.scr_hensu[461];
 		app.OldmapNum=app.mapNum;
-		idx &= KEY_DIR_1;	// マップ番号（侵入箇所別）
+		idx &= 15;	// マップ番号（侵入箇所別）
 		gctrl_map_ptn_tbl_get( app, app.scr_hensu[460], idx );
 		map_ex_ptn_tbl_get( app, app.scr_hensu[460], idx );
 		app.scr_min_x=app.scr_min_y=0;
@@ -316,9 +316,9 @@ public partial class gameSystem
 		//--------------------------------------
 		// 戦闘ステージデータのインデックス
 		app.scr_btl_field=-1;
-		if( app.scr_flg[KEY_DIR_ANA_ALL4]>=2 ){
+		if( app.scr_flg[53]>=2 ){
 			efe_set(app, 11, 4, 480, 320, 0);
-			app.scr_flg[KEY_DIR_ANA_ALL4]=0;
+			app.scr_flg[53]=0;
 		}
 		//--------------------------------------
 		if(map_escape_tbl[app.scr_hensu[421]][0]!=9999) {
@@ -831,7 +831,7 @@ public partial class gameSystem
 	// お守りチケット取得
 	public int GetTicket( GameLib app )
 	{
-		return app.ticket_hensu[KEY_DIR_3];
+		return app.ticket_hensu[17];
 	}
 	// お守りチケット加算
 	private void AddTicket( GameLib app, int value )
@@ -857,7 +857,7 @@ public partial class gameSystem
 		for( int i=0; i<app.ticket_hensuD2.Length; i++ ) app.ticket_hensuD2[i] = (sbyte)(srnd(app)%99);
 
 		// 最後にデータを取得
-		app.ticket_hensu[KEY_DIR_3] = set_value;
+		app.ticket_hensu[17] = set_value;
 	}
 
 	//-----------------------------------------------

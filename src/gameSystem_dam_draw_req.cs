@@ -23,28 +23,28 @@ public partial class gameSystem{
 
 		if (damage < 0) {	// 攻撃ダメージ
 
-			if (flg != KEY_DIR_12 && flg != 8) {
+			if (flg != 26 && flg != 8) {
 				// The clamp takes a positive magnitude, so the sign is flipped in and back out.
 				damage = damage_counter_stop(app, damage*-1, 0) * -1;
 				if (damage < 0) {
-					if (flg != KEY_DIR_11 && flg != KEY_DIR_15 && flg != KEY_DIR_18) {
+					if (flg != 25 && flg != 29 && flg != 32) {
 
 						if ((app.btl_chr_flg [idx] & 1) != 0 && idx >= app.btl_ply_max) {
 							damage = -1;
 						}
 
 						if (app.btl_com_dat == 1 || app.btl_com_dat == 9) {
-							// Flags 7 and KEY_DIR_10 are excluded so a reflected hit, itself
-							// queued with KEY_DIR_10, cannot be reflected again.
-							if ((app.btl_chr_flg2 [idx] & 65536) != 0 && flg != KEY_DIR_10 && flg != 7) {
-								dam_draw_req_sub (app, btl_main_chr_get (app, atk_chr), damage, wait, KEY_DIR_10);
+							// Flags 7 and 24 are excluded so a reflected hit, itself
+							// queued with 24, cannot be reflected again.
+							if ((app.btl_chr_flg2 [idx] & 65536) != 0 && flg != 24 && flg != 7) {
+								dam_draw_req_sub (app, btl_main_chr_get (app, atk_chr), damage, wait, 24);
 								damage = 0;
-							} else if ((app.btl_chr_flg [idx] & 536870912) != 0 && flg != KEY_DIR_10 && flg != 7) {
-								dam_draw_req_sub (app, btl_main_chr_get (app, atk_chr), damage, wait, KEY_DIR_10);
+							} else if ((app.btl_chr_flg [idx] & 536870912) != 0 && flg != 24 && flg != 7) {
+								dam_draw_req_sub (app, btl_main_chr_get (app, atk_chr), damage, wait, 24);
 								// Both bits are cleared, so this reflection works once.
 								app.btl_chr_flg [idx] &= ~(int)(536870912 | 8192);
 								damage = 0;
-							} else if (btl_flg_chk (app, idx, 8388608, 3) != 0 || (idx >= app.btl_ply_max && (app.monster_dat_tbl [idx - app.btl_ply_max] [KEY_DIR_7] & 8192) != 0)) {
+							} else if (btl_flg_chk (app, idx, 8388608, 3) != 0 || (idx >= app.btl_ply_max && (app.monster_dat_tbl [idx - app.btl_ply_max] [21] & 8192) != 0)) {
 								damage = 0;
 							} else if ((app.btl_chr_flg2 [idx] & 128) != 0) {
 								damage = -1;
@@ -57,30 +57,30 @@ public partial class gameSystem{
 									damage = -1;
 								}
 							} else if (app.btl_com_dat == 1) {
-								if ((app.btl_chr_flg3 [idx] & 32768) != 0 && flg != KEY_DIR_10 && flg != 7) {
-									dam_draw_req_sub (app, btl_main_chr_get (app, atk_chr), damage, wait, KEY_DIR_10);
+								if ((app.btl_chr_flg3 [idx] & 32768) != 0 && flg != 24 && flg != 7) {
+									dam_draw_req_sub (app, btl_main_chr_get (app, atk_chr), damage, wait, 24);
 									damage = 0;
-								} else if (idx < app.btl_ply_max && soubi_kouka_chk_sub (app, idx, 143, 1) != 0 && flg != KEY_DIR_10 && flg != 7) {
-									dam_draw_req_sub (app, btl_main_chr_get (app, atk_chr), damage, wait, KEY_DIR_10);
+								} else if (idx < app.btl_ply_max && soubi_kouka_chk_sub (app, idx, 143, 1) != 0 && flg != 24 && flg != 7) {
+									dam_draw_req_sub (app, btl_main_chr_get (app, atk_chr), damage, wait, 24);
 									if (soubi_kouka_chk_sub (app, idx, 143, 1) != 0) {
 										damage = 0;
 									}
 								}
 							}
-							if (damage != 0 && soubi_kouka_chk_sub (app, idx, 235, 1) != 0 && flg != KEY_DIR_10 && flg != 7) {
+							if (damage != 0 && soubi_kouka_chk_sub (app, idx, 235, 1) != 0 && flg != 24 && flg != 7) {
 								// A tenth goes back to atk_chr and the target keeps the rest. C#
 								// division truncates, so -57 sends -5 and leaves -52.
-								dam_draw_req_sub (app, atk_chr, damage / 10, wait, KEY_DIR_10);
+								dam_draw_req_sub (app, atk_chr, damage / 10, wait, 24);
 								damage -= damage / 10;
 							}
 
 						} else if (app.btl_com_dat == 2) {
-							if ((app.btl_chr_flg [idx] & 8192) != 0 && flg != KEY_DIR_10 && flg != 7) {
-								dam_draw_req_sub (app, btl_main_chr_get (app, atk_chr), damage, wait, KEY_DIR_10);
+							if ((app.btl_chr_flg [idx] & 8192) != 0 && flg != 24 && flg != 7) {
+								dam_draw_req_sub (app, btl_main_chr_get (app, atk_chr), damage, wait, 24);
 								app.btl_chr_flg [idx] &= ~(int)(536870912 | 8192);
 								damage = 0;
-							} else if ((app.btl_chr_flg2 [idx] & 16384) != 0 && flg != KEY_DIR_10 && flg != 7) {
-								dam_draw_req_sub (app, btl_main_chr_get (app, atk_chr), damage, wait, KEY_DIR_10);
+							} else if ((app.btl_chr_flg2 [idx] & 16384) != 0 && flg != 24 && flg != 7) {
+								dam_draw_req_sub (app, btl_main_chr_get (app, atk_chr), damage, wait, 24);
 								damage = 0;
 							} else if (btl_flg_chk (app, idx, 4194304, 3) != 0) {
 								damage = 0;
@@ -103,11 +103,11 @@ public partial class gameSystem{
 						}
 
 						switch (flg) {
-						case KEY_DIR_11:
+						case 25:
 						case 27:
 							break;
 						default:
-							if (flg != KEY_DIR_14 && flg != KEY_DIR_15 && flg != KEY_DIR_18 && flg != KEY_DIR_6 && flg != 1 && flg != KEY_DIR_16 && flg != KEY_DIR_17 && damage != 0) {
+							if (flg != 28 && flg != 29 && flg != 32 && flg != 20 && flg != 1 && flg != 30 && flg != 31 && damage != 0) {
 								if (idx >= app.btl_ply_max && app.btl_emy_no [idx - app.btl_ply_max] == 999 && app.kuishibari_chk) {
 									// A combo count of 0 still deals -1, so the hit is never lost.
 									damage = app.skl_combo_num * -1;
@@ -127,11 +127,11 @@ public partial class gameSystem{
 				}
 
 				switch (flg) {
-				case KEY_DIR_11:
+				case 25:
 				case 27:
 					break;
 				default:
-					if (flg != KEY_DIR_14 && flg != KEY_DIR_15 && flg != KEY_DIR_18 && flg != KEY_DIR_6 && flg != 1 && flg != KEY_DIR_16 && flg != KEY_DIR_17) {
+					if (flg != 28 && flg != 29 && flg != 32 && flg != 20 && flg != 1 && flg != 30 && flg != 31) {
 						// This flag turns the attack into healing. flg is reset to 0 so later code
 						// treats the number as a plain value.
 						if ((app.btl_chr_flg2 [idx] & 1048576) != 0) {
@@ -198,11 +198,11 @@ public partial class gameSystem{
 
 			switch (flg) {
 			case 8:
-			case KEY_DIR_11:
+			case 25:
 			case 27:
 				break;
 			default:
-				if (flg != KEY_DIR_14 && flg != KEY_DIR_15 && flg != KEY_DIR_18 && flg != KEY_DIR_6 && flg != 1 && flg != KEY_DIR_16 && flg != KEY_DIR_17 && (app.btl_chr_flg2 [idx] & 1048576) != 0) {
+				if (flg != 28 && flg != 29 && flg != 32 && flg != 20 && flg != 1 && flg != 30 && flg != 31 && (app.btl_chr_flg2 [idx] & 1048576) != 0) {
 					damage *= -1;
 				}
 				break;

@@ -165,7 +165,7 @@ public partial class gameSystem
 
             if ((m != o) || (n != p))
             {
-                shared_data.sys_window_flg |= KEY_DIR_2;
+                shared_data.sys_window_flg |= 16;
                 fd = 255;
                 // A talk_chk mode-3 value in (atrWlk[3], atrWlk[5]] starts the sliding key
                 // handling, unless spike_chk reports a spike.
@@ -268,10 +268,10 @@ public partial class gameSystem
 
                     if ((app.gchr_flg[num] & SYS_KEY_BUTTON_MOVE_END) == 0)
                     {
-                        // When the key is held, or sys_save[KEY_DIR_14] is above 1, the direction
+                        // When the key is held, or sys_save[28] is above 1, the direction
                         // comes from the pad and any queued next position is dropped. Otherwise it
                         // comes from the queued position.
-                        if (app.sys_save[KEY_DIR_14] > 1 || (app.joy & gameSystem.DEF_KEY_MOVE) != 0)
+                        if (app.sys_save[28] > 1 || (app.joy & gameSystem.DEF_KEY_MOVE) != 0)
                         {
                             sav = key_vect_get(app.joy);
                             if (app.ply_next_pos_x != -1 || app.ply_next_pos_y != -1)
@@ -342,13 +342,13 @@ public partial class gameSystem
                         }
 
                         // esm set means the walk must not continue. Causes are a talk target with
-                        // move type KEY_DIR_2, an event that starts, a fall, or a mode-99 talk_chk
+                        // move type 16, an event that starts, a fall, or a mode-99 talk_chk
                         // id up to atrWlk[3].
                         bool esm = false;
                         tid = talk_chk(app, num, (short)q, (short)a, (sbyte)sav, 0);
                         if (tid != -1)
                         {
-                            if (app.gchr_move_type[tid] == KEY_DIR_2)
+                            if (app.gchr_move_type[tid] == 16)
                             {
                                 esm = true;
                             }
@@ -402,7 +402,7 @@ public partial class gameSystem
                                 app.gchr_object_x[num] = (short)csm;
                                 app.gchr_object_y[num] = (short)dsm;
                                 app.player_walk_end_flg &= ~4;
-                                shared_data.sys_window_flg |= KEY_DIR_2;
+                                shared_data.sys_window_flg |= 16;
                                 fd = 255;
                                 if (app.atrWlk[5] > 0)
                                 {
@@ -482,7 +482,7 @@ public partial class gameSystem
     /// </summary>
     int chr_nuru_move_chk(GameLib app, int num, int vec, int speed)
     {
-        if (app.sys_save[KEY_DIR_14] == 0)
+        if (app.sys_save[28] == 0)
         {
             if (app.ply_next_pos_x != -1 || app.gchr_char_type[num] != 0 || (app.gchr_flg[num] & SYS_KEY_BUTTON_MOVE_END) != 0 || app.worpWalkOld > 0)
             {
@@ -549,7 +549,7 @@ public partial class gameSystem
                         }
                         if (tsm >= 0)
                         {
-                            if (app.gchr_char_type[tsm] == 4 || app.scr_flg[KEY_DIR_1] != 0)
+                            if (app.gchr_char_type[tsm] == 4 || app.scr_flg[15] != 0)
                             {
                                 return 0;
                             }
@@ -642,7 +642,7 @@ public partial class gameSystem
         l = 0;
 
 
-        if (num == app.plyIdx && (app.scr_hensu[4084] & KEY_DIR_SC_UP) != 0)
+        if (num == app.plyIdx && (app.scr_hensu[4084] & 12) != 0)
         {
             l = 1;
         }
@@ -652,7 +652,7 @@ public partial class gameSystem
         {
 
             // The caller, the acting character, the sub character, type 14, off-screen, dead and
-            // KEY_DIR_18-flagged characters never count.
+            // 32-flagged characters never count.
             if (a == num || a == app.ply_act_num || a == app.ply_sub_num || app.gchr_char_type[a] == 14)
             {
                 continue;
@@ -663,16 +663,16 @@ public partial class gameSystem
             if (chk_scr_area(app, a, (int)app.gchr_x[a], (int)app.gchr_y[a], 0, 0) == true)
             {
 
-                if (gchr_chk_life(app, a) == true && ((app.gchr_flg[a] & KEY_DIR_18) == 0))
+                if (gchr_chk_life(app, a) == true && ((app.gchr_flg[a] & 32) == 0))
                 {
-                    // Types 2, 9, 11 and KEY_DIR_SC_UP are only tested when mod is nonzero. They
+                    // Types 2, 9, 11 and 12 are only tested when mod is nonzero. They
                     // are then treated as one full 60-pixel cell, whatever their size.
-                    if ((mod != 0) || ((app.gchr_char_type[a] != 2) && (app.gchr_char_type[a] != 9) && (app.gchr_char_type[a] != 11) && (app.gchr_char_type[a] != KEY_DIR_SC_UP)))
+                    if ((mod != 0) || ((app.gchr_char_type[a] != 2) && (app.gchr_char_type[a] != 9) && (app.gchr_char_type[a] != 11) && (app.gchr_char_type[a] != 12)))
                     {
 
                         f = app.gchr_x[a];
                         g = app.gchr_y[a];
-                        if ((app.gchr_char_type[a] != 2) && (app.gchr_char_type[a] != 9) && (app.gchr_char_type[a] != 11) && (app.gchr_char_type[a] != KEY_DIR_SC_UP))
+                        if ((app.gchr_char_type[a] != 2) && (app.gchr_char_type[a] != 9) && (app.gchr_char_type[a] != 11) && (app.gchr_char_type[a] != 12))
                         {
                             h = (app.gchr_x[a] + (app.gchr_atr_size_x[a] - 1));
                             i = (app.gchr_y[a] + (app.gchr_atr_size_y[a] - 1));
@@ -719,7 +719,7 @@ public partial class gameSystem
     }
 
     /// <summary>
-    /// Here x/y are cell indices, not pixels. The result is 2 when the height has all KEY_DIR_1
+    /// Here x/y are cell indices, not pixels. The result is 2 when the height has all 15
     /// bits set, 1 at wall level, else 0.
     /// </summary>
     int spc_land_hit_chk(GameLib app, int num, int x, int y)
@@ -727,8 +727,8 @@ public partial class gameSystem
         int q, a;
 
         int fsm = 0;
-        q = ((app.map_dat_height[x][y]) & KEY_DIR_1);
-        if (q == KEY_DIR_1)
+        q = ((app.map_dat_height[x][y]) & 15);
+        if (q == 15)
         {
             return 2;
         }
@@ -743,7 +743,7 @@ public partial class gameSystem
 
     /// <summary>
     /// Tests the four corners of the box at x/y in the order move_point_tbl2 gives for the facing.
-    /// Returns 0 when blocked, 1 when passable, and 2 when passable with some corner at KEY_DIR_1
+    /// Returns 0 when blocked, 1 when passable, and 2 when passable with some corner at 15
     /// height. toti_kaidan_chk on any corner also yields 0.
     /// </summary>
     int land_hit_chk(GameLib app, int num, int x, int y)
@@ -799,24 +799,24 @@ public partial class gameSystem
             }
             g = map_hit_get(app, num, i, l, 0);
 
-            h = ((app.map_dat_height[i][l]) & KEY_DIR_1);
-            if (h == KEY_DIR_1)
+            h = ((app.map_dat_height[i][l]) & 15);
+            if (h == 15)
             {  /* 空中 */
                 p = 1;
             }
 
             o = map_hit_get(app, num, (d / 60), (e / 60), 0);
-            // Going from one tile at atrWlk[KEY_DIR_9] or above to another is blocked when the
+            // Going from one tile at atrWlk[23] or above to another is blocked when the
             // corner height differs from the height stored for that corner.
-            if (o >= app.atrWlk[KEY_DIR_9] && g >= app.atrWlk[KEY_DIR_9] && h != app.gchr_height[num][move_point_tbl2[f][a]])
+            if (o >= app.atrWlk[23] && g >= app.atrWlk[23] && h != app.gchr_height[num][move_point_tbl2[f][a]])
             {
                 g = app.atrWlk[1];
                 break;
             }
             // The partial-tile ranges are tested in ascending threshold order, so
-            // atrWlk[KEY_DIR_8] < [11] < [KEY_DIR_1] < [KEY_DIR_5] must hold. A negative sub-check
+            // atrWlk[22] < [11] < [15] < [19] must hold. A negative sub-check
             // result clears the corner.
-            if ((g > app.atrWlk[KEY_DIR_8]) && (h < KEY_DIR_1))
+            if ((g > app.atrWlk[22]) && (h < 15))
             {
                 if (g <= app.atrWlk[11])
                 {
@@ -825,7 +825,7 @@ public partial class gameSystem
                         g = 0;
                     }
                 }
-                else if (g <= app.atrWlk[KEY_DIR_1])
+                else if (g <= app.atrWlk[15])
                 {
 
                     if (L_hit_chk(app, g, move_point_tbl2[f][a], d, e, b, c, i, l) < 0)
@@ -834,7 +834,7 @@ public partial class gameSystem
                     }
 
                 }
-                else if (g <= app.atrWlk[KEY_DIR_5])
+                else if (g <= app.atrWlk[19])
                 {
 
                     if (blk_hit_chk(app, g, move_point_tbl2[f][a], x, y, m, n, i, l) < 0)
@@ -844,7 +844,7 @@ public partial class gameSystem
 
                 }
             }
-            else if (h >= KEY_DIR_1)
+            else if (h >= 15)
             {
                 if (toti_kaidan_chk(app, g) == true)
                 {
@@ -988,11 +988,11 @@ public partial class gameSystem
         else if (act == 5 || act == 10)
         {
 
-            if (shared_data.syswindow_key_on_wait < KEY_DIR_8)
+            if (shared_data.syswindow_key_on_wait < 22)
             {
-                shared_data.syswindow_key_on_wait = KEY_DIR_8;
+                shared_data.syswindow_key_on_wait = 22;
             }
-            snd_req_sub(app, KEY_DIR_14, 1);
+            snd_req_sub(app, 28, 1);
 
             e = app.gchr_muki[app.plyIdx];
 
@@ -1027,7 +1027,7 @@ public partial class gameSystem
                         // its stored spot on both axes.
                         if (wa > 8 || wb > 8)
                         {
-                            app.ply_act_mov_sub[t + 1] = (short)(app.gchr_y[app.plyIdx] - KEY_ALL_WORK_IDX - 60 / cel_move_cnt);
+                            app.ply_act_mov_sub[t + 1] = (short)(app.gchr_y[app.plyIdx] - 120 - 60 / cel_move_cnt);
                             app.ply_act_mov_sub[t] = app.gchr_x[app.plyIdx];
                             app.gchr_spd_y[num] = -10;
                         }
@@ -1041,7 +1041,7 @@ public partial class gameSystem
                     }
                     else
                     {
-                        app.ply_act_mov_sub[t + 1] = (short)(app.gchr_y[app.plyIdx] - KEY_ALL_WORK_IDX - 60 / cel_move_cnt);
+                        app.ply_act_mov_sub[t + 1] = (short)(app.gchr_y[app.plyIdx] - 120 - 60 / cel_move_cnt);
                         app.ply_act_mov_sub[t] = app.gchr_x[app.plyIdx];
                         app.gchr_spd_y[num] = -10;
                     }
@@ -1110,14 +1110,14 @@ public partial class gameSystem
             app.scr_hensu[3874 + app.ply_sub_num] = app.gchr_object_x[app.ply_sub_num];
             app.scr_hensu[3876 + app.ply_sub_num] = app.gchr_object_y[app.ply_sub_num];
         }
-        else if (act >= 11 && act <= KEY_DIR_SC_DN)
+        else if (act >= 11 && act <= 13)
         {
 
             // An action already running for the same character is not restarted.
             if (num != app.ply_act_num || app.ply_act_flg != act)
             {
 
-                shared_data.sys_key_req_wait = KEY_DIR_1;
+                shared_data.sys_key_req_wait = 15;
                 if (num < 2 && app.ply_act_flg == 11)
                 {
                     if (num != app.ply_act_num)
@@ -1127,7 +1127,7 @@ public partial class gameSystem
                 }
                 else
                 {
-                    snd_req_sub(app, KEY_DIR_10, 1);
+                    snd_req_sub(app, 24, 1);
                 }
                 app.ply_act_mov_pos[t] = app.chr_eve_pos_x;
                 app.ply_act_mov_pos[t + 1] = app.chr_eve_pos_y;
@@ -1143,7 +1143,7 @@ public partial class gameSystem
                 }
                 app.ply_act_flg = act;
                 dd = sub_deg_get(app, app.gchr_x[num], app.gchr_y[num], app.chr_eve_pos_x, app.chr_eve_pos_y);
-                chr_spd_set(app, num, dd, 60 / cel_move_cnt * KEY_DIR_18);
+                chr_spd_set(app, num, dd, 60 / cel_move_cnt * 32);
                 app.draw_chr_zoom = 100;
                 app.draw_chr_zoom_fall[0] = app.draw_chr_zoom_fall[1] = 100;
                 app.draw_fall_line = 0;
@@ -1164,7 +1164,7 @@ public partial class gameSystem
                         app.old_ply_act_num = -1;
                     }
                     app.ply_act_num = num;
-                    app.scr_hensu[4084] |= KEY_DIR_18;
+                    app.scr_hensu[4084] |= 32;
                 }
                 else
                 {
@@ -1174,7 +1174,7 @@ public partial class gameSystem
                     }
                     else
                     {
-                        app.scr_hensu[4084] |= KEY_DIR_18;
+                        app.scr_hensu[4084] |= 32;
                     }
                 }
             }

@@ -580,7 +580,7 @@ public partial class gameSystem
 												// n*7.
 												drawString_sub( app, item_nam_tbl[(int)app.have_item_list[itemOfs*7+(j*7)]], x+6+16+drawFlg%4*220, y+60+22+(int)(posMax/4)*16+j/4*9, 0 );
 												if( tex_fbx_chg_soubi_chk( app.have_item_list[itemOfs*7+(j*7)]) != 0 ){
-													draw_ptn_sub2(  app, KEY_DIR_20, x+6+16+drawFlg%4*220-6, y+60+22+(int)(posMax/4)*16+j/4*9+1, 70,70, 0, 100, 100, 0, 0, 0, 0, 0, 0 );
+													draw_ptn_sub2(  app, 34, x+6+16+drawFlg%4*220-6, y+60+22+(int)(posMax/4)*16+j/4*9+1, 70,70, 0, 100, 100, 0, 0, 0, 0, 0, 0 );
 												}
 												drawFlg++;
 											}
@@ -627,7 +627,7 @@ public partial class gameSystem
 									// The legend text starts with a full-width space, and the
 									// marker sprite is drawn into it at the text's left edge minus
 									// 5.
-									draw_ptn_sub2(  app, KEY_DIR_20, 480-get_str_width( address ) / 2-5, 248+31-3-2+2, 100, 100, 0, 100, 100, 0, 0, 0, 0, 0, 0 );
+									draw_ptn_sub2(  app, 34, 480-get_str_width( address ) / 2-5, 248+31-3-2+2, 100, 100, 0, 100, 100, 0, 0, 0, 0, 0, 0 );
 								}
 
 								menu_allow_draw( app, 10, 892, 288);
@@ -640,7 +640,7 @@ public partial class gameSystem
 								__setColor( app, dx );
 
 								drawString_sub( app, address, 480, 248-3-3+2, 9 );
-								draw_ptn_sub2(  app, KEY_DIR_20, 480-get_str_width( address ) / 2-5, 250+0-3-3+2, 100, 100, 0, 100, 100, 0, 0, 0, 0, 0, 0 );
+								draw_ptn_sub2(  app, 34, 480-get_str_width( address ) / 2-5, 250+0-3-3+2, 100, 100, 0, 100, 100, 0, 0, 0, 0, 0, 0 );
 
 							}
 

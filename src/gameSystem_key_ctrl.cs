@@ -282,10 +282,10 @@ public partial class gameSystem : MonoBehaviour
 	public int chk_sensor_deg(int degx, int degy, int degz)
 	{
 		// Each axis must lie inside its window: x outside (90, 270) exclusive, y outside
-		// (KEY_DIR_31, 295), and z within [KEY_DIR_16, 70].
+		// (45, 295), and z within [30, 70].
 		if (degx > 90 && degx < 270) return 0;
-		if (degy > KEY_DIR_31 && degy < 295) return 0;
-		if (degz < KEY_DIR_16 || degz > 70) return 0;
+		if (degy > 45 && degy < 295) return 0;
+		if (degz < 30 || degz > 70) return 0;
 		return 1;
 	}
 
@@ -364,11 +364,11 @@ public partial class gameSystem : MonoBehaviour
 		}
 
 		asobix_offset = _katamuki_key_work._key_asobix;
-		// While an up/down bit is set, the left/right dead zone is scaled by KEY_ALL_WORK_IDX as a
+		// While an up/down bit is set, the left/right dead zone is scaled by 120 as a
 		// percentage, with integer division. Example: 20 * 50 / 100 = 10.
 		if ((_katamuki_key_work._katamuki_key & 9) != 0)
 		{
-			asobix_offset = asobix_offset * KEY_ALL_WORK_IDX / 100;
+			asobix_offset = asobix_offset * 120 / 100;
 		}
 		if (result_x >= asobix_offset)
 		{
@@ -496,7 +496,7 @@ public partial class gameSystem : MonoBehaviour
 				// is cleared. A second call in the dead zone therefore reports no direction.
 				if (japan)
 				{
-					if (all_dir < KEY_DIR_6)
+					if (all_dir < 20)
 					{
 						shared_data.analog_key_dir_flg = old_key;
 						shared_data.analog_key_dir_flg_old = old_key;
@@ -506,7 +506,7 @@ public partial class gameSystem : MonoBehaviour
 				}
 				else
 				{
-					if (all_dir < KEY_DIR_8)
+					if (all_dir < 22)
 					{
 						shared_data.analog_key_dir_flg = old_key;
 						shared_data.analog_key_dir_flg_old = old_key;

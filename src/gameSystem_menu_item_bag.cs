@@ -31,7 +31,7 @@ public partial class gameSystem
 					{
 						app.selAsk = kIdx;
 						if ( touch_mode==0 )
-						{	snd_req_sub( app, gameSystem.KEY_DIR_9, 1 );	}
+						{	snd_req_sub( app, 23, 1 );	}
 						else
 						{	ansFlg = 1;	}
 					}
@@ -41,7 +41,7 @@ public partial class gameSystem
 
 				if ( ( app.joyTrg & gameSystem._KEY_DIR_SELECT )!=0 || ansFlg != 0 )
 				{
-					snd_req_sub( app, gameSystem.KEY_DIR_10, 1 );	// 決定音再生
+					snd_req_sub( app, 24, 1 );	// 決定音再生
 
 					if ( app.selAsk==1 )
 					{
@@ -88,7 +88,7 @@ public partial class gameSystem
 				else
 				if ( ( app.joyTrg & 0xC0 )!=0 )
 				{				// 上下
-					snd_req_sub( app, gameSystem.KEY_DIR_9, 1 );	// 選択音再生
+					snd_req_sub( app, 23, 1 );	// 選択音再生
 					// Only two answers. selAsk 1 confirms the discard.
 					app.selAsk = (( app.selAsk + 1) & 1);
 				}
@@ -99,7 +99,7 @@ public partial class gameSystem
 				// empty list hands focus back to the category row.
 				if ( ( app.joyTrg & 0x4400 )!=0 )
 				{
-					snd_req_sub( app, gameSystem.KEY_DIR_10, 1 );	// 決定音再生
+					snd_req_sub( app, 24, 1 );	// 決定音再生
 					app.mnuFlg &= (~0x08000000);	app.use_item_num = -1;
 					app.genCnt = 0;
 					if ( app.have_item_list_max <= 0 )
@@ -120,7 +120,7 @@ public partial class gameSystem
 					idx = get_sc_key_idx( app.joyTrg & 0x7C000 );
 					if ( app.selGrp != idx )
 					{
-						snd_req_sub( app, gameSystem.KEY_DIR_9, 1 );	// 選択音再生
+						snd_req_sub( app, 23, 1 );	// 選択音再生
 						app.selGrp = idx;
 						app.itemIdx = 0;
 						app.itemIdxSta = 0;
@@ -136,7 +136,7 @@ public partial class gameSystem
 					else
 					if ( app.selSys == 0 && app.have_item_list_max > 0 )
 					{
-						snd_req_sub( app, gameSystem.KEY_DIR_10, 1 );	// 決定音再生
+						snd_req_sub( app, 24, 1 );	// 決定音再生
 						app.selSys = 1;
 					}
 					listFlg = 1;
@@ -148,7 +148,7 @@ public partial class gameSystem
 					// page start. Tapping the row that is already selected counts as a confirm.
 					idx = get_sc_key_idx( app.joyOldOffTrg & 0x7F80000 ) - ( 5 - app.itemIdxSta );
 					if ( app.itemIdx != idx )
-					{	snd_req_sub( app, gameSystem.KEY_DIR_9, 1 );	
+					{	snd_req_sub( app, 23, 1 );	
 						app.itemIdx = idx;	}
 					else
 					{	ansFlg = 1;	}
@@ -183,7 +183,7 @@ public partial class gameSystem
 					{
 						if ( ( app.joyTrg & 1 ) != 0 )
 						{
-								snd_req_sub( app, gameSystem.KEY_DIR_9, 1 );	// 選択音再生
+								snd_req_sub( app, 23, 1 );	// 選択音再生
 								app.selSys = 1;	// リスト移動のみ
 								// Puts the cursor on the last row of the page, stepping back by 2
 								// to keep the same column. Example: csrMax 8, start 8, 11 items:
@@ -194,7 +194,7 @@ public partial class gameSystem
 						}
 						else if ( ( app.joyTrg & 8 ) != 0 )
 						{
-								snd_req_sub( app, gameSystem.KEY_DIR_9, 1 );	// 選択音再生
+								snd_req_sub( app, 23, 1 );	// 選択音再生
 								app.selSys = 1;	// リスト移動のみ
 								app.itemIdx = app.itemIdxSta;
 						}
@@ -213,11 +213,11 @@ public partial class gameSystem
 						{
 							// The page window sits 28 pixels lower in battle, the same pgOfsY used
 							// when drawing. Page count rounds up: 17 items at 8 per page gives 3.
-							kIdx = page_window_touch_ctrl( app, 480, 194, gameSystem.KEY_DIR_14, gameSystem.KEY_DIR_22, ( app.have_item_list_max + csrMax - 1 ) / csrMax, app.itemIdxSta / csrMax );
+							kIdx = page_window_touch_ctrl( app, 480, 194, 28, 36, ( app.have_item_list_max + csrMax - 1 ) / csrMax, app.itemIdxSta / csrMax );
 						}
 						else
 						{
-							kIdx = page_window_touch_ctrl( app, 480, 166, gameSystem.KEY_DIR_14, gameSystem.KEY_DIR_22, ( app.have_item_list_max + csrMax - 1 ) / csrMax, app.itemIdxSta / csrMax );
+							kIdx = page_window_touch_ctrl( app, 480, 166, 28, 36, ( app.have_item_list_max + csrMax - 1 ) / csrMax, app.itemIdxSta / csrMax );
 						}
 						if ( kIdx > 0 )
 						{
@@ -225,7 +225,7 @@ public partial class gameSystem
 							// the touch state.
 							if ( ( kIdx - 1 ) != ( app.itemIdxSta / csrMax ) )
 							{
-								snd_req_sub( app, gameSystem.KEY_DIR_10, 1 );	// 決定音再生
+								snd_req_sub( app, 24, 1 );	// 決定音再生
 								menu_flick_set( app, ( kIdx - 1 ), app.itemIdxSta, csrMax, 0 );
 							}
 							else
@@ -258,10 +258,10 @@ public partial class gameSystem
 
 									if ( app.battle_flg )
 									{
-										// Items of effect type KEY_DIR_13 are refused only when
+										// Items of effect type 27 are refused only when
 										// the living count plus the excluded count equals
 										// btl_ply_max.
-										if ( item_dat_tbl[app.have_item_list[app.itemIdx]][2] != gameSystem.KEY_DIR_13 || item_dat_tbl[app.have_item_list[app.itemIdx]][2] == gameSystem.KEY_DIR_25 || living_chr_get( app, 0 ) + jyogai_chk( app, 0 ) != app.btl_ply_max )
+										if ( item_dat_tbl[app.have_item_list[app.itemIdx]][2] != 27 || item_dat_tbl[app.have_item_list[app.itemIdx]][2] == 39 || living_chr_get( app, 0 ) + jyogai_chk( app, 0 ) != app.btl_ply_max )
 										{
 											if ( exp_up_item_use_chk( app, app.have_item_list[app.itemIdx] ) != 0 )
 											{
@@ -279,10 +279,10 @@ public partial class gameSystem
 												app.itemIdxKeep = app.itemIdx;
 												app.itemIdxStaKeep = app.itemIdxSta;
 												
-												// KEY_DIR_15 items go to phase 7 with the skill
+												// 29 items go to phase 7 with the skill
 												// taken from column 4 of the effect table. All
 												// others go to phase 6.
-												if ( item_dat_tbl[app.have_item_list[app.itemIdx]][2] == gameSystem.KEY_DIR_15 )
+												if ( item_dat_tbl[app.have_item_list[app.itemIdx]][2] == 29 )
 												{
 													app.area_check=0;
 													app.btl_pha = 7;
@@ -298,7 +298,7 @@ public partial class gameSystem
 												if ( ( app.joyTrg & gameSystem._KEY_DIR_SELECT )!=0 )
 												{	app.tap_key_select = true;	}
 												
-												snd_req_sub( app, gameSystem.KEY_DIR_10, 1	);
+												snd_req_sub( app, 24, 1	);
 												app.ret_btl_pha[app.ret_btl_pha_idx++] = idx;
 											}
 										}
@@ -313,23 +313,23 @@ public partial class gameSystem
 										// mapping.
 										if ( app.have_item_list[app.itemIdx] >= 305 )
 										{	pageMax = 600; idx -=  305;	}
-										if ( app.scr_flg[pageMax + idx] != 0 && ( item_dat_tbl[app.have_item_list[app.itemIdx]][0] & gameSystem.KEY_DIR_2 )!=0 )
+										if ( app.scr_flg[pageMax + idx] != 0 && ( item_dat_tbl[app.have_item_list[app.itemIdx]][0] & 16 )!=0 )
 										{
 											kIdx = item_dat_tbl[app.have_item_list[app.itemIdx]][2];
-											snd_req_sub( app, gameSystem.KEY_DIR_10, 1	);
+											snd_req_sub( app, 24, 1	);
 											app.sftKeyChg2 = 0;
 											app.max_use_flg = 0;
 											// These effect types use a two-entry selection
 											// (item_use_mode 2). All other usable items pick a
 											// target from the party or from the leaders.
-											if ( kIdx == gameSystem.KEY_DIR_24 || kIdx == gameSystem.KEY_DIR_26 || kIdx == gameSystem.KEY_DIR_27 || kIdx == 62 || kIdx == 77 ||
-													( kIdx >= 6 && kIdx <=8 ) || ( kIdx >= gameSystem.KEY_DIR_4 && kIdx <= gameSystem.KEY_DIR_5 ) || item_dat_tbl[app.have_item_list[app.itemIdx]][0] == gameSystem.KEY_DIR_6 )
+											if ( kIdx == 38 || kIdx == 40 || kIdx == 41 || kIdx == 62 || kIdx == 77 ||
+													( kIdx >= 6 && kIdx <=8 ) || ( kIdx >= 18 && kIdx <= 19 ) || item_dat_tbl[app.have_item_list[app.itemIdx]][0] == 20 )
 											{
 												// Blocked uses show a dialog and leave the menu
 												// state unchanged.
-												if ( ( kIdx == gameSystem.KEY_DIR_26 && ( map_escape_tbl[app.scr_hensu[421]][0] < 0 || app.scr_hensu[425] != 0 ) ) ||
-														( kIdx == gameSystem.KEY_DIR_27 && app.scr_hensu[1250] != 0 ) ||
-														( kIdx == gameSystem.KEY_DIR_24 && app.scr_flg[183] != 0 ) )
+												if ( ( kIdx == 40 && ( map_escape_tbl[app.scr_hensu[421]][0] < 0 || app.scr_hensu[425] != 0 ) ) ||
+														( kIdx == 41 && app.scr_hensu[1250] != 0 ) ||
+														( kIdx == 38 && app.scr_flg[183] != 0 ) )
 												{
 													app.sftKeyChg	=	0;
 													app.dialogFlg	=	2;
@@ -347,7 +347,7 @@ public partial class gameSystem
 													app.selUse = 0;
 													sel_ctrl_init( app, 1, app.selUse, 2 );
 													app.mnuFlg |= 0x00000080;
-													if ( kIdx <= gameSystem.KEY_DIR_5 && item_dat_tbl[app.have_item_list[app.itemIdx]][0] != gameSystem.KEY_DIR_6 && kIdx != 77 )
+													if ( kIdx <= 19 && item_dat_tbl[app.have_item_list[app.itemIdx]][0] != 20 && kIdx != 77 )
 													{	app.max_use_flg		=	1;	}
 												}
 											}
@@ -355,8 +355,8 @@ public partial class gameSystem
 											{
 												app.item_use_mode = 1;
 												app.selUse = 0;
-												if ( ( kIdx >= gameSystem.KEY_DIR_17 && kIdx < gameSystem.KEY_DIR_24 ) ||
-														( kIdx == 74 || kIdx == 75 || kIdx == gameSystem.KEY_DIR_23 || kIdx == 71 || kIdx == 70 ) )
+												if ( ( kIdx >= 31 && kIdx < 38 ) ||
+														( kIdx == 74 || kIdx == 75 || kIdx == 37 || kIdx == 71 || kIdx == 70 ) )
 												{	sel_ctrl_init( app, 1, app.selUse, app.player_max );	}
 												else
 												{	sel_ctrl_init( app, 1, app.selUse, leader_num_get( app ) );	app.team_use_mode = 1;	}
@@ -366,7 +366,7 @@ public partial class gameSystem
 												{	app.mnuFlg |= 0x10000000;	}
 												else
 												{	app.mnuFlg |= 0x00000080;	}
-												if ( kIdx <= gameSystem.KEY_DIR_5 || ( kIdx >= gameSystem.KEY_DIR_17 && kIdx <= gameSystem.KEY_DIR_22 ) ||
+												if ( kIdx <= 19 || ( kIdx >= 31 && kIdx <= 36 ) ||
 														( kIdx >= 66 && kIdx <= 69 ) || kIdx == 37 || kIdx == 71 || kIdx == 74 || kIdx == 75 )
 												{	app.max_use_flg		=	1;	}
 											}
@@ -379,7 +379,7 @@ public partial class gameSystem
 								}
 								else if( app.selGrp == 1 )
 								{
-									snd_req_sub( app, gameSystem.KEY_DIR_10, 1 );
+									snd_req_sub( app, 24, 1 );
 									// Weapons whose column 0 has the USER_KEY_BUTTON_MAX bit can
 									// never be marked.
 									if ( ( item_dat_tbl[app.have_item_list[app.itemIdx]][0] & gameSystem.USER_KEY_BUTTON_MAX ) != 0 )
@@ -409,7 +409,7 @@ public partial class gameSystem
 								}
 								if ( idx < app.have_item_list_max )
 								{
-									snd_req_sub( app, gameSystem.KEY_DIR_10, 1 );
+									snd_req_sub( app, 24, 1 );
 									app.mnuFlg |= 0x08000000;
 									app.use_item_num = app.have_item_list[app.itemIdx];
 									app.selAsk = 0;
@@ -429,7 +429,7 @@ public partial class gameSystem
 									{
 										if( ( app.joyCnt & 1 ) != 0 )
 										{
-											snd_req_sub( app, gameSystem.KEY_DIR_9, 1 );	// 選択音再生
+											snd_req_sub( app, 23, 1 );	// 選択音再生
 											if ( app.item_dust_flg == 2 )
 											{
 												app.item_dust_flg = 1;
@@ -444,7 +444,7 @@ public partial class gameSystem
 										}
 										else if( ( app.joyCnt & 8 ) != 0 )
 										{
-											snd_req_sub( app, gameSystem.KEY_DIR_9, 1 );	// 選択音再生
+											snd_req_sub( app, 23, 1 );	// 選択音再生
 											if ( app.item_dust_flg == 1 )
 											{	app.item_dust_flg = 2;	}
 											else if ( app.item_dust_flg == 2 )
@@ -457,7 +457,7 @@ public partial class gameSystem
 										}
 										else if ( app.item_dust_flg == 2 && ( app.joyCnt & 0xC0 ) != 0 )
 										{
-											snd_req_sub( app, gameSystem.KEY_DIR_9, 1 );	// 選択音再生
+											snd_req_sub( app, 23, 1 );	// 選択音再生
 											app.item_dust_flg = 1;
 											app.selSys = 0;
 										}
@@ -466,7 +466,7 @@ public partial class gameSystem
 									{
 										if( ( app.joyCnt & 1 ) != 0 )
 										{
-											snd_req_sub( app, gameSystem.KEY_DIR_9, 1 );	// 選択音再生
+											snd_req_sub( app, 23, 1 );	// 選択音再生
 											// Jumps to the last row of the same column, stepping
 											// back by 2 past the end of the list.
 											app.itemIdx = app.itemIdx + csrMax - 2;
@@ -475,7 +475,7 @@ public partial class gameSystem
 										}
 										else if( ( app.joyCnt & 8 ) != 0 )
 										{
-											snd_req_sub( app, gameSystem.KEY_DIR_9, 1 );	// 選択音再生
+											snd_req_sub( app, 23, 1 );	// 選択音再生
 											app.itemIdx = app.itemIdxSta + ( app.itemIdx & 1 );
 										}
 									}
@@ -586,13 +586,13 @@ public partial class gameSystem
 				}
 				// With no marks, the discard button is greyed and gets no touch key.
 				if ( i >= app.have_item_list_max )
-				{	icon_no=0;	col = gameSystem.KEY_DIR_ANA_ALL;	}
+				{	icon_no=0;	col = 50;	}
 
 				app.zoom_ofs[0] = app.zoom_ofs[1] = 0;
 
 				if ( icon_no != 0 )
 				{
-					sys_key_req( icon_no, gameSystem.KEY_DIR_10, 20+536, get_ptn_width( app, 420 ), get_ptn_height( app, 420 ), 1, 2 );
+					sys_key_req( icon_no, 24, 20+536, get_ptn_width( app, 420 ), get_ptn_height( app, 420 ), 1, 2 );
 					zoom = get_tap_icon_scale( app, 100, icon_no );
 					set_ptn_zoom_ofs( app, 420, 100, zoom );
 				}
@@ -614,9 +614,9 @@ public partial class gameSystem
 			}
 		}
 		if ( app.menu_flick_jump_idx >= 0 )
-		{	page_window_draw( app, 480, 166+pgOfsY, gameSystem.KEY_DIR_14, gameSystem.KEY_DIR_22, ( app.have_item_list_max + pageMax - 1 ) / pageMax,app.menu_flick_jump_idx/pageMax, 0, 0x3C0 );	}
+		{	page_window_draw( app, 480, 166+pgOfsY, 28, 36, ( app.have_item_list_max + pageMax - 1 ) / pageMax,app.menu_flick_jump_idx/pageMax, 0, 0x3C0 );	}
 		else
-		{	page_window_draw( app, 480, 166+pgOfsY, gameSystem.KEY_DIR_14, gameSystem.KEY_DIR_22, ( app.have_item_list_max + pageMax - 1 ) / pageMax, app.itemIdxSta/pageMax, app.menu_pos_add_x, 0x3C0 );	}
+		{	page_window_draw( app, 480, 166+pgOfsY, 28, 36, ( app.have_item_list_max + pageMax - 1 ) / pageMax, app.itemIdxSta/pageMax, app.menu_pos_add_x, 0x3C0 );	}
 		drag_area_set( 0, -screen_ofx, -screen_ofy, screen_width, screen_height, 0, 0, 0, 0, 0, 0, 0, 0 );
 		
 		i = -1;
@@ -677,7 +677,7 @@ public partial class gameSystem
 			fillRectRGB( 0, 0, 960, 640, 0x7F000000, 0, 1 );
 			if ( app.genCnt == 0 )
 			{
-				sel_window_draw( app, 5, 220, menu_sel_str_tbl[gameSystem.KEY_DIR_10], menu_sel_ans_str_tbl[gameSystem.KEY_DIR_10],  2, app.selAsk, 14, 0 );
+				sel_window_draw( app, 5, 220, menu_sel_str_tbl[24], menu_sel_ans_str_tbl[24],  2, app.selAsk, 14, 0 );
 			}
 			else
 			{

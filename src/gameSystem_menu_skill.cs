@@ -28,7 +28,7 @@ public partial class gameSystem {
 				if ( ( app.joyTrg & ( 16384 | 32768 | 65536 | 131072 | 262144 | 524288 | 1048576 ) ) != 0 ) {    // タグ部分タッチ？
 					idx = get_sc_key_idx( app.joyTrg & ( 16384 | 32768 | 65536 | 131072 | 262144 | 524288 | 1048576 ) );    // どこのキーが押されたかをindexで返す
 					if ( app.selGrp != idx ) {
-						snd_req_sub( app , KEY_DIR_9 , 1 );
+						snd_req_sub( app , 23 , 1 );
 						app.selGrp = idx;
 						app.itemIdx = 0;
 						app.itemIdxSta = 0;
@@ -72,19 +72,19 @@ public partial class gameSystem {
 									// Members below 5 use their own id; others read it from
 									// scr_hensu[409 + id - 5].
 									if ( scr_para < 5 ){
-										app.have_item_list[ app.have_item_list_max++ ] = ( short )(gameSystem.KEY_ALL_WORK_IDX + scr_para );
+										app.have_item_list[ app.have_item_list_max++ ] = ( short )(120 + scr_para );
 									}
 									else {
-										app.have_item_list[ app.have_item_list_max++ ] = (short)( gameSystem.KEY_ALL_WORK_IDX + app.scr_hensu[409 + (scr_para - 5)] );
+										app.have_item_list[ app.have_item_list_max++ ] = (short)( 120 + app.scr_hensu[409 + (scr_para - 5)] );
 									}
 									app.item_show_mode = 6;
 								}
 								else if ( app.use_skl_type_tbl[app.selGrp-(app.use_zoku_max+1)] == 1 ) {   // アイテムのみ
 									app.have_item_list_max = 0;
-									// Lists entries 104 up to KEY_ALL_WORK_IDX-1 whose bit idx+1
+									// Lists entries 104 up to 120-1 whose bit idx+1
 									// is set in the bit array at 763.
-									for ( idx = 104; idx < gameSystem.KEY_ALL_WORK_IDX; idx ++ ) {
-										if ( sint_bit_get( app , app.scr_hensu , 763 , KEY_DIR_1 , (idx+1) ) != 0 ) {
+									for ( idx = 104; idx < 120; idx ++ ) {
+										if ( sint_bit_get( app , app.scr_hensu , 763 , 15 , (idx+1) ) != 0 ) {
 											app.have_item_list[app.have_item_list_max++] = (short)idx;
 										}
 									}
@@ -117,7 +117,7 @@ public partial class gameSystem {
 					idx = get_sc_key_idx( 
 					app.joyOldOffTrg & ( 2097152 | 4194304 | 8388608 | 16777216 | 33554432 | 67108864 | 134217728 | 268435456 ) ) - 7 + app.itemIdxSta;
 					if ( app.itemIdx != idx) {
-						snd_req_sub( app , KEY_DIR_9 , 1 );
+						snd_req_sub( app , 23 , 1 );
 						app.itemIdx = idx;
 					}
 					else {
@@ -128,9 +128,9 @@ public partial class gameSystem {
 					app.selSys = 1;
 				}
 				else if ( ! app.battle_flg && ( app.joyTrg & ( 536870912L | 1073741824L | 2147483648L | 4294967296L | 8589934592L | 17179869184L ) ) != 0 ) {    // パーティタグ部分タッチ
-					idx = get_sc_key_idx( app.joyTrg & ( 536870912L | 1073741824L | 2147483648L | 4294967296L | 8589934592L | 17179869184L ) ) - gameSystem.KEY_DIR_1;    // どこのキーが押されたかをindexで返す
+					idx = get_sc_key_idx( app.joyTrg & ( 536870912L | 1073741824L | 2147483648L | 4294967296L | 8589934592L | 17179869184L ) ) - 15;    // どこのキーが押されたかをindexで返す
 					if ( app.show_chr != idx ) {
-						snd_req_sub( app , KEY_DIR_9 , 1 );
+						snd_req_sub( app , 23 , 1 );
 						app.show_chr = (sbyte)idx;
 						// Value 2 makes the member-selection branch run this frame even though
 						// selSys is 1.
@@ -168,8 +168,8 @@ public partial class gameSystem {
 							else if ( app.selGrp >= app.use_zoku_max+1 ) {
 								if ( app.use_skl_type_tbl[app.selGrp-(app.use_zoku_max+1)] == 1 ) {   // アイテムのみ
 									app.have_item_list_max = 0;
-									for ( idx = 104; idx < gameSystem.KEY_ALL_WORK_IDX; idx ++ ) {
-										if ( sint_bit_get( app , app.scr_hensu , 763 , KEY_DIR_1 , (idx+1) ) != 0 ) {
+									for ( idx = 104; idx < 120; idx ++ ) {
+										if ( sint_bit_get( app , app.scr_hensu , 763 , 15 , (idx+1) ) != 0 ) {
 											app.have_item_list[app.have_item_list_max++] = (short)idx;
 										}
 									}
@@ -186,18 +186,18 @@ public partial class gameSystem {
 						if ( app.have_item_list_max > 0 ) {
 							if ( ! app.battle_flg ) {
 								if ( ( app.joyTrg & 1 ) != 0 ) {  // ＯＫキー押された
-									snd_req_sub( app , KEY_DIR_9 , 1 );
+									snd_req_sub( app , 23 , 1 );
 									app.selSys = 2;
 								}
 								else if ( ( app.joyTrg & 8 ) != 0 ) {
-									snd_req_sub( app , KEY_DIR_9 , 1 );
+									snd_req_sub( app , 23 , 1 );
 									app.selSys = 1;
 									app.itemIdx = app.itemIdxSta;
 								}
 							}
 							else if ( app.have_item_list_max > 0 ) {
 								if ( ( app.joyTrg & 1 ) != 0 ) {  // ＯＫキー押された
-									snd_req_sub( app , KEY_DIR_9 , 1 );
+									snd_req_sub( app , 23 , 1 );
 									app.selSys = 1;
 									// Mode 6 lists start the cursor on the last entry instead of
 									// the last page row.
@@ -215,7 +215,7 @@ public partial class gameSystem {
 									}
 								}
 								else if ( ( app.joyTrg & 8 ) != 0 ) {
-									snd_req_sub( app , KEY_DIR_9 , 1 );
+									snd_req_sub( app , 23 , 1 );
 									app.selSys = 1;
 									app.itemIdx = app.itemIdxSta;
 								}
@@ -225,7 +225,7 @@ public partial class gameSystem {
 						else {
 							if ( ! app.battle_flg ) {
 								if ( ( app.joyTrg & ( 8 | 1 ) ) != 0 ) {
-									snd_req_sub( app , KEY_DIR_9 , 1 );
+									snd_req_sub( app , 23 , 1 );
 									app.selSys = 2;
 								}
 							}
@@ -235,7 +235,7 @@ public partial class gameSystem {
 				else if ( ( app.selSys == 2 || goRetZokuMenu == 2 ) && app.menu_pos_add_x == 0 ) {  // ２段階目・メンバー選択ルーチンに入っている
 					int leader_menu_num = leader_num_get(app);
 					if ( ( app.joyTrg & 128 ) != 0 ) {
-						snd_req_sub(app, gameSystem.KEY_DIR_9, 1);
+						snd_req_sub(app, 23, 1);
 						// Wraps left within the current row of leader_menu_num slots; with 3 per
 						// row, slot 3 becomes 5, not 2.
 						idx = app.show_chr / leader_menu_num;
@@ -247,7 +247,7 @@ public partial class gameSystem {
 						app.show_chr += (sbyte)(idx * leader_menu_num);
 					}
 					else if ( ( app.joyTrg & 64 ) != 0 ) {
-						snd_req_sub(app, gameSystem.KEY_DIR_9, 1);
+						snd_req_sub(app, 23, 1);
 						// Wraps right within the row; with 3 per row, slot 5 becomes 3.
 						idx = app.show_chr / leader_menu_num;
 						app.show_chr -= (sbyte)(idx * leader_menu_num);
@@ -258,7 +258,7 @@ public partial class gameSystem {
 						app.show_chr += (sbyte)(idx * leader_menu_num);
 					}
 					else if ( ( app.joyTrg & 1 ) != 0 ) {
-						snd_req_sub(app, gameSystem.KEY_DIR_9, 1);
+						snd_req_sub(app, 23, 1);
 						if (app.show_chr >= 3) {
 							app.show_chr -= 3;
 						}
@@ -274,7 +274,7 @@ public partial class gameSystem {
 						}
 					}
 					else if ( ( app.joyTrg & 8 ) != 0 ) {
-						snd_req_sub(app, gameSystem.KEY_DIR_9, 1);
+						snd_req_sub(app, 23, 1);
 						// Moves down a row only when the member slot three ahead is filled, that
 						// is not -1.
 						if (app.show_chr < 3 && app.scr_hensu[1211 + app.show_chr + 3] != -1) {   // 次へ行けるなら
@@ -318,11 +318,11 @@ public partial class gameSystem {
 					if (work == 0) {
 						// Page count rounds up, so 17 entries give 3 pages; work comes back as a
 						// 1-based page.
-						work = page_window_touch_ctrl(app, 480, 184, gameSystem.KEY_DIR_14, gameSystem.KEY_DIR_22, (app.have_item_list_max + 8 - 1) / 8, app.itemIdxSta / 8);
+						work = page_window_touch_ctrl(app, 480, 184, 28, 36, (app.have_item_list_max + 8 - 1) / 8, app.itemIdxSta / 8);
 						if (work > 0) {
 							// Touching the page already shown only resets the page touch state.
 							if (work - 1 != app.itemIdxSta / 8) {
-								snd_req_sub(app, gameSystem.KEY_DIR_10, 1);
+								snd_req_sub(app, 24, 1);
 								menu_flick_set(app, work - 1, app.itemIdxSta, 8, 0);
 							}
 							else {
@@ -349,7 +349,7 @@ public partial class gameSystem {
 									( app.scr_hensu[1201+app.scr_hensu[1211+app.show_chr]] & gameSystem.SYS_KEY_BUTTON_MOVE_END ) == 0 ) {
 									
 									if (skill_use_chk(app, (int)app.scr_hensu[1211 + app.show_chr], (int)app.have_item_list[app.itemIdx], (int)app.scr_hensu[571 + app.scr_hensu[1211 + app.show_chr]], 0) == 0) {
-										snd_req_sub(app, KEY_DIR_10, 1);
+										snd_req_sub(app, 24, 1);
 										app.joy_wait = 3;
 										// Single-target ally skills open the member cursor in mode
 										// 5; others go to the two-choice selection in mode 6.
@@ -405,7 +405,7 @@ public partial class gameSystem {
 											app.selUse = 0;
 											app.btl_com_dat = 2;
 											work = app.btl_chr_sp_write[app.btl_act_que_tbl[0]];
-											if( app.skillIdxSta >= KEY_ALL_WORK_IDX && app.skillIdxSta < KEY_ALL_WORK_IDX ) work = app.btl_chr_bp_write[app.btl_act_que_tbl[0]];
+											if( app.skillIdxSta >= 120 && app.skillIdxSta < 120 ) work = app.btl_chr_bp_write[app.btl_act_que_tbl[0]];
 											// A combo spell skips skill_use_chk, and any skill
 											// passes when scr_hensu[478] is not 999.
 											if( ( app.bcombo_ply_flg || ( skill_use_chk(app, scr_para, app.skillIdxSta, work , 1) == 0 ) ) &&   // コンボ魔法時は強制的に使用できるようにする
@@ -415,9 +415,9 @@ public partial class gameSystem {
 												// 全体５ターン攻撃がひるみ発動した場合は強制的に通常攻撃になる
 												( app.btl_all_trun == 5 && app.skillIdxSta == 30 ) ||
 												// 全体魔法は強制発動
-												( app.skillIdxSta >= KEY_ALL_WORK_IDX && app.skillIdxSta < KEY_ALL_WORK_IDX )
+												( app.skillIdxSta >= 120 && app.skillIdxSta < 120 )
 												) ) {
-												snd_req_sub( app , KEY_DIR_10 , 1 );
+												snd_req_sub( app , 24 , 1 );
 											
 												app.btl_chr_flg[app.btl_act_que_tbl[0]] |= 4;
 												// The skill is stored in btl_chr_skill before
@@ -484,11 +484,11 @@ public partial class gameSystem {
 							if ( idx == app.itemIdx ) {
 								if ( ! app.battle_flg ) {
 									if ( ( app.joyCnt & 1 ) != 0 ) {
-										snd_req_sub( app , KEY_DIR_9 , 1 );
+										snd_req_sub( app , 23 , 1 );
 										app.selSys = 0;  
 									}
 									else if ( ( app.joyCnt & 8 ) != 0 ) {
-										snd_req_sub( app , KEY_DIR_9 , 1 );
+										snd_req_sub( app , 23 , 1 );
 										if ( app.have_item_list_max > 0 ) {
 											app.selSys = 2;
 										}
@@ -498,7 +498,7 @@ public partial class gameSystem {
 									}
 								}
 								else if ( ( app.joyCnt & ( 1 | 8 ) ) != 0 ) {
-									snd_req_sub( app , KEY_DIR_9 , 1 );
+									snd_req_sub( app , 23 , 1 );
 									app.selSys = 0;
 								}
 							}
@@ -533,10 +533,10 @@ public partial class gameSystem {
 				}
 				work = menu_flick_chk(app, app.itemIdxSta, pos);          // スクロールバーによる戻り値
 				if (work == 0) {
-					work = page_window_touch_ctrl(app, 480, 184, gameSystem.KEY_DIR_14, gameSystem.KEY_DIR_22, (app.have_item_list_max + 8 - 1) / 8, app.itemIdxSta / 8);
+					work = page_window_touch_ctrl(app, 480, 184, 28, 36, (app.have_item_list_max + 8 - 1) / 8, app.itemIdxSta / 8);
 					if (work > 0) {
 						if (work - 1 != app.itemIdxSta / 8) {
-							snd_req_sub(app, gameSystem.KEY_DIR_10, 1);
+							snd_req_sub(app, 24, 1);
 							menu_flick_set(app, work - 1, app.itemIdxSta, 8, 0);
 						}
 						else {
@@ -577,7 +577,7 @@ public partial class gameSystem {
 	private void   menu_skill_draw(gameSystem.GameLib app)
 	{
 		if ( app.gattai_list_flg ) {
-			chr_skill_draw( app , gameSystem.KEY_DIR_3 );
+			chr_skill_draw( app , 17 );
 		}
 		else {
 			chr_skill_draw( app , 0 );

@@ -77,17 +77,17 @@ public partial class gameSystem
 					dat = 0;
 				}
 			break;
-			// Sorts slot indices 0-4 by scr_hensu[KEY_DIR_5+slot], highest first. Ties keep the
+			// Sorts slot indices 0-4 by scr_hensu[19+slot], highest first. Ties keep the
 			// lower index first because the swap needs a strict <. Values {90,70,95,0,0} give
 			// order 2,0,1 and a result of 2 (95 >= 85). Below the threshold the result is 99.
-			case KEY_DIR_10:
+			case 24:
 				int[]	chec_tbl = new int[]{0,1,2,3,4};
 				int	tmp,max = chec_tbl.Length;
 				int lev_tmp = 85; // ストーリー中に褒める度　通常:85 上級中:100
 				for(i = 0;i < max-1;i++){
 					for(j = max-1;j > i;j--){
-						tmp  = app.scr_hensu[KEY_DIR_5+chec_tbl[j]];
-						int tmp2 = app.scr_hensu[KEY_DIR_5+chec_tbl[j-1]];
+						tmp  = app.scr_hensu[19+chec_tbl[j]];
+						int tmp2 = app.scr_hensu[19+chec_tbl[j-1]];
 						if(tmp2 < tmp){
 							int sTmp = chec_tbl[j];
 							chec_tbl[j] = chec_tbl[j-1];
@@ -98,7 +98,7 @@ public partial class gameSystem
 				if( app.scr_flg[187] != 0 ){	// 上級コースで褒めた
 					lev_tmp = 100;
 				}
-				if(app.scr_hensu[KEY_DIR_5+chec_tbl[0]] >= lev_tmp){
+				if(app.scr_hensu[19+chec_tbl[0]] >= lev_tmp){
 					dat = chec_tbl[0];
 				}
 				else{
@@ -211,9 +211,9 @@ public partial class gameSystem
 		}
 		hit_flg = 1;
 		skip_flg = 0;
-		// With scr_flg[2] set, lines whose second byte is KEY_DIR_SC_DN still test their
+		// With scr_flg[2] set, lines whose second byte is 13 still test their
 		// conditions, but their write actions (0xeb, 0xea, 0xe9, 0xe8) are skipped.
-		if(get_byte_code(app,start_idx+1) == KEY_DIR_SC_DN && app.scr_flg[2] != 0){
+		if(get_byte_code(app,start_idx+1) == 13 && app.scr_flg[2] != 0){
 			skip_flg = 1;
 		}
 		start_idx += base_size;
@@ -225,13 +225,13 @@ public partial class gameSystem
 				}
 				force_ng = 0;
 				// Mode 1 walks every line and records each index, or 0 for a failed line: 0xe6
-				// lines of object type KEY_DIR_SC_DN go to makWorpIdx, others to makFlgIdx (at
+				// lines of object type 13 go to makWorpIdx, others to makFlgIdx (at
 				// most 190). Other modes skip failed lines and stop at the first hit.
 				if(makFlg == 1 || (hit_flg == 0 && cod != 0xfe)){
 					if(makFlg == 1){
 						if(line_cod == 0xe6){
 							obj_type = get_byte_code(app,line_idx+3) >> 4;
-							if(obj_type == KEY_DIR_SC_DN){
+							if(obj_type == 13){
 								app.makWorpIdx[app.makWorpCnt] = (hit_flg == 1) ? line_idx : 0;
 								app.makWorpCnt++;
 							}
@@ -245,7 +245,7 @@ public partial class gameSystem
 					}
 					hit_flg = 1;
 					skip_flg = 0;
-					if(get_byte_code(app,start_idx+1) == KEY_DIR_SC_DN && app.scr_flg[2] != 0){
+					if(get_byte_code(app,start_idx+1) == 13 && app.scr_flg[2] != 0){
 						skip_flg = 1;
 					}
 					line_idx = start_idx;
@@ -292,7 +292,7 @@ public partial class gameSystem
 										set_val = 1;
 									}
 								}
-								if(val == KEY_SENSOR_INIT){
+								if(val == 54){
 									if(world_flg_ride_map_get(app,1) != set_val){
 										hit_flg = 0;
 									}
@@ -412,7 +412,7 @@ public partial class gameSystem
 						// size 1x1 accepts x 120..180 and y 180..240.
 						pos_x = get_byte_code(app,start_idx+2) * 60;
 						pos_y = get_byte_code(app,start_idx+3) * 60;
-						if((val & KEY_DIR_1) == 1){
+						if((val & 15) == 1){
 							len = 6;
 							area_w = get_byte_code(app,start_idx+4) * 60;
 							area_h = get_byte_code(app,start_idx+5) * 60;

@@ -14,18 +14,18 @@ public partial class gameSystem
 		int x;
 		int y;
 		int screen_ofxbk = -screen_ofx;
-		int flgbk = (494 + screen_ofy) - KEY_DIR_31;
+		int flgbk = (494 + screen_ofy) - 45;
 
 		if (app.name_win_cod != 999) {
 			// The name is hidden while effect types 1 to 3 run in the low 7 bits, unless
 			// mov_next_flg is set.
 			if ((app.efe_draw_flg == 0) || (app.mov_next_flg)
 			 || ((((app.efe_draw_flg & 0x7F) != 2) && ((app.efe_draw_flg & 0x7F) != 3)) && ((app.efe_draw_flg & 0x7F) != 1))) {
-				if ((shared_data.effect_req_cnt <= app.tefe_lock_cnt) || (app.gamPha == KEY_DIR_MAX)) {
+				if ((shared_data.effect_req_cnt <= app.tefe_lock_cnt) || (app.gamPha == 56)) {
 					name_window_draw(app, screen_ofxbk, flgbk);
-					setFont(0, KEY_DIR_12);
-					x = (screen_ofxbk + KEY_DIR_24) + 121;
-					y = (flgbk + KEY_DIR_SC_UP);
+					setFont(0, 26);
+					x = (screen_ofxbk + 38) + 121;
+					y = (flgbk + 12);
 					// Speakers from 11 up share colour slot 11.
 					if (app.name_win_idx < 11) {
 						__setColor(app, chr_name_col[app.name_win_idx]);
@@ -39,7 +39,7 @@ public partial class gameSystem
 					if (app.name_win_idx == app.keep_scr_name_idx) {
 						app.now_scr_msg[0] = string.Empty;
 					}
-					setFont(0, KEY_DIR_6);
+					setFont(0, 20);
 				}
 			}
 		}
@@ -72,8 +72,8 @@ public partial class gameSystem
 
 		int toy = 0;
 		int cur_ofy = 0;
-		int scr_msg_x_tmp = KEY_DIR_11;
-		int scr_msg_yoffset_bk = KEY_DIR_8;
+		int scr_msg_x_tmp = 25;
+		int scr_msg_yoffset_bk = 22;
 
 		msg_show_flg = 4;
 
@@ -85,7 +85,7 @@ public partial class gameSystem
 				app.save_now_scr_msg[uWork1] = string.Empty;
 			}
 		}
-		setFont(0, KEY_DIR_16);
+		setFont(0, 30);
 		sbyte sb_scr_msg_up_flg = app.scr_msg_up_flg;
 		int uin_x_tmp = app.scr_msg_user_x;
 		if (app.scr_msg_shop_msg_flg == 0) {
@@ -103,7 +103,7 @@ public partial class gameSystem
 			if (app.uin_cnt_max == 2) {
 				scr_msg_yoffset_bk -= 10;
 			} else {
-				scr_msg_yoffset_bk -= KEY_DIR_6;
+				scr_msg_yoffset_bk -= 20;
 			}
 		}
 
@@ -112,13 +112,13 @@ public partial class gameSystem
 		posi = y;
 		tyo = y;
 		w_y = y;
-		xbase = work7 = KEY_DIR_24;
+		xbase = work7 = 38;
 		nodetop_pl = 0;
 		work2 = 0;
 		if (app.scr_msg_wait == 2) {
-			wait = KEY_DIR_8;
+			wait = 22;
 			if (app.bk_scr_msg_up_flg != 0) {
-				wait -= KEY_DIR_6;
+				wait -= 20;
 			}
 			w_y = (494 + screen_ofy) + wait + toy;
 			if ((app.uin_cnt_copy / 2) == 2) {
@@ -150,7 +150,7 @@ public partial class gameSystem
 			if (app.tbox_scr_msg_up_flg != 0) {
 				posi -= work7 + -10;
 			}
-			setFont(0, KEY_DIR_6);
+			setFont(0, 20);
 		}
 		app.scr_msg_up_flg = sb_scr_msg_up_flg;
 		app.scr_msg_user_x = uin_x_tmp;
@@ -162,34 +162,34 @@ public partial class gameSystem
 			};
 
 			if (app.scr_msg_shop_msg_flg != 0) {
-				setFont(0, KEY_DIR_6);
+				setFont(0, 20);
 				__setColor(app, 0xFFFFFF);
 				draw_ptn(app, 399, 712, -screen_ofy);
 				if (app.scr_hensu[464] == 3) {
 					m = 774;
 					nodetop = (-screen_ofy + 6);
-					window_draw(app, m, nodetop, 110, KEY_DIR_16, 8, 2, 100);
+					window_draw(app, m, nodetop, 110, 30, 8, 2, 100);
 					draw_ptn(app, 332, m + 5, nodetop - 1);
 					draw_kazu_str_sub(app, sint_get(app, app.scr_hensu, 416), 1, m + 94, nodetop + 4, 0, 8, 0x0B);
 				} else {
 					m = 759;
 					nodetop = (-screen_ofy + 6);
-					window_draw(app, m, nodetop, 140, KEY_DIR_16, 8, 2, 100);
+					window_draw(app, m, nodetop, 140, 30, 8, 2, 100);
 					draw_ptn(app, 292, m + 5, nodetop - 1);
 					draw_kazu_str_sub(app, sint_get(app, app.scr_hensu, 469), 1, m + 122, nodetop + 4, 0, 8, 0x0B);
 				}
-				setFont(0, KEY_DIR_16);
+				setFont(0, 30);
 			} else if (app.yad_plate_flg == 0) {
 				if ((app.scr_tbox_msg_flg == 0) && (app.mes_quest_data_draw == 0)) {
-					fillRectGradationRGB(-screen_ofx, -screen_ofy, screen_width, (494 + screen_ofy) + screen_ofy, 0x7F, 0, KEY_DIR_16, KEY_DIR_16, 0);
+					fillRectGradationRGB(-screen_ofx, -screen_ofy, screen_width, (494 + screen_ofy) + screen_ofy, 0x7F, 0, 30, 30, 0);
 				} else {
-					fillRectGradationRGB(-screen_ofx, -screen_ofy, screen_width, screen_height, 0x7F, 0, KEY_DIR_16, KEY_DIR_16, 0);
+					fillRectGradationRGB(-screen_ofx, -screen_ofy, screen_width, screen_height, 0x7F, 0, 30, 30, 0);
 				}
 			}
 			if (app.mes_quest_data_draw != 0) {
 				work10 = app.scr_hensu[249] - 1;
 				//	サブクエストウィンドウ
-				window_draw(app, 72, 58, 816, 434, KEY_DIR_18, 2, 100);
+				window_draw(app, 72, 58, 816, 434, 32, 2, 100);
 				//	説明ウィンドウ
 				window_draw(app, 170, 103, 620, 236, 0x800, 2, 100);
 				//	報酬ウィンドウ
@@ -202,11 +202,11 @@ public partial class gameSystem
 				drawLinePoly(226, 391, 734, 391, 0, 0xD2C290, 0);
 				work25 = 340;
 				work27 = 4;
-				setFont(0, KEY_DIR_6);
+				setFont(0, 20);
 				__setColor(app, 0xFFFFFF);
 				window_draw(app, work25, work27, 280, 4, 0x4100, 2, 100);
-				draw_ptn_sub2(app, 351, work25 + KEY_DIR_SC_UP, work27 + 6, 80, 80, 0, 100, 100, 0, 0, 0, 0, 0, 0);
-				drawString_sub(app, "サブクエスト", work25 + 162, work27 + KEY_DIR_8, 9);
+				draw_ptn_sub2(app, 351, work25 + 12, work27 + 6, 80, 80, 0, 100, 100, 0, 0, 0, 0, 0, 0);
+				drawString_sub(app, "サブクエスト", work25 + 162, work27 + 22, 9);
 
 				work25 = 170;
 				work27 = 103;
@@ -215,8 +215,8 @@ public partial class gameSystem
 				// quest_narabi_tbl plus 1, minus 82, so place 85 shows as 4.
 				string cod_str = string.Format("サブクエスト{0}",
 					get_str_large_num(app, Array.IndexOf(quest_narabi_tbl, (short)work10) + 1 - 82, 2));
-				drawString_sub(app, cod_str, 480, work27 + KEY_DIR_10, 1);
-				drawString_sub(app, get_pname_chg(app, quest_name_tbl[work10]), 480, work27 + KEY_DIR_MAX, 1);
+				drawString_sub(app, cod_str, 480, work27 + 24, 1);
+				drawString_sub(app, get_pname_chg(app, quest_name_tbl[work10]), 480, work27 + 56, 1);
 
 				// Client and place need at least 2 entries, the two description lines need 5, and
 				// the reward text at entry 5 needs 8.
@@ -226,24 +226,24 @@ public partial class gameSystem
 					__setColor(app, 0xD06700);
 					drawString_sub(app, "■場所", 580, work27 + 94, 1);
 					__setColor(app, 0x493324);
-					drawString_sub(app, get_pname_chg(app, quest_setumei_tbl[work10][0]), 380, work27 + 94 + KEY_DIR_18, 1);
-					drawString_sub(app, quest_setumei_tbl[work10][1], 580, work27 + 94 + KEY_DIR_18, 1);
+					drawString_sub(app, get_pname_chg(app, quest_setumei_tbl[work10][0]), 380, work27 + 94 + 32, 1);
+					drawString_sub(app, quest_setumei_tbl[work10][1], 580, work27 + 94 + 32, 1);
 				}
 				if (quest_setumei_tbl[work10].Length >= 5) {
 					for (int jp = 0; jp < 2; jp++) {
 						drawString_sub(app, get_quest_setumei_chg(app, quest_setumei_tbl[work10][jp + 2]),
-							480, work27 + 94 + USER_KEY_BUTTON_MAX + jp * KEY_DIR_18, 1);
+							480, work27 + 94 + USER_KEY_BUTTON_MAX + jp * 32, 1);
 					}
 				}
 
 				work27 = 347;
 				__setColor(app, 0xD06700);
-				drawString_sub(app, "報酬", 480, work27 + KEY_DIR_5, 1);
+				drawString_sub(app, "報酬", 480, work27 + 19, 1);
 				if (quest_setumei_tbl[work10].Length >= 8) {
 					__setColor(app, 0x493324);
-					drawString_sub(app, get_quest_setumei_chg(app, quest_setumei_tbl[work10][5]), 480, work27 + KEY_DIR_SHARP, 1);
+					drawString_sub(app, get_quest_setumei_chg(app, quest_setumei_tbl[work10][5]), 480, work27 + 48, 1);
 				}
-				setFont(0, KEY_DIR_16);
+				setFont(0, 30);
 				// Choice rows move below the quest panel.
 				posi += 310;
 			}
@@ -251,16 +251,16 @@ public partial class gameSystem
 				draw_ptn(app, 399, 712, -screen_ofy);
 				int m_i = 759;
 				int nod = (-screen_ofy + 6);
-				window_draw(app, m_i, nod, 140, KEY_DIR_16, 8, 2, 100);
+				window_draw(app, m_i, nod, 140, 30, 8, 2, 100);
 				draw_ptn(app, 292, m_i + 5, nod - 1);
 				__setColor(app, 0xFFFFFF);
-				setFont(0, KEY_DIR_6);
+				setFont(0, 20);
 				draw_kazu_str_sub(app, sint_get(app, app.scr_hensu, 469), 1, m_i + 122, nod + 4, 0, 8, 0x0B);
-				setFont(0, KEY_DIR_16);
+				setFont(0, 30);
 			}
 			// Fewer choices give a larger idx. The panels shrink by idx at top and bottom so they
 			// stay centred. uin_cnt_copy / 2 is the number of choices.
-			int idx = (4 - (app.uin_cnt_copy / 2)) * KEY_DIR_22;
+			int idx = (4 - (app.uin_cnt_copy / 2)) * 36;
 			if (app.scr_msg_shop_msg_flg == 1) {
 				if (((app.scr_hensu[464] == 0) || (app.scr_hensu[464] == 1)) || (app.scr_hensu[464] == 3)) {
 					window_draw(app, 72, 100 + idx, 816, 370 - (idx * 2), 32, 2, 100);
@@ -286,14 +286,14 @@ public partial class gameSystem
 						scr_msg_x_tmp = (128);
 						sc_narabi = 1;
 						setHutiColor(app, 0);
-						if ((i4 == app.sel_idx) && (app.sys_save[KEY_DIR_17] != 0)) {
+						if ((i4 == app.sel_idx) && (app.sys_save[31] != 0)) {
 							scr_msg_x_tmp |= 0x4000;
 							sc_narabi |= 4;
 							__setColor(app, 0xFFFF00);
 						}
 						draw_win_cur_area(app, 136, 138 + idx + (i4 * 74), 690, 72, scr_msg_x_tmp, hensu_s,
 										  100, 14 + i4);
-						drawString_sub_key(app, SEL_STR_TBL[ret1][i4], 480, ((138 + idx) + (i4 * 74)) + KEY_DIR_6,
+						drawString_sub_key(app, SEL_STR_TBL[ret1][i4], 480, ((138 + idx) + (i4 * 74)) + 20,
 										   sc_narabi, 14 + i4);
 						// Shop rows skip the generic choice window below.
 						continue;
@@ -309,7 +309,7 @@ public partial class gameSystem
 						hensu_s |= 0x4000;
 					}
 				}
-				window_draw(app, 0, (posi + -10) + (i4 * work7), 960, KEY_SENSOR_INIT, hensu_s, 11, 100);
+				window_draw(app, 0, (posi + -10) + (i4 * work7), 960, 54, hensu_s, 11, 100);
 				if (app.rireki_disp_flg == 0) {
 					// Input areas use the same ids, 14 plus the row, as the shop rows. They are
 					// not registered while the history is shown.
@@ -327,10 +327,10 @@ public partial class gameSystem
 								app.uin_cnt_max = 0;
 								app.cur_msg_len = (short)get_str_width(app.bk_a_msg[i5]);
 								if (app.bk_scr_msg[i5].IndexOf("C7") >= 0) {
-									app.cur_msg_len += KEY_DIR_31;
+									app.cur_msg_len += 45;
 								}
-								if (font_size != KEY_DIR_16) {
-									work2 = font_size - KEY_DIR_16;
+								if (font_size != 30) {
+									work2 = font_size - 30;
 								}
 								_code_drawString(app, app.bk_scr_msg[i5], 0, 0xFFFF, x_tmp, ((w_y + (i5 * (xbase + work2))) + 0) + 0, 0, 0xFFFD, 0, 0);
 								app.uin_cnt_max = ram;
@@ -354,10 +354,10 @@ public partial class gameSystem
 							if ((app.bk_scr_msg[i6] != null) && (app.bk_scr_msg[i6].Length > 0)) {
 								app.cur_msg_len = (short)get_str_width(app.bk_a_msg[i6]);
 								if (app.bk_scr_msg[i6].IndexOf("C7") >= 0) {
-									app.cur_msg_len += KEY_DIR_31;
+									app.cur_msg_len += 45;
 								}
-								if (font_size != KEY_DIR_16) {
-									work2 = font_size - KEY_DIR_16;
+								if (font_size != 30) {
+									work2 = font_size - 30;
 								}
 								_code_drawString(app, app.bk_scr_msg[i6], 0, 0xFFFF, x_tmp, (posi + (i6 * (work7 + work2))) + 0, 0, 0xFFFD, 0, 0);
 							}
@@ -372,7 +372,7 @@ public partial class gameSystem
 		// tmp1 is the count of characters revealed so far. Line i7 shows only the part past the
 		// earlier lines, and a later line starts only once tmp1 passes the total of the lines
 		// before it.
-		tmp1 = app.scr_msg_put_cnt / KEY_DIR_6;
+		tmp1 = app.scr_msg_put_cnt / 20;
 		work15 = 0;
 		app.scr_keep_msg_idx2 = 1;
 		int ex = 0;
@@ -407,14 +407,14 @@ public partial class gameSystem
 				}
 				app.cur_msg_len = (short)get_str_width(app.a_msg[i7].ToString());
 				if (app.scr_msg[i7].IndexOf("C7") >= 0) {
-					app.cur_msg_len += KEY_DIR_31;
+					app.cur_msg_len += 45;
 				}
-				if ((font_size != KEY_DIR_16) && (app.scr_msg_wait != 2)) {
-					work2 = font_size - KEY_DIR_16;
+				if ((font_size != 30) && (app.scr_msg_wait != 2)) {
+					work2 = font_size - 30;
 				}
 				_code_drawString(app, app.scr_msg[i7], 0, 0xFFFF, (x_tmp + nodetop_pl), (posi + (i7 * (work7 + work2))) + 0, 0, idx2, 0, 0);
 				work15 += app.scr_msg_cnt[i7];
-				tmp1 = (app.scr_msg_put_cnt / KEY_DIR_6);
+				tmp1 = (app.scr_msg_put_cnt / 20);
 				// 履歴用 (msg_rireki_set が now_scr_msg[1..3] を記録する)
 				app.now_scr_msg[app.scr_keep_msg_idx2] = app.a_msg[i7].ToString();
 				app.scr_keep_msg_idx2++;
@@ -441,7 +441,7 @@ public partial class gameSystem
 				if (!app.mov_next_flg && app.scr_msg_put_cnt == app.scr_msg_cnt_max) {
 					if (app.scr_tbox_msg_flg == 0) {
 						// The page marker bobs 0 to 4 pixels, stepping every 4 ticks of sysTim.
-						draw_ptn(app, 225, 929 + screen_ofx, (494 + screen_ofy) + 94 + cur_ofy - KEY_DIR_SC_UP + ((app.sysTim / 4) % 5) + 0);
+						draw_ptn(app, 225, 929 + screen_ofx, (494 + screen_ofy) + 94 + cur_ofy - 12 + ((app.sysTim / 4) % 5) + 0);
 					} else {
 						draw_ptn(app, 225, 825, 328 + ((app.sysTim / 4) % 5));
 					}
@@ -465,7 +465,7 @@ public partial class gameSystem
 				app.scr_msg_draw_flg_cnt_max = 0;
 			}
 		}
-		setFont(0, KEY_DIR_6);
+		setFont(0, 20);
 	}
 
 	private void scr_msg_code_set(GameLib app)
@@ -483,7 +483,7 @@ public partial class gameSystem
 			} else {
 				app.cur_msg_len = (short)get_str_width(app.a_msg[fsrc].ToString());
 				if (app.scr_msg[fsrc].IndexOf("%C7") >= 0) {
-					app.cur_msg_len += KEY_DIR_31;
+					app.cur_msg_len += 45;
 				}
 				// The first pass of each line draws with 0xFFFFF and sets its flag. Later passes
 				// use 0xFFFE.
@@ -516,9 +516,9 @@ public partial class gameSystem
 					}
 				}
 				if (tmpflg) {
-					analytics_send_idx(app, KEY_DIR_24, 1L);
+					analytics_send_idx(app, 38, 1L);
 					// トロフィー
-					scr_trophy_set(app, 0, KEY_DIR_12);
+					scr_trophy_set(app, 0, 26);
 				}
 			}
 		}
@@ -537,11 +537,11 @@ public partial class gameSystem
 			switch (idx) {
 			case 62:
 				// Going to state 2 with scr_hensu[460] at 0 or below does not stay at 2. Flag 62
-				// is reset and flags KEY_DIR_23 and 58 are set instead.
+				// is reset and flags 37 and 58 are set instead.
 				if (app.scr_flg[62] == 2 && app.scr_hensu[460] <= 0) {
-					app.air_ship_ofy = KEY_DIR_4;
+					app.air_ship_ofy = 18;
 					app.scr_flg[62] = 0;
-					app.scr_flg[KEY_DIR_23] = 2;
+					app.scr_flg[37] = 2;
 					app.scr_flg[58] = 0;
 					world_flg_ride_map_set(app, 2, 0);
 				}
@@ -553,7 +553,7 @@ public partial class gameSystem
 			case 65:
 				world_flg_ride_map_set(app, 3, data);
 				if (data == 1) {
-					app.scr_flg[KEY_DIR_17] = 2;
+					app.scr_flg[31] = 2;
 				}
 				break;
 			case 54:
@@ -822,7 +822,7 @@ public partial class gameSystem
 		w = app.cur_msg_len;
 
 		if (base_str.IndexOf("C7") >= 0) {
-			app.cur_msg_len += KEY_DIR_31;
+			app.cur_msg_len += 45;
 		}
 
 		put_w = _code_drawString(app, tmp_str2.ToString(), 0, 0xFFFF, x, y
@@ -838,9 +838,9 @@ public partial class gameSystem
 	private int get_put_flg(int cen_flg, int col_num=0, int bold_num=0, int put_flg=0)
 	{
 		// Bit 0 is centring, bits from 8 up are the colour, and bold and put_flg sit at the
-		// KEY_DIR_SC_UP and KEY_DIR_1 shifts. With cen_flg 1, col_num 3 and the rest 0, the result
+		// 12 and 15 shifts. With cen_flg 1, col_num 3 and the rest 0, the result
 		// is 0x301.
-		return (put_flg & 1) << KEY_DIR_1 | bold_num << KEY_DIR_SC_UP | col_num << 8 | cen_flg&1;
+		return (put_flg & 1) << 15 | bold_num << 12 | col_num << 8 | cen_flg&1;
 	}
 #endregion
 }
