@@ -63,14 +63,14 @@ public partial class gameSystem {
         int t= 0;
         int key= 0;
         int mvy= 1;
-        psX+= KEY_DIR_18 * (keta -1) >> 1;
+        psX+= 32 * (keta -1) >> 1;
         do
             {
             // A digit still at step 0 is pushed down by a growing gap. Because mvy doubles each
             // time, successive such digits sit 0, 1, 3 and 7 lower.
             if(app.btl_dam_moji[idx][t][1] == 0){
                 draw_ptn_sub_rgb(app, (int) app.btl_dam_moji[idx][t][0],
-                    psX -(int) KEY_DIR_2, psY -(int) dam_move2[(int) app
+                    psX -(int) 16, psY -(int) dam_move2[(int) app
                     .btl_dam_moji[idx][t][1]] + key, btl_num_size_tbl2[img_no
                     , 0], btl_num_size_tbl2[img_no, 0], 0, btl_ptn_col_tbl[col]);
                 key+= mvy;
@@ -78,12 +78,12 @@ public partial class gameSystem {
                 }
             else
                 draw_ptn_sub_rgb(app, (int) app.btl_dam_moji[idx][t][0],
-                    psX -(int) KEY_DIR_2, psY -(int) dam_move2[(int) app
+                    psX -(int) 16, psY -(int) dam_move2[(int) app
                     .btl_dam_moji[idx][t][1]], btl_num_size_tbl2[img_no, 0],
                     btl_num_size_tbl2[img_no, 0], 0, btl_ptn_col_tbl[col]);
             // The step advances by ply_speed only once the delay in slot 2 has run out. It is
             // clamped to the last entry of dam_move2.
-            if(app.btl_dam_moji[idx][t][1] < KEY_DIR_14 && app.btl_dam_moji[
+            if(app.btl_dam_moji[idx][t][1] < 28 && app.btl_dam_moji[
                 idx][t][1] != -1 && app.btl_dam_moji[idx][t][2] <= 0){
                 app.btl_dam_moji[idx][t][1]+= (sbyte)(1f * ply_speed);
                 if(app.btl_dam_moji[idx][t][1] >= dam_move2.Length)
@@ -94,7 +94,7 @@ public partial class gameSystem {
                 if(app.btl_dam_moji[idx][t][2] < 0)
                     app.btl_dam_moji[idx][t][2]= 0;
                 }
-            psX-= KEY_DIR_18;
+            psX-= 32;
             if(keta != 0)
                 keta--;
             t++;
@@ -108,12 +108,12 @@ public partial class gameSystem {
     private void monster_data_copy(GameLib app, int idx, int tag, int mode) {
         int loop;
         // mode 0 copies row tag into row idx. Any other mode copies monster_dat_tbl_uni. Only the
-        // first KEY_DIR_8 fields are copied.
+        // first 22 fields are copied.
         if(mode == 0)
-            for(loop= 0; loop < (int) KEY_DIR_8; loop++)
+            for(loop= 0; loop < (int) 22; loop++)
                 app.monster_dat_tbl[idx][loop]= app.monster_dat_tbl[tag][loop];
         else
-            for(loop= 0; loop < (int) KEY_DIR_8; loop++)
+            for(loop= 0; loop < (int) 22; loop++)
                 app.monster_dat_tbl[idx][loop]= app.monster_dat_tbl_uni[loop];
     }
     private int area_chr_idx_get(GameLib app, int area) {
@@ -134,7 +134,7 @@ public partial class gameSystem {
         return chr;
     }
     private int area_emy_idx_get(GameLib app, int area) {
-        if(area >= 6 && area < KEY_DIR_1)
+        if(area >= 6 && area < 15)
             return (int) app.area_emy_idx_tbl[area -6];
         // A hero area maps straight to its own number. Anything else returns btl_ply_max.
         if(area < 6 && area < app.btl_ply_max)
@@ -158,7 +158,7 @@ public partial class gameSystem {
         int s= - 1;
         int wep;
         int atk_wait_time= 14 + wait_ofs;
-        int adv_wait= KEY_DIR_6;
+        int adv_wait= 20;
         // tag_idx is one-based here: positions and sizes use tag_idx - 1, while effect_request
         // receives tag_idx as is.
         efe_pos_set(app, tag_idx -1, 0);
@@ -178,9 +178,9 @@ public partial class gameSystem {
             // 88 instead of its weapon effect.
             if(btl_flg_chk(app, use_idx, 1073741824, 2) != 0 || app.scr_hensu
                 [1211 + app.btl_chr_area[use_idx]] >= 5){
-                // Full effects need auto battle off and sys_save[KEY_DIR_8] at least 1. Otherwise
+                // Full effects need auto battle off and sys_save[22] at least 1. Otherwise
                 // effect 88 is used, here and in the branches below.
-                if(!app.btl_auto_flg && app.sys_save[KEY_DIR_8] >= 1){
+                if(!app.btl_auto_flg && app.sys_save[22] >= 1){
                     s= effect_request(7, app.efe_pos[0], app.efe_pos[1], app
                         .efe_pos[2], tag_idx, app.atk_btl_wait +
                         atk_wait_time, btl_efe_size_get(app, tag_idx -1),
@@ -205,7 +205,7 @@ public partial class gameSystem {
                 // The movement effect starts at wait_ofs - 6, 20 frames before the hit effect at
                 // 14 + wait_ofs. Its id replaces s, so the caller gets this later request.
                 if(non_move_efe_req == 0 && mov_efe_no[wep] != -1 && !app
-                    .btl_auto_flg && app.sys_save[KEY_DIR_8] >= 1)
+                    .btl_auto_flg && app.sys_save[22] >= 1)
                     s= effect_request(mov_efe_no[wep], app.efe_pos[0], app
                         .efe_pos[1], app.efe_pos[2], tag_idx, app
                         .atk_btl_wait + wait_ofs -6, btl_efe_size_get(app,
@@ -217,7 +217,7 @@ public partial class gameSystem {
             // Monsters use object slots from 8 upward, in battle-index order after the heroes.
             now_act_ply_obj_idx= (byte)(8 + use_idx - app.btl_ply_max);
             now_act_ply_obj= GSYS.cobj_data_obj[8 + use_idx - app.btl_ply_max];
-            if(!app.btl_auto_flg && app.sys_save[KEY_DIR_8] >= 1){
+            if(!app.btl_auto_flg && app.sys_save[22] >= 1){
                 // btl_mon_atk_efe_dat holds a pair per monster image: the effect number at 2n and
                 // the wait at 2n+1. The wait extends btlaniTime only when full effects play.
                 app.btlaniTime+= (short) btl_mon_atk_efe_dat[(int) app
@@ -249,7 +249,7 @@ public partial class gameSystem {
     }
     private int get_btl_atk_efe_no(GameLib app, int ply) {
         int efe;
-        if(!app.btl_auto_flg && app.sys_save[KEY_DIR_8] >= 1){
+        if(!app.btl_auto_flg && app.sys_save[22] >= 1){
             efe= 7;
             // ply is a weapon type: types 0-5 use the table, others get 7.
             if(ply < 6){
@@ -279,7 +279,7 @@ public partial class gameSystem {
         app.btl_chr_flg2[idx]&= -1925184512;
         app.btl_chr_flg3[idx]&= 148;
         app.btl_chr_stat[idx]= 0;
-        app.btl_act_que_time_cnt[idx]= app.btl_act_stn_time * KEY_DIR_26;
+        app.btl_act_que_time_cnt[idx]= app.btl_act_stn_time * 40;
         app.btl_chr_death--;
         // The death count drops first so the revived character takes the queue slot right after
         // the living ones: with btl_chr_max 8 and three dead, the count becomes 2 and the index
@@ -347,14 +347,14 @@ public partial class gameSystem {
             app.btl_mst_max++;
             app.btl_chr_death_turn[idx - app.btl_ply_max]= 0;
             app.btl_mst_zoku[idx - app.btl_ply_max]= (sbyte)app.
-                monster_dat_tbl[idx - app.btl_ply_max][KEY_DIR_SC_DN];
+                monster_dat_tbl[idx - app.btl_ply_max][13];
             area_emy_idx_set(app, app.btl_chr_area[idx], idx, app.btl_chr_size
                 [idx]);
-            for(loop= 0; loop < (int) KEY_DIR_6; loop++){
+            for(loop= 0; loop < (int) 20; loop++){
                 app.btl_mon_ev_cnt[idx - app.btl_ply_max][loop]= 0;
                 app.btl_mon_ev_chk[idx - app.btl_ply_max][loop]= false;
                 }
-            if((app.monster_dat_tbl[idx - app.btl_ply_max][KEY_DIR_7] & KEY_DIR_2)
+            if((app.monster_dat_tbl[idx - app.btl_ply_max][21] & 16)
                  != 0)
                 app.btl_chr_flg2[idx]|= 262144;
             }
@@ -388,16 +388,16 @@ public partial class gameSystem {
                 else{
                     col= ace_shouhi_sp_get(app, s, skill_data_tbl[skill_no][
                         0], skill_no);
-                    // Once SP suffices, a skill with -6 in column KEY_DIR_SC_UP is refused while
-                    // one or no character lives, unless column 9 is KEY_DIR_8.
+                    // Once SP suffices, a skill with -6 in column 12 is refused while
+                    // one or no character lives, unless column 9 is 22.
                     if(sp < col)
                         chk= disable_chk;
-                    else if(skill_data_tbl[skill_no][KEY_DIR_SC_UP] == -6 &&
+                    else if(skill_data_tbl[skill_no][12] == -6 &&
                         living_chr_get(app, 0) <= 1 && skill_data_tbl[
-                        skill_no][9] != KEY_DIR_8)
+                        skill_no][9] != 22)
                         chk= disable_chk;
-                    else if(skill_no >= 104 && skill_no < KEY_ALL_WORK_IDX){
-                        // Skills from 104 up to KEY_ALL_WORK_IDX share a cooldown, so any hero's
+                    else if(skill_no >= 104 && skill_no < 120){
+                        // Skills from 104 up to 120 share a cooldown, so any hero's
                         // cooldown blocks them. Combo flag 2 or fever mode waives every cooldown
                         // check.
                         for(loop= 0; loop < app.btl_ply_max; loop++){
@@ -416,10 +416,10 @@ public partial class gameSystem {
                     }
                 }
             else{
-                // Outside mode 1 only skills with 10 or KEY_DIR_SC_UP in column 3, or 250 or 133
+                // Outside mode 1 only skills with 10 or 12 in column 3, or 250 or 133
                 // in column 9 or 10, are allowed.
                 if(skill_data_tbl[skill_no][3] != 10 && skill_data_tbl[
-                    skill_no][3] != KEY_DIR_SC_UP && skill_data_tbl[skill_no][
+                    skill_no][3] != 12 && skill_data_tbl[skill_no][
                     9] != 250 && skill_data_tbl[skill_no][10] != 250 &&
                     skill_data_tbl[skill_no][9] != 133 && skill_data_tbl[
                     skill_no][10] != 133)

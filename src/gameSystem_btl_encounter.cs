@@ -87,7 +87,7 @@ public partial class gameSystem
 					{
 						agi += agi * 5 / 100;
 					}
-					else if (btl_support_skl_chk(app) == KEY_DIR_9)
+					else if (btl_support_skl_chk(app) == 23)
 					{
 						agi += agi * 10 / 100;
 					}
@@ -189,13 +189,13 @@ public partial class gameSystem
 				if (i < 3)
 				{
 					per = 0;
-					if (btl_support_skl_chk(app) == KEY_DIR_21)
+					if (btl_support_skl_chk(app) == 35)
 					{
-						per = KEY_DIR_ANA_ALL;
+						per = 50;
 					}
 					if (per != 0)
 					{
-						para_all_up_set(app, num, per, KEY_DIR_6);
+						para_all_up_set(app, num, per, 20);
 					}
 				}
 				// The scale shrinks 0.0575 per column left of the third and 0.02 for the front
@@ -392,7 +392,7 @@ public partial class gameSystem
 			{
 				app.kp_mon_set_area_tbl[emy, keepIdx] = app.mon_set_area_tbl[emy];
 			}
-			if (app.btl_esc_flg && app.scr_hensu[1] >= KEY_ALL_WORK_IDX && app.now_monster_group_tbl[i] != KEY_DIR_15)
+			if (app.btl_esc_flg && app.scr_hensu[1] >= 120 && app.now_monster_group_tbl[i] != 29)
 			{
 				if (!bigSet)
 				{
@@ -406,7 +406,7 @@ public partial class gameSystem
 						{
 							forceBig = true;
 						}
-						odds = KEY_DIR_11;
+						odds = 25;
 						if (app.scr_flg[140] >= 3)
 						{
 							odds -= 5;
@@ -454,7 +454,7 @@ public partial class gameSystem
 				if (!app.leader_emy_flg)
 				{
 					bool forceLeader = false;
-					odds = KEY_DIR_21;
+					odds = 35;
 					if (app.scr_flg[140] >= 3)
 					{
 						odds -= 5;
@@ -508,14 +508,14 @@ public partial class gameSystem
 				if (app.monster_dat_tbl[emy][9] != -1)
 				{
 					int emyKind = app.monster_dat_tbl[emy][0] < 0 ? -1 : app.monster_dat_tbl[emy][0] & 255;
-					if (emyKind < KEY_DIR_5 && emyKind != 5 && emyKind != 6 && emyKind != 7 && emyKind != 11 && (app.monster_dat_tbl[emy][KEY_DIR_7] & SYS_KEY_BUTTON_ON) == 0)
+					if (emyKind < 19 && emyKind != 5 && emyKind != 6 && emyKind != 7 && emyKind != 11 && (app.monster_dat_tbl[emy][21] & SYS_KEY_BUTTON_ON) == 0)
 					{
 						bool forceBom = false;
 						if (srnd(app) % 100 < soubi_kouka_chk(app, -1, 208))
 						{
 							forceBom = true;
 						}
-						odds = KEY_DIR_6;
+						odds = 20;
 						if (app.scr_flg[140] >= 3)
 						{
 							odds -= 5;
@@ -537,7 +537,7 @@ public partial class gameSystem
 						{
 							forceKachin = true;
 						}
-						odds = KEY_DIR_ANA_ALL;
+						odds = 50;
 						if (app.scr_flg[140] >= 3)
 						{
 							odds -= 5;
@@ -579,7 +579,7 @@ public partial class gameSystem
 		app.btl_emy_max_lv = (short)(lv * slv_late[app.scr_flg[140]] / 100);
 		// Skipping is only considered when the battle is escapable, option bit 1 is set and it is
 		// not a chained battle. Otherwise the score is zeroed.
-		if (app.btl_esc_flg && (app.sys_save[KEY_DIR_31] & 1) != 0 && !app.mayose_btl_flg)
+		if (app.btl_esc_flg && (app.sys_save[45] & 1) != 0 && !app.mayose_btl_flg)
 		{
 			app.btl_short_cut_num = (short)(app.btl_short_cut_num + (short)(app.btl_chr_lv_ave - app.btl_emy_max_lv));
 		}
@@ -599,10 +599,10 @@ public partial class gameSystem
 			emy = app.btl_chr_max - app.btl_ply_max;
 			hp = app.monster_dat_tbl[emy][6];
 			power = app.monster_dat_tbl[emy][7];
-			emyAgi = app.monster_dat_tbl[emy][KEY_DIR_SC_UP];
+			emyAgi = app.monster_dat_tbl[emy][12];
 			if (btl_support_skl_chk(app) == 2)
 			{
-				emyAgi -= emyAgi / KEY_DIR_6;
+				emyAgi -= emyAgi / 20;
 			}
 			else if (btl_support_skl_chk(app) == 14)
 			{
@@ -615,7 +615,7 @@ public partial class gameSystem
 			{
 				no = 10;
 			}
-			if ((app.monster_dat_tbl[emy][KEY_DIR_7] & 1) != 0)
+			if ((app.monster_dat_tbl[emy][21] & 1) != 0)
 			{
 				// Bit 1 multiplies HP and attack power by ten.
 				hp *= 10L;
@@ -689,7 +689,7 @@ public partial class gameSystem
 				app.monster_dat_tbl[emy][9] = -1;
 				if (hp >= 5L)
 				{
-					hpRate = KEY_DIR_6;
+					hpRate = 20;
 				}
 			}
 			// For battle 999 all rates but defence return to 100, and a zero HP entry becomes
@@ -703,7 +703,7 @@ public partial class gameSystem
 					hp = 9999999L;
 				}
 			}
-			if (app.scr_flg[KEY_DIR_15] != 0 && app.scr_hensu[478] == 150)
+			if (app.scr_flg[29] != 0 && app.scr_hensu[478] == 150)
 			{
 				atkRate = 1000000;
 				agiRate = 1000000;
@@ -724,7 +724,7 @@ public partial class gameSystem
 			app.btl_chr_scale_kp[emy + app.btl_ply_max, 1] = app.btl_chr_scale[emy + app.btl_ply_max, 1];
 			app.btl_chr_scale_kp[emy + app.btl_ply_max, 2] = app.btl_chr_scale[emy + app.btl_ply_max, 2];
 			// HP is multiplied as long before the cast, e.g. 5000 at 300% gives 15000.
-			btl_chr_make(app, 1, (int)(hp * hpRate / 100), (int)(hp * hpRate / 100), power * atkRate / 100, power * atkRate / 100, app.monster_dat_tbl[emy][8] * defRate / 100, app.monster_dat_tbl[emy][8] * defRate / 100, app.monster_dat_tbl[emy][9] * mpRate / 100, 0, app.monster_dat_tbl[emy][10] * atkRate / 100, app.monster_dat_tbl[emy][11] * atkRate / 100 * 100 / 100, emyAgi * agiRate / 100, app.monster_dat_tbl[emy][0], 0, 0, lv, no, 0, app.monster_dat_tbl[emy][KEY_DIR_7]);
+			btl_chr_make(app, 1, (int)(hp * hpRate / 100), (int)(hp * hpRate / 100), power * atkRate / 100, power * atkRate / 100, app.monster_dat_tbl[emy][8] * defRate / 100, app.monster_dat_tbl[emy][8] * defRate / 100, app.monster_dat_tbl[emy][9] * mpRate / 100, 0, app.monster_dat_tbl[emy][10] * atkRate / 100, app.monster_dat_tbl[emy][11] * atkRate / 100 * 100 / 100, emyAgi * agiRate / 100, app.monster_dat_tbl[emy][0], 0, 0, lv, no, 0, app.monster_dat_tbl[emy][21]);
 			// btl_chr_max - 1 is the enemy just created.
 			if ((app.btl_chr_flg2[app.btl_chr_max - 1] & int.MinValue) == 0)
 			{
@@ -733,18 +733,18 @@ public partial class gameSystem
 			area_emy_idx_set(app, no, app.btl_chr_max - 1, app.monster_dat_tbl[emy][1]);
 			app.btl_emy_no[emy] = app.now_monster_group_tbl[i];
 			// lv is reused as the skill row. A column value of 0 means no skills.
-			lv = app.monster_dat_tbl[emy][KEY_DIR_6] - 1;
-			if (app.monster_dat_tbl[emy][KEY_DIR_6] != 0)
+			lv = app.monster_dat_tbl[emy][20] - 1;
+			if (app.monster_dat_tbl[emy][20] != 0)
 			{
 				monster_skill_tbl_set(app, emy, lv, 5);
 			}
 			// For treasure-type enemies, agility is saved into takara_spd and zeroed. Groups
 			// 163–168 get no item.
-			if ((app.monster_dat_tbl[emy][KEY_DIR_7] & SYS_KEY_BUTTON_ON) != 0)
+			if ((app.monster_dat_tbl[emy][21] & SYS_KEY_BUTTON_ON) != 0)
 			{
 				if (app.btl_emy_no[emy] < 163 || app.btl_emy_no[emy] >= 169)
 				{
-					if (app.btl_emy_no[emy] != KEY_DIR_15)
+					if (app.btl_emy_no[emy] != 29)
 					{
 						get_kibako_item_set(app, emy);
 					}
@@ -759,7 +759,7 @@ public partial class gameSystem
 				app.takara_num++;
 				app.emy_taru_iwa_flg = true;
 			}
-			app.btl_mst_thk[emy] = (short)app.monster_dat_tbl[emy][KEY_DIR_5];
+			app.btl_mst_thk[emy] = (short)app.monster_dat_tbl[emy][19];
 			lv = 0;
 			// Each table row holds (chance, value) pairs, with lv stepping over pairs. The first
 			// chance that beats a 0–99 roll picks the value at lv + 1. There is no bound, so each
@@ -774,21 +774,21 @@ public partial class gameSystem
 				lv += 2;
 			}
 			app.btl_mst_tag_thk[emy] = btl_mon_tag_thk_tbl[btl_mon_thk_tbl[app.btl_mst_thk[emy]][0]][lv + 1];
-			app.btl_mst_zoku[emy] = (sbyte)app.monster_dat_tbl[emy][KEY_DIR_SC_DN];
+			app.btl_mst_zoku[emy] = (sbyte)app.monster_dat_tbl[emy][13];
 			jskill_chk(app, emy + app.btl_ply_max, 1);
 			app.btl_mst_max++;
 			app.fast_emy_num = (sbyte)(app.fast_emy_num + 1);
 		}
 		efe_pos_hosei_data_init(app);
 		// waitTime, once set, staggers the status effects applied after it.
-		kouka = soubi_kouka_chk(app, -1, KEY_DIR_ANA_ALL);
+		kouka = soubi_kouka_chk(app, -1, 50);
 		int waitTime = 0;
 		if (kouka != 0)
 		{
 			for (i = app.btl_ply_max; i < app.btl_chr_max; i++)
 			{
 				para_all_down_set(app, i, kouka, 100, 0, 0, 0);
-				waitTime = KEY_DIR_SHARP;
+				waitTime = 48;
 			}
 		}
 		kouka = soubi_kouka_chk(app, -1, 213);
@@ -806,31 +806,31 @@ public partial class gameSystem
 				num = srnd(app) % 4;
 				if (num == 0)
 				{
-					para_chg_dat_set(app, i, kouka * -1, 0, 4, 5, 5, KEY_DIR_1, roll, 1);
+					para_chg_dat_set(app, i, kouka * -1, 0, 4, 5, 5, 15, roll, 1);
 				}
 				else if (num == 1)
 				{
-					para_chg_dat_set(app, i, kouka * -1, 0, 5, 5, 5, KEY_DIR_2, roll, 1);
+					para_chg_dat_set(app, i, kouka * -1, 0, 5, 5, 5, 16, roll, 1);
 				}
 				else if (num == 2)
 				{
-					para_chg_dat_set(app, i, kouka * -1, 0, 7, 5, 5, KEY_DIR_4, roll, 1);
+					para_chg_dat_set(app, i, kouka * -1, 0, 7, 5, 5, 18, roll, 1);
 				}
 				else if (num == 3)
 				{
-					para_chg_dat_set(app, i, kouka * -1, 0, 6, 5, 5, KEY_DIR_3, roll, 1);
+					para_chg_dat_set(app, i, kouka * -1, 0, 6, 5, 5, 17, roll, 1);
 				}
-				waitTime = KEY_DIR_SC_UP;
+				waitTime = 12;
 			}
 		}
 		kouka = 0;
 		if (btl_support_skl_chk(app) == 4)
 		{
-			kouka = KEY_DIR_19;
+			kouka = 33;
 		}
-		else if (btl_support_skl_chk(app) == KEY_DIR_2)
+		else if (btl_support_skl_chk(app) == 16)
 		{
-			kouka = KEY_DIR_ANA_ALL;
+			kouka = 50;
 		}
 		for (i = app.btl_ply_max; i < app.btl_chr_max; i++)
 		{
@@ -840,21 +840,21 @@ public partial class gameSystem
 			}
 		}
 		kouka = 0;
-		if (btl_support_skl_chk(app) == KEY_DIR_17)
+		if (btl_support_skl_chk(app) == 31)
 		{
-			kouka = KEY_DIR_ANA_ALL;
+			kouka = 50;
 		}
 		for (i = app.btl_ply_max; i < app.btl_chr_max; i++)
 		{
 			if (srnd(app) % 100 < kouka)
 			{
-				kyoutuu_stat_set(app, i, KEY_DIR_SC_UP, 0, 200, waitTime);
+				kyoutuu_stat_set(app, i, 12, 0, 200, waitTime);
 			}
 		}
 		kouka = 0;
-		if (btl_support_skl_chk(app) == KEY_DIR_18)
+		if (btl_support_skl_chk(app) == 32)
 		{
-			kouka = KEY_DIR_ANA_ALL;
+			kouka = 50;
 		}
 		for (i = app.btl_ply_max; i < app.btl_chr_max; i++)
 		{
@@ -863,7 +863,7 @@ public partial class gameSystem
 				kyoutuu_stat_set(app, i, 11, 0, 200, waitTime);
 			}
 		}
-		if (app.btl_esc_flg && btl_support_skl_chk(app) == KEY_DIR_23)
+		if (app.btl_esc_flg && btl_support_skl_chk(app) == 37)
 		{
 			for (i = app.btl_ply_max; i < app.btl_chr_max; i++)
 			{
@@ -877,7 +877,7 @@ public partial class gameSystem
 		{
 			for (i = app.btl_ply_max; i < app.btl_chr_max; i++)
 			{
-				para_all_up_set(app, i, KEY_DIR_ANA_ALL, waitTime);
+				para_all_up_set(app, i, 50, waitTime);
 			}
 		}
 		int[] bossTbl;
@@ -900,7 +900,7 @@ public partial class gameSystem
 		app.btl_act_stn_time = (short)((app.btl_chr_agl[app.btl_act_que_tbl[0]] + app.btl_chr_agl[app.btl_act_que_tbl[app.btl_chr_max - 1]]) / 2);
 		for (i = 0; i < app.btl_chr_max; i++)
 		{
-			app.btl_act_que_time_cnt[i] = app.btl_act_stn_time * KEY_DIR_26;
+			app.btl_act_que_time_cnt[i] = app.btl_act_stn_time * 40;
 			// The discarded srnd call advances the shared random sequence once per combatant.
 			// Every later roll (first strike, ambush, status chances) depends on this count, so
 			// adding or removing combatants or calls shifts all of them.
@@ -912,7 +912,7 @@ public partial class gameSystem
 		// (10%) and i of 10 or 11 is an ambush (2%). A threshold of -200 rules both out.
 		i = srnd(app) % 100;
 		int threshold;
-		if (app.btl_esc_flg && app.btl_retry_flg == 0 && app.btl_mayose_next_btl_flg == 0 && app.btl_short_cut_num < KEY_DIR_2)
+		if (app.btl_esc_flg && app.btl_retry_flg == 0 && app.btl_mayose_next_btl_flg == 0 && app.btl_short_cut_num < 16)
 		{
 			threshold = 10;
 			if (srnd(app) % 100 < soubi_kouka_chk(app, -1, 2))
@@ -946,16 +946,16 @@ public partial class gameSystem
 		if (i < threshold)
 		{
 			btl_que_tbl_set(app, 1);
-			btl_msg_log_set(app, string.Empty, "先制攻撃！", KEY_DIR_26);
+			btl_msg_log_set(app, string.Empty, "先制攻撃！", 40);
 			app.sensei_flg = true;
-			app.sensei_msg_wait = KEY_DIR_26;
+			app.sensei_msg_wait = 40;
 		}
 		else if (i < threshold + 2 && !app.big_emy_flg && player_num_get(app) >= 3 && app.scr_flg[140] != 0 && !noAmbush)
 		{
 			btl_que_tbl_set(app, 2);
-			btl_msg_log_set(app, string.Empty, "不意をつかれた！", KEY_DIR_26);
+			btl_msg_log_set(app, string.Empty, "不意をつかれた！", 40);
 			app.fuiuchi_flg = true;
-			app.sensei_msg_wait = KEY_DIR_26;
+			app.sensei_msg_wait = 40;
 		}
 		else
 		{
@@ -984,16 +984,16 @@ public partial class gameSystem
 				}
 				if (app.sensei_flg && soubi_kouka_chk_sub(app, i, 185, 1) != 0)
 				{
-					para_all_up_set(app, i, KEY_DIR_ANA_ALL, upWait);
-					upWait += KEY_DIR_26;
+					para_all_up_set(app, i, 50, upWait);
+					upWait += 40;
 				}
 				else
 				{
-					upPer = soubi_kouka_chk(app, i, KEY_DIR_5);
+					upPer = soubi_kouka_chk(app, i, 19);
 					if (upPer != 0)
 					{
 						para_all_up_set(app, i, upPer, upWait);
-						upWait += KEY_DIR_26;
+						upWait += 40;
 					}
 				}
 			}
@@ -1011,7 +1011,7 @@ public partial class gameSystem
 		for (i = app.btl_ply_max; i < app.btl_chr_max; i++)
 		{
 			// Bit 0x1000 makes the enemy start with a zero time counter.
-			if ((app.monster_dat_tbl[i - app.btl_ply_max][KEY_DIR_7] & 0x1000) != 0)
+			if ((app.monster_dat_tbl[i - app.btl_ply_max][21] & 0x1000) != 0)
 			{
 				app.btl_act_que_time_cnt[i] = 0;
 			}
@@ -1025,7 +1025,7 @@ public partial class gameSystem
 		app.btl_pha = 0;
 		// A skipped fight removes the back row, kills every enemy, clears bit 0x20 and jumps to
 		// phase 5 with reward rates at 1.
-		if (app.btl_short_cut_num >= KEY_DIR_2)
+		if (app.btl_short_cut_num >= 16)
 		{
 			for (i = 3; i < 6; i++)
 			{

@@ -33,10 +33,10 @@ public partial class gameSystem
             // The current phase is saved here and restored by btl_chart_draw once the button is
             // pressed.
             app.kepp_btl_pha = app.btl_pha;
-            app.btl_pha = KEY_DIR_24;
+            app.btl_pha = 38;
             app.btl_chart_draw_cnt = 5;
             app.scr_flg[chart_chk_tbl[chk_no][0]] = 1;
-            image_ptn_set_name_png(app, "set1", KEY_DIR_16, null, -1, chart_chk_tbl[chk_no][2], KEY_ALL_WORK_IDX);
+            image_ptn_set_name_png(app, "set1", 30, null, -1, chart_chk_tbl[chk_no][2], 120);
             ret = 1;
         }
         return ret;
@@ -47,11 +47,11 @@ public partial class gameSystem
         int XSize, YSize;
         // btl_chart_draw_cnt starts at 5 and counts down, so the chart grows until draw_size
         // reaches 100. At 100 the chart is 1024x512 centred on (480,320), top-left at (-32,64).
-        int draw_size = (100 - KEY_DIR_6 * app.btl_chart_draw_cnt);
+        int draw_size = (100 - 20 * app.btl_chart_draw_cnt);
         XSize = 1024 * draw_size / 100;
         YSize = 512 * draw_size / 100;
 
-        SprReq(shared_data.all_img[KEY_DIR_16], 480 - XSize / 2, 320 - YSize / 2, -1, -1, -1, -1, 0, 0, draw_size, draw_size, 0, -1, 0);
+        SprReq(shared_data.all_img[30], 480 - XSize / 2, 320 - YSize / 2, -1, -1, -1, -1, 0, 0, draw_size, draw_size, 0, -1, 0);
 
         // Button input is accepted only after the grow-in has finished.
         if (app.btl_chart_draw_cnt != 0)
@@ -70,10 +70,10 @@ public partial class gameSystem
                 // The soft-key number is kept in sftKeyChg before being cleared.
                 app.sftKeyChg = app.sftKeyNum;
                 app.sftKeyNum = 0;
-                image_delete(app, KEY_DIR_16);
+                image_delete(app, 30);
                 app.btl_pha = app.kepp_btl_pha;
                 app.not_flip_cnt = 1;
-                snd_req_sub(app, KEY_DIR_10, 1);
+                snd_req_sub(app, 24, 1);
             }
         }
     }
@@ -104,7 +104,7 @@ public partial class gameSystem
             {
                 zenmetu_count++;
 
-                if ((app.monster_dat_tbl[i - app.btl_ply_max][KEY_DIR_7] & SYS_KEY_BUTTON_ON) != 0)
+                if ((app.monster_dat_tbl[i - app.btl_ply_max][21] & SYS_KEY_BUTTON_ON) != 0)
                 {
                     // An enemy whose btl_emy_no is outside 163..168 counts as treasure whenever
                     // its SYS_KEY_BUTTON_ON bit is set. One inside 163..168 counts only while its
@@ -145,7 +145,7 @@ public partial class gameSystem
     }
 
     /// <summary>
-    /// idx_mode 0 searches areas 0..5, any other value searches 6 up to KEY_DIR_4 - 1. chk_mode 0
+    /// idx_mode 0 searches areas 0..5, any other value searches 6 up to 18 - 1. chk_mode 0
     /// returns the first occupied area from the low end.
     /// </summary>
     int get_fast_chr_idx(GameLib app, int idx_mode, int chk_mode)
@@ -159,7 +159,7 @@ public partial class gameSystem
         if (idx_mode != 0)
         {
             i_start = 6;
-            i_end = KEY_DIR_4;
+            i_end = 18;
         }
         if (chk_mode == 0)
         {
@@ -299,8 +299,8 @@ public partial class gameSystem
         }
         else
         {
-            // Outside battle only the first sys_save[KEY_DIR_29] player slots are freed.
-            for (i = 0; i < app.sys_save[KEY_DIR_29]; i++)
+            // Outside battle only the first sys_save[43] player slots are freed.
+            for (i = 0; i < app.sys_save[43]; i++)
             {
                 if (GSYS.gobj3d_tbl[i] != null)
                 {
@@ -344,13 +344,13 @@ public partial class gameSystem
             for (i = app.btl_ply_max; i < app.btl_chr_max; i++)
             {
                 // Only regular monsters are rebuilt; boss and companion image numbers start at
-                // KEY_DIR_14.
-                if (app.btl_chr_img_no[i] < KEY_DIR_14)
+                // 28.
+                if (app.btl_chr_img_no[i] < 28)
                 {
-                    btl_emy_model_set(app, i, app.btl_chr_area[i], app.monster_dat_tbl[i - app.btl_ply_max][KEY_DIR_7]);
+                    btl_emy_model_set(app, i, app.btl_chr_area[i], app.monster_dat_tbl[i - app.btl_ply_max][21]);
                     // A living treasure enemy with btl_chr_agl 0 gets animation 7; any other enemy
                     // resumes its stored motion.
-                    if ((app.monster_dat_tbl[i - app.btl_ply_max][KEY_DIR_7] & SYS_KEY_BUTTON_ON) != 0 && app.btl_chr_agl[i] == 0)
+                    if ((app.monster_dat_tbl[i - app.btl_ply_max][21] & SYS_KEY_BUTTON_ON) != 0 && app.btl_chr_agl[i] == 0)
                     {
                         btl_emy_animation_req(i - app.btl_ply_max, 7, 0.0f, 0);
                     }
@@ -380,7 +380,7 @@ public partial class gameSystem
         }
         else
         {
-            for (i = 0; i < app.sys_save[KEY_DIR_29]; i++)
+            for (i = 0; i < app.sys_save[43]; i++)
             {
                 GSYS.fbx_data_read(i, "cha/cha0" + i);
                 Animator chr_ani = GSYS.cobj_data_obj[i].GetComponent<Animator>();
@@ -614,11 +614,11 @@ public partial class gameSystem
                         {
                             if (ace_soubi_chk(app, i, ace_fbx_chg_tbl[j]) != 0)
                             {
-                                // Accessory j goes to object slot KEY_DIR_7 + cobj_no * KEY_DIR_2
+                                // Accessory j goes to object slot 21 + cobj_no * 16
                                 // + j. Its name index is id - 228, so table ids must be 228 or
                                 // more.
-                                GSYS.fbx_data_read(KEY_DIR_7 + cobj_no * KEY_DIR_2 + j, "option/" + ace_fbx_name[ace_fbx_chg_tbl[j] - 228]);
-                                GSYS.obj_parent_set(cobj_no, KEY_DIR_7 + cobj_no * KEY_DIR_2 + j, "option");
+                                GSYS.fbx_data_read(21 + cobj_no * 16 + j, "option/" + ace_fbx_name[ace_fbx_chg_tbl[j] - 228]);
+                                GSYS.obj_parent_set(cobj_no, 21 + cobj_no * 16 + j, "option");
                             }
                         }
                         app.battle_flg = bak;
@@ -718,7 +718,7 @@ public partial class gameSystem
     void btl_jyou_efe_speed_reset(GameLib app)
     {
         int i, j, max;
-        for (i = 0; i < KEY_DIR_SC_UP; i++)
+        for (i = 0; i < 12; i++)
         {
             // GetComponentsInChildren includes the root, so a particle system on the effect object
             // itself is also updated.
@@ -748,9 +748,9 @@ public partial class gameSystem
         {
             nit_tex = 1;
         }
-        // Enemy slot no uses object 8 + no and texture 108 + no. Image numbers below KEY_DIR_14
+        // Enemy slot no uses object 8 + no and texture 108 + no. Image numbers below 28
         // are regular monsters and below 100 bosses; 100 and above are companion models.
-        if (img_no < KEY_DIR_14)
+        if (img_no < 28)
         {
             if (pos != -1)
             {
@@ -765,10 +765,10 @@ public partial class gameSystem
         {
             if (pos != -1)
             {
-                GSYS.fbx_data_read(8 + no, "mon/boss" + string.Format("{0:D2}", img_no - KEY_DIR_14));
+                GSYS.fbx_data_read(8 + no, "mon/boss" + string.Format("{0:D2}", img_no - 28));
             }
             Animator chr_ani = GSYS.cobj_data_obj[8 + no].GetComponent<Animator>();
-            chr_ani.runtimeAnimatorController = GameObject.Instantiate(Resources.Load("mon/bmonster" + string.Format("{0:D2}", img_no - KEY_DIR_14))) as RuntimeAnimatorController;
+            chr_ani.runtimeAnimatorController = GameObject.Instantiate(Resources.Load("mon/bmonster" + string.Format("{0:D2}", img_no - 28))) as RuntimeAnimatorController;
             chr_ani.speed = 1.0f * ply_speed;
             // Start time is (srnd % 60) / 60, between 0 and 59/60. Bosses play at 1.0 times
             // ply_speed instead of 1.5.

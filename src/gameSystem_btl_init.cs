@@ -268,7 +268,7 @@ public partial class gameSystem
 				app.btl_dam_moji[cnt][i][2] = 0;
 			}
 		}
-		for (cnt = 0; cnt < KEY_DIR_SHARP; cnt++) {
+		for (cnt = 0; cnt < 48; cnt++) {
 			app.btl_obj_ani_req[cnt] = null;
 			app.btl_obj_ani_req[cnt] = new ObjAniReq();
 			app.btl_obj_ani_req[cnt].obj_idx = -1;
@@ -605,13 +605,13 @@ public partial class gameSystem
 			app.btl_chr_height[cnt] = btl_mon_size_tbl[app.btl_chr_img_no[cnt]][1];
 			app.btl_chr_pos_ofsz[cnt] = 0.0f;
 			if (btl_mon_model_size[app.btl_chr_img_no[cnt]] == 1) {
-				area += -6 + KEY_DIR_1;
+				area += -6 + 15;
 			} else if ((btl_mon_model_size[app.btl_chr_img_no[cnt]] == 4) || (btl_mon_model_size[app.btl_chr_img_no[cnt]] == 6) || (btl_mon_model_size[app.btl_chr_img_no[cnt]] == 2)) {
-				area += -6 + KEY_DIR_10;
+				area += -6 + 24;
 			} else if (btl_mon_model_size[app.btl_chr_img_no[cnt]] == 3) {
-				area += -6 + KEY_DIR_19;
+				area += -6 + 33;
 			} else if (btl_mon_model_size[app.btl_chr_img_no[cnt]] == 8) {
-				area += -6 + KEY_DIR_ANA_ALL2;
+				area += -6 + 51;
 			}
 		} else {
 			app.btl_chr_width[cnt] = 70;
@@ -704,17 +704,17 @@ public partial class gameSystem
 				// btl_ply_max. This only holds if every player was registered before any enemy.
 				btl_mon_fbx_road(app, app.btl_chr_img_no[idx], cnt, idx - app.btl_ply_max, area - 6);
 			} else {
-				btl_mon_fbx_road(app, app.btl_chr_img_no[idx], KEY_DIR_13, idx - app.btl_ply_max, area - 6);
+				btl_mon_fbx_road(app, app.btl_chr_img_no[idx], 27, idx - app.btl_ply_max, area - 6);
 			}
 		} else if ((app.btl_chr_flg2[idx] & (1 << 31)) != 0) {//５階壁テクスチャ差し替え
-			btl_mon_fbx_road(app, app.btl_chr_img_no[idx], KEY_DIR_17, idx - app.btl_ply_max, area - 6);
+			btl_mon_fbx_road(app, app.btl_chr_img_no[idx], 31, idx - app.btl_ply_max, area - 6);
 		} else if ((app.btl_chr_flg2[idx] & (1 << 22)) != 0 && btl_boss_tex_chg_emy_chk(app, app.btl_chr_img_no[idx], app.btl_chr_col_no[idx]) != 0) {
 			// The tint is reset to white before the alternate texture loads, because
 			// g3d_col_set_chr below applies btl_chr_col to the model.
 			app.btl_chr_col[idx, 0] = 1.0f;
 			app.btl_chr_col[idx, 1] = 1.0f;
 			app.btl_chr_col[idx, 2] = 1.0f;
-			btl_mon_fbx_road(app, app.btl_chr_img_no[idx], KEY_DIR_14, idx - app.btl_ply_max, area - 6);
+			btl_mon_fbx_road(app, app.btl_chr_img_no[idx], 28, idx - app.btl_ply_max, area - 6);
 		} else if ((app.btl_chr_flg2[idx] & (1 << 26)) != 0) {
 			cnt = btl_taichou_tex_chg_emy_chk(app, app.btl_chr_img_no[idx], app.btl_chr_col_no[idx]);
 			if(cnt != 0) {

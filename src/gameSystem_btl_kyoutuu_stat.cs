@@ -19,9 +19,9 @@ public partial class gameSystem {
 				ck=-25;
 			}
 			if(app.btl_com_dat==8){
-				para_chg_dat_set(app,tag,num,wait,4,5,5,KEY_DIR_1,ck,miss_flg);
+				para_chg_dat_set(app,tag,num,wait,4,5,5,15,ck,miss_flg);
 			}else{
-				para_chg_dat_set(app,tag,num,wait,4,5,5,KEY_DIR_1,ck,miss_flg);
+				para_chg_dat_set(app,tag,num,wait,4,5,5,15,ck,miss_flg);
 			}
 			app.ply_stat_draw_flg=1;		
 		}else if(flg==7){
@@ -30,9 +30,9 @@ public partial class gameSystem {
 				ck=-25;
 			}
 			if(app.btl_com_dat==8){
-				para_chg_dat_set(app,tag,num,wait,7,5,5,KEY_DIR_4,ck,miss_flg);
+				para_chg_dat_set(app,tag,num,wait,7,5,5,18,ck,miss_flg);
 			}else{
-				para_chg_dat_set(app,tag,num,wait,7,5,5,KEY_DIR_4,ck,miss_flg);
+				para_chg_dat_set(app,tag,num,wait,7,5,5,18,ck,miss_flg);
 			}
 			app.ply_stat_draw_flg=1;		
 		}else if(flg==6){
@@ -41,9 +41,9 @@ public partial class gameSystem {
 				ck=-25;
 			}
 			if(app.btl_com_dat==8){
-				para_chg_dat_set(app,tag,num,wait,6,5,5,KEY_DIR_3,ck,miss_flg);
+				para_chg_dat_set(app,tag,num,wait,6,5,5,17,ck,miss_flg);
 			}else{
-				para_chg_dat_set(app,tag,num,wait,6,5,5,KEY_DIR_3,ck,miss_flg);
+				para_chg_dat_set(app,tag,num,wait,6,5,5,17,ck,miss_flg);
 			}
 			app.ply_stat_draw_flg=1;		
 		}else if(flg==5){
@@ -52,9 +52,9 @@ public partial class gameSystem {
 				ck=-25;
 			}
 			if(app.btl_com_dat==8){
-				para_chg_dat_set(app,tag,num,wait,5,5,5,KEY_DIR_2,ck,miss_flg);
+				para_chg_dat_set(app,tag,num,wait,5,5,5,16,ck,miss_flg);
 			}else{
-				para_chg_dat_set(app,tag,num,wait,5,5,5,KEY_DIR_2,ck,miss_flg);
+				para_chg_dat_set(app,tag,num,wait,5,5,5,16,ck,miss_flg);
 			}
 			app.ply_stat_draw_flg=1;		
 		}else if(flg==11){
@@ -66,7 +66,7 @@ public partial class gameSystem {
 				effect_request2(14,app.efe_pos[0],app.efe_pos[1],app.efe_pos[2],tag+1,wait,btl_efe_size_get(app,tag),new Vector3(0f,0f,0f),new Vector3(0f,0f,0f));									
 				sub_chr_effect_req_chk2(app,14,app.btl_act_que_tbl[0],tag,wait,1,1);
 			}
-		}else if(flg==KEY_DIR_SC_DN){
+		}else if(flg==13){
 			// Sampled before btl_status_set, which may change this bit, so 0x08000000 is only
 			// added when bit 0x00002000 was clear beforehand.
 			chk=false;
@@ -78,12 +78,12 @@ public partial class gameSystem {
 				if(chk==false){
 					app.btl_chr_flg[tag]=(app.btl_chr_flg[tag]|0x08000000);
 				}
-				stat_counter_set(app,tag,KEY_DIR_18,3,3);
+				stat_counter_set(app,tag,32,3,3);
 				efe=0;
 				// Fills app.efe_pos, which the effect request below reads, so it must run first.
 				efe_pos_set(app,tag,efe);
-				effect_request2(KEY_DIR_SC_DN,app.efe_pos[0],app.efe_pos[1],app.efe_pos[2],tag+1,wait,btl_efe_size_get(app,tag),new Vector3(0f,0f,0f),new Vector3(0f,0f,0f));									
-				sub_chr_effect_req_chk2(app,KEY_DIR_SC_DN,app.btl_act_que_tbl[0],tag,wait,1,1);
+				effect_request2(13,app.efe_pos[0],app.efe_pos[1],app.efe_pos[2],tag+1,wait,btl_efe_size_get(app,tag),new Vector3(0f,0f,0f),new Vector3(0f,0f,0f));									
+				sub_chr_effect_req_chk2(app,13,app.btl_act_que_tbl[0],tag,wait,1,1);
 				// Only tags below btl_ply_max get bit 0x40000.
 				if(tag<app.btl_ply_max){
 						app.btl_chr_stat[tag]=(app.btl_chr_stat[tag]|0x40000);	
@@ -108,7 +108,7 @@ public partial class gameSystem {
 				effect_request2(11,app.efe_pos[0],app.efe_pos[1],app.efe_pos[2],tag+1,wait,btl_efe_size_get(app,tag),new Vector3(0f,0f,0f),new Vector3(0f,0f,0f));									
 				sub_chr_effect_req_chk2(app,11,app.btl_act_que_tbl[0],tag,wait,1,1);
 			}
-		}else if(flg==KEY_DIR_SC_UP){
+		}else if(flg==12){
 			btl_status_set(app,tag,flg,rnd);
 			if(app.attack_hit_flg==true){
 				if(rnd==200){
@@ -123,8 +123,8 @@ public partial class gameSystem {
 				}					
 				efe=0;
 				efe_pos_set(app,tag,efe);
-				effect_request2(KEY_DIR_2,app.efe_pos[0],app.efe_pos[1],app.efe_pos[2],tag+1,wait,btl_efe_size_get(app,tag),new Vector3(0f,0f,0f),new Vector3(0f,0f,0f));									
-				sub_chr_effect_req_chk2(app,KEY_DIR_2,app.btl_act_que_tbl[0],tag,wait,1,1);
+				effect_request2(16,app.efe_pos[0],app.efe_pos[1],app.efe_pos[2],tag+1,wait,btl_efe_size_get(app,tag),new Vector3(0f,0f,0f),new Vector3(0f,0f,0f));									
+				sub_chr_effect_req_chk2(app,16,app.btl_act_que_tbl[0],tag,wait,1,1);
 			}
 		}else if(flg==9){
 			btl_status_set(app,tag,flg,rnd);

@@ -29,9 +29,9 @@ public partial class gameSystem
 		};
 		int[] chrIcon = new int[]
 		{
-			KEY_SENSOR_INIT,
-			KEY_DIR_ALL,
-			KEY_DIR_MAX,
+			54,
+			55,
+			56,
 			57,
 			57,
 			354,
@@ -48,7 +48,7 @@ public partial class gameSystem
 		{
 			chrNo = app.scr_hensu[1211 + (int)app.show_chr];
 		}
-		if (m_mode == 0 || m_mode == 1 || m_mode == KEY_DIR_3)
+		if (m_mode == 0 || m_mode == 1 || m_mode == 17)
 		{
 			listActive = 1;
 			if (m_mode == 0)
@@ -66,14 +66,14 @@ public partial class gameSystem
 				{
 					listMode = 2;
 				}
-				listOfsY = KEY_DIR_14;
+				listOfsY = 28;
 			}
-			else if (m_mode == KEY_DIR_3)
+			else if (m_mode == 17)
 			{
-				listMode = KEY_DIR_7;
+				listMode = 21;
 			}
 		}
-		else if (m_mode == KEY_DIR_2)
+		else if (m_mode == 16)
 		{
 			pageItems = 8;
 			listMode = 3;
@@ -94,8 +94,8 @@ public partial class gameSystem
 			}
 		}
 		this.window_draw(app, 0, 0, 960, 78, 1, 0, 100);
-		this.window_draw(app, 44, 10, 872, KEY_SENSOR_INIT, KEY_DIR_2, 0, 100);
-		this.window_draw(app, 71, 156 + listOfsY, 818, 364 - listOfsY / 2, KEY_DIR_18, 0, 100);
+		this.window_draw(app, 44, 10, 872, 54, 16, 0, 100);
+		this.window_draw(app, 71, 156 + listOfsY, 818, 364 - listOfsY / 2, 32, 0, 100);
 		// Covers the whole screen as drag area 0.
 		this.drag_area_set(0, -this.screen_ofx, -this.screen_ofy, this.screen_width, this.screen_height, 0, 0, 0, 0, 0, 0, 0, 0);
 		if (m_mode == 1)
@@ -104,9 +104,9 @@ public partial class gameSystem
 			{
 				this.draw_ptn(app, 412, 386, 80);
 				idx = this.b_up_icade_col_par_get_sub(2, (int)app.sysTim);
-				rate = 100 + (int)app.sysTim % KEY_DIR_8 * 2;
+				rate = 100 + (int)app.sysTim % 22 * 2;
 				this.set_ptn_zoom_ofs(app, 412, 100, rate);
-				this.draw_ptn_sub2(app, 412, 386 + (int)app.zoom_ofs[0], 80 + (int)app.zoom_ofs[1] * KEY_DIR_1 / 10, rate, rate + (rate - 100) * 5 / 10, 0, 100 - idx, 100, 0, 0, 0, 0, 0, 0);
+				this.draw_ptn_sub2(app, 412, 386 + (int)app.zoom_ofs[0], 80 + (int)app.zoom_ofs[1] * 15 / 10, rate, rate + (rate - 100) * 5 / 10, 0, 100 - idx, 100, 0, 0, 0, 0, 0, 0);
 			}
 			// One tab per element plus the character tab, and one more once scr_hensu[1] reaches
 			// 145.
@@ -125,32 +125,32 @@ public partial class gameSystem
 				winY = 130;
 				if ((int)app.selGrp == idx)
 				{
-					if (app.sys_save[KEY_DIR_17] != 0 && app.selSys == 0)
+					if (app.sys_save[31] != 0 && app.selSys == 0)
 					{
 						rate = this.icade_col_par_get();
 					}
 					winFlg |= 16384;
 				}
-				this.window_draw(app, winX + idx * 140, winY, KEY_ALL_WORK_IDX, KEY_SENSOR_INIT, winFlg, 0, rate);
+				this.window_draw(app, winX + idx * 140, winY, 120, 54, winFlg, 0, rate);
 				if (idx < (int)app.use_zoku_max)
 				{
-					this.draw_ptn_sub2(app, (int)zokuIcon[(int)app.use_zoku_tbl[idx]], winX + idx * 140 + KEY_DIR_22, winY + 6, 70, 70, 0, 100, rate, 0, 0, 0, 0, 0, 0);
-					this.sys_key_req(14 + idx, winX + idx * 140, winY, KEY_ALL_WORK_IDX, KEY_SENSOR_INIT, 1, 2);
+					this.draw_ptn_sub2(app, (int)zokuIcon[(int)app.use_zoku_tbl[idx]], winX + idx * 140 + 36, winY + 6, 70, 70, 0, 100, rate, 0, 0, 0, 0, 0, 0);
+					this.sys_key_req(14 + idx, winX + idx * 140, winY, 120, 54, 1, 2);
 				}
 				else if ((int)app.use_zoku_max == idx)
 				{
-					this.draw_ptn_sub2(app, (int)chrIcon[chrNo], winX + idx * 140 + KEY_DIR_22, winY + 6, 70, 70, 0, 100, rate, 0, 0, 0, 0, 0, 0);
-					this.sys_key_req(14 + idx, winX + idx * 140, winY, KEY_ALL_WORK_IDX, KEY_SENSOR_INIT, 1, 2);
+					this.draw_ptn_sub2(app, (int)chrIcon[chrNo], winX + idx * 140 + 36, winY + 6, 70, 70, 0, 100, rate, 0, 0, 0, 0, 0, 0);
+					this.sys_key_req(14 + idx, winX + idx * 140, winY, 120, 54, 1, 2);
 				}
 				else if (app.use_skl_type_tbl[idx - ((int)app.use_zoku_max + 1)] == 1)
 				{
-					this.draw_ptn_sub2(app, 81, winX + idx * 140 + KEY_DIR_22, winY + 6, 70, 70, 0, 100, rate, 0, 0, 0, 0, 0, 0);
-					this.sys_key_req(14 + idx, winX + idx * 140, winY, KEY_ALL_WORK_IDX, KEY_SENSOR_INIT, 1, 2);
+					this.draw_ptn_sub2(app, 81, winX + idx * 140 + 36, winY + 6, 70, 70, 0, 100, rate, 0, 0, 0, 0, 0, 0);
+					this.sys_key_req(14 + idx, winX + idx * 140, winY, 120, 54, 1, 2);
 				}
 				else if (app.use_skl_type_tbl[idx - ((int)app.use_zoku_max + 1)] == 2)
 				{
-					this.draw_ptn_sub2(app, 354, winX + idx * 140 + KEY_DIR_22, winY + 6, 70, 70, 0, 100, rate, 0, 0, 0, 0, 0, 0);
-					this.sys_key_req(14 + idx, winX + idx * 140, winY, KEY_ALL_WORK_IDX, KEY_SENSOR_INIT, 1, 2);
+					this.draw_ptn_sub2(app, 354, winX + idx * 140 + 36, winY + 6, 70, 70, 0, 100, rate, 0, 0, 0, 0, 0, 0);
+					this.sys_key_req(14 + idx, winX + idx * 140, winY, 120, 54, 1, 2);
 				}
 			}
 			if ((int)app.koudou_nyuuryoku_idx != 0)
@@ -168,9 +168,9 @@ public partial class gameSystem
 				// drawn yellow (16776960), the plain entry white.
 				if (skillNo != (int)app.main_koudou_data[0, 3])
 				{
-					// Skills in [KEY_DIR_SHARP, 72) stay hidden as question marks until their flag
+					// Skills in [48, 72) stay hidden as question marks until their flag
 					// at 4238 + offset is nonzero.
-					if (skillNo >= KEY_DIR_SHARP && skillNo < 72 && app.scr_hensu[4238 + (skillNo - KEY_DIR_SHARP)] == 0)
+					if (skillNo >= 48 && skillNo < 72 && app.scr_hensu[4238 + (skillNo - 48)] == 0)
 					{
 						text = "？？？？？？？？？";
 					}
@@ -201,9 +201,9 @@ public partial class gameSystem
 				{
 					this.__setColor(app, 16777215);
 				}
-				this.setFont(0, KEY_DIR_6);
+				this.setFont(0, 20);
 				this._drawString(text, 874 - this.str_getWidth(text) - 11, 94);
-				this.setFont(0, KEY_DIR_6);
+				this.setFont(0, 20);
 				this.draw_ptn(app, 260, 863, 82);
 				this.draw_ptn_center2(app, 173, 902, 119);
 			}
@@ -259,7 +259,7 @@ public partial class gameSystem
 						// (5 - area) % 4 swaps the row within the same column: 0↔1, 2↔3.
 						hitFlg[(5 - (int)area) % 4] = 1;
 					}
-					else if ((int)rangeType >= KEY_DIR_SC_UP)
+					else if ((int)rangeType >= 12)
 					{
 						for (int i = 0; i < 4; i++)
 						{
@@ -295,27 +295,27 @@ public partial class gameSystem
 						}
 						// The stunned combo target pulses; other occupied areas are drawn at full
 						// rate.
-						this.draw_ptn_sub2(app, ptn, KEY_DIR_25 - KEY_DIR_4 * (j / 2), 116 + KEY_DIR_4 * (j % 2), 100, 100, 0, 100, (emyFlg[j] != 2) ? 100 : this.icade_col_par_get(), 0, 0, 0, 0, 0, 0);
+						this.draw_ptn_sub2(app, ptn, 39 - 18 * (j / 2), 116 + 18 * (j % 2), 100, 100, 0, 100, (emyFlg[j] != 2) ? 100 : this.icade_col_par_get(), 0, 0, 0, 0, 0, 0);
 					}
 					for (int j = 0; j < 4; j++)
 					{
 						if (emyFlg[j] != 0 && hitFlg[j] == 1)
 						{
-							this.draw_ptn(app, 167, KEY_DIR_26 - KEY_DIR_4 * (j / 2), 108 + KEY_DIR_4 * (j % 2));
+							this.draw_ptn(app, 167, 40 - 18 * (j / 2), 108 + 18 * (j % 2));
 						}
 					}
 				}
 			}
 			this.draw_ptn(app, 44, 10, 550);
 		}
-		else if (m_mode == KEY_DIR_2)
+		else if (m_mode == 16)
 		{
 			rate = 100;
 			winFlg = SYS_KEY_BUTTON_ON;
 			winX = 420;
 			winY = 102;
-			this.window_draw(app, winX, winY, KEY_ALL_WORK_IDX, KEY_SENSOR_INIT, winFlg, 0, rate);
-			this.draw_ptn_sub2(app, 354, winX + KEY_DIR_18, winY + 6, 70, 70, 0, 100, rate, 0, 0, 0, 0, 0, 0);
+			this.window_draw(app, winX, winY, 120, 54, winFlg, 0, rate);
+			this.draw_ptn_sub2(app, 354, winX + 32, winY + 6, 70, 70, 0, 100, rate, 0, 0, 0, 0, 0, 0);
 			this.draw_ptn(app, 44, 10, 550);
 		}
 		else if (m_mode != 4 || app.selSys < 2)
@@ -350,7 +350,7 @@ public partial class gameSystem
 						winY = 102;
 						if ((int)app.selGrp == j)
 						{
-							if (app.sys_save[KEY_DIR_17] != 0 && ((m_mode != 4 && app.selSys == 0) || (m_mode == 4 && (int)app.selPos == 2)))
+							if (app.sys_save[31] != 0 && ((m_mode != 4 && app.selSys == 0) || (m_mode == 4 && (int)app.selPos == 2)))
 							{
 								if (app.dialogFlg == 0)
 								{
@@ -363,68 +363,68 @@ public partial class gameSystem
 							}
 							winFlg |= 16384;
 						}
-						this.window_draw(app, winX + j * 140, winY, KEY_ALL_WORK_IDX, KEY_SENSOR_INIT, winFlg, 0, rate);
+						this.window_draw(app, winX + j * 140, winY, 120, 54, winFlg, 0, rate);
 						if (j < (int)app.use_zoku_max)
 						{
-							this.draw_ptn_sub2(app, (int)zokuIcon[(int)app.use_zoku_tbl[j]], winX + j * 140 + KEY_DIR_22, winY + 6, 70, 70, 0, 100, rate, 0, 0, 0, 0, 0, 0);
+							this.draw_ptn_sub2(app, (int)zokuIcon[(int)app.use_zoku_tbl[j]], winX + j * 140 + 36, winY + 6, 70, 70, 0, 100, rate, 0, 0, 0, 0, 0, 0);
 							// Tab touch areas are registered only while no blocking menu flag is
 							// set, no dialog is open and the menu is not sliding.
 							if ((app.mnuFlg & 135274624) == 0 && app.dialogFlg == 0 && app.menu_pos_spd_x == 0)
 							{
-								this.sys_key_req(14 + j, winX + j * 140, winY, KEY_ALL_WORK_IDX, KEY_SENSOR_INIT, 1, 2);
+								this.sys_key_req(14 + j, winX + j * 140, winY, 120, 54, 1, 2);
 							}
 						}
 						else
 						{
 							if (m_mode == 0)
 							{
-								this.draw_ptn_sub2(app, 354, winX + j * 140 + KEY_DIR_22, winY + 6, 70, 70, 0, 100, rate, 0, 0, 0, 0, 0, 0);
+								this.draw_ptn_sub2(app, 354, winX + j * 140 + 36, winY + 6, 70, 70, 0, 100, rate, 0, 0, 0, 0, 0, 0);
 							}
 							else if (m_mode == 4)
 							{
 								if (j < (int)app.use_zoku_max + 1)
 								{
-									this.draw_ptn_sub2(app, (int)chrIcon[chrNo], winX + j * 140 + KEY_DIR_22, winY + 6, 70, 70, 0, 100, rate, 0, 0, 0, 0, 0, 0);
+									this.draw_ptn_sub2(app, (int)chrIcon[chrNo], winX + j * 140 + 36, winY + 6, 70, 70, 0, 100, rate, 0, 0, 0, 0, 0, 0);
 								}
 								else if (j < (int)app.use_zoku_max + 2)
 								{
-									this.draw_ptn_sub2(app, 81, winX + j * 140 + KEY_DIR_22, winY + 6, 70, 70, 0, 100, rate, 0, 0, 0, 0, 0, 0);
+									this.draw_ptn_sub2(app, 81, winX + j * 140 + 36, winY + 6, 70, 70, 0, 100, rate, 0, 0, 0, 0, 0, 0);
 								}
 							}
 							else if (app.use_skl_type_tbl[j - (int)app.use_zoku_max] == 1)
 							{
-								this.draw_ptn_sub2(app, 81, winX + j * 140 + KEY_DIR_22, winY + 6, 70, 70, 0, 100, rate, 0, 0, 0, 0, 0, 0);
+								this.draw_ptn_sub2(app, 81, winX + j * 140 + 36, winY + 6, 70, 70, 0, 100, rate, 0, 0, 0, 0, 0, 0);
 							}
 							else if (app.use_skl_type_tbl[j - (int)app.use_zoku_max] == 2)
 							{
-								this.draw_ptn_sub2(app, (int)chrIcon[chrNo], winX + j * 140 + KEY_DIR_22, winY + 6, 70, 70, 0, 100, rate, 0, 0, 0, 0, 0, 0);
+								this.draw_ptn_sub2(app, (int)chrIcon[chrNo], winX + j * 140 + 36, winY + 6, 70, 70, 0, 100, rate, 0, 0, 0, 0, 0, 0);
 							}
 							if ((app.mnuFlg & 135274624) == 0 && app.dialogFlg == 0 && app.menu_pos_spd_x == 0)
 							{
-								this.sys_key_req(14 + j, winX + j * 140, winY, KEY_ALL_WORK_IDX, KEY_SENSOR_INIT, 1, 2);
+								this.sys_key_req(14 + j, winX + j * 140, winY, 120, 54, 1, 2);
 							}
 						}
 					}
 				}
 				else
 				{
-					this.window_draw(app, 420, 102, KEY_ALL_WORK_IDX, KEY_SENSOR_INIT, 16640, 0, 100);
+					this.window_draw(app, 420, 102, 120, 54, 16640, 0, 100);
 					this.draw_ptn_sub2(app, 354, 456, 108, 70, 70, 0, 100, 100, 0, 0, 0, 0, 0, 0);
 				}
-				this.draw_ptn(app, 44, KEY_DIR_6, 550);
+				this.draw_ptn(app, 44, 20, 550);
 			}
 		}
-		if (m_mode == KEY_DIR_2)
+		if (m_mode == 16)
 		{
 			if ((int)app.menu_flick_jump_idx >= 0)
 			{
 				// Page count rounds up: 17 entries at 8 per page give 3 pages. A pending flick
 				// jump index wins over the list start and is drawn with zero slide offset.
-				this.page_window_draw(app, 480, 166, KEY_DIR_14, KEY_DIR_22, ((int)app.have_item_list_max2 + pageItems - 1) / pageItems, (int)app.menu_flick_jump_idx / pageItems, 0, 960);
+				this.page_window_draw(app, 480, 166, 28, 36, ((int)app.have_item_list_max2 + pageItems - 1) / pageItems, (int)app.menu_flick_jump_idx / pageItems, 0, 960);
 			}
 			else
 			{
-				this.page_window_draw(app, 480, 166, KEY_DIR_14, KEY_DIR_22, ((int)app.have_item_list_max2 + pageItems - 1) / pageItems, (int)app.itemIdxSta / pageItems, app.menu_pos_add_x, 960);
+				this.page_window_draw(app, 480, 166, 28, 36, ((int)app.have_item_list_max2 + pageItems - 1) / pageItems, (int)app.itemIdxSta / pageItems, app.menu_pos_add_x, 960);
 			}
 		}
 		else if (m_mode != 4 || app.selSys < 2)
@@ -437,25 +437,25 @@ public partial class gameSystem
 					{
 						if ((int)app.menu_flick_jump_idx >= 0)
 						{
-							this.page_window_draw(app, 480, 194, KEY_DIR_14, KEY_DIR_22, ((int)app.have_item_list_max + pageItems - 1) / pageItems, (int)app.menu_flick_jump_idx / pageItems, 0, 960);
+							this.page_window_draw(app, 480, 194, 28, 36, ((int)app.have_item_list_max + pageItems - 1) / pageItems, (int)app.menu_flick_jump_idx / pageItems, 0, 960);
 						}
 						else
 						{
-							this.page_window_draw(app, 480, 194, KEY_DIR_14, KEY_DIR_22, ((int)app.have_item_list_max + pageItems - 1) / pageItems, (int)app.itemIdxSta / pageItems, app.menu_pos_add_x, 960);
+							this.page_window_draw(app, 480, 194, 28, 36, ((int)app.have_item_list_max + pageItems - 1) / pageItems, (int)app.itemIdxSta / pageItems, app.menu_pos_add_x, 960);
 						}
 					}
 					else if ((int)app.menu_flick_jump_idx >= 0)
 					{
-						this.page_window_draw(app, 480, 166, KEY_DIR_14, KEY_DIR_22, ((int)app.have_item_list_max + pageItems - 1) / pageItems, (int)app.menu_flick_jump_idx / pageItems, 0, 960);
+						this.page_window_draw(app, 480, 166, 28, 36, ((int)app.have_item_list_max + pageItems - 1) / pageItems, (int)app.menu_flick_jump_idx / pageItems, 0, 960);
 					}
 					else
 					{
-						this.page_window_draw(app, 480, 166, KEY_DIR_14, KEY_DIR_22, ((int)app.have_item_list_max + pageItems - 1) / pageItems, (int)app.itemIdxSta / pageItems, app.menu_pos_add_x, 960);
+						this.page_window_draw(app, 480, 166, 28, 36, ((int)app.have_item_list_max + pageItems - 1) / pageItems, (int)app.itemIdxSta / pageItems, app.menu_pos_add_x, 960);
 					}
 				}
 			}
 		}
-		if (m_mode == KEY_DIR_2)
+		if (m_mode == 16)
 		{
 			this.__setColor(app, 16777215);
 			this.setShadowColor(app, 0);
@@ -466,7 +466,7 @@ public partial class gameSystem
 				rate = 0;
 				while (rate < 2)
 				{
-					this.drawString_sub(app, this.skl_setumei_chk(app, chrNo, gameSystem.skill_setumei_tbl[(int)app.have_item_list2[descIdx] * 2 + rate], (int)app.have_item_list2[descIdx]), 480, KEY_DIR_1 + rate * KEY_DIR_12, 9);
+					this.drawString_sub(app, this.skl_setumei_chk(app, chrNo, gameSystem.skill_setumei_tbl[(int)app.have_item_list2[descIdx] * 2 + rate], (int)app.have_item_list2[descIdx]), 480, 15 + rate * 26, 9);
 					rate++;
 				}
 			}
@@ -489,7 +489,7 @@ public partial class gameSystem
 					{
 						skillNo = (int)app.have_item_list[app.itemIdx];
 					}
-					if (skillNo >= KEY_DIR_SHARP && skillNo < 72)
+					if (skillNo >= 48 && skillNo < 72)
 					{
 						// This draw also writes state: for results in the combined range it stores
 						// show_chr and the selected entry into action slot 1.
@@ -497,25 +497,25 @@ public partial class gameSystem
 						app.main_koudou_data[1, 3] = app.have_item_list[app.itemIdx];
 					}
 				}
-				if (skillNo >= KEY_DIR_SHARP && skillNo < 72 && app.scr_hensu[4238 + (skillNo - KEY_DIR_SHARP)] == 0)
+				if (skillNo >= 48 && skillNo < 72 && app.scr_hensu[4238 + (skillNo - 48)] == 0)
 				{
-					this.drawString_sub(app, "？？？？？？？？？？？？", 480, KEY_DIR_1, 9);
+					this.drawString_sub(app, "？？？？？？？？？？？？", 480, 15, 9);
 				}
 				else
 				{
 					rate = 0;
 					while (rate < 2)
 					{
-						this.drawString_sub(app, this.skl_setumei_chk(app, chrNo, gameSystem.skill_setumei_tbl[skillNo * 2 + rate], skillNo), 480, KEY_DIR_1 + rate * KEY_DIR_12, 9);
+						this.drawString_sub(app, this.skl_setumei_chk(app, chrNo, gameSystem.skill_setumei_tbl[skillNo * 2 + rate], skillNo), 480, 15 + rate * 26, 9);
 						rate++;
 					}
 				}
 			}
-			else if (m_mode == KEY_DIR_3)
+			else if (m_mode == 17)
 			{
-				// Entry (value - 999 - KEY_DIR_SHARP) indexes a pair in gattai_magic_ptn_tbl; both
+				// Entry (value - 999 - 48) indexes a pair in gattai_magic_ptn_tbl; both
 				// names are joined with "ｘ".
-				this.drawString_sub(app, gameSystem.skill_name_tbl[(int)this.gattai_magic_ptn_tbl[(app.have_item_list[app.itemIdx] - 999 - KEY_DIR_SHARP) * 2]] + "ｘ" + gameSystem.skill_name_tbl[(int)this.gattai_magic_ptn_tbl[(app.have_item_list[app.itemIdx] - 999 - KEY_DIR_SHARP) * 2 + 1]], 480, KEY_DIR_14, 9);
+				this.drawString_sub(app, gameSystem.skill_name_tbl[(int)this.gattai_magic_ptn_tbl[(app.have_item_list[app.itemIdx] - 999 - 48) * 2]] + "ｘ" + gameSystem.skill_name_tbl[(int)this.gattai_magic_ptn_tbl[(app.have_item_list[app.itemIdx] - 999 - 48) * 2 + 1]], 480, 28, 9);
 			}
 		}
 		// List state passed below: 2 when the list is inactive, 1 when it is shown but not
@@ -529,7 +529,7 @@ public partial class gameSystem
 		{
 			idx = 1;
 		}
-		if (m_mode == KEY_DIR_2)
+		if (m_mode == 16)
 		{
 			int curIdx = (int)((app.selPos != 0) ? app.itemIdx : -1);
 			this.item_list_draw2(app, 77, 196, 400, 72, 403, 75, app.have_item_list2, gameSystem.skill_name_tbl, (int)app.itemIdxSta, pageItems, (int)app.have_item_list_max2, 2, curIdx, 0, listMode, btlFlg, KEY_DIR_7);
@@ -543,9 +543,9 @@ public partial class gameSystem
 			this.item_list_draw2(app, 77, 196, 400, 72, 403, 75, app.have_item_list, gameSystem.skill_name_tbl, (int)app.itemIdxSta, pageItems, (int)app.have_item_list_max, 2, (int)app.itemIdx, idx, listMode, btlFlg, KEY_DIR_7);
 		}
 		// Scroll arrows appear only when the entries exceed one page.
-		if ((m_mode != KEY_DIR_2 && (int)app.have_item_list_max > pageItems) || (m_mode == KEY_DIR_2 && (int)app.have_item_list_max2 > pageItems))
+		if ((m_mode != 16 && (int)app.have_item_list_max > pageItems) || (m_mode == 16 && (int)app.have_item_list_max2 > pageItems))
 		{
-			if ((m_mode == 14 && (app.selAsk != 0 || app.selEqu != 0)) || ((m_mode == 0 && app.selSys == 1) || ((m_mode == 4 && (int)app.selPos == 1) || (m_mode == 1 && app.selSys == 1) || m_mode == KEY_DIR_2 || m_mode == KEY_DIR_3)))
+			if ((m_mode == 14 && (app.selAsk != 0 || app.selEqu != 0)) || ((m_mode == 0 && app.selSys == 1) || ((m_mode == 4 && (int)app.selPos == 1) || (m_mode == 1 && app.selSys == 1) || m_mode == 16 || m_mode == 17)))
 			{
 				this.menu_allow_draw(app, 10, 892, 288 + listOfsY);
 			}
@@ -577,10 +577,10 @@ public partial class gameSystem
 		}
 		else if (result == 354)
 		{
-			result = gameSystem.KEY_DIR_ANA_ALL2;
+			result = 51;
 			if (this.btl_com_dat_get(app, skill_no) == 2)
 			{
-				result = gameSystem.KEY_DIR_ANA_ALL3;
+				result = 52;
 			}
 		}
 		return result;
@@ -674,19 +674,19 @@ public partial class gameSystem
 		{
 			this.__setColor(app, 16776960);
 			this.setHutiColor(app, 0);
-			this.drawString_sub(app, "装備中", x + 65, y + KEY_DIR_24, 5);
+			this.drawString_sub(app, "装備中", x + 65, y + 38, 5);
 		}
 		else if ((this.item_dat_tbl[item][3] & 1 << chr) == 0 && (this.item_dat_tbl[item][0] & 260) == 0)
 		{
-			this.draw_ptn(app, 95, x + 65 - KEY_DIR_19, y + KEY_DIR_SHARP - KEY_DIR_19);
+			this.draw_ptn(app, 95, x + 65 - 33, y + 48 - 33);
 		}
 		else if ((chr < 5 && (this.item_dat_tbl[item][0] & 256) != 0) || (chr >= 5 && (this.item_dat_tbl[item][0] & 7) != 0))
 		{
-			this.draw_ptn(app, 95, x + 65 - KEY_DIR_19, y + KEY_DIR_SHARP - KEY_DIR_19);
+			this.draw_ptn(app, 95, x + 65 - 33, y + 48 - 33);
 		}
 		else if ((this.item_dat_tbl[item][0] & 260) == 0)
 		{
-			this.setFont(0, KEY_DIR_4);
+			this.setFont(0, 18);
 			int oldAtk = this.get_equ_wep_atk(app, chr, 0);
 			// Defense sums four stat entries plus an armour bonus, which exists only when the
 			// equipped value is 180 or more.
@@ -854,7 +854,7 @@ public partial class gameSystem
 				this.draw_kazu_str_sub(app, diff, 1, x + 5 + 63, y + 5 + row * 18, 0, 8, 9);
 				this.drawString_sub(app, "HP", x + 5, y + 5 + row * 18, 8, 9);
 			}
-			this.setFont(0, KEY_DIR_6);
+			this.setFont(0, 20);
 			if (curItem >= 0)
 			{
 				if (mode == 0 && curSub > 0)

@@ -135,10 +135,10 @@ public partial class gameSystem : MonoBehaviour {
 
 		public void Req(string name, Pos2Int pos, Pos2Int sca, int alp, int rgb, float time, string easeType) {
 			Color reqColor;
-			// Red is read from the bits above the shift by KEY_DIR_2; GetRGBA and GetRGB shift by
+			// Red is read from the bits above the shift by 16; GetRGBA and GetRGB shift by
 			// the same constant, so the packing round-trips. Channels go from 0..255 to 0..1, and
 			// alp is a percentage, e.g. alp 50 gives a = 0.5.
-			reqColor.r = ((rgb >> KEY_DIR_2) & 255) / 255f;
+			reqColor.r = ((rgb >> 16) & 255) / 255f;
 			reqColor.g = ((rgb >> 8) & 255) / 255f;
 			reqColor.b = (rgb & 255) / 255f;
 			reqColor.a = alp / 100f;
@@ -193,18 +193,18 @@ public partial class gameSystem : MonoBehaviour {
 
 		public int GetRGBA() {
 			// Each channel is truncated, not rounded: 0.5 becomes 127. Alpha goes in the byte at
-			// the KEY_DIR_10 shift.
+			// the 24 shift.
 			return ((int)(color.b * 255f) & 255)
 				| (((int)(color.g * 255f) & 255) << 8)
-				| (((int)(color.r * 255f) & 255) << KEY_DIR_2)
-				| (((int)(color.a * 255f) & 255) << KEY_DIR_10);
+				| (((int)(color.r * 255f) & 255) << 16)
+				| (((int)(color.a * 255f) & 255) << 24);
 		}
 
 		public int GetRGB() {
 			// -16777216 sets the top eight bits, so the alpha byte always reads 255 here.
 			return ((int)(color.b * 255f) & 255)
 				| (((int)(color.g * 255f) & 255) << 8)
-				| (((int)(color.r * 255f) & 255) << KEY_DIR_2)
+				| (((int)(color.r * 255f) & 255) << 16)
 				| -16777216;
 		}
 

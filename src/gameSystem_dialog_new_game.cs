@@ -15,7 +15,7 @@ public partial class gameSystem {
 			
 			if( ((app.joyTrg & _KEY_DIR_SELECT) != 0) || ((app.joyOldOffTrg & _KEY_DIR_20) != 0) ){
 
-				if( app.gamPha == KEY_DIR_SC_DN || app.gamPha == 10 ){
+				if( app.gamPha == 13 || app.gamPha == 10 ){
 					app.not_flip_cnt = 2;
 				}
 				app.diaSubStr = string.Empty;
@@ -32,8 +32,8 @@ public partial class gameSystem {
 				if( ( app.mnuFlg & 524288 ) != 0 ){	//パーティー画面からコック長メニューでコック長変更を選択直後の場合
 					app.sftKeyChg = app.sftKeyNum;
 					app.sftKeyNum = 0;
-					app.sftKeyChg2 = KEY_DIR_7;
-					app.sftKeyNum2 = KEY_DIR_7;
+					app.sftKeyChg2 = 21;
+					app.sftKeyNum2 = 21;
 					sel_ctrl_init( app, 2, app.selUse, app.player_max );
 					drag_ctrl_wait_set( 0, 5 );
 				}
@@ -43,7 +43,7 @@ public partial class gameSystem {
 					app.sftKeyChg2 = app.sftKeyNum2;
 					app.sftKeyNum2 = 0;
 					drag_ctrl_wait_set( 0, 5 );
-					snd_req_sub( app, KEY_DIR_10, 1 );
+					snd_req_sub( app, 24, 1 );
 // After the dialog closes, a use in progress resumes only if it can still go on. For modes 1, 2
 // and 7, the item or skill must still be held. For modes 5 and 6, the shown character must have
 // parameter 6 at or below 0, or the flag set, or enough points for the skill.
@@ -52,19 +52,19 @@ if( app.item_use_mode != 0 ){		//道具または技能の使用が行われて�
 		if( app.item_use_mode == 1 ||
 			app.item_use_mode == 2 ||
 			app.item_use_mode == 7 ){
-    if( (item_dat_tbl[app.use_item_num][0] == KEY_DIR_6 &&	//技能の場合
+    if( (item_dat_tbl[app.use_item_num][0] == 20 &&	//技能の場合
 			get_have_item_num(app,app.use_item_num,1) != 0) ||
-			(item_dat_tbl[app.use_item_num][0] != KEY_DIR_6 &&
+			(item_dat_tbl[app.use_item_num][0] != 20 &&
 			get_have_item_num(app,app.use_item_num,0) != 0) ){				//道具の場合
 			use_flg = 1;
 			if( app.item_use_mode == 2 ){
 				sel_ctrl_init( app, 1, app.selUse, 2 );
 			}
-			else if( (item_dat_tbl[app.have_item_list[app.itemIdx]][2] >= KEY_DIR_17 &&
-					item_dat_tbl[app.have_item_list[app.itemIdx]][2] < KEY_DIR_24) ||
+			else if( (item_dat_tbl[app.have_item_list[app.itemIdx]][2] >= 31 &&
+					item_dat_tbl[app.have_item_list[app.itemIdx]][2] < 38) ||
 					(item_dat_tbl[app.have_item_list[app.itemIdx]][2] == 74 ||
 					item_dat_tbl[app.have_item_list[app.itemIdx]][2] == 75 ||
-					item_dat_tbl[app.have_item_list[app.itemIdx]][2] == KEY_DIR_23 ||
+					item_dat_tbl[app.have_item_list[app.itemIdx]][2] == 37 ||
 					item_dat_tbl[app.have_item_list[app.itemIdx]][2] == 71 ||
 					item_dat_tbl[app.have_item_list[app.itemIdx]][2] == 70 )){
 				sel_ctrl_init( app, 1, app.selUse, app.player_max );
@@ -172,7 +172,7 @@ private void GatyaTicketPhase( GameLib app ) {
     
     if( ( (app.joyOldOffTrg & _KEY_DIR_0) != 0 ) ||
         ( (app.joyTrg & _KEY_DIR_SELECT) != 0 ) ) {
-        snd_req_sub( app, KEY_DIR_10, 1 );
+        snd_req_sub( app, 24, 1 );
         
         // Zeroing the count makes the check below end the phase on this same frame.
         app.ticket_num = 0;
@@ -192,17 +192,17 @@ private void GatyaTicketPhase( GameLib app ) {
         	changeNextPhasePhaTit( app, selNumMemEula, false );
 		}
         
-         image_delete( app, KEY_DIR_23 );
+         image_delete( app, 37 );
         return;
     }
     
     
 window_draw( app, 0, 0, 960, 640, 8192, 0, 100 );
 
-draw_ptn_sub2( app, 651, 134, KEY_DIR_16, KEY_DIR_ANA_ALL, KEY_DIR_ANA_ALL, 0, 
+draw_ptn_sub2( app, 651, 134, 30, 50, 50, 0, 
 					100, 100, 0, 0, 0, 0, 
 					0, 0 );
-draw_ptn_sub2( app, 651, 762, KEY_DIR_16, KEY_DIR_ANA_ALL, KEY_DIR_ANA_ALL, 0, 
+draw_ptn_sub2( app, 651, 762, 30, 50, 50, 0, 
 					100, 100, 0, 0, 0, 0, 
 					0, 0 );
 
@@ -211,10 +211,10 @@ __setColor( app, 16776960 );
 _fillRect( USER_KEY_BUTTON_MAX, 190, 832, 2 );
 _fillRect( USER_KEY_BUTTON_MAX, 270, 832, 2 );
 
-setFont( 0, KEY_DIR_26 );
+setFont( 0, 40 );
 
 __setColor( app, rainbow_col_tbl[app.rainbow_loop /2] );
-drawString_sub( app, "プレミアムチケットプレゼント", 480, KEY_DIR_26, 9 );
+drawString_sub( app, "プレミアムチケットプレゼント", 480, 40, 9 );
 
 // Each color is held for two frames because the index is rainbow_loop / 2. Wrapping at Length * 2
 // keeps the index in range; for example, 8 colors gives a loop of 0-15.
@@ -224,7 +224,7 @@ app.rainbow_loop = 0;
 }
 
 
-setFont( 0, KEY_DIR_6 );
+setFont( 0, 20 );
 
 
 		__setColor( app, 16777215 );
@@ -234,7 +234,7 @@ setFont( 0, KEY_DIR_6 );
 {
 	var _t_max = ptk_text.Length;
 	for( var _t = 0; _t < _t_max; _t++ ) {
-	    drawStringCenter( ptk_text[ _t ], 480, 140 + ( _t + 3 ) * KEY_DIR_6 );
+	    drawStringCenter( ptk_text[ _t ], 480, 140 + ( _t + 3 ) * 20 );
 	}
 }
 
@@ -271,7 +271,7 @@ private void changeNextPhasePhaTit( GameLib app, int selNum, bool isTitle ){
 	        app.sftKeyChg = 0;
         	app.selOpt = 0;
         	app.selOptSta = 0;
-        	app.gamPha = KEY_DIR_3;				//オプション
+        	app.gamPha = 17;				//オプション
         	app.selMnu = 7;
         	app.title_jump = 1;
         	app.selSys = app.selGrp = 4;
@@ -286,7 +286,7 @@ private void changeNextPhasePhaTit( GameLib app, int selNum, bool isTitle ){
 			app.selSys = app.selGrp = 3;
 	}
 	else if(selNum==2){	//New Game
-	        app.gamPha = KEY_DIR_6;
+	        app.gamPha = 20;
 	        app.selMnu = 7;
 	        app.title_jump = 1;
 	     	app.selSys = app.selGrp = 1;
@@ -339,11 +339,11 @@ private void load_set( GameLib app, bool qflg )
 			app.sys_save[4] = (sbyte)app.menu_sel;
 			data_idx_save( app, app.sys_save, 0, 0, SYS_KEY_BUTTON_ON );	//ファイル全体の保存
 		}
-		if( app.bk_gamPha == KEY_DIR_20 ){
-			app.bk_gamPha = KEY_DIR_7;
+		if( app.bk_gamPha == 34 ){
+			app.bk_gamPha = 21;
 		}
 	}
-	app.sys_save[KEY_DIR_11] = app.scr_flg[140];
+	app.sys_save[25] = app.scr_flg[140];
 	app.keep_data_chk_start = 1;
 	app.debComIdx = 0;
 	msg_rireki_init(app);
@@ -405,11 +405,11 @@ private void dialog( GameLib app, string bstr )
 		return;
 	}
 	
-	diaH=KEY_DIR_2;
+	diaH=16;
 	// A sub line adds a second row and moves the block up 15 px, or 30 px when dia_sub_str[0] is
 	// also shown.
 	if( app.diaSubStr.Length > 0 ){
-		diaH += KEY_DIR_2;
+		diaH += 16;
 		diaSubH=-15;
 		if( app.dia_sub_str[0].Length > 0 ){
 			diaSubH = -30;
@@ -423,7 +423,7 @@ private void dialog( GameLib app, string bstr )
 		}
 		
 		strW = get_str_width(str);
-		if( diaH != KEY_DIR_10 ){
+		if( diaH != 24 ){
 			ofsX = get_str_width( app.diaSubStr );
 			if( strW < ofsX ){
 				strW = ofsX;
@@ -433,7 +433,7 @@ private void dialog( GameLib app, string bstr )
 		__setColor( app, 16777215 );
 	}
 	else{
-		if( app.gamPha==KEY_DIR_SC_DN ){
+		if( app.gamPha==13 ){
 			gctrl_v2_ctrl_draw( app );
 		}
 		if( app.mnuFlg != 0 ){		//Ｌメニューが表示中
@@ -501,11 +501,11 @@ private void dialog( GameLib app, string bstr )
 		}
 		app.diaTim++;
 	}
-	setFont( 0, KEY_DIR_6 );
+	setFont( 0, 20 );
 	__setColor( app, lCol );
 	drawString_sub( app, str, ofsX, diaDotH[app.dialogFlg-1]+diaSubH, ofsY );
-	if( diaH != KEY_DIR_2 ){
-		drawString_sub( app, app.diaSubStr, ofsX, diaDotH[app.dialogFlg-1]+KEY_DIR_16+diaSubH, ofsY );
+	if( diaH != 16 ){
+		drawString_sub( app, app.diaSubStr, ofsX, diaDotH[app.dialogFlg-1]+30+diaSubH, ofsY );
 	}
 	
 	// -1 (set in the branches above) keeps lCol for the sub lines. 0 uses its own color, and any
@@ -520,7 +520,7 @@ private void dialog( GameLib app, string bstr )
 	}
 	for(j=0;j<2;j++){
 		if( app.dia_sub_str[j].Length > 0 ){
-			drawString_sub( app, app.dia_sub_str[j], ofsX, diaDotH[app.dialogFlg-1]+(2+j)*KEY_DIR_16+diaSubH, ofsY );
+			drawString_sub( app, app.dia_sub_str[j], ofsX, diaDotH[app.dialogFlg-1]+(2+j)*30+diaSubH, ofsY );
 		}
 	}
 }
@@ -665,12 +665,12 @@ private void game_data_init( GameLib app)
 		if( ini_ply_data[i][7] >= 0 ){
 			item_soubi( app, 3, -1, i, ini_ply_data[i][7], 0 );
 		}
-		// Each non-negative entry from index 8 up to KEY_DIR_2 sets bit (entry + 1) in that
+		// Each non-negative entry from index 8 up to 16 sets bit (entry + 1) in that
 		// character's field. Negative entries are skipped.
-		for( int len, adr = 8 ; adr <= KEY_DIR_2 ; adr++ ){
+		for( int len, adr = 8 ; adr <= 16 ; adr++ ){
 			if( ini_ply_data[i][adr] >= 0 ){
 				len = ini_ply_data[i][adr] + 1;
-				sint_bit_set( app, app.scr_hensu, 763 + ( i * KEY_DIR_1 ), KEY_DIR_1, len, 1 );
+				sint_bit_set( app, app.scr_hensu, 763 + ( i * 15 ), 15, len, 1 );
 			}
 		}
 		sint_set2( app, app.scr_hensu, 555 + i , 1276 + i , chr_para_get( app, i, 8 ) );
@@ -705,11 +705,11 @@ private void game_data_init( GameLib app)
 	//耐久度を100にしておく。
 	for( var i = 0 ; i < 8 ; i++ ){
 		app.scr_hensu[953 + i] = 100;
-		app.scr_hensu[961 + i] = KEY_DIR_16;
+		app.scr_hensu[961 + i] = 30;
 	}
 	
 	for( var i = 0 ; i < default_sinraido.Length ; i++ ){	//神雷同
-		app.scr_hensu[KEY_DIR_5+i] = default_sinraido[i];
+		app.scr_hensu[19+i] = default_sinraido[i];
 	}
 
 	app.scr_hensu[409]=0;				//おともにボミー
@@ -727,7 +727,7 @@ private void game_data_init( GameLib app)
 
 	app.scr_flg[140] = 0;
 	// Mirrors the cleared flag into sys_save and writes the whole file immediately.
-	app.sys_save[KEY_DIR_11] = app.scr_flg[140];
+	app.sys_save[25] = app.scr_flg[140];
 	data_idx_save( app, app.sys_save, 0, 0, SYS_KEY_BUTTON_ON );	//ファイル全体の保存
 	app.scr_hensu[421]=9;
 	app.scr_hensu[1275]=app.scr_hensu[421];	//最後に移動したフィールドの番号
@@ -743,12 +743,12 @@ private void game_data_init( GameLib app)
 	app.scr_hensu[430]=0;
 	app.scr_hensu[1211]=0;
 	app.encounter_init_flg = 1;
-	for( var i = 0 ; i < KEY_DIR_24 ; i++ ){
+	for( var i = 0 ; i < 38 ; i++ ){
 		app.scr_hensu[3827 + i] = otomon_next_lv[0];
 	}
-	for( var i = 0 ; i < KEY_DIR_26 ; i++ ){
+	for( var i = 0 ; i < 40 ; i++ ){
 		app.scr_hensu[1396 + i] = 2;
-		app.scr_hensu[1436 + i] = KEY_DIR_ANA_ALL;
+		app.scr_hensu[1436 + i] = 50;
 	}
 	app.scr_hensu[271]=99;
 	app.scr_hensu[420]=-1;//出発点
@@ -778,18 +778,18 @@ private void game_data_init( GameLib app)
 	
 	rireki_trophy_housyuu_init( app );	//クリアリスト、トロフィー情報の蓄積開始
 	if( shared_data.crack_flg == 0 ){
-		app.scr_flg[ KEY_DIR_15 ] = 0;
+		app.scr_flg[ 29 ] = 0;
 	}
 	else{
-		app.scr_flg[ KEY_DIR_15 ] = 1;		//クラック使用スタート = 1
+		app.scr_flg[ 29 ] = 1;		//クラック使用スタート = 1
 	}
-	app.scr_hensu[KEY_DIR_25]=0;
+	app.scr_hensu[39]=0;
 	app.scr_flg[185] = 0;
 	app.scr_flg[ 133 ] = 99;
 	if( shared_data.crack_flg != 0 ){
 		app.scr_flg[185] = 2;
 	}
-	else if( app.sys_save[KEY_DIR_18] != 0 ){
+	else if( app.sys_save[32] != 0 ){
 		app.scr_flg[185] = 1;
 	}
 
@@ -851,8 +851,8 @@ private void save_item_make( GameLib app )
 				app.sav_tmp_dat[i][121] = tmpChr[140];
 				app.sav_tmp_dat[i][106] = 0;
 				// Flag 106 is set only when tmpHen[2] is at least 85 and the map is neither 1 nor
-				// KEY_DIR_17.
-				if( tmpHen[2] >= 85 && app.sav_tmp_dat[i][1] != 1 && app.sav_tmp_dat[i][1] != KEY_DIR_17 ){
+				// 31.
+				if( tmpHen[2] >= 85 && app.sav_tmp_dat[i][1] != 1 && app.sav_tmp_dat[i][1] != 31 ){
 					app.sav_tmp_dat[i][106] = 1;
 				}
 				for(j=0;j<6;j++){
@@ -863,27 +863,27 @@ private void save_item_make( GameLib app )
 					// Unformed positions hold -1 (see game_data_init), so these summary fields are
 					// left as they were.
 					if(idx1>=0){
-						app.sav_tmp_dat[i][KEY_DIR_2 + j] = tmpHen[899 + idx1];
-						sint_set2( app, app.sav_tmp_dat[i], KEY_DIR_10 + j, 89 + j, sint_get2( app, tmpHen, 555 + idx1, 1276 + idx1 ) );
-						app.sav_tmp_dat[i][KEY_DIR_18 + j] = tmpHen[571 + idx1];
-						app.sav_tmp_dat[i][KEY_DIR_26 + j] = tmpHen[1201 + idx1];
-						sint_set2( app, app.sav_tmp_dat[i], KEY_DIR_SHARP + j, 97 + j, 
+						app.sav_tmp_dat[i][16 + j] = tmpHen[899 + idx1];
+						sint_set2( app, app.sav_tmp_dat[i], 24 + j, 89 + j, sint_get2( app, tmpHen, 555 + idx1, 1276 + idx1 ) );
+						app.sav_tmp_dat[i][32 + j] = tmpHen[571 + idx1];
+						app.sav_tmp_dat[i][40 + j] = tmpHen[1201 + idx1];
+						sint_set2( app, app.sav_tmp_dat[i], 48 + j, 97 + j, 
 										 sint_get2( app, tmpHen, 563 + idx1, 1284 + idx1) +
 										 sint_get2( app, tmpHen, 707 + idx1, 1292 + idx1 ) +
 										 sint_get2( app, tmpHen, 883 + idx1, 1300 + idx1) );
-						app.sav_tmp_dat[i][KEY_DIR_MAX + j] =  (short)(tmpHen[579 + idx1] + 
+						app.sav_tmp_dat[i][56 + j] =  (short)(tmpHen[579 + idx1] + 
 																			tmpHen[715 + idx1] +
 																			tmpHen[891 + idx1]);
 					}
-					app.sav_tmp_dat[i][USER_KEY_BUTTON_MAX + j] = tmpHen[KEY_DIR_5 + idx1];
+					app.sav_tmp_dat[i][USER_KEY_BUTTON_MAX + j] = tmpHen[19 + idx1];
 				}
 				for(j=0;j<8;j++){
-					// Each name is stored as a length byte at 1272 + j * KEY_DIR_6, followed by
+					// Each name is stored as a length byte at 1272 + j * 20, followed by
 					// that many UTF-8 bytes. A zero length gives an empty name.
-					byte[] _tmp = new byte[tmpChr[1272 + j * KEY_DIR_6]];
+					byte[] _tmp = new byte[tmpChr[1272 + j * 20]];
 					
 					for( int _n = 0; _n < _tmp.Length; _n++ ) {
-						_tmp[_n] = (byte)tmpChr[1272 + j * KEY_DIR_6 + 1 + _n];
+						_tmp[_n] = (byte)tmpChr[1272 + j * 20 + 1 + _n];
 					}
 					app.sav_tmp_dat_name[i][j] = System.Text.Encoding.UTF8.GetString( _tmp );
 				}
@@ -892,7 +892,7 @@ private void save_item_make( GameLib app )
 				// Clearing bit 0 of field 0 is what marks this row as an empty slot.
 				app.sav_tmp_dat[i][0] = 0;
 				app.sav_tmp_dat[i][106] = 0;
-				app.sav_tmp_dat[i][1] = KEY_DIR_19;
+				app.sav_tmp_dat[i][1] = 33;
 				app.sav_tmp_dat[i][105] = 0;
 				app.sav_tmp_dat[i][121] = 1;
 			}

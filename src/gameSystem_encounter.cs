@@ -34,7 +34,7 @@ public partial class gameSystem
 	}
 
 	void move_chr_init(GameLib app) {
-		for (int i=0; i<KEY_DIR_2; i++) {
+		for (int i=0; i<16; i++) {
 			// -1 marks a free slot, which move_chr_chk and move_chr_make_idx_get rely on.
 			app.MoveChr[i] = -1;
 			app.move_pos_idx[i] = 0;
@@ -63,7 +63,7 @@ public partial class gameSystem
 					return (-1);
 				}
 			}
-			for (i=0; i<KEY_DIR_2; i++) {
+			for (i=0; i<16; i++) {
 				if (app.MoveChr[i] == -1) {
 					app.MoveChr[i] = num; app.move_chr_cnt++;
 					return (i);
@@ -74,7 +74,7 @@ public partial class gameSystem
 	}
 
 	int move_chr_chk(GameLib app, int num) {
-		for (int i=0; i<KEY_DIR_2; i++) {
+		for (int i=0; i<16; i++) {
 			if (app.MoveChr[i] == num) {
 				return (i);
 			}
@@ -89,7 +89,7 @@ public partial class gameSystem
 	/// </summary>
 	void move_chr_kill(GameLib app, int num) {
 		app.move_chr_cnt = 0;
-		for (int i=0; i<KEY_DIR_2; i++) {
+		for (int i=0; i<16; i++) {
 			if (app.MoveChr[i] == num) {
 				if (num < 190) {
 					if ((num == app.plyIdx) && (app.worpWalk != 0)) {

@@ -93,15 +93,15 @@ public partial class gameSystem
 					app.chr_mov_idx++;
 					break;
 				case ~0x7A:	//-123	隣にいるプレイヤーを向く
-					if (app.scr_hensu[254]==KEY_DIR_13)
+					if (app.scr_hensu[254]==27)
 					{
-						app.gchr_muki[1]=app.scr_flg[KEY_DIR_25]=app.gchr_muki[app.chr_mov_num];
-						world_ride_pos_set(app,0,2,app.scr_flg[KEY_DIR_25]);
+						app.gchr_muki[1]=app.scr_flg[39]=app.gchr_muki[app.chr_mov_num];
+						world_ride_pos_set(app,0,2,app.scr_flg[39]);
 					}
-					else if (app.scr_hensu[254]==KEY_DIR_27)
+					else if (app.scr_hensu[254]==41)
 					{
 						app.gchr_muki[app.chr_mov_num]=2;
-						if ((app.sys_save[KEY_DIR_10] & KEY_DIR_1)!=0)
+						if ((app.sys_save[24] & 15)!=0)
 						{
 							app.chr_mov_spd = (sbyte)(60/cel_move_cnt*2);
 						}
@@ -128,7 +128,7 @@ public partial class gameSystem
 					wc=false;
 					break;
 				case ~0x7B:	//-124	SCRを特定方向に動かす, SCR_DNにて停止。
-					app.scr_flg[KEY_DIR_SC_DN]=1;
+					app.scr_flg[13]=1;
 					app.view_x=app.view_object_x=app.scr_x;
 					app.view_y=app.view_object_y=app.scr_y;
 					app.chr_mov_spd = (sbyte)(60/cel_move_cnt*2);
@@ -167,18 +167,18 @@ public partial class gameSystem
 								//していﾌﾗｸﾞをはずす代わりに -121はﾌﾗｸﾞの固定化はしない
 
 					//崖騎馬はS騎馬へ、K騎馬はK騎馬へ。
-					if (app.scr_hensu[254]==KEY_DIR_15
-						||app.scr_hensu[254]==KEY_DIR_26)
+					if (app.scr_hensu[254]==29
+						||app.scr_hensu[254]==40)
 					{
-						if(app.scr_hensu[254]==KEY_DIR_26)
+						if(app.scr_hensu[254]==40)
 						{
-							app.gchr_muki[3]=app.scr_flg[KEY_DIR_17]=app.gchr_muki[app.chr_mov_num];
-							world_ride_pos_set(app,2,2,app.scr_flg[KEY_DIR_17]);
+							app.gchr_muki[3]=app.scr_flg[31]=app.gchr_muki[app.chr_mov_num];
+							world_ride_pos_set(app,2,2,app.scr_flg[31]);
 						}
 						else
 						{
-							app.gchr_muki[2]=app.scr_flg[KEY_DIR_26]=app.gchr_muki[app.chr_mov_num];
-							world_ride_pos_set(app,1,2,app.scr_flg[KEY_DIR_26]);
+							app.gchr_muki[2]=app.scr_flg[40]=app.gchr_muki[app.chr_mov_num];
+							world_ride_pos_set(app,1,2,app.scr_flg[40]);
 						}
 					}
 					else
@@ -345,10 +345,10 @@ public partial class gameSystem
 			if((app.worpMap==207 || app.worpMap==app.mapNum) && app.scr_flg[1440]==0)
 			{
 				chara_worp(app, (short)app.worpPosX, (short)app.worpPosY, app.worpMuki);
-				if(app.scr_flg[KEY_DIR_ANA_ALL4]==2)
+				if(app.scr_flg[53]==2)
 				{
 					efe_set(app,11 /*炎*/,4 /*桃の炎*/,480,320,0);
-					app.scr_flg[KEY_DIR_ANA_ALL4]=0;
+					app.scr_flg[53]=0;
 				}
 				if(app.scr_hensu[271]!=-1)
 				{
@@ -428,10 +428,10 @@ public partial class gameSystem
 	{
 		int i;
 		int ret_tmp_idx=-1;
-		for(i=0;i<KEY_DIR_16;i++)
+		for(i=0;i<30;i++)
 		{
 			// A slot is free when its first entry is 9999. The method returns -1 when all
-			// KEY_DIR_16 slots are taken.
+			// 30 slots are taken.
 			if(app.top_msg_tbl[i][0]==9999)
 			{
 				ret_tmp_idx=i;
@@ -449,7 +449,7 @@ public partial class gameSystem
 	{
 		int i;
 		int ret_tmp_idx=-1;
-		for(i=0;i<KEY_DIR_16;i++)
+		for(i=0;i<30;i++)
 		{
 		   // A slot is free when its string is empty. The method returns -1 when none is free.
 		   if(app.top_msg[i].Length<=0)

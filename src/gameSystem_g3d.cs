@@ -311,9 +311,9 @@ public partial class gameSystem
     {
         if (gobj != null)
         {
-            // Moves the hierarchy to layer KEY_DIR_6 and resets its queue to 200. g3d_req_cnt is
+            // Moves the hierarchy to layer 20 and resets its queue to 200. g3d_req_cnt is
             // left as it is.
-            gobj.layer = KEY_DIR_6;
+            gobj.layer = 20;
             int i, j, max;
             Renderer[] ary_ren;
 
@@ -321,7 +321,7 @@ public partial class gameSystem
             max = ary_tr.Length;
             for (i = 0; i < max; i++)
             {
-                ary_tr[i].gameObject.layer = KEY_DIR_6;
+                ary_tr[i].gameObject.layer = 20;
             }
 
             ary_ren = gobj.GetComponentsInChildren<Renderer>();

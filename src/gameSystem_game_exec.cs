@@ -16,7 +16,7 @@ public partial class gameSystem
 		int ofp_type = 0;
 		touch_pos_clr();
 		flick_end_flg = 0;
-		if (Input.GetKeyDown((KeyCode)KEY_DIR_13))
+		if (Input.GetKeyDown((KeyCode)27))
 		{
 			onKeyEventBack(0);
 		}
@@ -59,18 +59,18 @@ public partial class gameSystem
 				key_newx[i] = (int)((float)(pos_x - view_x) / view_scale);
 				key_newy[i] = (int)((float)(pos_y - view_y) / view_scale);
 				// Box used by getPointerId: moving touches use width 0 and height 80, other phases
-				// use KEY_DIR_12 on both axes.
+				// use 26 on both axes.
 				pad_w = 0;
 				pad_h = 80;
 				if (touch.phase != TouchPhase.Moved)
 				{
-					pad_w = KEY_DIR_12;
-					pad_h = KEY_DIR_12;
+					pad_w = 26;
+					pad_h = 26;
 				}
 				// In this mode the platform fingerId is the slot. Ids of 3 or more are matched by
 				// position with the box at scale 1 and then 2, and finally fall back to slot 2, so
 				// the slot is never left at -1 here.
-				if (gameLibWork.sys_save[KEY_DIR_4] == 0)
+				if (gameLibWork.sys_save[18] == 0)
 				{
 					key_newidx[i] = touch.fingerId;
 					if (key_newidx[i] >= 3)
@@ -133,7 +133,7 @@ public partial class gameSystem
 					// Only the first two touches update the tracked touch positions.
 					if (i < 2)
 					{
-						if (gameLibWork.sys_save[KEY_DIR_MENU] != 0 && admob_show_interstitial_flg == 0 && cb_show_interstitial_flg == 0)
+						if (gameLibWork.sys_save[46] != 0 && admob_show_interstitial_flg == 0 && cb_show_interstitial_flg == 0)
 						{
 							Glb.Wk.touch_particle.make_particle(pos_x, pos_y);
 						}
@@ -225,7 +225,7 @@ public partial class gameSystem
 						onTouchEventSub(idx, pos_x, pos_y, 2);
 						if (k < 2)
 						{
-							if (gameLibWork.sys_save[KEY_DIR_MENU] != 0 && admob_show_interstitial_flg == 0 && cb_show_interstitial_flg == 0)
+							if (gameLibWork.sys_save[46] != 0 && admob_show_interstitial_flg == 0 && cb_show_interstitial_flg == 0)
 							{
 								Glb.Wk.touch_particle.make_particle(pos_x, pos_y);
 							}
@@ -298,8 +298,8 @@ public partial class gameSystem
 		pad_h = 80;
 		if (!Input.GetMouseButton(0))
 		{
-			pad_w = KEY_DIR_12;
-			pad_h = KEY_DIR_12;
+			pad_w = 26;
+			pad_h = 26;
 		}
 		Vector3 mousePosition = Input.mousePosition;
 		pos_x = (int)mousePosition.x;
@@ -312,7 +312,7 @@ public partial class gameSystem
 		}
 		key_newx[cur_no] = (int)((float)(pos_x - view_x) / view_scale);
 		key_newy[cur_no] = (int)((float)(pos_y - view_y) / view_scale);
-		if (gameLibWork.sys_save[KEY_DIR_4] == 0)
+		if (gameLibWork.sys_save[18] == 0)
 		{
 			key_newidx[0] = 0;
 			if (key_newidx[0] >= 3)
@@ -352,7 +352,7 @@ public partial class gameSystem
 					sys_key_old_cnt++;
 				}
 			}
-			if (gameLibWork.sys_save[KEY_DIR_MENU] != 0 && admob_show_interstitial_flg == 0 && cb_show_interstitial_flg == 0)
+			if (gameLibWork.sys_save[46] != 0 && admob_show_interstitial_flg == 0 && cb_show_interstitial_flg == 0)
 			{
 				Glb.Wk.touch_particle.make_particle(pos_x, pos_y);
 			}
@@ -428,7 +428,7 @@ public partial class gameSystem
 			}
 			if (i == 0)
 			{
-				if (gameLibWork.sys_save[KEY_DIR_MENU] != 0 && admob_show_interstitial_flg == 0 && cb_show_interstitial_flg == 0)
+				if (gameLibWork.sys_save[46] != 0 && admob_show_interstitial_flg == 0 && cb_show_interstitial_flg == 0)
 				{
 					Glb.Wk.touch_particle.make_particle(pos_x, pos_y);
 				}
@@ -708,7 +708,7 @@ public partial class gameSystem
 		switch (gameWork.gameMode)
 		{
 		case 0:
-			shared_data.sys_window_flg = KEY_DIR_18;
+			shared_data.sys_window_flg = 32;
 			shared_data.syswindow_key_on_wait = 0;
 			shared_data.crack_flg = crack_chk();
 			model_name = Binding.model_name_get();
@@ -734,34 +734,34 @@ public partial class gameSystem
 				{
 					shared_data.syswindow_key_on_wait = 0;
 				}
-				if (gameLibWork.heal_auto_pha == 0 && (shared_data.syswindow_key_on_wait > 0 || ((shared_data.sys_window_flg & 0x101) == 0 && (((shared_data.sys_window_flg & KEY_DIR_18) == 0 && (shared_data.sys_window_flg & KEY_DIR_2) != 0) || (shared_data.sys_window_flg & KEY_DIR_ASTER) == 0))))
+				if (gameLibWork.heal_auto_pha == 0 && (shared_data.syswindow_key_on_wait > 0 || ((shared_data.sys_window_flg & 0x101) == 0 && (((shared_data.sys_window_flg & 32) == 0 && (shared_data.sys_window_flg & 16) != 0) || (shared_data.sys_window_flg & 47) == 0))))
 				{
 					if (select_btn_typ_get(gameLibWork) != 0)
 					{
 						int scale = 100;
 						int btn_x = 726 + disp_size_ofs;
 						int btn_y = 448 + screen_ofy;
-						sys_key_req(10, btn_x, btn_y, (get_sys_image_size(0, 0) + KEY_DIR_26) * scale / 100, (get_sys_image_size(0, 1) + KEY_DIR_26) * scale / 100, 1, 2);
+						sys_key_req(10, btn_x, btn_y, (get_sys_image_size(0, 0) + 40) * scale / 100, (get_sys_image_size(0, 1) + 40) * scale / 100, 1, 2);
 					}
-					if (gameLibWork.sys_save[KEY_DIR_14] > 1 && gameLibWork.sys_save[KEY_DIR_17] == 0)
+					if (gameLibWork.sys_save[28] > 1 && gameLibWork.sys_save[31] == 0)
 					{
-						if ((shared_data.sys_window_flg & KEY_DIR_2) != 0 && shared_data.syswindow_key_on_wait < KEY_DIR_SC_DN)
+						if ((shared_data.sys_window_flg & 16) != 0 && shared_data.syswindow_key_on_wait < 13)
 						{
-							shared_data.syswindow_key_on_wait = KEY_DIR_SC_DN;
+							shared_data.syswindow_key_on_wait = 13;
 						}
 						if ((gameLibWork.joy & DEF_KEY_MOVE) == 0L)
 						{
 							shared_data.key_deg = -1;
 						}
-						int key_x = KEY_DIR_30 + shared_data.key_disp_ofs[0].ofsX - disp_size_ofs;
+						int key_x = 44 + shared_data.key_disp_ofs[0].ofsX - disp_size_ofs;
 						int key_y = 340 + shared_data.key_disp_ofs[0].ofsY + screen_ofy;
 						int key_margin = 60;
 						int key_w = get_sys_image_size(2, 0);
 						int key_h = get_sys_image_size(2, 1);
-						if (gameLibWork.sys_save[KEY_DIR_14] == 3)
+						if (gameLibWork.sys_save[28] == 3)
 						{
-							key_w = key_w * KEY_ALL_WORK_IDX / 100;
-							key_h = key_h * KEY_ALL_WORK_IDX / 100;
+							key_w = key_w * 120 / 100;
+							key_h = key_h * 120 / 100;
 						}
 						// The pad's touch area is key_margin larger, half on each side. Example:
 						// key_w 100 gives a 160-wide area starting 30 to the left.
@@ -847,7 +847,7 @@ public partial class gameSystem
 
 	private void obj_del_flg_ini()
 	{
-		for (int i = 0; i < KEY_DIR_21; i++)
+		for (int i = 0; i < 35; i++)
 		{
 			cobj_data_del_flg[i] = false;
 		}
@@ -947,7 +947,7 @@ public partial class gameSystem
 
 	private void xplay_ctrl()
 	{
-		// The key check is polled once every KEY_DIR_16 + 1 frames. sys_save[KEY_DIR_17] is
+		// The key check is polled once every 30 + 1 frames. sys_save[31] is
 		// written only when its value changes.
 		if (xplay_flg != 0)
 		{
@@ -955,21 +955,21 @@ public partial class gameSystem
 			{
 				if (xplay_key_chk() != 0)
 				{
-					if (gameLibWork.sys_save[KEY_DIR_17] == 0)
+					if (gameLibWork.sys_save[31] == 0)
 					{
-						gameLibWork.sys_save[KEY_DIR_17] = 1;
+						gameLibWork.sys_save[31] = 1;
 					}
 					icade_btn_on_cnt = 99999;
 				}
 				else
 				{
-					if (gameLibWork.sys_save[KEY_DIR_17] != 0)
+					if (gameLibWork.sys_save[31] != 0)
 					{
-						gameLibWork.sys_save[KEY_DIR_17] = 0;
+						gameLibWork.sys_save[31] = 0;
 					}
 					icade_btn_on_cnt = 0;
 				}
-				xplay_chk_cnt = KEY_DIR_16;
+				xplay_chk_cnt = 30;
 			}
 			else
 			{
@@ -978,14 +978,14 @@ public partial class gameSystem
 		}
 		else if (icade_btn_on_cnt > 0)
 		{
-			if (gameLibWork.sys_save[KEY_DIR_17] == 0)
+			if (gameLibWork.sys_save[31] == 0)
 			{
-				gameLibWork.sys_save[KEY_DIR_17] = 1;
+				gameLibWork.sys_save[31] = 1;
 			}
 		}
-		else if (gameLibWork.sys_save[KEY_DIR_17] != 0)
+		else if (gameLibWork.sys_save[31] != 0)
 		{
-			gameLibWork.sys_save[KEY_DIR_17] = 0;
+			gameLibWork.sys_save[31] = 0;
 		}
 	}
 
@@ -1071,7 +1071,7 @@ public partial class gameSystem
 				}
 				break;
 			case 6:
-				if (Input.GetKey((KeyCode)KEY_ALL_WORK_IDX))
+				if (Input.GetKey((KeyCode)120))
 				{
 					return true;
 				}

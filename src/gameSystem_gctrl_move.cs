@@ -39,7 +39,7 @@ public partial class gameSystem
 			app.air_ship_obj_x = (short)((app.gchr_x[app.plyIdx] + app.gchr_atr_size_x[app.plyIdx] / 2) / 60 * 60);
 			app.air_ship_obj_y = (short)((app.gchr_y[app.plyIdx] + app.gchr_atr_size_y[app.plyIdx] / 2) / 60 * 60);
 		}
-		else if (app.scr_flg[gameSystem.KEY_DIR_23] == 5) {
+		else if (app.scr_flg[37] == 5) {
 			app.air_ship_obj_x = (short)((app.gchr_x[app.plyIdx] + app.gchr_atr_size_x[app.plyIdx] / 2) / 60 * 60);
 			app.air_ship_obj_y = (short)((app.gchr_y[app.plyIdx] + app.gchr_atr_size_y[app.plyIdx] / 2) / 60 * 60);
 		}
@@ -48,9 +48,9 @@ public partial class gameSystem
 	bool airship_top_chk(GameLib app, int num)
 	{
 		bool ret = false;
-		// True only for the player, with scr_flg[KEY_DIR_23] at 2 and air_ship_ofy at 9 or more.
+		// True only for the player, with scr_flg[37] at 2 and air_ship_ofy at 9 or more.
 		if (num == app.plyIdx) {
-			if ((app.scr_flg[gameSystem.KEY_DIR_23] == 2) && (app.air_ship_ofy >= 9)) {
+			if ((app.scr_flg[37] == 2) && (app.air_ship_ofy >= 9)) {
 				ret = true;
 			}
 		}
@@ -74,8 +74,8 @@ public partial class gameSystem
 	{
 		int ret = 0;
 		// Returns 1 only for characters 0 and 1, with movflg other than 4, no message wait and
-		// both next-position fields set. A nonzero sys_save[KEY_DIR_14] turns it off.
-		if (app.sys_save[gameSystem.KEY_DIR_14] != 0) {
+		// both next-position fields set. A nonzero sys_save[28] turns it off.
+		if (app.sys_save[28] != 0) {
 			return 0;
 		}
 		if (num < 2 && movflg != 4 && app.scr_msg_wait == 0 && app.ply_next_pos_x != -1 && app.ply_next_pos_y != -1) {
@@ -129,18 +129,18 @@ public partial class gameSystem
 		}
 		app.gchr_spd[num] = (short)speed;
 
-		app.gchr_move_muki[num] = (sbyte)(code & KEY_DIR_1);
+		app.gchr_move_muki[num] = (sbyte)(code & 15);
 
 		// 現在位置のセル座標取得
 		nx = app.gchr_x[num];
 		ny = app.gchr_y[num];
 		if (touch_mov_cel_chk(app, num, 0) != 0) {
-			movesize = KEY_DIR_16;
-			// Touch moves snap down to a multiple of KEY_DIR_16 and move by that amount.
-			nx = (short)((nx / KEY_DIR_16) * KEY_DIR_16);
-			ny = (short)((ny / KEY_DIR_16) * KEY_DIR_16);
+			movesize = 30;
+			// Touch moves snap down to a multiple of 30 and move by that amount.
+			nx = (short)((nx / 30) * 30);
+			ny = (short)((ny / 30) * 30);
 		}
-		flr = map_hit_get(app, num, (nx + KEY_DIR_16) / 60, (ny + KEY_DIR_16) / 60, 0);
+		flr = map_hit_get(app, num, (nx + 30) / 60, (ny + 30) / 60, 0);
 		
 		app.now_worp_hit = 0;
 		if (num == app.plyIdx && gctrl_ex_worp_hit_chk(app, num, nx, ny) == 0) {
@@ -175,7 +175,7 @@ public partial class gameSystem
 		}
 
 		// 現在位置のチェック
-		if ((code & KEY_DIR_2) == 0) {
+		if ((code & 16) == 0) {
 			if (num < 2) {
 				app.ply_fmov_muki[num] = code;
 				if ((num == app.ply_sub_num) && (app.ply_spd_chg[num] != 0) && ((app.scr_hensu[4084] & 2) != 0) && ((app.scr_hensu[4084] & 128) != 0)) {
@@ -290,20 +290,20 @@ public partial class gameSystem
 
 		// キャラクタの向き設定
 		if ((app.gchr_flg[num] & 128) == 0) {
-			app.gchr_muki[num] = (sbyte)(code & KEY_DIR_1);
+			app.gchr_muki[num] = (sbyte)(code & 15);
 		}
 
-		if ((code & KEY_DIR_2) == 0 && speed != 0) {
+		if ((code & 16) == 0 && speed != 0) {
 			if (chk == 0) { 		 /* キャラがセルの回りにいない場合 */
 				chk = 0;
 			} 
 			else {
 				chk = mov_hit_chk(app, num, nx, ny, muki, 0);
 				// A long step (more than one grid step) that starts on floor above
-				// atrWlk[KEY_DIR_8] is probed again from the nuru_chk_tbl offset. A wall there
+				// atrWlk[22] is probed again from the nuru_chk_tbl offset. A wall there
 				// turns the move into a forbidden one (0x2000).
 				if ((speed > (60 / cel_move_cnt)) && 
-				    (flr > app.atrWlk[KEY_DIR_8] && chk < app.atrWlk[1])) {
+				    (flr > app.atrWlk[22] && chk < app.atrWlk[1])) {
 					/* 当たりではないが、下半分出発の場合は続行可か調べる */
 					int x = ((app.gchr_x[num] + nuru_chk_tbl[muki][0][0]) / (60 / gameSystem.cel_move_cnt)) *(60 / gameSystem.cel_move_cnt);
 					int y = ((app.gchr_y[num] + nuru_chk_tbl[muki][0][1]) / (60 / gameSystem.cel_move_cnt)) *(60 / gameSystem.cel_move_cnt);
@@ -333,7 +333,7 @@ public partial class gameSystem
 						// or above atrWlk[5]. Floor in between makes the move forbidden.
 						if ((flr <= app.atrWlk[3]) || (flr > app.atrWlk[5])) {
 							/* 斜め当たり回避の方向取得 */
-							if ((app.scr_hensu[4084] & KEY_DIR_SC_UP) != 0) {
+							if ((app.scr_hensu[4084] & 12) != 0) {
 								ax = (short)(ply_mov_add_get(app, app.nuru_xw - app.gchr_x[num], speed));
 								ay = (short)(ply_mov_add_get(app, app.nuru_yw - app.gchr_y[num], speed));
 							}
@@ -371,16 +371,16 @@ public partial class gameSystem
 				(chk & 0x2000) == 0) {			// 移動禁止範囲でない
 				int idx;
 				idx = gctrl_chr_idx_search(app, num, nx, ny, 0);
-				// A result of 0x100, or a door, chest or similar type (2, 9, 11, KEY_DIR_SC_UP) at
+				// A result of 0x100, or a door, chest or similar type (2, 9, 11, 12) at
 				// the target, blocks ordinary characters.
-				if (idx == 0x100 || (idx != -1 && (app.gchr_char_type[idx] == 2 || app.gchr_char_type[idx] == 9 || app.gchr_char_type[idx] == 11 || app.gchr_char_type[idx] == KEY_DIR_SC_UP))) {
+				if (idx == 0x100 || (idx != -1 && (app.gchr_char_type[idx] == 2 || app.gchr_char_type[idx] == 9 || app.gchr_char_type[idx] == 11 || app.gchr_char_type[idx] == 12))) {
 					chk = app.atrWlk[1];		/* 障害物 */
 				}
 			}
 
-			// Types 2, 9, 11 and KEY_DIR_SC_UP still move when the move is forbidden.
+			// Types 2, 9, 11 and 12 still move when the move is forbidden.
 			if ((chk & 0x2000) == 0 || flg == 2 ||		// 移動制限なし
-				app.gchr_char_type[num] == 2 || app.gchr_char_type[num] == 9 || app.gchr_char_type[num] == 11 || app.gchr_char_type[num] == KEY_DIR_SC_UP) {	// 扉・宝箱はover 2 move
+				app.gchr_char_type[num] == 2 || app.gchr_char_type[num] == 9 || app.gchr_char_type[num] == 11 || app.gchr_char_type[num] == 12) {	// 扉・宝箱はover 2 move
 				// Flag 0x40000 or flg 3 lets the character pass through obstacles.
 				if (chk < app.atrWlk[1] || (app.gchr_flg[num] & (0x40000)) != 0 || flg == 3) {			// 障害物はなし
 					if (app.gchr_move_type[num] == 0 && app.plyIdx == num) {
@@ -438,12 +438,12 @@ public partial class gameSystem
 					else if (app.gchr_move_type[num] == 11) {		// ブロック逆移動
 						app.gchr_move_muki[num] = (sbyte)(app.gchr_move_muki[num] + 2 & 3);
 					}
-					else if (app.gchr_move_type[num] == KEY_DIR_SC_UP) {	// 穴を塞ぐ
+					else if (app.gchr_move_type[num] == 12) {	// 穴を塞ぐ
 						/* 穴をふさぐ */
 						app.gchr_flg[num] |= 16;
 						app.map_rewrite_flg = 1;
 					}
-					else if (app.gchr_move_type[num] == KEY_DIR_SC_DN) {		// 祝福ブロック
+					else if (app.gchr_move_type[num] == 13) {		// 祝福ブロック
 						/* 押されたら消える岩 */
 						app.gchr_atr_type[num] = 2;
 						app.gchr_move_type[num] = 1;
@@ -525,7 +525,7 @@ public partial class gameSystem
 							if (app.gchr_char_type[idx] == 1 && app.gchr_hp[idx] > 0) {	 /* キャラクタ&生存 */
 
 								if (num == 0) {
-									if (((app.scr_hensu[4084] & KEY_DIR_SC_UP) == 0) && char_atr_chk(app, num, img, idx)) { /* 主人公のみ方向ベクトルを不幸目 */
+									if (((app.scr_hensu[4084] & 12) == 0) && char_atr_chk(app, num, img, idx)) { /* 主人公のみ方向ベクトルを不幸目 */
 										/* 向き固定じゃない */
 										/* 触ってはいけない物体にキーが押されて移動中 */
 									}
@@ -539,7 +539,7 @@ public partial class gameSystem
 									}
 								}
 							}
-							else if (num == 0 && app.ply_efe_num < 0 && (app.scr_hensu[4084] & KEY_DIR_SC_UP) == 0) {/* 主人公の移動中でｴﾌｪｸﾄ以外 */
+							else if (num == 0 && app.ply_efe_num < 0 && (app.scr_hensu[4084] & 12) == 0) {/* 主人公の移動中でｴﾌｪｸﾄ以外 */
 								if (app.gchr_move_muki[num] < 4) {		/* 基本アングル */
 									if (app.gchr_char_type[idx] == 4 && app.gchr_muki[idx] != 0) {    /* 物体 */
 
@@ -583,7 +583,7 @@ public partial class gameSystem
 												// The push sound only plays on the first frame of a
 												// push.
 												if (app.pshChr == -1) {
-													snd_req_sub(app, KEY_DIR_7, 1);
+													snd_req_sub(app, 21, 1);
 												}
 												app.player_walk_end_flg |= 2;
 
@@ -643,7 +643,7 @@ public partial class gameSystem
 							app.gchr_flg[num] &= ~0x5080040;
 							app.mst_mov_typ[num] = 0;
 						}
-						else if (app.gchr_move_type[num] >= 10 && app.gchr_move_type[num] <= KEY_DIR_SC_DN) {	// スイッチ岩
+						else if (app.gchr_move_type[num] >= 10 && app.gchr_move_type[num] <= 13) {	// スイッチ岩
 							// A switch rock that stops on a type 4 object disappears (hp 0, type
 							// 1). A living character there is passed to the event check through
 							// scr_hensu[262].
@@ -660,8 +660,8 @@ public partial class gameSystem
 									Scr_event_go_chk(app, (short)num);
 								}
 							}
-							// The KEY_DIR_SC_DN type always disappears once it stops.
-							if (app.gchr_move_type[num] == KEY_DIR_SC_DN) {
+							// The 13 type always disappears once it stops.
+							if (app.gchr_move_type[num] == 13) {
 								app.gchr_move_type[num] = 1;
 								app.gchr_hp[num] = 0;
 								app.gchr_flg[num] &= ~0x2000080;

@@ -280,9 +280,9 @@ public partial class gameSystem
 		new long[] { _KEY_DIR_SELECT }, new long[] { -2 }, new long[] { -3 },
 		new long[] { 0 }, new long[] { 1L << 16 }, new long[] { 0 }, new long[] { 1L << 15 },
 	};
-	private sbyte[] icade_joy_data_idx = new sbyte[KEY_DIR_SC_UP];
-	private sbyte[] icade_joy_act_chk = new sbyte[KEY_DIR_SC_UP];
-	private sbyte[] icade_joy_act = new sbyte[KEY_DIR_SC_UP];
+	private sbyte[] icade_joy_data_idx = new sbyte[12];
+	private sbyte[] icade_joy_act_chk = new sbyte[12];
+	private sbyte[] icade_joy_act = new sbyte[12];
 	private string[] icade_opt_str;
 	private string[] eng_icade_opt_str;
 	private string[] icade_opt_btn_str;

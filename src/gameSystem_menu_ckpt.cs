@@ -13,11 +13,11 @@ public partial class gameSystem {
 			new int[]{ 304,   304,   -1 },
 			new int[]{ -1,    -1,   -1 },
 			new int[]{ -1,    -1,   -1 },
-			new int[]{ 71,    71,    KEY_DIR_27 },
+			new int[]{ 71,    71,    41 },
 			new int[]{ 242,   242,   -1 },
 			new int[]{ -1,    -1,    -1 },
-			new int[]{ 70,    70,    KEY_DIR_SC_UP },
-			new int[]{ 61,    61,    KEY_DIR_SC_DN },
+			new int[]{ 70,    70,    12 },
+			new int[]{ 61,    61,    13 },
 			new int[]{ -1,    -1,    -1 },
 			new int[]{ -1,    -1,    -1 },
 			new int[]{ -1,    -1,    -1 },
@@ -50,7 +50,7 @@ public partial class gameSystem {
 		int ofs=0;
 		
 		
-		if( app.cock_half_wait < KEY_DIR_26 )
+		if( app.cock_half_wait < 40 )
 		{
 			// 点滅が半分まで行っていなければ
 			wait = app.cock_draw_alpha;
@@ -97,7 +97,7 @@ public partial class gameSystem {
 				}
 			}
 		}
-		else if( menu_item == KEY_DIR_21 )
+		else if( menu_item == 35 )
 		{
 			if( sc != 100 )
 			{
@@ -111,11 +111,11 @@ public partial class gameSystem {
 			if( key_req != 0 )
 			{
 				draw_ptn_sub2(app,242,x+10+ofsptn,y+10+ofs,sc,sc,0,wait,100,0,0,0,0,0,0);
-				sys_key_req(key_req,x-KEY_DIR_6,y,90,90,1,2);
+				sys_key_req(key_req,x-20,y,90,90,1,2);
 			}
 			else
 			{
-				draw_ptn_sub2(app,242,x+10+ofsptn,y+10+ofs,sc,sc,0,wait,KEY_DIR_ANA_ALL,0,0,0,0,0,0);
+				draw_ptn_sub2(app,242,x+10+ofsptn,y+10+ofs,sc,sc,0,wait,50,0,0,0,0,0,0);
 			}
 		}
 		else if( menu_item == 2 ){
@@ -129,7 +129,7 @@ public partial class gameSystem {
 			draw_ptn_sub2(app,menu_bup_ptn[menu_item][0],x+10+ofsptn,y+10+ofs,sc,sc,0,wait,100,0,0,0,0,0,0);
 			if( key_req != 0 )
 			{
-				sys_key_req(key_req,x-KEY_DIR_6,y,90,90,1,2);
+				sys_key_req(key_req,x-20,y,90,90,1,2);
 			}
 		}
 		else if( menu_item == 5 )
@@ -185,8 +185,8 @@ public partial class gameSystem {
 					__setColor(app,0xFFFFFF);
 					setHutiColor(app,0);
 					drawString_sub(app,sftKeyTbl[menu_bup_ptn[menu_item][2]],
-					x+KEY_DIR_ANA_ALL,
-					y+KEY_DIR_14,
+					x+50,
+					y+28,
 					9);
 				}
 				pw = get_ptn_width(app,menu_bup_ptn[menu_item][menu_item_sel&0x01]);
@@ -222,7 +222,7 @@ public partial class gameSystem {
 					ofsptn = ( ptnx - ptnx*sc/100 ) /2;
 					ofs  = ( ptny - ptny*sc/100 ) /2;
 				}
-				draw_ptn_sub2(app,356,x+10+ofsptn+KEY_DIR_27,y+10+ofs+KEY_DIR_25,sc,sc,0,wait,100,0,0,0,0,0,0);
+				draw_ptn_sub2(app,356,x+10+ofsptn+41,y+10+ofs+39,sc,sc,0,wait,100,0,0,0,0,0,0);
 			}
 			else
 			{
@@ -230,7 +230,7 @@ public partial class gameSystem {
 				quest_clear_reset(app);
 			}
 			// Key 8 is registered here even when key_req is 0.
-			sys_key_req(8,x-KEY_DIR_6,y,90,90,1,2);
+			sys_key_req(8,x-20,y,90,90,1,2);
 		}
 	}
 	
@@ -260,21 +260,21 @@ public partial class gameSystem {
 	private void draw_win_kage( gameSystem.GameLib app, int x, int y, int wh, int ht)
 	{
 		// Fixed-point step: the half-span is scaled by 65535, then turned into a percent below.
-		// For wh-KEY_DIR_26 = 41, sx = 1343467 and new_sx = (134346700+58982)/65535 = 2050. The
-		// int math stays in range only while wh-KEY_DIR_26 is below about 655.
-		int sx = ((wh-KEY_DIR_26)*65535)/2;
-		int sy = ((ht-KEY_DIR_26)*65535)/2;
+		// For wh-40 = 41, sx = 1343467 and new_sx = (134346700+58982)/65535 = 2050. The
+		// int math stays in range only while wh-40 is below about 655.
+		int sx = ((wh-40)*65535)/2;
+		int sy = ((ht-40)*65535)/2;
 		
 		// Adding 58982 before dividing lifts fractions of about 0.1 or more to the next whole
 		// percent.
 		int new_sx = (sx*100+58982)/65535;
 		int new_sy = (sy*100+58982)/65535;
 		
-		draw_ptn_sub(app,382,x+wh-KEY_DIR_6+3,y+KEY_DIR_6+3,100,new_sy,0);
-		draw_ptn_sub(app,384,x+KEY_DIR_6+3,y+ht-KEY_DIR_6+3,new_sx,100,0);
-		draw_ptn(app     ,381,x+wh-KEY_DIR_6+3,y+3   );
-		draw_ptn(app     ,383,x  +3   ,y+ht-KEY_DIR_6+3);
-		draw_ptn(app     ,385,x+wh-KEY_DIR_6+3,y+ht-KEY_DIR_6+3);
+		draw_ptn_sub(app,382,x+wh-20+3,y+20+3,100,new_sy,0);
+		draw_ptn_sub(app,384,x+20+3,y+ht-20+3,new_sx,100,0);
+		draw_ptn(app     ,381,x+wh-20+3,y+3   );
+		draw_ptn(app     ,383,x  +3   ,y+ht-20+3);
+		draw_ptn(app     ,385,x+wh-20+3,y+ht-20+3);
 	}
 
 	private int draw_win_cur_area(gameSystem.GameLib app, int x,int y,int wh,int ht, int mode,int key_req)
@@ -396,132 +396,132 @@ public partial class gameSystem {
 	private void menu_mbup_img_set( gameSystem.GameLib app, int mon_idx, int oh_idx )
 	{
 		// The slot is emptied before loading. An unmatched mon_idx leaves it empty.
-		image_delete( app, KEY_DIR_ANA_ALL3+oh_idx );
+		image_delete( app, 52+oh_idx );
 		if( mon_idx == 0 ){
 			// Each oh_idx gets its own slot, and its pattern base steps by 11.
-			image_ptn_set_name_png( app, "set1", KEY_DIR_ANA_ALL3+oh_idx, st_mbup00_ptn, 848+11*oh_idx, 80 + mon_idx, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png( app, "set1", 52+oh_idx, st_mbup00_ptn, 848+11*oh_idx, 80 + mon_idx, 120);
 		}
 		else if( mon_idx == 1 ){
-			image_ptn_set_name_png( app, "set1", KEY_DIR_ANA_ALL3+oh_idx, st_mbup01_ptn, 848+11*oh_idx, 80 + mon_idx, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png( app, "set1", 52+oh_idx, st_mbup01_ptn, 848+11*oh_idx, 80 + mon_idx, 120);
 		}
 		else if( mon_idx == 2 ){
-			image_ptn_set_name_png( app, "set1", KEY_DIR_ANA_ALL3+oh_idx, st_mbup02_ptn, 848+11*oh_idx, 80 + mon_idx, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png( app, "set1", 52+oh_idx, st_mbup02_ptn, 848+11*oh_idx, 80 + mon_idx, 120);
 		}
 		else if( mon_idx == 3 ){
-			image_ptn_set_name_png( app, "set1", KEY_DIR_ANA_ALL3+oh_idx, st_mbup03_ptn, 848+11*oh_idx, 80 + mon_idx, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png( app, "set1", 52+oh_idx, st_mbup03_ptn, 848+11*oh_idx, 80 + mon_idx, 120);
 		}
 		else if( mon_idx == 4 ){
-			image_ptn_set_name_png( app, "set1", KEY_DIR_ANA_ALL3+oh_idx, st_mbup04_ptn, 848+11*oh_idx, 80 + mon_idx, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png( app, "set1", 52+oh_idx, st_mbup04_ptn, 848+11*oh_idx, 80 + mon_idx, 120);
 		}
 		else if( mon_idx == 5 ){
-			image_ptn_set_name_png( app, "set1", KEY_DIR_ANA_ALL3+oh_idx, st_mbup05_ptn, 848+11*oh_idx, 80 + mon_idx, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png( app, "set1", 52+oh_idx, st_mbup05_ptn, 848+11*oh_idx, 80 + mon_idx, 120);
 		}
 		else if( mon_idx == 6 ){
-			image_ptn_set_name_png( app, "set1", KEY_DIR_ANA_ALL3+oh_idx, st_mbup06_ptn, 848+11*oh_idx, 80 + mon_idx, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png( app, "set1", 52+oh_idx, st_mbup06_ptn, 848+11*oh_idx, 80 + mon_idx, 120);
 		}
 		else if( mon_idx == 7 ){
-			image_ptn_set_name_png( app, "set1", KEY_DIR_ANA_ALL3+oh_idx, st_mbup07_ptn, 848+11*oh_idx, 80 + mon_idx, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png( app, "set1", 52+oh_idx, st_mbup07_ptn, 848+11*oh_idx, 80 + mon_idx, 120);
 		}
 		else if( mon_idx == 8 ){
-			image_ptn_set_name_png( app, "set1", KEY_DIR_ANA_ALL3+oh_idx, st_mbup08_ptn, 848+11*oh_idx, 80 + mon_idx, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png( app, "set1", 52+oh_idx, st_mbup08_ptn, 848+11*oh_idx, 80 + mon_idx, 120);
 		}
 		else if( mon_idx == 9 ){
-			image_ptn_set_name_png( app, "set1", KEY_DIR_ANA_ALL3+oh_idx, st_mbup09_ptn, 848+11*oh_idx, 80 + mon_idx, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png( app, "set1", 52+oh_idx, st_mbup09_ptn, 848+11*oh_idx, 80 + mon_idx, 120);
 		}
 		else if( mon_idx == 10 ){
-			image_ptn_set_name_png( app, "set1", KEY_DIR_ANA_ALL3+oh_idx, st_mbup10_ptn, 848+11*oh_idx, 80 + mon_idx, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png( app, "set1", 52+oh_idx, st_mbup10_ptn, 848+11*oh_idx, 80 + mon_idx, 120);
 		}
 		else if( mon_idx == 11 ){
-			image_ptn_set_name_png( app, "set1", KEY_DIR_ANA_ALL3+oh_idx, st_mbup11_ptn, 848+11*oh_idx, 80 + mon_idx, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png( app, "set1", 52+oh_idx, st_mbup11_ptn, 848+11*oh_idx, 80 + mon_idx, 120);
 		}
-		else if( mon_idx == KEY_DIR_SC_UP ){
-			image_ptn_set_name_png( app, "set1", KEY_DIR_ANA_ALL3+oh_idx, st_mbup12_ptn, 848+11*oh_idx, 80 + mon_idx, KEY_ALL_WORK_IDX);
+		else if( mon_idx == 12 ){
+			image_ptn_set_name_png( app, "set1", 52+oh_idx, st_mbup12_ptn, 848+11*oh_idx, 80 + mon_idx, 120);
 		}
-		else if( mon_idx == KEY_DIR_SC_DN ){
-			image_ptn_set_name_png( app, "set1", KEY_DIR_ANA_ALL3+oh_idx, st_mbup13_ptn, 848+11*oh_idx, 80 + mon_idx, KEY_ALL_WORK_IDX);
+		else if( mon_idx == 13 ){
+			image_ptn_set_name_png( app, "set1", 52+oh_idx, st_mbup13_ptn, 848+11*oh_idx, 80 + mon_idx, 120);
 		}
 		else if( mon_idx == 14 ){
-			image_ptn_set_name_png( app, "set1", KEY_DIR_ANA_ALL3+oh_idx, st_mbup14_ptn, 848+11*oh_idx, 80 + mon_idx, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png( app, "set1", 52+oh_idx, st_mbup14_ptn, 848+11*oh_idx, 80 + mon_idx, 120);
 		}
-		else if( mon_idx == KEY_DIR_1 ){
-			image_ptn_set_name_png( app, "set1", KEY_DIR_ANA_ALL3+oh_idx, st_mbup15_ptn, 848+11*oh_idx, 80 + mon_idx, KEY_ALL_WORK_IDX);
+		else if( mon_idx == 15 ){
+			image_ptn_set_name_png( app, "set1", 52+oh_idx, st_mbup15_ptn, 848+11*oh_idx, 80 + mon_idx, 120);
 		}
-		else if( mon_idx == KEY_DIR_2 ){
-			image_ptn_set_name_png( app, "set1", KEY_DIR_ANA_ALL3+oh_idx, st_mbup16_ptn, 848+11*oh_idx, 80 + mon_idx, KEY_ALL_WORK_IDX);
+		else if( mon_idx == 16 ){
+			image_ptn_set_name_png( app, "set1", 52+oh_idx, st_mbup16_ptn, 848+11*oh_idx, 80 + mon_idx, 120);
 		}
-		else if( mon_idx == KEY_DIR_3 ){
-			image_ptn_set_name_png( app, "set1", KEY_DIR_ANA_ALL3+oh_idx, st_mbup17_ptn, 848+11*oh_idx, 80 + mon_idx, KEY_ALL_WORK_IDX);
+		else if( mon_idx == 17 ){
+			image_ptn_set_name_png( app, "set1", 52+oh_idx, st_mbup17_ptn, 848+11*oh_idx, 80 + mon_idx, 120);
 		}
-		else if( mon_idx == KEY_DIR_4 ){
-			image_ptn_set_name_png( app, "set1", KEY_DIR_ANA_ALL3+oh_idx, st_mbup18_ptn, 848+11*oh_idx, 80 + mon_idx, KEY_ALL_WORK_IDX);
+		else if( mon_idx == 18 ){
+			image_ptn_set_name_png( app, "set1", 52+oh_idx, st_mbup18_ptn, 848+11*oh_idx, 80 + mon_idx, 120);
 		}
-		else if( mon_idx == KEY_DIR_5 ){
-			image_ptn_set_name_png( app, "set1", KEY_DIR_ANA_ALL3+oh_idx, st_mbup19_ptn, 848+11*oh_idx, 80 + mon_idx, KEY_ALL_WORK_IDX);
+		else if( mon_idx == 19 ){
+			image_ptn_set_name_png( app, "set1", 52+oh_idx, st_mbup19_ptn, 848+11*oh_idx, 80 + mon_idx, 120);
 		}
-		else if( mon_idx == KEY_DIR_6 ){
-			image_ptn_set_name_png( app, "set1", KEY_DIR_ANA_ALL3+oh_idx, st_mbup20_ptn, 848+11*oh_idx, 80 + mon_idx, KEY_ALL_WORK_IDX);
+		else if( mon_idx == 20 ){
+			image_ptn_set_name_png( app, "set1", 52+oh_idx, st_mbup20_ptn, 848+11*oh_idx, 80 + mon_idx, 120);
 		}
-		else if( mon_idx == KEY_DIR_7 ){
-			image_ptn_set_name_png( app, "set1", KEY_DIR_ANA_ALL3+oh_idx, st_mbup21_ptn, 848+11*oh_idx, 80 + mon_idx, KEY_ALL_WORK_IDX);
+		else if( mon_idx == 21 ){
+			image_ptn_set_name_png( app, "set1", 52+oh_idx, st_mbup21_ptn, 848+11*oh_idx, 80 + mon_idx, 120);
 		}
-		else if( mon_idx == KEY_DIR_8 ){
-			image_ptn_set_name_png( app, "set1", KEY_DIR_ANA_ALL3+oh_idx, st_mbup22_ptn, 848+11*oh_idx, 80 + mon_idx, KEY_ALL_WORK_IDX);
+		else if( mon_idx == 22 ){
+			image_ptn_set_name_png( app, "set1", 52+oh_idx, st_mbup22_ptn, 848+11*oh_idx, 80 + mon_idx, 120);
 		}
-		else if( mon_idx == KEY_DIR_9 ){
-			image_ptn_set_name_png( app, "set1", KEY_DIR_ANA_ALL3+oh_idx, st_mbup23_ptn, 848+11*oh_idx, 80 + mon_idx, KEY_ALL_WORK_IDX);
+		else if( mon_idx == 23 ){
+			image_ptn_set_name_png( app, "set1", 52+oh_idx, st_mbup23_ptn, 848+11*oh_idx, 80 + mon_idx, 120);
 		}
-		else if( mon_idx == KEY_DIR_10 ){
-			image_ptn_set_name_png( app, "set1", KEY_DIR_ANA_ALL3+oh_idx, st_mbup24_ptn, 848+11*oh_idx, 80 + mon_idx, KEY_ALL_WORK_IDX);
+		else if( mon_idx == 24 ){
+			image_ptn_set_name_png( app, "set1", 52+oh_idx, st_mbup24_ptn, 848+11*oh_idx, 80 + mon_idx, 120);
 		}
-		else if( mon_idx == KEY_DIR_11 ){
-			image_ptn_set_name_png( app, "set1", KEY_DIR_ANA_ALL3+oh_idx, st_mbup25_ptn, 848+11*oh_idx, 80 + mon_idx, KEY_ALL_WORK_IDX);
+		else if( mon_idx == 25 ){
+			image_ptn_set_name_png( app, "set1", 52+oh_idx, st_mbup25_ptn, 848+11*oh_idx, 80 + mon_idx, 120);
 		}
-		else if( mon_idx == KEY_DIR_12 ){
-			image_ptn_set_name_png( app, "set1", KEY_DIR_ANA_ALL3+oh_idx, st_mbup26_ptn, 848+11*oh_idx, 80 + mon_idx, KEY_ALL_WORK_IDX);
+		else if( mon_idx == 26 ){
+			image_ptn_set_name_png( app, "set1", 52+oh_idx, st_mbup26_ptn, 848+11*oh_idx, 80 + mon_idx, 120);
 		}
-		else if( mon_idx == KEY_DIR_13 ){
-			image_ptn_set_name_png( app, "set1", KEY_DIR_ANA_ALL3+oh_idx, st_mbup27_ptn, 848+11*oh_idx, 80 + mon_idx, KEY_ALL_WORK_IDX);
+		else if( mon_idx == 27 ){
+			image_ptn_set_name_png( app, "set1", 52+oh_idx, st_mbup27_ptn, 848+11*oh_idx, 80 + mon_idx, 120);
 		}
-		else if( mon_idx == KEY_DIR_14 ){
-			image_ptn_set_name_png( app, "set1", KEY_DIR_ANA_ALL3+oh_idx, st_mbup28_ptn, 848+11*oh_idx, 80 + mon_idx, KEY_ALL_WORK_IDX);
+		else if( mon_idx == 28 ){
+			image_ptn_set_name_png( app, "set1", 52+oh_idx, st_mbup28_ptn, 848+11*oh_idx, 80 + mon_idx, 120);
 		}
-		else if( mon_idx == KEY_DIR_15 ){
-			image_ptn_set_name_png( app, "set1", KEY_DIR_ANA_ALL3+oh_idx, st_mbup29_ptn, 848+11*oh_idx, 80 + mon_idx, KEY_ALL_WORK_IDX);
+		else if( mon_idx == 29 ){
+			image_ptn_set_name_png( app, "set1", 52+oh_idx, st_mbup29_ptn, 848+11*oh_idx, 80 + mon_idx, 120);
 		}
-		else if( mon_idx == KEY_DIR_16 ){
-			image_ptn_set_name_png( app, "set1", KEY_DIR_ANA_ALL3+oh_idx, st_mbup30_ptn, 848+11*oh_idx, 80 + mon_idx, KEY_ALL_WORK_IDX);
+		else if( mon_idx == 30 ){
+			image_ptn_set_name_png( app, "set1", 52+oh_idx, st_mbup30_ptn, 848+11*oh_idx, 80 + mon_idx, 120);
 		}
-		else if( mon_idx == KEY_DIR_17 ){
-			image_ptn_set_name_png( app, "set1", KEY_DIR_ANA_ALL3+oh_idx, st_mbup31_ptn, 848+11*oh_idx, 80 + mon_idx, KEY_ALL_WORK_IDX);
+		else if( mon_idx == 31 ){
+			image_ptn_set_name_png( app, "set1", 52+oh_idx, st_mbup31_ptn, 848+11*oh_idx, 80 + mon_idx, 120);
 		}
-		else if( mon_idx == KEY_DIR_18 ){
-			image_ptn_set_name_png( app, "set1", KEY_DIR_ANA_ALL3+oh_idx, st_mbup32_ptn, 848+11*oh_idx, 80 + mon_idx, KEY_ALL_WORK_IDX);
+		else if( mon_idx == 32 ){
+			image_ptn_set_name_png( app, "set1", 52+oh_idx, st_mbup32_ptn, 848+11*oh_idx, 80 + mon_idx, 120);
 		}
-		else if( mon_idx == KEY_DIR_19 ){
-			image_ptn_set_name_png( app, "set1", KEY_DIR_ANA_ALL3+oh_idx, st_mbup33_ptn, 848+11*oh_idx, 80 + mon_idx, KEY_ALL_WORK_IDX);
+		else if( mon_idx == 33 ){
+			image_ptn_set_name_png( app, "set1", 52+oh_idx, st_mbup33_ptn, 848+11*oh_idx, 80 + mon_idx, 120);
 		}
-		else if( mon_idx == KEY_DIR_20 ){
-			image_ptn_set_name_png( app, "set1", KEY_DIR_ANA_ALL3+oh_idx, st_mbup34_ptn, 848+11*oh_idx, 80 + mon_idx, KEY_ALL_WORK_IDX);
+		else if( mon_idx == 34 ){
+			image_ptn_set_name_png( app, "set1", 52+oh_idx, st_mbup34_ptn, 848+11*oh_idx, 80 + mon_idx, 120);
 		}
-		else if( mon_idx == KEY_DIR_21 ){
-			image_ptn_set_name_png( app, "set1", KEY_DIR_ANA_ALL3+oh_idx, st_mbup35_ptn, 848+11*oh_idx, 80 + mon_idx, KEY_ALL_WORK_IDX);
+		else if( mon_idx == 35 ){
+			image_ptn_set_name_png( app, "set1", 52+oh_idx, st_mbup35_ptn, 848+11*oh_idx, 80 + mon_idx, 120);
 		}
-		else if( mon_idx == KEY_DIR_22 ){
-			image_ptn_set_name_png( app, "set1", KEY_DIR_ANA_ALL3+oh_idx, st_mbup36_ptn, 848+11*oh_idx, 80 + mon_idx, KEY_ALL_WORK_IDX);
+		else if( mon_idx == 36 ){
+			image_ptn_set_name_png( app, "set1", 52+oh_idx, st_mbup36_ptn, 848+11*oh_idx, 80 + mon_idx, 120);
 		}
-		else if( mon_idx == KEY_DIR_23 ){
-			image_ptn_set_name_png( app, "set1", KEY_DIR_ANA_ALL3+oh_idx, st_mbup37_ptn, 848+11*oh_idx, 80 + mon_idx, KEY_ALL_WORK_IDX);
+		else if( mon_idx == 37 ){
+			image_ptn_set_name_png( app, "set1", 52+oh_idx, st_mbup37_ptn, 848+11*oh_idx, 80 + mon_idx, 120);
 		}
 	}
 	
 	
 	private void menu_bup_img_set( gameSystem.GameLib app )
 	{
-		image_ptn_set_name_png( app, "set1", KEY_DIR_21, st_bup00_ptn, 681, KEY_DIR_SC_UP, KEY_ALL_WORK_IDX);
-		image_ptn_set_name_png( app, "set1", KEY_DIR_22, st_bup01_ptn, 709, KEY_DIR_SC_DN, KEY_ALL_WORK_IDX);
-		image_ptn_set_name_png( app, "set1", KEY_DIR_MENU, st_bup02_ptn, 737, 14, KEY_ALL_WORK_IDX);
-		image_ptn_set_name_png( app, "set1", KEY_DIR_ASTER, st_bup03_ptn, 765, KEY_DIR_1, KEY_ALL_WORK_IDX);
-		image_ptn_set_name_png( app, "set1", KEY_DIR_3, st_bup08_ptn, 820, KEY_DIR_4, KEY_ALL_WORK_IDX);
+		image_ptn_set_name_png( app, "set1", 35, st_bup00_ptn, 681, 12, 120);
+		image_ptn_set_name_png( app, "set1", 36, st_bup01_ptn, 709, 13, 120);
+		image_ptn_set_name_png( app, "set1", 46, st_bup02_ptn, 737, 14, 120);
+		image_ptn_set_name_png( app, "set1", 47, st_bup03_ptn, 765, 15, 120);
+		image_ptn_set_name_png( app, "set1", 17, st_bup08_ptn, 820, 18, 120);
 	}
 	
 	private void draw_menu_icon_button( gameSystem.GameLib app, int ptn, int x, int y, int scale, int key_req,int alpha,int rgb_alpha, int menu_idx)
@@ -546,7 +546,7 @@ public partial class gameSystem {
 		}
 		
 		if( menu_idx != -1 ){
-			draw_ptn_sub2(app,652,x+6+3,y+KEY_DIR_6+3,
+			draw_ptn_sub2(app,652,x+6+3,y+20+3,
 				scale,scale,0,100,100,0,0,0,0,0,0);
 			
 			// 薄ければ
@@ -556,21 +556,21 @@ public partial class gameSystem {
 				rgb_alpha=100;
 			}
 			draw_ptn_sub2(app,ptn_sw,x,y,scale,scale,0,100,rgb_alpha,0,0,0,0,0,0);
-			draw_ptn_sub2(app,ptn,x+10+app.zoom_ofs[0],y+KEY_DIR_13+app.zoom_ofs[1],
+			draw_ptn_sub2(app,ptn,x+10+app.zoom_ofs[0],y+27+app.zoom_ofs[1],
 				scale,scale,0,100,rgb_alpha,0,0,0,0,0,0);
 		}
 		else{
-			draw_ptn_sub2(app,ptn ,x+7+app.zoom_ofs[0],y+KEY_DIR_13+app.zoom_ofs[1],
+			draw_ptn_sub2(app,ptn ,x+7+app.zoom_ofs[0],y+27+app.zoom_ofs[1],
 				scale,scale,0,100,rgb_alpha,0,0,0,0,0,0);
 		}
 		if( menu_idx != -1 ){
 			// menu_koumoku_name_tbl holds two ints per item: the name pattern, then a flag
 			// choosing a 96- or 116-wide label window.
 			if( menu_koumoku_name_tbl[menu_idx*2+1] == 0){
-				window_draw(app,x+10,y+112,96,KEY_DIR_9,SYS_KEY_BUTTON_MOVE_END,2,rgb_alpha);
+				window_draw(app,x+10,y+112,96,23,SYS_KEY_BUTTON_MOVE_END,2,rgb_alpha);
 			}
 			else{
-				window_draw(app,x,y+112,116,KEY_DIR_9,SYS_KEY_BUTTON_MOVE_END,2,rgb_alpha);
+				window_draw(app,x,y+112,116,23,SYS_KEY_BUTTON_MOVE_END,2,rgb_alpha);
 			}
 			// 文字を表示する
 			draw_ptn_center(app,menu_koumoku_name_tbl[menu_idx*2],x+59,y+112+2,100,100,100,rgb_alpha);
@@ -601,11 +601,11 @@ public partial class gameSystem {
 	
 	private void draw_item_bar_analog( gameSystem.GameLib app, int x, int y,int all_ht,int base_ht,int disp_ht,int now_pos )
 	{
-		int @base = all_ht-KEY_DIR_SHARP;
+		int @base = all_ht-48;
 		
 		draw_ptn(app,169,x  ,y);
-		draw_ptn(app,171,x  ,y+all_ht-1-KEY_DIR_1);
-		draw_ptn_sub(app,170,x,y+KEY_DIR_1,100,((all_ht-KEY_DIR_16)*100)/KEY_DIR_1,0);
+		draw_ptn(app,171,x  ,y+all_ht-1-15);
+		draw_ptn_sub(app,170,x,y+15,100,((all_ht-30)*100)/15,0);
 		
 		// 全体が表示範囲外なら
 		if( base_ht > disp_ht )
@@ -615,9 +615,9 @@ public partial class gameSystem {
 			bar *= @base;
 			
 			__setColor(app,0xFF0000);
-			_fillRect(x+2,y+3,11,y+(bar/65535)-(y+3)+KEY_DIR_16);
-			draw_ptn_sub(app,KEY_DIR_16,x-KEY_DIR_9,y+(bar/65535),89,90,0);
-			sys_key_req(KEY_DIR_ANA_ALL3,x-KEY_DIR_3-8,y-KEY_DIR_31,63,all_ht+90,1,2);
+			_fillRect(x+2,y+3,11,y+(bar/65535)-(y+3)+30);
+			draw_ptn_sub(app,30,x-23,y+(bar/65535),89,90,0);
+			sys_key_req(KEY_DIR_ANA_ALL3,x-17-8,y-45,63,all_ht+90,1,2);
 		}
 		else{
 			__setColor(app,0xFF0000);
@@ -755,7 +755,7 @@ public partial class gameSystem {
 	private void get_skill_per_up( gameSystem.GameLib app, int chr, int[] base_per )
 	{
 		int i,j,k;
-		int[] equip_tbl = {KEY_DIR_SC_DN,14,KEY_DIR_1,KEY_DIR_2,KEY_DIR_3,KEY_DIR_4};
+		int[] equip_tbl = {13,14,15,16,17,18};
 		int[] offset_per = new int[5];
 		int[] dst_per = new int[8];
 		int temp = 0;
@@ -768,9 +768,9 @@ public partial class gameSystem {
 		
 		// 装備しているわざをチェック
 		for( j = 72; j < 104; j++){
-			if( sint_bit_get(app,app.scr_hensu,763+(chr*KEY_DIR_1),KEY_DIR_1,j+1) != 0 ){	// 装備している
-				if( skill_data_tbl[j][3] >= KEY_DIR_SC_DN && 
-					skill_data_tbl[j][3] <= KEY_DIR_4 ){	// 武器わざであれば
+			if( sint_bit_get(app,app.scr_hensu,763+(chr*15),15,j+1) != 0 ){	// 装備している
+				if( skill_data_tbl[j][3] >= 13 && 
+					skill_data_tbl[j][3] <= 18 ){	// 武器わざであれば
 					
 						for( k = 0; k < 6; k++ ){
 							// Per weapon type only the largest bonus counts, and several equipped

@@ -16,14 +16,14 @@ public partial class gameSystem
 			return;
 		}
 		if ((app.mnuFlg & 0x2000) != 0 && (app.joyTrg & _KEY_DIR_SOFT1) != 0) {
-			snd_req_sub(app, KEY_DIR_10, 1);	// 戻る
+			snd_req_sub(app, 24, 1);	// 戻る
 			menu_item_use_end(app);
 			return;
 		}
 		// 使い切りました
 		if (app.use_item_wait_cnt != 0) {
 			if ((app.joyTrg & _KEY_DIR_SELECT) != 0 || (trg & _KEY_DIR_1) != 0) {
-				snd_req_sub(app, KEY_DIR_10, 1);	// 決定音再生
+				snd_req_sub(app, 24, 1);	// 決定音再生
 				menu_item_use_end(app);
 			}
 			return;
@@ -32,7 +32,7 @@ public partial class gameSystem
 		if ((app.joyCnt & 0x4C9) == 0) {
 			if (app.max_use_flg != 0 && (trg & (_KEY_DIR_20 | (1L << KEY_DIR_21))) != 0) {
 				// 単品使用・全品使用
-				snd_req_sub(app, KEY_DIR_9, 1);	// 選択音再生
+				snd_req_sub(app, 23, 1);	// 選択音再生
 				app.max_use_mode = (sbyte)(((trg & _KEY_DIR_20) != 0) ? 0 : 1);
 				app.max_use_flg = 1;
 			} else if ((trg & (0x3FL << 14)) != 0) {
@@ -43,7 +43,7 @@ public partial class gameSystem
 				if (app.selUse != idx) {
 					app.selUse = idx;
 					if (touch_mode == 0) {
-						snd_req_sub(app, KEY_DIR_9, 1);
+						snd_req_sub(app, 23, 1);
 					} else {
 						ansFlg = 1;
 					}
@@ -57,7 +57,7 @@ public partial class gameSystem
 		}
 
 		if ((app.joyTrg & _KEY_DIR_SELECT) != 0 || ansFlg != 0) {
-			snd_req_sub(app, KEY_DIR_10, 1);	// 決定音再生
+			snd_req_sub(app, 24, 1);	// 決定音再生
 			if (app.max_use_flg == 2) {
 				app.max_use_flg = 1;
 			} else if ((app.item_use_mode == 2 || app.item_use_mode == 6) && app.selUse == 0) {
@@ -70,19 +70,19 @@ public partial class gameSystem
 		} else if (app.max_use_flg == 2) {
 			// 単品・全品のボタンの選択 (左右), 下でリストへ
 			if ((app.joyTrg & (64 | 128)) != 0) {
-				snd_req_sub(app, KEY_DIR_9, 1);
+				snd_req_sub(app, 23, 1);
 				app.max_use_mode = (sbyte)((app.max_use_mode + 1) & 1);
 			} else if ((app.joyTrg & 8) != 0) {
-				snd_req_sub(app, KEY_DIR_9, 1);
+				snd_req_sub(app, 23, 1);
 				app.max_use_flg = 1;
 			}
 		} else if (app.max_use_flg != 0 && (app.joyTrg & 1) != 0) {
-			snd_req_sub(app, KEY_DIR_9, 1);
+			snd_req_sub(app, 23, 1);
 			app.max_use_flg = 2;
 		} else {
 			idx = sel_ctrl(app);
 			if (idx != app.selUse) {
-				snd_req_sub(app, KEY_DIR_9, 1);	// 選択音再生
+				snd_req_sub(app, 23, 1);	// 選択音再生
 				app.selUse = idx;
 			}
 		}

@@ -22,7 +22,7 @@ public partial class gameSystem {
 		setShadowColor (app, 0);
 		setHutiColor (app,0);
 		if (icade_active) {
-			if (csr == idx && app.sys_save[KEY_DIR_17] != 0) {
+			if (csr == idx && app.sys_save[31] != 0) {
 				icade_col = icade_col_par_get ();
 			}
 		}
@@ -35,7 +35,7 @@ public partial class gameSystem {
 		
 
 
-		if (csr == idx && app.sys_save[KEY_DIR_17] != 0) {
+		if (csr == idx && app.sys_save[31] != 0) {
 			flags |= 16384;
 			__setColor (app, 0x00ffff00);
 			if (win_mode != 0) {
@@ -60,13 +60,13 @@ public partial class gameSystem {
 		}
 
 		window_draw (app, x + csr_focus, y + csr_focus, w, h, flags, 1, 100);
-		setFont (0, KEY_DIR_10);
+		setFont (0, 24);
 		if (win_mode == 0) {
-			drawString_sub (app, str, x + w / 2 + csr_focus, y + h / 2 - KEY_DIR_SC_UP + csr_focus, title_pos | 8, KEY_DIR_5);
+			drawString_sub (app, str, x + w / 2 + csr_focus, y + h / 2 - 12 + csr_focus, title_pos | 8, 19);
 		} else {
-			drawString_sub (app, str, x + w / 2 + csr_focus, y + h / 2 - KEY_DIR_SC_UP + csr_focus, title_pos, KEY_DIR_5);
+			drawString_sub (app, str, x + w / 2 + csr_focus, y + h / 2 - 12 + csr_focus, title_pos, 19);
 		}
-		setFont (0, KEY_DIR_6);
+		setFont (0, 20);
 		sys_key_req_num_tag (idx, 1);
 		sys_key_req (key, x, y, w, h, 1, 2);
 	}
@@ -99,11 +99,11 @@ public partial class gameSystem {
 		app.errNum = 0;
 		app.datIni = 0;
 		app.fonty = 0;
-		app.fontHeight = KEY_DIR_1;
+		app.fontHeight = 15;
 		app.get_res_mode = 0;
 		app.get_res_mode_idx = 0;
 		setHutiColor (app, 0);
-		setFont (0, KEY_DIR_6);
+		setFont (0, 20);
 		app.scrn_width = app.width;
 		app.scrn_height = app.height;
 		app.trans_mode = 0;
@@ -118,35 +118,35 @@ public partial class gameSystem {
 		for (int i = 0; i < SYS_KEY_BUTTON_ON; i++) {
 			app.sys_save [i] = 0;
 		}
-		app.sys_save [2] = KEY_DIR_26;
-		app.sys_save [KEY_DIR_12] = 60;
-		app.sys_save [KEY_DIR_13] = 0;
+		app.sys_save [2] = 40;
+		app.sys_save [26] = 60;
+		app.sys_save [27] = 0;
 		app.sys_save [4] = 0;
 		app.sys_save [3] = 1;
 		app.sys_save [6] = 2;
-		app.sys_save [KEY_DIR_14] = 2;
+		app.sys_save [28] = 2;
 #if UNITY_IPHONE
-		app.sys_save [KEY_DIR_5] = 2;
-		app.sys_save [KEY_DIR_6] = 1;
+		app.sys_save [19] = 2;
+		app.sys_save [20] = 1;
 #else
-		app.sys_save [KEY_DIR_5] = 0;
-		app.sys_save [KEY_DIR_6] = 0;
+		app.sys_save [19] = 0;
+		app.sys_save [20] = 0;
 #endif
-		app.sys_save [KEY_DIR_7] = 1;
-		app.sys_save [KEY_DIR_8] = 1;
-		app.sys_save [KEY_DIR_9] = 0;
-		app.sys_save [KEY_DIR_10] = 0;
-		app.sys_save [KEY_DIR_11] = 1;
-		app.sys_save [KEY_DIR_15] = 0;
-		app.sys_save [KEY_DIR_30] = 100;
+		app.sys_save [21] = 1;
+		app.sys_save [22] = 1;
+		app.sys_save [23] = 0;
+		app.sys_save [24] = 0;
+		app.sys_save [25] = 1;
+		app.sys_save [29] = 0;
+		app.sys_save [44] = 100;
 		app.sys_save [141] = 100;
 		app.sys_save [143] = 0;
-		app.sys_save [KEY_DIR_MENU] = 1;
-		app.sys_save [KEY_DIR_23] = 1;
-		app.sys_save [KEY_DIR_ANA_ALL4] = 0;
-		app.sys_save [KEY_SENSOR_INIT] = 2;
-		app.sys_save [KEY_DIR_ALL] = 1;
-		app.sys_save [KEY_DIR_MAX] = 0;
+		app.sys_save [46] = 1;
+		app.sys_save [37] = 1;
+		app.sys_save [53] = 0;
+		app.sys_save [54] = 2;
+		app.sys_save [55] = 1;
+		app.sys_save [56] = 0;
 		app.sys_save [65] = 1;
 		app.sys_save [USER_KEY_BUTTON_MAX] = 1;
 		app.sys_save [88] = 0;
@@ -302,8 +302,8 @@ public partial class gameSystem {
 
 		clip_enable_flg = false;
 		__setColor (app, 0);
-		_fillRect (-screen_ofx - 10, -screen_ofy - 10, screen_width + KEY_DIR_6, 10);
-		_fillRect (-screen_ofx - 10, 640 + screen_ofy, screen_width + KEY_DIR_6, 10);
+		_fillRect (-screen_ofx - 10, -screen_ofy - 10, screen_width + 20, 10);
+		_fillRect (-screen_ofx - 10, 640 + screen_ofy, screen_width + 20, 10);
 		_fillRect (-screen_ofx - 10, -screen_ofy, 11, screen_height);
 		_fillRect (960 + screen_ofx, -screen_ofy, 10, screen_height);
 		clip_enable_flg = true;
@@ -340,7 +340,7 @@ public partial class gameSystem {
 						ChartboostMain.GetInstance ().ShowInterstitial (admob_show_interstitial_scene);
 					}
 				} else if (admob_show_interstitial_flg == 9999) {
-					SprReqSubF (shared_data.all_img [KEY_DIR_24], -88, -64, -1, -1, -1, -1, 0, 0, 1.109375f, 1.5f, 0, -1, 0, 100, 100);
+					SprReqSubF (shared_data.all_img [38], -88, -64, -1, -1, -1, -1, 0, 0, 1.109375f, 1.5f, 0, -1, 0, 100, 100);
 					sys_key_req (KEY_DIR_31, -screen_ofx, -screen_ofy, screen_width, screen_height, 1, 2);
 					if (show_interstitial_end_flg != 0) {
 						admob_show_interstitial_flg = 0;
@@ -364,7 +364,7 @@ public partial class gameSystem {
 					}
 				}
 				if (cb_show_interstitial_flg == 9999) {
-					SprReqSubF (shared_data.all_img [KEY_DIR_24], -88, -64, -1, -1, -1, -1, 0, 0, 1.109375f, 1.5f, 0, -1, 0, 100, 100);
+					SprReqSubF (shared_data.all_img [38], -88, -64, -1, -1, -1, -1, 0, 0, 1.109375f, 1.5f, 0, -1, 0, 100, 100);
 					sys_key_req (KEY_DIR_31, -screen_ofx, -screen_ofy, screen_width, screen_height, 1, 2);
 					if (show_interstitial_end_flg != 0) {
 						cb_show_interstitial_flg = 0;
@@ -395,7 +395,7 @@ public partial class gameSystem {
 					map_ad_banner_show_flg = 0;
 				}
 			} else if (map_ad_banner_show_flg == 9999) {
-				SprReqSubF (shared_data.all_img [KEY_DIR_24], -88, -64, -1, -1, -1, -1, 0, 0, 1.109375f, 1.5f, 0, -1, 0, 100, 100);
+				SprReqSubF (shared_data.all_img [38], -88, -64, -1, -1, -1, -1, 0, 0, 1.109375f, 1.5f, 0, -1, 0, 100, 100);
 				sys_key_req (KEY_DIR_31, -screen_ofx, -screen_ofy, screen_width, screen_height, 1, 2);
 				if (map_ad_banner_show_end_flg != 0) {
 					map_ad_banner_show_flg = 0;
@@ -408,7 +408,7 @@ public partial class gameSystem {
 			}
 		}
 		if (btl_ad_banner_show_flg == 9999) {
-			SprReqSubF (shared_data.all_img [KEY_DIR_24], -88, -64, -1, -1, -1, -1, 0, 0, 1.109375f, 1.5f, 0, -1, 0, 100, 100);
+			SprReqSubF (shared_data.all_img [38], -88, -64, -1, -1, -1, -1, 0, 0, 1.109375f, 1.5f, 0, -1, 0, 100, 100);
 		}
 
 		ad_banner_show (app);

@@ -33,7 +33,7 @@ public partial class gameSystem
 				app.scr_hensu[1256] = 1;
 			}
 			app.eve_chr_num = 0;
-			app.scr_hensu[254] = KEY_DIR_24;
+			app.scr_hensu[254] = 38;
 			app.scr_hensu[251] = 1;
 			app.eat_keep_max--;
 			return 0;
@@ -236,7 +236,7 @@ public partial class gameSystem
 			}
 			// Only after both targets are reached does the height change. Reaching 0 asks
 			// airship_oriru_chk. A refusal sets addy to 4, which climbs back up. Height is capped
-			// at KEY_DIR_4.
+			// at 18.
 			if (app.air_ship_obj_x == 0 && app.air_ship_obj_y == 0)
 			{
 				app.air_ship_ofy += app.air_ship_addy;
@@ -251,14 +251,14 @@ public partial class gameSystem
 					else
 					{
 						app.air_ship_addy = 0;
-						if (app.scr_flg[KEY_DIR_23] == 5)
+						if (app.scr_flg[37] == 5)
 						{
-							app.scr_hensu[254] = KEY_DIR_26;
+							app.scr_hensu[254] = 40;
 							app.scr_hensu[251] = 1;
 						}
 						else
 						{
-							app.scr_hensu[254] = KEY_DIR_15;
+							app.scr_hensu[254] = 29;
 							app.scr_hensu[251] = 1;
 							app.scr_hensu[405] = app.gchr_x[2] = app.gchr_x[app.plyIdx];
 							app.scr_hensu[406] = app.gchr_y[2] = app.gchr_y[app.plyIdx];
@@ -269,21 +269,21 @@ public partial class gameSystem
 						encounter_init(app);
 					}
 				}
-				else if (app.air_ship_ofy >= KEY_DIR_4)
+				else if (app.air_ship_ofy >= 18)
 				{
-					app.air_ship_ofy = KEY_DIR_4;
+					app.air_ship_ofy = 18;
 					app.air_ship_addy = 0;
 				}
 			}
 			return result;
 		}
-		// Hop animation, counted in frames. On frames up to 3 and from KEY_DIR_SC_UP on, the z
+		// Hop animation, counted in frames. On frames up to 3 and from 12 on, the z
 		// speed drops by pyon_spd_tbl[5][1] and z follows it. Frames 4 to 11 turn the facing one
 		// step each, making two full turns.
 		if (app.top_chg_flg != 0)
 		{
 			app.top_chg_flg++;
-			if (app.top_chg_flg <= 3 || app.top_chg_flg >= KEY_DIR_SC_UP)
+			if (app.top_chg_flg <= 3 || app.top_chg_flg >= 12)
 			{
 				app.gchr_object_z[app.plyIdx] -= pyon_spd_tbl[5][1];
 				app.gchr_z[app.plyIdx] += app.gchr_object_z[app.plyIdx];
@@ -368,7 +368,7 @@ public partial class gameSystem
 				}
 				else
 				{
-					app.scr_hensu[254] = KEY_DIR_8;
+					app.scr_hensu[254] = 22;
 					eve_msg_go_chk(app);
 				}
 				app.scr_hensu[251] = 1;
@@ -399,7 +399,7 @@ public partial class gameSystem
 					mov_flo_dis_chk(app, app.plyIdx, 0, 0);
 				}
 			}
-			else if (app.ply_fal_flg != 0 || (app.ply_slw_cnt[app.plyIdx] <= 0 && app.scr_flg[KEY_DIR_3] != 0))
+			else if (app.ply_fal_flg != 0 || (app.ply_slw_cnt[app.plyIdx] <= 0 && app.scr_flg[17] != 0))
 			{
 				int remX = app.gchr_x[app.plyIdx] % (60 / cel_move_cnt);
 				int remY = app.gchr_y[app.plyIdx] % (60 / cel_move_cnt);
@@ -412,7 +412,7 @@ public partial class gameSystem
 					app.gchr_y[app.plyIdx] = app.gchr_object_y[app.plyIdx] = (short)(app.gchr_object_y[app.plyIdx] - (short)remY);
 				}
 			}
-			if (app.ply_slw_cnt[app.plyIdx] <= 0 && app.scr_flg[KEY_DIR_3] != 0)
+			if (app.ply_slw_cnt[app.plyIdx] <= 0 && app.scr_flg[17] != 0)
 			{
 				app.scr_flg[2] = 0;
 			}
@@ -446,15 +446,15 @@ public partial class gameSystem
 					// and all other types only otherwise. Index 0 is never taken here.
 					if (talkIdx > 0)
 					{
-						if (app.scr_flg[KEY_DIR_23] != 2 && app.scr_flg[KEY_DIR_23] != 5 && app.gchr_char_type[talkIdx] == 11)
+						if (app.scr_flg[37] != 2 && app.scr_flg[37] != 5 && app.gchr_char_type[talkIdx] == 11)
 						{
 							talkIdx = -1;
 						}
-						else if ((app.scr_flg[KEY_DIR_23] == 2 || app.scr_flg[KEY_DIR_23] == 5) && app.gchr_char_type[talkIdx] != 11)
+						else if ((app.scr_flg[37] == 2 || app.scr_flg[37] == 5) && app.gchr_char_type[talkIdx] != 11)
 						{
 							talkIdx = -1;
 						}
-						else if (app.gchr_move_type[talkIdx] == KEY_DIR_3)
+						else if (app.gchr_move_type[talkIdx] == 17)
 						{
 							talkIdx = -1;
 						}
@@ -517,7 +517,7 @@ public partial class gameSystem
 					else
 					{
 						app.scr_hensu[262] = (short)app.plyIdx;
-						if (app.gchr_move_type[talkIdx] == KEY_DIR_2)
+						if (app.gchr_move_type[talkIdx] == 16)
 						{
 							app.scr_hensu[261] = (short)talkIdx;
 							app.scr_hensu[254] = 58;
@@ -566,9 +566,9 @@ public partial class gameSystem
 				}
 				boots_ctrl(app);
 			}
-			if ((app.scr_hensu[4084] & KEY_DIR_SHARP) != 0 || app.ply_sub_jmp_flg != 0)
+			if ((app.scr_hensu[4084] & 48) != 0 || app.ply_sub_jmp_flg != 0)
 			{
-				if ((app.scr_hensu[4084] & KEY_DIR_18) == 0)
+				if ((app.scr_hensu[4084] & 32) == 0)
 				{
 					app.ply_buf_chk = 0;
 				}
@@ -619,7 +619,7 @@ public partial class gameSystem
 					}
 					else if (app.scr_msg_wait == 0 && app.play_lock_cnt == 0 && slipFlag == 0 && app.ply_efe_cnt < 0 && pushFlag == 0)
 					{
-						shared_data.sys_window_flg |= KEY_DIR_2;
+						shared_data.sys_window_flg |= 16;
 						// A gap of more than one tick adds an extra tick, so game_synch_timer_old
 						// stays exactly one behind.
 						int timerGap = (int)(game_synch_timer - game_synch_timer_old);
@@ -634,11 +634,11 @@ public partial class gameSystem
 							app.ply_nor_skill_button = 0;
 							app.joyTrg |= _KEY_DIR_17;
 						}
-						if (app.sys_save[KEY_DIR_SC_DN] == 0)
+						if (app.sys_save[13] == 0)
 						{
 							// In this mode, holding 2^26 counts frames with bits 2^26 and 2^27
-							// stripped. After KEY_DIR_6 frames it becomes a 2^24 press, but only
-							// while scr_flg[KEY_DIR_23] is 0. Releasing earlier sends a 2^26 tap
+							// stripped. After 20 frames it becomes a 2^24 press, but only
+							// while scr_flg[37] is 0. Releasing earlier sends a 2^26 tap
 							// for player 0 only.
 							if ((app.joy & 67108864L) != 0L || (app.joyTrg & 67108864L) != 0L || (app.joyAddTrg & 67108864L) != 0L || (app.joyAdd & 67108864L) != 0L)
 							{
@@ -646,10 +646,10 @@ public partial class gameSystem
 								app.joyTrg &= -201326593L;
 								app.joyAddTrg &= -201326593L;
 								app.joyAdd &= -201326593L;
-								if (app.ply_up_cnt < KEY_DIR_6)
+								if (app.ply_up_cnt < 20)
 								{
 									app.ply_up_cnt++;
-									if (app.ply_up_cnt == KEY_DIR_6 && app.scr_flg[KEY_DIR_23] == 0)
+									if (app.ply_up_cnt == 20 && app.scr_flg[37] == 0)
 									{
 										app.joy |= 16777216L;
 										app.joyTrg |= 16777216L;
@@ -691,7 +691,7 @@ public partial class gameSystem
 								app.joyAdd |= 16777216L;
 							}
 						}
-						if (app.plyIdx == 0 && (app.joyTrg & _KEY_DIR_SELECT) != 0L && (app.scr_hensu[4084] & KEY_DIR_SC_UP) != 0)
+						if (app.plyIdx == 0 && (app.joyTrg & _KEY_DIR_SELECT) != 0L && (app.scr_hensu[4084] & 12) != 0)
 						{
 							app.joyTrg &= -1025L;
 							app.joyTrg |= 67108864L;
@@ -722,7 +722,7 @@ public partial class gameSystem
 						// While zoomed, a touch in 230144 only resets the zoom and is consumed.
 						if (layer_zoom[1] != 1f && (app.joyTrg & 230144L) != 0L)
 						{
-							efe_set(app, KEY_DIR_7, 3, 100, 0, 0);
+							efe_set(app, 21, 3, 100, 0, 0);
 							pinch_flg = 0;
 							app.joyTrg &= -230145L;
 						}
@@ -731,7 +731,7 @@ public partial class gameSystem
 							// Keys 64 or 128 toggle selAsk between 0 and 1.
 							if ((app.joyCnt & 192L) != 0L)
 							{
-								snd_req_sub(app, KEY_DIR_9, 1);
+								snd_req_sub(app, 23, 1);
 								app.selAsk = (app.selAsk + 1 & 1);
 							}
 							else if ((app.joyTrg & 263424L) != 0L)
@@ -739,11 +739,11 @@ public partial class gameSystem
 								shared_data.key_spr_not_draw = 0;
 								if ((app.joyTrg & _KEY_DIR_SOFT1) == 0L && app.riremito_pha == 1)
 								{
-									snd_req_sub(app, KEY_DIR_10, 1);
+									snd_req_sub(app, 24, 1);
 									app.riremito_pha = 0;
 									if ((app.joyTrg & _KEY_DIR_4) != 0L || app.selAsk == 0)
 									{
-										app.scr_hensu[254] = KEY_DIR_19;
+										app.scr_hensu[254] = 33;
 										app.scr_hensu[251] = 1;
 										app.scr_hensu[258] = 0;
 										app.map_rewrite_flg = 1;
@@ -765,13 +765,13 @@ public partial class gameSystem
 								}
 								else
 								{
-									snd_req_sub(app, KEY_DIR_10, 1);
+									snd_req_sub(app, 24, 1);
 									app.riremito_pha = 0;
 								}
 							}
 							else if (app.riremito_pha == 1 && (app.joyTrg & _KEY_DIR_5) != 0L)
 							{
-								snd_req_sub(app, KEY_DIR_10, 1);
+								snd_req_sub(app, 24, 1);
 								app.riremito_pha = 0;
 								shared_data.key_spr_not_draw = 0;
 							}
@@ -789,8 +789,8 @@ public partial class gameSystem
 						{
 							if ((app.joyTrg & _KEY_DIR_SOFT1) != 0L)
 							{
-								snd_req_sub(app, KEY_DIR_10, 1);
-								app.mnuFlg = KEY_DIR_18;
+								snd_req_sub(app, 24, 1);
+								app.mnuFlg = 32;
 								app.sftKeyChg2 = 0;
 								app.sftKeyChg = 0;
 								app.scr_hensu[258] = 1;
@@ -845,15 +845,15 @@ public partial class gameSystem
 								wep_work_err_chk(app);
 								app.top_change_menu_flg = 0;
 								app.trophy_menu_flg = 0;
-								image_ptn_set_name_png(app, "set", KEY_DIR_23, sys10_ptn, 650, KEY_DIR_SC_DN, KEY_ALL_WORK_IDX);
+								image_ptn_set_name_png(app, "set", 37, sys10_ptn, 650, 13, 120);
 							}
 						}
-						else if (app.movKey == 0 && app.ply_next_pos_x == -1 && app.ply_next_pos_y == -1 && (app.joy & _KEY_DIR_2) != 0L && app.sys_save[KEY_DIR_ALL] != 0)
+						else if (app.movKey == 0 && app.ply_next_pos_x == -1 && app.ply_next_pos_y == -1 && (app.joy & _KEY_DIR_2) != 0L && app.sys_save[55] != 0)
 						{
-							if ((app.joyTrg & _KEY_DIR_2) != 0L && app.scr_flg[KEY_DIR_1] == 0 && app.scr_hensu[422] == 0 && app.btl_jump == 0)
+							if ((app.joyTrg & _KEY_DIR_2) != 0L && app.scr_flg[15] == 0 && app.scr_hensu[422] == 0 && app.btl_jump == 0)
 							{
-								snd_req_sub(app, KEY_DIR_10, 1);
-								app.mnuFlg = KEY_DIR_SHARP;
+								snd_req_sub(app, 24, 1);
+								app.mnuFlg = 48;
 								app.sftKeyChg2 = 0;
 								app.scr_hensu[258] = 1;
 								app.scr_hensu[455] = app.gchr_object_x[app.plyIdx];
@@ -903,8 +903,8 @@ public partial class gameSystem
 								{
 									if ((app.joyTrg & _KEY_DIR_1) != 0L || hp_history_btn_chk(2))
 									{
-										snd_req_sub(app, KEY_DIR_10, 1);
-										app.mnuFlg = KEY_DIR_SHARP;
+										snd_req_sub(app, 24, 1);
+										app.mnuFlg = 48;
 										app.sftKeyChg2 = 0;
 										app.scr_hensu[258] = 1;
 										app.scr_hensu[455] = app.gchr_object_x[app.plyIdx];
@@ -942,9 +942,9 @@ public partial class gameSystem
 							}
 							else if (app.movKey == 0 && app.ply_next_pos_x == -1 && app.ply_next_pos_y == -1 && (app.joy & _KEY_DIR_20) != 0L)
 							{
-								if (app.map_size_x != 0 && shared_data.all_img[KEY_DIR_MAX] != -1 && (app.joyTrg & _KEY_DIR_20) != 0L)
+								if (app.map_size_x != 0 && shared_data.all_img[56] != -1 && (app.joyTrg & _KEY_DIR_20) != 0L)
 								{
-									snd_req_sub(app, KEY_DIR_10, 1);
+									snd_req_sub(app, 24, 1);
 									// Toggles between 1 and 2. Any other stored value becomes 1.
 									// The value is saved at once.
 									if (app.sys_save[65] == 1)
@@ -965,21 +965,21 @@ public partial class gameSystem
 									app.scr_hensu[4084] &= -3;
 									app.ply_sub_mov_flg = 0;
 									app.last_sepa_cnt = 7;
-									snd_req_sub(app, KEY_DIR_10, 1);
+									snd_req_sub(app, 24, 1);
 								}
 								else if ((app.scr_hensu[4084] & 2) == 0)
 								{
 									ply_act_init(app, app.plyIdx, 8);
 									app.gchr_muki[app.ply_sub_num] = 3;
 									app.last_sepa_cnt = 7;
-									snd_req_sub(app, KEY_DIR_10, 1);
+									snd_req_sub(app, 24, 1);
 								}
 								app.chg_key_flg = 0L;
 								app.chg_key_flgw = 7L;
 							}
 							else if (app.movKey == 0 && (app.joyTrg & _KEY_DIR_MENU) != 0L)
 							{
-								snd_req_sub(app, KEY_DIR_9, 1);
+								snd_req_sub(app, 23, 1);
 								app.magSelFlg = 1;
 								ply_efe_draw_clr(app);
 								app.map_name_pha = 0;
@@ -993,7 +993,7 @@ public partial class gameSystem
 							{
 								if (app.riremito_pha == 0)
 								{
-									snd_req_sub(app, KEY_DIR_10, 1);
+									snd_req_sub(app, 24, 1);
 									app.riremito_pha = 1;
 									app.selAsk = 0;
 									ply_next_pos_init(app);
@@ -1015,7 +1015,7 @@ public partial class gameSystem
 										{
 											app.last_sepa_cnt = 6;
 											ply_act_init(app, app.plyIdx, 9);
-											snd_req_sub(app, KEY_DIR_10, 1);
+											snd_req_sub(app, 24, 1);
 											// All four input words are cleared so the press is not
 											// reused later in this frame.
 											app.joyTrg = (app.joy = (app.joyAdd = (app.joyAddTrg = 0L)));
@@ -1031,10 +1031,10 @@ public partial class gameSystem
 										}
 										else
 										{
-											app.last_sepa_cnt = KEY_DIR_6;
+											app.last_sepa_cnt = 20;
 										}
 										app.joyTrg = (app.joy = (app.joyAdd = (app.joyAddTrg = 0L)));
-										snd_req_sub(app, KEY_DIR_10, 1);
+										snd_req_sub(app, 24, 1);
 										// 10 tells the caller the controlled character changed.
 										result = 10;
 									}
@@ -1044,7 +1044,7 @@ public partial class gameSystem
 							{
 								if (layer_zoom[1] != 1f)
 								{
-									efe_set(app, KEY_DIR_7, 3, 100, 0, 0);
+									efe_set(app, 21, 3, 100, 0, 0);
 									pinch_flg = 0;
 									if (app.ply_next_pos_x != -1 || app.ply_next_pos_y != -1)
 									{
@@ -1059,7 +1059,7 @@ public partial class gameSystem
 									if ((app.joyTrg & 67108864L) == 0L && ((app.joyNowTrg & _KEY_DIR_SELECT) != 0L || (app.ply_next_talk_id != -1 && app.ply_next_talk_id == talkIdx)))
 									{
 										app.jidou_muki = -1;
-										if (talkIdx != -1 && app.scr_flg[KEY_DIR_23] == 0)
+										if (talkIdx != -1 && app.scr_flg[37] == 0)
 										{
 											if (talkIdx != -1 && gchr_rinsetu_idx != -1)
 											{
@@ -1092,7 +1092,7 @@ public partial class gameSystem
 										}
 										else if (app.scr_hensu[460] <= 0)
 										{
-											if (app.scr_flg[KEY_DIR_23] == 0)
+											if (app.scr_flg[37] == 0)
 											{
 												talkIdx = talk_chk(app, app.plyIdx, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx], app.gchr_move_muki[app.plyIdx], SYS_KEY_BUTTON_ON);
 												// Results 2 and 3 are boarded only when
@@ -1100,7 +1100,7 @@ public partial class gameSystem
 												// Boarding starts at height 0 and climbs by 4.
 												if (talkIdx == 2 && world_flg_ride_map_get(app, 2) != 0)
 												{
-													app.scr_hensu[254] = KEY_DIR_14;
+													app.scr_hensu[254] = 28;
 													app.scr_hensu[251] = 1;
 													app.air_ship_ofy = 0;
 													app.air_ship_addy = 4;
@@ -1108,18 +1108,18 @@ public partial class gameSystem
 												}
 												else if (talkIdx == 3 && world_flg_ride_map_get(app, 3) != 0)
 												{
-													app.scr_hensu[254] = KEY_DIR_25;
+													app.scr_hensu[254] = 39;
 													app.scr_hensu[251] = 1;
 													app.air_ship_ofy = 0;
 													app.air_ship_addy = 4;
 													app.jidou_muki = -1;
 												}
 											}
-											else if (app.scr_flg[KEY_DIR_23] == 1)
+											else if (app.scr_flg[37] == 1)
 											{
 												if (ship_oriru_chk(app) != 0)
 												{
-													app.scr_hensu[254] = KEY_DIR_13;
+													app.scr_hensu[254] = 27;
 													app.scr_hensu[251] = 1;
 													// The ship's landing spot goes into both gchr_x[1]
 													// and scr_hensu[414..415]. The airship uses index 2
@@ -1131,7 +1131,7 @@ public partial class gameSystem
 													app.jidou_muki = -1;
 												}
 											}
-											else if (app.scr_flg[KEY_DIR_23] == 2)
+											else if (app.scr_flg[37] == 2)
 											{
 												if (airship_oriru_chk(app, 2) != 0)
 												{
@@ -1140,7 +1140,7 @@ public partial class gameSystem
 													app.jidou_muki = -1;
 												}
 											}
-											else if (app.scr_flg[KEY_DIR_23] == 5 && rikka_oriru_chk(app, 2) != 0)
+											else if (app.scr_flg[37] == 5 && rikka_oriru_chk(app, 2) != 0)
 											{
 												airship_ori_pos_hosei(app);
 												app.air_ship_addy = -4;
@@ -1196,7 +1196,7 @@ public partial class gameSystem
 							app.itemIdx = (app.itemIdxSta = 0);
 							app.player_walk_end_flg_bk = 0;
 							chk_ply_spc_ctrl(app);
-							shared_data.sys_window_flg |= KEY_DIR_2;
+							shared_data.sys_window_flg |= 16;
 							int touchX;
 							int touchY;
 							if (app.top_chg_x != app.gchr_x[app.plyIdx] || app.top_chg_y != app.gchr_y[app.plyIdx])
@@ -1212,7 +1212,7 @@ public partial class gameSystem
 							int newKeys;
 							// Both branches detect new presses the same way. Only the second also
 							// turns touches into keys. For example, old 64 and now 65 gives 1.
-							if (app.sys_save[KEY_DIR_14] > 1)
+							if (app.sys_save[28] > 1)
 							{
 								newKeys = (int)((app.joy ^ app.mov_joy_old) & app.joy & DEF_KEY_MOVE);
 							}
@@ -1235,10 +1235,10 @@ public partial class gameSystem
 								app.top_chg_flg = 0;
 								if (app.top_chg_x != app.gchr_x[app.plyIdx] || app.top_chg_y != app.gchr_y[app.plyIdx])
 								{
-									// A tap within KEY_DIR_16 of the sprite while idle arms a hop,
+									// A tap within 30 of the sprite while idle arms a hop,
 									// but only with more than one party member. A second tap there
 									// starts it with z speed pyon_spd_tbl[5][0].
-									if (touchX != -1 && player_num_get(app) > 1 && get_distance(app.gchr_x[app.plyIdx] + KEY_DIR_16, app.gchr_y[app.plyIdx] + KEY_DIR_16, touchX + app.scr_x, touchY + app.scr_y) < KEY_DIR_16)
+									if (touchX != -1 && player_num_get(app) > 1 && get_distance(app.gchr_x[app.plyIdx] + 30, app.gchr_y[app.plyIdx] + 30, touchX + app.scr_x, touchY + app.scr_y) < 30)
 									{
 										app.top_chg_x = app.gchr_x[app.plyIdx];
 										app.top_chg_y = app.gchr_y[app.plyIdx];
@@ -1246,7 +1246,7 @@ public partial class gameSystem
 								}
 								else if (touchX != -1)
 								{
-									if (get_distance(app.gchr_x[app.plyIdx] + KEY_DIR_16, app.gchr_y[app.plyIdx] + KEY_DIR_16, touchX + app.scr_x, touchY + app.scr_y) < KEY_DIR_16)
+									if (get_distance(app.gchr_x[app.plyIdx] + 30, app.gchr_y[app.plyIdx] + 30, touchX + app.scr_x, touchY + app.scr_y) < 30)
 									{
 										app.top_chg_flg = 1;
 										app.gchr_object_z[app.plyIdx] = pyon_spd_tbl[5][0];
@@ -1255,11 +1255,11 @@ public partial class gameSystem
 									app.top_chg_y = -1;
 								}
 							}
-							if ((newKeys != 0 || (app.sys_save[KEY_DIR_14] <= 1 && touch_pos_x[0] != -1)) && layer_zoom[1] != 1f)
+							if ((newKeys != 0 || (app.sys_save[28] <= 1 && touch_pos_x[0] != -1)) && layer_zoom[1] != 1f)
 							{
 								newKeys = 0;
 								app.joy = 0L;
-								efe_set(app, KEY_DIR_7, 3, 100, 0, 0);
+								efe_set(app, 21, 3, 100, 0, 0);
 								pinch_flg = 0;
 								if (app.ply_next_pos_x != -1 || app.ply_next_pos_y != -1)
 								{
@@ -1358,13 +1358,13 @@ public partial class gameSystem
 							app.mov_joy_old = (int)app.joy;
 							app.mov_vec = moveDir;
 						}
-						if (moveDir == -1 && app.sys_save[KEY_DIR_ANA_ALL2] != 0)
+						if (moveDir == -1 && app.sys_save[51] != 0)
 						{
 							moveDir = app.jidou_muki;
 						}
 						if (moveDir >= 0)
 						{
-							if (app.scr_flg[KEY_DIR_2] != 0)
+							if (app.scr_flg[16] != 0)
 							{
 								app.movKey = 1;
 							}
@@ -1377,12 +1377,12 @@ public partial class gameSystem
 								{
 									moveDir -= 4;
 								}
-								if (app.scr_hensu[254] == KEY_DIR_MENU || app.ply_ent_flg != 0)
+								if (app.scr_hensu[254] == 46 || app.ply_ent_flg != 0)
 								{
 									moveDir = -1;
 								}
 							}
-							else if (app.scr_hensu[254] == KEY_DIR_MENU || app.ply_ent_flg != 0)
+							else if (app.scr_hensu[254] == 46 || app.ply_ent_flg != 0)
 							{
 								moveDir = -1;
 							}
@@ -1414,7 +1414,7 @@ public partial class gameSystem
 									app.movKey = 0;
 								}
 							}
-							if (app.sys_save[KEY_DIR_ANA_ALL2] != 0 && app.ply_next_pos_x == -1 && app.ply_next_pos_y == -1)
+							if (app.sys_save[51] != 0 && app.ply_next_pos_x == -1 && app.ply_next_pos_y == -1)
 							{
 								app.jidou_muki = (sbyte)moveDir;
 							}
@@ -1492,7 +1492,7 @@ public partial class gameSystem
 								}
 								// A touch target is dropped after six frames in a row without
 								// moving.
-								if (app.sys_save[KEY_DIR_14] == 1 && app.gchr_x[app.plyIdx] == startX && app.gchr_y[app.plyIdx] == startY)
+								if (app.sys_save[28] == 1 && app.gchr_x[app.plyIdx] == startX && app.gchr_y[app.plyIdx] == startY)
 								{
 									app.ply_next_move_not_cnt++;
 									if (app.ply_next_move_not_cnt > 5)
@@ -1578,7 +1578,7 @@ public partial class gameSystem
 												if (app.ply_hit_mv_cnt < waitLimit)
 												{
 													app.ply_hit_mv_cnt++;
-													if (app.ply_hit_mv_cnt > KEY_DIR_SC_UP && (srnd(app) & KEY_DIR_1) == 0)
+													if (app.ply_hit_mv_cnt > 12 && (srnd(app) & 15) == 0)
 													{
 														if (spc_key_info(app) != 0)
 														{
@@ -1626,12 +1626,12 @@ public partial class gameSystem
 											else if (app.atrWlk[5] > 0 && hitAtr <= app.atrWlk[5])
 											{
 												// At or below atrWlk[5], a special key is started
-												// for the held directions, lasting KEY_ALL_WORK_IDX
+												// for the held directions, lasting 120
 												// / step frames. This is skipped when one is already
 												// on or spike_chk reports true.
 												if (app.spc_key_on == 0 && !spike_chk(app))
 												{
-													spc_key_set(app, app.joy & DEF_KEY_MOVE, KEY_ALL_WORK_IDX / (60 / cel_move_cnt), 1);
+													spc_key_set(app, app.joy & DEF_KEY_MOVE, 120 / (60 / cel_move_cnt), 1);
 												}
 												app.ply_hit_mv_cnt = 0;
 												app.gchr_x[app.plyIdx] = (short)movedX;
@@ -1649,7 +1649,7 @@ public partial class gameSystem
 											app.ply_hit_mv_cnt = 0;
 											app.gchr_x[app.plyIdx] = (short)movedX;
 											app.gchr_y[app.plyIdx] = (short)movedY;
-											app.mini_map_wait = KEY_DIR_2;
+											app.mini_map_wait = 16;
 										}
 									}
 									else
@@ -1662,7 +1662,7 @@ public partial class gameSystem
 									app.ply_hit_mv_cnt = 0;
 									if (app.gchr_x[app.plyIdx] != startX || app.gchr_y[app.plyIdx] != startY)
 									{
-										app.mini_map_wait = KEY_DIR_2;
+										app.mini_map_wait = 16;
 									}
 								}
 							}
@@ -1727,7 +1727,7 @@ public partial class gameSystem
 				// request made during this frame.
 				gctrl_gchr_move(app, app.ply_sub_num, app.chr_ind_muki, (short)app.chr_ind_spd, 0, app.chr_ind_spd, 1);
 			}
-			if (app.scr_flg[KEY_DIR_23] != 0)
+			if (app.scr_flg[37] != 0)
 			{
 				ship_btn_ctrl(app, talk_chk(app, app.plyIdx, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx], app.gchr_move_muki[app.plyIdx], SYS_KEY_BUTTON_ON));
 			}
@@ -1736,8 +1736,8 @@ public partial class gameSystem
 		{
 			app.ply_srp_cnt--;
 		}
-		// Damage floors are sampled at four points around the sprite: x offsets 0 and KEY_DIR_15,
-		// and y offsets 0 and KEY_DIR_6 from the base point. The first matching point wins, and
+		// Damage floors are sampled at four points around the sprite: x offsets 0 and 29,
+		// and y offsets 0 and 20 from the base point. The first matching point wins, and
 		// its 60-unit cell is remembered.
 		if (app.dmg_yuka_chk != 0)
 		{
@@ -1750,12 +1750,12 @@ public partial class gameSystem
 			{
 				for (int corner = 0; corner < 4; corner++)
 				{
-					ptnNo = map_ptn_no_get(app, app.gchr_x[app.plyIdx] + KEY_DIR_16 - KEY_DIR_1 + corner % 2 * KEY_DIR_15, app.gchr_y[app.plyIdx] + KEY_DIR_ANA_ALL - KEY_DIR_1 + corner / 2 * KEY_DIR_6, map_dmg_ptn_tbl[pngIdx, 2]);
+					ptnNo = map_ptn_no_get(app, app.gchr_x[app.plyIdx] + 30 - 15 + corner % 2 * 29, app.gchr_y[app.plyIdx] + 50 - 15 + corner / 2 * 20, map_dmg_ptn_tbl[pngIdx, 2]);
 					if (ptnNo >= map_dmg_ptn_tbl[pngIdx, 0] && ptnNo <= map_dmg_ptn_tbl[pngIdx, 1])
 					{
 						onDamage = 1;
-						cellX = (app.gchr_x[app.plyIdx] + KEY_DIR_16 - KEY_DIR_1 + corner % 2 * KEY_DIR_15) / 60;
-						cellY = (app.gchr_y[app.plyIdx] + KEY_DIR_ANA_ALL - KEY_DIR_1 + corner / 2 * KEY_DIR_6) / 60;
+						cellX = (app.gchr_x[app.plyIdx] + 30 - 15 + corner % 2 * 29) / 60;
+						cellY = (app.gchr_y[app.plyIdx] + 50 - 15 + corner / 2 * 20) / 60;
 						break;
 					}
 				}
@@ -1768,9 +1768,9 @@ public partial class gameSystem
 				if (app.yuka_dam_ptn == -1)
 				{
 					// The tile is remembered only when party_dmg reports that damage was applied.
-					if (party_dmg(app, -1, KEY_DIR_1) != 0)
+					if (party_dmg(app, -1, 15) != 0)
 					{
-						snd_req_sub(app, KEY_DIR_1, 1);
+						snd_req_sub(app, 15, 1);
 						efe_set(app, 1, 1, 1, 2, 0);
 						app.yuka_dam_ptn = (short)ptnNo;
 						app.yuka_dam_posx = (short)cellX;
@@ -1782,7 +1782,7 @@ public partial class gameSystem
 					onDamage = 0;
 					for (int corner = 0; corner < 4; corner++)
 					{
-						if (app.yuka_dam_posx == (app.gchr_x[app.plyIdx] + KEY_DIR_16 - KEY_DIR_1 + corner % 2 * KEY_DIR_15) / 60 && app.yuka_dam_posy == (app.gchr_y[app.plyIdx] + KEY_DIR_ANA_ALL - KEY_DIR_1 + corner / 2 * KEY_DIR_6) / 60)
+						if (app.yuka_dam_posx == (app.gchr_x[app.plyIdx] + 30 - 15 + corner % 2 * 29) / 60 && app.yuka_dam_posy == (app.gchr_y[app.plyIdx] + 50 - 15 + corner / 2 * 20) / 60)
 						{
 							onDamage = 1;
 							break;
