@@ -77,7 +77,7 @@ public partial class gameSystem
 					if( app.menu_csr != csr_backup )
 					{
 						app.menu_csr = csr_backup;
-						snd_req_sub( app, gameSystem.KEY_DIR_9, 1 );	///// SE request /////
+						snd_req_sub( app, 23, 1 );	///// SE request /////
 					}
 					else
 					{
@@ -86,14 +86,14 @@ public partial class gameSystem
 				}
 				else
 				{
-					if( ( ( ( app.gamPha == gameSystem.KEY_DIR_7
-					     ||   app.gamPha == gameSystem.KEY_DIR_SC_DN
-					     ||   app.gamPha == gameSystem.KEY_DIR_20 )
-					&&        app.sys_menu_pha == gameSystem.KEY_DIR_7 )
-					||      ( ( app.gamPha == gameSystem.KEY_DIR_11
-					||        app.gamPha == gameSystem.KEY_DIR_SC_DN )
-					&&        app.sys_menu_pha == gameSystem.KEY_DIR_11 )
-					||        app.gamPha == gameSystem.KEY_DIR_2  ) )	// continue
+					if( ( ( ( app.gamPha == 21
+					     ||   app.gamPha == 13
+					     ||   app.gamPha == 34 )
+					&&        app.sys_menu_pha == 21 )
+					||      ( ( app.gamPha == 25
+					||        app.gamPha == 13 )
+					&&        app.sys_menu_pha == 25 )
+					||        app.gamPha == 16  ) )	// continue
 					{
 						if( app.genCnt == 0 )
 						{
@@ -101,9 +101,9 @@ public partial class gameSystem
 							{
 								if( ( app.joyTrg & 16777216L ) != 0 )
 								{
-									snd_req_sub( app, gameSystem.KEY_DIR_10, 1 );	///// SE request /////
+									snd_req_sub( app, 24, 1 );	///// SE request /////
 
-									if( app.sys_menu_pha == gameSystem.KEY_DIR_7 )
+									if( app.sys_menu_pha == 21 )
 									{
 										menu_load_ret( app );
 										menu_save_init( app );
@@ -121,10 +121,10 @@ public partial class gameSystem
 			}
 			else
 			{
-				if( ( ( ( app.gamPha == gameSystem.KEY_DIR_7 || app.gamPha == gameSystem.KEY_DIR_SC_DN || app.gamPha == gameSystem.KEY_DIR_20 )	// セーブ対象外も上下可にする為ここに条件を追加
-				&&      app.sys_menu_pha == gameSystem.KEY_DIR_7 )	// 装備では不可とする
-				||      ( ( app.gamPha == gameSystem.KEY_DIR_11 || app.gamPha == gameSystem.KEY_DIR_SC_DN ) && app.sys_menu_pha == gameSystem.KEY_DIR_11 )
-				|| app.gamPha == gameSystem.KEY_DIR_2  ) )	// continue
+				if( ( ( ( app.gamPha == 21 || app.gamPha == 13 || app.gamPha == 34 )	// セーブ対象外も上下可にする為ここに条件を追加
+				&&      app.sys_menu_pha == 21 )	// 装備では不可とする
+				||      ( ( app.gamPha == 25 || app.gamPha == 13 ) && app.sys_menu_pha == 25 )
+				|| app.gamPha == 16  ) )	// continue
 				{
 					if( app.genCnt == 0 )
 					{
@@ -132,7 +132,7 @@ public partial class gameSystem
 						{
 							if( app.genCnt2 != 0 && ( app.joyTrg & 192L ) != 0 )
 							{
-								snd_req_sub( app, gameSystem.KEY_DIR_9, 1 );	///// SE request /////
+								snd_req_sub( app, 23, 1 );	///// SE request /////
 
 								{
 									int csr_backup;
@@ -143,7 +143,7 @@ public partial class gameSystem
 									// slot across the switch, whatever the init routines leave in
 									// it. Setting genCnt2 to 1 keeps the up/down handling below in
 									// its trigger-only form.
-									if( app.sys_menu_pha == gameSystem.KEY_DIR_7 )
+									if( app.sys_menu_pha == 21 )
 									{
 										menu_load_ret( app );
 										menu_save_init( app );
@@ -171,13 +171,13 @@ public partial class gameSystem
 			&&    app.genCnt2 == 0
 			|| not_touch_idx != 0 )
 			{
-				snd_req_sub( app, gameSystem.KEY_DIR_10, 1 );	///// SE request /////
+				snd_req_sub( app, 24, 1 );	///// SE request /////
 				return( app.menu_csr );
 			}
 			else if( ( app.genCnt2 == 0 && ( app.joyCnt & 128L ) != 0 )
 			     ||    ( app.joyTrg & gameSystem._KEY_DIR_SC_UP ) != 0 )
 			{
-				snd_req_sub( app, gameSystem.KEY_DIR_9, 1 );	///// SE request /////
+				snd_req_sub( app, 23, 1 );	///// SE request /////
 				// Five slots, 0..4. Moving up from 0 wraps to 4 through menu_flick_set. Any other
 				// move starts a scroll with speed +1.
 				if( app.menu_csr == 0 )
@@ -193,7 +193,7 @@ public partial class gameSystem
 			else if( ( app.genCnt2 == 0 && ( app.joyCnt & 64L ) != 0 )
 			     ||    ( app.joyTrg & gameSystem._KEY_DIR_SC_DN ) != 0 )
 			{
-				snd_req_sub( app, gameSystem.KEY_DIR_9, 1 );	///// SE request /////
+				snd_req_sub( app, 23, 1 );	///// SE request /////
 				// Moving down from 4 wraps to 0. Any other move starts a scroll with speed -1.
 				if( app.menu_csr == 4 )
 				{
@@ -210,7 +210,7 @@ public partial class gameSystem
 			&&       app.clr_save_flg == 0
 			&&     ( app.joyTrg & 9L ) != 0 )
 			{
-				snd_req_sub( app, gameSystem.KEY_DIR_9, 1 );	///// SE request /////
+				snd_req_sub( app, 23, 1 );	///// SE request /////
 				// Toggles genCnt2 between 0 and 1. In mode 1, up/down react only to the SC trigger
 				// bits, and plain select no longer returns a slot.
 				app.genCnt2 = (app.genCnt2+1)&1;
@@ -343,7 +343,7 @@ public partial class gameSystem
 			}
 		}
 
-		for( a=0; a<gameSystem.KEY_ALL_WORK_IDX; a++ )
+		for( a=0; a<120; a++ )
 		{
 			app.worp_para[a] = new int[4];
 		}
@@ -443,17 +443,17 @@ public partial class gameSystem
 		tap_x = 0; tap_y = 0;
 
 		if( app.efe_wait_pha != 0
-		||  ( app.efe_draw_flg != 0 && ( ( app.efe_draw_flg & 127 ) == 11 || ( app.efe_draw_flg & 127 ) == gameSystem.KEY_DIR_SC_UP ) ) )
+		||  ( app.efe_draw_flg != 0 && ( ( app.efe_draw_flg & 127 ) == 11 || ( app.efe_draw_flg & 127 ) == 12 ) ) )
 		{
 			drawall = 0;
 		}
-		else if( app.gamPha == gameSystem.KEY_DIR_SC_DN
+		else if( app.gamPha == 13
 		     &&  ( ( app.gchr_flg[app.plyIdx] & gameSystem.SYS_KEY_BUTTON_MOVE_END ) != 0 ) )
 		{
 			drawall = 0; key_ico_dsp_flg = 0;
 		}
 
-		if( app.gamPha != gameSystem.KEY_DIR_SC_DN
+		if( app.gamPha != 13
 		||  ( !Scr_lock_chk( app ) && app.scr_msg_wait == 0 && app.air_ship_addy == 0 && app.air_ship_obj_x == 0 && app.air_ship_obj_y == 0 )
 		||  app.scr_hensu[254] == 14 || app.scr_hensu[254] == 15
 		||  app.efe_wait_pha != 0 )
@@ -468,17 +468,17 @@ public partial class gameSystem
 					        && ( shared_data.sys_window_flg & 16 ) != 0 )
 					      || ( shared_data.sys_window_flg & 47 ) == 0 ) ) )
 					{
-						// Alpha falls by 10 per call, floored at KEY_DIR_26, while cock_half_wait
-						// is below KEY_DIR_26. Otherwise it climbs back by 10 toward 100.
-						if( app.cock_half_wait < gameSystem.KEY_DIR_26 )
+						// Alpha falls by 10 per call, floored at 40, while cock_half_wait
+						// is below 40. Otherwise it climbs back by 10 toward 100.
+						if( app.cock_half_wait < 40 )
 						{
-							if( app.cock_draw_alpha > gameSystem.KEY_DIR_26 )
+							if( app.cock_draw_alpha > 40 )
 							{
 								app.cock_draw_alpha -= 10;
 							}
 							else
 							{
-								app.cock_draw_alpha = gameSystem.KEY_DIR_26;
+								app.cock_draw_alpha = 40;
 							}
 
 							cock_draw_alpha = app.cock_draw_alpha;
@@ -490,9 +490,9 @@ public partial class gameSystem
 
 							cock_draw_alpha = app.cock_draw_alpha;
 						}
-						// The user setting in sys_save[KEY_DIR_30] is a percentage. Alpha 60 with
+						// The user setting in sys_save[44] is a percentage. Alpha 60 with
 						// a setting of 50 draws at 30.
-						cock_draw_alpha = ( cock_draw_alpha * app.sys_save[ gameSystem.KEY_DIR_30 ] ) / 100;
+						cock_draw_alpha = ( cock_draw_alpha * app.sys_save[ 44 ] ) / 100;
 
 						tap_ptn = select_btn_typ_get( app );
 						if( tap_ptn != 0 )
@@ -502,14 +502,14 @@ public partial class gameSystem
 							select_btn_draw(app, tap_ptn, tap_x, tap_y, cock_draw_alpha );
 						}
 
-						if( app.sys_save[ gameSystem.KEY_DIR_14] > 1 && app.sys_save[ gameSystem.KEY_DIR_17 ] == 0 )	// 言付けON かつ ダウンロード版でない場合
+						if( app.sys_save[ 28] > 1 && app.sys_save[ 31 ] == 0 )	// 言付けON かつ ダウンロード版でない場合
 						{
-							int hint_x = gameSystem.KEY_DIR_30 + shared_data.key_disp_ofs[ 0 ].ofsX - disp_size_ofs;
+							int hint_x = 44 + shared_data.key_disp_ofs[ 0 ].ofsX - disp_size_ofs;
 							int hint_y = 340 + shared_data.key_disp_ofs[ 0 ].ofsY + screen_ofy;
 							key_dsp_scale = 100;
-							if( app.sys_save[ gameSystem.KEY_DIR_14]  == 3 )
+							if( app.sys_save[ 28]  == 3 )
 							{
-								key_dsp_scale = gameSystem.KEY_ALL_WORK_IDX;
+								key_dsp_scale = 120;
 							}
 							notScale = 0;
 
@@ -551,8 +551,8 @@ public partial class gameSystem
 							tap_x = 726 + disp_size_ofs;
 							tap_y = 448 + screen_ofy;
 							// tap_ptn 100 means the key area is not scaled.
-							sys_key_req( 10, tap_x, tap_y, ( get_sys_image_size( 0, 0 ) + gameSystem.KEY_DIR_26 ) * tap_ptn / 100,
-								( get_sys_image_size( 0, 1 ) + gameSystem.KEY_DIR_26 ) * tap_ptn / 100, 1, 2 );
+							sys_key_req( 10, tap_x, tap_y, ( get_sys_image_size( 0, 0 ) + 40 ) * tap_ptn / 100,
+								( get_sys_image_size( 0, 1 ) + 40 ) * tap_ptn / 100, 1, 2 );
 						}
 
 						if( app.sys_save[70] != 0 && !ad_disable_chk() )
@@ -612,13 +612,13 @@ public partial class gameSystem
 			if( app.air_ship_addy == 0
 			&&  app.air_ship_obj_x == 0
 			&&  app.air_ship_obj_y == 0
-			&& ( ( !Scr_lock_chk( app ) && app.scr_msg_wait == 0 ) || ( app.scr_hensu[ 254 ] != gameSystem.KEY_DIR_12 && app.scr_hensu[ 254 ] != gameSystem.KEY_DIR_13 ) ) )
+			&& ( ( !Scr_lock_chk( app ) && app.scr_msg_wait == 0 ) || ( app.scr_hensu[ 254 ] != 26 && app.scr_hensu[ 254 ] != 27 ) ) )
 			{
 				if( mode != 1 )
 				{
 					if( app.c_menu_return[ 0 ] != 0 )	// ステータス
 					{
-						if( app.gamPha != gameSystem.KEY_DIR_20 || app.mnuFlg != 0 )
+						if( app.gamPha != 34 || app.mnuFlg != 0 )
 						{
 							if( app.c_menu_return[ 0 ] ==3 ) { // メニューアイコン
 								menu_ckpt_item_draw(app, 0, 872, 546, 2, 0, 8);
@@ -674,7 +674,7 @@ public partial class gameSystem
 								else {
 									cnt2 = 100;
 									menu_ckpt_item_draw(app, 35, 875 + screen_ofx + 0, 115 - screen_ofy, 3, 0, 0 );
-									if( app.cock_half_wait < gameSystem.KEY_DIR_26 ) {
+									if( app.cock_half_wait < 40 ) {
 										cnt2 = app.cock_draw_alpha;
 									}
 									else if( app.cock_draw_alpha != 100 ) {

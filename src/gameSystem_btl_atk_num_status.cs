@@ -113,11 +113,11 @@ public partial class gameSystem
 	//攻撃回数算出
 	int skl_atk_num_get( GameLib app , int skl_no , int hp ,int sp , int mode ,int chr_idx )
 	{
-		int atk_num=skill_data_tbl[skl_no][KEY_DIR_SC_UP];
+		int atk_num=skill_data_tbl[skl_no][12];
 
 		//複数攻撃
-		if( skill_data_tbl[skl_no][9] == KEY_ALL_WORK_IDX ||
-			skill_data_tbl[skl_no][10] == KEY_ALL_WORK_IDX || 
+		if( skill_data_tbl[skl_no][9] == 120 ||
+			skill_data_tbl[skl_no][10] == 120 || 
 				skill_data_tbl[skl_no][9] == 114 )
 		{
 			//照準
@@ -158,12 +158,12 @@ public partial class gameSystem
 			//突風
 			if( skill_data_tbl[skl_no][9] == 114 )
 			{
-				// Gust adds half of a script variable, capped by the KEY_DIR_SC_DN column.
+				// Gust adds half of a script variable, capped by the 13 column.
 				atk_num+=app.scr_hensu[899+app.scr_hensu[1211+app.btl_chr_area[chr_idx]]]/2;
 
-				if( atk_num > skill_data_tbl[skl_no][KEY_DIR_SC_DN] )
+				if( atk_num > skill_data_tbl[skl_no][13] )
 				{
-					atk_num=skill_data_tbl[skl_no][KEY_DIR_SC_DN];
+					atk_num=skill_data_tbl[skl_no][13];
 				}
 			}
 		}
@@ -171,49 +171,49 @@ public partial class gameSystem
 		else if( skill_data_tbl[skl_no][9] == 172 )
 		{
 			//0:HP下1桁
-			if( skill_data_tbl[skl_no][KEY_DIR_SC_UP] == 0 )
+			if( skill_data_tbl[skl_no][12] == 0 )
 			{
 				// Hits come from HP digits. With hp 1234, mode 1 gives 3 and mode 8 gives 20. A
 				// zero result is raised to 1.
 				atk_num=hp % 10;
 			}
 			//1:HP下2桁
-			else if( skill_data_tbl[skl_no][KEY_DIR_SC_UP] == 1 )
+			else if( skill_data_tbl[skl_no][12] == 1 )
 			{
 				atk_num=(hp % 100)/10;
 			}
 			//2:HP下2桁
-			else if( skill_data_tbl[skl_no][KEY_DIR_SC_UP] == 2 )
+			else if( skill_data_tbl[skl_no][12] == 2 )
 			{
 				atk_num=(hp % 100)/10*10;
 			}
 			//3:HP下2桁
-			else if( skill_data_tbl[skl_no][KEY_DIR_SC_UP] == 3 )
+			else if( skill_data_tbl[skl_no][12] == 3 )
 			{
 				atk_num=(hp % 100)/10*20;
 			}
 			//4:the不明
-			else if( skill_data_tbl[skl_no][KEY_DIR_SC_UP] == 4 )
+			else if( skill_data_tbl[skl_no][12] == 4 )
 			{
 				atk_num=(hp % 100)/10+skill_data_tbl[skl_no][14];
 			}
 			//5:the 狩人
-			else if( skill_data_tbl[skl_no][KEY_DIR_SC_UP] == 5 )
+			else if( skill_data_tbl[skl_no][12] == 5 )
 			{
 				atk_num=(hp %100)/10;
 			}
 			//6:技しはい
-			else if( skill_data_tbl[skl_no][KEY_DIR_SC_UP] == 6 )
+			else if( skill_data_tbl[skl_no][12] == 6 )
 			{
 				atk_num=(hp % 10)*2;
 			}
 			//7:悪役令嬢
-			else if( skill_data_tbl[skl_no][KEY_DIR_SC_UP] == 7 )
+			else if( skill_data_tbl[skl_no][12] == 7 )
 			{
 				atk_num=(hp % 100)/10*6;
 			}
 			//8:HP下4桁
-			else if( skill_data_tbl[skl_no][KEY_DIR_SC_UP] == 8 )
+			else if( skill_data_tbl[skl_no][12] == 8 )
 			{
 				atk_num=(hp % 1000)/100*10;
 			}
@@ -244,7 +244,7 @@ public partial class gameSystem
 		{
 			if( app.scr_hensu[1211+app.btl_chr_area[chr_idx]] == 0 || app.scr_hensu[1211+app.btl_chr_area[chr_idx]] == 3 )
 			{
-				atk_num+=skill_data_tbl[app.skillIdxSta][KEY_DIR_SC_DN];
+				atk_num+=skill_data_tbl[app.skillIdxSta][13];
 			}
 		}
 
@@ -252,7 +252,7 @@ public partial class gameSystem
 		if( skill_data_tbl[skl_no][10] == 260 && app.btl_chr_area[chr_idx] < 3 &&
 			app.scr_hensu[1211+app.btl_chr_area[chr_idx]+3] >= 5 )
 		{
-			atk_num+=skill_data_tbl[skl_no][KEY_DIR_SC_DN];
+			atk_num+=skill_data_tbl[skl_no][13];
 		}
 
 		//0だったら1
@@ -275,8 +275,8 @@ public partial class gameSystem
 				if( (status_idx == 10 && (app.btl_chr_flg3[idx] & 0x2000) != 0) ||
 					(status_idx == 9 && (app.btl_chr_flg3[idx] & 0x1000) != 0) ||
 					(status_idx == 11 && (app.btl_chr_flg3[idx] & 0x80000) != 0) ||
-					(status_idx == KEY_DIR_SC_UP && (app.btl_chr_flg3[idx] & 0x2000000) != 0) ||
-					(status_idx == KEY_DIR_12 && (app.btl_chr_flg3[idx] & 0x20000000) != 0) )
+					(status_idx == 12 && (app.btl_chr_flg3[idx] & 0x2000000) != 0) ||
+					(status_idx == 26 && (app.btl_chr_flg3[idx] & 0x20000000) != 0) )
 				{
 					rnd=0;
 				}
@@ -291,7 +291,7 @@ public partial class gameSystem
 				//麻痺
 				if( status_idx == 9 )
 				{
-					rnd -= rnd * ( soubi_kouka_chk_sub( app , idx , KEY_DIR_ANA_ALL3 , 1 ) +
+					rnd -= rnd * ( soubi_kouka_chk_sub( app , idx , 52 , 1 ) +
 									//茸の傘
 									soubi_kouka_chk_sub( app , idx , 148 , 1 ) +
 									//ワニの砲台
@@ -305,14 +305,14 @@ public partial class gameSystem
 									soubi_kouka_chk_sub( app , idx , 148 , 1 ) ) / 100;
 				}
 				//混乱幻惑
-				else if( status_idx == 10 || status_idx == KEY_DIR_SC_UP )
+				else if( status_idx == 10 || status_idx == 12 )
 				{
 					rnd -= rnd * ( soubi_kouka_chk_sub( app , idx , 147 , 1 ) +
 									//茸の傘
 									soubi_kouka_chk_sub( app , idx , 148 , 1 ) ) / 100;
 				}
 				//麻痺
-				else if( status_idx == KEY_DIR_SC_DN )
+				else if( status_idx == 13 )
 				{
 					rnd -= rnd * ( soubi_kouka_chk_sub( app , idx , 57 , 1 ) +
 									//茸の傘
@@ -377,7 +377,7 @@ public partial class gameSystem
 			}
 		}
 		//明鏡止水
-		int kouka_val=soubi_kouka_chk( app , app.btl_act_que_tbl[0] , KEY_DIR_MOVE );
+		int kouka_val=soubi_kouka_chk( app , app.btl_act_que_tbl[0] , 49 );
 		//運命のアミュレット,未知の生物のアミュレット
 		if( kouka_val != 0 )
 		{
@@ -407,9 +407,9 @@ public partial class gameSystem
 			//毒
 			(status_idx == 11 && (app.btl_chr_stat[idx] & 0x0800) != 0 ) ||
 			//魅了
-			(status_idx == KEY_DIR_SC_UP && (app.btl_chr_stat[idx] & 0x1000) != 0 ) ||
+			(status_idx == 12 && (app.btl_chr_stat[idx] & 0x1000) != 0 ) ||
 			//魔石
-			(status_idx == KEY_DIR_12 && (app.btl_chr_flg2[idx] & 0x2000000) != 0 ) )
+			(status_idx == 26 && (app.btl_chr_flg2[idx] & 0x2000000) != 0 ) )
 		{
 			rnd=0;
 		}
@@ -438,7 +438,7 @@ public partial class gameSystem
 
 	int drop_item_efe_no_get( GameLib app , int item_no , int rare ) 
 	{
-		int[] tbl={ KEY_DIR_4 , 400 , 403 , KEY_DIR_5 , 401 , 404 , KEY_DIR_6 , 402 , 405 };
+		int[] tbl={ 18 , 400 , 403 , 19 , 401 , 404 , 20 , 402 , 405 };
 		int type=0;
 
 		//消耗品

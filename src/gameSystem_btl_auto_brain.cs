@@ -103,12 +103,12 @@ public partial class gameSystem {
 					}
 				}
 			}
-			// Under bcombo_ply_flg2 the first pass's choice is replaced: 3 at KEY_DIR_ANA_ALL
+			// Under bcombo_ply_flg2 the first pass's choice is replaced: 3 at 50
 			// percent, 1 otherwise, always aimed at stan_target.
 			if(app.bcombo_ply_flg2 && !combo2_set){
 				combo2_set = true;
 				rand = srnd(app) % 100;
-				if(rand < gameSystem.KEY_DIR_ANA_ALL){
+				if(rand < 50){
 					koudou = 3;
 				}else{
 					koudou = 1;
@@ -167,7 +167,7 @@ public partial class gameSystem {
 							app.skillIdxSta = app.k_skl_idx = -1;
 							skill_no_get = -1;
 
-							k = hp_down_chr_get(app, gameSystem.KEY_DIR_16, -1);
+							k = hp_down_chr_get(app, 30, -1);
 							if(k != -1){
 								num = sakusen_num_chg_get(app, 0, 3, chr_idx);
 								skill_no_get = -1;
@@ -177,7 +177,7 @@ public partial class gameSystem {
 								}
 							}
 
-							// Heal priority: first the weakest ally under KEY_DIR_16 percent.
+							// Heal priority: first the weakest ally under 30 percent.
 							// Next, an ally at 0 HP, using skill 103 when two or more are down and
 							// skill 9 otherwise. Then ailments, then the tactic threshold, then an
 							// all-up effect.
@@ -433,14 +433,14 @@ public partial class gameSystem {
 				} else {
 					app.Attack_Target = atk_emy;
 					if(!app.bcombo_ply_flg){
-						// Fallback is 90% attack. Otherwise there is a 5% times KEY_DIR_ANA_ALL%
+						// Fallback is 90% attack. Otherwise there is a 5% times 50%
 						// chance to guard. If neither fires, koudou stays -1 and the loop retries.
 						if( ((srnd(app) % 100) < 90) || over_flg == true ) {
 							koudou = 0;
 							if(app.btl_chr_area[chr_idx] >= 3){
 								koudou = 7;
 							}
-						} else if( ((srnd(app) % 100) < 5) && ((srnd(app) % 100) < gameSystem.KEY_DIR_ANA_ALL) ) {
+						} else if( ((srnd(app) % 100) < 5) && ((srnd(app) % 100) < 50) ) {
 							koudou = 6;
 							if(app.btl_chr_area[chr_idx] >= 3){
 								koudou = 7;

@@ -73,7 +73,7 @@ public partial class gameSystem
         {
             app.scr_hensu[i] = app.mem_hensu_btl[i];
         }
-        app.gamPha = KEY_DIR_MOVE;
+        app.gamPha = 49;
 
         app.scr_btl_field = app.mem_scr_btl_field;
 
@@ -710,7 +710,7 @@ public partial class gameSystem
 
         ply_next_pos_init(app);
 
-        shared_data.sys_window_flg |= KEY_DIR_18;
+        shared_data.sys_window_flg |= 32;
 
         shared_data.key_spr_not_draw = 1;
 
@@ -724,9 +724,9 @@ public partial class gameSystem
         keep_read_tex_name_reset();
 
         image_delete(app, 11);
-        image_delete(app, KEY_DIR_MOVE);
-        image_delete(app, KEY_DIR_25);
-        image_delete(app, KEY_DIR_31);
+        image_delete(app, 49);
+        image_delete(app, 39);
+        image_delete(app, 45);
         image_delete(app, 57);
         image_delete(app, 58);
         image_delete(app, 8);
@@ -747,25 +747,25 @@ public partial class gameSystem
 
         draw_now_loading(app, app.sysTim, b_icade_col_par_get());
 
-        app.gamPha = KEY_DIR_MOVE;
+        app.gamPha = 49;
 
         // The second Collect frees objects whose finalizers ran during the wait.
         System.GC.Collect();
         System.GC.WaitForPendingFinalizers();
         System.GC.Collect();
 
-        // Brings the loaded character objects to sys_save[KEY_DIR_29]. Extra ones are deleted and
+        // Brings the loaded character objects to sys_save[43]. Extra ones are deleted and
         // missing ones are loaded from "cha/cha0" + i, each with its own animator controller.
-        if (app.def_chr_obj_num > app.sys_save[KEY_DIR_29])
+        if (app.def_chr_obj_num > app.sys_save[43])
         {
-            for (i = (int)app.sys_save[KEY_DIR_29]; (i < app.def_chr_obj_num); i++)
+            for (i = (int)app.sys_save[43]; (i < app.def_chr_obj_num); i++)
             {
                 deleteGameObjectRec(i);
             }
         }
-        else if (app.def_chr_obj_num < app.sys_save[KEY_DIR_29])
+        else if (app.def_chr_obj_num < app.sys_save[43])
         {
-            for (i = app.def_chr_obj_num; (i < app.sys_save[KEY_DIR_29]); i++)
+            for (i = app.def_chr_obj_num; (i < app.sys_save[43]); i++)
             {
                 GSYS.fbx_data_read(i, "cha/cha0" + i);
 
@@ -776,7 +776,7 @@ public partial class gameSystem
             }
         }
 
-        app.def_chr_obj_num = app.sys_save[KEY_DIR_29];
+        app.def_chr_obj_num = app.sys_save[43];
     }
 
     private void pha_btl_retry_ini(GameLib app)
@@ -801,7 +801,7 @@ public partial class gameSystem
 
             app.scr_flg[59] = 0;
             app.btl_pause_flg = 0;
-            app.gamPha = KEY_DIR_19;
+            app.gamPha = 33;
             app.sftKeyChg = 0;
             app.ply_stat_draw_flg = 1; // １の時にプレイヤーステータスを表示
 
@@ -816,7 +816,7 @@ public partial class gameSystem
 
             for (i = 0; (i < 6); i++)
             {
-                if ((i < app.sys_save[KEY_DIR_29]) && (GSYS.cobj_data_obj[i] != null))
+                if ((i < app.sys_save[43]) && (GSYS.cobj_data_obj[i] != null))
                 {
                     chr_btl_animation_all_stop(app, i, -1);
 
@@ -883,7 +883,7 @@ public partial class gameSystem
             btl_voi_all_release();
             btl_map_png_set(app, i);
         }
-        app.gamPha = KEY_DIR_ANA_ALL3;
+        app.gamPha = 52;
         draw_now_loading(app, app.sysTim, b_icade_col_par_get());
     }
 
@@ -914,7 +914,7 @@ public partial class gameSystem
 
         app.map_rewrite_flg = 1;
 
-        app.gamPha = KEY_DIR_20;
+        app.gamPha = 34;
         app.btl_pha = 0;
         app.joy_wait = 4;
 

@@ -9,8 +9,8 @@ public partial class gameSystem {
 	
 	
 	
-	sbyte[] dam_move = { 0, 4, 8, 12, 16, 20, 24, 28, 30, 32, 30, 28, 24, 20, 16, 12, 8, 4, 0, 4, 6, 4, 0, 2, 0, 0, 0, 0, 0 };	// ダメージ数字の跳ね (KEY_DIR_14 - 残りフレーム)
-	sbyte[] up_move = { 0, 2, 4, 6, 8, 10, 12, 14, 16, 18, 20, 22, 24, 26, 28, 30, 32, 34, 36, 38, 40 };	// 上昇表示の移動 (KEY_DIR_6 - 残りフレーム)
+	sbyte[] dam_move = { 0, 4, 8, 12, 16, 20, 24, 28, 30, 32, 30, 28, 24, 20, 16, 12, 8, 4, 0, 4, 6, 4, 0, 2, 0, 0, 0, 0, 0 };	// ダメージ数字の跳ね (28 - 残りフレーム)
+	sbyte[] up_move = { 0, 2, 4, 6, 8, 10, 12, 14, 16, 18, 20, 22, 24, 26, 28, 30, 32, 34, 36, 38, 40 };	// 上昇表示の移動 (20 - 残りフレーム)
 	sbyte[] multi_dam_pos = { 0, 0, 24, -24, -24, -12, 16, -48, -16, -60, 32, -36, -32, -72, 0, -84 };	// 多段ヒットごとのダメージ表示位置 (x,y)
 	
 
@@ -81,7 +81,7 @@ public partial class gameSystem {
 										app.btl_chr_area[app.req_dam_tbl[i][0]] < 3 &&
 										app.scr_hensu[1211 + app.btl_chr_area[app.req_dam_tbl[i][0]] + 3] != -1
 									) {
-										ofy2 -= KEY_DIR_26;
+										ofy2 -= 40;
 										if(
 											btl_target_mode( app, app.req_dam_tbl[i][0], app.skillIdxSta ) == 0 ||
 											(
@@ -90,15 +90,15 @@ public partial class gameSystem {
 											)
 										) {
 											if(
-												app.req_dam_tbl[i][2] != KEY_DIR_13 &&
-												app.req_dam_tbl[i][2] != KEY_DIR_16 &&
+												app.req_dam_tbl[i][2] != 27 &&
+												app.req_dam_tbl[i][2] != 30 &&
 												app.req_dam_tbl[i][2] != 1 &&
 												app.req_dam_tbl[i][2] != 10 &&
-												app.req_dam_tbl[i][2] != KEY_DIR_15 &&
-												app.req_dam_tbl[i][2] != KEY_DIR_18
+												app.req_dam_tbl[i][2] != 29 &&
+												app.req_dam_tbl[i][2] != 32
 											) {
-												ofx1 += KEY_DIR_21;
-												mypos_chk = KEY_DIR_21;
+												ofx1 += 35;
+												mypos_chk = 35;
 											}
 										}
 									}
@@ -116,7 +116,7 @@ public partial class gameSystem {
 									
 									ofy2 = app.btl_chr_down_y[ app.req_dam_tbl[i][0] ] - app.btl_chr_height[app.req_dam_tbl[i][0]] * emy_draw_rate_get( app, app.req_dam_tbl[i][0] ) / 100;
 									ofy2 += btl_mon_tap_aera_ofs_tbl[ app.btl_chr_img_no[ app.req_dam_tbl[i][0] ] ][1];
-									ofy2 += KEY_DIR_6;
+									ofy2 += 20;
 									ofy2 -= screen_ofy;
 
 
@@ -152,11 +152,11 @@ public partial class gameSystem {
 								
 								if( app.req_dam_tbl_num[i] < 0 ) {
 									if(
-										app.req_dam_tbl[i][2] != KEY_DIR_11  &&
+										app.req_dam_tbl[i][2] != 25  &&
 										app.req_dam_tbl[i][0] >= app.btl_ply_max
 									) {
 										// Damage records count enemy targets only, and exclude
-										// kind KEY_DIR_11. scr_hensu 1264 keeps the best single
+										// kind 25. scr_hensu 1264 keeps the best single
 										// hit across battles, and btl_damage_max keeps it for this
 										// battle.
 										app.dam_bar_write_flg[app.req_dam_tbl[i][0] - app.btl_ply_max] = true;
@@ -181,21 +181,21 @@ public partial class gameSystem {
 									if( app.req_dam_tbl[i][2] == 6 ) {
 										j = 1;
 									}
-									// Keeps the number's half width, scl * KEY_DIR_18 / 2, on
+									// Keeps the number's half width, scl * 32 / 2, on
 									// screen. A left overshoot moves it right until its left edge
 									// is 0. A right overshoot pins its right edge to screen_width.
-									if( ofx1 + pos - ( (scl*KEY_DIR_18) >> 1 ) < 0 ) {
-										ofx1 += ( ofx1 + pos - ( (scl*KEY_DIR_18) >> 1 ) ) * -1;
-									} else if( ofx1 + pos + ( (scl*KEY_DIR_18) >> 1 ) >= screen_width ) {
-										ofx1 = screen_width - ( pos + ( (scl*KEY_DIR_18) >> 1 ) ); 
+									if( ofx1 + pos - ( (scl*32) >> 1 ) < 0 ) {
+										ofx1 += ( ofx1 + pos - ( (scl*32) >> 1 ) ) * -1;
+									} else if( ofx1 + pos + ( (scl*32) >> 1 ) >= screen_width ) {
+										ofx1 = screen_width - ( pos + ( (scl*32) >> 1 ) ); 
 									}
 									
 									if(
-										app.req_dam_tbl[i][2] != KEY_DIR_11 &&
-										app.req_dam_tbl[i][2] != KEY_DIR_15 &&
-										app.req_dam_tbl[i][2] != KEY_DIR_18 &&
-										app.req_dam_tbl[i][2] != KEY_DIR_14 &&
-										app.req_dam_tbl[i][2] != KEY_DIR_17
+										app.req_dam_tbl[i][2] != 25 &&
+										app.req_dam_tbl[i][2] != 29 &&
+										app.req_dam_tbl[i][2] != 32 &&
+										app.req_dam_tbl[i][2] != 28 &&
+										app.req_dam_tbl[i][2] != 31
 									) {
 										// Numbers under 4 digits, and all numbers in auto battle,
 										// use the static bouncing draw. Longer ones use the
@@ -206,15 +206,15 @@ public partial class gameSystem {
 											app.btl_auto_flg_chg_chk_flg
 										) {
 											
-											// The static draw indexes dam_move with KEY_DIR_14
+											// The static draw indexes dam_move with 28
 											// minus the remaining frames. Clamping the count keeps
 											// that index at 0 or above, and column 6 keeps the
 											// clamped value.
-											if( app.req_dam_tbl[i][3] > KEY_DIR_14 ) {
-												app.req_dam_tbl[i][3] = KEY_DIR_14;
+											if( app.req_dam_tbl[i][3] > 28 ) {
+												app.req_dam_tbl[i][3] = 28;
 												app.req_dam_tbl[i][6] = app.req_dam_tbl[i][3];
 											}
-											draw_btl_kazu_img( app, num, 1, ofx1 + pos, ofy2 - ( 60 + dam_move[KEY_DIR_14-app.req_dam_tbl[i][3]] ) + ofy1, j, 0, 0 );
+											draw_btl_kazu_img( app, num, 1, ofx1 + pos, ofy2 - ( 60 + dam_move[28-app.req_dam_tbl[i][3]] ) + ofy1, j, 0, 0 );
 										} else {
 											btl_kazu_ani_draw( app, i, ofx1 + pos, ofy2 + ( 5 + ofy1 ), scl, j, 0 );
 										}
@@ -236,12 +236,12 @@ public partial class gameSystem {
 											//ダメージでのぶるんぶるん処理は、敵のみ対象。
 											//-----------------------------------------
 												if(
-													app.req_dam_tbl[i][2] != KEY_DIR_10 &&
+													app.req_dam_tbl[i][2] != 24 &&
 													app.req_dam_tbl[i][2] != 7 &&
 													skill_data_tbl[app.skillIdxSta][9] != 147 &&	// 猫殺法
-													app.req_dam_tbl[i][2] != KEY_DIR_11 &&
-													app.req_dam_tbl[i][2] != KEY_DIR_15 &&
-													app.req_dam_tbl[i][2] != KEY_DIR_18
+													app.req_dam_tbl[i][2] != 25 &&
+													app.req_dam_tbl[i][2] != 29 &&
+													app.req_dam_tbl[i][2] != 32
 													
 												) {
 												// The hit animation is skipped while status 0x02000
@@ -323,14 +323,14 @@ public partial class gameSystem {
 										//ダメージのコンボ数加算
 										//-----------------------------------------
 										if(
-											app.req_dam_tbl[i][2] != KEY_DIR_10 &&		// 毒ダメージ
+											app.req_dam_tbl[i][2] != 24 &&		// 毒ダメージ
 											app.req_dam_tbl[i][2] != 7 &&					// リフレッシュ判定用(１ターン終了時)
 											app.req_dam_tbl[i][2] != 8 &&					// 猫殺法
-											app.req_dam_tbl[i][2] != KEY_DIR_6 &&			// MP減少
-											app.req_dam_tbl[i][2] != KEY_DIR_14 &&			// MP100%回復
-											app.req_dam_tbl[i][2] != KEY_DIR_18 &&
-											app.req_dam_tbl[i][2] != KEY_DIR_15 &&			// SP
-											app.req_dam_tbl[i][2] != KEY_DIR_17
+											app.req_dam_tbl[i][2] != 20 &&			// MP減少
+											app.req_dam_tbl[i][2] != 28 &&			// MP100%回復
+											app.req_dam_tbl[i][2] != 32 &&
+											app.req_dam_tbl[i][2] != 29 &&			// SP
+											app.req_dam_tbl[i][2] != 31
 										) {
 											// Each hit counts 1 plus the attacker's equipment
 											// effect 127. The displayed combo stops at 999, but
@@ -358,14 +358,14 @@ public partial class gameSystem {
 										//--------------------------
 										if(
 											app.req_dam_tbl[i][2] != 1 &&
-											app.req_dam_tbl[i][2] != KEY_DIR_13 &&
-											app.req_dam_tbl[i][2] != KEY_DIR_6 &&
+											app.req_dam_tbl[i][2] != 27 &&
+											app.req_dam_tbl[i][2] != 20 &&
 											app.req_dam_tbl[i][2] != 10 &&
-											app.req_dam_tbl[i][2] != KEY_DIR_14 &&
-											app.req_dam_tbl[i][2] != KEY_DIR_15 &&
-											app.req_dam_tbl[i][2] != KEY_DIR_16 &&
-											app.req_dam_tbl[i][2] != KEY_DIR_17 &&
-											app.req_dam_tbl[i][2] != KEY_DIR_18
+											app.req_dam_tbl[i][2] != 28 &&
+											app.req_dam_tbl[i][2] != 29 &&
+											app.req_dam_tbl[i][2] != 30 &&
+											app.req_dam_tbl[i][2] != 31 &&
+											app.req_dam_tbl[i][2] != 32
 
 										) {
 											// Only living targets change HP, so a target already
@@ -374,7 +374,7 @@ public partial class gameSystem {
 												// When scr_hensu[478] is 178, damage to a party
 												// member is taken from gold instead of HP. Only
 												// negative amounts count there. Which effect plays
-												// depends on sys_save[KEY_DIR_8].
+												// depends on sys_save[22].
 												if( app.req_dam_tbl[i][0]>=app.btl_ply_max || app.scr_hensu[478] != 178 ) {
 													num = app.btl_chr_hp_write[app.req_dam_tbl[i][0]];
 													num += app.req_dam_tbl_num[i];
@@ -383,7 +383,7 @@ public partial class gameSystem {
 													if( app.req_dam_tbl_num[i] < 0 ) {
 														hen_gold_addL( app, app.req_dam_tbl_num[i] );
 														efe_pos_set( app, app.req_dam_tbl[i][0], 0 );
-														if( app.sys_save[ KEY_DIR_8 ] != 1 )
+														if( app.sys_save[ 22 ] != 1 )
 														{
 														effect_request2(
 															264,
@@ -509,8 +509,8 @@ public partial class gameSystem {
 											//--------------------------
 											if(
 												app.req_dam_tbl[i][2] == 1 ||
-												app.req_dam_tbl[i][2] == KEY_DIR_6 ||
-												app.req_dam_tbl[i][2] == KEY_DIR_15
+												app.req_dam_tbl[i][2] == 20 ||
+												app.req_dam_tbl[i][2] == 29
 											) {
 												num = app.btl_chr_sp_write[app.req_dam_tbl[i][0]];
 												num += app.req_dam_tbl_num[i];
@@ -526,10 +526,10 @@ public partial class gameSystem {
 									// 回復表示
 									//-----------------------------------------
 									if( app.req_dam_tbl_num[i] > 0 ) {
-										if( app.req_dam_tbl[i][2] == 1 || app.req_dam_tbl[i][2] == 10 || app.req_dam_tbl[i][2] == KEY_DIR_15 ) {
-											// SP recovery of kind KEY_DIR_15 is applied without a
+										if( app.req_dam_tbl[i][2] == 1 || app.req_dam_tbl[i][2] == 10 || app.req_dam_tbl[i][2] == 29 ) {
+											// SP recovery of kind 29 is applied without a
 											// number.
-											if( app.req_dam_tbl[i][2] != KEY_DIR_15 ) {
+											if( app.req_dam_tbl[i][2] != 29 ) {
 												draw_btl_kazu_img( app, num, 1, ofx1, ofy2 - ( 10 - app.req_dam_tbl[i][3] ) * 2, 3, 0, 0 );
 											}
 											
@@ -545,11 +545,11 @@ public partial class gameSystem {
 											}
 										} else {
 											if(
-												app.req_dam_tbl[i][2] != KEY_DIR_11 &&
-												app.req_dam_tbl[i][2] != KEY_DIR_15 &&
-												app.req_dam_tbl[i][2] != KEY_DIR_18 &&
-												app.req_dam_tbl[i][2] != KEY_DIR_14 &&
-												app.req_dam_tbl[i][2] != KEY_DIR_17
+												app.req_dam_tbl[i][2] != 25 &&
+												app.req_dam_tbl[i][2] != 29 &&
+												app.req_dam_tbl[i][2] != 32 &&
+												app.req_dam_tbl[i][2] != 28 &&
+												app.req_dam_tbl[i][2] != 31
 											) {
 												draw_btl_kazu_img( app, num, 1, ofx1, ofy2 - ( 10 - app.req_dam_tbl[i][3] ) * 2, 2, 0, 0 );
 											}
@@ -565,8 +565,8 @@ public partial class gameSystem {
 												app.req_dam_tbl[i][7] == 0 &&
 												app.req_dam_tbl[i][2] != 1 &&
 												app.req_dam_tbl[i][2] != 10 &&
-												app.req_dam_tbl[i][2] != KEY_DIR_15 &&
-												app.req_dam_tbl[i][2] != KEY_DIR_18
+												app.req_dam_tbl[i][2] != 29 &&
+												app.req_dam_tbl[i][2] != 32
 											) {
 												if( app.btl_chr_hp_write[app.req_dam_tbl[i][0]] > 0 ) {
 													num = app.btl_chr_hp_write[app.req_dam_tbl[i][0]];
@@ -603,37 +603,37 @@ public partial class gameSystem {
 											}
 										} else if( app.req_dam_tbl[i][2] == 4 ) {	// 汚物毒命中時上矢印
 										} else if( app.req_dam_tbl[i][2] == 11 ) {	// 吸収
-											// up_move is indexed with KEY_DIR_6 minus the
+											// up_move is indexed with 20 minus the
 											// remaining frames, so these kinds need a count
-											// between 0 and KEY_DIR_6.
-											draw_ptn_sub( app, 226, ofx1, ofy2 - up_move[KEY_DIR_6-app.req_dam_tbl[i][3]], 100, 100, 0 );
-											draw_ptn_sub( app, 201, ofx1 - KEY_DIR_14, ofy2 - up_move[KEY_DIR_6-app.req_dam_tbl[i][3]], 100, 100, 0 );
-										} else if( app.req_dam_tbl[i][2] == KEY_DIR_SC_UP ) {
-											draw_ptn_sub( app, 226, ofx1, ofy2 - up_move[KEY_DIR_6-app.req_dam_tbl[i][3]], 100, 100, 0 );
-											draw_ptn_sub( app, 199, ofx1 - KEY_DIR_14, ofy2 - up_move[KEY_DIR_6-app.req_dam_tbl[i][3]], 100, 100, 0 );
-										} else if( app.req_dam_tbl[i][2] == KEY_DIR_SC_DN ) {
-											draw_ptn_sub( app, 226, ofx1, ofy2 - up_move[KEY_DIR_6-app.req_dam_tbl[i][3]], 100, 100, 0 );
-											draw_ptn_sub( app, 200, ofx1 - KEY_DIR_14, ofy2 - up_move[KEY_DIR_6-app.req_dam_tbl[i][3]], 100, 100, 0 );
+											// between 0 and 20.
+											draw_ptn_sub( app, 226, ofx1, ofy2 - up_move[20-app.req_dam_tbl[i][3]], 100, 100, 0 );
+											draw_ptn_sub( app, 201, ofx1 - 28, ofy2 - up_move[20-app.req_dam_tbl[i][3]], 100, 100, 0 );
+										} else if( app.req_dam_tbl[i][2] == 12 ) {
+											draw_ptn_sub( app, 226, ofx1, ofy2 - up_move[20-app.req_dam_tbl[i][3]], 100, 100, 0 );
+											draw_ptn_sub( app, 199, ofx1 - 28, ofy2 - up_move[20-app.req_dam_tbl[i][3]], 100, 100, 0 );
+										} else if( app.req_dam_tbl[i][2] == 13 ) {
+											draw_ptn_sub( app, 226, ofx1, ofy2 - up_move[20-app.req_dam_tbl[i][3]], 100, 100, 0 );
+											draw_ptn_sub( app, 200, ofx1 - 28, ofy2 - up_move[20-app.req_dam_tbl[i][3]], 100, 100, 0 );
 										} else if( app.req_dam_tbl[i][2] == 14 ) {	// 麻痺で駄目
-											draw_ptn_sub( app, 226, ofx1, ofy2 - up_move[KEY_DIR_6-app.req_dam_tbl[i][3]], 100, 100, 0 );
-											draw_ptn_sub( app, 202, ofx1 - KEY_DIR_14, ofy2 - up_move[KEY_DIR_6-app.req_dam_tbl[i][3]], 100, 100, 0 );
+											draw_ptn_sub( app, 226, ofx1, ofy2 - up_move[20-app.req_dam_tbl[i][3]], 100, 100, 0 );
+											draw_ptn_sub( app, 202, ofx1 - 28, ofy2 - up_move[20-app.req_dam_tbl[i][3]], 100, 100, 0 );
 										} else if( app.req_dam_tbl[i][2] == 5 ) {	// 汚物毒命中時下矢印
-										} else if( app.req_dam_tbl[i][2] == KEY_DIR_1 ) {	// 睡眠命中時下矢印
-											draw_ptn_sub( app, 227, ofx1, ofy2 - KEY_DIR_16 + ( ( KEY_DIR_6-app.req_dam_tbl[i][3] ) * 3 ), 100, 100, 0 );
-											draw_ptn_sub( app, 201, ofx1 - KEY_DIR_14, ofy2 - KEY_DIR_16 + ( ( KEY_DIR_6-app.req_dam_tbl[i][3] ) * 3 ), 100, 100, 0 );
-										} else if( app.req_dam_tbl[i][2] == KEY_DIR_2 ) {	// 混乱命中時下矢印
-											draw_ptn_sub( app, 227, ofx1, ofy2 - KEY_DIR_16 + ( ( KEY_DIR_6-app.req_dam_tbl[i][3] ) * 3 ), 100, 100, 0 );
-											draw_ptn_sub( app, 199, ofx1 - KEY_DIR_14, ofy2 - KEY_DIR_16 + ( ( KEY_DIR_6-app.req_dam_tbl[i][3] ) * 3 ), 100, 100, 0 );
-										} else if( app.req_dam_tbl[i][2] == KEY_DIR_3 ) {	// 猫殺法絡め取り命中時下矢印
-											draw_ptn_sub( app, 227, ofx1, ofy2 - KEY_DIR_16 + ( ( KEY_DIR_6-app.req_dam_tbl[i][3] ) * 3 ), 100, 100, 0 );
-											draw_ptn_sub( app, 200, ofx1 - KEY_DIR_14, ofy2 - KEY_DIR_16 + ( ( KEY_DIR_6-app.req_dam_tbl[i][3] ) * 3 ), 100, 100, 0 );
-										} else if( app.req_dam_tbl[i][2] == KEY_DIR_4 ) {	// 猫殺法曲芸命中時下矢印
-											draw_ptn_sub( app, 227, ofx1, ofy2 - KEY_DIR_16 + ( ( KEY_DIR_6-app.req_dam_tbl[i][3] ) * 3 ), 100, 100, 0 );
-											draw_ptn_sub( app, 202, ofx1 - KEY_DIR_14, ofy2 - KEY_DIR_16 + ( ( KEY_DIR_6-app.req_dam_tbl[i][3] ) * 3 ), 100, 100, 0 );
-										} else if( app.req_dam_tbl[i][2] == KEY_DIR_7 ) {	// 猫殺法魔術成功時ブラインドエフェクトBG
+										} else if( app.req_dam_tbl[i][2] == 15 ) {	// 睡眠命中時下矢印
+											draw_ptn_sub( app, 227, ofx1, ofy2 - 30 + ( ( 20-app.req_dam_tbl[i][3] ) * 3 ), 100, 100, 0 );
+											draw_ptn_sub( app, 201, ofx1 - 28, ofy2 - 30 + ( ( 20-app.req_dam_tbl[i][3] ) * 3 ), 100, 100, 0 );
+										} else if( app.req_dam_tbl[i][2] == 16 ) {	// 混乱命中時下矢印
+											draw_ptn_sub( app, 227, ofx1, ofy2 - 30 + ( ( 20-app.req_dam_tbl[i][3] ) * 3 ), 100, 100, 0 );
+											draw_ptn_sub( app, 199, ofx1 - 28, ofy2 - 30 + ( ( 20-app.req_dam_tbl[i][3] ) * 3 ), 100, 100, 0 );
+										} else if( app.req_dam_tbl[i][2] == 17 ) {	// 猫殺法絡め取り命中時下矢印
+											draw_ptn_sub( app, 227, ofx1, ofy2 - 30 + ( ( 20-app.req_dam_tbl[i][3] ) * 3 ), 100, 100, 0 );
+											draw_ptn_sub( app, 200, ofx1 - 28, ofy2 - 30 + ( ( 20-app.req_dam_tbl[i][3] ) * 3 ), 100, 100, 0 );
+										} else if( app.req_dam_tbl[i][2] == 18 ) {	// 猫殺法曲芸命中時下矢印
+											draw_ptn_sub( app, 227, ofx1, ofy2 - 30 + ( ( 20-app.req_dam_tbl[i][3] ) * 3 ), 100, 100, 0 );
+											draw_ptn_sub( app, 202, ofx1 - 28, ofy2 - 30 + ( ( 20-app.req_dam_tbl[i][3] ) * 3 ), 100, 100, 0 );
+										} else if( app.req_dam_tbl[i][2] == 21 ) {	// 猫殺法魔術成功時ブラインドエフェクトBG
 											if( app.req_dam_tbl[i][7] == 0 ) {
 												efe_pos_set( app, app.req_dam_tbl[i][0], 0 );
-												if( app.sys_save[ KEY_DIR_8 ] != 1 ) {
+												if( app.sys_save[ 22 ] != 1 ) {
 													effect_request2(
 														703,
 														app.efe_pos[0],
@@ -662,41 +662,41 @@ public partial class gameSystem {
 											
 											// On the last frame, and only when a party member
 											// acts, this queues SP recovery of a sixth-style
-											// share, sp_max / KEY_DIR_6, plus a KEY_DIR_18 request
+											// share, sp_max / 20, plus a 32 request
 											// of 1 for the actor.
 											if( app.req_dam_tbl[i][3] == 0 && app.btl_act_que_tbl[0] < app.btl_ply_max ) {
 												dam_draw_req_sub(
 													app,
 													app.btl_act_que_tbl[0],
-													app.btl_chr_sp_max[app.btl_act_que_tbl[0]]/KEY_DIR_6,
+													app.btl_chr_sp_max[app.btl_act_que_tbl[0]]/20,
 													0,
-													KEY_DIR_15
+													29
 												);
 												dam_draw_req_sub(
 													app,
 													app.btl_act_que_tbl[0],
 													1L,
 													0,
-													KEY_DIR_18
+													32
 												);
 												// 味染めチーズ
-												if( app.skillIdxSta >= KEY_DIR_SHARP && app.skillIdxSta < 72 ) {
+												if( app.skillIdxSta >= 48 && app.skillIdxSta < 72 ) {
 													int chrno = app.scr_hensu[1211 + app.btl_chr_area[app.btl_act_que_tbl[0]]+3];
 													if( chrno != -1 ) {
 														int chrtbl=btl_tidx_get( app, chrno );
 														dam_draw_req_sub(
 															app,
 															chrtbl,
-															app.btl_chr_sp_max[chrtbl]/KEY_DIR_6,
+															app.btl_chr_sp_max[chrtbl]/20,
 															0,
-															KEY_DIR_15
+															29
 														);
 														dam_draw_req_sub(
 															app,
 															chrtbl,
 															1L,
 															0,
-															KEY_DIR_18
+															32
 														);
 													}
 												}
@@ -776,8 +776,8 @@ public partial class gameSystem {
 	void hako_break_chk( GameLib app, int idx ) {
 		// The mask is 0x100, because << binds tighter than &. The box opens only once:
 		// kibako_open_chr_flg blocks repeats, and btl_chr_agl must still be 0. It also requires
-		// enemy numbers 163 to 168 and bit 8 of monster_dat_tbl column KEY_DIR_7.
-		if( idx >= app.btl_ply_max && ( app.monster_dat_tbl[idx - app.btl_ply_max][KEY_DIR_7] & 0x01 << 8 ) != 0 && !app.kibako_open_chr_flg[idx - app.btl_ply_max] && ( app.btl_emy_no[idx - app.btl_ply_max] >= 163 && app.btl_emy_no[idx - app.btl_ply_max] < 169 ) && app.btl_chr_agl[idx] == 0 ) {
+		// enemy numbers 163 to 168 and bit 8 of monster_dat_tbl column 21.
+		if( idx >= app.btl_ply_max && ( app.monster_dat_tbl[idx - app.btl_ply_max][21] & 0x01 << 8 ) != 0 && !app.kibako_open_chr_flg[idx - app.btl_ply_max] && ( app.btl_emy_no[idx - app.btl_ply_max] >= 163 && app.btl_emy_no[idx - app.btl_ply_max] < 169 ) && app.btl_chr_agl[idx] == 0 ) {
 			obj_ani_end_set( app, ( 8 + ( idx - app.btl_ply_max ) ), emy_anime_name_tbl[ 7 ] );
 			// A nonzero btl_chr_agl also makes the enemy play its hit reaction in dam_draw.
 			app.btl_chr_agl[idx] = app.takara_spd[idx - app.btl_ply_max];

@@ -81,7 +81,7 @@ public partial class gameSystem
 	private int[] route_que;
 
 	// 乗り物 2 の位置 (0 と 1 は scr_hensu[414..415] / [405..406])
-	// 乗り物の向きは scr_flg[KEY_DIR_25] / [KEY_DIR_26] / [KEY_DIR_17]
+	// 乗り物の向きは scr_flg[39] / [40] / [31]
 
 	/// <summary>
 	/// スクリプト実行中(プレイヤー操作ロック)か
@@ -446,7 +446,7 @@ public partial class gameSystem
 	void world_ride_pos_set(GameLib app, int ride, int type, int data)
 	{
 		int[][] pos_tbl = { new int[] { 414, 415 }, new int[] { 405, 406 }, new int[] { 416, 417 } };
-		int[] muki_tbl = { KEY_DIR_25, KEY_DIR_26, KEY_DIR_17 };
+		int[] muki_tbl = { 39, 40, 31 };
 		if (type < 2) {
 			app.scr_hensu[pos_tbl[ride][type]] = (short)data;
 		} else {
@@ -457,7 +457,7 @@ public partial class gameSystem
 	short world_ride_pos_get(GameLib app, int ride, int type)
 	{
 		int[][] pos_tbl = { new int[] { 414, 415 }, new int[] { 405, 406 }, new int[] { 416, 417 } };
-		int[] muki_tbl = { KEY_DIR_25, KEY_DIR_26, KEY_DIR_17 };
+		int[] muki_tbl = { 39, 40, 31 };
 		if (type < 2) {
 			return app.scr_hensu[pos_tbl[ride][type]];
 		}
@@ -469,13 +469,13 @@ public partial class gameSystem
 	/// </summary>
 	void world_flg_ride_map_set(GameLib app, int ride, int data)
 	{
-		int[] flg_tbl = { 0, KEY_SENSOR_INIT, 58, 65 };
+		int[] flg_tbl = { 0, 54, 58, 65 };
 		app.scr_flg[flg_tbl[ride]] = (sbyte)data;
 	}
 
 	int world_flg_ride_map_get(GameLib app, int ride)
 	{
-		int[] flg_tbl = { 0, KEY_SENSOR_INIT, 58, 65 };
+		int[] flg_tbl = { 0, 54, 58, 65 };
 		return app.scr_flg[flg_tbl[ride]];
 	}
 
@@ -485,7 +485,7 @@ public partial class gameSystem
 	void world_data_init(GameLib app)
 	{
 		app.genFlg = (sbyte)get_now_world_sub(app, -1);
-		image_ptn_set_name_png(app, "set", 1, null, -1, 26 + app.genFlg, KEY_ALL_WORK_IDX);
+		image_ptn_set_name_png(app, "set", 1, null, -1, 26 + app.genFlg, 120);
 		world_point_list_set(app);
 		app.selUse = 0;
 		world_obj_init(app, app.genFlg);

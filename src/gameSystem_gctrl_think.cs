@@ -37,7 +37,7 @@ public partial class gameSystem
         // turns where game_think_cnt and num share parity, so such characters think every other
         // turn, even and odd indices alternating.
         if (app.gchr_move_type[num] != 9 && (app.gchr_flg[num] & 0x00010000) == 0
-            && app.gchr_atr_type[num] != 1 && !chk_scr_area(app, num, app.gchr_x[num], app.gchr_y[num], KEY_ALL_WORK_IDX, 0))
+            && app.gchr_atr_type[num] != 1 && !chk_scr_area(app, num, app.gchr_x[num], app.gchr_y[num], 120, 0))
         {
             if ((app.game_think_cnt & 1) == (num & 1))
             {
@@ -52,14 +52,14 @@ public partial class gameSystem
         // Skips dead characters, scheduled ones, and off-screen ones with no scripted route (sp24
         // == -1) unless flag 0x2000 or move type 5 keeps them running.
         if (sp28 == 1 || !gchr_chk_life(app, num) || ((app.gchr_flg[num] & 0x00002000) == 0 && sp24 == -1
-            && app.gchr_move_type[num] != 5 && !chk_scr_area(app, num, app.gchr_x[num], app.gchr_y[num], KEY_ALL_WORK_IDX, 0)))
+            && app.gchr_move_type[num] != 5 && !chk_scr_area(app, num, app.gchr_x[num], app.gchr_y[num], 120, 0)))
         {
             // A pending out count is dropped and the think counter reset, so the character starts
             // fresh when it runs again.
             if (app.gchr_out_cnt[num] > 0)
             {
-                app.gchr_flg[num] |= KEY_DIR_2;
-                app.gchr_think_cnt[num] = KEY_ALL_WORK_IDX;
+                app.gchr_flg[num] |= 16;
+                app.gchr_think_cnt[num] = 120;
                 app.gchr_out_cnt[num] = 0;
             }
             return 1;
@@ -85,10 +85,10 @@ public partial class gameSystem
             {
                 return 1;
             }
-            // With bit KEY_DIR_SHARP set, the player and the acting character run; otherwise only
+            // With bit 48 set, the player and the acting character run; otherwise only
             // the acting one, except flag 11 with move_masu_flg 2, which lets indices 0 and 1 run.
             // Flag 11 always sends indices 0 and 1 to the second rule.
-            if ((app.ply_act_flg != 11 || num >= 2) && (app.scr_hensu[4084] & KEY_DIR_SHARP) != 0)
+            if ((app.ply_act_flg != 11 || num >= 2) && (app.scr_hensu[4084] & 48) != 0)
             {
                 if (num != app.ply_act_num && num != app.plyIdx)
                 {
@@ -156,7 +156,7 @@ public partial class gameSystem
             // When less than one step remains on an axis, that axis's direction bits are cleared
             // so the player does not pass the next position; e.g. next x 130, x 125, speed 8: 5 <
             // 8 clears bits 6 and 7.
-            if (num == app.plyIdx && app.sys_save[KEY_DIR_14] <= 1 && app.ply_next_pos_key != 0)
+            if (num == app.plyIdx && app.sys_save[28] <= 1 && app.ply_next_pos_key != 0)
             {
                 sp18 = app.ply_next_pos_x - app.gchr_x[num];
                 sp14 = app.ply_next_pos_y - app.gchr_y[num];
@@ -200,12 +200,12 @@ public partial class gameSystem
                         }
                         else
                         {
-                            app.last_sepa_cnt = KEY_DIR_6;
+                            app.last_sepa_cnt = 20;
                         }
                         // All pad state is cleared so the press that switched characters is not
                         // read again.
                         app.joyTrg = app.joy = app.joyAdd = app.joyAddTrg = 0;
-                        snd_req_sub(app, KEY_DIR_10, 1);
+                        snd_req_sub(app, 24, 1);
                         sp10 = 0;
                     }
                 }
@@ -241,10 +241,10 @@ public partial class gameSystem
             if (app.gchr_rot_add[num] != 0)
             {
                 // The units digit of gchr_rot_add is the number of turns to wait between quarter
-                // turns; values below KEY_DIR_6 turn the other way.
+                // turns; values below 20 turn the other way.
                 sp1c = (short)(app.gchr_rot_add[num] % 10);
                 sp18 = 1;
-                if (app.gchr_rot_add[num] < KEY_DIR_6)
+                if (app.gchr_rot_add[num] < 20)
                 {
                     sp18 = -1;
                 }
@@ -461,7 +461,7 @@ public partial class gameSystem
                                 || app.gchr_y[num] != app.move_pos_y[sp24][app.move_pos_idx[sp24]])
                             {
                                 sp1c = sub_deg_get(app, app.gchr_x[num], app.gchr_y[num], app.gchr_object_x[num], app.gchr_object_y[num]);
-                                app.gchr_move_muki[num] = app.gchr_muki[num] = (sbyte)((sp1c + KEY_DIR_31) / 90 & 3);
+                                app.gchr_move_muki[num] = app.gchr_muki[num] = (sbyte)((sp1c + 45) / 90 & 3);
                                 if (num == app.plyIdx)
                                 {
                                     app.worpMuki = app.gchr_move_muki[num];
@@ -510,7 +510,7 @@ public partial class gameSystem
                     if (app.move_flg_set[sp24][app.move_pos_idx[sp24]] != 0)
                     {
                         app.gchr_flg[num] |= app.move_flg_set[sp24][app.move_pos_idx[sp24]];
-                        if ((app.move_flg_set[sp24][app.move_pos_idx[sp24]] & KEY_DIR_18) != 0)
+                        if ((app.move_flg_set[sp24][app.move_pos_idx[sp24]] & 32) != 0)
                         {
                             sp30 = 1;
                         }
@@ -603,11 +603,11 @@ public partial class gameSystem
             }
             else if (tnk_act_chk(app, num) && muki_chg_chk(app, num))
             {
-                if (app.gchr_move_type[num] == KEY_DIR_3)
+                if (app.gchr_move_type[num] == 17)
                 {
                     switch_on_chr_chk(app, num);
                 }
-                else if (app.gchr_move_type[num] == KEY_DIR_5)
+                else if (app.gchr_move_type[num] == 19)
                 {
                     tbox_tmp_think(app, num);
                 }
@@ -754,7 +754,7 @@ public partial class gameSystem
             {
                 hit = move_ok_hit_get(app);
             }
-            if (mode != 0 || app.scr_flg[KEY_DIR_23] == 0)   //PIIN_SHIP
+            if (mode != 0 || app.scr_flg[37] == 0)   //PIIN_SHIP
             {
                 // kakoi_wlk_chk gives -1 to leave the hit alone, 0 to force atrWlk[1] and any
                 // other value to force move_ok_hit_get.
@@ -774,11 +774,11 @@ public partial class gameSystem
             else if (app.ship_chk_cancel == 0)
             {
                 // Vehicle value 2 makes every cell passable.
-                if (app.scr_flg[KEY_DIR_23] == 2)   //PIIN_SHIP
+                if (app.scr_flg[37] == 2)   //PIIN_SHIP
                 {
                     hit = move_ok_hit_get(app);
                 }
-                else if (app.scr_flg[KEY_DIR_23] == 5)   //PIIN_SHIP
+                else if (app.scr_flg[37] == 5)   //PIIN_SHIP
                 {
                     // Value 5 also passes atrWlk[8] to atrWlk[19] and put tiles equal to 128.
                     int hit_put = app.map_data_put[mx][my] & 65535;
@@ -936,10 +936,10 @@ public partial class gameSystem
         };
 
         // 地形判定中は乗り物状態を外す
-        scr_flg_bk = app.scr_flg[KEY_DIR_23];
+        scr_flg_bk = app.scr_flg[37];
         // The vehicle flag is cleared so land_hit_chk judges the tile by on-foot rules; it is
         // restored right after that call, before any other check.
-        app.scr_flg[KEY_DIR_23] = 0;
+        app.scr_flg[37] = 0;
         px = app.gchr_x[app.plyIdx];
         py = app.gchr_y[app.plyIdx];
         if (mode == 2)
@@ -949,7 +949,7 @@ public partial class gameSystem
             py = (short)((app.gchr_y[app.plyIdx] + app.gchr_atr_size_y[app.plyIdx] / 2) / 60 * 60);
         }
         hit = land_hit_chk(app, app.plyIdx, px, py);
-        app.scr_flg[KEY_DIR_23] = scr_flg_bk;
+        app.scr_flg[37] = scr_flg_bk;
         if (hit != 0 && chr_hit_chk2(app, app.plyIdx, px, py) == -1
             && talk_chk(app, app.plyIdx, px, py, app.gchr_move_muki[app.plyIdx], 0) == -1)
         {
@@ -1009,8 +1009,8 @@ public partial class gameSystem
         };
 
         // 地形判定中は乗り物状態を外す
-        scr_flg_bk = app.scr_flg[KEY_DIR_23];
-        app.scr_flg[KEY_DIR_23] = 0;
+        scr_flg_bk = app.scr_flg[37];
+        app.scr_flg[37] = 0;
         px = app.gchr_x[app.plyIdx];
         py = app.gchr_y[app.plyIdx];
         if (mode == 2)
@@ -1020,7 +1020,7 @@ public partial class gameSystem
             py = (short)((app.gchr_y[app.plyIdx] + app.gchr_atr_size_y[app.plyIdx] / 2) / 60 * 60);
         }
         land = land_hit_chk(app, app.plyIdx, px, py);
-        app.scr_flg[KEY_DIR_23] = scr_flg_bk;
+        app.scr_flg[37] = scr_flg_bk;
         if (land != 0 && chr_hit_chk2(app, app.plyIdx, px, py) == -1
             && talk_chk(app, app.plyIdx, px, py, app.gchr_move_muki[app.plyIdx], 0) == -1)
         {

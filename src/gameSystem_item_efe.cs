@@ -351,7 +351,7 @@ public partial class gameSystem {
 		// While another effect is running, the new one goes to the fade slot and is drawn on top.
 		// This does not happen if the running effect has bit 128 set, which marks it to be
 		// dropped, or if it is one of the listed fade kinds.
-		if(app.efe_draw_flg != 0 && (app.efe_draw_flg & 128) == 0 && app.efe_draw_flg != KEY_DIR_1 && app.efe_draw_flg != KEY_DIR_SC_DN && app.efe_draw_flg != KEY_DIR_2 && app.efe_draw_flg != 14) {
+		if(app.efe_draw_flg != 0 && (app.efe_draw_flg & 128) == 0 && app.efe_draw_flg != 15 && app.efe_draw_flg != 13 && app.efe_draw_flg != 16 && app.efe_draw_flg != 14) {
 			app.efe_fade_draw_flg = flg;
 			app.efe_fade_draw_st_time = app.efe_fade_draw_time = time;
 			app.efe_fade_draw_next_bg = bg;
@@ -366,41 +366,41 @@ public partial class gameSystem {
 				}
 			app.efe_draw_key_wait = key_wait;
 			if(flg == 5 || flg == 4) {
-				for(int i = 0; i < KEY_DIR_18; i++) {
-					app.efe_draw_slide_x[i] = (short)(-(KEY_DIR_26 + srnd(app) % KEY_DIR_16*5));
+				for(int i = 0; i < 32; i++) {
+					app.efe_draw_slide_x[i] = (short)(-(40 + srnd(app) % 30*5));
 					// Each line gets a random start left of the screen and a speed that brings it
 					// to 1048 by the end of time. The draw code divides that speed by 32.
-					app.efe_draw_slide_spd[i] = (short)((1048 - app.efe_draw_slide_x[i]) * KEY_DIR_18 / time);
+					app.efe_draw_slide_spd[i] = (short)((1048 - app.efe_draw_slide_x[i]) * 32 / time);
 				}
-			}else if(flg == KEY_DIR_6 || flg == KEY_DIR_5) {
-				for(int i = 0; i < KEY_DIR_2; i++) {
+			}else if(flg == 20 || flg == 19) {
+				for(int i = 0; i < 16; i++) {
 					app.efe_draw_slide_x[i] = (short)(-8*i);
 					app.efe_draw_slide_spd[i] = (short)(1440/time);
 				}
-				for(int i = KEY_DIR_2; i < KEY_DIR_18; i++) {
-					app.efe_draw_slide_x[i] = (short)(-128+8*(i-KEY_DIR_2));
+				for(int i = 16; i < 32; i++) {
+					app.efe_draw_slide_x[i] = (short)(-128+8*(i-16));
 					app.efe_draw_slide_spd[i] = (short)(1440/time);
 				}
-			}else if(flg == KEY_DIR_SC_UP || flg == 11) {
+			}else if(flg == 12 || flg == 11) {
 				// The border steps are kept in efe_para_fix, so efe_draw_spd and efe_draw_next_bg
 				// are zeroed. time is forced to at least 1 to keep the divisions defined.
 				app.efe_draw_spd = app.efe_draw_next_bg = 0;
 				if(time <= 0) {
 					time = 1;
 				}
-				app.efe_para_fix[0] = (bg<<KEY_DIR_SC_UP)/time;
+				app.efe_para_fix[0] = (bg<<12)/time;
 				if(screen_ofy != 0) {
-					app.efe_para_fix[1] = ((screen_height-(bg+screen_ofy))<<KEY_DIR_SC_UP)/time;
+					app.efe_para_fix[1] = ((screen_height-(bg+screen_ofy))<<12)/time;
 				}else {
-					app.efe_para_fix[1] = ((640-bg)<<KEY_DIR_SC_UP)/time;
+					app.efe_para_fix[1] = ((640-bg)<<12)/time;
 				}
-				app.efe_para_fix[2] = (spd<<KEY_DIR_SC_UP)/time;
+				app.efe_para_fix[2] = (spd<<12)/time;
 				if(screen_ofx != 0) {
-					app.efe_para_fix[3] = ((screen_width-(spd+screen_ofx))<<KEY_DIR_SC_UP)/time;
+					app.efe_para_fix[3] = ((screen_width-(spd+screen_ofx))<<12)/time;
 				}else {
-					app.efe_para_fix[3] = ((960-spd)<<KEY_DIR_SC_UP)/time;
+					app.efe_para_fix[3] = ((960-spd)<<12)/time;
 				}
-			}else if(flg == KEY_DIR_7) {
+			}else if(flg == 21) {
 				// Stores a 16.16 per-frame step from the current zoom to spd/100. From zoom 1.0 to
 				// spd 150 over 50 frames, the step is 0.5*65536/50 = 655.
 				app.efe_draw_next_bg = (int)(((float)(spd)/100.0f-layer_zoom[1])*65536.0f/time);
@@ -425,7 +425,7 @@ public partial class gameSystem {
 			app.efe_draw_time = app.efe_fade_draw_time;			//fade counter
 			app.efe_draw_next_bg = app.efe_fade_draw_next_bg;	//bg number
 			efe_draw_sub(app);
-			if(app.efe_draw_flg == KEY_DIR_1 || app.efe_draw_flg == KEY_DIR_SC_DN) {		//fadeout
+			if(app.efe_draw_flg == 15 || app.efe_draw_flg == 13) {		//fadeout
 				i = 255 / app.efe_draw_st_time * app.efe_draw_time;
 			}else {						//fadein
 				i = app.efe_draw_st_time - app.efe_draw_time;
@@ -697,26 +697,26 @@ public partial class gameSystem {
 			__setColor(app, 0);
 			for(int k=0;k<32;k+=2) {
 				if(k < 16) {
-					_fillRect(ofs_x+app.efe_draw_slide_x[k], k*20, h + KEY_ALL_WORK_IDX - (app.efe_draw_st_time - app.efe_draw_time)*(app.efe_draw_slide_spd[k])+8, 7);
-					_fillRect(ofs_x+app.efe_draw_slide_x[k], k*20+7, h + KEY_ALL_WORK_IDX - (app.efe_draw_st_time - app.efe_draw_time)*(app.efe_draw_slide_spd[k])+4, 7);
-					_fillRect(ofs_x+app.efe_draw_slide_x[k], k*20+14, h + KEY_ALL_WORK_IDX - (app.efe_draw_st_time - app.efe_draw_time)*(app.efe_draw_slide_spd[k]), 6);
+					_fillRect(ofs_x+app.efe_draw_slide_x[k], k*20, h + 120 - (app.efe_draw_st_time - app.efe_draw_time)*(app.efe_draw_slide_spd[k])+8, 7);
+					_fillRect(ofs_x+app.efe_draw_slide_x[k], k*20+7, h + 120 - (app.efe_draw_st_time - app.efe_draw_time)*(app.efe_draw_slide_spd[k])+4, 7);
+					_fillRect(ofs_x+app.efe_draw_slide_x[k], k*20+14, h + 120 - (app.efe_draw_st_time - app.efe_draw_time)*(app.efe_draw_slide_spd[k]), 6);
 				}else {
-					_fillRect(ofs_x+app.efe_draw_slide_x[k], k*20, h + KEY_ALL_WORK_IDX - (app.efe_draw_st_time - app.efe_draw_time)*(app.efe_draw_slide_spd[k]), 6);
-					_fillRect(ofs_x+app.efe_draw_slide_x[k], k*20+6, h + KEY_ALL_WORK_IDX - (app.efe_draw_st_time - app.efe_draw_time)*(app.efe_draw_slide_spd[k])+4, 7);
-					_fillRect(ofs_x+app.efe_draw_slide_x[k], k*20+13, h + KEY_ALL_WORK_IDX - (app.efe_draw_st_time - app.efe_draw_time)*(app.efe_draw_slide_spd[k])+8, 7);
+					_fillRect(ofs_x+app.efe_draw_slide_x[k], k*20, h + 120 - (app.efe_draw_st_time - app.efe_draw_time)*(app.efe_draw_slide_spd[k]), 6);
+					_fillRect(ofs_x+app.efe_draw_slide_x[k], k*20+6, h + 120 - (app.efe_draw_st_time - app.efe_draw_time)*(app.efe_draw_slide_spd[k])+4, 7);
+					_fillRect(ofs_x+app.efe_draw_slide_x[k], k*20+13, h + 120 - (app.efe_draw_st_time - app.efe_draw_time)*(app.efe_draw_slide_spd[k])+8, 7);
 				}
 			}
 			for(int k=1;k<32;k+=2) {
 				if(k < 16) {
-					_fillRect(ofs_x-KEY_ALL_WORK_IDX + app.efe_draw_slide_x[k] * -1 + (app.efe_draw_st_time - app.efe_draw_time)*(app.efe_draw_slide_spd[k]), k*20, 
+					_fillRect(ofs_x-120 + app.efe_draw_slide_x[k] * -1 + (app.efe_draw_st_time - app.efe_draw_time)*(app.efe_draw_slide_spd[k]), k*20, 
 							1080 - (app.efe_draw_st_time - app.efe_draw_time)*(app.efe_draw_slide_spd[k]), 7);
-					_fillRect(ofs_x-KEY_ALL_WORK_IDX + app.efe_draw_slide_x[k] * -1 + (app.efe_draw_st_time - app.efe_draw_time)*(app.efe_draw_slide_spd[k])+4, k*20+7, 1080 - (app.efe_draw_st_time - app.efe_draw_time)*(app.efe_draw_slide_spd[k])-4, 7);
-					_fillRect(ofs_x-KEY_ALL_WORK_IDX + app.efe_draw_slide_x[k] * -1 + (app.efe_draw_st_time - app.efe_draw_time)*(app.efe_draw_slide_spd[k])+8, k*20+14, 1080 - (app.efe_draw_st_time - app.efe_draw_time)*(app.efe_draw_slide_spd[k])-8, 6);
+					_fillRect(ofs_x-120 + app.efe_draw_slide_x[k] * -1 + (app.efe_draw_st_time - app.efe_draw_time)*(app.efe_draw_slide_spd[k])+4, k*20+7, 1080 - (app.efe_draw_st_time - app.efe_draw_time)*(app.efe_draw_slide_spd[k])-4, 7);
+					_fillRect(ofs_x-120 + app.efe_draw_slide_x[k] * -1 + (app.efe_draw_st_time - app.efe_draw_time)*(app.efe_draw_slide_spd[k])+8, k*20+14, 1080 - (app.efe_draw_st_time - app.efe_draw_time)*(app.efe_draw_slide_spd[k])-8, 6);
 				}else {
-					_fillRect(ofs_x-KEY_ALL_WORK_IDX + app.efe_draw_slide_x[k] * -1 + (app.efe_draw_st_time - app.efe_draw_time)*(app.efe_draw_slide_spd[k])+8, k*20, 
+					_fillRect(ofs_x-120 + app.efe_draw_slide_x[k] * -1 + (app.efe_draw_st_time - app.efe_draw_time)*(app.efe_draw_slide_spd[k])+8, k*20, 
 							1080 - (app.efe_draw_st_time - app.efe_draw_time)*(app.efe_draw_slide_spd[k])-8, 6);
-					_fillRect(ofs_x-KEY_ALL_WORK_IDX + app.efe_draw_slide_x[k] * -1 + (app.efe_draw_st_time - app.efe_draw_time)*(app.efe_draw_slide_spd[k])+4, k*20+6, 1080 - (app.efe_draw_st_time - app.efe_draw_time)*(app.efe_draw_slide_spd[k])-4, 7);
-					_fillRect(ofs_x-KEY_ALL_WORK_IDX + app.efe_draw_slide_x[k] * -1 + (app.efe_draw_st_time - app.efe_draw_time)*(app.efe_draw_slide_spd[k]), k*20+13, 
+					_fillRect(ofs_x-120 + app.efe_draw_slide_x[k] * -1 + (app.efe_draw_st_time - app.efe_draw_time)*(app.efe_draw_slide_spd[k])+4, k*20+6, 1080 - (app.efe_draw_st_time - app.efe_draw_time)*(app.efe_draw_slide_spd[k])-4, 7);
+					_fillRect(ofs_x-120 + app.efe_draw_slide_x[k] * -1 + (app.efe_draw_st_time - app.efe_draw_time)*(app.efe_draw_slide_spd[k]), k*20+13, 
 							1080 - (app.efe_draw_st_time - app.efe_draw_time)*(app.efe_draw_slide_spd[k]), 7);
 				}
 			}
@@ -754,7 +754,7 @@ public partial class gameSystem {
 				;
 			}else if(t_ofs < 3+8) {
 				t_ofs -= 3;
-				SprReqSubF(shared_data.all_img[KEY_DIR_25], ofs_x+0, ofs_y+0, ((t_ofs%2)*SYS_KEY_BUTTON_ON), t_ofs/2*128, SYS_KEY_BUTTON_ON, 128, 0,0,(h+2)/256.0f, (w+2)/128.0f, 0, -1, 0, 100, 100);
+				SprReqSubF(shared_data.all_img[39], ofs_x+0, ofs_y+0, ((t_ofs%2)*SYS_KEY_BUTTON_ON), t_ofs/2*128, SYS_KEY_BUTTON_ON, 128, 0,0,(h+2)/256.0f, (w+2)/128.0f, 0, -1, 0, 100, 100);
 			}else {
 				__setColor(app, 0);
 				_fillRect(0, 0, 960, 640);

@@ -23,8 +23,8 @@ public partial class gameSystem
 		set_screen_size();
 		game_sys_init();
 		// 起動画面 (最初のフレームから描く; init_start_end が解放する)
-		image_set_tbl(KEY_DIR_1);
-		image_set_tbl(KEY_DIR_2);
+		image_set_tbl(15);
+		image_set_tbl(16);
 	}
 
 	//----------------------------------------------------------------

@@ -217,7 +217,7 @@ public partial class gameSystem
 	int[] mon_zukan_kaihou_tbl = { 2, 0, 0 };	// 草原 (見出し -2): いつも解放
 
 	// 宝箱の画像切り替え
-	int[] itemNumTbxTbl = new int[KEY_DIR_18];	// 画面内の宝箱のアイテム番号
+	int[] itemNumTbxTbl = new int[32];	// 画面内の宝箱のアイテム番号
 	int itemNumTbxTblMax;
 	private ItemTbxPicChangeTbl[] itemTbxPicChangeTbl = new ItemTbxPicChangeTbl[0];	// 絵の変わる宝箱の中身 (無し)
 
@@ -557,7 +557,7 @@ public partial class gameSystem
 		}
 
 		// 積まれた画面 (一番上) の操作, 戻るでその画面の ret
-		if ((app.mnuFlg & KEY_DIR_2) != 0) {
+		if ((app.mnuFlg & 16) != 0) {
 			if (delegate_idx > 0) {
 				if ((app.mnuFlg & 0x2000) != 0) { menu_item_use_ctrl(app); return; }	// 技能の使用 (gameSystem_menu_item.cs)
 				if (((app.joyTrg & _KEY_DIR_SOFT1) != 0 || menu_ret_req_flg != 0) && menu_ret_cancel_flg == 0) {
@@ -565,15 +565,15 @@ public partial class gameSystem
 					menu_ret_snd_cancel_flg = 0;
 					menu_exec(app, 2);
 					if (menu_ret_snd_cancel_flg == 0) {
-						snd_req_sub(app, KEY_DIR_10, 1);
+						snd_req_sub(app, 24, 1);
 					}
 					menu_ret_snd_cancel_flg = 0;
 				} else {
 					menu_exec(app, 0);
 				}
 			}
-			if (delegate_idx == 0 && (app.mnuFlg & KEY_DIR_18) != 0) {
-				app.mnuFlg = (short)(app.mnuFlg & ~KEY_DIR_2);
+			if (delegate_idx == 0 && (app.mnuFlg & 32) != 0) {
+				app.mnuFlg = (short)(app.mnuFlg & ~16);
 				app.map_rewrite_flg = 1;
 				app.sftKeyChg = 3;
 				app.sub_cock_draw_cancel_flg = 0;
@@ -586,7 +586,7 @@ public partial class gameSystem
 			}
 			return;
 		}
-		if ((app.mnuFlg & KEY_DIR_18) == 0) {
+		if ((app.mnuFlg & 32) == 0) {
 			return;
 		}
 
@@ -599,28 +599,28 @@ public partial class gameSystem
 		} else if ((app.joyTrg & _KEY_DIR_SELECT) != 0) {
 			flg = 1;
 		} else if ((app.joyTrg & _KEY_DIR_SOFT1) != 0) {
-			snd_req_sub(app, KEY_DIR_10, 1);
+			snd_req_sub(app, 24, 1);
 			app.menu_act_time = 13;
 			app.sftKeyChg = 0;
 			return;
 		} else if ((trg & (1L << 36)) != 0) {
-			snd_req_sub(app, KEY_DIR_10, 1);
-			app.mnuFlg = (short)(app.mnuFlg | KEY_DIR_2);
+			snd_req_sub(app, 24, 1);
+			app.mnuFlg = (short)(app.mnuFlg | 16);
 			app.sftKeyChg = 3;
 			menu_rireki_init(app);
 			return;
 		} else if ((trg & (1L << 37)) != 0) {
-			snd_req_sub(app, KEY_DIR_10, 1);
+			snd_req_sub(app, 24, 1);
 			reward_req_stat = 1;
 			return;
 		} else if ((trg & (1L << 39)) != 0) {
-			snd_req_sub(app, KEY_DIR_10, 1);
+			snd_req_sub(app, 24, 1);
 			twitter_req(app, 0);
 			return;
 		} else {
 			k = sel_ctrl(app);
 			if (k != app.selMnu) {
-				snd_req_sub(app, KEY_DIR_9, 1);
+				snd_req_sub(app, 23, 1);
 				app.selMnu = (sbyte)k;
 			}
 		}
@@ -631,11 +631,11 @@ public partial class gameSystem
 		k = app.selMnu;
 		// 鍵のかかったアイコン (gameSystem_menu_main_yuka.cs と同じ条件)
 		if ((shared_data.crack_flg != 0 && k == 9) || main_menu_lock_chk(app, k) == 0) {
-			snd_req_sub(app, KEY_DIR_9, 1);
+			snd_req_sub(app, 23, 1);
 			return;
 		}
-		snd_req_sub(app, KEY_DIR_10, 1);
-		app.mnuFlg = (short)(app.mnuFlg | KEY_DIR_2);
+		snd_req_sub(app, 24, 1);
+		app.mnuFlg = (short)(app.mnuFlg | 16);
 		app.not_flip_cnt = 1;
 		switch (k) {
 		case 0:	menu_item_init(app);		break;	// アイテム
@@ -781,7 +781,7 @@ public partial class gameSystem
 			add_menu(menu_help_ctrl, menu_help_draw, menu_help_ret);
 			app.sub_cock_draw_cancel_flg = 1;
 		} else {
-			app.gamPha = KEY_DIR_4;
+			app.gamPha = 18;
 		}
 		push_btn_mode_init(app);
 	}
@@ -799,25 +799,25 @@ public partial class gameSystem
 				if ((app.joyOldOffTrg & (0x3fL << 14)) != 0) {
 					i = app.help_idx_sta + get_sc_key_idx(app.joyOldOffTrg & (0x3fL << 14));
 					if (i < max) {
-						snd_req_sub(app, KEY_DIR_10, 1);
+						snd_req_sub(app, 24, 1);
 						app.help_idx = (sbyte)i;
 						app.help_sub_idx = 0;
 						app.selSubMnu = 1;
 					}
 				} else if ((app.joyOldOffTrg & (1L << 20)) != 0 && app.help_idx_sta > 0) {
-					snd_req_sub(app, KEY_DIR_9, 1);
+					snd_req_sub(app, 23, 1);
 					app.help_idx_sta -= 6;
 					app.help_idx = (sbyte)app.help_idx_sta;
 				} else if ((app.joyOldOffTrg & (1L << 21)) != 0 && app.help_idx_sta + 6 < max) {
-					snd_req_sub(app, KEY_DIR_9, 1);
+					snd_req_sub(app, 23, 1);
 					app.help_idx_sta += 6;
 					app.help_idx = (sbyte)app.help_idx_sta;
 				} else if ((app.joyTrg & _KEY_DIR_SELECT) != 0) {
-					snd_req_sub(app, KEY_DIR_10, 1);
+					snd_req_sub(app, 24, 1);
 					app.help_sub_idx = 0;
 					app.selSubMnu = 1;
 				} else if ((app.joyCnt & 9) != 0) {
-					snd_req_sub(app, KEY_DIR_9, 1);
+					snd_req_sub(app, 23, 1);
 					i = app.help_idx + (((app.joyCnt & 8) != 0) ? 1 : -1);
 					if (i < 0) {
 						i = max - 1;
@@ -831,12 +831,12 @@ public partial class gameSystem
 				page_max = help_page_tbl[app.help_idx].Length;
 				if ((app.joyOldOffTrg & (1L << 20)) != 0 || (app.joyCnt & 128) != 0) {
 					if (app.help_sub_idx > 0) {
-						snd_req_sub(app, KEY_DIR_9, 1);
+						snd_req_sub(app, 23, 1);
 						app.help_sub_idx--;
 					}
 				} else if ((app.joyOldOffTrg & (1L << 21)) != 0 || (app.joyCnt & 64) != 0 || (app.joyTrg & _KEY_DIR_SELECT) != 0) {
 					if (app.help_sub_idx < page_max - 1) {
-						snd_req_sub(app, KEY_DIR_9, 1);
+						snd_req_sub(app, 23, 1);
 						app.help_sub_idx++;
 					}
 				}
@@ -855,7 +855,7 @@ public partial class gameSystem
 				app.title_jump = 0;
 				app.title_menu_end_flg = 0;
 			} else if ((app.joyTrg & _KEY_DIR_SOFT1) != 0) {
-				snd_req_sub(app, KEY_DIR_10, 1);
+				snd_req_sub(app, 24, 1);
 				if (app.selSubMnu != 0) {
 					app.selSubMnu = 0;
 				} else {
@@ -876,12 +876,12 @@ public partial class gameSystem
 		int page_max;
 
 		window_draw(app, 6, 8, 948, 104, 8192, 0, 100);
-		window_draw(app, 72, 117, 816, 436, KEY_DIR_18, 0, 100);
+		window_draw(app, 72, 117, 816, 436, 32, 0, 100);
 		__setColor(app, 0xffffff);
 		setShadowColor(app, 0);
 		if (app.selSubMnu == 0) {
-			drawString_sub(app, "ヘルプ", 480, KEY_DIR_2, 9);
-			drawString_sub(app, "見たい項目を選んでください。", 480, KEY_DIR_2 + KEY_DIR_16, 9);
+			drawString_sub(app, "ヘルプ", 480, 16, 9);
+			drawString_sub(app, "見たい項目を選んでください。", 480, 16 + 30, 9);
 			for (i = 0; i < 6; i++) {
 				idx = app.help_idx_sta + i;
 				if (idx >= help_title_tbl.Length) {
@@ -915,8 +915,8 @@ public partial class gameSystem
 		} else {
 			page = help_page_tbl[app.help_idx][app.help_sub_idx];
 			page_max = help_page_tbl[app.help_idx].Length;
-			drawString_sub(app, help_title_tbl[app.help_idx], 480, KEY_DIR_2, 9);
-			drawString_sub(app, string.Format("{0}／{1}", get_str_large_num(app, app.help_sub_idx + 1, 1), get_str_large_num(app, page_max, 1)), 480, KEY_DIR_2 + KEY_DIR_16, 9);
+			drawString_sub(app, help_title_tbl[app.help_idx], 480, 16, 9);
+			drawString_sub(app, string.Format("{0}／{1}", get_str_large_num(app, app.help_sub_idx + 1, 1), get_str_large_num(app, page_max, 1)), 480, 16 + 30, 9);
 			__setColor(app, 0x493324);
 			for (i = 0; i < page.Length; i++) {
 				drawString_sub(app, page[i], 110, 140 + i * 48, 0);
@@ -950,8 +950,8 @@ public partial class gameSystem
 	}
 
 	//-------------------------------------------------------------------------
-	// 操作位置設定: パッド (システム画像 2) を selEqu, genCnt (KEY_DIR_30, 340 からのずれ) に描き,
-	// 右の 4 項目 (キー 14～17: 決定, 元に戻す, 大きさ sys_save[KEY_DIR_30], 透明度 sys_save[141])
+	// 操作位置設定: パッド (システム画像 2) を selEqu, genCnt (44, 340 からのずれ) に描き,
+	// 右の 4 項目 (キー 14～17: 決定, 元に戻す, 大きさ sys_save[44], 透明度 sys_save[141])
 	//-------------------------------------------------------------------------
 	void menu_setting_draw(GameLib app)
 	{
@@ -959,30 +959,30 @@ public partial class gameSystem
 		string[] str = {
 			"決定",
 			"元に戻す",
-			"大きさ　" + get_str_large_num(app, app.sys_save[KEY_DIR_30], 1) + "％",
+			"大きさ　" + get_str_large_num(app, app.sys_save[44], 1) + "％",
 			"透明度　" + get_str_large_num(app, app.sys_save[141], 1) + "％",
 		};
 
 		window_draw(app, 6, 8, 948, 104, 8192, 0, 100);
 		__setColor(app, 0xffffff);
 		setShadowColor(app, 0);
-		drawString_sub(app, "方向パッドをドラッグして", 480, KEY_DIR_2, 9);
-		drawString_sub(app, "好きな位置に動かしてください。", 480, KEY_DIR_2 + KEY_DIR_16, 9);
+		drawString_sub(app, "方向パッドをドラッグして", 480, 16, 9);
+		drawString_sub(app, "好きな位置に動かしてください。", 480, 16 + 30, 9);
 
 		// パッドを動かせる範囲 (左半分)
-		fillRectRGB(KEY_DIR_16, 170, 470 - KEY_DIR_16, 610 - 170, 0x3fffffff, 0, 1);
+		fillRectRGB(30, 170, 470 - 30, 610 - 170, 0x3fffffff, 0, 1);
 		sys_key_req(KEY_DIR_ANA_ALL2, 0, 160, 480, 480, 1, 2);
 
 		sc = 100;
 		w = get_sys_image_size(2, 0);
 		h = get_sys_image_size(2, 1);
-		if (app.sys_save[KEY_DIR_14] == 3 || app.sys_save[KEY_DIR_28] == 1) {
-			sc = KEY_ALL_WORK_IDX;
+		if (app.sys_save[28] == 3 || app.sys_save[42] == 1) {
+			sc = 120;
 		}
-		SprReqSub(shared_data.sys_tex_font[2], KEY_DIR_30 + app.selEqu, 340 + app.genCnt, -1, -1, -1, -1, 0, 0, sc, sc, 0, -1, 0, app.sys_save[KEY_DIR_30], 100);
+		SprReqSub(shared_data.sys_tex_font[2], 44 + app.selEqu, 340 + app.genCnt, -1, -1, -1, -1, 0, 0, sc, sc, 0, -1, 0, app.sys_save[44], 100);
 		if (app.selItm != 0) {
 			// キーで移動中
-			draw_win_cur_area(app, KEY_DIR_30 + app.selEqu - 4, 340 + app.genCnt - 4, w * sc / 100 + 8, h * sc / 100 + 8, 16384, 0);
+			draw_win_cur_area(app, 44 + app.selEqu - 4, 340 + app.genCnt - 4, w * sc / 100 + 8, h * sc / 100 + 8, 16384, 0);
 		}
 
 		for (i = 0; i < 4; i++) {
@@ -1050,10 +1050,10 @@ public partial class gameSystem
 		int ret = menu_flick_chk(app, app.selGrp, max - 1);
 
 		if (ret == 0) {
-			ret = page_window_touch_ctrl(app, 480, 286, KEY_DIR_14, KEY_DIR_22, max, app.selGrp);
+			ret = page_window_touch_ctrl(app, 480, 286, 28, 36, max, app.selGrp);
 			if (ret > 0) {
 				if (ret - 1 != app.selGrp) {
-					snd_req_sub(app, KEY_DIR_10, 1);
+					snd_req_sub(app, 24, 1);
 					menu_flick_set(app, ret - 1, app.selGrp, 1, 0);
 				} else {
 					page_window_touch_init(app);
@@ -1065,19 +1065,19 @@ public partial class gameSystem
 				}
 				n = app.selGrp * 5 + app.selOpt + 1;
 				if (n <= num && rireki_trophy_stat(app, n) == 1) {
-					snd_req_sub(app, KEY_DIR_10, 1);
+					snd_req_sub(app, 24, 1);
 					app.scr_hensu[trophy_housyuu_hen_get(n - 1)] = 1;
 					hen_gold_add(app, trophy_housyuu_gold_tbl[n - 1]);
 					dialog(app, "報酬として" + get_str_large_num(app, trophy_housyuu_gold_tbl[n - 1], 1) + "ゴールドを受け取った！");
 				}
 			} else if ((app.joyCnt & 9L) != 0L) {
 				// 上 (1)・下 (8) で行, 右 (64)・左 (128) でページ
-				snd_req_sub(app, KEY_DIR_9, 1);
+				snd_req_sub(app, 23, 1);
 				app.selOpt = (app.selOpt + (((app.joyCnt & 8L) != 0L) ? 1 : 4)) % 5;
 			} else if ((app.joyCnt & 192L) != 0L) {
 				i = ((app.joyCnt & 64L) != 0L) ? 1 : -1;
 				if (app.selGrp + i >= 0 && app.selGrp + i < max) {
-					snd_req_sub(app, KEY_DIR_9, 1);
+					snd_req_sub(app, 23, 1);
 					app.menu_pos_add_x = 0;
 					app.menu_pos_spd_x = -i;
 				}
@@ -1105,18 +1105,18 @@ public partial class gameSystem
 		int x = app.menu_pos_add_x;
 
 		window_draw(app, 6, 8, 780, 104, 8192, 0, 100);
-		window_draw(app, 72, 117, 816, 436, KEY_DIR_18, 0, 100);
+		window_draw(app, 72, 117, 816, 436, 32, 0, 100);
 		__setColor(app, 0xffffff);
 		setShadowColor(app, 0);
-		drawString_sub(app, "記録", 396, KEY_DIR_2, 9);
-		drawString_sub(app, "これまでの冒険の記録です。", 396, KEY_DIR_2 + KEY_DIR_16, 9);
+		drawString_sub(app, "記録", 396, 16, 9);
+		drawString_sub(app, "これまでの冒険の記録です。", 396, 16 + 30, 9);
 		__setColor(app, 0x493324);
 		drawString_sub(app, "倒した敵", 110, 160, 0);
 		drawString_sub(app, get_str_large_num(app, sint_get(app, app.scr_hensu, 1260), 1), 700, 160, 1);
 		drawString_sub(app, "開けた宝箱", 110, 230, 0);
 		drawString_sub(app, get_str_large_num(app, app.scr_hensu[1267], 1) + "／" + get_str_large_num(app, app.genCnt, 1), 700, 230, 1);
 		drawString_sub(app, "トロフィー", 110, 280, 0);
-		page_window_draw(app, 480, 286, KEY_DIR_14, KEY_DIR_22, max, app.selGrp, app.menu_pos_add_x, 960);
+		page_window_draw(app, 480, 286, 28, 36, max, app.selGrp, app.menu_pos_add_x, 960);
 		for (i = 0; i < 5; i++) {
 			n = app.selGrp * 5 + i + 1;
 			if (n > num) {

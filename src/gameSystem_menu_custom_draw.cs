@@ -231,7 +231,7 @@ public partial class gameSystem {
 	{
 		int i, j, w, h, option;
 		int i_work;
-		int[] ket_list = new int[]{KEY_DIR_19, KEY_DIR_20, KEY_DIR_MOVE};
+		int[] ket_list = new int[]{33, 34, 49};
 		string[] dr = new string[]{"武器の強化", "付与効果の移植", "お気に入り設定"};
 		int[] fram = new int[]{109, 100, 103, 100, 213, 90};
 
@@ -245,21 +245,21 @@ public partial class gameSystem {
 				option = SYS_KEY_BUTTON_ON;
 				j = 100;
 				// Only the selected card gets the highlight flag 0x4000. Its colour value replaces
-				// 100 only when sys_save[KEY_DIR_17] is set and selOptSta is 0.
+				// 100 only when sys_save[31] is set and selOptSta is 0.
 				if(i == app.selGrp)
 				{
 					option |= 0x4000;
 					__setColor(app, 0xffff00);
-					if(app.sys_save[KEY_DIR_17] != 0 && app.selOptSta == 0){
+					if(app.sys_save[31] != 0 && app.selOptSta == 0){
 						j = icade_col_par_get();
 					}
 				}
 
-				window_draw(app, w, h, 240, KEY_SENSOR_INIT, option, 1, j);
+				window_draw(app, w, h, 240, 54, option, 1, j);
 
-				drawString_sub(app, dr[i], w + 140, h + KEY_DIR_8, 9);
+				drawString_sub(app, dr[i], w + 140, h + 22, 9);
 
-				draw_ptn_sub(app, fram[i * 2], ((w + KEY_DIR_5)), h + 14, fram[i * 2 + 1], fram[i * 2 + 1], 0);
+				draw_ptn_sub(app, fram[i * 2], ((w + 19)), h + 14, fram[i * 2 + 1], fram[i * 2 + 1], 0);
 
 				sys_key_req(14 + i, w, h, 274, 70, 1, 2);
 			}
@@ -281,20 +281,20 @@ public partial class gameSystem {
 			draw_ptn_sub2(app, 510, 255, 9, 100, 100, 0, 100, 0, 0, 0, 0, 0, 0, 0);
 			draw_ptn(app, 510, 252, 6);
 
-			window_draw(app, 0, KEY_DIR_MAX, 960, 82, 0x100001, 0, 100);
-			window_draw(app, 72, 140, 816, 400, KEY_DIR_18, 0, 100);
+			window_draw(app, 0, 56, 960, 82, 0x100001, 0, 100);
+			window_draw(app, 72, 140, 816, 400, 32, 0, 100);
 
-			window_draw(app, 224, 507, 508, KEY_DIR_9,SYS_KEY_BUTTON_MOVE_END, 0, 100);
+			window_draw(app, 224, 507, 508, 23,SYS_KEY_BUTTON_MOVE_END, 0, 100);
 			window_draw(app, 0, 543, 960, 110, 4, 2, 100);
 
 			__setColor(app, 0x493324);
 			if(app.selGrp == 2)
 			{
-				drawString_sub(app, "お気に入り武器", 480, KEY_DIR_7, 1);
+				drawString_sub(app, "お気に入り武器", 480, 21, 1);
 			}
 			else
 			{
-				drawString("ベース武器：", 278, KEY_DIR_5);
+				drawString("ベース武器：", 278, 19);
 			}
 
 			// The drag area covers the whole screen, shifted by the screen offset.
@@ -331,14 +331,14 @@ public partial class gameSystem {
 
 						if((i == 1 && custom_all_active_chk(app) == 0) || (i != 1 && app.shop_all_price > 0))
 						{
-							sys_key_req(KEY_DIR_6 + i, 72 + i * 110 , 566, 95, KEY_DIR_ANA_ALL, 1, 2);
+							sys_key_req(KEY_DIR_6 + i, 72 + i * 110 , 566, 95, 50, 1, 2);
 						}
 					}
 				}
 				else
 				{
-					window_draw(app, KEY_DIR_30, 69, 872, KEY_DIR_MAX, KEY_DIR_2, 0, 100);
-					window_draw(app, 320, 570, 320, KEY_DIR_30, KEY_DIR_2, 0, 100);
+					window_draw(app, 44, 69, 872, 56, 16, 0, 100);
+					window_draw(app, 320, 570, 320, 44, 16, 0, 100);
 
 					__setColor(app, 0xffffff);
 					draw_ptn(app, 141, 331, 578);
@@ -374,7 +374,7 @@ public partial class gameSystem {
 						{
 							// Each item owns two description lines: entry 120 reads table rows 240
 							// and 241.
-							drawString_sub(app, get_quest_setumei_chg(app, item_setumei_tbl[(option << 1) + i]), 480, 74 + i * KEY_DIR_14,    9);
+							drawString_sub(app, get_quest_setumei_chg(app, item_setumei_tbl[(option << 1) + i]), 480, 74 + i * 28,    9);
 						}
 					}
 
@@ -382,10 +382,10 @@ public partial class gameSystem {
 			
 				if(app.selEqu == 2)
 				{
-					window_draw(app, 74, 62, 150, KEY_DIR_26, KEY_DIR_18,  2, 100);
-					window_draw(app, 74, 104, 150, KEY_DIR_14, SYS_KEY_BUTTON_OFF,  2, 100);
+					window_draw(app, 74, 62, 150, 40, 32,  2, 100);
+					window_draw(app, 74, 104, 150, 28, SYS_KEY_BUTTON_OFF,  2, 100);
 
-					wep_name_draw(app, app.have_item_list[app.itemIdx], 398, KEY_DIR_5, 0, 0);
+					wep_name_draw(app, app.have_item_list[app.itemIdx], 398, 19, 0, 0);
 
 					if(app.have_item_list[app.itemIdx] >= 180)
 					{
@@ -400,7 +400,7 @@ public partial class gameSystem {
 						i = (app.scr_hensu[1860 + app.have_item_list[app.itemIdx]] >> 8) & 0xff;
 					}
 					
-					draw_ptn_sub2(app, option, 88, 65, KEY_DIR_ANA_ALL, KEY_DIR_ANA_ALL, 0,100, 100, 0, 0, 0, 0, 0, 0);
+					draw_ptn_sub2(app, option, 88, 65, 50, 50, 0,100, 100, 0, 0, 0, 0, 0, 0);
 
 					draw_ptn(app, 275, 85, 113);
 
@@ -457,11 +457,11 @@ public partial class gameSystem {
 					if(app.menu_flick_jump_idx >= 0){
 						// Page count is a ceiling division: 13 entries give 3 pages, 12 give 2, 0
 						// give 0.
-						page_window_draw(app, 480, 150, KEY_DIR_14, KEY_DIR_22,(app.mnuMax + 6 - 1) / 6, app.menu_flick_jump_idx / 6,0, 960);
+						page_window_draw(app, 480, 150, 28, 36,(app.mnuMax + 6 - 1) / 6, app.menu_flick_jump_idx / 6,0, 960);
 					}else{
-						page_window_draw(app, 480, 150, KEY_DIR_14, KEY_DIR_22,(app.mnuMax + 6 - 1) / 6, app.menu_idx_start / 6, app.menu_pos_add_x, 960);
+						page_window_draw(app, 480, 150, 28, 36,(app.mnuMax + 6 - 1) / 6, app.menu_idx_start / 6, app.menu_pos_add_x, 960);
 					}
-					item_list_draw2(app, 77, 180, 400, 104, 403, 107, app.shop_item_list, item_nam_tbl, app.menu_idx_start, 6, app.mnuMax, 2, app.menu_csr, 0, KEY_DIR_2, 0, 14);
+					item_list_draw2(app, 77, 180, 400, 104, 403, 107, app.shop_item_list, item_nam_tbl, app.menu_idx_start, 6, app.mnuMax, 2, app.menu_csr, 0, 16, 0, 14);
 
 					if(app.mnuMax > 6){
 						menu_allow_draw(app,10, 892, 310);
@@ -471,13 +471,13 @@ public partial class gameSystem {
 				{
 
 					if(app.menu_flick_jump_idx >= 0){
-						page_window_draw(app, 480, 150, KEY_DIR_14, KEY_DIR_22,(app.have_item_list_max + 6 - 1) / 6, app.menu_flick_jump_idx / 6,0, 960);
+						page_window_draw(app, 480, 150, 28, 36,(app.have_item_list_max + 6 - 1) / 6, app.menu_flick_jump_idx / 6,0, 960);
 					}else{
-						page_window_draw(app, 480, 150, KEY_DIR_14, KEY_DIR_22,(app.have_item_list_max + 6 - 1) / 6, app.itemIdxSta / 6, app.menu_pos_add_x, 960);
+						page_window_draw(app, 480, 150, 28, 36,(app.have_item_list_max + 6 - 1) / 6, app.itemIdxSta / 6, app.menu_pos_add_x, 960);
 					}
 					if(app.selGrp == 2)
 					{
-						item_list_draw2(app, 77, 180, 400, 104, 403, 107, app.have_item_list, item_nam_tbl, app.itemIdxSta, 6, app.have_item_list_max, 2, app.itemIdx, 0, KEY_DIR_1, 0, 14);
+						item_list_draw2(app, 77, 180, 400, 104, 403, 107, app.have_item_list, item_nam_tbl, app.itemIdxSta, 6, app.have_item_list_max, 2, app.itemIdx, 0, 15, 0, 14);
 					}
 					else
 					{
@@ -493,7 +493,7 @@ public partial class gameSystem {
 
 					if(app.selSys < 3)
 					{
-						sel_window_draw(app, 5, 220, menu_sel_str_tbl[KEY_DIR_21], menu_sel_ans_str_tbl[KEY_DIR_21], 2, app.selAsk, KEY_DIR_10, 0);
+						sel_window_draw(app, 5, 220, menu_sel_str_tbl[35], menu_sel_ans_str_tbl[35], 2, app.selAsk, KEY_DIR_10, 0);
 
 						__setColor(app, 0xff0000);
 
@@ -510,7 +510,7 @@ public partial class gameSystem {
 			{
 				if(app.selEqu == 2)
 				{
-					wep_name_draw(app, app.have_item_list[app.itemIdx], 398, KEY_DIR_5, 0, 0);
+					wep_name_draw(app, app.have_item_list[app.itemIdx], 398, 19, 0, 0);
 
 					if(app.have_item_list[app.itemIdx] >= 180)
 					{
@@ -526,11 +526,11 @@ public partial class gameSystem {
 					wep_option_draw(app, 244, 66, i, 2, 100);
 
 					if(app.menu_flick_jump_idx >= 0){
-						page_window_draw(app, 480, 150, KEY_DIR_14, KEY_DIR_22,(app.mnuMax + 6 - 1) / 6, app.menu_flick_jump_idx / 6,0, 960);
+						page_window_draw(app, 480, 150, 28, 36,(app.mnuMax + 6 - 1) / 6, app.menu_flick_jump_idx / 6,0, 960);
 					}else{
-						page_window_draw(app, 480, 150, KEY_DIR_14, KEY_DIR_22,(app.mnuMax + 6 - 1) / 6, app.menu_idx_start / 6, app.menu_pos_add_x, 960);
+						page_window_draw(app, 480, 150, 28, 36,(app.mnuMax + 6 - 1) / 6, app.menu_idx_start / 6, app.menu_pos_add_x, 960);
 					}
-					item_list_draw2(app, 77, 180, 400, 104, 403, 107, app.shop_item_list, item_nam_tbl, app.menu_idx_start, 6, app.mnuMax, 2, app.menu_csr, 0, KEY_DIR_3, 0, 14);
+					item_list_draw2(app, 77, 180, 400, 104, 403, 107, app.shop_item_list, item_nam_tbl, app.menu_idx_start, 6, app.mnuMax, 2, app.menu_csr, 0, 17, 0, 14);
 
 					if(app.mnuMax > 6){
 						menu_allow_draw(app,10, 892, 310);
@@ -538,8 +538,8 @@ public partial class gameSystem {
 				}
 				else
 				{
-					window_draw(app, KEY_DIR_30, 69, 872, KEY_DIR_MAX, KEY_DIR_2, 0, 100);
-					window_draw(app, 320, 570, 320, KEY_DIR_30, KEY_DIR_2, 0, 100);
+					window_draw(app, 44, 69, 872, 56, 16, 0, 100);
+					window_draw(app, 320, 570, 320, 44, 16, 0, 100);
 
 					__setColor(app, 0xffffff);
 					draw_ptn(app, 141, 331, 578);
@@ -549,9 +549,9 @@ public partial class gameSystem {
 					drawString_sub(app, "：ロック解除", 502, 581, 8);
 
 					if(app.menu_flick_jump_idx >= 0){
-						page_window_draw(app, 480, 150, KEY_DIR_14, KEY_DIR_22,(app.have_item_list_max + 6 - 1) / 6, app.menu_flick_jump_idx / 6,0, 960);
+						page_window_draw(app, 480, 150, 28, 36,(app.have_item_list_max + 6 - 1) / 6, app.menu_flick_jump_idx / 6,0, 960);
 					}else{
-						page_window_draw(app, 480, 150, KEY_DIR_14, KEY_DIR_22,(app.have_item_list_max + 6 - 1) / 6, app.itemIdxSta / 6, app.menu_pos_add_x, 960);
+						page_window_draw(app, 480, 150, 28, 36,(app.have_item_list_max + 6 - 1) / 6, app.itemIdxSta / 6, app.menu_pos_add_x, 960);
 					}
 					item_list_draw2(app, 77, 180, 400, 104, 403, 107, app.have_item_list, item_nam_tbl, app.itemIdxSta, 6, app.have_item_list_max, 2, app.itemIdx, 0, 14, 0, 14);
 					if(app.have_item_list_max > 6){
@@ -567,7 +567,7 @@ public partial class gameSystem {
 					option = 128;
 					i = 100;
 					__setColor(app, 0x493324);
-					if(app.selOpt != 0 && app.sys_save[KEY_DIR_17] != 0)
+					if(app.selOpt != 0 && app.sys_save[31] != 0)
 					{
 						option |= 0x4000;
 						i = icade_col_par_get();
@@ -593,7 +593,7 @@ public partial class gameSystem {
 						// selUse 0 means no filter. Otherwise the table value selects a name from
 						// add_para_name, one-based, except KEY_DIR_5 (19), which has its own
 						// label.
-						if(wep_para_use_tbl[app.selUse - 1] == KEY_DIR_5)
+						if(wep_para_use_tbl[app.selUse - 1] == 19)
 						{
 							drawString_sub_key(app, "通常攻撃ｶｳﾝﾀｰ", 146, 73,    1, KEY_DIR_6);
 						}
@@ -623,7 +623,7 @@ public partial class gameSystem {
 						
 						for(i = 0; i < 2; i++)
 						{
-							drawString_sub(app, get_quest_setumei_chg(app, item_setumei_tbl[(option << 1) + i]), 480, 74 + i * KEY_DIR_14,    9);
+							drawString_sub(app, get_quest_setumei_chg(app, item_setumei_tbl[(option << 1) + i]), 480, 74 + i * 28,    9);
 						}
 					}
 				}
@@ -635,7 +635,7 @@ public partial class gameSystem {
 					// message dialog.
 					if((app.selSys < 3) || (app.selSys >= 6))
 					{
-						window_draw(app, 0, KEY_DIR_MAX, 960, 82, 0x100001, 0, 100);
+						window_draw(app, 0, 56, 960, 82, 0x100001, 0, 100);
 						window_draw(app, 0, 476, 960, 82, 0x100001, 0, 100);
 
 						if(app.have_item_list[app.itemIdx] >= 180)
@@ -656,11 +656,11 @@ public partial class gameSystem {
 						if(app.shop_item_list[app.menu_csr] == 9999)
 						{
 							if(app.selSys == 6){
-								sel_window_draw_sub(app, 5, 220, menu_sel_str_tbl[KEY_DIR_MENU], menu_sel_ans_str_tbl[KEY_DIR_MENU], null, app.selPos, app.selItm,
+								sel_window_draw_sub(app, 5, 220, menu_sel_str_tbl[46], menu_sel_ans_str_tbl[46], null, app.selPos, app.selItm,
 									KEY_DIR_10, 0, 1, 0, 0, 0);
 
 							}else{
-								sel_window_draw(app, 5, 220, menu_sel_str_tbl[KEY_DIR_23], menu_sel_ans_str_tbl[KEY_DIR_23], 2, app.selAsk, KEY_DIR_10, 0);
+								sel_window_draw(app, 5, 220, menu_sel_str_tbl[37], menu_sel_ans_str_tbl[37], 2, app.selAsk, KEY_DIR_10, 0);
 							}
 
 
@@ -674,7 +674,7 @@ public partial class gameSystem {
 						}
 						else
 						{
-							sel_window_draw(app, 5, 220, menu_sel_str_tbl[KEY_DIR_22], menu_sel_ans_str_tbl[KEY_DIR_22], 2, app.selAsk, KEY_DIR_10, 0);
+							sel_window_draw(app, 5, 220, menu_sel_str_tbl[36], menu_sel_ans_str_tbl[36], 2, app.selAsk, KEY_DIR_10, 0);
 
 							__setColor(app, 0xffff00);
 
@@ -884,8 +884,8 @@ public partial class gameSystem {
 				{
 				case 11:
 				case 20:
-				case KEY_DIR_7:
-					ec = KEY_DIR_11;
+				case 21:
+					ec = 25;
 					break;
 				}
 

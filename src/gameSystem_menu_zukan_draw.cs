@@ -201,15 +201,15 @@ string[] otomon_memo = { "草原で仲間になったスライム。", "", "", "
 
 		if(app.otomon_zukan_flg==true){
 		  menu_senryaku_draw(app);
-		  window_draw(app,22,128,916,400,KEY_DIR_18,0,100);
-		  if(app.have_item_list[app.itemIdx]<KEY_DIR_22){
+		  window_draw(app,22,128,916,400,32,0,100);
+		  if(app.have_item_list[app.itemIdx]<36){
 		    //窓
 		    window_draw(app,39,141,528,348,8,0,100);
 		  }
 		}
 		else{
 		  //窓
-		  window_draw(app,20,10,920,620,KEY_DIR_18,0,100);
+		  window_draw(app,20,10,920,620,32,0,100);
 		}
 
 		// Entries of -1 and 9999 get neither a model nor details. 9999 is the entry the collection
@@ -226,10 +226,10 @@ string[] otomon_memo = { "草原で仲間になったスライム。", "", "", "
 		      i = 100;
 		      if(app.otomon_zukan_flg==true){
 			_cam.x = zukan_mon_cam_tbl[0,0];
-			if(app.have_item_list[app.itemIdx]>=KEY_DIR_22){
+			if(app.have_item_list[app.itemIdx]>=36){
 			  _cam.x = -2.8f;
 			}
-			else if(app.have_item_list[app.itemIdx]==KEY_DIR_23){
+			else if(app.have_item_list[app.itemIdx]==37){
 			  _cam.x = -3.1f;
 			}
 			_cam.y = zukan_mon_cam_tbl[0,1];
@@ -243,18 +243,18 @@ string[] otomon_memo = { "草原で仲間になったスライム。", "", "", "
 		      if(GSYS.cobj_data_obj[8]!=null) g3d_req(GSYS.cobj_data_obj[8]);
 
 		      draw3d_end();
-		      if(app.otomon_zukan_flg==true && app.have_item_list[app.itemIdx]>=KEY_DIR_22){
+		      if(app.otomon_zukan_flg==true && app.have_item_list[app.itemIdx]>=36){
 			DateTime now = System.DateTime.Now;
 		        // The frame steps when the current second's remainder equals genCnt2. genCnt2 is
 		        // then set one below the new remainder, wrapping to the top, so the next step
 		        // waits for that remainder to come round again. genFlg2 cycles 0 to 3.
-		        if(now.Second%(KEY_DIR_SC_UP-2)==app.genCnt2){//アニメーション間隔
+		        if(now.Second%(12-2)==app.genCnt2){//アニメーション間隔
 		          app.genFlg2++;
 		          if(app.genFlg2>3) app.genFlg2=0;
-		          app.genCnt2 = (System.DateTime.Now.Second%(KEY_DIR_SC_UP-2))-1;
-		          if(app.genCnt2<0) app.genCnt2 = app.genCnt2+KEY_DIR_SC_UP-2;
+		          app.genCnt2 = (System.DateTime.Now.Second%(12-2))-1;
+		          if(app.genCnt2<0) app.genCnt2 = app.genCnt2+12-2;
 		        }
-			if(app.have_item_list[app.itemIdx]==KEY_DIR_22) menu_bup_draw(app,300,114,5,app.genFlg2,0,100);
+			if(app.have_item_list[app.itemIdx]==36) menu_bup_draw(app,300,114,5,app.genFlg2,0,100);
 			else menu_bup_draw(app,210,124,5,app.genFlg2,0,100);
 		      }
 		    }
@@ -274,15 +274,15 @@ string[] otomon_memo = { "草原で仲間になったスライム。", "", "", "
 	          x=0;
 	          y=530;
 	          window_draw(app,x,y,960,110,4,0,100);//背景
-	          window_draw(app,x+92,y+12,776,KEY_DIR_9,SYS_KEY_BUTTON_MOVE_END,0,100);
-		  window_draw(app,x+146,y+45,672,KEY_SENSOR_INIT,KEY_DIR_2,0,100);
+	          window_draw(app,x+92,y+12,776,23,SYS_KEY_BUTTON_MOVE_END,0,100);
+		  window_draw(app,x+146,y+45,672,54,16,0,100);
 	        }
 	        else{
-	          x=KEY_DIR_6;
+	          x=20;
 	          y=10;
-	          window_draw(app,x,y,920,KEY_ALL_WORK_IDX,2*1024,0,100);
-		  drawLinePoly(x+KEY_DIR_8,y+KEY_DIR_18,x+KEY_DIR_8+612,y+KEY_DIR_18,0,0xd2c290,0);
-		  drawLinePoly(x+KEY_DIR_8,y+KEY_DIR_18+1,x+KEY_DIR_8+612,y+KEY_DIR_18+1,0,0xd2c290,0);
+	          window_draw(app,x,y,920,120,2*1024,0,100);
+		  drawLinePoly(x+22,y+32,x+22+612,y+32,0,0xd2c290,0);
+		  drawLinePoly(x+22,y+32+1,x+22+612,y+32+1,0,0xd2c290,0);
 	        }
 
 		__setColor(app,0x493324);
@@ -290,8 +290,8 @@ string[] otomon_memo = { "草原で仲間になったスライム。", "", "", "
 
 		// Unlike the details, the number is also drawn for -1 entries.
 		if(app.have_item_list[app.itemIdx] >= -1 && app.otomon_zukan_flg==false && app.have_item_list[app.itemIdx] != 9999){
-		  drawString("No.",x+KEY_DIR_18,y+KEY_DIR_SC_UP);
-		  draw_kazu_str_sub(app,zukan_no_get(app,app.itemIdx),3,x+KEY_DIR_18+KEY_DIR_ANA_ALL,y+KEY_DIR_SC_UP,0,0,10);
+		  drawString("No.",x+32,y+12);
+		  draw_kazu_str_sub(app,zukan_no_get(app,app.itemIdx),3,x+32+50,y+12,0,0,10);
 		}
 
 		if(app.have_item_list[app.itemIdx] > -1 && app.have_item_list[app.itemIdx] != 9999){
@@ -303,7 +303,7 @@ string[] otomon_memo = { "草原で仲間になったスライム。", "", "", "
 		    if(app.otomon_zukan_flg==true){
 		      //レベル表示
 		      __setColor(app,0xffffff);
-			setFont(0,KEY_DIR_6);
+			setFont(0,20);
 		      drawString_sub(app,"LV"    ,214,578,8);
 		      // The stored level is zero-based, so 1 is added for display. NEXT is only shown
 		      // below level 99; at 99 dashes are shown.
@@ -312,7 +312,7 @@ string[] otomon_memo = { "草原で仲間になったスライム。", "", "", "
 		      if(app.scr_hensu[3789+app.have_item_list[app.itemIdx]]+1<99){
 			draw_kazu_str_sub(app,app.scr_hensu[3827+app.have_item_list[app.itemIdx]],1,342,578,0,8,-1);
 		      }
-		      else minus_draw_str(app,342,578,2,1,8,KEY_DIR_2);
+		      else minus_draw_str(app,342,578,2,1,8,16);
 		      drawString_sub(app,"戦闘"    ,364,578,8);
 
 		      drawString_sub(app,"HP"    ,230,606,8);
@@ -346,18 +346,18 @@ string[] otomon_memo = { "草原で仲間になったスライム。", "", "", "
 			// Example: 7 gives full, full, full, half, empty.
 			if(ax*2<otomon_para_tbl[app.have_item_list[app.itemIdx]][7]){
 			  if(otomon_para_tbl[app.have_item_list[app.itemIdx]][7]-ax*2==1){
-			    draw_ptn_sub(app,KEY_DIR_22,608+ax*KEY_DIR_13,578,100,100,0);
-			    draw_ptn_sub(app,KEY_DIR_21,608+ax*KEY_DIR_13,578,100,100,0);
+			    draw_ptn_sub(app,36,608+ax*27,578,100,100,0);
+			    draw_ptn_sub(app,35,608+ax*27,578,100,100,0);
 			  }
-			  else draw_ptn_sub(app,KEY_DIR_20,608+ax*KEY_DIR_13,578,100,100,0);
+			  else draw_ptn_sub(app,34,608+ax*27,578,100,100,0);
 			}
-			else draw_ptn_sub(app,KEY_DIR_22,608+ax*KEY_DIR_13,578,100,100,0);
+			else draw_ptn_sub(app,36,608+ax*27,578,100,100,0);
 		      }
 		    }
 		    else{
 		      work = app.monster_dat_tbl[0][6];
 		      // Bit 1 of this field multiplies base HP by ten before any scaling.
-		      if((app.monster_dat_tbl[0][KEY_DIR_7]&1)!=0) work = work*10;
+		      if((app.monster_dat_tbl[0][21]&1)!=0) work = work*10;
 		      if(tougijyou_monster_chk(app.now_monster_group_tbl[0])==0){
                         int mul = 100;
                         // The difficulty parameter acts as a percentage. Example: base 500 with a
@@ -368,22 +368,22 @@ string[] otomon_memo = { "草原で仲間になったスライム。", "", "", "
 		      }
 		      // Clamped so the displayed value never exceeds eight digits.
 		      if(work>99999999) work=99999999;
-		      buf = string.Format("属性：{0}",zukan_zoku_name_tbl[app.monster_dat_tbl[0][KEY_DIR_SC_DN]]);
-		      drawString(buf,x+114,y+KEY_DIR_SC_UP);
-		      drawString("HP",x+228,y+KEY_DIR_SC_UP);
-		      if(app.have_item_list[app.itemIdx]==KEY_DIR_10){
-			drawString("∞",x+228+60,y+KEY_DIR_SC_UP);
+		      buf = string.Format("属性：{0}",zukan_zoku_name_tbl[app.monster_dat_tbl[0][13]]);
+		      drawString(buf,x+114,y+12);
+		      drawString("HP",x+228,y+12);
+		      if(app.have_item_list[app.itemIdx]==24){
+			drawString("∞",x+228+60,y+12);
 		      }
-		      else draw_kazu_str_sub(app,work,1,x+228+100,y+KEY_DIR_SC_UP,0,0,10);
+		      else draw_kazu_str_sub(app,work,1,x+228+100,y+12,0,0,10);
 		      i = j = 0;
 		      // Bit 2048 multiplies both EXP and gold by ten.
-		      if((app.monster_dat_tbl[0][KEY_DIR_7]&2048)!=0){
+		      if((app.monster_dat_tbl[0][21]&2048)!=0){
 		    	i = (app.monster_dat_tbl[0][14])*(100+0)/100*10;
-		    	j = j+(app.monster_dat_tbl[0][KEY_DIR_1]-0)*(100+0)/100*10;
+		    	j = j+(app.monster_dat_tbl[0][15]-0)*(100+0)/100*10;
 		      }
 		      else{
 		    	i = (app.monster_dat_tbl[0][14])*(100+0)/100;
-		    	j = j+(app.monster_dat_tbl[0][KEY_DIR_1]-0)*(100+0)/100;
+		    	j = j+(app.monster_dat_tbl[0][15]-0)*(100+0)/100;
 		      }
 		      // Flag 140 at 2 adds 25 percent and at 3 adds 50 percent, truncated. Example: 41 EXP
 		      // gives 51 or 61.
@@ -395,44 +395,44 @@ string[] otomon_memo = { "草原で仲間になったスライム。", "", "", "
 		      	i = i*150/100;
 		    	j = j*150/100;
 		      }
-		      drawString("EXP",x+366,y+KEY_DIR_SC_UP);
+		      drawString("EXP",x+366,y+12);
 		      // A zero reward is shown as dashes, not as 0.
-		      if(i!=0) draw_kazu_str_sub(app,i,1,x+366+100,y+KEY_DIR_SC_UP,0,0,10);
-		      else minus_draw_str(app,x+366+100,y+KEY_DIR_SC_UP,7,0,0,10);
-		      drawString("GOLD",x+502,y+KEY_DIR_SC_UP);
-		      if(j!=0) draw_kazu_str_sub(app,j,1,x+502+110,y+KEY_DIR_SC_UP,0,0,10);
-		      else minus_draw_str(app,x+502+110,y+KEY_DIR_SC_UP,7,0,0,10);
+		      if(i!=0) draw_kazu_str_sub(app,i,1,x+366+100,y+12,0,0,10);
+		      else minus_draw_str(app,x+366+100,y+12,7,0,0,10);
+		      drawString("GOLD",x+502,y+12);
+		      if(j!=0) draw_kazu_str_sub(app,j,1,x+502+110,y+12,0,0,10);
+		      else minus_draw_str(app,x+502+110,y+12,7,0,0,10);
 
-		      drawString("ドロップアイテム",x+KEY_DIR_18,y+KEY_DIR_24);
-		      drawString("：",x+KEY_DIR_18+220,y+KEY_DIR_24);
+		      drawString("ドロップアイテム",x+32,y+38);
+		      drawString("：",x+32+220,y+38);
 		      // -1 means no drop, and 「なし」 is shown.
-		      if(app.monster_dat_tbl[0][KEY_DIR_2]==-1) drawString("なし",x+KEY_DIR_18+306,y+KEY_DIR_24);
+		      if(app.monster_dat_tbl[0][16]==-1) drawString("なし",x+32+306,y+38);
 		      else{
-			draw_ptn_sub(app,get_item_icon(app.monster_dat_tbl[0][KEY_DIR_2]),x+KEY_DIR_18+276,y+KEY_DIR_24,KEY_DIR_22,KEY_DIR_22,0);
-			drawString(item_nam_tbl[app.monster_dat_tbl[0][KEY_DIR_2]],x+KEY_DIR_18+306,y+KEY_DIR_24);
+			draw_ptn_sub(app,get_item_icon(app.monster_dat_tbl[0][16]),x+32+276,y+38,36,36,0);
+			drawString(item_nam_tbl[app.monster_dat_tbl[0][16]],x+32+306,y+38);
 		      }
 		      
-		      drawString("レアドロップアイテム",x+KEY_DIR_18,y+KEY_DIR_24+KEY_DIR_12);
-		      drawString("：",x+KEY_DIR_18+220,y+KEY_DIR_24+KEY_DIR_12);
-		      if(app.monster_dat_tbl[0][KEY_DIR_3]==-1) drawString("なし",x+KEY_DIR_18+306,y+KEY_DIR_24+KEY_DIR_12);
+		      drawString("レアドロップアイテム",x+32,y+38+26);
+		      drawString("：",x+32+220,y+38+26);
+		      if(app.monster_dat_tbl[0][17]==-1) drawString("なし",x+32+306,y+38+26);
 		      else{
-			draw_ptn_sub(app,get_item_icon(app.monster_dat_tbl[0][KEY_DIR_3]),x+KEY_DIR_18+276,y+KEY_DIR_24+KEY_DIR_12,KEY_DIR_22,KEY_DIR_22,0);
-			drawString(item_nam_tbl[app.monster_dat_tbl[0][KEY_DIR_3]],x+KEY_DIR_18+306,y+KEY_DIR_24+KEY_DIR_12);
+			draw_ptn_sub(app,get_item_icon(app.monster_dat_tbl[0][17]),x+32+276,y+38+26,36,36,0);
+			drawString(item_nam_tbl[app.monster_dat_tbl[0][17]],x+32+306,y+38+26);
 		      }
 		      
-		      drawString("激レアドロップアイテム",x+KEY_DIR_18,y+KEY_DIR_24+KEY_DIR_ANA_ALL3);
-		      drawString("：",x+KEY_DIR_18+220,y+KEY_DIR_24+KEY_DIR_ANA_ALL3);
-		      if(app.monster_dat_tbl[0][KEY_DIR_4]==-1) drawString("なし",x+KEY_DIR_18+306,y+KEY_DIR_24+KEY_DIR_ANA_ALL3);
+		      drawString("激レアドロップアイテム",x+32,y+38+52);
+		      drawString("：",x+32+220,y+38+52);
+		      if(app.monster_dat_tbl[0][18]==-1) drawString("なし",x+32+306,y+38+52);
 		      else{
-			draw_ptn_sub(app,get_item_icon(app.monster_dat_tbl[0][KEY_DIR_4]),x+KEY_DIR_18+276,y+KEY_DIR_24+KEY_DIR_ANA_ALL3,KEY_DIR_22,KEY_DIR_22,0);
-			drawString(item_nam_tbl[app.monster_dat_tbl[0][KEY_DIR_4]],x+KEY_DIR_18+306,y+KEY_DIR_24+KEY_DIR_ANA_ALL3);
+			draw_ptn_sub(app,get_item_icon(app.monster_dat_tbl[0][18]),x+32+276,y+38+52,36,36,0);
+			drawString(item_nam_tbl[app.monster_dat_tbl[0][18]],x+32+306,y+38+52);
 		      }
 
 		      //窓
-		      window_draw(app,x+646,y+KEY_DIR_22,244,KEY_SENSOR_INIT,USER_KEY_BUTTON_MAX,0,100);
-		      drawString_sub(app,"『種　別』",x+646+122,y+KEY_DIR_26,1);
-		      if(app.monster_dat_tbl[0][5]!=-1) drawString_sub(app,zukan_syubetu_name_tbl[app.monster_dat_tbl[0][5]],x+646+122,y+KEY_DIR_26+KEY_DIR_12,1);
-		      else drawString_sub(app,"？？？",x+646+122,y+KEY_DIR_26+KEY_DIR_12,1);
+		      window_draw(app,x+646,y+36,244,54,USER_KEY_BUTTON_MAX,0,100);
+		      drawString_sub(app,"『種　別』",x+646+122,y+40,1);
+		      if(app.monster_dat_tbl[0][5]!=-1) drawString_sub(app,zukan_syubetu_name_tbl[app.monster_dat_tbl[0][5]],x+646+122,y+40+26,1);
+		      else drawString_sub(app,"？？？",x+646+122,y+40+26,1);
 		    }
 		  }
 		}
@@ -454,26 +454,26 @@ string[] otomon_memo = { "草原で仲間になったスライム。", "", "", "
 		    drawString_sub(app,"レア度：??",532,578,8);
 		  }
 		  else{
-		    drawString("属性：－",x+114,y+KEY_DIR_SC_UP);
-		    drawString("HP",x+228,y+KEY_DIR_SC_UP);
-		    minus_draw_str(app,x+228+100,y+KEY_DIR_SC_UP,7,0,0,10);
-		    drawString("EXP",x+366,y+KEY_DIR_SC_UP);
-		    minus_draw_str(app,x+366+100,y+KEY_DIR_SC_UP,7,0,0,10);
-		    drawString("GOLD",x+502,y+KEY_DIR_SC_UP);
-		    minus_draw_str(app,x+502+110,y+KEY_DIR_SC_UP,7,0,0,10);
-		    drawString("ドロップアイテム",x+KEY_DIR_18,y+KEY_DIR_24);
-		    drawString("：",x+KEY_DIR_18+220,y+KEY_DIR_24);
-		    drawString("－－－－－－－－",x+KEY_DIR_18+306,y+KEY_DIR_24);
-		    drawString("レアドロップアイテム",x+KEY_DIR_18,y+KEY_DIR_24+KEY_DIR_12);
-		    drawString("：",x+KEY_DIR_18+220,y+KEY_DIR_24+KEY_DIR_12);
-		    drawString("－－－－－－－－",x+KEY_DIR_18+306,y+KEY_DIR_24+KEY_DIR_12);
-		    drawString("激レアドロップアイテム",x+KEY_DIR_18,y+KEY_DIR_24+KEY_DIR_ANA_ALL3);
-		    drawString("：",x+KEY_DIR_18+220,y+KEY_DIR_24+KEY_DIR_12+KEY_DIR_ANA_ALL3);
-		    drawString("－－－－－－－－",x+KEY_DIR_18+306,y+KEY_DIR_24+KEY_DIR_ANA_ALL3);
+		    drawString("属性：－",x+114,y+12);
+		    drawString("HP",x+228,y+12);
+		    minus_draw_str(app,x+228+100,y+12,7,0,0,10);
+		    drawString("EXP",x+366,y+12);
+		    minus_draw_str(app,x+366+100,y+12,7,0,0,10);
+		    drawString("GOLD",x+502,y+12);
+		    minus_draw_str(app,x+502+110,y+12,7,0,0,10);
+		    drawString("ドロップアイテム",x+32,y+38);
+		    drawString("：",x+32+220,y+38);
+		    drawString("－－－－－－－－",x+32+306,y+38);
+		    drawString("レアドロップアイテム",x+32,y+38+26);
+		    drawString("：",x+32+220,y+38+26);
+		    drawString("－－－－－－－－",x+32+306,y+38+26);
+		    drawString("激レアドロップアイテム",x+32,y+38+52);
+		    drawString("：",x+32+220,y+38+26+52);
+		    drawString("－－－－－－－－",x+32+306,y+38+52);
 		    //窓
-		    window_draw(app,x+646,y+KEY_DIR_22,244,KEY_SENSOR_INIT,USER_KEY_BUTTON_MAX,0,100);
-		    drawString_sub(app,"『種　別』",x+646+122,y+KEY_DIR_26,1);
-		    drawString_sub(app,"－－－－－－－",x+646+122,y+KEY_DIR_26+KEY_DIR_12,1);
+		    window_draw(app,x+646,y+36,244,54,USER_KEY_BUTTON_MAX,0,100);
+		    drawString_sub(app,"『種　別』",x+646+122,y+40,1);
+		    drawString_sub(app,"－－－－－－－",x+646+122,y+40+26,1);
 		  }
 		}
 
@@ -507,10 +507,10 @@ string[] otomon_memo = { "草原で仲間になったスライム。", "", "", "
 		      else drawString_sub(app,"『"+item_nam_tbl[otomon_radar_item_tbl[app.have_item_list[app.itemIdx]]]+"』を回収します",480,543,9);
 		      //説明欄のボタンガイド
 		      if(app.selUse==0){
-			if(app.have_item_list[app.itemIdx]==KEY_DIR_22){
-			  sys_key_req(KEY_DIR_10,KEY_DIR_ALL,224,250,215,1,2);
+			if(app.have_item_list[app.itemIdx]==36){
+			  sys_key_req(KEY_DIR_10,55,224,250,215,1,2);
 			}
-			else if(app.have_item_list[app.itemIdx]==KEY_DIR_23){
+			else if(app.have_item_list[app.itemIdx]==37){
 			  sys_key_req(KEY_DIR_10,10,224,250,215,1,2);
 			}
 			else sys_key_req(KEY_DIR_10,185,224,250,215,1,2);
@@ -525,7 +525,7 @@ string[] otomon_memo = { "草原で仲間になったスライム。", "", "", "
 		  for(x=0;x<2;x++){
 		    ax = 100;
 		    if(x==2){
-		      if(app.have_item_list[app.itemIdx]<0 || app.monster_dat_tbl[0][5]==-1) ax=KEY_DIR_ANA_ALL;
+		      if(app.have_item_list[app.itemIdx]<0 || app.monster_dat_tbl[0][5]==-1) ax=50;
 		    }
 		    menu_button_draw(app,106+178*x,562,0,0,app.selGrp==0 || x!=app.selAsk ? 0 : 1,ax,app.zukan_jump_flg!=0 ? 0 : KEY_DIR_8+x,0,s[x],0,0xffffff);
 		  }
@@ -548,7 +548,7 @@ string[] otomon_memo = { "草原で仲間になったスライム。", "", "", "
 		  else ax = app.have_item_list_max - 5;
 		  if(ax<0) ax=0;
 
-		  draw_item_bar_analog(app,884,200,255,ax*KEY_DIR_MAX,KEY_DIR_MAX,app.itemIdxSta*KEY_DIR_MAX);
+		  draw_item_bar_analog(app,884,200,255,ax*56,56,app.itemIdxSta*56);
 		  if(app.selUse==0){
 		    //選択エリア
 		    if(app.otomon_zukan_flg==true) drag_area_set(0,x,y,268,380,9,6,6,1,254,58,0,60);
@@ -569,14 +569,14 @@ string[] otomon_memo = { "草原で仲間になったスライム。", "", "", "
 			if(app.have_item_list[app.itemIdx]==9999){
 			  // Slot occupants are stored as familiar number plus one, so one is subtracted before
 			  // indexing otomon_name.
-			  string[] s = new string[]{menu_sel_str_tbl[KEY_DIR_9][0],string.Format(menu_sel_str_tbl[KEY_DIR_9][1],otomon_name[app.scr_hensu[3696+app.selCurPos]-1])};
-			  sel_window_draw(app,5,220,s,menu_sel_ans_str_tbl[KEY_DIR_9],2,app.selOdr,KEY_DIR_11,0);
+			  string[] s = new string[]{menu_sel_str_tbl[23][0],string.Format(menu_sel_str_tbl[23][1],otomon_name[app.scr_hensu[3696+app.selCurPos]-1])};
+			  sel_window_draw(app,5,220,s,menu_sel_ans_str_tbl[23],2,app.selOdr,KEY_DIR_11,0);
 			}
 			else
-			  sel_window_draw(app,5,220,menu_sel_str_tbl[KEY_DIR_31],menu_sel_ans_str_tbl[KEY_DIR_31],2,app.selOdr,KEY_DIR_11,0);
+			  sel_window_draw(app,5,220,menu_sel_str_tbl[45],menu_sel_ans_str_tbl[45],2,app.selOdr,KEY_DIR_11,0);
 		      }
 		      else if(app.otomon_haken_flg==false) {
-			sel_window_draw_sub(app, 5, 220 ,menu_sel_str_tbl[KEY_DIR_ALL],menu_sel_ans_str_tbl[KEY_DIR_ALL],null,sub_num_get(app),app.selOdr,KEY_DIR_7,0,0,0,2,0);
+			sel_window_draw_sub(app, 5, 220 ,menu_sel_str_tbl[55],menu_sel_ans_str_tbl[55],null,sub_num_get(app),app.selOdr,KEY_DIR_7,0,0,0,2,0);
 		      }else{
 			sel_window_draw(app,5,220,menu_sel_str_tbl[58],menu_sel_ans_str_tbl[58],2,app.selOdr,KEY_DIR_7,0);
 		      }
@@ -590,7 +590,7 @@ string[] otomon_memo = { "草原で仲間になったスライム。", "", "", "
 	{
 		// Leaving the familiar's skill or support view returns focus to the support button group
 		// and keeps the roster open.
-		if(app.otomon_zukan_flg==true && app.selOptSta!=0 && app.sys_save[KEY_DIR_17]!=0 &&
+		if(app.otomon_zukan_flg==true && app.selOptSta!=0 && app.sys_save[31]!=0 &&
 		   app.otomon_haken_flg==false && app.otomon_otachidai_flg==false && app.selUse==0){//使い魔の特技等画面から戻る
 		  app.selOptSta=0;
 		  app.selGrp = 2;
@@ -599,7 +599,7 @@ string[] otomon_memo = { "草原で仲間になったスライム。", "", "", "
 		  app.genFlg=0;
 		  app.selUse=0;
 		  image_delete(app,1);
-		  image_delete(app,KEY_DIR_13);
+		  image_delete(app,27);
 		}
 		else{
 		  // While an effect is playing, the back press is swallowed and only the back sound is
@@ -637,7 +637,7 @@ string[] otomon_memo = { "草原で仲間になったスライム。", "", "", "
 			app.selOdr=0;
 			app.selOptSta=1;
 			app.otomon_zukan_flg=false;
-			app.selMnu = KEY_DIR_4;
+			app.selMnu = 18;
 			otomon_img_del(app,0);
 			app.itemIdx = 0;
 			app.itemIdxSta=0;

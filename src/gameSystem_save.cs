@@ -223,7 +223,7 @@ public partial class gameSystem {
 		}
 		if (mode == 0) {
 			// 中の枠をタッチしてデータを選ぶ (menu_proc のキー 18～21: menu_idx_start からの番号 + 4)
-			if (app.menu_pos_add_x == 0 && app.genCnt == 0 && idx == csr && (app.sys_menu_pha == KEY_DIR_11 || app.sys_menu_pha == KEY_DIR_7)) {
+			if (app.menu_pos_add_x == 0 && app.genCnt == 0 && idx == csr && (app.sys_menu_pha == 25 || app.sys_menu_pha == 21)) {
 				sys_key_req(18 + idx - app.menu_idx_start, add_x, add_y, 620, 224, 1, 2);
 			}
 			__setColor(app, 0xffffff);

@@ -102,7 +102,7 @@ public partial class gameSystem
         __setColor(app, 0x493324);
         for (j = 0; j < str_tbl.Length; j++)
         {
-            drawString_sub(app, str_tbl[j], 480, y + KEY_DIR_8 + (j * KEY_DIR_18), 1);
+            drawString_sub(app, str_tbl[j], 480, y + 22 + (j * 32), 1);
         }
         for (j = 0; j < sel_max; j++)
         {
@@ -114,7 +114,7 @@ public partial class gameSystem
             if ((j == sel) || ((cur_mode != 0) && (j % cur_sel == sel)))
             {
                 // The highlight shows only when this save flag is set or cur_use is nonzero.
-                if ((app.sys_save[KEY_DIR_17] != 0) || (cur_use != 0))
+                if ((app.sys_save[31] != 0) || (cur_use != 0))
                 {
                     chg_y = 460;
                     __setColor(app, 0xffff00);
@@ -123,7 +123,7 @@ public partial class gameSystem
             // Greying for disabled entries applies only in cur_mode 0.
             if ((btn_enable_tbl != null) && (btn_enable_tbl[j] != 0) && (cur_mode == 0))
             {
-                tmp_count = KEY_DIR_ANA_ALL;
+                tmp_count = 50;
                 __setColor(app, 0x949494);
             }
             if (cur_mode != 0)
@@ -151,7 +151,7 @@ public partial class gameSystem
             {
                 if (btn_str_tbl[j] == "%P0")
                 {
-                    tmp_count = KEY_DIR_ANA_ALL;
+                    tmp_count = 50;
                     __setColor(app, 0x949494);
                 }
                 // img keeps the 100 or greyed value for the icon. tmp_count becomes the portrait
@@ -204,7 +204,7 @@ public partial class gameSystem
                             }
                             else
                             {
-                                menu_bup_draw_sub(app, ((x + sel_btn_pos_tbl[num, 0]) + winX - KEY_DIR_ANA_ALL) + sel_btn_y, (y + 86) + count, app.scr_hensu[1211 + sky_num], 1, 0, tmp_count, 0, -1, 0, 0, 0, 0);
+                                menu_bup_draw_sub(app, ((x + sel_btn_pos_tbl[num, 0]) + winX - 50) + sel_btn_y, (y + 86) + count, app.scr_hensu[1211 + sky_num], 1, 0, tmp_count, 0, -1, 0, 0, 0, 0);
                             }
                         }
                         else if (j < cur_sel)
@@ -231,7 +231,7 @@ public partial class gameSystem
                         }
                         else if (app.scr_hensu[1211 + sky_num] >= 5)
                         {
-                            menu_bup_draw_sub(app, (((x + sel_btn_pos_tbl[num, 0]) + winX) + sel_btn_y) + KEY_DIR_ANA_ALL, (y + 86) + count, app.scr_hensu[1211 + sky_num], 1, 0, tmp_count, 0, -1, 0, 1, 0, 0);
+                            menu_bup_draw_sub(app, (((x + sel_btn_pos_tbl[num, 0]) + winX) + sel_btn_y) + 50, (y + 86) + count, app.scr_hensu[1211 + sky_num], 1, 0, tmp_count, 0, -1, 0, 1, 0, 0);
                         }
                         else
                         {
@@ -245,7 +245,7 @@ public partial class gameSystem
                 }
                 else
                 {
-                    draw_ptn_sub2(app, KEY_SENSOR_INIT + j, (((x + sel_btn_pos_tbl[num, 0]) + winX) + sel_btn_y) + KEY_DIR_17, ((y + 86) + 4) + count, 100, 100, 0, 100, img, 0, 0, 0, 0, 0, 0);
+                    draw_ptn_sub2(app, 54 + j, (((x + sel_btn_pos_tbl[num, 0]) + winX) + sel_btn_y) + 31, ((y + 86) + 4) + count, 100, 100, 0, 100, img, 0, 0, 0, 0, 0, 0);
                 }
                 if (chg_y == 460)
                 {
@@ -286,7 +286,7 @@ public partial class gameSystem
                     __setColor(app, 0xffff00);
                 }
                 draw_ptn_sub(app, chg_y, (x + sel_btn_pos_tbl[num, 0]) + winX + app.zoom_ofs[0], ((y + 108) + app.zoom_ofs[1]), img, img, 0);
-                drawString_sub_font(app, btn_str_tbl[j], (x + sel_btn_pos_tbl[num, 0]) + winX + (sel_btn_pos_tbl[num, 1] / 2), ((y + 108) + KEY_DIR_11) - 10, 9, img);
+                drawString_sub_font(app, btn_str_tbl[j], (x + sel_btn_pos_tbl[num, 0]) + winX + (sel_btn_pos_tbl[num, 1] / 2), ((y + 108) + 25) - 10, 9, img);
                 // Text buttons get the shorter 70-pixel touch area.
                 chg_y = 0;
                 if (img == 100)
@@ -377,8 +377,8 @@ public partial class gameSystem
         {
             efe_draw(app);
         }
-        // The frame is not drawn in phase KEY_DIR_20 or while the history is shown.
-        if (app.gamPha != KEY_DIR_20 && app.rireki_disp_flg == 0)
+        // The frame is not drawn in phase 34 or while the history is shown.
+        if (app.gamPha != 34 && app.rireki_disp_flg == 0)
         {
             cock_waku_draw(app, 0);
         }

@@ -526,7 +526,7 @@ public partial class gameSystem
 			case 3: return KeyCode.LeftArrow;
 			case 4: return KeyCode.A;
 			case 5: return KeyCode.B;
-			case 6: return (KeyCode)KEY_ALL_WORK_IDX;
+			case 6: return (KeyCode)120;
 			case 7: return KeyCode.Y;
 			case 8: return KeyCode.R;
 			case 9: return KeyCode.L;
@@ -705,7 +705,7 @@ public partial class gameSystem
 	/// <param name="flg">false:判定しない</param>
 	/// <param name="wait">はじきの速さを測るフレーム数</param>
 	/// <param name="spd">はじきになる速さ (1 フレームのドット数)</param>
-	/// <returns>0:なし・はじかずに離した 1:ドラッグ中 KEY_DIR_5:押しているがまだ動いていない
+	/// <returns>0:なし・はじかずに離した 1:ドラッグ中 19:押しているがまだ動いていない
 	///  離したフレームのはじき 2..5:右 6..9:上 10..13:左 14..17:下 (速さ 4 段階)</returns>
 	private int drag_ctrl(int drag_id, out int x1, out int y1, out int x2, out int y2, out int ec, bool flg, int wait, int spd)
 	{
@@ -742,7 +742,7 @@ public partial class gameSystem
 			drag_hist_cnt[drag_id] = 1;
 			x2 = touch_pos_x[i];
 			y2 = touch_pos_y[i];
-			return KEY_DIR_5;
+			return 19;
 		}
 
 		t = drag_idx[drag_id];
@@ -812,7 +812,7 @@ public partial class gameSystem
 
 		if (touch_pos_x[t] != -1)
 		{
-			return (drag_mode[drag_id] != 0) ? 1 : KEY_DIR_5;
+			return (drag_mode[drag_id] != 0) ? 1 : 19;
 		}
 
 		// 離した
@@ -964,7 +964,7 @@ public partial class gameSystem
 		int x_line = (drag_btn_x_line[drag_id] < 1) ? 1 : drag_btn_x_line[drag_id];
 		bool move;
 
-		ret = drag_ctrl(drag_id, out x1, out y1, out x2, out y2, out ec, flg, KEY_DIR_1, 6);
+		ret = drag_ctrl(drag_id, out x1, out y1, out x2, out y2, out ec, flg, 15, 6);
 		if (ht <= 0)
 		{
 			return -1;
@@ -1148,7 +1148,7 @@ public partial class gameSystem
 		int n = drag_btn_list_all_num[drag_id];
 		int ht = drag_btn_height[drag_id];
 
-		ret = drag_ctrl(drag_id, out x1, out y1, out x2, out y2, out ec, flg, KEY_DIR_1, 6);
+		ret = drag_ctrl(drag_id, out x1, out y1, out x2, out y2, out ec, flg, 15, 6);
 		if (n <= 0 || ht <= 0)
 		{
 			return -1;

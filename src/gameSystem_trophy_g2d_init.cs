@@ -339,10 +339,10 @@ public partial class gameSystem {
 
  		// game_center_save holds unlocked bits and game_center_save_trans marks which of them were
  		// passed on. Any bit set in the first but not in the second means a report is pending.
- 		for (i = 0; i < KEY_DIR_18; i++)
+ 		for (i = 0; i < 32; i++)
 		{
-			b_dat = bit_data_get(game_center_save, i, KEY_DIR_18);
-			if (b_dat == 1 && bit_data_get(game_center_save_trans, i, KEY_DIR_18) == 0)
+			b_dat = bit_data_get(game_center_save, i, 32);
+			if (b_dat == 1 && bit_data_get(game_center_save_trans, i, 32) == 0)
 			{
 				ret = true;
 				break;
@@ -408,7 +408,7 @@ public partial class gameSystem {
 				return ret;
 			}
 			// The bit index is num itself, not the table row, so the mode 0 rows use bits 1 to 9.
-			b_dat = bit_data_get(game_center_save, chk_num, KEY_DIR_18);
+			b_dat = bit_data_get(game_center_save, chk_num, 32);
 			// A reset changes and saves only when the bit was set.
 			if (reset != 0)
 			{
@@ -438,7 +438,7 @@ public partial class gameSystem {
 				}
 				b_dat = 1;
 			}
-			bit_data_set(game_center_save, chk_num, KEY_DIR_18, b_dat);
+			bit_data_set(game_center_save, chk_num, 32, b_dat);
 			if (ret != 0)
 			{
 				game_center_data_save();
@@ -522,7 +522,7 @@ public partial class gameSystem {
 
         // b_dat is read once before the scan. Modes other than 0, 1 and 3 match only when this bit
         // is already set in buff.
-        int b_dat = bit_data_get(buff, num, KEY_DIR_18);
+        int b_dat = bit_data_get(buff, num, 32);
 
 		while (trophy_tbl[i][0] != -1)
 		{
@@ -534,8 +534,8 @@ public partial class gameSystem {
 					// When buff_trans is given, a match also sets the same bit there.
 					if (buff_trans != null)
 					{
-						ret = bit_data_get(buff_trans, num, KEY_DIR_18);
-						bit_data_set(buff_trans, num, KEY_DIR_18, 1);
+						ret = bit_data_get(buff_trans, num, 32);
+						bit_data_set(buff_trans, num, 32, 1);
 					}
                     // achievement_id_tbl is indexed by trophy_tbl row, so both tables must keep
                     // the same order.
@@ -610,9 +610,9 @@ public partial class gameSystem {
 					{
 						// The icon texture is loaded on demand and released in phase 4 only once
 						// the queue is empty.
-						if (shared_data.sys_tex_font[KEY_DIR_SC_DN] == -1)
+						if (shared_data.sys_tex_font[13] == -1)
 						{
-							image_set_tbl(KEY_DIR_SC_DN);
+							image_set_tbl(13);
 						}
 						notify_draw_tit = notify_tit[notify_draw_idx];
 						notify_draw_mes = notify_mes[notify_draw_idx];
@@ -623,19 +623,19 @@ public partial class gameSystem {
 							notify_draw_idx = 0;
 						}
 						// Width is the wider of title and message, each measured in its own font;
-						// the font is then set back to KEY_DIR_16.
-						setFont(0, KEY_DIR_14);
+						// the font is then set back to 30.
+						setFont(0, 28);
 						int w1 = get_str_width(notify_draw_tit);
-						setFont(0, KEY_DIR_10);
+						setFont(0, 24);
 						int w2 = get_str_width(notify_draw_mes);
-						setFont(0, KEY_DIR_16);
+						setFont(0, 30);
 						if (w2 < w1)
 						{
 							w2 = w1;
 						}
-						notify_w = w2 + KEY_DIR_18;
-						notify_th = KEY_DIR_MENU;
-						notify_mh = KEY_DIR_20;
+						notify_w = w2 + 32;
+						notify_th = 46;
+						notify_mh = 34;
 						notify_h = notify_th + notify_mh;
 
 						n_icon_w = 80;
@@ -647,9 +647,9 @@ public partial class gameSystem {
 						// Starting at -notify_h keeps the banner fully above the top edge before
 						// it slides down to notify_dy.
 						notify_y = -notify_h;
-						notify_dy = 0 + KEY_DIR_6;
-						notify_spd = KEY_DIR_6;
-						notify_wait = KEY_DIR_ANA_ALL;
+						notify_dy = 0 + 20;
+						notify_spd = 20;
+						notify_wait = 50;
 						notify_pha = 2;
 					}
 
@@ -697,10 +697,10 @@ public partial class gameSystem {
 				{
 					notify_y = -notify_h;
 					notify_pha = 0;
-					if (notify_req_cnt == 0 && shared_data.sys_tex_font[KEY_DIR_SC_DN] != -1)
+					if (notify_req_cnt == 0 && shared_data.sys_tex_font[13] != -1)
 					{
-						deleteTexture2(shared_data.sys_tex_font[KEY_DIR_SC_DN]);		// 削除
-						shared_data.sys_tex_font[KEY_DIR_SC_DN] = -1;
+						deleteTexture2(shared_data.sys_tex_font[13]);		// 削除
+						shared_data.sys_tex_font[13] = -1;
 					}
 				}
 				break;
@@ -744,24 +744,24 @@ public partial class gameSystem {
 			);
 			
 			__setColor(app, 0x000000);
-			setFont(0, KEY_DIR_14);
+			setFont(0, 28);
 			drawStringCenter(
 				notify_draw_tit,
 				notify_x + notify_w / 2,
-				notify_y + (notify_th - KEY_DIR_16) / 2
+				notify_y + (notify_th - 30) / 2
 			);
 			
-			setFont(0, KEY_DIR_10);
+			setFont(0, 24);
 			drawStringCenter(
 				notify_draw_mes,
 				notify_x + notify_w / 2,
-				notify_y + notify_th + (notify_mh - KEY_DIR_6) / 2
+				notify_y + notify_th + (notify_mh - 20) / 2
 			);
-			setFont(0, KEY_DIR_16);
+			setFont(0, 30);
 
 			// The icon is drawn as a 64 by 64 sprite centred in the icon box.
 			SprReq(
-				shared_data.sys_tex_font[KEY_DIR_SC_DN],
+				shared_data.sys_tex_font[13],
 				n_icon_x + (n_icon_w - 64) / 2,
 				notify_y + (notify_h - 64) / 2,
 				-1,
@@ -794,8 +794,8 @@ public partial class gameSystem {
 		string file_name;
 		// The layout is 8 bytes of game_center_save, then 8 bytes of game_center_save_trans.
 		// KEY_DIR_2 must therefore be at least 16, and both arrays at least 8 bytes.
-		bWork = new byte[KEY_DIR_2];
-		size = KEY_DIR_2;
+		bWork = new byte[16];
+		size = 16;
 		file_name = "gc_save";
 
 		System.Buffer.BlockCopy(game_center_save, 0, bWork, 0, 8);					// データ全体をコピー
@@ -857,7 +857,7 @@ public partial class gameSystem {
 		int ret, retry, size, read_size, read_now, read_len;
 		string file_name;
 		file_name = "gc_save";
-		size = KEY_DIR_2;
+		size = 16;
 
 		// FileMode.Open throws when the file is missing. Before the first save, all 5 attempts
 		// fail and -1 is returned with both arrays unchanged.
@@ -909,7 +909,7 @@ public partial class gameSystem {
 			return -1;
 		}
 		// A file shorter than the 16 bytes the copies below take was refused above, so this
-		// returns KEY_DIR_2.
+		// returns 16.
 		if (size > bWork.Length)
 		{
 			size = bWork.Length;
@@ -950,7 +950,7 @@ public partial class gameSystem {
 		int by;
 		int bw = 246;
 		int bh = 84;
-		bx = 960 - bw - KEY_DIR_9 + 95;
+		bx = 960 - bw - 23 + 95;
 		by = 5;
 		// Mode bit 1 registers the touch area and handles input, and bit 2 draws; gpg_key_ctrl and
 		// gpg_key_draw call them separately.
@@ -1018,19 +1018,19 @@ public partial class gameSystem {
 			{
 				if ((app.joyTrg & dir_bit) != 0)
 				{
-					snd_req_sub(app, KEY_DIR_10, 1);
+					snd_req_sub(app, 24, 1);
 					if (!gc_isGameCenterAvailable())
 					{
 						gc_SignIn();
 						
-						// sys_save[KEY_DIR_ANA_ALL] keeps the chosen sign-in state and is saved at
+						// sys_save[50] keeps the chosen sign-in state and is saved at
 						// once below.
-						app.sys_save[KEY_DIR_ANA_ALL] = 1;
+						app.sys_save[50] = 1;
 					}
 		    		else
 		    		{
 						gc_SignOut();
-						app.sys_save[KEY_DIR_ANA_ALL] = 0;
+						app.sys_save[50] = 0;
 					}
 					// Blocks further toggles for the next 4 calls after a press.
 					gms_sign_in_btn_ctrl_wait = 4;
@@ -1061,7 +1061,7 @@ public partial class gameSystem {
 			
 			if ((app.joyTrg & dir_bit) != 0)
 			{
-				snd_req_sub(app, KEY_DIR_10, 1);
+				snd_req_sub(app, 24, 1);
 				// Mode 2 requests the achievements screen; trophy updates use mode 0.
 				game_center_access_mode = 2;
 				game_center_access = 1;

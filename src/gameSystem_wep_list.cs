@@ -476,8 +476,8 @@ public partial class gameSystem : MonoBehaviour
 		// No new drag is read while a flick is running; the call then keeps returning 1.
 		if( app.menu_pos_spd_x == 0 )
 		{
-			ret = drag_ctrl( 0, out x1, out y1, out x2, out y2, out ec, true, KEY_DIR_1, 6);
-			if( (ret == 0) || (ret == KEY_DIR_5) )
+			ret = drag_ctrl( 0, out x1, out y1, out x2, out y2, out ec, true, 15, 6);
+			if( (ret == 0) || (ret == 19) )
 			{
 				app.menu_pos_add_x = 0;
 			}
@@ -489,7 +489,7 @@ public partial class gameSystem : MonoBehaviour
 				}
 				else
 				{
-					if( (ret >= 10) && (ret <= KEY_DIR_SC_DN) )
+					if( (ret >= 10) && (ret <= 13) )
 					{	/* 下スワイプ */
 						if( sel == max )
 						{	/* 最後尾で一回 */
@@ -680,9 +680,9 @@ public partial class gameSystem : MonoBehaviour
 
 		push_btn_mode_init( app );
 
-		Iimage_free(KEY_DIR_ANA_ALL3);
-		Iimage_free(KEY_DIR_ANA_ALL4);
-		Iimage_free(KEY_SENSOR_INIT);
+		Iimage_free(52);
+		Iimage_free(53);
+		Iimage_free(54);
 
 		menu_mbup_img_set( app, app.sav_tmp_dat[app.menu_csr][122], 0 );
 		menu_mbup_img_set( app, app.sav_tmp_dat[app.menu_csr][123], 1 );
@@ -699,7 +699,7 @@ public partial class gameSystem : MonoBehaviour
 			app.save_admob_req_flg = 1;
 		} else {
 			app.sftKeyChg2=0;
-			app.gamPha=KEY_DIR_11;
+			app.gamPha=25;
 		}
 		
 		// These run after the title_jump branch, so they override sftKeyChg and sftKeyChg2 from
@@ -729,7 +729,7 @@ public partial class gameSystem : MonoBehaviour
 		
 		page_window_touch_init(app);
 		
-		app.sys_menu_pha=KEY_DIR_11;
+		app.sys_menu_pha=25;
 	}
 
 }
