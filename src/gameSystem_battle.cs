@@ -4,7 +4,7 @@ using UnityEngine;
 public partial class gameSystem
 {
     int[] stat_up_flg_list = { 1, 2, 4, 8 };
-    int[] stat_down_flg_list = { KEY_DIR_2, KEY_DIR_18, USER_KEY_BUTTON_MAX, 128 };
+    int[] stat_down_flg_list = { 16, 32, USER_KEY_BUTTON_MAX, 128 };
     int[] stat_icon_list = new int[4];
     /// <summary>
     /// stat_darw_list and stat_darw_icon_tbl are parallel by index; stat_taisei_darw_list and its
@@ -23,16 +23,16 @@ public partial class gameSystem
         int i, j, k, l, m, n, o, p, q, r, t, u;
         int max = 3;
         int t_flg = 0;
-        // Icon pattern for each stat's change size, the magnitude divided by KEY_DIR_11. The order
+        // Icon pattern for each stat's change size, the magnitude divided by 25. The order
         // agl, str, def, mnd must also be followed by stat_up_flg_list, stat_down_flg_list and
         // stat_icon_list.
         int[] z = new int[4];
 
         //ステータス変動表示
-        z[0] = Math.Abs(app.btl_chr_add_agl[idx] / KEY_DIR_11);
-        z[1] = Math.Abs(app.btl_chr_add_str[idx] / KEY_DIR_11);
-        z[2] = Math.Abs(app.btl_chr_add_def[idx] / KEY_DIR_11);
-        z[3] = Math.Abs(app.btl_chr_add_mnd[idx] / KEY_DIR_11);
+        z[0] = Math.Abs(app.btl_chr_add_agl[idx] / 25);
+        z[1] = Math.Abs(app.btl_chr_add_str[idx] / 25);
+        z[2] = Math.Abs(app.btl_chr_add_def[idx] / 25);
+        z[3] = Math.Abs(app.btl_chr_add_mnd[idx] / 25);
         if (idx >= app.btl_ply_max)
         {
             max = 4;
@@ -49,7 +49,7 @@ public partial class gameSystem
         // its count here shifts every icon of the row. The turn-count status adds 2 because it
         // draws an icon and its digits.
         if ((((app.btl_chr_flg[idx] & 0x4040_4000) != 0) || ((app.btl_chr_flg2[idx] & 0x10_8080) != 0) || ((app.btl_chr_flg3[idx] & 0x11F0_0101) != 0)) ||
-            (idx >= app.btl_ply_max && (app.monster_dat_tbl[idx - app.btl_ply_max][KEY_DIR_7] & 0x2000) != 0))
+            (idx >= app.btl_ply_max && (app.monster_dat_tbl[idx - app.btl_ply_max][21] & 0x2000) != 0))
         {
             t++;
         }
@@ -58,7 +58,7 @@ public partial class gameSystem
             t++;
         }
 
-        if (((app.btl_chr_flg[idx] & 0x200_0000) != 0) || ((app.btl_chr_flg3[idx] & KEY_DIR_6) != 0))
+        if (((app.btl_chr_flg[idx] & 0x200_0000) != 0) || ((app.btl_chr_flg3[idx] & 20) != 0))
         {
             t++;
         }
@@ -88,20 +88,20 @@ public partial class gameSystem
         }
 
         // u counts icons still to draw. While fewer than one row remain, the row is shifted left
-        // by u * KEY_DIR_SC_DN so it stays right-aligned, and each finished row takes max off u.
+        // by u * 13 so it stays right-aligned, and each finished row takes max off u.
         u = t;
 
         o = p = 0;
-        l = KEY_DIR_12;
+        l = 26;
         if (idx >= app.btl_ply_max)
         {
-            l = KEY_DIR_12;
-            p = KEY_DIR_ANA_ALL3;
+            l = 26;
+            p = 52;
         }
-        // The two groups alternate on sysTim: below 60 in each KEY_ALL_WORK_IDX period shows
+        // The two groups alternate on sysTim: below 60 in each 120 period shows
         // status icons, the rest shows stat changes. A fighter with only one group shows it all
         // the time, and t_flg shows both.
-        if (app.sysTim % KEY_ALL_WORK_IDX < 60 || t_flg == 1 || (r == 0 && t != 0))
+        if (app.sysTim % 120 < 60 || t_flg == 1 || (r == 0 && t != 0))
         {
             n = stat_taisei_darw_list.Length;
             for (i = 0; i < n; i++)
@@ -115,17 +115,17 @@ public partial class gameSystem
                     {
                         if (u < max && idx >= app.btl_ply_max)
                         {
-                            draw_ptn_sub(app, stat_taisei_darw_icon_tbl[i], x - u * KEY_DIR_SC_DN + (m % max) * l, y - 1 + (m / max) * KEY_DIR_11, 75, 75, 0);
+                            draw_ptn_sub(app, stat_taisei_darw_icon_tbl[i], x - u * 13 + (m % max) * l, y - 1 + (m / max) * 25, 75, 75, 0);
                             // Pattern 95 is drawn after the icon in the same cell, so it sits on
                             // top.
-                            draw_ptn_sub2(app, 95, x - u * KEY_DIR_SC_DN + (m % max) * l, y - 1 + (m / max) * KEY_DIR_11, KEY_DIR_25, KEY_DIR_25, 0, 60, 100, 0, 0, 0, 0, 0, 0);
+                            draw_ptn_sub2(app, 95, x - u * 13 + (m % max) * l, y - 1 + (m / max) * 25, 39, 39, 0, 60, 100, 0, 0, 0, 0, 0, 0);
 
 
                         }
                         else
                         {
-                            draw_ptn_sub(app, stat_taisei_darw_icon_tbl[i], x - p + (m % max) * l, y - 1 + (m / max) * KEY_DIR_11, 75, 75, 0);
-                            draw_ptn_sub2(app, 95, x - p + (m % max) * l, y - 1 + (m / max) * KEY_DIR_11, KEY_DIR_25, KEY_DIR_25, 0, 60, 100, 0, 0, 0, 0, 0, 0);
+                            draw_ptn_sub(app, stat_taisei_darw_icon_tbl[i], x - p + (m % max) * l, y - 1 + (m / max) * 25, 75, 75, 0);
+                            draw_ptn_sub2(app, 95, x - p + (m % max) * l, y - 1 + (m / max) * 25, 39, 39, 0, 60, 100, 0, 0, 0, 0, 0, 0);
                         }
 
                         m++;
@@ -148,18 +148,18 @@ public partial class gameSystem
                     {
                         if (u < max)
                         {
-                            draw_ptn_sub(app, stat_darw_icon_tbl[i], x - u * KEY_DIR_SC_DN + (m % max) * l, y - 1 + (m / max) * KEY_DIR_11, 75, 75, 0);
+                            draw_ptn_sub(app, stat_darw_icon_tbl[i], x - u * 13 + (m % max) * l, y - 1 + (m / max) * 25, 75, 75, 0);
                         }
                         else
                         {
-                            draw_ptn_sub(app, stat_darw_icon_tbl[i], x - p + (m % max) * l, y - 1 + (m / max) * KEY_DIR_11, 75, 75, 0);
+                            draw_ptn_sub(app, stat_darw_icon_tbl[i], x - p + (m % max) * l, y - 1 + (m / max) * 25, 75, 75, 0);
                         }
                     }
                     else
                     {
-                        // Players lay all icons on one row at y, starting t * KEY_DIR_SC_DN left
+                        // Players lay all icons on one row at y, starting t * 13 left
                         // of x.
-                        draw_ptn_sub(app, stat_darw_icon_tbl[i], x - t * KEY_DIR_SC_DN - p + m * l, y, 75, 75, 0);
+                        draw_ptn_sub(app, stat_darw_icon_tbl[i], x - t * 13 - p + m * l, y, 75, 75, 0);
                     }
 
                     m++;
@@ -173,29 +173,29 @@ public partial class gameSystem
         }
 
         o = 0;
-        if (app.sysTim % KEY_ALL_WORK_IDX < 60 || t_flg == 1 || (r == 0 && t != 0))
+        if (app.sysTim % 120 < 60 || t_flg == 1 || (r == 0 && t != 0))
         {
             // Only the first matching of these two checks draws, so pattern 120 hides 119, just as
             // t counted only one.
             if ((((app.btl_chr_flg[idx] & 0x4040_4000) != 0) || ((app.btl_chr_flg2[idx] & 0x10_8080) != 0) || ((app.btl_chr_flg3[idx] & 0x11F0_0101) != 0)) ||
-                (idx >= app.btl_ply_max && (app.monster_dat_tbl[idx - app.btl_ply_max][KEY_DIR_7] & 0x2000) != 0))
+                (idx >= app.btl_ply_max && (app.monster_dat_tbl[idx - app.btl_ply_max][21] & 0x2000) != 0))
             {
                 if (idx >= app.btl_ply_max)
                 {
                     if (u < max)
                     {
-                        draw_ptn_sub(app, 120, x - u * KEY_DIR_SC_DN + (m % max) * l, y - 1 + (m / max) * KEY_DIR_11, 75, 75, 0);
+                        draw_ptn_sub(app, 120, x - u * 13 + (m % max) * l, y - 1 + (m / max) * 25, 75, 75, 0);
                     }
                     else
                     {
-                        draw_ptn_sub(app, 120, x - p + (m % max) * l, y - 1 + (m / max) * KEY_DIR_11, 75, 75, 0);
+                        draw_ptn_sub(app, 120, x - p + (m % max) * l, y - 1 + (m / max) * 25, 75, 75, 0);
 
                     }
 
                 }
                 else
                 {
-                    draw_ptn_sub(app, 120, x - t * KEY_DIR_SC_DN - p + m * l, y, 75, 75, 0);
+                    draw_ptn_sub(app, 120, x - t * 13 - p + m * l, y, 75, 75, 0);
                 }
 
                 m++;
@@ -211,16 +211,16 @@ public partial class gameSystem
                 {
                     if (u < max)
                     {
-                        draw_ptn_sub(app, 119, x - u * KEY_DIR_SC_DN + (m % max) * l, y - 1 + (m / max) * KEY_DIR_11, 75, 75, 0);
+                        draw_ptn_sub(app, 119, x - u * 13 + (m % max) * l, y - 1 + (m / max) * 25, 75, 75, 0);
                     }
                     else
                     {
-                        draw_ptn_sub(app, 119, x - p + (m % max) * l, y - 1 + (m / max) * KEY_DIR_11, 75, 75, 0);
+                        draw_ptn_sub(app, 119, x - p + (m % max) * l, y - 1 + (m / max) * 25, 75, 75, 0);
                     }
                 }
                 else
                 {
-                    draw_ptn_sub(app, 119, x - t * KEY_DIR_SC_DN - p + m * l, y, 75, 75, 0);
+                    draw_ptn_sub(app, 119, x - t * 13 - p + m * l, y, 75, 75, 0);
                 }
 
                 m++;
@@ -231,22 +231,22 @@ public partial class gameSystem
                 }
 
             }
-            if (((app.btl_chr_flg[idx] & 0x200_0000) != 0) || ((app.btl_chr_flg3[idx] & KEY_DIR_6) != 0))
+            if (((app.btl_chr_flg[idx] & 0x200_0000) != 0) || ((app.btl_chr_flg3[idx] & 20) != 0))
             {
                 if (idx >= app.btl_ply_max)
                 {
                     if (u < max)
                     {
-                        draw_ptn_sub(app, 118, x - u * KEY_DIR_SC_DN + (m % max) * l, y - 1 + (m / max) * KEY_DIR_11, 75, 75, 0);
+                        draw_ptn_sub(app, 118, x - u * 13 + (m % max) * l, y - 1 + (m / max) * 25, 75, 75, 0);
                     }
                     else
                     {
-                        draw_ptn_sub(app, 118, x - p + (m % max) * l, y - 1 + (m / max) * KEY_DIR_11, 75, 75, 0);
+                        draw_ptn_sub(app, 118, x - p + (m % max) * l, y - 1 + (m / max) * 25, 75, 75, 0);
                     }
                 }
                 else
                 {
-                    draw_ptn_sub(app, 118, x - t * KEY_DIR_SC_DN - p + m * l, y, 75, 75, 0);
+                    draw_ptn_sub(app, 118, x - t * 13 - p + m * l, y, 75, 75, 0);
                 }
 
                 m++;
@@ -262,16 +262,16 @@ public partial class gameSystem
                 {
                     if (u < max)
                     {
-                        draw_ptn_sub(app, 116, x - u * KEY_DIR_SC_DN + (m % max) * l, y - 1 + (m / max) * KEY_DIR_11, 75, 75, 0);
+                        draw_ptn_sub(app, 116, x - u * 13 + (m % max) * l, y - 1 + (m / max) * 25, 75, 75, 0);
                     }
                     else
                     {
-                        draw_ptn_sub(app, 116, x - p + (m % max) * l, y - 1 + (m / max) * KEY_DIR_11, 75, 75, 0);
+                        draw_ptn_sub(app, 116, x - p + (m % max) * l, y - 1 + (m / max) * 25, 75, 75, 0);
                     }
                 }
                 else
                 {
-                    draw_ptn_sub(app, 116, x - t * KEY_DIR_SC_DN - p + m * l, y, 75, 75, 0);
+                    draw_ptn_sub(app, 116, x - t * 13 - p + m * l, y, 75, 75, 0);
                 }
 
                 m++;
@@ -287,16 +287,16 @@ public partial class gameSystem
                 {
                     if (u < max)
                     {
-                        draw_ptn_sub(app, 29, x - u * KEY_DIR_SC_DN + (m % max) * l, y - 1 + (m / max) * KEY_DIR_11, 75, 75, 0);
+                        draw_ptn_sub(app, 29, x - u * 13 + (m % max) * l, y - 1 + (m / max) * 25, 75, 75, 0);
                     }
                     else
                     {
-                        draw_ptn_sub(app, 29, x - p + (m % max) * l, y - 1 + (m / max) * KEY_DIR_11, 75, 75, 0);
+                        draw_ptn_sub(app, 29, x - p + (m % max) * l, y - 1 + (m / max) * 25, 75, 75, 0);
                     }
                 }
                 else
                 {
-                    draw_ptn_sub(app, 29, x - t * KEY_DIR_SC_DN - p + m * l, y, 75, 75, 0);
+                    draw_ptn_sub(app, 29, x - t * 13 - p + m * l, y, 75, 75, 0);
                 }
 
                 m++;
@@ -309,19 +309,19 @@ public partial class gameSystem
             if ((app.btl_chr_flg[idx] & 0x400_0000) != 0 || (app.btl_chr_flg3[idx] & 0x1_0000) != 0)
             {
                 // Pattern 109 (flg3 0x1_0000) wins over 107; the digits beside it show max count
-                // minus counter of slot KEY_DIR_2.
+                // minus counter of slot 16.
                 if (idx < app.btl_ply_max)
                 {
                     if ((app.btl_chr_flg3[idx] & 0x1_0000) != 0)
                     {
-                        draw_ptn_sub(app, 109, x - t * KEY_DIR_SC_DN - p + m * l, y, 75, 75, 0);
+                        draw_ptn_sub(app, 109, x - t * 13 - p + m * l, y, 75, 75, 0);
                     }
                     else
                     {
-                        draw_ptn_sub(app, 107, x - t * KEY_DIR_SC_DN - p + m * l, y, 75, 75, 0);
+                        draw_ptn_sub(app, 107, x - t * 13 - p + m * l, y, 75, 75, 0);
                     }
 
-                    draw_kazu_img_sub(app, app.btl_stat_chk_max_cnt[idx][KEY_DIR_2] - app.btl_chr_stat_counter[idx][KEY_DIR_2], 1, x - t * KEY_DIR_SC_DN - p + m * l + KEY_DIR_11, y, 73, 73, 0, 1, KEY_DIR_2);
+                    draw_kazu_img_sub(app, app.btl_stat_chk_max_cnt[idx][16] - app.btl_chr_stat_counter[idx][16], 1, x - t * 13 - p + m * l + 25, y, 73, 73, 0, 1, 16);
                 }
                 else
                 {
@@ -352,37 +352,37 @@ public partial class gameSystem
                     {
                         if ((app.btl_chr_flg3[idx] & 0x1_0000) != 0)
                         {
-                            draw_ptn_sub(app, 109, x - u * KEY_DIR_SC_DN + (m % max) * l, y - 1 + (m / max) * KEY_DIR_11, 75, 75, 0);
+                            draw_ptn_sub(app, 109, x - u * 13 + (m % max) * l, y - 1 + (m / max) * 25, 75, 75, 0);
                         }
                         else
                         {
-                            draw_ptn_sub(app, 107, x - u * KEY_DIR_SC_DN + (m % max) * l, y - 1 + (m / max) * KEY_DIR_11, 75, 75, 0);
+                            draw_ptn_sub(app, 107, x - u * 13 + (m % max) * l, y - 1 + (m / max) * 25, 75, 75, 0);
                         }
-                        draw_kazu_img_sub(app, app.btl_stat_chk_max_cnt[idx][KEY_DIR_2] - app.btl_chr_stat_counter[idx][KEY_DIR_2], 1, x - u * KEY_DIR_SC_DN + (m % max) * l + KEY_DIR_11, y - 1 + (m / max) * KEY_DIR_11, 73, 73, k, 1, KEY_DIR_2);
+                        draw_kazu_img_sub(app, app.btl_stat_chk_max_cnt[idx][16] - app.btl_chr_stat_counter[idx][16], 1, x - u * 13 + (m % max) * l + 25, y - 1 + (m / max) * 25, 73, 73, k, 1, 16);
                     }
                     else
                     {
                         if ((app.btl_chr_flg3[idx] & 0x1_0000) != 0)
                         {
-                            draw_ptn_sub(app, 109, x - p + (m % max) * l, y - 1 + (m / max) * KEY_DIR_11 + j, 75, 75, 0);
+                            draw_ptn_sub(app, 109, x - p + (m % max) * l, y - 1 + (m / max) * 25 + j, 75, 75, 0);
                         }
                         else
                         {
-                            draw_ptn_sub(app, 107, x - p + (m % max) * l, y - 1 + (m / max) * KEY_DIR_11 + j, 75, 75, 0);
+                            draw_ptn_sub(app, 107, x - p + (m % max) * l, y - 1 + (m / max) * 25 + j, 75, 75, 0);
                         }
 
-                        draw_kazu_img_sub(app, app.btl_stat_chk_max_cnt[idx][KEY_DIR_2] - app.btl_chr_stat_counter[idx][KEY_DIR_2], 1, x - p + (m % max) * l + KEY_DIR_11, y - 1 + (m / max) * KEY_DIR_11 + j, 73, 73, k, 1, KEY_DIR_2);
+                        draw_kazu_img_sub(app, app.btl_stat_chk_max_cnt[idx][16] - app.btl_chr_stat_counter[idx][16], 1, x - p + (m % max) * l + 25, y - 1 + (m / max) * 25 + j, 73, 73, k, 1, 16);
                     }
                 }
             }
         }
-        if (app.sysTim % KEY_ALL_WORK_IDX >= 60 || t_flg == 1 || (r != 0 && t == 0))
+        if (app.sysTim % 120 >= 60 || t_flg == 1 || (r != 0 && t == 0))
         {
             // From here j, n, m, t, u and l are reused as offsets, scales and coordinates, so t
             // and u no longer hold counts.
             j = k = 0;
             n = 85;
-            m = KEY_DIR_ANA_ALL;
+            m = 50;
             if (idx >= app.btl_ply_max)
             {
                 j = -28;
@@ -391,33 +391,33 @@ public partial class gameSystem
             }
 
             q = 0;
-            // When both groups show together, the stat changes move down by KEY_DIR_11 so they do
+            // When both groups show together, the stat changes move down by 25 so they do
             // not cover the status icons.
             if (t_flg == 1 && t != 0)
             {
-                q = KEY_DIR_11;
+                q = 25;
             }
             for (i = 0; i < 4; i++)
             {
                 if ((stat & (stat_up_flg_list[i] | stat_down_flg_list[i])) != 0)
                 {
                     l = 1;
-                    o = KEY_DIR_1 * 15 + 1;
+                    o = 15 * 15 + 1;
                     // The down arrow wins when a stat has both bits set.
                     if ((stat & stat_down_flg_list[i]) != 0)
                     {
-                        o = KEY_DIR_1 * 15 + 2;
+                        o = 15 * 15 + 2;
                         l = -1;
                     }
 
-                    t = x - r * KEY_DIR_11 - p + (k) * KEY_DIR_ANA_ALL;
+                    t = x - r * 25 - p + (k) * 50;
                     u = y;
 
-                    // Monsters lay stat changes two per row, 60 apart, with rows KEY_DIR_7 apart.
+                    // Monsters lay stat changes two per row, 60 apart, with rows 21 apart.
                     if (idx >= app.btl_ply_max)
                     {
-                        t = x - KEY_DIR_SC_DN + (k % 2) * 60 + ((k + 1) / r - ((r + 1) % 2) * KEY_DIR_16);
-                        u = y + (k / 2) * KEY_DIR_7;
+                        t = x - 13 + (k % 2) * 60 + ((k + 1) / r - ((r + 1) % 2) * 30);
+                        u = y + (k / 2) * 21;
 
                     }
 
@@ -425,14 +425,14 @@ public partial class gameSystem
                     if (idx < app.btl_ply_max)
                     {
                         draw_ptn_sub(app, stat_icon_list[i], t + j + 2, u + q, n, n, 0);
-                        draw_ptn_sub(app, z[i], t + j + KEY_DIR_5, u + q, m, m, 0);
-                        draw_ptn_sub(app, o, t + j + KEY_DIR_19, u + q, n, n, 0);
+                        draw_ptn_sub(app, z[i], t + j + 19, u + q, m, m, 0);
+                        draw_ptn_sub(app, o, t + j + 33, u + q, n, n, 0);
                     }
                     else
                     {
                         draw_ptn_sub(app, stat_icon_list[i], t + j + 2, u + q, n, n, 0);
-                        draw_ptn_sub(app, z[i], t + j + KEY_DIR_9, u + q, m, m, 0);
-                        draw_ptn_sub(app, o, t + j + KEY_DIR_24, u + q, n, n, 0);
+                        draw_ptn_sub(app, z[i], t + j + 23, u + q, m, m, 0);
+                        draw_ptn_sub(app, o, t + j + 38, u + q, n, n, 0);
 
                     }
 
@@ -449,23 +449,23 @@ public partial class gameSystem
     {
         int ret = 0;
 
-        // Column 9 equal to KEY_DIR_8 targets only fighters at 0 HP or below; other skills need a
+        // Column 9 equal to 22 targets only fighters at 0 HP or below; other skills need a
         // living fighter that is not the open kibako_idx. Column 9 of 92, or an item whose column
-        // 2 is KEY_DIR_25 or KEY_DIR_13, takes either. skillIdxSta is read even for items, so it
+        // 2 is 39 or 27, takes either. skillIdxSta is read even for items, so it
         // must be a valid row; item_dat_tbl is read only when btl_com_dat is 3.
-        if (((app.btl_chr_hp[idx] > 0 && (!app.kibako_open_flg || app.kibako_idx != idx) && skill_data_tbl[app.skillIdxSta][9] != KEY_DIR_8) ||
-            (app.btl_chr_hp[idx] <= 0 && (skill_data_tbl[app.skillIdxSta][9] == KEY_DIR_8)) ||
+        if (((app.btl_chr_hp[idx] > 0 && (!app.kibako_open_flg || app.kibako_idx != idx) && skill_data_tbl[app.skillIdxSta][9] != 22) ||
+            (app.btl_chr_hp[idx] <= 0 && (skill_data_tbl[app.skillIdxSta][9] == 22)) ||
             (skill_data_tbl[app.skillIdxSta][9] == 92) ||
-            (app.btl_com_dat == 3 && ((item_dat_tbl[app.have_item_list[app.itemIdx]][2] == KEY_DIR_25) || (item_dat_tbl[app.have_item_list[app.itemIdx]][2] == KEY_DIR_13)))) &&
-            (skill_data_tbl[app.skillIdxSta][KEY_DIR_SC_UP] != -6 || act_chr_chk(app, idx) == 0) && (app.btl_chr_flg[idx] & 0x100_0000) == 0 &&
-            ((app.btl_chr_flg[idx] & 0x8_0000) == 0 || ((skill_data_tbl[app.skillIdxSta][3] != 11) && (skill_data_tbl[app.skillIdxSta][3] != 10) && (skill_data_tbl[app.skillIdxSta][4] != 14) && (skill_data_tbl[app.skillIdxSta][4] != KEY_DIR_1))))
+            (app.btl_com_dat == 3 && ((item_dat_tbl[app.have_item_list[app.itemIdx]][2] == 39) || (item_dat_tbl[app.have_item_list[app.itemIdx]][2] == 27)))) &&
+            (skill_data_tbl[app.skillIdxSta][12] != -6 || act_chr_chk(app, idx) == 0) && (app.btl_chr_flg[idx] & 0x100_0000) == 0 &&
+            ((app.btl_chr_flg[idx] & 0x8_0000) == 0 || ((skill_data_tbl[app.skillIdxSta][3] != 11) && (skill_data_tbl[app.skillIdxSta][3] != 10) && (skill_data_tbl[app.skillIdxSta][4] != 14) && (skill_data_tbl[app.skillIdxSta][4] != 15))))
         {
             // For skills below 104 with these column 4 values, the fighter at the head of
             // btl_act_que_tbl cannot target itself unless column 3 is 11.
             if (app.skillIdxSta < 104)
             {
-                if (skill_data_tbl[app.skillIdxSta][4] == KEY_DIR_SC_DN || skill_data_tbl[app.skillIdxSta][4] == 11 || skill_data_tbl[app.skillIdxSta][4] == 8 || skill_data_tbl[app.skillIdxSta][4] == 6 ||
-                    ((skill_data_tbl[app.skillIdxSta][3] == 2) && (skill_data_tbl[app.skillIdxSta][4] == 12)) || ((skill_data_tbl[app.skillIdxSta][3] == 1) && (skill_data_tbl[app.skillIdxSta][4] == KEY_DIR_SC_UP)))
+                if (skill_data_tbl[app.skillIdxSta][4] == 13 || skill_data_tbl[app.skillIdxSta][4] == 11 || skill_data_tbl[app.skillIdxSta][4] == 8 || skill_data_tbl[app.skillIdxSta][4] == 6 ||
+                    ((skill_data_tbl[app.skillIdxSta][3] == 2) && (skill_data_tbl[app.skillIdxSta][4] == 12)) || ((skill_data_tbl[app.skillIdxSta][3] == 1) && (skill_data_tbl[app.skillIdxSta][4] == 12)))
                 {
                     if (skill_data_tbl[app.skillIdxSta][3] == 11 || idx != app.btl_act_que_tbl[0])
                     {
@@ -621,32 +621,32 @@ public partial class gameSystem
             {
                 if (chk_start_time != 0)
                 {
-                    chk_start_time = (int)KEY_DIR_SC_UP / 6;
+                    chk_start_time = (int)12 / 6;
                 }
 
                 if (chk_end_time != 0)
                 {
-                    chk_end_time = (int)KEY_DIR_SC_UP / 6;
+                    chk_end_time = (int)12 / 6;
                 }
             }
             else
             {
                 // With btl_esc_flg set, the fixed length applies only while btl_chr_flg2 has a bit
-                // of 0x440_0000. Otherwise only a skill whose columns 9 and KEY_DIR_SC_DN are 101
+                // of 0x440_0000. Otherwise only a skill whose columns 9 and 13 are 101
                 // and 200 forces 3, and other skills keep the given values.
                 if ((app.btl_chr_flg2[idx] & 0x440_0000) != 0)
                 {
                     if (chk_start_time != 0)
                     {
-                        chk_start_time = (int)KEY_DIR_SC_UP / 6;
+                        chk_start_time = (int)12 / 6;
                     }
 
                     if (chk_end_time != 0)
                     {
-                        chk_end_time = (int)KEY_DIR_SC_UP / 6;
+                        chk_end_time = (int)12 / 6;
                     }
                 }
-                else if (skill_data_tbl[app.skillIdxSta][9] == 101 && skill_data_tbl[app.skillIdxSta][KEY_DIR_SC_DN] == 200)
+                else if (skill_data_tbl[app.skillIdxSta][9] == 101 && skill_data_tbl[app.skillIdxSta][13] == 200)
                 {
                     if (chk_start_time != 0)
                     {
@@ -680,14 +680,14 @@ public partial class gameSystem
 
         // Cleared first so callers see true only when this call changed a stat.
         app.attack_hit_flg = false;
-        if (soubi_kouka_chk_sub(app, idx, KEY_DIR_ALL, 1) != 0)
+        if (soubi_kouka_chk_sub(app, idx, 55, 1) != 0)
         {
             a_flg = 0;
         }
         else
         {
             // Only a negative chg_num is blocked by equipment effects 60 and 199 or the flg3
-            // SYS_KEY_BUTTON_ON bit; effect KEY_DIR_ALL blocks every change.
+            // SYS_KEY_BUTTON_ON bit; effect 55 blocks every change.
             if (chg_num < 0)
             {
                 if (soubi_kouka_chk_sub(app, idx, 60, 1) != 0 || (app.btl_chr_flg3[idx] & SYS_KEY_BUTTON_ON) != 0 || soubi_kouka_chk_sub(app, idx, 199, 1) != 0)
@@ -715,23 +715,23 @@ public partial class gameSystem
                     {
                         app.btl_chr_add_agl[idx] += (short)chg_num;
                         app.attack_hit_flg = true;
-                        // The sign of the new total sets the flag pair: one of 1 and KEY_DIR_2
+                        // The sign of the new total sets the flag pair: one of 1 and 16
                         // gets 0 and the other 1, and a total of 0 gives both 1. Each stat has its
                         // own pair and counter slot: agl 10, str 8, def 9, mnd 11.
                         if (app.btl_chr_add_agl[idx] > 0)
                         {
                             btl_stat_flg_set(app, idx, 1, 0);
-                            btl_stat_flg_set(app, idx, KEY_DIR_2, 1);
+                            btl_stat_flg_set(app, idx, 16, 1);
                         }
                         else if (app.btl_chr_add_agl[idx] < 0)
                         {
                             btl_stat_flg_set(app, idx, 1, 1);
-                            btl_stat_flg_set(app, idx, KEY_DIR_2, 0);
+                            btl_stat_flg_set(app, idx, 16, 0);
                         }
                         else
                         {
                             btl_stat_flg_set(app, idx, 1, 1);
-                            btl_stat_flg_set(app, idx, KEY_DIR_2, 1);
+                            btl_stat_flg_set(app, idx, 16, 1);
                         }
 
                         stat_counter_set(app, idx, 10, s_tim, e_tim);
@@ -749,17 +749,17 @@ public partial class gameSystem
                         if (app.btl_chr_add_str[idx] > 0)
                         {
                             btl_stat_flg_set(app, idx, 2, 0);
-                            btl_stat_flg_set(app, idx, KEY_DIR_18, 1);
+                            btl_stat_flg_set(app, idx, 32, 1);
                         }
                         else if (app.btl_chr_add_str[idx] < 0)
                         {
                             btl_stat_flg_set(app, idx, 2, 1);
-                            btl_stat_flg_set(app, idx, KEY_DIR_18, 0);
+                            btl_stat_flg_set(app, idx, 32, 0);
                         }
                         else
                         {
                             btl_stat_flg_set(app, idx, 2, 1);
-                            btl_stat_flg_set(app, idx, KEY_DIR_18, 1);
+                            btl_stat_flg_set(app, idx, 32, 1);
                         }
 
                         stat_counter_set(app, idx, 8, s_tim, e_tim);
@@ -836,17 +836,17 @@ public partial class gameSystem
                         if (app.btl_chr_add_agl[idx] > 0)
                         {
                             btl_stat_flg_set(app, idx, 1, 0);
-                            btl_stat_flg_set(app, idx, KEY_DIR_2, 1);
+                            btl_stat_flg_set(app, idx, 16, 1);
                         }
                         else if (app.btl_chr_add_agl[idx] < 0)
                         {
                             btl_stat_flg_set(app, idx, 1, 1);
-                            btl_stat_flg_set(app, idx, KEY_DIR_2, 0);
+                            btl_stat_flg_set(app, idx, 16, 0);
                         }
                         else
                         {
                             btl_stat_flg_set(app, idx, 1, 1);
-                            btl_stat_flg_set(app, idx, KEY_DIR_2, 1);
+                            btl_stat_flg_set(app, idx, 16, 1);
                         }
                         stat_counter_set(app, idx, 10, s_tim, e_tim);
                         // Outside btl_esc_flg a lowered stat lasts about a third as long: start 6
@@ -870,17 +870,17 @@ public partial class gameSystem
                         if (app.btl_chr_add_str[idx] > 0)
                         {
                             btl_stat_flg_set(app, idx, 2, 0);
-                            btl_stat_flg_set(app, idx, KEY_DIR_18, 1);
+                            btl_stat_flg_set(app, idx, 32, 1);
                         }
                         else if (app.btl_chr_add_str[idx] < 0)
                         {
                             btl_stat_flg_set(app, idx, 2, 1);
-                            btl_stat_flg_set(app, idx, KEY_DIR_18, 0);
+                            btl_stat_flg_set(app, idx, 32, 0);
                         }
                         else
                         {
                             btl_stat_flg_set(app, idx, 2, 1);
-                            btl_stat_flg_set(app, idx, KEY_DIR_18, 1);
+                            btl_stat_flg_set(app, idx, 32, 1);
                         }
                         stat_counter_set(app, idx, 8, s_tim, e_tim);
                         if (!app.btl_esc_flg)
@@ -964,13 +964,13 @@ public partial class gameSystem
                 // raise shows nothing and returns 0.
                 if (miss_flg != 0 && mode >= 4)
                 {
-                    dam_draw_req(app, idx, 0, 0, KEY_DIR_6, wait);
+                    dam_draw_req(app, idx, 0, 0, 20, wait);
                     ret = 1;
                 }
             }
             else
             {
-                dam_draw_req(app, idx, 0, d_flg, KEY_DIR_6, wait);
+                dam_draw_req(app, idx, 0, d_flg, 20, wait);
                 ret = 1;
 
                 if (idx >= app.btl_ply_max)
@@ -983,7 +983,7 @@ public partial class gameSystem
         }
         else if (miss_flg != 0 && mode >= 4)
         {
-            dam_draw_req(app, idx, 0, 0, KEY_DIR_6, wait);
+            dam_draw_req(app, idx, 0, 0, 20, wait);
             ret = 1;
         }
         return ret;

@@ -5,7 +5,7 @@ public partial class gameSystem
 	private sbyte[][] zoku_pw_chk;
 
 	private void btl_que_chr_pos_ini_init(gameSystem.GameLib app){
-		for(int i = 0; i < KEY_DIR_SC_UP; i++){
+		for(int i = 0; i < 12; i++){
 			app.btl_que_chr_pos_ini[i] = -1;
 		}
 	}
@@ -42,7 +42,7 @@ public partial class gameSystem
 		app.kp_add_fuyuu_ofs_y[idx] = 0;
 		app.kp_add_mini_ofs_x[idx] = 0;
 		app.btl_up_damage[idx] = 0;
-		for(int i = 0; i < KEY_DIR_24; i++){
+		for(int i = 0; i < 38; i++){
 			stat_counter_set(app,idx,i,0,0);	//ステータス変化カウンター
 		}
 	}
@@ -174,7 +174,7 @@ public partial class gameSystem
 				def = (def + app.btl_chr_def[i] + app.btl_chr_def2[i])/2;
 				mdef = (mdef + app.btl_chr_mdef[i] + app.btl_chr_mdef2[i])/2;
 		}
-		if(app.btl_chr_area[use_idx] < 3 && app.skillIdxSta >= KEY_DIR_SHARP 
+		if(app.btl_chr_area[use_idx] < 3 && app.skillIdxSta >= 48 
 				&& app.skillIdxSta <  72 
 			&& (app.scr_hensu[1211 + app.btl_chr_area[use_idx] + 3] != -1)){
 				i = btl_area_chr_get(app,app.btl_chr_area[use_idx] + 3);
@@ -579,8 +579,8 @@ public partial class gameSystem
 					rnd += tmp;
 				}
 				if(app.btl_chr_area[idx] < 3){
-					if((app.skillIdxSta < KEY_ALL_WORK_IDX 
-								|| app.skillIdxSta >= KEY_ALL_WORK_IDX )){
+					if((app.skillIdxSta < 120 
+								|| app.skillIdxSta >= 120 )){
 						if(app.main_koudou_data[1,1] == 3 && 
 							   skill_data_tbl[(int)app.main_koudou_data[1,3]][3] != 11
 							&& skill_data_tbl[(int)app.main_koudou_data[1,3]][3] != 10){

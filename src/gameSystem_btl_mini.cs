@@ -61,7 +61,7 @@ public partial class gameSystem {
         }
 
         if ( mode == 0 ) {
-            stat_counter_set( app, idx, KEY_DIR_13, 3, 3 );
+            stat_counter_set( app, idx, 27, 3, 3 );
 
             // Indices at or above btl_ply_max are enemies, so this picks the message by whether an
             // enemy is the one acting.
@@ -73,7 +73,7 @@ public partial class gameSystem {
             }
         }
         else {
-            stat_counter_set( app, idx, KEY_DIR_13, 99, 99 );
+            stat_counter_set( app, idx, 27, 99, 99 );
         }
 
         btl_chr_flg_set2( app, idx, 0x42000000 );

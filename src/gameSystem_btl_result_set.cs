@@ -23,7 +23,7 @@ public partial class gameSystem {
         long kskl_exp = app.btl_get_skill_point_bonus;
         app.sftKeyChg = 0;
         app.sftKeyChg2 = 0;
-        app.btl_pha = KEY_DIR_5;
+        app.btl_pha = 19;
         btl_eve_work_init(app);
         // The two rates combine additively: rates 2 and 1 double the reward, both 1 leave it
         // unchanged, and rates summing to 1 give zero.
@@ -67,16 +67,16 @@ public partial class gameSystem {
         if (gold_b > 9999999L) {
             gold_b = 9999999L;
         }
-        long ss_kr = soubi_kouka_chk(app, -1, KEY_DIR_28);
+        long ss_kr = soubi_kouka_chk(app, -1, 42);
         if (ss_kr != 0) {
             // Percentage bonus; ss_kr 20 on 1,000 exp adds 200.
             exp_b += (exp * ss_kr) / 100;
         }
-        ss_kr = soubi_kouka_chk(app, -1, KEY_DIR_30);
+        ss_kr = soubi_kouka_chk(app, -1, 44);
         if (ss_kr != -1) {
             kskl_exp += (skl_exp * ss_kr) / 100;
         }
-        ss_kr = soubi_kouka_chk(app, -1, KEY_DIR_29);
+        ss_kr = soubi_kouka_chk(app, -1, 43);
         if (ss_kr != -1) {
             gold_b += (gold * ss_kr) / 100;
         }
@@ -205,15 +205,15 @@ public partial class gameSystem {
         i = 0;
         for (; i < assume_num;) {
             // Every tenth battle at scr_hensu[1] of 75 or more appends an item. The id is
-            // KEY_DIR_11 + 0..5, with the last id possible only within the KEY_DIR_26 percent
+            // 25 + 0..5, with the last id possible only within the 40 percent
             // branch. getItem needs room for these extra entries.
             if (app.scr_hensu[1] >= 75) {
                 app.scr_hensu[1270]++;
                 if (app.scr_hensu[1270] >= 10) {
-                    if (srnd(app) % 100 < KEY_DIR_26) {
-                        app.getItem[app.get_item_cnt] = (short) (KEY_DIR_11 + (srnd(app) % 6));
+                    if (srnd(app) % 100 < 40) {
+                        app.getItem[app.get_item_cnt] = (short) (25 + (srnd(app) % 6));
                     } else {
-                        app.getItem[app.get_item_cnt] = (short) (KEY_DIR_11 + (srnd(app) % 5));
+                        app.getItem[app.get_item_cnt] = (short) (25 + (srnd(app) % 5));
                     }
                     app.scr_hensu[1270] = 0;
                     if (get_have_item_num(app, app.getItem[app.get_item_cnt], 0) < 99) {
@@ -222,12 +222,12 @@ public partial class gameSystem {
                     app.get_item_cnt++;
                 }
             }
-            if (app.btl_short_cut_num < KEY_DIR_2) {
-                app.sys_save[KEY_DIR_ANA_ALL3]++;
+            if (app.btl_short_cut_num < 16) {
+                app.sys_save[52]++;
                 // Every third battle: the kakin amount is 10 with item 360 and 1 without. 347 or
                 // 346 is then appended to getItem without an item_chk call.
-                if (app.sys_save[KEY_DIR_ANA_ALL3] >= 3) {
-                    app.sys_save[KEY_DIR_ANA_ALL3] = 0;
+                if (app.sys_save[52] >= 3) {
+                    app.sys_save[52] = 0;
                     if (get_have_item_num(app, 360, 1) > 0) {
                         kakin_dat_add(app, 10, 1);
                     } else {
@@ -241,12 +241,12 @@ public partial class gameSystem {
                     }
                 }
                 app.sys_save[68]++;
-                // The shop's random weapons reroll every KEY_DIR_1 battles.
-                if (app.sys_save[68] >= KEY_DIR_1) {
+                // The shop's random weapons reroll every 15 battles.
+                if (app.sys_save[68] >= 15) {
                     shop_random_wep_reset(app);
                     app.sys_save[68] = 0;
                 }
-                if (app.scr_hensu[1] >= KEY_DIR_16) {
+                if (app.scr_hensu[1] >= 30) {
                     app.sys_save[69]++;
                     if (app.sys_save[69] >= 6) {
                         app.getItem[app.get_item_cnt] = (short)344;
@@ -267,7 +267,7 @@ public partial class gameSystem {
             }
             i++;
         }
-        if (app.btl_short_cut_num < KEY_DIR_2) {
+        if (app.btl_short_cut_num < 16) {
             for (i = 0; i < 6; i++) {
                 if (app.scr_hensu[3696 + i] > 0 && app.scr_hensu[3690 + i] == 2) {
                     // The countdown drops by effect 221 + 1 per battle. Adding 10 keeps any
@@ -301,16 +301,16 @@ public partial class gameSystem {
             app.slot_param_lv[i] = 0;
         }
         n = -1;
-        // rank stays in 1..KEY_DIR_ANA_ALL so the modulo rolls below never divide by zero.
-        if (rank > KEY_DIR_ANA_ALL) {
-            rank = KEY_DIR_ANA_ALL;
+        // rank stays in 1..50 so the modulo rolls below never divide by zero.
+        if (rank > 50) {
+            rank = 50;
         } else if (rank == 0) {
             rank = 1;
         }
-        // With a KEY_DIR_6 percent chance, a bonus of 1..rank is kept only with chance 1/plus,
+        // With a 20 percent chance, a bonus of 1..rank is kept only with chance 1/plus,
         // else rerolled. A bonus of 4 survives a quarter of the time, so high values are rare.
         // plus is at least 1 here, so the modulo never divides by zero.
-        if ((srnd(app) % 100) < KEY_DIR_6) {
+        if ((srnd(app) % 100) < 20) {
             while (true) {
                 plus += ((srnd(app) % rank) + 1);
                 if ((srnd(app) % plus) <= 0) {
@@ -361,7 +361,7 @@ public partial class gameSystem {
                         app.slot_param_mode[i] = (short) (n + 1);
                         // Level is 10 + (1..rank) + 4 per rarity and is kept with chance 1/(lv -
                         // 10). E.g. rank 5, rare 0, roll 3 gives lv 13, kept one time in three.
-                        // For modes 11, KEY_DIR_6 and KEY_DIR_7 it is quartered first (13 becomes
+                        // For modes 11, 20 and 21 it is quartered first (13 becomes
                         // 3) and kept with chance 1/(lv - 1). With rank at least 1 neither divisor
                         // falls below 1.
                         while (true) {
@@ -369,8 +369,8 @@ public partial class gameSystem {
                             lv += ((srnd(app) % rank) + 1);
                             lv += (rare * 4);
                             if ((app.slot_param_mode[i] == 11) ||
-                                (app.slot_param_mode[i] == KEY_DIR_6) ||
-                                (app.slot_param_mode[i] == KEY_DIR_7)) {
+                                (app.slot_param_mode[i] == 20) ||
+                                (app.slot_param_mode[i] == 21)) {
                                 lv /= 4;
                                 if ((srnd(app) % (lv-1)) <= 0) {
                                     break;
@@ -380,14 +380,14 @@ public partial class gameSystem {
                             }
                         }
                         if ((app.slot_param_mode[i] == 11) ||
-                            (app.slot_param_mode[i] == KEY_DIR_6) ||
-                            (app.slot_param_mode[i] == KEY_DIR_7)) {
-                            if (lv > KEY_DIR_11) {
-                                lv = KEY_DIR_11;
+                            (app.slot_param_mode[i] == 20) ||
+                            (app.slot_param_mode[i] == 21)) {
+                            if (lv > 25) {
+                                lv = 25;
                             }
                         } else {
-                            if (lv > KEY_DIR_ANA_ALL) {
-                                lv = KEY_DIR_ANA_ALL;
+                            if (lv > 50) {
+                                lv = 50;
                             }
                         }
                         app.slot_param_lv[i] = (short) lv;
@@ -454,7 +454,7 @@ public partial class gameSystem {
         app.btl_end_chr = -1;
         app.btl_eve_target = -1;
         app.btl_menu_sel_chr = 0;
-        for (i = 0; i < KEY_DIR_SC_UP;) {
+        for (i = 0; i < 12;) {
             app.toki_btl_skl_use_select[i] = -1;
             i++;
         }
@@ -489,8 +489,8 @@ public partial class gameSystem {
     }
     void skl_ran_efe_req(GameLib app, int wait, int tag, int atk_num, int max_atk_num) {
         int i, n;
-        // Nothing is queued in auto battle or while sys_save[KEY_DIR_8] is 0.
-        if (!app.btl_auto_flg && (app.sys_save[KEY_DIR_8] >= 1)) {
+        // Nothing is queued in auto battle or while sys_save[22] is 0.
+        if (!app.btl_auto_flg && (app.sys_save[22] >= 1)) {
             float eff_size = 1.0f;
             int eff_tag = app.btl_act_que_tbl[0];
             // The flag is set only while the requests below are made.
@@ -499,9 +499,9 @@ public partial class gameSystem {
             n = ran_efe_draw_tbl.Length;
             for (i = 0; i < n; i++) {
                 if (ran_efe_draw_tbl[i][0] == app.skillIdxSta) {
-                    // Effect size is scaled only for skills below 72 or at KEY_ALL_WORK_IDX and
+                    // Effect size is scaled only for skills below 72 or at 120 and
                     // above; others use 1.0.
-                    if ((app.skillIdxSta < 72) || (app.skillIdxSta >= KEY_ALL_WORK_IDX)) {
+                    if ((app.skillIdxSta < 72) || (app.skillIdxSta >= 120)) {
                         eff_size = btl_efe_size_get(app, tag);
                     }
                     // Column 3 set to 1 passes the wait as is. Otherwise it is scaled by 100/60
@@ -611,9 +611,9 @@ public partial class gameSystem {
                     }
                 }
                 // A -1 defence value without flg 6 or effect 112 voids the hit with a
-                // KEY_DIR_ANA_ALL percent chance.
+                // 50 percent chance.
                 if ((app.btl_chr_def[idx] ==  -1) && (flg != 6) && (
-                        soubi_kouka_chk(app, idx, 112 ) == 0) && ((srnd(app) % 100) < KEY_DIR_ANA_ALL)) {
+                        soubi_kouka_chk(app, idx, 112 ) == 0) && ((srnd(app) % 100) < 50)) {
                     dam = 0;
                 }
                 // Damage is passed negative and the returned amount negated back before summing.
@@ -667,9 +667,9 @@ public partial class gameSystem {
         int sall = skill_name_tbl.Length;
         for (i = 0; i < max;) {
             app.btl_emy_skill[chr_idx][i] = monster_skill_tbl[tbl_idx][i];
-            // Ids beyond the skill name table are replaced by KEY_ALL_WORK_IDX.
+            // Ids beyond the skill name table are replaced by 120.
             if (app.btl_emy_skill[chr_idx][i] >= sall) {
-                app.btl_emy_skill[chr_idx][i] =  KEY_ALL_WORK_IDX;
+                app.btl_emy_skill[chr_idx][i] =  120;
             }
             i++;
         }
@@ -678,7 +678,7 @@ public partial class gameSystem {
         int i, w, r, n, zone, red, blue, white, dup, dud;
         sbyte zcnt = 0;
         short bai_ray = 10;
-        short bai_sci = KEY_DIR_SC_UP;
+        short bai_sci = 12;
         int keibai = 0;
         int max_keibai = 4;
         // Both are percent chances; equipment effects 90 and 91 raise them.
@@ -709,11 +709,11 @@ public partial class gameSystem {
             dud = 0;
             blue = 0;
             for (i = 0; i < w;) {
-                // Rolls below KEY_DIR_26, 66 and 90 pick candidates 0..2, and the rest pick 3. A
+                // Rolls below 40, 66 and 90 pick candidates 0..2, and the rest pick 3. A
                 // -1 candidate, or the limited id once its limit is reached, rerolls the same
                 // slot.
                 n = (srnd(app) % 100);
-                if (n < KEY_DIR_26) {
+                if (n < 40) {
                     app.now_monster_group_tbl[i + red] = monster_group_tbl[tbl_idx][0];
                 } else if (n < 66) {
                     app.now_monster_group_tbl[i + red] = monster_group_tbl[tbl_idx][1];
@@ -751,11 +751,11 @@ public partial class gameSystem {
                         i++;
                     }
                 }
-                // Every pass counts, accepted or not; after 200 the slot is filled with KEY_DIR_16
+                // Every pass counts, accepted or not; after 200 the slot is filled with 30
                 // and filling stops.
                 dud++;
                 if (dud > 200) {
-                    app.now_monster_group_tbl[i + red] = KEY_DIR_16;
+                    app.now_monster_group_tbl[i + red] = 30;
                     i++;
                     break;
                 }
@@ -766,7 +766,7 @@ public partial class gameSystem {
                     if (app.btl_esc_flg && (app.scr_hensu[1] >= 75)) {
                         w = bonus_kibako_chk(app);
                         if (w != 0) {
-                            app.now_monster_group_tbl[i + red] = KEY_DIR_15;
+                            app.now_monster_group_tbl[i + red] = 29;
                             i++;
                             zcnt++;
                             keibai++;
@@ -784,7 +784,7 @@ public partial class gameSystem {
                                 for (n = 0; n < w; n++) {
                                     // Starting at index w, each step down happens with a 25
                                     // percent chance, never below 0. Chest ids are 157 + index,
-                                    // plus 6 with a KEY_DIR_11 percent chance; e.g. w 3 usually
+                                    // plus 6 with a 25 percent chance; e.g. w 3 usually
                                     // gives 160.
                                     if ((srnd(app) % 100) < 75 || dud == 0) {
                                         break;
@@ -792,7 +792,7 @@ public partial class gameSystem {
                                     dud--;
                                 }
                                 dud += 157;
-                                if ((srnd(app) % 100) < KEY_DIR_11) {
+                                if ((srnd(app) % 100) < 25) {
                                     dud += 6;
                                 }
                                 app.now_monster_group_tbl[i + red] = (short) dud;
@@ -840,7 +840,7 @@ public partial class gameSystem {
     }
     void shoukan_mon_set(GameLib app, int mon_no) {
         // Names are zero-padded to three digits, e.g. 7 gives "set1_007".
-        string name = string.Format("set1_{0:D3}", KEY_DIR_8);
+        string name = string.Format("set1_{0:D3}", 22);
         int n;
         int w = file_read(name, app.any_buff, 0, (512 * 1024));
         // The header is two little-endian 16-bit counts; max2 is the number of 32-bit values per
@@ -856,12 +856,12 @@ public partial class gameSystem {
             // Records start after the 4-byte header at (n*max2 + i)*4, with four bytes combined
             // lowest first.
             n2 = 4 + ((n * max2) + i) * 4;
-            app.monster_dat_tbl_uni[6 + i] = ((app.any_buff[n2 + 3] & 0x00FF) << KEY_DIR_10) | ((app.any_buff[n2 + 2] & 0x00FF) << KEY_DIR_2) | ((app.any_buff[n2 + 1] & 0x00FF) << 8) | (app.any_buff[n2] & 0x00FF);
+            app.monster_dat_tbl_uni[6 + i] = ((app.any_buff[n2 + 3] & 0x00FF) << 24) | ((app.any_buff[n2 + 2] & 0x00FF) << 16) | ((app.any_buff[n2 + 1] & 0x00FF) << 8) | (app.any_buff[n2] & 0x00FF);
         }
     }
     void monster_set(GameLib app, int tbl_idx) {
         int i, n, n2, w, max, max2, monster_cnt;
-        string name = string.Format("set1_{0:D3}", KEY_DIR_8);
+        string name = string.Format("set1_{0:D3}", 22);
         w = file_read(name, app.any_buff, 0, (512 * 1024));
         max = ((app.any_buff[1] & 0x00FF) << 8) | (app.any_buff[0] & 0x00FF);
         max2 = ((app.any_buff[3] & 0x00FF) << 8) | (app.any_buff[2] & 0x00FF);
@@ -878,7 +878,7 @@ public partial class gameSystem {
                 for (w = 0; w < max2; w++) {
                     n2 = 4 + ((n * max2) + w) * 4;
                     app.monster_dat_tbl[monster_cnt][6 + w] =
-                        ((app.any_buff[n2 + 3] & 0x00FF) << KEY_DIR_10) | ((app.any_buff[n2 + 2] & 0x00FF) << KEY_DIR_2) |
+                        ((app.any_buff[n2 + 3] & 0x00FF) << 24) | ((app.any_buff[n2 + 2] & 0x00FF) << 16) |
                         ((app.any_buff[n2 + 1] & 0x00FF) << 8) | (app.any_buff[n2] & 0x00FF);
                 }
                 monster_cnt++;
@@ -890,7 +890,7 @@ public partial class gameSystem {
     }
     int reflect_chk(GameLib app, int idx) {
         int ret = 0;
-        if (((app.btl_com_dat == 2) && ((skill_data_tbl[app.skillIdxSta][9] == KEY_DIR_27) || (skill_data_tbl[app.skillIdxSta][9] == 135)))
+        if (((app.btl_com_dat == 2) && ((skill_data_tbl[app.skillIdxSta][9] == 41) || (skill_data_tbl[app.skillIdxSta][9] == 135)))
             || ((app.skillIdxSta >= 72) && (app.skillIdxSta < 104))) {
             return ret;
         }

@@ -50,9 +50,9 @@ public partial class gameSystem {
 		if (GSYS.cobj_data_obj[(int)( 8 + idx - app.btl_ply_max)] != null) {
 			g3d_req(GSYS.cobj_data_obj[(int)( 8 + idx - app.btl_ply_max)]);
 			// The animation controller is skipped only when all three hold: the monster's
-			// KEY_DIR_7 flag bit is on, its number is 163 or above, and btl_chr_agl is zero.
+			// 21 flag bit is on, its number is 163 or above, and btl_chr_agl is zero.
 			// Otherwise it runs with -1.
-			if ((( app.monster_dat_tbl[(int)( idx - app.btl_ply_max)][(int)( gameSystem.KEY_DIR_7)]) & ( gameSystem.SYS_KEY_BUTTON_ON)) == ( 0)
+			if ((( app.monster_dat_tbl[(int)( idx - app.btl_ply_max)][(int)( 21)]) & ( gameSystem.SYS_KEY_BUTTON_ON)) == ( 0)
 					|| app.btl_emy_no[(int)( idx - app.btl_ply_max)] < 163
 					|| app.btl_chr_agl[idx] != 0) {
 				btl_emy_ani_ctrl(app, idx - app.btl_ply_max, -1);
@@ -197,18 +197,18 @@ public partial class gameSystem {
 		
 		// スキルによっては自分が対象になる
 		if (( app.btl_com_dat) == ( 2) || ((int)( app.btl_com_dat)) == ( 9)) {
-			if (skill_data_tbl[skl_idx][gameSystem.KEY_DIR_SC_UP] == -2) {
+			if (skill_data_tbl[skl_idx][12] == -2) {
 				return idx;
 			}
 		}
 		
 		//２０％で対象は固定
-		if (( srnd(app) % 100) < gameSystem.KEY_DIR_6) {
+		if (( srnd(app) % 100) < 20) {
 			return tag;
 		}
 		
 		//５０％で自分も狙われる
-		if (((int)( srnd(app) % 100)) < gameSystem.KEY_DIR_ANA_ALL) {
+		if (((int)( srnd(app) % 100)) < 50) {
 			flg = 1;
 		}
 		
@@ -313,8 +313,8 @@ public partial class gameSystem {
 		int item_no;
 		// up biases the roll toward the second or third drop. dn selects forced drop patterns and
 		// the number of attempts.
-		int	up = skill_data_tbl[(int)( app.skillIdxSta)][(int)( gameSystem.KEY_DIR_SC_UP)];
-		int	dn = skill_data_tbl[(int)( app.skillIdxSta)][(int)( gameSystem.KEY_DIR_SC_DN)];
+		int	up = skill_data_tbl[(int)( app.skillIdxSta)][(int)( 12)];
+		int	dn = skill_data_tbl[(int)( app.skillIdxSta)][(int)( 13)];
 		
 		bool	hit14flg = false;
 		bool	hit15flg = false;
@@ -359,7 +359,7 @@ public partial class gameSystem {
 		}
 		// 種別が２の場合は回数指定
 		if (((int)( skill_data_tbl[(int)( app.skillIdxSta)][(int)( 3)])) == ( 2)) {
-			i = ((int)( skill_data_tbl[(int)( app.skillIdxSta)][(int)( gameSystem.KEY_DIR_SC_UP)]));
+			i = ((int)( skill_data_tbl[(int)( app.skillIdxSta)][(int)( 12)]));
 			up = ( 0);
 		}
 		
@@ -372,7 +372,7 @@ public partial class gameSystem {
 					// When there is no third drop, its done flag is forced back to false, so the
 					// outer "anything left" test stays true. The third-drop branch still refuses
 					// because its column is -1.
-					if (((int)( app.monster_dat_tbl[(int)( idx - app.btl_ply_max)][(int)( gameSystem.KEY_DIR_4)])) == ( -1)) {
+					if (((int)( app.monster_dat_tbl[(int)( idx - app.btl_ply_max)][(int)( 18)])) == ( -1)) {
 						app.steal_end_chk[(int)( idx - app.btl_ply_max)][(int)( 2)] = ( false);
 					}
 					
@@ -386,7 +386,7 @@ public partial class gameSystem {
 							rand = ( srnd(app) % 100);
 							// 上昇値１なら25%で２番目のドロップを狙う
 							if (up == 1) {
-								if (((int)( srnd(app) % 100)) < gameSystem.KEY_DIR_11) {
+								if (((int)( srnd(app) % 100)) < 25) {
 									// hit14flg and hit15flg are declared outside the loop. Once
 									// set, they carry into later attempts unless dn 3 or 4 clears
 									// them.
@@ -394,9 +394,9 @@ public partial class gameSystem {
 								}
 							} else if (up == 2) {
 								// 上昇値２なら15%で３番目、それ以外は25%で２番目のドロップを狙う
-								if (((int)( srnd(app) % 100)) < gameSystem.KEY_DIR_1) {
+								if (((int)( srnd(app) % 100)) < 15) {
 									hit15flg = true;
-								}else if (((int)( srnd(app) % 100)) < gameSystem.KEY_DIR_11) {
+								}else if (((int)( srnd(app) % 100)) < 25) {
 									hit14flg = true;
 								}
 							}
@@ -433,9 +433,9 @@ public partial class gameSystem {
 								// 各ドロップ取得判定が行われていない場合だけ取得
 								if (app.steal_end_chk[(int)( idx - app.btl_ply_max)][(int)( 3)] == false) {
 									// This applies to single-attempt steals only, on a 10% roll
-									// (>= 90). The item number is 340 plus (0..89) / KEY_DIR_16.
+									// (>= 90). The item number is 340 plus (0..89) / 30.
 									// The srnd call is skipped when the earlier conditions fail.
-									app.steal_item_no[(int)( app.steal_msg_idx)] = (((short)( 340 + ( srnd(app) % 90) / gameSystem.KEY_DIR_16)));
+									app.steal_item_no[(int)( app.steal_msg_idx)] = (((short)( 340 + ( srnd(app) % 90) / 30)));
 									item_no = ( app.steal_item_no[(int)( app.steal_msg_idx)]);
 									// Flag 3 makes the special item stealable at most once per
 									// enemy.
@@ -444,7 +444,7 @@ public partial class gameSystem {
 									// エフェクト
 									efe_pos_set(app, idx, 0);
 									effect_request2(
-										drop_item_efe_no_get(app, app.monster_dat_tbl[(int)( idx - app.btl_ply_max)][(int)( gameSystem.KEY_DIR_2)], 0)
+										drop_item_efe_no_get(app, app.monster_dat_tbl[(int)( idx - app.btl_ply_max)][(int)( 16)], 0)
 										,app.efe_pos[0]
 										,app.efe_pos[1]
 										,app.efe_pos[2]
@@ -455,15 +455,15 @@ public partial class gameSystem {
 								}
 							} else if ((rand < 80 || dn == 0) && !hit14flg && !hit15flg) {
 								// 各ドロップ取得判定が行われていない場合だけ取得
-								if (((( app.steal_end_chk[(int)( idx - app.btl_ply_max)][(int)( 0)]) == ( false)) && ( app.monster_dat_tbl[(int)( idx - app.btl_ply_max)][(int)( gameSystem.KEY_DIR_2)]) != ( -1))) {
-									app.steal_item_no[(int)( app.steal_msg_idx)] = (((short)( app.monster_dat_tbl[(int)( idx - app.btl_ply_max)][(int)( gameSystem.KEY_DIR_2)])));
+								if (((( app.steal_end_chk[(int)( idx - app.btl_ply_max)][(int)( 0)]) == ( false)) && ( app.monster_dat_tbl[(int)( idx - app.btl_ply_max)][(int)( 16)]) != ( -1))) {
+									app.steal_item_no[(int)( app.steal_msg_idx)] = (((short)( app.monster_dat_tbl[(int)( idx - app.btl_ply_max)][(int)( 16)])));
 									item_no = ( app.steal_item_no[(int)( app.steal_msg_idx)]);
 									app.steal_end_chk[(int)( idx - app.btl_ply_max)][(int)( 0)] = ( true);
 									rare = ( 0);
 									// エフェクト
 									efe_pos_set(app, idx, 0);
 									effect_request2(
-										drop_item_efe_no_get(app, app.monster_dat_tbl[(int)( idx - app.btl_ply_max)][(int)( gameSystem.KEY_DIR_2)], 0)
+										drop_item_efe_no_get(app, app.monster_dat_tbl[(int)( idx - app.btl_ply_max)][(int)( 16)], 0)
 										,app.efe_pos[0]
 										,app.efe_pos[1]
 										,app.efe_pos[2]
@@ -474,15 +474,15 @@ public partial class gameSystem {
 								}
 							} else if ((rand < rate || hit14flg) && !hit15flg) {
 								// 各ドロップ取得判定が行われていない場合だけ取得
-								if (((( app.steal_end_chk[(int)( idx - app.btl_ply_max)][(int)( 1)]) == ( false)) && ( app.monster_dat_tbl[(int)( idx - app.btl_ply_max)][(int)( gameSystem.KEY_DIR_3)]) != ( -1))) {
-									app.steal_item_no[(int)( app.steal_msg_idx)] = (((short)( app.monster_dat_tbl[(int)( idx - app.btl_ply_max)][(int)( gameSystem.KEY_DIR_3)])));
+								if (((( app.steal_end_chk[(int)( idx - app.btl_ply_max)][(int)( 1)]) == ( false)) && ( app.monster_dat_tbl[(int)( idx - app.btl_ply_max)][(int)( 17)]) != ( -1))) {
+									app.steal_item_no[(int)( app.steal_msg_idx)] = (((short)( app.monster_dat_tbl[(int)( idx - app.btl_ply_max)][(int)( 17)])));
 									item_no = ( app.steal_item_no[(int)( app.steal_msg_idx)]);
 									app.steal_end_chk[(int)( idx - app.btl_ply_max)][(int)( 1)] = ( true);
 									rare = ( 1);
 									// エフェクト
 									efe_pos_set(app, idx, 0);
 									effect_request2(
-										drop_item_efe_no_get(app, app.monster_dat_tbl[(int)( idx - app.btl_ply_max)][(int)( gameSystem.KEY_DIR_3)], 1)
+										drop_item_efe_no_get(app, app.monster_dat_tbl[(int)( idx - app.btl_ply_max)][(int)( 17)], 1)
 										,app.efe_pos[0]
 										,app.efe_pos[1]
 										,app.efe_pos[2]
@@ -493,15 +493,15 @@ public partial class gameSystem {
 								}
 							} else {
 								// ３番目のドロップ
-								if (((( app.steal_end_chk[(int)( idx - app.btl_ply_max)][(int)( 2)]) == ( false)) && ( app.monster_dat_tbl[(int)( idx - app.btl_ply_max)][(int)( gameSystem.KEY_DIR_4)]) != ( -1))) {
-									app.steal_item_no[(int)( app.steal_msg_idx)] = (((short)( app.monster_dat_tbl[(int)( idx - app.btl_ply_max)][(int)( gameSystem.KEY_DIR_4)])));
+								if (((( app.steal_end_chk[(int)( idx - app.btl_ply_max)][(int)( 2)]) == ( false)) && ( app.monster_dat_tbl[(int)( idx - app.btl_ply_max)][(int)( 18)]) != ( -1))) {
+									app.steal_item_no[(int)( app.steal_msg_idx)] = (((short)( app.monster_dat_tbl[(int)( idx - app.btl_ply_max)][(int)( 18)])));
 									item_no = ( app.steal_item_no[(int)( app.steal_msg_idx)]);
 									app.steal_end_chk[(int)( idx - app.btl_ply_max)][(int)( 2)] = ( true);
 									rare = ( 2);
 									// エフェクト
 									efe_pos_set(app, idx, 0);
 									effect_request2(
-										drop_item_efe_no_get(app, app.monster_dat_tbl[(int)( idx - app.btl_ply_max)][(int)( gameSystem.KEY_DIR_4)], 2)
+										drop_item_efe_no_get(app, app.monster_dat_tbl[(int)( idx - app.btl_ply_max)][(int)( 18)], 2)
 										,app.efe_pos[0]
 										,app.efe_pos[1]
 										,app.efe_pos[2]
@@ -516,7 +516,7 @@ public partial class gameSystem {
 							if (((int)( app.steal_item_no[(int)( app.steal_msg_idx)])) != ( -1)) {
 								steal_item_set(app, item_no, idx, rare, skl_msg_flg);
 							}else if (dn != 4 && dn != 3) {
-								if (app.monster_dat_tbl[(int)( idx - app.btl_ply_max)][(int)( gameSystem.KEY_DIR_2)] != -1 || app.monster_dat_tbl[(int)( idx - app.btl_ply_max)][(int)( gameSystem.KEY_DIR_3)] != -1 || app.monster_dat_tbl[(int)( idx - app.btl_ply_max)][(int)( gameSystem.KEY_DIR_4)] != -1) {
+								if (app.monster_dat_tbl[(int)( idx - app.btl_ply_max)][(int)( 16)] != -1 || app.monster_dat_tbl[(int)( idx - app.btl_ply_max)][(int)( 17)] != -1 || app.monster_dat_tbl[(int)( idx - app.btl_ply_max)][(int)( 18)] != -1) {
 									if (skl_msg_flg == false) {
 										// 「○○から盗めなかった」
 										app.steal_msg[(int)( app.steal_msg_idx)] = ( emy_name_get(app, idx))
@@ -550,7 +550,7 @@ public partial class gameSystem {
 							}
 						}
 						// 何も落とさない場合
-						else if (((int)( app.monster_dat_tbl[(int)( idx - app.btl_ply_max)][(int)( gameSystem.KEY_DIR_2)])) == ( -1) && app.monster_dat_tbl[(int)( idx - app.btl_ply_max)][(int)( gameSystem.KEY_DIR_3)] == -1 && app.monster_dat_tbl[(int)( idx - app.btl_ply_max)][(int)( gameSystem.KEY_DIR_4)] == -1) {
+						else if (((int)( app.monster_dat_tbl[(int)( idx - app.btl_ply_max)][(int)( 16)])) == ( -1) && app.monster_dat_tbl[(int)( idx - app.btl_ply_max)][(int)( 17)] == -1 && app.monster_dat_tbl[(int)( idx - app.btl_ply_max)][(int)( 18)] == -1) {
 							// If the enemy has no drops at all, all four flags are marked done.
 							// Later attempts then fall to the "nothing to steal" branch without
 							// rolling.
@@ -609,8 +609,8 @@ public partial class gameSystem {
 	
 	void nor_atk_flg_reset(GameLib app)
 	{
-		// Only the first KEY_DIR_SC_UP entries are cleared.
-		for (int i=0;i<gameSystem.KEY_DIR_SC_UP ;i++ ) {
+		// Only the first 12 entries are cleared.
+		for (int i=0;i<12 ;i++ ) {
 			app.nor_atk_hit_flg[i] = false;
 			app.nor_atk_cri_flg[i] = false;
 		}
@@ -633,7 +633,7 @@ public partial class gameSystem {
 		ret = ((int)( 0));
 		// 特殊攻撃範囲（全体）
 		if ((((int)( atk_hani_chg_soubi_chk(app, app.btl_act_que_tbl[(int)( 0)], 1)))) != ( 0)) {
-			ret = ( gameSystem.KEY_DIR_SC_UP);
+			ret = ( 12);
 		}else if (((int)( atk_hani_chg_soubi_chk(app, app.btl_act_que_tbl[(int)( 0)], 0))) != 0) {
 			// 特殊攻撃範囲（列）
 			ret = ( 7);
@@ -651,10 +651,10 @@ public partial class gameSystem {
 			if (GSYS.cobj_data_obj[(int)( 8 + app.btl_tag_set_tbl[(int)( 0)] - app.btl_ply_max)] != null) {
 				if (GSYS.cobj_data_obj[(int)( app.scr_hensu[(int)( 1211 + app.btl_chr_area[(int)( app.btl_act_que_tbl[(int)( 0)])])])] != null) {
 					// Model indices below 5, and those whose scr_hensu[409 + index - 5] is
-					// KEY_DIR_19 or KEY_DIR_17, get no lunge.
+					// 33 or 31, get no lunge.
 					if (((int)( app.scr_hensu[(int)( 1211 + app.btl_chr_area[(int)( app.btl_act_que_tbl[(int)( 0)])])])) >= 5) {
-						if (((int)( app.scr_hensu[(int)( 409 + ( app.scr_hensu[(int)( 1211 + app.btl_chr_area[(int)( app.btl_act_que_tbl[(int)( 0)])])]) - 5)])) != gameSystem.KEY_DIR_19
-									&& ((int)( app.scr_hensu[(int)( 409 + ( app.scr_hensu[(int)( 1211 + app.btl_chr_area[(int)( app.btl_act_que_tbl[(int)( 0)])])]) - 5)])) != gameSystem.KEY_DIR_17) {
+						if (((int)( app.scr_hensu[(int)( 409 + ( app.scr_hensu[(int)( 1211 + app.btl_chr_area[(int)( app.btl_act_que_tbl[(int)( 0)])])]) - 5)])) != 33
+									&& ((int)( app.scr_hensu[(int)( 409 + ( app.scr_hensu[(int)( 1211 + app.btl_chr_area[(int)( app.btl_act_que_tbl[(int)( 0)])])]) - 5)])) != 31) {
 							UnityEngine.Vector3 wp = GSYS.cobj_data_obj[(int)( app.scr_hensu[(int)( 1211 + app.btl_chr_area[(int)( app.btl_act_que_tbl[(int)( 0)])])])].transform.position;
 							UnityEngine.Vector3 tp;UnityEngine.Vector3 tp2;
 							tp2 = tp = wp;
@@ -673,7 +673,7 @@ public partial class gameSystem {
 		}
 		
 		// 通常攻撃モードにする
-		if (app.btl_auto_flg_chg_chk_flg == (((bool)( false))) && app.sys_save[gameSystem.KEY_DIR_8] >= 1 && app.btl_auto_flg == ((bool)( false))) {
+		if (app.btl_auto_flg_chg_chk_flg == (((bool)( false))) && app.sys_save[22] >= 1 && app.btl_auto_flg == ((bool)( false))) {
 			if (((int)( app.scr_hensu[(int)( 1211 + app.btl_chr_area[(int)( act_chr_idx)])])) < 5) {
 				btl_animation_req(app.scr_hensu[(int)( 1211 + app.btl_chr_area[(int)( act_chr_idx)])], 5, 0f, 0);
 			}else{
@@ -693,7 +693,7 @@ public partial class gameSystem {
 				// table.
 				app.nor_atk_hit_flg[(int)( app.btl_tag_set_tbl[(int)( n)])] = ( app.attack_hit_flg );
 				
-				if (app.btl_auto_flg_chg_chk_flg == (((bool)( false))) && app.sys_save[gameSystem.KEY_DIR_8] >= 1 && app.btl_auto_flg == ((bool)( false))) {
+				if (app.btl_auto_flg_chg_chk_flg == (((bool)( false))) && app.sys_save[22] >= 1 && app.btl_auto_flg == ((bool)( false))) {
 					app.battle_efe_idx = ( (short)( btl_nor_atk_efe_set(
 						app
 						,act_chr_idx
@@ -723,7 +723,7 @@ public partial class gameSystem {
 					f = ( false);
 					
 					// The weapon comes from scr_hensu[1855 + model index]. Weapon parameters 14,
-					// KEY_DIR_1 and KEY_DIR_2 are percent chances for the three extra-damage
+					// 15 and 16 are percent chances for the three extra-damage
 					// effects, each rolled separately.
 					ret = (((int)( get_wep_param_chk(
 						app
@@ -731,15 +731,15 @@ public partial class gameSystem {
 						,14
 						))));
 					if (((int)( srnd(app) % 100)) < ret) {
-						if (app.btl_auto_flg_chg_chk_flg == (((bool)( false))) && app.sys_save[gameSystem.KEY_DIR_8] >= 1 && app.btl_auto_flg == ((bool)( false))) {
+						if (app.btl_auto_flg_chg_chk_flg == (((bool)( false))) && app.sys_save[22] >= 1 && app.btl_auto_flg == ((bool)( false))) {
 							efe_pos_set(app, app.btl_tag_set_tbl[(int)( n)], 0);
 							app.battle_efe_idx = ( (short)( effect_request(
-								gameSystem.KEY_DIR_8
+								22
 								,app.efe_pos[0]
 								,app.efe_pos[1]
 								,app.efe_pos[2]
 								,app.btl_tag_set_tbl[(int)( n)] + 1
-								,gameSystem.KEY_DIR_16
+								,30
 								,btl_efe_size_get(
 									app
 									,app.btl_tag_set_tbl[(int)( n)])
@@ -756,24 +756,24 @@ public partial class gameSystem {
 						app.fa_tuika_dam_flg[(int)( 1)] = ( true);
 						f = ( true);
 						// Each earlier success pushes the next effect back by 10. For example, if
-						// the first two both fire, the third starts at KEY_DIR_16 + 20.
+						// the first two both fire, the third starts at 30 + 20.
 						cnt = ( cnt + ((int)( 10)));
 					}
 					ret = (((int)( get_wep_param_chk(
 						app
 						,app.scr_hensu[(int)( 1855 + app.scr_hensu[(int)( 1211 + app.btl_chr_area[(int)( act_chr_idx)])])]
-						,gameSystem.KEY_DIR_1
+						,15
 						))));
 					if (((int)( srnd(app) % 100)) < ret) {
-						if (app.btl_auto_flg_chg_chk_flg == (((bool)( false))) && app.sys_save[gameSystem.KEY_DIR_8] >= 1 && app.btl_auto_flg == (((bool)( false)))) {
+						if (app.btl_auto_flg_chg_chk_flg == (((bool)( false))) && app.sys_save[22] >= 1 && app.btl_auto_flg == (((bool)( false)))) {
 							efe_pos_set(app, app.btl_tag_set_tbl[(int)( n)], 0);
 							app.battle_efe_idx = ( (short)( effect_request(
-								gameSystem.KEY_DIR_23
+								37
 								,app.efe_pos[0]
 								,app.efe_pos[1]
 								,app.efe_pos[2]
 								,app.btl_tag_set_tbl[(int)( n)] + 1
-								,gameSystem.KEY_DIR_16 + cnt
+								,30 + cnt
 								,btl_efe_size_get(
 									app
 									,app.btl_tag_set_tbl[(int)( n)])
@@ -796,18 +796,18 @@ public partial class gameSystem {
 					ret = (((int)( get_wep_param_chk(
 						app
 						,app.scr_hensu[(int)( 1855 + app.scr_hensu[(int)( 1211 + app.btl_chr_area[(int)( act_chr_idx)])])]
-						,gameSystem.KEY_DIR_2
+						,16
 						))));
 					if (((int)( srnd(app) % 100)) < ret) {
-						if (app.btl_auto_flg_chg_chk_flg == (((bool)( false))) && app.sys_save[gameSystem.KEY_DIR_8] >= 1 && app.btl_auto_flg == (((bool)( false)))) {
+						if (app.btl_auto_flg_chg_chk_flg == (((bool)( false))) && app.sys_save[22] >= 1 && app.btl_auto_flg == (((bool)( false)))) {
 							efe_pos_set(app, app.btl_tag_set_tbl[(int)( n)], 0);
 							app.battle_efe_idx = ( (short)( effect_request(
-								gameSystem.KEY_DIR_ANA_ALL4
+								53
 								,app.efe_pos[0]
 								,app.efe_pos[1]
 								,app.efe_pos[2]
 								,app.btl_tag_set_tbl[(int)( n)] + 1
-								,gameSystem.KEY_DIR_16 + cnt
+								,30 + cnt
 								,btl_efe_size_get(
 									app
 									,app.btl_tag_set_tbl[(int)( n)])
@@ -827,7 +827,7 @@ public partial class gameSystem {
 					
 					// Only one log line is written no matter how many effects fired.
 					if (f) {
-						btl_msg_log_set2(app, "武器の追加ダメージの効果発動！", gameSystem.KEY_DIR_MAX);
+						btl_msg_log_set2(app, "武器の追加ダメージの効果発動！", 56);
 					}
 				}
 			}
@@ -841,7 +841,7 @@ public partial class gameSystem {
 	// 攻撃アニメーションの待ち時間をリセットする
 	void tag_req_wait_reset(GameLib app)
 	{
-		for (int i=0;i<gameSystem.KEY_DIR_SC_UP ;i++ ) { app.btl_req_wait_time[i] = 0; }
+		for (int i=0;i<12 ;i++ ) { app.btl_req_wait_time[i] = 0; }
 	}
 	
 	// 攻撃アニメーションの待ち時間をセットする
@@ -851,15 +851,15 @@ public partial class gameSystem {
 		int wait_time = 0;
 			// Waits are only assigned in the full-effect mode. Otherwise the previous values stay
 			// in place.
-			if (app.btl_auto_flg_chg_chk_flg == (((bool)( false))) && app.sys_save[gameSystem.KEY_DIR_8] >= 1 && app.btl_auto_flg == ((bool)( false))) {
-			for (i=0;i<gameSystem.KEY_DIR_SC_UP ;i++ ) {
+			if (app.btl_auto_flg_chg_chk_flg == (((bool)( false))) && app.sys_save[22] >= 1 && app.btl_auto_flg == ((bool)( false))) {
+			for (i=0;i<12 ;i++ ) {
 				app.btl_req_wait_time_chk[(int)( i)] = ( false);
 			}
-			// Enemy targets scan area slots 6 to KEY_DIR_SC_UP - 1, and players scan 0 to
+			// Enemy targets scan area slots 6 to 12 - 1, and players scan 0 to
 			// btl_ply_max - 1, so delays follow area order.
 			if (tag >= app.btl_ply_max) {
 				m = 6;
-				j = ( gameSystem.KEY_DIR_SC_UP);
+				j = ( 12);
 			}else{
 				m = ( 0);
 				j = ( app.btl_ply_max);
@@ -900,16 +900,16 @@ public partial class gameSystem {
 				if (((int)( app.skillIdxSta)) >= 120 && app.skillIdxSta < 120) {
 					ret = ( 0);
 				}else{
-					if ((skill_data_tbl[(int)( app.skillIdxSta)][(int)( 4)] == gameSystem.KEY_DIR_SC_DN
-								|| skill_data_tbl[(int)( app.skillIdxSta)][(int)( 4)] == gameSystem.KEY_DIR_1
+					if ((skill_data_tbl[(int)( app.skillIdxSta)][(int)( 4)] == 13
+								|| skill_data_tbl[(int)( app.skillIdxSta)][(int)( 4)] == 15
 								|| skill_data_tbl[(int)( app.skillIdxSta)][(int)( 4)] == 11
 								|| skill_data_tbl[(int)( app.skillIdxSta)][(int)( 4)] == 8
 								|| skill_data_tbl[(int)( app.skillIdxSta)][(int)( 4)] == 6
-								|| (skill_data_tbl[(int)( app.skillIdxSta)][(int)( 3)] == 2 && skill_data_tbl[(int)( app.skillIdxSta)][(int)( 4)] == gameSystem.KEY_DIR_SC_UP)
-								|| (skill_data_tbl[(int)( app.skillIdxSta)][(int)( 3)] == 1 && skill_data_tbl[(int)( app.skillIdxSta)][(int)( 4)] == gameSystem.KEY_DIR_SC_UP))
+								|| (skill_data_tbl[(int)( app.skillIdxSta)][(int)( 3)] == 2 && skill_data_tbl[(int)( app.skillIdxSta)][(int)( 4)] == 12)
+								|| (skill_data_tbl[(int)( app.skillIdxSta)][(int)( 3)] == 1 && skill_data_tbl[(int)( app.skillIdxSta)][(int)( 4)] == 12))
 							&& living_chr_get(app, 0) <= 1 && ((int)( app.skillIdxSta)) >= 72 && ((int)( app.skillIdxSta)) < 104) {
 						ret = ( 0);
-					}else if (skill_data_tbl[(int)( app.skillIdxSta)][(int)( 9)] == gameSystem.KEY_DIR_8
+					}else if (skill_data_tbl[(int)( app.skillIdxSta)][(int)( 9)] == 22
 								|| skill_data_tbl[(int)( app.skillIdxSta)][(int)( 9)] == 60
 								|| skill_data_tbl[(int)( app.skillIdxSta)][(int)( 9)] == 147
 								|| skill_data_tbl[(int)( app.skillIdxSta)][(int)( 9)] == 176
@@ -919,8 +919,8 @@ public partial class gameSystem {
 								|| skill_data_tbl[(int)( app.skillIdxSta)][(int)( 9)] == 224
 								|| skill_data_tbl[(int)( app.skillIdxSta)][(int)( 9)] == 166
 								|| skill_data_tbl[(int)( app.skillIdxSta)][(int)( 9)] == 94
-								|| skill_data_tbl[(int)( app.skillIdxSta)][(int)( 9)] == gameSystem.KEY_DIR_23
-								|| skill_data_tbl[(int)( app.skillIdxSta)][(int)( 9)] == gameSystem.KEY_DIR_22
+								|| skill_data_tbl[(int)( app.skillIdxSta)][(int)( 9)] == 37
+								|| skill_data_tbl[(int)( app.skillIdxSta)][(int)( 9)] == 36
 								|| skill_data_tbl[(int)( app.skillIdxSta)][(int)( 9)] == 151
 								|| skill_data_tbl[(int)( app.skillIdxSta)][(int)( 9)] == 273) {
 						ret = ( 0);

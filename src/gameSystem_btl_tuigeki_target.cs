@@ -45,7 +45,7 @@ public partial class gameSystem {
 				p_anim1.speed = 1.5f * ply_speed;
 			}
 			
-			stat_counter_set(app, idx, KEY_DIR_18, 0, 0);
+			stat_counter_set(app, idx, 32, 0, 0);
 		}
 
 		if ((flg & 1<<11) != 0) {
@@ -57,12 +57,12 @@ public partial class gameSystem {
 		}
 
 		/* Agility bonus */
-		if ((flg & KEY_DIR_3) != 0) {
+		if ((flg & 17) != 0) {
 			app.btl_chr_add_agl[idx] = 0;
 		}
 
 		/* Power bonus */
-		if ((flg & KEY_DIR_20) != 0) {
+		if ((flg & 34) != 0) {
 			app.btl_chr_add_str[idx] = 0;
 		}
 
@@ -88,14 +88,14 @@ public partial class gameSystem {
 		int counter_atk_chance;
 		
 		/* Attack back if conditions are met */
-		if (app.btl_chr_hp[idx] > 0 && (app.other_flg & KEY_DIR_2) == 0 &&
+		if (app.btl_chr_hp[idx] > 0 && (app.other_flg & 16) == 0 &&
 			/* Counterattack passive (or equipment that has it) */
 			((app.btl_chr_flg[idx] & 1<<11) != 0 || soubi_kouka_chk_sub(app, idx, 77, 1) != 0 ||
 			/* Weapon based chance for players */
 			(idx < app.btl_ply_max && srnd(app) % 100 < get_wep_param_chk(app,
-				app.scr_hensu[1855 + app.scr_hensu[1211 + app.btl_chr_area[idx]]], KEY_DIR_5) +
+				app.scr_hensu[1855 + app.scr_hensu[1211 + app.btl_chr_area[idx]]], 19) +
 				get_wep_param_chk(app, app.scr_hensu[1855 + app.scr_hensu[1211 + app.btl_chr_area[idx] + 3]],
-					KEY_DIR_5)) ||
+					19)) ||
 			((app.btl_chr_stat[idx] & (1<<16)) != 0 || (app.btl_chr_flg[idx] & 1<<20) != 0))) {
 			// other_flg bit 3 (value 8) is set once a counter starts and is cleared again at the
 			// retaliation step below. Until then a second counter cannot begin.
@@ -123,7 +123,7 @@ public partial class gameSystem {
 				app.btl_act_chr_idx = app.Attack_Target;
 				
 				app.btl_com_dat = 1;
-				app.moji_time = KEY_DIR_SC_UP;
+				app.moji_time = 12;
 
 				if (atk_hani_chg_soubi_chk(app, idx, 1) != 0) {
 					/* Damage for all enemies */
@@ -168,7 +168,7 @@ public partial class gameSystem {
 
 				/* Set the attack animation timer so that
 				 * the animation is displayed */
-				app.btlaniTime = app.startbtlaniTime = KEY_DIR_16;
+				app.btlaniTime = app.startbtlaniTime = 30;
 				app.atk_btl_wait = 10;
 
 				// Auto battle shortens the animation to 6 and removes the wait.
@@ -182,7 +182,7 @@ public partial class gameSystem {
 					app.btl_chr_flg[idx] |= 1<<1;
 					
 					/* Counter effect ID */
-					app.btl_effect = KEY_DIR_SC_DN;
+					app.btl_effect = 13;
 
 					if (atk_hani_chg_soubi_chk(app, idx, -1) != 0) {
 						/* Effects for all enemies */
@@ -214,7 +214,7 @@ public partial class gameSystem {
 					
 					string msg = string.Format("{0}たちの",
 						get_chr_name(app, app.scr_hensu[1211 + app.btl_chr_area[idx]]));
-					btl_msg_log_set(app, msg, "カウンター！", KEY_DIR_26);
+					btl_msg_log_set(app, msg, "カウンター！", 40);
 					
 					app.act_chr_idx = (short)idx;
 					app.non_pos_reset_flg = false;
@@ -226,7 +226,7 @@ public partial class gameSystem {
 						app.scr_hensu[1211 + app.btl_chr_area[idx]],
 							5, 0.0f, 0, 0);
 				} else { /* Enemy counter */
-					app.btl_effect = KEY_DIR_6;
+					app.btl_effect = 20;
 					app.btl_chr_flg[app.btl_act_que_tbl[0]] &= ~(1 << 1);
 					
 					app.btlemyTime = 4;
@@ -241,7 +241,7 @@ public partial class gameSystem {
 					string msg = string.Format("{0}の",
 						emy_name_get(app, idx));
 					
-					btl_msg_log_set(app, msg, "カウンター！", KEY_DIR_26);
+					btl_msg_log_set(app, msg, "カウンター！", 40);
 					
 					app.act_chr_idx = (short)idx;
 				}
@@ -254,7 +254,7 @@ public partial class gameSystem {
 
 		/* Check for retaliation */
 		if ((app.btl_chr_hp[idx] <= 0 || (app.btl_chr_flg[idx] & 1<<17) != 0) &&
-			(app.other_flg & KEY_DIR_SHARP) == 0 &&
+			(app.other_flg & 48) == 0 &&
 			/* Random chance for the retaliation */
 			srnd(app) % 100 < datk_rand_get(app,
 				app.btl_act_que_tbl[0])) {
@@ -287,21 +287,21 @@ public partial class gameSystem {
 					// idx is treated, and the count is then reset to 0 for the next use.
 					for (i = 0; i < app.tuigeki_tag_keep_idx; i++) {
 						btl_chr_alpha_req_set(app, app.tuigeki_tag_keep[i],
-							0, KEY_DIR_28, 0);
+							0, 42, 0);
 						btl_chr_scale_req_set2(app, app.tuigeki_tag_keep[i], 0.0f,
 							app.btl_chr_scale[app.tuigeki_tag_keep[i], 1] * 2.0f,
-							app.btl_chr_scale[app.tuigeki_tag_keep[i], 2], KEY_DIR_28,
+							app.btl_chr_scale[app.tuigeki_tag_keep[i], 2], 42,
 								0);
 					}
 				} else {
-					btl_chr_alpha_req_set(app, idx, 0, KEY_DIR_28, 0);
+					btl_chr_alpha_req_set(app, idx, 0, 42, 0);
 					btl_chr_scale_req_set2(app, idx, 0.0f,
 						app.btl_chr_scale[idx, 1] * 2.0f,
-						app.btl_chr_scale[idx, 2], KEY_DIR_28, 0);
+						app.btl_chr_scale[idx, 2], 42, 0);
 				}
 
 				app.tuigeki_tag_keep_idx = 0;
-				app.btl_chr_flg3[idx] |= KEY_DIR_18;
+				app.btl_chr_flg3[idx] |= 32;
 
 				// Per-character damage, overkill and link data start from zero for the
 				// retaliation.
@@ -313,7 +313,7 @@ public partial class gameSystem {
 					app.btl_chr_flg2[i] &= ~(1<<19);
 				}
 
-				app.other_flg |= KEY_DIR_18;
+				app.other_flg |= 32;
 				app.other_flg &= ~(1<<3);
 				
 				app.atk_tuigeki_flg = false;
@@ -409,7 +409,7 @@ public partial class gameSystem {
 			/* Free slot found */
 			if (app.btl_tag_set_tbl[i] == -1) {
 				/* Reflection */
-				if (app.btl_pha != 7 && app.btl_pha != 6 && app.btl_pha != KEY_DIR_8) {
+				if (app.btl_pha != 7 && app.btl_pha != 6 && app.btl_pha != 22) {
 					if (idx < app.btl_ply_max && idx != app.btl_act_que_tbl[0] &&
 						(app.btl_com_dat == 9 || app.btl_com_dat == 2 || app.btl_com_dat == 1) &&
 						(app.btl_com_dat == 1 || skill_data_tbl[app.skillIdxSta][3] < 10)) {
@@ -417,7 +417,7 @@ public partial class gameSystem {
 					}
 
 					// The acting character never reflects its own hit, and phases 6, 7 and
-					// KEY_DIR_8 skip reflection entirely. After a reflection the stored and
+					// 22 skip reflection entirely. After a reflection the stored and
 					// returned target is the attacker.
 					if (idx != app.btl_act_que_tbl[0] &&
 						reflect_chk(app, idx) != 0) {
@@ -539,7 +539,7 @@ public partial class gameSystem {
 			
 			/* Set targeting to match attack area(s) */
 			if (atk_hani_chg_soubi_chk(app, app.btl_act_que_tbl[0], 1) != 0) {
-				tag = KEY_DIR_SC_UP;	/* Whole side */
+				tag = 12;	/* Whole side */
 			} else if (atk_hani_chg_soubi_chk(app, app.btl_act_que_tbl[0], 0) != 0) {
 				tag = 7;				/* Row */
 			} else if (atk_hani_chg_soubi_chk(app, app.btl_act_que_tbl[0], 2) != 0) {
@@ -554,7 +554,7 @@ public partial class gameSystem {
 		}
 
 		// C# ignores the order of case labels, so the default branch placed mid-switch still runs
-		// only when no listed case matches. Unlisted codes below KEY_DIR_SC_UP select nothing.
+		// only when no listed case matches. Unlisted codes below 12 select nothing.
 		switch (tag) {
 		/* Single target */
 		case 0:
@@ -565,7 +565,7 @@ public partial class gameSystem {
 			break;
 		/* All characters */
 		case 14:
-		case KEY_DIR_1:
+		case 15:
 			for (i = 0; i < app.btl_chr_max; i++) {
 				// Every enemy is included, but a player only when its index is below
 				// leader_num_get.
@@ -578,7 +578,7 @@ public partial class gameSystem {
 			break;
 		/* Whole side */
 		default:
-			if (tag >= KEY_DIR_SC_UP) {
+			if (tag >= 12) {
 				if (skill_data_tbl[app.skillIdxSta][3] >= 10) {
 					if (idx < app.btl_ply_max) {
 						start_offset = 0;
@@ -686,8 +686,8 @@ public partial class gameSystem {
 		int i = 0;
 		
 		// Counts until the first zero entry, so learned skills must be packed from index 0. The
-		// result is at most KEY_DIR_16.
-		for (; i < KEY_DIR_16; i++) {
+		// result is at most 30.
+		for (; i < 30; i++) {
 			if (app.btl_get_skill[idx][i] == 0) {
 				break;
 			}
@@ -1134,9 +1134,9 @@ public partial class gameSystem {
 		string skill_target = string.Empty;
 		int font_height = 1;
 
-		// While either message-log timer runs, the window and text move down by KEY_DIR_14.
+		// While either message-log timer runs, the window and text move down by 28.
 		if (app.btl_msg_log_time != 0 || app.btl_msg_log_time2 != 0) {
-			log_y_off += KEY_DIR_14;
+			log_y_off += 28;
 		}
 
 		y += y_off;
@@ -1147,7 +1147,7 @@ public partial class gameSystem {
 
 		/* Select window */
 		setColor(0);
-		draw_ptn_sub2(app, KEY_DIR_ANA_ALL4, 305, 64 - screen_ofy + log_y_off,
+		draw_ptn_sub2(app, 53, 305, 64 - screen_ofy + log_y_off,
 			180, 100, 0, 100, 100, 0, 0, 0, 0, 0, 0);
 		
 		req_col2 = last_col;
@@ -1166,7 +1166,7 @@ public partial class gameSystem {
 		if (app.btl_com_dat == 1 && app.btl_act_que_tbl[0] < app.btl_ply_max) {
 			target = 0;
 			if (atk_hani_chg_soubi_chk(app, app.btl_act_que_tbl[0], 1) != 0) {
-				target = KEY_DIR_SC_UP;
+				target = 12;
 			} else if (atk_hani_chg_soubi_chk(app, app.btl_act_que_tbl[0], 0) != 0) {
 				target = 7;
 			} else if (atk_hani_chg_soubi_chk(app, app.btl_act_que_tbl[0], 2) != 0) {
@@ -1200,8 +1200,8 @@ public partial class gameSystem {
 					}
 					break;
 				/* Whole side */
-				case KEY_DIR_SC_UP:
-				case KEY_DIR_SC_DN:
+				case 12:
+				case 13:
 					// name already holds the side word (the enemy word in phase 7), and these
 					// cases append the range word.
 					name += "全体";
@@ -1209,7 +1209,7 @@ public partial class gameSystem {
 					break;
 				/* Attacking all */
 				case 14:
-				case KEY_DIR_1:
+				case 15:
 					name = string.Format("{0}敵味方全体", skill_target);
 					drawString_sub(app, name, x + x_off, y + log_y_off, font_height);
 					break;

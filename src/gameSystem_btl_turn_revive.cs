@@ -106,7 +106,7 @@ public partial class gameSystem
       app.fa_tuika_dam_flg2[index, 1] = false;
       app.fa_tuika_dam_flg2[index, 2] = false;
     }
-    for (int index1 = 0; index1 < KEY_DIR_SC_UP; ++index1)
+    for (int index1 = 0; index1 < 12; ++index1)
     {
       app.btl_chr_drain_damage[index1] = 0L;
       app.btl_req_wait_time[index1] = 0;
@@ -120,7 +120,7 @@ public partial class gameSystem
     {
       if (!app.bcombo_ply_flg2)
       {
-        for (int index = 0; index < KEY_DIR_SC_UP; ++index)
+        for (int index = 0; index < 12; ++index)
         {
           app.dam_keep_tbl[index] = 0L;
           app.over_kill_num[index] = 0;
@@ -152,7 +152,7 @@ public partial class gameSystem
     app.btl_result_end_cnt = 0;
     app.btl_result_end_cnt_set = false;
     app.btl_shouhi_hp = app.btl_shouhi_ep = (short) 0;
-    for (int index = 0; index < KEY_DIR_2; ++index)
+    for (int index = 0; index < 16; ++index)
     {
       app.steal_item_no[index] = -1;
       app.steal_msg[index] = string.Empty;
@@ -202,7 +202,7 @@ public partial class gameSystem
       this.sel_ctrl_sub_init(app, 0, (int) app.selBtlBk, 4, 1, 1);
     if (app.btl_msg_log_time < 0 && !app.bcombo_ply_flg)
       this.btl_msg_log_clear(app);
-    for (int index = 0; index < KEY_DIR_21; ++index)
+    for (int index = 0; index < 35; ++index)
       shared_data.one_draw_efe_idx[index] = -1;
     app.ply_stat_draw_flg = (sbyte) 1;
     app.dam_ref_cnt = (short) 0;
@@ -292,7 +292,7 @@ public partial class gameSystem
   }
   /// <summary>
   /// Draws a damage number and returns the amount actually drawn. If dam_flg is 0 the mode is
-  /// KEY_DIR_8. For players on the overkill path the return is the scaled value, not dam_draw_req's
+  /// 22. For players on the overkill path the return is the scaled value, not dam_draw_req's
   /// result.
   /// </summary>
   private long dam_draw_req_sub(
@@ -302,16 +302,16 @@ public partial class gameSystem
     int wait,
     int dam_flg)
   {
-    int mode = KEY_DIR_8;
+    int mode = 22;
     if (dam_flg != 0)
       mode = dam_flg;
     // A target that already overkilled first gets a zero entry drawn. The real amount is then
-    // drawn KEY_DIR_2 later.
+    // drawn 16 later.
     if (app.over_kill_num[idx] != 0 && dam < 0L && (idx >= app.btl_ply_max && app.scr_hensu[478] != 179 &&
       (int) app.btl_emy_no[idx - app.btl_ply_max] != 999 && (int) app.btl_emy_no[idx - app.btl_ply_max] != 999 &&
       (int) app.btl_emy_no[idx - app.btl_ply_max] != 999 && (int) app.btl_emy_no[idx - app.btl_ply_max] != 999 || idx < app.btl_ply_max))
     {
-      this.dam_draw_req(app, idx, 0L, KEY_DIR_7, KEY_DIR_6, wait);
+      this.dam_draw_req(app, idx, 0L, 21, 20, wait);
       if (idx < app.btl_ply_max)
       {
         // Players take a twentieth, with a floor of one point. C# division truncates toward zero,
@@ -319,17 +319,17 @@ public partial class gameSystem
         dam /= 20L;
         if (dam == 0L)
           dam = -1L;
-        this.dam_draw_req(app, idx, dam, KEY_DIR_6, KEY_DIR_14, wait + KEY_DIR_2);
+        this.dam_draw_req(app, idx, dam, 20, 28, wait + 16);
       }
       else
-        dam = this.dam_draw_req(app, idx, dam, mode, KEY_DIR_14, wait + KEY_DIR_2);
+        dam = this.dam_draw_req(app, idx, dam, mode, 28, wait + 16);
     }
     else
-      dam = this.dam_draw_req(app, idx, dam, mode, KEY_DIR_14, wait);
+      dam = this.dam_draw_req(app, idx, dam, mode, 28, wait);
     // Kept damage only accumulates for enemies, for nonzero amounts, for modes outside the listed
     // set, and only while the target has no overkill yet or the amount is negative. Negative dam
     // is damage, so it is negated into a positive running total.
-    if (dam != 0L && this.non_death_chk(app, idx) == 0 && mode != 1 && mode != KEY_DIR_13 && mode != KEY_DIR_16 && mode != KEY_DIR_15 && mode != KEY_DIR_14 && mode != KEY_DIR_17 && mode != KEY_DIR_18 && idx >= app.btl_ply_max && (app.over_kill_num[idx] == 0 || dam < 0L))
+    if (dam != 0L && this.non_death_chk(app, idx) == 0 && mode != 1 && mode != 27 && mode != 30 && mode != 29 && mode != 28 && mode != 31 && mode != 32 && idx >= app.btl_ply_max && (app.over_kill_num[idx] == 0 || dam < 0L))
     {
       app.dam_keep_tbl[idx] += dam * -1L;
       // The cap keeps the total within int range, so the (int) casts below cannot overflow.
@@ -341,8 +341,8 @@ public partial class gameSystem
         app.dam_keep_tbl[idx] = (long) (app.btl_chr_hp[idx] - 20000);
       else if (mode == 8 && app.over_kill_num[idx] == 0 && app.btl_chr_hp[idx] <= (int) app.dam_keep_tbl[idx])
         app.dam_keep_tbl[idx] = (long) (app.btl_chr_hp[idx] - 1);
-      // Overkill counts once the kept total reaches hp, except in modes KEY_DIR_10 and 8.
-      if (app.btl_chr_hp[idx] <= (int) app.dam_keep_tbl[idx] && mode != KEY_DIR_10 && mode != 8)
+      // Overkill counts once the kept total reaches hp, except in modes 24 and 8.
+      if (app.btl_chr_hp[idx] <= (int) app.dam_keep_tbl[idx] && mode != 24 && mode != 8)
         ++app.over_kill_num[idx];
     }
     return dam;
@@ -373,7 +373,7 @@ public partial class gameSystem
         this.stat_counter_set(app, idx, 1, dep_val, pro_val);
         this.btl_status_set(app, idx, 11, 200);
         this.stat_counter_set(app, idx, 4, dep_val, pro_val);
-        this.btl_status_set(app, idx, KEY_DIR_SC_UP, 200);
+        this.btl_status_set(app, idx, 12, 200);
         this.stat_counter_set(app, idx, 6, dep_val, pro_val);
       }
     }
@@ -386,7 +386,7 @@ public partial class gameSystem
         this.stat_counter_set(app, idx, 2, dep_val, pro_val);
         this.btl_status_set(app, idx, 9, 200);
         this.stat_counter_set(app, idx, 1, dep_val, pro_val);
-        this.btl_status_set(app, idx, KEY_DIR_SC_UP, 200);
+        this.btl_status_set(app, idx, 12, 200);
         this.stat_counter_set(app, idx, 6, dep_val, pro_val);
         if (app.btl_esc_flg || idx < app.btl_ply_max)
         {
@@ -409,16 +409,16 @@ public partial class gameSystem
         this.stat_counter_set(app, idx, 2, dep_val, pro_val);
         this.btl_status_set(app, idx, 9, 200);
         this.stat_counter_set(app, idx, 1, dep_val, pro_val);
-        this.btl_status_set(app, idx, KEY_DIR_SC_UP, 200);
+        this.btl_status_set(app, idx, 12, 200);
         this.stat_counter_set(app, idx, 6, dep_val, pro_val);
-        this.btl_status_set(app, idx, KEY_DIR_SC_DN, 200);
-        this.stat_counter_set(app, idx, KEY_DIR_18, dep_val, pro_val);
+        this.btl_status_set(app, idx, 13, 200);
+        this.stat_counter_set(app, idx, 32, dep_val, pro_val);
         if (!flag)
           app.btl_chr_flg[idx] |= 134217728;
         this.btl_status_set(app, idx, 11, 200);
         this.stat_counter_set(app, idx, 4, dep_val, pro_val);
         this.efe_pos_set(app, idx, 0);
-        this.para_all_down_set(app, idx, KEY_DIR_ANA_ALL, 200, wait + KEY_DIR_SHARP, 0, 0);
+        this.para_all_down_set(app, idx, 50, 200, wait + 48, 0, 0);
       }
     }
     if (num != 1)
@@ -445,13 +445,13 @@ public partial class gameSystem
       if (!app.btl_esc_flg && idx >= app.btl_ply_max && rnd != 200)
         r = -25;
       int dat1 = dat * -1;
-      if (this.para_chg_dat_set(app, idx, dat1, wait, 4, 5, 5, KEY_DIR_1, r, miss_flg) != 0)
+      if (this.para_chg_dat_set(app, idx, dat1, wait, 4, 5, 5, 15, r, miss_flg) != 0)
         ++num;
-      if (this.para_chg_dat_set(app, idx, dat1, wait + KEY_DIR_SC_UP, 5, 5, 5, KEY_DIR_2, r, miss_flg) != 0)
+      if (this.para_chg_dat_set(app, idx, dat1, wait + 12, 5, 5, 5, 16, r, miss_flg) != 0)
         ++num;
-      if (this.para_chg_dat_set(app, idx, dat1, wait + KEY_DIR_10, 7, 5, 5, KEY_DIR_4, r, miss_flg) != 0)
+      if (this.para_chg_dat_set(app, idx, dat1, wait + 24, 7, 5, 5, 18, r, miss_flg) != 0)
         ++num;
-      if (this.para_chg_dat_set(app, idx, dat1, wait + KEY_DIR_22, 6, 5, 5, KEY_DIR_3, r, miss_flg) != 0)
+      if (this.para_chg_dat_set(app, idx, dat1, wait + 36, 6, 5, 5, 17, r, miss_flg) != 0)
         ++num;
       // Set on a passed roll even if no stat changed. The return counts the changes applied, from
       // 0 to 4.
@@ -462,10 +462,10 @@ public partial class gameSystem
   private void para_all_up_set(gameSystem.GameLib app, int idx, int dat, int wait)
   {
     // The four stats are staggered by their wait offsets, and the results are ignored.
-    this.para_chg_dat_set(app, idx, dat, wait, 0, 5, 5, 11, KEY_DIR_ANA_ALL, 1);
-    this.para_chg_dat_set(app, idx, dat, wait + KEY_DIR_SC_UP, 1, 5, 5, KEY_DIR_SC_UP, KEY_DIR_ANA_ALL, 1);
-    this.para_chg_dat_set(app, idx, dat, wait + KEY_DIR_10, 2, 5, 5, KEY_DIR_SC_DN, KEY_DIR_ANA_ALL, 1);
-    this.para_chg_dat_set(app, idx, dat, wait + KEY_DIR_22, 3, 5, 5, 14, KEY_DIR_ANA_ALL, 1);
+    this.para_chg_dat_set(app, idx, dat, wait, 0, 5, 5, 11, 50, 1);
+    this.para_chg_dat_set(app, idx, dat, wait + 12, 1, 5, 5, 12, 50, 1);
+    this.para_chg_dat_set(app, idx, dat, wait + 24, 2, 5, 5, 13, 50, 1);
+    this.para_chg_dat_set(app, idx, dat, wait + 36, 3, 5, 5, 14, 50, 1);
   }
   /// <summary>
   /// Only player evasion flags are cleared. Enemy flags stay as they are.
@@ -497,7 +497,7 @@ public partial class gameSystem
     }
     else if (app.btl_com_dat == 9 || app.btl_com_dat == 1)
     {
-      if ((app.btl_chr_flg3[idx] & 1048576) != 0 && mode == 0 || app.btl_com_dat == 9 && this.soubi_kouka_chk_sub(app, idx, 126, 1) != 0 && (app.skillIdxSta < KEY_ALL_WORK_IDX || app.skillIdxSta >= KEY_ALL_WORK_IDX))
+      if ((app.btl_chr_flg3[idx] & 1048576) != 0 && mode == 0 || app.btl_com_dat == 9 && this.soubi_kouka_chk_sub(app, idx, 126, 1) != 0 && (app.skillIdxSta < 120 || app.skillIdxSta >= 120))
       {
         num = 1;
         this.efe_pos_set(app, idx, 0);
@@ -534,9 +534,9 @@ public partial class gameSystem
     if (app.btl_chr_add_mnd[idx] < 0)
       app.btl_chr_add_mnd[idx] = 0;
     int init_flg1 = 1;
-    this.btl_stat_flg_set(app, idx, KEY_DIR_2, init_flg1);
+    this.btl_stat_flg_set(app, idx, 16, init_flg1);
     int init_flg2 = 1;
-    this.btl_stat_flg_set(app, idx, KEY_DIR_18, init_flg2);
+    this.btl_stat_flg_set(app, idx, 32, init_flg2);
     int init_flg3 = 1;
     this.btl_stat_flg_set(app, idx, USER_KEY_BUTTON_MAX, init_flg3);
     int init_flg4 = 1;
@@ -557,7 +557,7 @@ public partial class gameSystem
           num1 = 1;
         else if (touch_mode == 0)
         {
-          this.snd_req_sub(app, KEY_DIR_9, 1);
+          this.snd_req_sub(app, 23, 1);
           num1 = 2;
         }
         else
@@ -570,9 +570,9 @@ public partial class gameSystem
           // Option 0, the revive, needs item 356 or enough paid currency counting the pending
           // spend, and both boss flags clear. The same test appears in the confirm branch and the
           // greying below; all three must match.
-          if ((int) app.selAsk != 0 || (this.get_have_item_num(app, 356, 1) > 0 || this.kakin_dat_get(app) + (int) app.btl_shouhi_agp_num >= KEY_ALL_WORK_IDX) && (!app.llboss_death_flg && (int) app.scr_flg[73] == 0))
+          if ((int) app.selAsk != 0 || (this.get_have_item_num(app, 356, 1) > 0 || this.kakin_dat_get(app) + (int) app.btl_shouhi_agp_num >= 120) && (!app.llboss_death_flg && (int) app.scr_flg[73] == 0))
           {
-            this.snd_req_sub(app, KEY_DIR_10, 1);
+            this.snd_req_sub(app, 24, 1);
             app.q_active2 = (short) (1 + (int) app.selAsk);
             app.q_selAsk = (sbyte) 1;
             // Consumes the confirm bits so the same press is not read again next frame.
@@ -583,7 +583,7 @@ public partial class gameSystem
         }
         else if (((long) app.joyCnt & 1L) != 0L)
         {
-          this.snd_req_sub(app, KEY_DIR_9, 1);
+          this.snd_req_sub(app, 23, 1);
           --app.selAsk;
           // The cursor wraps through 0 to 2.
           if ((int) app.selAsk < 0)
@@ -591,7 +591,7 @@ public partial class gameSystem
         }
         else if (((long) app.joyCnt & 8L) != 0L)
         {
-          this.snd_req_sub(app, KEY_DIR_9, 1);
+          this.snd_req_sub(app, 23, 1);
           ++app.selAsk;
           if ((int) app.selAsk >= 3)
             app.selAsk = (sbyte) 0;
@@ -614,19 +614,19 @@ public partial class gameSystem
       }
       else if ((int) app.selAsk == 0)
       {
-        if (this.get_have_item_num(app, 356, 1) > 0 || this.kakin_dat_get(app) + (int) app.btl_shouhi_agp_num >= KEY_ALL_WORK_IDX)
+        if (this.get_have_item_num(app, 356, 1) > 0 || this.kakin_dat_get(app) + (int) app.btl_shouhi_agp_num >= 120)
         {
           if (!app.llboss_death_flg && (int) app.scr_flg[73] == 0)
           {
             bool btl_auto_flg = app.btl_auto_flg;
-            app.gamPha = KEY_DIR_20;
+            app.gamPha = 34;
             app.btl_pha = 5;
             this.btl_end_fbx_mov_reset(app);
-            // Gives a double-action actor its second action back unless other_flg bit KEY_DIR_2 is
+            // Gives a double-action actor its second action back unless other_flg bit 16 is
             // set.
             if ((app.btl_chr_flg2[app.btl_act_que_tbl[0]] & 262144) != 0 || app.two_active_flg)
             {
-              if (!app.action_two_flg[app.btl_act_que_tbl[0]] && (app.other_flg & KEY_DIR_2) == 0)
+              if (!app.action_two_flg[app.btl_act_que_tbl[0]] && (app.other_flg & 16) == 0)
                 app.action_two_flg[app.btl_act_que_tbl[0]] = true;
             }
             for (int index = 0; index < this.leader_num_get(app); ++index)
@@ -634,7 +634,7 @@ public partial class gameSystem
             app.zenmetu_flg = false;
             app.battle_flg = true;
             app.battle_end_flg = false;
-            app.scr_flg[KEY_DIR_24] = (sbyte) 0;
+            app.scr_flg[38] = (sbyte) 0;
             app.scr_hensu[554] = 99;
             this.btl_msg_log_set(app, "全回復で復活！！", string.Empty, 60);
             app.btl_auto_flg = app.btl_auto_flg_keep = false;
@@ -663,15 +663,15 @@ public partial class gameSystem
           app.gamPha = 5;
         else
         {
-          app.gamPha = KEY_DIR_ASTER;
+          app.gamPha = 47;
           this.btl_hp_hensu_set(app);
         }
         app.fade_cnt = (sbyte) 5;
         if (app.map_op_del_flg)
         {
-          this.image_ptn_set_name_png(app, "set1", KEY_DIR_25, null, -1, KEY_DIR_11, KEY_ALL_WORK_IDX);
-          this.image_ptn_set_name_png(app, "set", KEY_DIR_31, this.sys02_ptn, 590, KEY_DIR_4, KEY_ALL_WORK_IDX);
-          this.image_ptn_set_name_png(app, "set", 8, null, -1, KEY_DIR_SC_UP, KEY_ALL_WORK_IDX);
+          this.image_ptn_set_name_png(app, "set1", 39, null, -1, 25, 120);
+          this.image_ptn_set_name_png(app, "set", 45, this.sys02_ptn, 590, 18, 120);
+          this.image_ptn_set_name_png(app, "set", 8, null, -1, 12, 120);
           this.app_image_load();
           ply_speed = 1f;
           app.map_op_del_flg = false;
@@ -713,7 +713,7 @@ public partial class gameSystem
     }
     if ((int) app.q_active2 == 0)
     {
-      this.setFont(0, KEY_DIR_12);
+      this.setFont(0, 26);
       for (int index1 = 0; index1 < 3; ++index1)
       {
         int num2 = 0;
@@ -730,7 +730,7 @@ public partial class gameSystem
           num3 = idx2 | 4;
         }
         // The revive row is greyed when it cannot be chosen, and its highlight bit 4 is removed.
-        if (index1 == 0 && (this.kakin_dat_get(app) + (int) app.btl_shouhi_agp_num < KEY_ALL_WORK_IDX && this.get_have_item_num(app, 356, 1) == 0 || app.llboss_death_flg || (int) app.scr_flg[73] != 0))
+        if (index1 == 0 && (this.kakin_dat_get(app) + (int) app.btl_shouhi_agp_num < 120 && this.get_have_item_num(app, 356, 1) == 0 || app.llboss_death_flg || (int) app.scr_flg[73] != 0))
         {
           if (index1 == (int) app.selAsk)
             num3 &= -5;
@@ -753,7 +753,7 @@ public partial class gameSystem
         else
           this.drawString_sub_key(app, this.retry_str2[index1], 480, 186 + index1 * 82 + 82, num3, 14 + index1);
       }
-      this.setFont(0, KEY_DIR_6);
+      this.setFont(0, 20);
     }
   }
 }

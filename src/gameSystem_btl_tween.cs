@@ -117,9 +117,9 @@ public partial class gameSystem
     // キャラ色変化
     void btl_chr_color_req_set(gameSystem.GameLib app, int idx, int r, int g, int b, int time, int wait)
     {
-        // Queues a colour fade. It takes the first free slot of KEY_DIR_16. If every slot is busy,
+        // Queues a colour fade. It takes the first free slot of 30. If every slot is busy,
         // the request is dropped without notice. Values are stored as short.
-        for (var i = 0; i < KEY_DIR_16; i++)
+        for (var i = 0; i < 30; i++)
         {
             if (app.btl_chr_color_req[i, 0] == -1) {
                 // Slot layout: 0 character, 1-3 target RGB from 0 to 255, 4 duration, 5 wait, 6
@@ -144,7 +144,7 @@ public partial class gameSystem
         Color cur;
         Color tar;
         
-        for (var i = 0; i < KEY_DIR_16; i++)
+        for (var i = 0; i < 30; i++)
         {
             if (app.btl_chr_color_req[i, 0] != -1) {
                 if (app.btl_chr_color_req[i, 5] <= 0) {
@@ -201,7 +201,7 @@ public partial class gameSystem
     // キャラあるふぁ変化
     void btl_chr_alpha_req_set(gameSystem.GameLib app, int idx, int alpha, int time, int wait)
     {
-        for (var i = 0; i < KEY_DIR_16; i++)
+        for (var i = 0; i < 30; i++)
         {
             if (app.btl_chr_alpha_req[i, 0] == -1) {
                 // Slot layout: 0 character, 1 target alpha from 0 to 100, 2 duration, 3 wait, 4
@@ -223,7 +223,7 @@ public partial class gameSystem
         int ret;
         float rate;
         
-        for (var i = 0; i < KEY_DIR_16; i++)
+        for (var i = 0; i < 30; i++)
         {
             if (app.btl_chr_alpha_req[i, 0] != -1) {
                 if (app.btl_chr_alpha_req[i, 3] <= 0) {
@@ -273,7 +273,7 @@ public partial class gameSystem
     // キャラ位置移動
     void btl_chr_trans_req_set(gameSystem.GameLib app, int idx, Vector3 vec, float fov, int time, int wait)
     {
-        for (var i = 0; i < KEY_DIR_16; i++)
+        for (var i = 0; i < 30; i++)
         {
             if (app.btl_chr_trans_req[i, 0] == -1) {
                 // Slot layout: 0 target, 1 duration, 2 wait, 3 elapsed, 4 target fov×100, 5 fov
@@ -304,13 +304,13 @@ public partial class gameSystem
         float acl, rate;
         Vector3 lerp_vec = new Vector3 (0f,0f,0f);
         
-        for (i = 0; i < KEY_DIR_16; i++)
+        for (i = 0; i < 30; i++)
         {
             if (app.btl_chr_trans_req[i, 0] != -1) {
                 app.chr_move_flg = true;
                 if (app.btl_chr_trans_req[i, 2] <= 0) {
                     idx = (app.btl_chr_trans_req[i, 0]);
-                    if (idx == KEY_DIR_8) { // カメラ
+                    if (idx == 22) { // カメラ
                         // The start is captured at the first active frame, so it is the camera
                         // position when the wait ends, not when the request was made.
                         if (app.btl_chr_trans_req[i, 3] == 0) {
@@ -355,7 +355,7 @@ public partial class gameSystem
                     }
                     
                     lerp_vec = Vector3.Lerp (app.btl_chr_trans_reqf[i, 1], app.btl_chr_trans_reqf[i, 0], rate);
-                    if ((idx == KEY_DIR_8) && (app.btl_chr_trans_req[i, 5] != 0)) {
+                    if ((idx == 22) && (app.btl_chr_trans_req[i, 5] != 0)) {
                         rate = (app.btl_chr_trans_req[i, 5] / 100f);
                         // The step is added once per processed frame, whatever ply_speed is. The
                         // last frame then sets the fov exactly to the target, which takes up any
@@ -366,7 +366,7 @@ public partial class gameSystem
                     // slot is freed.
                     if (app.btl_chr_trans_req[i, 3] >= app.btl_chr_trans_req[i, 1]) {
                         lerp_vec = app.btl_chr_trans_reqf[i, 0];
-                        if (idx == KEY_DIR_8) {
+                        if (idx == 22) {
                             this.field_of_view = (float)app.btl_chr_trans_req[i, 4] / 100f;
                         }
                         
@@ -388,7 +388,7 @@ public partial class gameSystem
                         }
                     }
                     
-                    if (idx == KEY_DIR_8) { // カメラ
+                    if (idx == 22) { // カメラ
                         this._cam = lerp_vec;
                     }
                     else {
@@ -407,7 +407,7 @@ public partial class gameSystem
     // キャラ回転移動
     void btl_chr_rotate_req_set(gameSystem.GameLib app, int idx, Vector3 vec, int time, int wait)
     {
-        for (var i = 0; i < KEY_DIR_16; i++)
+        for (var i = 0; i < 30; i++)
         {
             if (app.btl_chr_rotate_req[i, 0] == -1) {
                 app.btl_chr_rotate_req[i, 0] = (short)idx;
@@ -427,7 +427,7 @@ public partial class gameSystem
     // キャラ回転移動2
     void btl_chr_rotate_req_set2(gameSystem.GameLib app, int idx, Quaternion qua, int time, int wait)
     {
-        for (var i = 0; i < KEY_DIR_16; i++)
+        for (var i = 0; i < 30; i++)
         {
             if (app.btl_chr_rotate_req[i, 0] == -1) {
                 app.btl_chr_rotate_req[i, 0] = (short)idx;
@@ -451,13 +451,13 @@ public partial class gameSystem
         float acl, rate;
         Quaternion lerp_vec = Quaternion.identity;
         
-        for (i = 0; i < KEY_DIR_16; i++)
+        for (i = 0; i < 30; i++)
         {
             if (app.btl_chr_rotate_req[i, 0] != -1) {
                 app.chr_move_flg = true;
                 if (app.btl_chr_rotate_req[i, 2] <= 0) {
                     idx = (app.btl_chr_rotate_req[i, 0]);
-                    if (idx == KEY_DIR_8) { // カメラ
+                    if (idx == 22) { // カメラ
                         if (app.btl_chr_rotate_req[i, 3] == 0) {
                             // The camera's start rotation comes from kp_qua, not from a transform.
                             app.btl_chr_rotate_reqf[i, 1] = app.kp_qua;
@@ -502,7 +502,7 @@ public partial class gameSystem
                             app.btl_chr_rotate_req[i, 3] = app.btl_chr_rotate_req[i, 1];
                         }
                     }
-                    if (idx == KEY_DIR_8) { // カメラ
+                    if (idx == 22) { // カメラ
                         this._rot = lerp_vec;
                     }
                     else {
@@ -521,7 +521,7 @@ public partial class gameSystem
     // キャラスケール変更
     void btl_chr_scale_req_set(gameSystem.GameLib app, int idx, int scale, int time, int wait)
     {
-        for (var i = 0; i < KEY_DIR_16; i++)
+        for (var i = 0; i < 30; i++)
         {
             if (app.btl_chr_scale_req[i, 0] == -1) {
                 app.btl_chr_scale_req[i, 0] = (short)idx;
@@ -548,7 +548,7 @@ public partial class gameSystem
         float rate;
         float ret;
         
-        for (i = 0; i < KEY_DIR_16; i++)
+        for (i = 0; i < 30; i++)
         {
             if (app.btl_chr_scale_req[i, 0] != -1) {
                 app.chr_move_flg = true;
@@ -611,7 +611,7 @@ public partial class gameSystem
     // キャラスケール変更2
     void btl_chr_scale_req_set2(gameSystem.GameLib app, int idx, float scale_x, float scale_y, float scale_z, int time, int wait)
     {
-        for (var i = 0; i < KEY_DIR_16; i++)
+        for (var i = 0; i < 30; i++)
         {
             if (app.btl_chr_scale_req2[i, 0] == -1) {
                 app.btl_chr_scale_req2[i, 0] = (short)idx;
@@ -645,7 +645,7 @@ public partial class gameSystem
         float rate;
         Vector3 lerp_vec2;
         
-        for (i = 0; i < KEY_DIR_16; i++)
+        for (i = 0; i < 30; i++)
         {
             if (app.btl_chr_scale_req2[i, 0] != -1) {
                 app.chr_move_flg = true;
@@ -720,22 +720,22 @@ public partial class gameSystem
         }
         else if (size == 4) {
             if (area < 9) {
-                ret = btl_mon_pos_dat[area+KEY_DIR_4, pos];
+                ret = btl_mon_pos_dat[area+18, pos];
             }
         }
         else if (size == 3) {
             if (area < 9) {
-                ret = btl_mon_pos_dat[area+KEY_DIR_13, pos];
+                ret = btl_mon_pos_dat[area+27, pos];
             }
         }
         else if (size == 2) {
             if (area < 9) {
-                ret = btl_mon_pos_dat[area+KEY_DIR_22, pos];
+                ret = btl_mon_pos_dat[area+36, pos];
             }
         }
         else if (size == 8) {
             if (area < 9) {
-                ret = btl_mon_pos_dat[area+KEY_DIR_31, pos];
+                ret = btl_mon_pos_dat[area+45, pos];
             }
         }
         
@@ -753,10 +753,10 @@ public partial class gameSystem
         // when that check returns 0.
         if ((mode != 0) || (soubi_kouka_chk_sub (app, idx, 124, 1) == 0)) {
             btl_chr_flg_set (app, idx, 0x4000000);
-            stat_counter_set (app, idx, KEY_DIR_2, num, num);
+            stat_counter_set (app, idx, 16, num, num);
         }
         else {
-            dam_draw_req (app, idx, 0, 0, KEY_DIR_14, wait);
+            dam_draw_req (app, idx, 0, 0, 28, wait);
         }
     }
     
@@ -777,7 +777,7 @@ public partial class gameSystem
                 M_postTranslate2 (app.scr_hensu[1211 + app.btl_chr_area[i]], app.btl_chr_pos_dat[i,0] + (app.btl_chr_pos[i] * -0.6f), app.btl_chr_pos_dat[i,1]-60f, app.btl_chr_pos_dat[i,2]);
             }
         }
-        if (app.btl_short_cut_num < KEY_DIR_2) { // スキップ時はエネミーを移動させない
+        if (app.btl_short_cut_num < 16) { // スキップ時はエネミーを移動させない
             // エネミー
             for (i = app.btl_ply_max; i < app.btl_chr_max; i ++) {
                 M_postTranslate2 (8 + i - app.btl_ply_max, emy_pos_get (app, i, app.btl_chr_area[i]-6, 0), emy_pos_get (app, i, app.btl_chr_area[i]-6, 1)-60f, emy_pos_get (app, i, app.btl_chr_area[i]-6, 2) + app.btl_chr_pos_ofsz[i]);

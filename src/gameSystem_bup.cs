@@ -37,7 +37,7 @@ void	bup_init( GameLib app )
 		// Zeroing bupImg makes the next bup_set with any non-zero num differ at the check below,
 		// so that slot's image is always reloaded.
 		app.bupOldNum[i]	= (sbyte)(app.bupImg[i]=(sbyte)0) ;		// ２重ﾛｰﾄﾞ防止ｸ
-		app.bupChr[i]		= KEY_DIR_16 ;
+		app.bupChr[i]		= 30 ;
 		app.face_type[i]	= 0 ;
 		app.mouth_type[i]	= 0 ;
 		app.tere_type[i]	= 0 ;
@@ -60,10 +60,10 @@ void	bup_set( GameLib app, int num , int pos )
 	if( num != 0 ){	// ｷｬﾗがあれば
 		int	oldnum = app.bupNum[pos];
 
-		if( num < KEY_DIR_SC_DN ){
+		if( num < 13 ){
 
-			// The table is indexed from num-1, so num 1 reads row 0; nums from KEY_DIR_SC_DN
-			// upward all share row KEY_DIR_SC_UP.
+			// The table is indexed from num-1, so num 1 reads row 0; nums from 13
+			// upward all share row 12.
 			app.bupNum[pos] = bup_num_tbl[num-1][0] ;
 			app.bupChr[pos] = bup_num_tbl[num-1][2] ;
 			pos_x = bup_num_tbl[num-1][3] ;
@@ -71,16 +71,16 @@ void	bup_set( GameLib app, int num , int pos )
 			app.bup_active_pos	= (short)pos ;
 		}else{
 
-			app.bupNum[pos] = bup_num_tbl[KEY_DIR_SC_UP][0] ;
-			app.bupChr[pos] = bup_num_tbl[KEY_DIR_SC_UP][2] ;
-			pos_x = bup_num_tbl[KEY_DIR_SC_UP][3] ;
-			pos_y = bup_num_tbl[KEY_DIR_SC_UP][4] ;
+			app.bupNum[pos] = bup_num_tbl[12][0] ;
+			app.bupChr[pos] = bup_num_tbl[12][2] ;
+			pos_x = bup_num_tbl[12][3] ;
+			pos_y = bup_num_tbl[12][4] ;
 			app.bup_active_pos	= - 1 ;
 
 		}
 		if( app.bupImg[pos] != num ){		// 差分があれば
 
-			if( num <= KEY_DIR_SC_UP ){
+			if( num <= 12 ){
 				// Reload only when the table number changes, so two nums with the same bupNum keep
 				// the image already loaded.
 				if( oldnum != app.bupNum[pos] ){
@@ -88,31 +88,31 @@ void	bup_set( GameLib app, int num , int pos )
 					image_delete(app, 4+pos );
 
 					if( num <= 1 )
-						image_ptn_set_name_png(app, "set1", 4+pos, bup00_ptn, 881, 0, KEY_ALL_WORK_IDX );	//ｷｬﾗ像1
+						image_ptn_set_name_png(app, "set1", 4+pos, bup00_ptn, 881, 0, 120 );	//ｷｬﾗ像1
 					else if( num <= 2 )
-						image_ptn_set_name_png(app, "set1", 4+pos, bup01_ptn, 935, 1, KEY_ALL_WORK_IDX );	//ｷｬﾗ像1
+						image_ptn_set_name_png(app, "set1", 4+pos, bup01_ptn, 935, 1, 120 );	//ｷｬﾗ像1
 					else if( num <= 3 )
-						image_ptn_set_name_png(app, "set1", 4+pos, bup02_ptn, 989, 2, KEY_ALL_WORK_IDX );	//ｷｬﾗ像1
+						image_ptn_set_name_png(app, "set1", 4+pos, bup02_ptn, 989, 2, 120 );	//ｷｬﾗ像1
 					else if( num <= 4 )
-						image_ptn_set_name_png(app, "set1", 4+pos, bup03_ptn, 1043, 3, KEY_ALL_WORK_IDX );	//ｷｬﾗ像1
+						image_ptn_set_name_png(app, "set1", 4+pos, bup03_ptn, 1043, 3, 120 );	//ｷｬﾗ像1
 					else if( num <= 5 )
-						image_ptn_set_name_png(app, "set1", 4+pos, bup04_ptn, 1097, 4, KEY_ALL_WORK_IDX );	//ｷｬﾗ像1
+						image_ptn_set_name_png(app, "set1", 4+pos, bup04_ptn, 1097, 4, 120 );	//ｷｬﾗ像1
 					else if( num <= 6 )
-						image_ptn_set_name_png(app, "set1", 4+pos, bup05_ptn, 1150, 5, KEY_ALL_WORK_IDX );	//ｷｬﾗ像1
+						image_ptn_set_name_png(app, "set1", 4+pos, bup05_ptn, 1150, 5, 120 );	//ｷｬﾗ像1
 					else if( num <= 7 )
-						image_ptn_set_name_png(app, "set1", 4+pos, bup06_ptn, 1203, 6, KEY_ALL_WORK_IDX );	//ｷｬﾗ像1
+						image_ptn_set_name_png(app, "set1", 4+pos, bup06_ptn, 1203, 6, 120 );	//ｷｬﾗ像1
 					else if( num <= 8 )
-						image_ptn_set_name_png(app, "set1", 4+pos, bup07_ptn, 1256, 7, KEY_ALL_WORK_IDX );	//ｷｬﾗ像1
+						image_ptn_set_name_png(app, "set1", 4+pos, bup07_ptn, 1256, 7, 120 );	//ｷｬﾗ像1
 					else if( num <= 9 )
-						image_ptn_set_name_png(app, "set1", 4+pos, bup08_ptn, 1309, 8, KEY_ALL_WORK_IDX );	//ｷｬﾗ像1
+						image_ptn_set_name_png(app, "set1", 4+pos, bup08_ptn, 1309, 8, 120 );	//ｷｬﾗ像1
 					else if( num <= 10 )
-						image_ptn_set_name_png(app, "set1", 4+pos, bup09_ptn, 1363, 9, KEY_ALL_WORK_IDX );	//ｷｬﾗ像1
+						image_ptn_set_name_png(app, "set1", 4+pos, bup09_ptn, 1363, 9, 120 );	//ｷｬﾗ像1
 				}
 
-			} else if( num >= KEY_DIR_SC_DN ){
+			} else if( num >= 13 ){
 
 				//ｷｬﾗ像1
-			 	image_ptn_set_name_png(app, "set1", 4, null, -1, KEY_DIR_14 + num - KEY_DIR_SC_DN, KEY_ALL_WORK_IDX );
+			 	image_ptn_set_name_png(app, "set1", 4, null, -1, 28 + num - 13, 120 );
 			}
 			app.bupImg[pos]	= (sbyte)num ;
 			app.bupCnt[pos]	= 0 ;
@@ -120,8 +120,8 @@ void	bup_set( GameLib app, int num , int pos )
 
 		app.bupOldNum[pos] = (sbyte)num ;
 
-		if( num < KEY_DIR_SC_DN ){
-			if( num <= KEY_DIR_SC_UP ){
+		if( num < 13 ){
+			if( num <= 12 ){
 				// Worked example: base 200, pattern field 100, offset 10 gives 200-50+10 = 160;
 				// all_ptn holds four values per pattern.
 				app.bupPosX[pos] = (short)(bup_pos_tbl[pos] - (app.all_ptn[app.bupNum[pos]*4+2]/2&0xffff) + pos_x) ;
@@ -153,7 +153,7 @@ void	bup_set( GameLib app, int num , int pos )
 void	bup_clr( GameLib app, int pos )
 {
 	app.bupNum[pos] 	= 0 ;
-	app.bupChr[pos] 	= KEY_DIR_16 ;
+	app.bupChr[pos] 	= 30 ;
 	app.bupOldNum[pos] 	= 0 ;
 	app.bupImg[pos] 	= 0 ;
 

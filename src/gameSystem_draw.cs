@@ -158,12 +158,12 @@ public partial class gameSystem
 	// 画像番号
 
 	/// <summary>
-	/// Image slots. The companion busts sit in KEY_DIR_ANA_ALL3 + 0..2 (menu_mbup_img_set), the
-	/// farm menu loads its frame into KEY_DIR_SHARP (menu_farm_init).
+	/// Image slots. The companion busts sit in 52 + 0..2 (menu_mbup_img_set), the
+	/// farm menu loads its frame into 48 (menu_farm_init).
 	/// </summary>
-	const int D3_OTOMON_IMG1 = KEY_DIR_ANA_ALL3;
-	const int SYS_WIN_S_046 = KEY_DIR_ANA_ALL3 + 2;
-	const int D2_AREA_BG_BODY = KEY_DIR_SHARP;
+	const int D3_OTOMON_IMG1 = 52;
+	const int SYS_WIN_S_046 = 52 + 2;
+	const int D2_AREA_BG_BODY = 48;
 	const int SCREEN_TOP = 0;				// 画面上端 (レイアウト座標)
 
 	enum SYSIMG {
@@ -392,7 +392,7 @@ public partial class gameSystem
 		x += shared_data.sys_2d_ofs_x;
 		y += shared_data.sys_2d_ofs_y;
 		if ((blend & 4096) != 0) {	// add
-			flg = KEY_DIR_2;
+			flg = 16;
 		}
 		drawImage(tno, x, y, u, v, w, h, sx, sy, rot, rcx, rcy, col, col, col, col, flg, (int)shared_data.sprite_hanten_flg);
 	}

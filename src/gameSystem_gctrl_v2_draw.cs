@@ -54,7 +54,7 @@ public partial class gameSystem
 								if (app.ply_next_pos_disp_x >= 0 && app.ply_next_pos_disp_y >= 0 && app.ply_next_talk_id != 9999) {
 										int point_x = app.ply_next_pos_disp_x - app.scr_x + app.map_write_ofx + app.map_stop_err_ofx - screen_ofx;
 										int point_y = app.ply_next_pos_disp_y - app.scr_y + app.map_write_ofy - screen_ofy;
-										draw_ptn_sub2 (app, 145, point_x + 4, point_y + gameSystem.KEY_DIR_18, 100, 100,
+										draw_ptn_sub2 (app, 145, point_x + 4, point_y + 32, 100, 100,
 												         0, 100 - this.mark_alpha_tbl [(app.sysTim / 4) % 10], 100, 0, 0, 0, 0, 0, 0);
 								}
 
@@ -94,14 +94,14 @@ public partial class gameSystem
 				}
 				//分散描画ここまで
 
-				if (app.gamPha != (short)gameSystem.KEY_DIR_27) {
-						// && binds tighter than ||, so outside gamPha KEY_DIR_SC_DN the menu and
+				if (app.gamPha != (short)41) {
+						// && binds tighter than ||, so outside gamPha 13 the menu and
 						// scr_flg tests are skipped.
-						if (app.mnuFlg == 0 && app.scr_flg [KEY_DIR_MAX] == 0 || app.gamPha != (short)gameSystem.KEY_DIR_SC_DN) {
+						if (app.mnuFlg == 0 && app.scr_flg [56] == 0 || app.gamPha != (short)13) {
 								if (app.scr_hensu [462] == 0) {
 										//エフェクト暗転中でない and ( システムメッセージ非表示中 or (atk かプロペラか穴or連結中) )
 										if (!Scr_lock_chk (app) && app.scr_msg_wait == 0
-												|| (app.scr_hensu [254] == KEY_DIR_25 || app.scr_hensu [254] == KEY_DIR_26 || app.scr_hensu [254] == KEY_DIR_12 || app.scr_hensu [254] == KEY_DIR_13)) {
+												|| (app.scr_hensu [254] == 39 || app.scr_hensu [254] == 40 || app.scr_hensu [254] == 26 || app.scr_hensu [254] == 27)) {
 												//ミニマップ描画
 												if (app.scr_hensu [451] > 0) {
 														// In split view the views are walked in reverse, and
@@ -324,7 +324,7 @@ public partial class gameSystem
 				app.brk_idx_max = -1;
 				app.flo_idx_max = 0;
 				app.flo_ply_sub_flg = 0;
-				app.scr_flg [KEY_DIR_1] = 0;
+				app.scr_flg [15] = 0;
 				app.iniMesFlg = 0;
 				app.selSys = app.selMnu = app.selItm = app.selEqu = 0;
 				app.mnuFlg = 0;
@@ -419,7 +419,7 @@ public partial class gameSystem
 				app.lif_thw_flg = 0;
 		
 				app.mst_eve_cnt = app.mst_eve_suc = (sbyte)0;
-				for (int i = 0; i < KEY_DIR_6; i++) {
+				for (int i = 0; i < 20; i++) {
 						app.mst_eve_pat [i] = 0;
 				}
 		
@@ -427,7 +427,7 @@ public partial class gameSystem
 						app.brk_hit_cnt [i] = app.brk_hit_atr [i] = (sbyte)0;
 				}
 		
-				for (int i = 0; i < KEY_ALL_WORK_IDX; i++) {
+				for (int i = 0; i < 120; i++) {
 						app.worp_flg [i] = 0;
 				}
 		

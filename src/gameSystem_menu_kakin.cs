@@ -40,15 +40,15 @@ public partial class gameSystem {
         RectInt sttrct = new RectInt(bx, by, bw, bh);
         tbl = new Pos2Int[] {
         new Pos2Int(543, -26), 
-        new Pos2Int(308, KEY_DIR_16)};
-        window_draw(app, bgrct.x, bgrct.y, bgrct.width, bgrct.height, KEY_DIR_18, 0, 100);
+        new Pos2Int(308, 30)};
+        window_draw(app, bgrct.x, bgrct.y, bgrct.width, bgrct.height, 32, 0, 100);
         window_draw(app, sttrct.x, sttrct.y, sttrct.width, sttrct.height, 2048, 0, 100);
         // tbl[1] places the message and tbl[0] the shop character, both relative to the outer
         // window.
         x = tbl[n].x + bgrct.x;
         y = tbl[n].y + bgrct.y;
         rgb = get_put_flg(1, 0, 0, 0);
-        ptn = KEY_DIR_14;
+        ptn = 28;
         str = shopPointInMessageTable[type];
         _code_drawString(app, str, 0, 65535, x, y, rgb, 65535, ptn, 0);
         x = tbl[p].x + bgrct.x;
@@ -62,10 +62,10 @@ public partial class gameSystem {
         drwStrW = 188;
         tmp_col = g = 100;
         // Two buttons at x 194 and 382; the highlight colour applies only to the selected one and
-        // only when sys_save[KEY_DIR_17] is set.
+        // only when sys_save[31] is set.
         for (i = 0; i < 2; i++) {
             rgb = 100;
-            if (app.selAsk == i && app.sys_save[KEY_DIR_17] != 0) {
+            if (app.selAsk == i && app.sys_save[31] != 0) {
                 rgb = icade_col_par_get();
             }
             str = ask_str[i];
@@ -123,13 +123,13 @@ public partial class gameSystem {
         sca0 = new Pos2Int(0, 0);
         sca1 = new Pos2Int(100, 100);
         post = 0;
-        rgb = KEY_DIR_ANA_ALL;
+        rgb = 50;
         cod = 0;
         this.codeThanksDialog = "ThanksDialog";
         // Zero-duration request snaps to scale 0 with colour 0, so the next request always grows
         // from nothing.
         reqImgCtrl(this.codeThanksDialog, posBase, sca0, post, cod, 0f, "easeOutExpo");
-        // Grows to full scale and KEY_DIR_ANA_ALL colour over 0.5 s.
+        // Grows to full scale and 50 colour over 0.5 s.
         reqImgCtrl(this.codeThanksDialog, posBase, sca1, rgb, cod, 0.5f, "easeOutExpo");
         // Overlay stays 1.25 s before ctrlThanksDialog starts the fade-out.
         setTimer(ref this.timerThanksDialog, 1.25f);
@@ -209,8 +209,8 @@ public partial class gameSystem {
         this.menu_bk_efe_stop(app);
         app.kakin_img_read = true;
         // Images 57 and 58 are deleted again in menu_kakin_ret.
-        image_ptn_set_name_png(app, "set", 57, this.sys04_ptn, 629, KEY_DIR_6, KEY_ALL_WORK_IDX);
-        image_ptn_set_name_png(app, "set", 58, this.sys05_ptn, 632, KEY_DIR_7, KEY_ALL_WORK_IDX);
+        image_ptn_set_name_png(app, "set", 57, this.sys04_ptn, 629, 20, 120);
+        image_ptn_set_name_png(app, "set", 58, this.sys05_ptn, 632, 21, 120);
         this.add_menu(new Delegate(this.menu_kakin_ctrl), new Delegate(this.menu_kakin_draw), new Delegate(this.menu_kakin_ret));
         app.selEqu = 0;
         app.sub_cock_draw_cancel_flg = 1;
@@ -270,17 +270,17 @@ public partial class gameSystem {
         app.have_item_list_max = 0;
         for (i = 0; i < 72; i++) {
             // Each of the 72 skills has one bit in this character's block, read 1-based as i + 1.
-            if (this.sint_bit_get(app, app.scr_hensu, 763 + mag_chr * KEY_DIR_1, KEY_DIR_1, i + 1) != 0) {
-                // Column 3 at or above KEY_DIR_SC_UP is hidden unless mode is non-zero.
-                if (this.skill_data_tbl[i][3] < KEY_DIR_SC_UP || mode != 0) {
-                    // Bit (zoku - 1) of column 2 must be set for indices below KEY_DIR_SHARP, so
-                    // zoku is 1-based: zoku 2 tests mask 2. Indices from KEY_DIR_SHARP up skip
+            if (this.sint_bit_get(app, app.scr_hensu, 763 + mag_chr * 15, 15, i + 1) != 0) {
+                // Column 3 at or above 12 is hidden unless mode is non-zero.
+                if (this.skill_data_tbl[i][3] < 12 || mode != 0) {
+                    // Bit (zoku - 1) of column 2 must be set for indices below 48, so
+                    // zoku is 1-based: zoku 2 tests mask 2. Indices from 48 up skip
                     // this test and are listed only when zoku is 3.
-                    if ((this.skill_data_tbl[i][2] & (1 << zoku - 1)) != 0 && i < KEY_DIR_SHARP || (zoku == 3 && i >= KEY_DIR_SHARP)) {
-                        // Unless i is at least KEY_DIR_SHARP or mode is 1, one of the character's
+                    if ((this.skill_data_tbl[i][2] & (1 << zoku - 1)) != 0 && i < 48 || (zoku == 3 && i >= 48)) {
+                        // Unless i is at least 48 or mode is 1, one of the character's
                         // three slots (1025..1027 + mag_chr * 4) must equal zoku and its paired
                         // value (1001, 1009 or 1017 + mag_chr) must reach column 7.
-                        if (i >= KEY_DIR_SHARP || mode == 1 || (zoku == app.scr_hensu[1025 + mag_chr * 4] && app.scr_hensu[1001 + mag_chr] >= this.skill_data_tbl[i][7] || zoku == app.scr_hensu[1026 + mag_chr * 4] && app.scr_hensu[1009 + mag_chr] >= this.skill_data_tbl[i][7] || zoku == app.scr_hensu[1027 + mag_chr * 4] && app.scr_hensu[1017 + mag_chr] >= this.skill_data_tbl[i][7])) app.have_item_list[app.have_item_list_max++] = (short)i;
+                        if (i >= 48 || mode == 1 || (zoku == app.scr_hensu[1025 + mag_chr * 4] && app.scr_hensu[1001 + mag_chr] >= this.skill_data_tbl[i][7] || zoku == app.scr_hensu[1026 + mag_chr * 4] && app.scr_hensu[1009 + mag_chr] >= this.skill_data_tbl[i][7] || zoku == app.scr_hensu[1027 + mag_chr * 4] && app.scr_hensu[1017 + mag_chr] >= this.skill_data_tbl[i][7])) app.have_item_list[app.have_item_list_max++] = (short)i;
                     }
                 }
             }
@@ -369,7 +369,7 @@ public partial class gameSystem {
         n = 0;
         for (; n < 4; n++) app.now_monster_group_tbl[n] = -1;
         // Must follow the zeroing above, which would otherwise reset selGrp.
-        if (app.otomon_zukan_flg && app.sys_save[KEY_DIR_17] != 0 && !app.otomon_haken_flg && !app.otomon_otachidai_flg) app.selGrp = 2;
+        if (app.otomon_zukan_flg && app.sys_save[31] != 0 && !app.otomon_haken_flg && !app.otomon_otachidai_flg) app.selGrp = 2;
         if (app.otomon_otachidai_flg || app.otomon_haken_flg) app.selOptSta = 1;
         // Runs after itemIdxSta is reset so the drag list starts at the top.
         this.zukan_data_touroku(app);

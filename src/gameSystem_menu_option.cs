@@ -22,7 +22,7 @@ public partial class gameSystem : MonoBehaviour
 		int fe2;
 		int h;	/* 表示最大行数 */
         int watch;
-		int ofs = KEY_DIR_7;
+		int ofs = 21;
 		long[] joy_mask = new long[]{_KEY_DIR_ANA_ALL2,_KEY_DIR_ANA_ALL3,_KEY_DIR_ANA_ALL4};
 
 		ctrlButtonEula(app);
@@ -65,12 +65,12 @@ public partial class gameSystem : MonoBehaviour
 						{
 							// The page count is a ceiling division, so 10 entries give (10 + 3) /
 							// 4 = 3 pages. bar_touch is 1-based.
-							bar_touch = page_window_touch_ctrl(app, 480, 127, KEY_DIR_14,KEY_DIR_22, (ofs + 4 - 1)/4, app.selOptSta / 4);
+							bar_touch = page_window_touch_ctrl(app, 480, 127, 28,36, (ofs + 4 - 1)/4, app.selOptSta / 4);
 							if(bar_touch > 0)
 							{
 								if(bar_touch - 1 != app.selOptSta / 4)
 								{
-									snd_req_sub(app, KEY_DIR_10,1);
+									snd_req_sub(app, 24,1);
 									menu_flick_set(app, bar_touch - 1, app.selOptSta, 4, 0);
 								}
 								else
@@ -101,7 +101,7 @@ public partial class gameSystem : MonoBehaviour
 											genFlg = 1;
 											app.selOpt = 5+i;
 
-											snd_req_sub(app, KEY_DIR_9,1);
+											snd_req_sub(app, 23,1);
 										}
 										break;
 									}
@@ -119,7 +119,7 @@ public partial class gameSystem : MonoBehaviour
 										{
 											app.selOpt = j;
 
-											snd_req_sub(app, KEY_DIR_9,1);
+											snd_req_sub(app, 23,1);
 										}
 									}
 								}
@@ -146,7 +146,7 @@ public partial class gameSystem : MonoBehaviour
 						{
 							if((app.joyTrg & 33554432) != 0)
 							{
-								snd_req_sub(app, KEY_DIR_10,1);
+								snd_req_sub(app, 24,1);
 								app.selEqu = (app.selEqu + 1) & 1;
 							}
 							else if((app.joyCnt & 9) != 0)
@@ -158,10 +158,10 @@ public partial class gameSystem : MonoBehaviour
 							{
 								i = opt_dat_idx[app.selOpt];
 								// genCnt counts held frames and is the step size, so holding
-								// speeds the change up until it is capped at KEY_DIR_6.
+								// speeds the change up until it is capped at 20.
 								app.genCnt++;
-								if(app.genCnt >= KEY_DIR_6)
-									app.genCnt = KEY_DIR_6;
+								if(app.genCnt >= 20)
+									app.genCnt = 20;
 								if((app.joyCnt & 128) != 0)
 								{
 									// At either end the value wraps (0 goes to 100 going down, 100
@@ -194,13 +194,13 @@ public partial class gameSystem : MonoBehaviour
 							{
 								if(app.selOptSta > 0)
 								{
-									snd_req_sub(app, KEY_DIR_9,1);
+									snd_req_sub(app, 23,1);
 									app.menu_pos_add_x = 0;
 									app.menu_pos_spd_x = 1;
 								}
 								else
 								{
-									snd_req_sub(app, KEY_DIR_9,1);
+									snd_req_sub(app, 23,1);
 									menu_flick_set(app, fe/4, app.selOptSta, 4, 1);
 								}
 							}
@@ -208,13 +208,13 @@ public partial class gameSystem : MonoBehaviour
 							{
 								if( app.selOptSta < fe )
 								{
-									snd_req_sub(app, KEY_DIR_9,1);
+									snd_req_sub(app, 23,1);
 									app.menu_pos_add_x = 0;
 									app.menu_pos_spd_x = -1;
 								}
 								else
 								{
-									snd_req_sub(app, KEY_DIR_9,1);
+									snd_req_sub(app, 23,1);
 									menu_flick_set(app, 0, app.selOptSta, 4, 1);
 								}
 							}
@@ -249,7 +249,7 @@ public partial class gameSystem : MonoBehaviour
 											// Only for the second bar, a sound plays once the
 											// finger lifts after its value has changed.
 											if(i==1)
-												snd_req_sub(app, KEY_DIR_9, 1);
+												snd_req_sub(app, 23, 1);
 											app.opt_sound_chg_flg[i] = 0;
 										}
 									}
@@ -261,13 +261,13 @@ public partial class gameSystem : MonoBehaviour
 										// Keep the old value so that after saving it can be
 										// compared to decide whether the background effect must be
 										// replaced.
-										int old = app.sys_save[KEY_DIR_8]; 
+										int old = app.sys_save[22]; 
 										
 										// Option 3 cannot be changed from battle or title. The
 										// draw code greys it out under the same condition.
 										if(app.selOpt != 3 || (app.btl_jump == 0 && app.title_jump == 0))
 										{
-											snd_req_sub(app, KEY_DIR_10,1);
+											snd_req_sub(app, 24,1);
 										}
 
 										if(app.selOpt == 9)
@@ -281,23 +281,23 @@ public partial class gameSystem : MonoBehaviour
 										{
 											dat = opt_dat_idx[app.selOpt];
 
-											if(app.selOpt == 99 && app.sys_save[KEY_DIR_6] != 0)
+											if(app.selOpt == 99 && app.sys_save[20] != 0)
                                             {
-												app.sys_save[KEY_DIR_6] = 0;
+												app.sys_save[20] = 0;
 												app.sys_save[sys_sav_tbl[dat]] = 0;
 												app.sys_save[1] = 1;
 												shared_data._soundFlg = 1;
 											}
 
 											// Moves to the next value and wraps to 0 after
-											// opt_idx_cnt[dat]-1. Only option KEY_DIR_6 is written
+											// opt_idx_cnt[dat]-1. Only option 20 is written
 											// early, together with a vibration call (3 on advance,
 											// 99 on wrap).
 											i = app.sys_save[ sys_sav_tbl[dat] ];
 											if(i < opt_idx_cnt[dat]-1)
 											{
 												i++;
-												if(app.selOpt == KEY_DIR_6)
+												if(app.selOpt == 20)
 												{
 													app.sys_save[ sys_sav_tbl[dat] ] = (sbyte)i;
 													vib_time_set(app, 3);
@@ -306,7 +306,7 @@ public partial class gameSystem : MonoBehaviour
 											else
 											{
 												i = 0;
-												if(app.selOpt == KEY_DIR_6)
+												if(app.selOpt == 20)
 												{
 													app.sys_save[ sys_sav_tbl[dat] ] = (sbyte)i;
 													vib_time_set(app, 99);
@@ -318,9 +318,9 @@ public partial class gameSystem : MonoBehaviour
 												ply_next_pos_init(app);
 												if(i == 3)
 												{/* ★ */
-													int key_w = get_sys_image_size(2,0) * KEY_ALL_WORK_IDX / 100;
-													int key_h = get_sys_image_size(2,1) * KEY_ALL_WORK_IDX / 100;
-													if(KEY_DIR_30 + shared_data.key_disp_ofs[0].ofsX + key_w > 470){
+													int key_w = get_sys_image_size(2,0) * 120 / 100;
+													int key_h = get_sys_image_size(2,1) * 120 / 100;
+													if(44 + shared_data.key_disp_ofs[0].ofsX + key_w > 470){
 														key_pos_chg(426-key_w, 9999);
                                                     }
 
@@ -330,11 +330,11 @@ public partial class gameSystem : MonoBehaviour
 													key_pos_save(app, shared_data.key_disp_ofs[0].ofsX, shared_data.key_disp_ofs[0].ofsY);
 												}
 
-												// Values above 1 go to KEY_DIR_28 shifted down by 2,
+												// Values above 1 go to 42 shifted down by 2,
 												// so i = 3 stores 1. menu_setting_ctrl checks
-												// KEY_DIR_28 == 1 to use the scaled controller size.
+												// 42 == 1 to use the scaled controller size.
 												if(i > 1)
-													app.sys_save[ KEY_DIR_28 ] = (sbyte)(i-2);
+													app.sys_save[ 42 ] = (sbyte)(i-2);
 												else
 													app.sys_save[ 62 ] = (sbyte)i;
 											}
@@ -346,12 +346,12 @@ public partial class gameSystem : MonoBehaviour
 											app.sys_save[ sys_sav_tbl[dat] ] = (sbyte)i;
 											data_idx_save(app, app.sys_save, 0, 0, SYS_KEY_BUTTON_ON);
 
-											if(old != app.sys_save[KEY_DIR_8])
+											if(old != app.sys_save[22])
 											{
 												// The effect is rebuilt only when the value moves to
 												// or from 1. Changes between other values keep the
 												// current effect.
-												if(old == 1 || app.sys_save[KEY_DIR_8] == 1)
+												if(old == 1 || app.sys_save[22] == 1)
 												{
 													ParticleScript2 p = GameObject.Find("Particle2").GetComponent<ParticleScript2>();
 													// Read the position before Destroy so the new effect
@@ -359,7 +359,7 @@ public partial class gameSystem : MonoBehaviour
 													Vector3 pos = app.menu_bk_efe_obj.transform.position;
 													Destroy(app.menu_bk_efe_obj);
 													app.menu_bk_efe_obj = null;
-													if(app.sys_save[KEY_DIR_8] != 1)
+													if(app.sys_save[22] != 1)
 														app.menu_bk_efe_obj = p.particle_obj_req("efe/menu_bk2");
 													else
 														app.menu_bk_efe_obj = p.particle_obj_req("efe/menu_bk");
@@ -379,7 +379,7 @@ public partial class gameSystem : MonoBehaviour
 						{
 							if( (app.joyTrg & _KEY_DIR_SELECT) !=0 || watch != 0)
 							{
-								snd_req_sub(app, KEY_DIR_10,1);
+								snd_req_sub(app, 24,1);
 								
 								app.selSubMnu = 0;
 								
@@ -388,29 +388,29 @@ public partial class gameSystem : MonoBehaviour
 								// for option 99.
 								if(app.selAsk == 0)
 								{
-									app.sys_save[2] = (sbyte)KEY_DIR_26;
-									app.sys_save[ KEY_DIR_12 ] = 60;
-									app.sys_save[ KEY_DIR_13 ] = 0;
+									app.sys_save[2] = (sbyte)40;
+									app.sys_save[ 26 ] = 60;
+									app.sys_save[ 27 ] = 0;
 									for(i=0; i<2; i++)
 										snd_vol_chg_idx(i, app.sys_save[ sys_sav_tbl[opt_dat_idx[5+i]] ]);
 									if(app.selOpt == 99)
 									{
 										app.sys_save[ 3 ] = 1;
-										app.sys_save[ KEY_DIR_4 ] = 0;
-										app.sys_save[ KEY_DIR_14 ] = 0;
-										app.sys_save[ KEY_DIR_16 ] = 0;
-										app.sys_save[ KEY_DIR_31 ] = 0;
-										app.sys_save[ KEY_DIR_8 ] = 1;
-										app.sys_save[ KEY_DIR_30 ] = 100;
+										app.sys_save[ 18 ] = 0;
+										app.sys_save[ 28 ] = 0;
+										app.sys_save[ 30 ] = 0;
+										app.sys_save[ 45 ] = 0;
+										app.sys_save[ 22 ] = 1;
+										app.sys_save[ 44 ] = 100;
 										app.sys_save[ 141 ] = 100;
-										app.sys_save[ KEY_DIR_MENU ] = 1;
-										app.sys_save[ KEY_DIR_28 ] = 0;
-										app.sys_save[ KEY_DIR_15 ] = 0;
-										app.sys_save[ KEY_DIR_ANA_ALL2 ] = 0;
-										app.sys_save[ KEY_DIR_ANA_ALL4 ] = 0;
-										app.sys_save[ KEY_SENSOR_INIT ] = 2;
-										app.sys_save[KEY_DIR_ALL] = 1;
-										app.sys_save[KEY_DIR_MAX] = 1;
+										app.sys_save[ 46 ] = 1;
+										app.sys_save[ 42 ] = 0;
+										app.sys_save[ 29 ] = 0;
+										app.sys_save[ 51 ] = 0;
+										app.sys_save[ 53 ] = 0;
+										app.sys_save[ 54 ] = 2;
+										app.sys_save[55] = 1;
+										app.sys_save[56] = 1;
 										app.sys_save[62] = 0;
 										app.sys_save[63] = 0;
 										app.sys_save[USER_KEY_BUTTON_MAX] = 1;
@@ -426,7 +426,7 @@ public partial class gameSystem : MonoBehaviour
 							}
 							else if( (app.joyCnt & 192) != 0 )
 							{
-								snd_req_sub(app, KEY_DIR_9,1);
+								snd_req_sub(app, 23,1);
 								app.selAsk = (app.selAsk + 1) & 1;
 							}
 						}
@@ -434,7 +434,7 @@ public partial class gameSystem : MonoBehaviour
 						{
 							if((app.joyTrg & _KEY_DIR_SELECT) != 0 || watch != 0)
 							{
-								snd_req_sub(app, KEY_DIR_10,1);
+								snd_req_sub(app, 24,1);
 								app.selSubMnu = 0;
 							}
 						}
@@ -482,7 +482,7 @@ public partial class gameSystem : MonoBehaviour
 
 				vib_time_set(app, 99);
 				txt_spd_chg(app);
-				app.scr_flg[140] = app.sys_save[KEY_DIR_11];
+				app.scr_flg[140] = app.sys_save[25];
 
 				// title_jump is cleared before saving so the saved state reflects leaving the
 				// title menu.
@@ -496,7 +496,7 @@ public partial class gameSystem : MonoBehaviour
 			}
 			else if(app.selSubMnu==0 && (app.joyTrg & _KEY_DIR_SOFT1)!=0)
 			{
-				snd_req_sub(app, KEY_DIR_10,1);
+				snd_req_sub(app, 24,1);
 
 				app.title_menu_end_flg = 1;
 				app.sftKeyChg = 0;
@@ -508,7 +508,7 @@ public partial class gameSystem : MonoBehaviour
 			}
 			else if(app.selSubMnu != 0 && (app.joyTrg & _KEY_DIR_SOFT1)!=0)
 			{
-				snd_req_sub(app, KEY_DIR_10,1);
+				snd_req_sub(app, 24,1);
 
 				app.selSubMnu = 0;
 			}
@@ -527,22 +527,22 @@ public partial class gameSystem : MonoBehaviour
 		int i, j, k, dat, t, scl_idx, fe, fe2, key_dt, px, py;
         string tim_str;
 		int k_cnt = 1, old_flg = 0;
-		int ofs = KEY_DIR_7;
+		int ofs = 21;
 		int stIdx = app.selOptSta;
         int ii = 0;
 		int base_y = 0;
 
 		window_draw(app, 6, 8, 948, 104, 8192, 0, 100);
-		window_draw(app, 72, 117, 816, 436, KEY_DIR_18, 0, 100);
+		window_draw(app, 72, 117, 816, 436, 32, 0, 100);
 
 
 		if(app.menu_flick_jump_idx >= 0)
 		{
-			page_window_draw(app, 480, 127, KEY_DIR_14,KEY_DIR_22, (ofs + 4 - 1)/4, app.menu_flick_jump_idx / 4, 0, 960);
+			page_window_draw(app, 480, 127, 28,36, (ofs + 4 - 1)/4, app.menu_flick_jump_idx / 4, 0, 960);
 		}
 		else
 		{
-			page_window_draw(app, 480, 127, KEY_DIR_14,KEY_DIR_22, (ofs + 4 - 1)/4, app.selOptSta / 4, app.menu_pos_add_x, 960);
+			page_window_draw(app, 480, 127, 28,36, (ofs + 4 - 1)/4, app.selOptSta / 4, app.menu_pos_add_x, 960);
 		}
 	
 		__setColor(app, 0xffffff);
@@ -551,12 +551,12 @@ public partial class gameSystem : MonoBehaviour
 		{
 			if(app.selOpt == 3 && app.title_jump != 0)
 			{
-				drawString_sub(app, "タイトルでは変更できません。", 480, KEY_DIR_2, 9);
+				drawString_sub(app, "タイトルでは変更できません。", 480, 16, 9);
 			}
 			else
 			{
 				for(i=0; i<3; i++)
-					drawString_sub(app, opt_setumei_tbl[opt_dat_idx[app.selOpt]*3+i], 480, KEY_DIR_2+i*KEY_DIR_16, 9);
+					drawString_sub(app, opt_setumei_tbl[opt_dat_idx[app.selOpt]*3+i], 480, 16+i*30, 9);
 			}
 		}
 
@@ -617,10 +617,10 @@ public partial class gameSystem : MonoBehaviour
 				}
 
 				int move_y = 0;
-				// Rows 4 to 7 are shifted down by KEY_DIR_ANA_ALL2 pixels. The touch areas and
+				// Rows 4 to 7 are shifted down by 51 pixels. The touch areas and
 				// gauges use the same shift.
 				if(j >= 4 && j <= 7)
-					move_y = KEY_DIR_ANA_ALL2;
+					move_y = 51;
 
 				t = 128;
 				key_dt = 1;
@@ -631,17 +631,17 @@ public partial class gameSystem : MonoBehaviour
 					if (j == 5) {
 						scl_idx = KEY_DIR_ANA_ALL2;
 						if (app.selOpt == j) {
-							sys_key_req(scl_idx, 309, 299 + move_y, 604, KEY_DIR_28, 1, 2);
+							sys_key_req(scl_idx, 309, 299 + move_y, 604, 42, 1, 2);
 						} else {
-							sys_key_req(scl_idx, 0, 299 + move_y, 960, KEY_DIR_28, 1, 2);
+							sys_key_req(scl_idx, 0, 299 + move_y, 960, 42, 1, 2);
 						}
 					}
 					else if (j == 6) {
 						scl_idx = KEY_DIR_ANA_ALL3;
 						if (app.selOpt == j) {
-							sys_key_req(scl_idx, 309, 401 + move_y, 604, KEY_DIR_28, 1, 2);
+							sys_key_req(scl_idx, 309, 401 + move_y, 604, 42, 1, 2);
 						} else {
-							sys_key_req(scl_idx, 0, 401 + move_y, 960, KEY_DIR_28, 1, 2);
+							sys_key_req(scl_idx, 0, 401 + move_y, 960, 42, 1, 2);
 						}
 					}
 					else
@@ -656,7 +656,7 @@ public partial class gameSystem : MonoBehaviour
 					if(app.btl_jump != 0 || app.title_jump != 0)
 					{
 						__setColor(app, 0x949494);
-						k = KEY_DIR_ANA_ALL;
+						k = 50;
 					}
 				}
 
@@ -711,7 +711,7 @@ public partial class gameSystem : MonoBehaviour
 				if(j == 5)
 					vol_gage_draw(app,app.sys_save[2], 100, px + 359, py+299+move_y,504);
 				else if(j == 6)
-					vol_gage_draw(app,app.sys_save[KEY_DIR_12], 100, px + 359, py+299+102+move_y,504);
+					vol_gage_draw(app,app.sys_save[26], 100, px + 359, py+299+102+move_y,504);
 			}
 		}
 
@@ -734,7 +734,7 @@ public partial class gameSystem : MonoBehaviour
 		}
 		
 		string str;
-		int ver_str_x = KEY_DIR_26;
+		int ver_str_x = 40;
 		int ver_str_y = 605;
 		int clickArea = 10;
 
@@ -789,11 +789,11 @@ public partial class gameSystem : MonoBehaviour
 
 			// Compare before scr_flg[140] is overwritten. The & 255 passes the low byte, so -1 is
 			// reported as 255.
-			if(app.scr_flg[140] != app.sys_save[KEY_DIR_11]){
+			if(app.scr_flg[140] != app.sys_save[25]){
 				int storyNum = get_story_quest_num(app);
-				analytics_gameLV_change(app, app.sys_save[KEY_DIR_11] & 255, storyNum, 1);
+				analytics_gameLV_change(app, app.sys_save[25] & 255, storyNum, 1);
 			}
-			app.scr_flg[140] = app.sys_save[KEY_DIR_11];
+			app.scr_flg[140] = app.sys_save[25];
 
 			app.chrMakChk = true;
 			app.selMnu = 7;
@@ -850,7 +850,7 @@ public partial class gameSystem : MonoBehaviour
 	{
 		int i, w, h;
         int genFlg = 0;
-		int ofsx = KEY_DIR_30;
+		int ofsx = 44;
 		int ofsy = 340;
 
 		if(app.menu_act_time==0 && app.title_menu_end_flg==0)
@@ -867,7 +867,7 @@ public partial class gameSystem : MonoBehaviour
 						app.selAsk = i;
 						if(touch_mode==0)
 						{
-							snd_req_sub(app, KEY_DIR_9,1);
+							snd_req_sub(app, 23,1);
 						}
 						else
 						{
@@ -884,10 +884,10 @@ public partial class gameSystem : MonoBehaviour
 				{
 					w = get_sys_image_size(2,0);
 					h = get_sys_image_size(2,1);
-					if(app.sys_save[ KEY_DIR_14 ]==3 || app.sys_save[ KEY_DIR_28 ]==1)
+					if(app.sys_save[ 28 ]==3 || app.sys_save[ 42 ]==1)
 					{
-						w = w * KEY_ALL_WORK_IDX/100;
-						h = h * KEY_ALL_WORK_IDX/100;
+						w = w * 120/100;
+						h = h * 120/100;
 					}
 
 					if((app.joy & (_KEY_DIR_ANA_ALL2)) != 0)
@@ -929,11 +929,11 @@ public partial class gameSystem : MonoBehaviour
 						}
 					}
 
-					// Keeps ofsx + x within [KEY_DIR_16, 470 - w] and ofsy + y within [170, 610 -
+					// Keeps ofsx + x within [30, 470 - w] and ofsy + y within [170, 610 -
 					// h]. If the size exceeds the range, the left and top limits win.
-					if(ofsx + app.selEqu < KEY_DIR_16)
+					if(ofsx + app.selEqu < 30)
 					{
-						app.selEqu = KEY_DIR_16 - ofsx;
+						app.selEqu = 30 - ofsx;
 					}
 					else if(ofsx + app.selEqu + w > 470)
 					{
@@ -953,7 +953,7 @@ public partial class gameSystem : MonoBehaviour
 				{
 					if((app.joyTrg & _KEY_DIR_SELECT) != 0 || genFlg==1)
 					{
-						snd_req_sub(app, KEY_DIR_10,1);
+						snd_req_sub(app, 24,1);
 
 						if(app.selAsk == 0)
 						{
@@ -979,22 +979,22 @@ public partial class gameSystem : MonoBehaviour
 						{
 							app.selEqu = 0;
 							app.genCnt = 0;
-							app.sys_save[ KEY_DIR_30 ] = 100;
+							app.sys_save[ 44 ] = 100;
 							app.sys_save[ 141 ] = 100;
-							if(app.sys_save[ KEY_DIR_14 ]==3 || app.sys_save[ KEY_DIR_28 ]==1)
+							if(app.sys_save[ 28 ]==3 || app.sys_save[ 42 ]==1)
 							{
 								// For the scaled controller, the reset places its bottom edge at
 								// 610.
-								app.genCnt = 610 - (340 + get_sys_image_size(2,1) * KEY_ALL_WORK_IDX/100);
+								app.genCnt = 610 - (340 + get_sys_image_size(2,1) * 120/100);
 							}
 						}
 						else if(app.selAsk == 2)
 						{
 							// Size steps by 10 and wraps from 110 back to 10, so it stays between
 							// 10 and 100.
-							app.sys_save[ KEY_DIR_30 ] += 10;
-							if(app.sys_save[ KEY_DIR_30 ] > 100)
-								app.sys_save[ KEY_DIR_30 ] = 10;
+							app.sys_save[ 44 ] += 10;
+							if(app.sys_save[ 44 ] > 100)
+								app.sys_save[ 44 ] = 10;
 							data_idx_save(app, app.sys_save, 0, 0, SYS_KEY_BUTTON_ON);
 						}
 						else
@@ -1007,12 +1007,12 @@ public partial class gameSystem : MonoBehaviour
 					}
 					else if((app.joyCnt & 128) != 0)
 					{
-						snd_req_sub(app, KEY_DIR_9,1);
+						snd_req_sub(app, 23,1);
 						app.selItm = 1;
 					}
 					else if((app.joyCnt & 9) != 0)
 					{
-						snd_req_sub(app, KEY_DIR_9,1);
+						snd_req_sub(app, 23,1);
 						if((app.joyCnt & 8) != 0)
 						{
 							// selAsk cycles through 0 to 3.
@@ -1050,7 +1050,7 @@ public partial class gameSystem : MonoBehaviour
 			}
 			else if((app.joyTrg & _KEY_DIR_SOFT1)!=0)
 			{
-				snd_req_sub(app, KEY_DIR_10,1);
+				snd_req_sub(app, 24,1);
 				// Back first leaves key-move mode. A second back leaves without saving and clears
 				// the offsets.
 				if(app.selItm != 0)

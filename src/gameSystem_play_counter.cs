@@ -16,7 +16,7 @@ public partial class gameSystem
 
     /// <summary>
     /// Column 7 of each row is compared with attribute or companion levels, and column 3 with
-    /// KEY_DIR_SC_UP.
+    /// 12.
     /// </summary>
     private short[] zoku_lv_idx = { 1057, 1065, 1073, 1081, 1089 };
     private int[] skl_start_tbl = { 0, 2, 2, 2, 2, 2, 2, 2, 2, 2 };	// 属性0..3,武器種4..9 ごとのスキル開始番号 (属性0: 0 ファイア, 1 ヒール)
@@ -747,14 +747,14 @@ public partial class gameSystem
                                              j+1) != 0)
                             {
                                 // Mode 2 lists every owned skill regardless of level or column 3.
-                                // Mode 1 also drops rows whose column 3 is KEY_DIR_SC_UP or more.
+                                // Mode 1 also drops rows whose column 3 is 12 or more.
                                 // Mode 0 keeps all that meet the level. Negative modes match none
                                 // of these and list nothing.
                                 if( level_data[i] >= skill_data_tbl[j][7] ||
                                     mode == 2)
                                 {
                                     if( mode == 2 ||
-                                        (mode == 1 && skill_data_tbl[j][3] < KEY_DIR_SC_UP) ||
+                                        (mode == 1 && skill_data_tbl[j][3] < 12) ||
                                         (mode == 0))
                                     {
                                         app.have_item_list[app.have_item_list_max++] = (short)j;
@@ -768,8 +768,8 @@ public partial class gameSystem
             else if( mode == 4)
             {
                 // Mode 4 ignores attribute and level. It lists every owned skill below
-                // KEY_ALL_WORK_IDX whose column 3 is under KEY_DIR_SC_UP.
-                for( j = 0; j < KEY_ALL_WORK_IDX; j++)      //全部
+                // 120 whose column 3 is under 12.
+                for( j = 0; j < 120; j++)      //全部
                 {
                     if( sint_bit_get(app,
                                      app.scr_hensu,
@@ -777,7 +777,7 @@ public partial class gameSystem
                                      15,
                                      j+1) != 0)
                     {
-                        if( skill_data_tbl[j][3] < KEY_DIR_SC_UP )
+                        if( skill_data_tbl[j][3] < 12 )
                         {
                             app.have_item_list[app.have_item_list_max++] = (short)j;
                         }
@@ -795,7 +795,7 @@ public partial class gameSystem
                                      15,
                                      j+1) != 0)
                     {
-                        if( skill_data_tbl[j][3] < KEY_DIR_SC_UP)
+                        if( skill_data_tbl[j][3] < 12)
                         {
                             app.have_item_list[app.have_item_list_max++] = (short)j;
                         }
@@ -824,7 +824,7 @@ public partial class gameSystem
             else if( mode == 19){
                 // Mode 19 reads ownership from the block at 763 whatever chr is, so it lists
                 // character 0's skills from 104 up.
-                for( j = 104; j < KEY_ALL_WORK_IDX; j++)
+                for( j = 104; j < 120; j++)
                 {
                     if( sint_bit_get(app,
                                      app.scr_hensu,
@@ -888,7 +888,7 @@ public partial class gameSystem
             {
                 // Modes 3, 6 to 8, 15, 16 and anything above 19 land here and list owned skills
                 // from 72 up.
-                for( j = 72; j < KEY_ALL_WORK_IDX; j++)
+                for( j = 72; j < 120; j++)
                 {
                     if( sint_bit_get(app,
                                      app.scr_hensu,
@@ -905,7 +905,7 @@ public partial class gameSystem
         {
             if( mode == 19)
             {
-                for( j = 104; j < KEY_ALL_WORK_IDX; j++)
+                for( j = 104; j < 120; j++)
                 {
                     if( sint_bit_get(app,
                                      app.scr_hensu,
@@ -961,7 +961,7 @@ public partial class gameSystem
                     }
                 }
                 // This applies in battle when the equipment check with code 159 is nonzero,
-                // main_koudou_data[0,1] is 3 and main_koudou_data[0,3] is below KEY_DIR_SHARP.
+                // main_koudou_data[0,1] is 3 and main_koudou_data[0,3] is below 48.
                 // That value is then appended unless it is already listed.
                 if( app.battle_flg &&
                     soubi_kouka_chk( app,
@@ -970,7 +970,7 @@ public partial class gameSystem
                 {
                     if(app.main_koudou_data[0, 1] == 3)
                     {
-                        if(app.main_koudou_data[0, 3] < KEY_DIR_SHARP)
+                        if(app.main_koudou_data[0, 3] < 48)
                         {
                             for(i=0; i<app.have_item_list_max; i++)
                             {
@@ -1415,9 +1415,9 @@ private void mini_map_draw(gameSystem.GameLib app)
                    j );
 
     // The overlay is requested at 80 by 80 only when the map has a width and the image at
-    // KEY_DIR_MAX is loaded, i.e. not -1.
+    // 56 is loaded, i.e. not -1.
     if( app.map_size_x != 0){
-        if(shared_data.all_img[(int)KEY_DIR_MAX] != -1){
+        if(shared_data.all_img[(int)56] != -1){
            sys_key_req( KEY_DIR_20,
                         -screen_ofx,
                         -screen_ofy,

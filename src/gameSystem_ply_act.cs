@@ -41,10 +41,10 @@ public partial class gameSystem {
         }
 
         sv = 0;
-        // Counts calls since the last landing. Once it passes KEY_DIR_26, every branch forces the
+        // Counts calls since the last landing. Once it passes 40, every branch forces the
         // landing, so an unreachable target still ends the action.
         app.ply_act_time_out++;
-        if ( ( num > 2 ) && ( app.scr_hensu[ 4084 ] & KEY_DIR_2 ) != 0 )
+        if ( ( num > 2 ) && ( app.scr_hensu[ 4084 ] & 16 ) != 0 )
         {
             return( 1 );
         }
@@ -81,15 +81,15 @@ public partial class gameSystem {
             // keeps stepping toward the final target.
             if ( ( app.ply_act_mov_sub[ vNum + 1] != 0 ) )
             {
-                // x moves toward the target by at most KEY_DIR_2 per call, so it arrives exactly
+                // x moves toward the target by at most 16 per call, so it arrives exactly
                 // instead of overshooting.
                 temp = app.ply_act_mov_pos[ vNum ] - app.gchr_x[ num ];
                 if ( temp < 0 )
                 {
                     temp *= -1;
-                    if ( temp > KEY_DIR_2 )
+                    if ( temp > 16 )
                     {
-                        temp = KEY_DIR_2;
+                        temp = 16;
                     }
                     app.gchr_x[ num ] -= (short)temp;
                     app.gchr_object_x[ num ] = app.gchr_x[ num ];
@@ -104,9 +104,9 @@ public partial class gameSystem {
                 {
                     if ( temp > 0 )
                     {
-                        if ( temp > KEY_DIR_2 )
+                        if ( temp > 16 )
                         {
-                            temp = KEY_DIR_2;
+                            temp = 16;
                         }
                         app.gchr_x[ num ] += (short)temp;
                         app.gchr_object_x[ num ] = app.gchr_x[ num ];
@@ -116,7 +116,7 @@ public partial class gameSystem {
                         }
                     }
                 }
-                if ( app.ply_act_time_out > KEY_DIR_26 || app.gchr_y[ num ] <= app.ply_act_mov_sub[ vNum + 1 ] )
+                if ( app.ply_act_time_out > 40 || app.gchr_y[ num ] <= app.ply_act_mov_sub[ vNum + 1 ] )
                 {
                     app.ply_act_time_out = 0;
                     // Reaching the intermediate height snaps y to it and clears it, so later calls
@@ -140,9 +140,9 @@ public partial class gameSystem {
                 if( temp < 0 )
                 {
                     temp *= -1;
-                    if ( temp > KEY_DIR_2 )
+                    if ( temp > 16 )
                     {
-                        temp = KEY_DIR_2;
+                        temp = 16;
                     }
                     app.gchr_x[ num ] -= (short)temp;
                     app.gchr_object_x[ num ] = app.gchr_x[ num ];
@@ -155,9 +155,9 @@ public partial class gameSystem {
                 {
                     if ( temp > 0 )
                     {
-                        if ( temp > KEY_DIR_2 )
+                        if ( temp > 16 )
                         {
-                            temp = KEY_DIR_2;
+                            temp = 16;
                         }
                         app.gchr_x[ num ] += (short)temp;
                         app.gchr_object_x[ num ] = app.gchr_x[ num ];
@@ -167,7 +167,7 @@ public partial class gameSystem {
                         }
                     }
                 }
-                if ( app.ply_act_time_out > KEY_DIR_26 || app.gchr_y[ num ] >= app.ply_act_mov_pos[ vNum + 1 ] )
+                if ( app.ply_act_time_out > 40 || app.gchr_y[ num ] >= app.ply_act_mov_pos[ vNum + 1 ] )
                 {
                     app.ply_act_time_out = 0;
                     // flg is read before ply_act_end clears action bits of scr_hensu[4084],
@@ -184,10 +184,10 @@ public partial class gameSystem {
                     ply_act_end( app, num );
                     if ( app.gchr_char_type[ num ] == 0 )
                     {
-                        // Without the KEY_DIR_2 bit, a landed type-0 character sets FOLLOW and
+                        // Without the 16 bit, a landed type-0 character sets FOLLOW and
                         // hands the lead over through ply_main_chg. With it, the result is 1 if
                         // FOLLOW was already set and 0 otherwise.
-                        if ( ( flg & KEY_DIR_2 ) == 0 )
+                        if ( ( flg & 16 ) == 0 )
                         {
                             app.scr_hensu[ 4084 ] |= 2;		// FOLLOW
                             ply_main_chg( app );
@@ -262,7 +262,7 @@ public partial class gameSystem {
             }
             app.ply_act_ach_cnt++;
 
-            if ( app.ply_act_time_out > KEY_DIR_26 || app.ply_act_ach_cnt > app.ply_act_ach_max )
+            if ( app.ply_act_time_out > 40 || app.ply_act_ach_cnt > app.ply_act_ach_max )
             {
                 app.ply_act_time_out = 0;
                 flg = app.scr_hensu[ 4084 ];
@@ -277,7 +277,7 @@ public partial class gameSystem {
                 ply_act_end( app, num );
                 if ( app.gchr_char_type[ num ] == 0 )
                 {
-                    if ( ( flg & KEY_DIR_2 ) == 0 )
+                    if ( ( flg & 16 ) == 0 )
                     {
                         app.scr_hensu[ 4084 ] |= 2;		// FOLLOW
                         ply_main_chg( app );
@@ -312,7 +312,7 @@ public partial class gameSystem {
                 rpa = 5;
             }
             app.gchr_y[ num ] = (short)(app.gchr_object_y[ num ] += (short)rpa );
-            if ( app.ply_act_time_out > KEY_DIR_26 || app.gchr_y[ num ] >= app.gchr_object_y[ app.plyIdx ] )
+            if ( app.ply_act_time_out > 40 || app.gchr_y[ num ] >= app.gchr_object_y[ app.plyIdx ] )
             {
                 app.ply_act_time_out = 0;
                 app.gchr_y[ num ] = app.gchr_object_y[ num ] = app.gchr_object_y[ app.plyIdx ];
@@ -343,7 +343,7 @@ public partial class gameSystem {
                 ply_act_end( app, num );
             }
         }
-        else if ( ( app.ply_act_flg >= 11 ) && ( app.ply_act_flg <= KEY_DIR_SC_DN ) )
+        else if ( ( app.ply_act_flg >= 11 ) && ( app.ply_act_flg <= 13 ) )
         {	// FALL
             hit_wall = sub_dis_get( app, app.gchr_x[ num ],
                     app.gchr_y[ num ],
@@ -354,11 +354,11 @@ public partial class gameSystem {
                 app.draw_fall_line = app.draw_fall_line_fall[ num ];
             }
 
-            // Landing triggers are a timeout, arriving within KEY_DIR_2 of the target, or no
+            // Landing triggers are a timeout, arriving within 16 of the target, or no
             // longer getting closer than on the previous call. inhala_dis holds the last distance,
             // so an overshoot also counts. A fall-off already running (draw_fall_line nonzero)
             // lands as well.
-            if ( ( app.ply_act_time_out > KEY_DIR_26 ) || ( hit_wall <= KEY_DIR_2 ) || ( hit_wall >= app.inhala_dis ) || ( app.draw_fall_line != 0 ) )
+            if ( ( app.ply_act_time_out > 40 ) || ( hit_wall <= 16 ) || ( hit_wall >= app.inhala_dis ) || ( app.draw_fall_line != 0 ) )
             {
                 // Only the character owning the action, or player 0 or 1 while bit 0x1000 is set,
                 // runs the landing.
@@ -407,11 +407,11 @@ public partial class gameSystem {
                         app.ply_fmov_x[ num ] = app.gchr_x[ num ] * 65536;
                         app.ply_fmov_y[ num ] = app.gchr_y[ num ] * 65536;
                     }
-                    // Apart from KEY_DIR_SC_DN, landing starts a fall-off. Each call re-snaps to
+                    // Apart from 13, landing starts a fall-off. Each call re-snaps to
                     // the target, then sinks by chr_eve_fal_siz, which grows by one per call;
                     // counted from 0 the offsets run 1, 2 ... 10, and at 10 the action ends.
                     // draw_fall_line sits 2 below the character's bottom.
-                    if ( app.ply_act_flg != KEY_DIR_SC_DN )
+                    if ( app.ply_act_flg != 13 )
                     {
                         app.chr_eve_num = num;
                         app.draw_fall_line = app.gchr_y[ num ] + app.gchr_atr_size_y[ num ] + 2;
@@ -472,8 +472,8 @@ public partial class gameSystem {
             }
             else
             {
-                app.gchr_x[ num ] = (short)(app.gchr_object_x[ num ] += (short)(app.gchr_spd_x[ num ] / KEY_DIR_18) );
-                app.gchr_y[ num ] = (short)(app.gchr_object_y[ num ] += (short)(app.gchr_spd_y[ num ] / KEY_DIR_18) );
+                app.gchr_x[ num ] = (short)(app.gchr_object_x[ num ] += (short)(app.gchr_spd_x[ num ] / 32) );
+                app.gchr_y[ num ] = (short)(app.gchr_object_y[ num ] += (short)(app.gchr_spd_y[ num ] / 32) );
                 if ( num < 2 )
                 {
                     app.ply_fmov_x[ num ] = app.gchr_x[ num ] * 65536;
@@ -486,7 +486,7 @@ public partial class gameSystem {
 
         // Keeps the carried character on top of the mover at the same x, with y raised by the
         // mover's height less 8: y 300 with height 48 gives 260.
-        if ( ( num != app.ply_act_num ) && ( app.scr_hensu[ 4084 ] & KEY_DIR_SC_UP ) != 0 )
+        if ( ( num != app.ply_act_num ) && ( app.scr_hensu[ 4084 ] & 12 ) != 0 )
         {
             app.gchr_object_x[ app.ply_act_num ] = app.gchr_x[ app.ply_act_num ] = app.gchr_x[ num ];
             app.gchr_object_y[ app.ply_act_num ] = app.gchr_y[ app.ply_act_num ] = (short)(app.gchr_y[ num ] - app.gchr_atr_size_y[ num ] + 8 );
@@ -587,7 +587,7 @@ public partial class gameSystem {
     }
     /// <summary>
     /// Clears num's action state and is called once per landing. For the lead it clears 0x10|0x20
-    /// and sets joy_wait 3 when KEY_DIR_2 is set. For others it clears 0x4|0x8|0x400 (plus 0x20
+    /// and sets joy_wait 3 when 16 is set. For others it clears 0x4|0x8|0x400 (plus 0x20
     /// above num 2) and frees ply_act_num.
     /// </summary>
     private void ply_act_end( GameLib app, int num )  // private
@@ -596,7 +596,7 @@ public partial class gameSystem {
 
         if ( num == app.plyIdx )
         {
-            if ( ( app.scr_hensu[ 4084 ] & KEY_DIR_2 ) != 0 )
+            if ( ( app.scr_hensu[ 4084 ] & 16 ) != 0 )
             {
                 app.joy_wait = 3;
             }
@@ -633,7 +633,7 @@ public partial class gameSystem {
             // continue_flg 2, then return before anything is saved or swapped.
             if ( app.continue_flg == 0 && app.scr_hensu[ 3890 ] != app.scr_hensu[ 3891 ] )
             {
-                app.gamPha = KEY_DIR_SC_UP;
+                app.gamPha = 12;
                 app.continue_flg = 2;
                 return;
             }
@@ -999,7 +999,7 @@ public partial class gameSystem {
                 // it pass. A one-level step is allowed only onto stairs (toti_kaidan_chk). When
                 // the tile is higher, the stair test reads the tile under the current position. On
                 // success the corner takes the new height.
-                n2 = app.map_dat_height[ mx ][ my ] & KEY_DIR_1;
+                n2 = app.map_dat_height[ mx ][ my ] & 15;
                 ht2[ i ] = app.gchr_height[ num ][ move_point_tbl[ vec ][ i ] ];
                 if( ht2[ i ] != n2 && thru == 0 )
                 {
@@ -1017,22 +1017,22 @@ public partial class gameSystem {
                     }
                     else
                     {
-                        ht2[ i ] = app.map_dat_height[ mx ][ my ] & KEY_DIR_1;
+                        ht2[ i ] = app.map_dat_height[ mx ][ my ] & 15;
                     }
                 }
 
                 if ( app.gchr_char_type[ num ] == 4 )
                 {
-                    // Type 4 is blocked by hit values below atrWlk[KEY_DIR_9] or a base below
+                    // Type 4 is blocked by hit values below atrWlk[23] or a base below
                     // atrWlk[23].
-                    if ( ( ret < app.atrWlk[ KEY_DIR_9 ] ) || ( i2 < app.atrWlk[ 23 ] ) )
+                    if ( ( ret < app.atrWlk[ 23 ] ) || ( i2 < app.atrWlk[ 23 ] ) )
                     {
                         ret |= 0x2000;
                         break;
                     }
                 }
                 // Above atrWlk[22] the tile is a shaped one: hedges up to n2, L shapes up to
-                // atrWlk[KEY_DIR_1], blocks up to atrWlk[KEY_DIR_5]. Each test runs only while its
+                // atrWlk[15], blocks up to atrWlk[19]. Each test runs only while its
                 // count is positive. A negative shape result clears every bit except 0x2000, which
                 // makes the corner passable.
                 if ( ret > app.atrWlk[ 22 ] )
@@ -1055,7 +1055,7 @@ public partial class gameSystem {
                     }
                     else
                     {
-                        if ( ret <= app.atrWlk[ KEY_DIR_1 ] && app.atrCnt_L_hit > 0 ) 
+                        if ( ret <= app.atrWlk[ 15 ] && app.atrCnt_L_hit > 0 ) 
                         {
                             if ( L_hit_chk( app, ret, move_point_tbl[ vec ][ i ], px2, py2, px1, py1, mx, my ) < 0 )
                             {
@@ -1064,7 +1064,7 @@ public partial class gameSystem {
                         }
                         else
                         {
-                            if ( ret <= app.atrWlk[ KEY_DIR_5 ] )
+                            if ( ret <= app.atrWlk[ 19 ] )
                             {
                                 if ( ( app.atrCnt_blk_hit > 0 ) && ( blk_hit_chk( app, ret, move_point_tbl[ vec ][ i ], x, y, size_x, size_y, mx, my ) < 0 ) )
                                 {
@@ -1139,11 +1139,11 @@ public partial class gameSystem {
         {
             for ( i = 1; i < n1; i++ )
             {
-                // When two corners both read at least atrWlk[KEY_DIR_9] but hold different
+                // When two corners both read at least atrWlk[23] but hold different
                 // heights, the result is 63 and no heights are stored.
-                if ( ht[ 0 ] >= app.atrWlk[ KEY_DIR_9 ] )
+                if ( ht[ 0 ] >= app.atrWlk[ 23 ] )
                 {
-                    if ( ht[ i ] >= app.atrWlk[ KEY_DIR_9 ] )
+                    if ( ht[ i ] >= app.atrWlk[ 23 ] )
                     {
                         if ( ht2[ 0 ] != ht2[ i ] )
                         {

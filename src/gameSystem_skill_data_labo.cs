@@ -43,15 +43,15 @@ n=0;
 }
 if(!app.otomon_zukan_flg)
 {
-if(skill_no2<KEY_DIR_SHARP||skill_no2>=72)
+if(skill_no2<48||skill_no2>=72)
 {
-drawString_sub(app,skill_name_tbl[skill_no2],xw+76,yw+KEY_DIR_11-n,str_mode);
+drawString_sub(app,skill_name_tbl[skill_no2],xw+76,yw+25-n,str_mode);
 if(option==1)
 {
 // No cooldown is shown during a combo or fever.
 if(app.bcombo_ply_flg2||app.btl_fever_mode_flg)
 {
-drawString_sub(app,"なし",xw+170+96,yw+KEY_DIR_24,str_mode);
+drawString_sub(app,"なし",xw+170+96,yw+38,str_mode);
 }
 else
 if(cool_time==0)
@@ -60,37 +60,37 @@ if(cool_time==0)
 int attr_tmp=get_cool_time(app,app.btl_act_que_tbl[0],skill_no2,1);
 if(attr_tmp>0)
 {
-drawString_sub(app,get_str_large_num(app,attr_tmp,1)+"ターン",xw+170+96,yw+KEY_DIR_24,str_mode);
+drawString_sub(app,get_str_large_num(app,attr_tmp,1)+"ターン",xw+170+96,yw+38,str_mode);
 }
 else
 {
-drawString_sub(app,"なし",xw+170+96,yw+KEY_DIR_24,str_mode);
-}
-}
-else
-{
-drawString_sub(app,"残り"+get_str_large_num(app,cool_time,1)+"ターン",xw+170+96-KEY_DIR_26,yw+KEY_DIR_24,str_mode);
-}
-draw_ptn(app,321,xw+78,yw+KEY_DIR_26);
+drawString_sub(app,"なし",xw+170+96,yw+38,str_mode);
 }
 }
 else
 {
-// Skills from KEY_DIR_SHARP to 71 show their name only after their flag at 4238 plus offset is
+drawString_sub(app,"残り"+get_str_large_num(app,cool_time,1)+"ターン",xw+170+96-40,yw+38,str_mode);
+}
+draw_ptn(app,321,xw+78,yw+40);
+}
+}
+else
+{
+// Skills from 48 to 71 show their name only after their flag at 4238 plus offset is
 // set.
-if(app.scr_hensu[4238+(skill_no2-KEY_DIR_SHARP)]==0)
+if(app.scr_hensu[4238+(skill_no2-48)]==0)
 {
-drawString_sub(app,"？？？？？？？？？",xw+76,yw+KEY_DIR_SC_DN,str_mode);
+drawString_sub(app,"？？？？？？？？？",xw+76,yw+13,str_mode);
 }
 else
 {
-drawString_sub(app,skill_name_tbl[skill_no2],xw+76,yw+KEY_DIR_SC_DN,str_mode);
+drawString_sub(app,skill_name_tbl[skill_no2],xw+76,yw+13,str_mode);
 }
 if(option==1)
 {
 if(app.bcombo_ply_flg2||app.btl_fever_mode_flg)
 {
-drawString_sub(app,"なし",xw+170+96,yw+KEY_DIR_24,str_mode);
+drawString_sub(app,"なし",xw+170+96,yw+38,str_mode);
 }
 else
 if(cool_time==0)
@@ -98,51 +98,51 @@ if(cool_time==0)
 int attr_tmp=get_cool_time(app,app.btl_act_que_tbl[0],skill_no,1);
 if(attr_tmp>0)
 {
-drawString_sub(app,get_str_large_num(app,attr_tmp,1)+"ターン",xw+170+96,yw+KEY_DIR_24,str_mode);
+drawString_sub(app,get_str_large_num(app,attr_tmp,1)+"ターン",xw+170+96,yw+38,str_mode);
 }
 else
 {
-drawString_sub(app,"なし",xw+170+96,yw+KEY_DIR_24,str_mode);
-}
-}
-else
-{
-drawString_sub(app,"残り"+get_str_large_num(app,cool_time,1)+"ターン",xw+170+96-KEY_DIR_26,yw+KEY_DIR_24,str_mode);
-}
-draw_ptn(app,321,xw+78,yw+KEY_DIR_26);
-}
+drawString_sub(app,"なし",xw+170+96,yw+38,str_mode);
 }
 }
 else
 {
-if(skill_no2<KEY_DIR_SHARP||skill_no2>=72)
-{
-drawString_sub(app,skill_name_tbl[skill_no2],xw+76,yw+KEY_DIR_11,str_mode);
+drawString_sub(app,"残り"+get_str_large_num(app,cool_time,1)+"ターン",xw+170+96-40,yw+38,str_mode);
+}
+draw_ptn(app,321,xw+78,yw+40);
+}
+}
 }
 else
 {
-if(app.scr_hensu[4238+(skill_no2-KEY_DIR_SHARP)]==0)
+if(skill_no2<48||skill_no2>=72)
 {
-drawString_sub(app,"？？？？？？？？？",xw+76,yw+KEY_DIR_SC_DN,str_mode);
+drawString_sub(app,skill_name_tbl[skill_no2],xw+76,yw+25,str_mode);
 }
 else
 {
-drawString_sub(app,skill_name_tbl[skill_no2],xw+76,yw+KEY_DIR_SC_DN,str_mode);
+if(app.scr_hensu[4238+(skill_no2-48)]==0)
+{
+drawString_sub(app,"？？？？？？？？？",xw+76,yw+13,str_mode);
+}
+else
+{
+drawString_sub(app,skill_name_tbl[skill_no2],xw+76,yw+13,str_mode);
 }
 }
 }
-window_draw(app,xw+KEY_DIR_SC_DN-5,yw+KEY_DIR_3-5,KEY_DIR_ANA_ALL,KEY_DIR_ANA_ALL,USER_KEY_BUTTON_MAX,0,rgb_col);
-draw_ptn_sub2(app,get_skill_icon(app,skill_no2),xw+KEY_DIR_SC_DN,yw+KEY_DIR_3,60,60,0,100,rgb_col,0,0,0,0,0,0);
+window_draw(app,xw+13-5,yw+17-5,50,50,USER_KEY_BUTTON_MAX,0,rgb_col);
+draw_ptn_sub2(app,get_skill_icon(app,skill_no2),xw+13,yw+17,60,60,0,100,rgb_col,0,0,0,0,0,0);
 if(CanGattaiSkill(app,chr,skill_no2)&&app.battle_flg)
 {
-draw_ptn_sub2(app,KEY_DIR_20,xw+KEY_DIR_SC_DN,yw+KEY_DIR_3+KEY_DIR_10,60,60,0,100,rgb_col,0,0,0,0,0,0);
+draw_ptn_sub2(app,34,xw+13,yw+17+24,60,60,0,100,rgb_col,0,0,0,0,0,0);
 }
 }
 private bool IsGattaiSkill(int magic1,int magic2)
 {
-for(int i=0;i<KEY_DIR_10;i++)
+for(int i=0;i<24;i++)
 {
-// The table holds KEY_DIR_10 pairs, and either order of the two skills counts as a match.
+// The table holds 24 pairs, and either order of the two skills counts as a match.
 if(gattai_magic_ptn_tbl[i*2]==magic1&&gattai_magic_ptn_tbl[i*2+1]==magic2||gattai_magic_ptn_tbl[i*2]==magic2&&gattai_magic_ptn_tbl[i*2+1]==magic1)
 {
 return true;
@@ -216,9 +216,9 @@ return flag;
 private int skill_cool_time_get(gameSystem.GameLib app,int show_chr,int skill_no)
 {
 int result=0;
-// Skills from 104 up to below KEY_ALL_WORK_IDX share one cooldown across the party. The first
+// Skills from 104 up to below 120 share one cooldown across the party. The first
 // nonzero entry among the players is used.
-if(skill_no>=104&&skill_no<KEY_ALL_WORK_IDX)
+if(skill_no>=104&&skill_no<120)
 {
 for(int i=0;i<app.btl_ply_max;i++)
 {
@@ -267,9 +267,9 @@ if(num4>app.scr_hensu[1017+chr])
 num4=app.scr_hensu[1017+chr];
 }
 }
-// Skills from KEY_DIR_SHARP to 71 always pass. Any other skill passes when an element slot matches
+// Skills from 48 to 71 always pass. Any other skill passes when an element slot matches
 // its element and that slot's level reaches skill_data_tbl[skill_no][7].
-if((app.scr_hensu[1025+chr*4]==num&&num2>=skill_data_tbl[skill_no][7])||(app.scr_hensu[1026+chr*4]==num&&num3>=skill_data_tbl[skill_no][7])||(app.scr_hensu[1027+chr*4]==num&&num4>=skill_data_tbl[skill_no][7])||(skill_no>=KEY_DIR_SHARP&&skill_no<72))
+if((app.scr_hensu[1025+chr*4]==num&&num2>=skill_data_tbl[skill_no][7])||(app.scr_hensu[1026+chr*4]==num&&num3>=skill_data_tbl[skill_no][7])||(app.scr_hensu[1027+chr*4]==num&&num4>=skill_data_tbl[skill_no][7])||(skill_no>=48&&skill_no<72))
 {
 return 1;
 }
@@ -294,7 +294,7 @@ if(Add!=0)
 // The highlight slides by ofx*Add/dist. The 65535 factor keeps precision before the division by
 // dist. For example, ofx 40, dist 10 and Add 5 give 40*65535/10=262140, then *5/65535 = 20 pixels
 // to the left.
-draw_ptn_sub2(app,198,x-width/2-(max-1)*(ofx/2)+sel*ofx-ofx*65535/dist*Add/65535,y,num2,100,0,KEY_DIR_ANA_ALL,100,0,0,0,0,0,0);
+draw_ptn_sub2(app,198,x-width/2-(max-1)*(ofx/2)+sel*ofx-ofx*65535/dist*Add/65535,y,num2,100,0,50,100,0,0,0,0,0,0);
 }
 }
 private void page_window_touch_init(gameSystem.GameLib app)
@@ -322,8 +322,8 @@ num2=0;
 while(num2<max)
 {
 int num4=x-width/2-(max-1)*(ofx/2)+num2*ofx;
-// Bounds are exclusive. The box is width wide and KEY_DIR_14 tall.
-if((first_touch_pos_x[num]>num4&&first_touch_pos_x[num]<num4+width&&first_touch_pos_y[num]>y&&first_touch_pos_y[num]<y+KEY_DIR_14)||(page_window_touch_id!=-1&&touch_pos_x[num]>num4&&touch_pos_x[num]<num4+width&&touch_pos_y[num]>y&&touch_pos_y[num]<y+KEY_DIR_14))
+// Bounds are exclusive. The box is width wide and 28 tall.
+if((first_touch_pos_x[num]>num4&&first_touch_pos_x[num]<num4+width&&first_touch_pos_y[num]>y&&first_touch_pos_y[num]<y+28)||(page_window_touch_id!=-1&&touch_pos_x[num]>num4&&touch_pos_x[num]<num4+width&&touch_pos_y[num]>y&&touch_pos_y[num]<y+28))
 {
 break;
 }
@@ -363,7 +363,7 @@ num2=0;
 while(num2<max)
 {
 int num4=x-width/2-(max-1)*(ofx/2)+num2*ofx;
-if(last_touch_pos_x[num]>num4&&last_touch_pos_x[num]<num4+width&&last_touch_pos_y[num]>y&&last_touch_pos_y[num]<y+KEY_DIR_14)
+if(last_touch_pos_x[num]>num4&&last_touch_pos_x[num]<num4+width&&last_touch_pos_y[num]>y&&last_touch_pos_y[num]<y+28)
 {
 break;
 }
@@ -399,7 +399,7 @@ sel_ctrl_sub_init(app,2,app.selCurPos,6,3,1);
 menu_bk_efe_stop(app);
 app.menu_bk_efe_wait=2;
 draw_2d_req_init(app);
-image_ptn_set_name_png(app,"set",KEY_DIR_SHARP,sys03_ptn,595,KEY_DIR_5,KEY_ALL_WORK_IDX);
+image_ptn_set_name_png(app,"set",48,sys03_ptn,595,19,120);
 btl_map_png_set(app,1);
 app.btbg_kousei_tbl_idx=2;
 add_menu(new gameSystem.Delegate(menu_madou_labo_ctrl),new gameSystem.Delegate(menu_madou_labo_draw),new gameSystem.Delegate(menu_madou_labo_ret));
@@ -419,14 +419,14 @@ if((app.joyTrg&_KEY_DIR_SELECT)!=0L||num!=0)
 {
 if(app.scr_hensu[3481+app.selCurPos]<99&&sint_get(app,app.scr_hensu,469)>=labo_next_gold[(int)app.scr_hensu[3481+app.selCurPos]])
 {
-snd_req_sub(app,KEY_DIR_10,1);
+snd_req_sub(app,24,1);
 if(app.scr_hensu[3481+app.selCurPos]<99)
 {
 hen_gold_add(app,labo_next_gold[(int)app.scr_hensu[3481+app.selCurPos]]*-1);
 app.scr_hensu[3481+app.selCurPos]++;
 // These are the same displayed-level thresholds at which the lab picture changes in
 // menu_madou_labo_draw.
-if(app.scr_hensu[3481+app.selCurPos]+1==KEY_DIR_16||app.scr_hensu[3481+app.selCurPos]+1==60)
+if(app.scr_hensu[3481+app.selCurPos]+1==30||app.scr_hensu[3481+app.selCurPos]+1==60)
 {
 dialog(app,"研究所が強化され＋２５％のボーナスを得ました！");
 }
@@ -442,7 +442,7 @@ else
 {
 if((app.joyCnt&128)!=0L)
 {
-snd_req_sub(app,KEY_DIR_9,1);
+snd_req_sub(app,23,1);
 app.selCurPos--;
 // The cursor wraps between the two labs, 0 and 1.
 if(app.selCurPos<0)
@@ -453,7 +453,7 @@ app.selCurPos=1;
 else
 if((app.joyCnt&64)!=0L)
 {
-snd_req_sub(app,KEY_DIR_9,1);
+snd_req_sub(app,23,1);
 app.selCurPos++;
 if(app.selCurPos>=2)
 {
@@ -479,7 +479,7 @@ btl_map_draw(app,0,100,0);
 req_flush(1);
 g2d_req_init(1f);
 window_draw(app,0,0,960,78,1,0,100);
-window_draw(app,KEY_DIR_30,10,872,KEY_SENSOR_INIT,KEY_DIR_2,0,100);
+window_draw(app,44,10,872,54,16,0,100);
 window_draw(app,0,530,960,110,4,2,100);
 menu_time_gold_draw(app,126,539,0);
 party_stat_draw(app,-1,-1,0,0,0,1);
@@ -488,60 +488,60 @@ for(num=0;num<2;num++)
 num4=150+num*360;
 num5=130;
 window_draw(app,num4,num5,300,380,8192,0,100);
-window_draw(app,num4+KEY_DIR_26,num5-KEY_DIR_4,220,KEY_DIR_26,2048,0,100);
-if(app.scr_hensu[3481+num]+1<KEY_DIR_16)
+window_draw(app,num4+40,num5-18,220,40,2048,0,100);
+if(app.scr_hensu[3481+num]+1<30)
 {
-draw_ptn(app,626,num4+KEY_DIR_16,num5+KEY_DIR_25);
+draw_ptn(app,626,num4+30,num5+39);
 }
 else
 if(app.scr_hensu[3481+num]+1<60)
 {
-draw_ptn(app,627,num4+KEY_DIR_16,num5+KEY_DIR_25);
+draw_ptn(app,627,num4+30,num5+39);
 }
 else
 {
-draw_ptn(app,628,num4+KEY_DIR_16,num5+KEY_DIR_25);
+draw_ptn(app,628,num4+30,num5+39);
 }
-window_draw(app,num4+KEY_DIR_6,num5+250,260,100,KEY_DIR_18,0,100);
-window_draw(app,num4+KEY_DIR_6+10,num5+250+14,76,KEY_DIR_14,SYS_KEY_BUTTON_OFF,0,100);
-window_draw(app,num4+KEY_DIR_6+90,num5+250+14,158,KEY_DIR_14,SYS_KEY_BUTTON_OFF,0,100);
-window_draw(app,num4+KEY_DIR_6+KEY_DIR_MAX,num5+250+KEY_DIR_30,148,KEY_DIR_14,SYS_KEY_BUTTON_OFF,0,100);
+window_draw(app,num4+20,num5+250,260,100,32,0,100);
+window_draw(app,num4+20+10,num5+250+14,76,28,SYS_KEY_BUTTON_OFF,0,100);
+window_draw(app,num4+20+90,num5+250+14,158,28,SYS_KEY_BUTTON_OFF,0,100);
+window_draw(app,num4+20+56,num5+250+44,148,28,SYS_KEY_BUTTON_OFF,0,100);
 __setColor(app,4797220);
-drawStringCenter(array[num],num4+KEY_DIR_26+110,num5-KEY_DIR_4+10);
+drawStringCenter(array[num],num4+40+110,num5-18+10);
 __setColor(app,16777215);
-drawString_sub(app,"ゴールドを消費して研究所に投資をすることで研究所のＬＶがアップし、",480,KEY_DIR_1,9);
-drawString_sub(app,"スキルを使用した際、敵に与えるダメージをアップさせることができます。",480,KEY_DIR_27,9);
+drawString_sub(app,"ゴールドを消費して研究所に投資をすることで研究所のＬＶがアップし、",480,15,9);
+drawString_sub(app,"スキルを使用した際、敵に与えるダメージをアップさせることができます。",480,41,9);
 if(app.scr_hensu[3481+num]>=99)
 {
-drawString_sub(app,"LVMAX",num4+KEY_DIR_6+10+KEY_DIR_SC_UP,num5+250+14+4,8);
+drawString_sub(app,"LVMAX",num4+20+10+12,num5+250+14+4,8);
 }
 else
 {
-drawString_sub(app,"LV",num4+KEY_DIR_6+10+KEY_DIR_SC_UP,num5+250+14+4,8);
-draw_kazu_str_sub(app,app.scr_hensu[3481+num]+1,1,num4+KEY_DIR_6+10+KEY_DIR_ANA_ALL3,num5+250+14+5,0,8,10);
+drawString_sub(app,"LV",num4+20+10+12,num5+250+14+4,8);
+draw_kazu_str_sub(app,app.scr_hensu[3481+num]+1,1,num4+20+10+52,num5+250+14+5,0,8,10);
 }
-drawString_sub(app,array2[num],num4+KEY_DIR_6+90+KEY_DIR_11,num5+250+14+4,8);
+drawString_sub(app,array2[num],num4+20+90+25,num5+250+14+4,8);
 if(app.scr_hensu[3481+num]==0)
 {
 // Level 0 always shows 100%.
-draw_kazu_str_sub(app,100,1,num4+KEY_DIR_6+90+105,num5+250+14+4,0,8,10);
+draw_kazu_str_sub(app,100,1,num4+20+90+105,num5+250+14+4,0,8,10);
 }
 else
 {
-draw_kazu_str_sub(app,100+labo_kyouka_dat_get(app,num),1,num4+KEY_DIR_6+90+105,num5+250+14+4,0,8,10);
+draw_kazu_str_sub(app,100+labo_kyouka_dat_get(app,num),1,num4+20+90+105,num5+250+14+4,0,8,10);
 }
-drawString_sub(app,"%",num4+KEY_DIR_6+90+118,num5+250+14+4,8);
+drawString_sub(app,"%",num4+20+90+118,num5+250+14+4,8);
 if(app.scr_hensu[3481+num]>=99)
 {
-drawString_sub(app,"-------",num4+KEY_DIR_6+KEY_DIR_MAX+74,num5+250+KEY_DIR_30+5,9);
+drawString_sub(app,"-------",num4+20+56+74,num5+250+44+5,9);
 }
 else
 {
-num2=draw_kazu_str_sub(app,labo_next_gold[(int)app.scr_hensu[3481+num]],1,num4+KEY_DIR_6+KEY_DIR_MAX+74+KEY_DIR_SC_UP,num5+250+KEY_DIR_30+5,0,9,10);
-draw_ptn_sub(app,292,num2-KEY_DIR_11,num5+250+KEY_DIR_30+3,80,80,0);
+num2=draw_kazu_str_sub(app,labo_next_gold[(int)app.scr_hensu[3481+num]],1,num4+20+56+74+12,num5+250+44+5,0,9,10);
+draw_ptn_sub(app,292,num2-25,num5+250+44+3,80,80,0);
 }
 num3=100;
-if(app.sys_save[KEY_DIR_17]!=0&&app.selCurPos==num)
+if(app.sys_save[31]!=0&&app.selCurPos==num)
 {
 num3=num3*icade_col_par_get()/100;
 }
@@ -558,11 +558,11 @@ num6=14+num;
 }
 if(app.scr_hensu[3481+num]>=99)
 {
-menu_button_draw(app,num4+KEY_DIR_6+KEY_DIR_30,num5+250+74,0,0,(app.selCurPos!=num||app.dialogFlg!=0)?0:1,num3,0,0,"--------",0,16777215);
+menu_button_draw(app,num4+20+44,num5+250+74,0,0,(app.selCurPos!=num||app.dialogFlg!=0)?0:1,num3,0,0,"--------",0,16777215);
 }
 else
 {
-menu_button_draw(app,num4+KEY_DIR_6+KEY_DIR_30,num5+250+74,0,0,(app.selCurPos!=num||app.dialogFlg!=0)?0:1,num3,num6,0,"投資する",0,16777215);
+menu_button_draw(app,num4+20+44,num5+250+74,0,0,(app.selCurPos!=num||app.dialogFlg!=0)?0:1,num3,num6,0,"投資する",0,16777215);
 }
 }
 draw_2d_req_draw_sub(app,4,1);
@@ -587,8 +587,8 @@ app.selCurPos=0;
 draw_2d_req_init(app);
 sel_ctrl_sub_init(app,2,app.selMnu,10,5,1);
 kill_menu();
-image_delete(app,KEY_DIR_SHARP);
-image_delete(app,KEY_DIR_18);
+image_delete(app,48);
+image_delete(app,32);
 GSYS.res_unload_req_flg=1;
 System.GC.Collect();
 // Waiting for finalizers between the two collects lets objects released by finalizers be freed as
@@ -635,7 +635,7 @@ if(app.scr_hensu[3696+i]>0&&app.scr_hensu[3690+i]==2)
 otomon_img_get(app,app.scr_hensu[3696+i]-1,0,1f,1f,1f,i+1);
 }
 }
-image_ptn_set_name_png(app,"set",KEY_DIR_SHARP,sys03_ptn,595,KEY_DIR_5,KEY_ALL_WORK_IDX);
+image_ptn_set_name_png(app,"set",48,sys03_ptn,595,19,120);
 btl_map_png_set(app,1);
 app.btbg_kousei_tbl_idx=2;
 add_menu(new gameSystem.Delegate(menu_farm_ctrl),new gameSystem.Delegate(menu_farm_draw),new gameSystem.Delegate(menu_farm_ret));

@@ -73,7 +73,7 @@ public partial class gameSystem
 					app.map_ask_flg = 0;
 					app.sftKeyChg = 0;
 
-					snd_req_sub(app, gameSystem.KEY_DIR_10, 1);
+					snd_req_sub(app, 24, 1);
 				}
 				else if (app.map_ask_flg == 1)
 				{
@@ -93,7 +93,7 @@ public partial class gameSystem
 						// column 2 is 2 and 3 otherwise.
 						if (world_point_tbl2[genFlg][(int)app.shop_item_list[app.selUse]][0] != -1)
 						{
-							snd_req_sub(app, gameSystem.KEY_DIR_10, 1);
+							snd_req_sub(app, 24, 1);
 
 							efe_wait_set(app, 1);
 
@@ -130,7 +130,7 @@ public partial class gameSystem
 							// Otherwise confirm does nothing and plays no sound.
 							if (world_point_draw_chk(app, genFlg, app.shop_item_list[app.selUse], app.selAsk) != 0)
 							{
-								snd_req_sub(app, gameSystem.KEY_DIR_10, 1);
+								snd_req_sub(app, 24, 1);
 
 								efe_wait_set(app, 1);
 
@@ -164,7 +164,7 @@ public partial class gameSystem
 						{
 							if ((app.joyCnt & 128) != 0)
 							{
-								snd_req_sub(app, gameSystem.KEY_DIR_9, 1);
+								snd_req_sub(app, 23, 1);
 
 								// selAsk wraps inside the sub-list size, so with 2 entries it
 								// cycles 0..1 and with 3 it cycles 0..2.
@@ -183,7 +183,7 @@ public partial class gameSystem
 							}
 							else if ((app.joyCnt & 64) != 0)
 							{
-								snd_req_sub(app, gameSystem.KEY_DIR_9, 1);
+								snd_req_sub(app, 23, 1);
 
 								app.selAsk++;
 								if (world_point_tbl2[genFlg][(int)app.shop_item_list[app.selUse]][2] == 2)
@@ -213,8 +213,8 @@ public partial class gameSystem
 					}
 					if ((app.joyOldOffTrg & gameSystem._KEY_DIR_25) != 0 || push_flg == 1)
 					{
-						snd_req_sub(app, gameSystem.KEY_DIR_10, 1);
-						app.mnuFlg = gameSystem.KEY_DIR_2;
+						snd_req_sub(app, 24, 1);
+						app.mnuFlg = 16;
 						app.selMnu = 2;
 						app.player_max = (sbyte)player_num_get(app);
 						shared_data.key_spr_not_draw = 1;
@@ -252,7 +252,7 @@ public partial class gameSystem
 						{
 							if ((app.joyCnt & 1) != 0)
 							{
-								snd_req_sub(app, gameSystem.KEY_DIR_9, 1);
+								snd_req_sub(app, 23, 1);
 
 								// selUse wraps within the point list, so going back from 0 gives
 								// max2 - 1.
@@ -264,7 +264,7 @@ public partial class gameSystem
 							}
 							else if ((app.joyCnt & 8) != 0)
 							{
-								snd_req_sub(app, gameSystem.KEY_DIR_9, 1);
+								snd_req_sub(app, 23, 1);
 
 								app.selUse++;
 								if (app.selUse >= app.have_item_list_max2)
@@ -311,7 +311,7 @@ public partial class gameSystem
 						if (FLD_FLIP_CHK2_tbl_idx != app.genFlg)
 						{
 							image_copy(app, 2, 1);
-							image_ptn_set_name_png(app, "set", 1, null, -1, 26 + app.genFlg, gameSystem.KEY_ALL_WORK_IDX);
+							image_ptn_set_name_png(app, "set", 1, null, -1, 26 + app.genFlg, 120);
 
 							if ((app.joyTrg & 128) != 0 || (app.joyTrg & gameSystem._KEY_DIR_SC_UP) != 0 || fld_chg_flg == 1)
 							{
@@ -598,7 +598,7 @@ public partial class gameSystem
 				y = world_point_get(app, genFlg, app.shop_item_list[i], 1);
 
 				color = 100;
-				if (app.selUse == i && app.sys_save[gameSystem.KEY_DIR_17] != 0 && key_draw_flg == 0 && app.zukan_jump_flg == 0 && app.scr_flg[133] == 99 && app.scr_flg[190] == 0)
+				if (app.selUse == i && app.sys_save[31] != 0 && key_draw_flg == 0 && app.zukan_jump_flg == 0 && app.scr_flg[133] == 99 && app.scr_flg[190] == 0)
 				{
 					color = icade_col_par_get();
 				}
@@ -610,7 +610,7 @@ public partial class gameSystem
 					{
 						draw_ptn_sub2(app, 1 + 300, x - get_ptn_width(app, 1 + 300) / 2, y - get_ptn_height(app, 1 + 300) / 2, 100, 100, 0, 100, color, 0, 0, 0, 0, 0, 0);
 
-						if (app.map_ask_flg == 0 && (app.mnuFlg & gameSystem.KEY_DIR_2) == 0 && !Scr_lock_chk(app) && app.scr_msg_wait == 0)
+						if (app.map_ask_flg == 0 && (app.mnuFlg & 16) == 0 && !Scr_lock_chk(app) && app.scr_msg_wait == 0)
 						{
 							sys_key_req(14 + i, x - get_ptn_width(app, 1 + 300) / 2, y - get_ptn_height(app, 1 + 300) / 2, get_ptn_width(app, 1 + 300), get_ptn_height(app, 1 + 300), 1, 1);
 						}
@@ -624,7 +624,7 @@ public partial class gameSystem
 				y = world_point_get(app, genFlg, app.shop_item_list[i], 1);
 
 				color = 100;
-				if (app.selUse == i && app.sys_save[gameSystem.KEY_DIR_17] != 0 && key_draw_flg == 0 && app.zukan_jump_flg == 0 && app.scr_flg[133] == 99 && app.scr_flg[190] == 0)
+				if (app.selUse == i && app.sys_save[31] != 0 && key_draw_flg == 0 && app.zukan_jump_flg == 0 && app.scr_flg[133] == 99 && app.scr_flg[190] == 0)
 				{
 					color = icade_col_par_get();
 				}
@@ -652,8 +652,8 @@ public partial class gameSystem
 
 							if (app.world_mov_time != 0)
 							{
-								bosi_alpha = ((int)app.world_mov_x2 - (int)app.world_mov_x) * (gameSystem.KEY_ALL_WORK_IDX - app.world_mov_time) / gameSystem.KEY_ALL_WORK_IDX;
-								bosi_flg = ((int)app.world_mov_y2 - (int)app.world_mov_y) * (gameSystem.KEY_ALL_WORK_IDX - app.world_mov_time) / gameSystem.KEY_ALL_WORK_IDX;
+								bosi_alpha = ((int)app.world_mov_x2 - (int)app.world_mov_x) * (120 - app.world_mov_time) / 120;
+								bosi_flg = ((int)app.world_mov_y2 - (int)app.world_mov_y) * (120 - app.world_mov_time) / 120;
 							}
 
 							// The equipment checks override the character number unless it is 9.
@@ -669,12 +669,12 @@ public partial class gameSystem
 							{
 								if (chr_num != 9)
 								{
-									chr_num = gameSystem.KEY_DIR_SC_DN;
+									chr_num = 13;
 								}
 							}
 							else if (chr_num == 3 && app.scr_hensu[2] >= 85)
 							{
-								chr_num = gameSystem.KEY_DIR_SC_DN;
+								chr_num = 13;
 							}
 
 							gchr_draw_chr(app, 0, x - get_ptn_width(app, 1 + 300) / 2 + 16 + bosi_alpha, y - get_ptn_height(app, 1 + 300) / 2 + 25 + bosi_flg, (short)chr_pat_get(app, chr_num, (int)app.world_mov_muki, app.sysTim % 24), 100, color, 0, 0);
@@ -752,18 +752,18 @@ public partial class gameSystem
 				set_ptn_zoom_ofs(app, 427, 75, max);
 				draw_ptn_sub2(app, 427, 857 + screen_ofx + app.zoom_ofs[0], 0 - screen_ofy + app.zoom_ofs[1], max, max, 0, 100, 100, 0, 0, 0, 0, 0, 0);
 
-				if (app.draw_world_anim_x == 0 && (app.mnuFlg & gameSystem.KEY_DIR_2) == 0)
+				if (app.draw_world_anim_x == 0 && (app.mnuFlg & 16) == 0)
 				{
 					sys_key_req(gameSystem.KEY_DIR_25, 857 + screen_ofx, -screen_ofy, get_ptn_width(app, 427) * 75 / 100, get_ptn_height(app, 427) * 75 / 100, 1, 1);
 				}
 
-				if (app.draw_world_max > 1 && (app.mnuFlg & gameSystem.KEY_DIR_2) == 0)
+				if (app.draw_world_max > 1 && (app.mnuFlg & 16) == 0)
 				{
 					menu_allow_draw(app, 10 - screen_ofx, 892 + screen_ofx, 288);
 				}
 			}
 
-			window_draw(app, 280, 589, 400, gameSystem.KEY_DIR_ANA_ALL2, 0x2000, 0, 100);
+			window_draw(app, 280, 589, 400, 51, 0x2000, 0, 100);
 
 			__setColor(app, 0xFFFFFF);
 			drawString_sub(app, world_map_name[genFlg], 480, 602, 9);
@@ -779,8 +779,8 @@ public partial class gameSystem
 				sel_title[0] = mini_map_str[world_point_tbl2[genFlg][(int)app.shop_item_list[app.selUse]][8]];
 				if (world_point_tbl2[genFlg][(int)app.shop_item_list[app.selUse]][0] != -1)
 				{
-					sel_title[1] = menu_sel_str_tbl[gameSystem.KEY_DIR_27][1];
-					sel_window_draw(app, 5, 220, sel_title, menu_sel_ans_str_tbl[gameSystem.KEY_DIR_27], 1, app.selAsk, app.dialogFlg != 0 ? -1 : 14, 0);
+					sel_title[1] = menu_sel_str_tbl[41][1];
+					sel_window_draw(app, 5, 220, sel_title, menu_sel_ans_str_tbl[41], 1, app.selAsk, app.dialogFlg != 0 ? -1 : 14, 0);
 				}
 				else
 				{
@@ -790,7 +790,7 @@ public partial class gameSystem
 						string[] mini_map_str2_sub = { "？？？？", "？？？？" };
 						int[] draw_sel_flg = new int[2];
 
-						sel_title[1] = menu_sel_str_tbl[gameSystem.KEY_DIR_28][1];
+						sel_title[1] = menu_sel_str_tbl[42][1];
 
 						for (i = 0; i < 2; i++)
 						{
@@ -827,7 +827,7 @@ public partial class gameSystem
 						string[] mini_map_str2_sub = { "？？？？", "？？？？", "？？？？" };
 						int[] draw_sel_flg = new int[3];
 
-						sel_title[1] = menu_sel_str_tbl[gameSystem.KEY_DIR_29][1];
+						sel_title[1] = menu_sel_str_tbl[43][1];
 
 						for (i = 0; i < 3; i++)
 						{
@@ -957,9 +957,9 @@ public partial class gameSystem
 			gctrl_v2_scr_pop(app, (int)i);
 		}
 
-		if (app.scr_flg[gameSystem.KEY_DIR_MAX] == 0 || app.gamPha != gameSystem.KEY_DIR_SC_DN)
+		if (app.scr_flg[56] == 0 || app.gamPha != 13)
 		{
-			if (((!Scr_lock_chk(app) && app.scr_msg_wait == 0) || (app.scr_hensu[254] == gameSystem.KEY_DIR_25 || app.scr_hensu[254] == gameSystem.KEY_DIR_26 || app.scr_hensu[254] == gameSystem.KEY_DIR_12 || app.scr_hensu[254] == gameSystem.KEY_DIR_13)) && app.scr_hensu[451] > 0)
+			if (((!Scr_lock_chk(app) && app.scr_msg_wait == 0) || (app.scr_hensu[254] == 39 || app.scr_hensu[254] == 40 || app.scr_hensu[254] == 26 || app.scr_hensu[254] == 27)) && app.scr_hensu[451] > 0)
 			{
 				i = app.scr_hensu[451];
 				for (; i >= 0; i--)
@@ -977,7 +977,7 @@ public partial class gameSystem
 					v2_scr_pop(app, (int)i);
 				}
 			}
-			else if (((!Scr_lock_chk(app) && app.scr_msg_wait == 0) || (app.scr_hensu[254] == gameSystem.KEY_DIR_25 || app.scr_hensu[254] == gameSystem.KEY_DIR_26 || app.scr_hensu[254] == gameSystem.KEY_DIR_12 || app.scr_hensu[254] == gameSystem.KEY_DIR_13)) && app.scr_hensu[451] <= 0)
+			else if (((!Scr_lock_chk(app) && app.scr_msg_wait == 0) || (app.scr_hensu[254] == 39 || app.scr_hensu[254] == 40 || app.scr_hensu[254] == 26 || app.scr_hensu[254] == 27)) && app.scr_hensu[451] <= 0)
 			{
 				mini_map_draw(app);
 			}
