@@ -22,7 +22,7 @@ public partial class Glb
 		public const int BFPS = 60;
 
 		// スプライトのブレンド: 通常は req_flg にそのまま入る 0。
-		// 加算は fillTriangle / fillRect_halfRGB / fill_gradation で KEY_DIR_2 に置き換わる。
+		// 加算は fillTriangle / fillRect_halfRGB / fill_gradation で 16 に置き換わる。
 		// 横は fill_gradation で左から右へのグラデーション。
 		public const int SPR_BLEND_NORMAL = 0;
 		public const int SPR_BLEND_ADD = 1;

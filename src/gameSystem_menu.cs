@@ -38,9 +38,9 @@ public partial class gameSystem
 	};
 
 	// ウィンドウの枠 (window_draw のモード)
-	public const int SYS_WINDOW_FRAME1 = 32;		// ついたて (0x20): gameSystem_chr_skill.cs の同じ一覧枠 (71,156,818,364) が KEY_DIR_18
+	public const int SYS_WINDOW_FRAME1 = 32;		// ついたて (0x20): gameSystem_chr_skill.cs の同じ一覧枠 (71,156,818,364) が 32
 	public const int SYS_WINDOW_FRAME2W = 1024;		// システムボタン3 (0x400): 名前枠 (col 2) と同じ
-	public const int SYS_WINDOW_FRAME4 = 48;		// 小ボタン (0x10 が先に効く) 上部の枠。画像番号としては KEY_DIR_SHARP (農園で読む set 画像)
+	public const int SYS_WINDOW_FRAME4 = 48;		// 小ボタン (0x10 が先に効く) 上部の枠。画像番号としては 48 (農園で読む set 画像)
 
 	//----------------------------------------------------------
 	//	システムメニューのカーソル (ゲームパッド・iCade)

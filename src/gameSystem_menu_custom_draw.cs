@@ -591,7 +591,7 @@ public partial class gameSystem {
 					else
 					{
 						// selUse 0 means no filter. Otherwise the table value selects a name from
-						// add_para_name, one-based, except KEY_DIR_5 (19), which has its own
+						// add_para_name, one-based, except 19, which has its own
 						// label.
 						if(wep_para_use_tbl[app.selUse - 1] == 19)
 						{
@@ -878,7 +878,7 @@ public partial class gameSystem {
 				j = get_wep_param(app, h, 2 + i);
 
 				op = get_wep_param(app, h, 10 + i);
-				// The cap is 100, or KEY_DIR_11 (25) for slot types 11, 20 and KEY_DIR_7 (21).
+				// The cap is 100, or 25 for slot types 11, 20 and 21.
 				ec = 100;
 				switch(op)
 				{

@@ -3,7 +3,7 @@ using UnityEngine;
 public partial class gameSystem
 {
 	// システム効果音 (snd_req_sub の番号)
-	// 他のファイルでは KEY_DIR_10 (24) に「決定音再生」、KEY_DIR_9 (23) に「選択音再生」とある。
+	// 他のファイルでは 24 に「決定音再生」、23 に「選択音再生」とある。
 	public const int SE_CUR = 23;		// カーソル移動 (選択音)
 	public const int SE_DEC = 24;		// 決定音
 

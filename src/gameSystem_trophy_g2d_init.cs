@@ -793,7 +793,7 @@ public partial class gameSystem {
 		int ret, retry, size;
 		string file_name;
 		// The layout is 8 bytes of game_center_save, then 8 bytes of game_center_save_trans.
-		// KEY_DIR_2 must therefore be at least 16, and both arrays at least 8 bytes.
+		// The buffer therefore holds 16 bytes, and both arrays at least 8.
 		bWork = new byte[16];
 		size = 16;
 		file_name = "gc_save";
