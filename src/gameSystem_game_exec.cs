@@ -16,7 +16,7 @@ public partial class gameSystem
 		int ofp_type = 0;
 		touch_pos_clr();
 		flick_end_flg = 0;
-		if (Input.GetKeyDown((KeyCode)27))
+		if (Input.GetKeyDown(KeyCode.Escape))
 		{
 			onKeyEventBack(0);
 		}
@@ -1071,7 +1071,7 @@ public partial class gameSystem
 				}
 				break;
 			case 6:
-				if (Input.GetKey((KeyCode)120))
+				if (Input.GetKey(KeyCode.X))
 				{
 					return true;
 				}

@@ -526,7 +526,7 @@ public partial class gameSystem
 			case 3: return KeyCode.LeftArrow;
 			case 4: return KeyCode.A;
 			case 5: return KeyCode.B;
-			case 6: return (KeyCode)120;
+			case 6: return KeyCode.X;
 			case 7: return KeyCode.Y;
 			case 8: return KeyCode.R;
 			case 9: return KeyCode.L;
