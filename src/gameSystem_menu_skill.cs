@@ -405,7 +405,7 @@ public partial class gameSystem {
 											app.selUse = 0;
 											app.btl_com_dat = 2;
 											work = app.btl_chr_sp_write[app.btl_act_que_tbl[0]];
-											if( app.skillIdxSta >= 120 && app.skillIdxSta < 120 ) work = app.btl_chr_bp_write[app.btl_act_que_tbl[0]];
+											if( app.skillIdxSta >= 72 && app.skillIdxSta < 120 ) work = app.btl_chr_bp_write[app.btl_act_que_tbl[0]];
 											// A combo spell skips skill_use_chk, and any skill
 											// passes when scr_hensu[478] is not 999.
 											if( ( app.bcombo_ply_flg || ( skill_use_chk(app, scr_para, app.skillIdxSta, work , 1) == 0 ) ) &&   // コンボ魔法時は強制的に使用できるようにする
