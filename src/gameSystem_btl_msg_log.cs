@@ -84,7 +84,7 @@ public partial class gameSystem     {
 					}
 					break;
 				case 3 : 
-					btl_status_set(app,i,KEY_DIR_SC_UP,100);
+					btl_status_set(app,i,12,100);
 					if( app.attack_hit_flg == true ){
 						stat_counter_set(app,i, 6 , 3 , 3);
 						effect_request2(16,app.efe_pos[0],app.efe_pos[1],app.efe_pos[2],i+1, wait,btl_efe_size_get(app,i), new Vector3(0.0f,0.0f,0.0f), new Vector3(0.0f,0.0f,0.0f));
@@ -97,12 +97,12 @@ public partial class gameSystem     {
 					// Checked before btl_status_set so it reflects the state before this ailment;
 					// 0x08000000 is set only when that stat was absent.
 					if(btl_stat_chk(app,i, 0x2000) != 0)clr_non = true;
-					btl_status_set(app,i,KEY_DIR_SC_DN,100);
+					btl_status_set(app,i,13,100);
 					if( app.attack_hit_flg == true ){
 						if(!clr_non)app.btl_chr_flg[i] |= 0x08000000;
-						stat_counter_set(app,i, KEY_DIR_18 , 3 , 3);
-						effect_request2(KEY_DIR_SC_DN,app.efe_pos[0],app.efe_pos[1],app.efe_pos[2],i+1, wait,btl_efe_size_get(app,i), new Vector3(0.0f,0.0f,0.0f), new Vector3(0.0f,0.0f,0.0f));
-						sub_chr_effect_req_chk2(app,KEY_DIR_SC_DN,app.btl_act_que_tbl[0],i,wait,1,1);
+						stat_counter_set(app,i, 32 , 3 , 3);
+						effect_request2(13,app.efe_pos[0],app.efe_pos[1],app.efe_pos[2],i+1, wait,btl_efe_size_get(app,i), new Vector3(0.0f,0.0f,0.0f), new Vector3(0.0f,0.0f,0.0f));
+						sub_chr_effect_req_chk2(app,13,app.btl_act_que_tbl[0],i,wait,1,1);
 					}
 				}
 				break;
@@ -185,12 +185,12 @@ public partial class gameSystem     {
 		{
 			if(app.btl_msg_log_time != 0)
 			{
-				fw += KEY_DIR_14;
+				fw += 28;
 			}
 			
 			if(app.btl_msg_log_time2 !=0)
 			{
-				fw += KEY_DIR_14;
+				fw += 28;
 			}
 			
 			
@@ -216,7 +216,7 @@ public partial class gameSystem     {
 		{
 			ofy = 0;
 			if(app.btl_msg_log_time !=0)
-				ofy = KEY_DIR_14;
+				ofy = 28;
 
 			type = 1;
 			_code_drawString2(app,app.btl_msg_log_tbl2,480,USER_KEY_BUTTON_MAX-screen_ofy+4+ofy,type,1,0);
@@ -246,7 +246,7 @@ public partial class gameSystem     {
 		if(mode == 0)return idx;
 		
 		idx = app.btl_ply_max;
-		for(i=6;i<KEY_DIR_4;i++)												//内容:配置配列から敵のみを対象にしてループ
+		for(i=6;i<18;i++)												//内容:配置配列から敵のみを対象にしてループ
 		{
 			chk = area_emy_idx_get(app,i);
 			if( chk == -1 )continue;
@@ -301,15 +301,15 @@ public partial class gameSystem     {
 					{
 						if( chk>=0 && ( app.btl_chr_flg[chk] & 0x01080000 ) == 0	)	//内容:選択可能な場合
 						{
-							if(app.btl_com_dat == 3 && item_dat_tbl[app.have_item_list[app.itemIdx]][2] ==KEY_DIR_25 )		//内容:スキルでなくアイテム効果がミラーワープの場合
+							if(app.btl_com_dat == 3 && item_dat_tbl[app.have_item_list[app.itemIdx]][2] ==39 )		//内容:スキルでなくアイテム効果がミラーワープの場合
 							{
 								app.selUse = chk;
 								break;
 							}
 							else																									//内容:それ以外
 							{
-								if( (app.btl_com_dat == 3 && (item_dat_tbl[app.have_item_list[app.itemIdx]][2] == KEY_DIR_13 || item_dat_tbl[app.have_item_list[app.itemIdx]][2] == KEY_DIR_14))		//内容:スキル以外(アイテム使用)	かつ 蘇生系
-								|| (	( app.btl_com_dat == 2 || app.btl_com_dat == 10 ) && skill_data_tbl[app.skillIdxSta][9] == KEY_DIR_8) ) 	//内容:使用が当人物用かそれ以外  蘇生系スキル
+								if( (app.btl_com_dat == 3 && (item_dat_tbl[app.have_item_list[app.itemIdx]][2] == 27 || item_dat_tbl[app.have_item_list[app.itemIdx]][2] == 28))		//内容:スキル以外(アイテム使用)	かつ 蘇生系
+								|| (	( app.btl_com_dat == 2 || app.btl_com_dat == 10 ) && skill_data_tbl[app.skillIdxSta][9] == 22) ) 	//内容:使用が当人物用かそれ以外  蘇生系スキル
  								{
 									if( app.btl_chr_hp[chk] <= 0 && ( app.btl_chr_flg[chk] & 0x00080000 ) == 0 ) 	//内容:HPが0以下の場合	かつ 死んだふりフラグがたってない
 									{
@@ -358,12 +358,12 @@ public partial class gameSystem     {
 			}
 			// Mirror-warp and revive effects register only the single chosen ally; all others are
 			// expanded by skl_target_set by target kind.
-			if(app.btl_com_dat == 3 && item_dat_tbl[app.have_item_list[app.itemIdx]][2] ==KEY_DIR_25 )		//内容:選択がアイテムで効果がミラーワープだった場合
+			if(app.btl_com_dat == 3 && item_dat_tbl[app.have_item_list[app.itemIdx]][2] ==39 )		//内容:選択がアイテムで効果がミラーワープだった場合
 			{
 				btl_target_set(app,app.selUse);															//内容:ターゲットリストに格納
 			}
-			else if( (app.btl_com_dat == 3 && (item_dat_tbl[app.have_item_list[app.itemIdx]][2] == KEY_DIR_13 || item_dat_tbl[app.have_item_list[app.itemIdx]][2] ==KEY_DIR_14))		//内容:⇑の場合か使用対象が人物で蘇生効果の場合
-					|| ((app.btl_com_dat == 2 || app.btl_com_dat == 10)&& skill_data_tbl[app.skillIdxSta][9] == KEY_DIR_8	))
+			else if( (app.btl_com_dat == 3 && (item_dat_tbl[app.have_item_list[app.itemIdx]][2] == 27 || item_dat_tbl[app.have_item_list[app.itemIdx]][2] ==28))		//内容:⇑の場合か使用対象が人物で蘇生効果の場合
+					|| ((app.btl_com_dat == 2 || app.btl_com_dat == 10)&& skill_data_tbl[app.skillIdxSta][9] == 22	))
 			{
 				btl_target_set(app,app.selUse);
 			}
@@ -403,7 +403,7 @@ public partial class gameSystem     {
 				}
 			}
 			// Items with effect flag 0x00800000 only work on certain enemy numbers: 169 to 174
-			// when column 3 is 1, otherwise 157 to 168 or KEY_DIR_15. If the current target is
+			// when column 3 is 1, otherwise 157 to 168 or 29. If the current target is
 			// outside that set, down or flagged, the first living selectable enemy inside it is
 			// chosen; if none exists, the target is kept.
 			if(app.btl_com_dat == 3 && (item_effect_no_tbl[app.have_item_list[app.itemIdx]][2] & 0x00800000) !=0){		//内容:使用がアイテムで効果フラグが立っていたら
@@ -429,12 +429,12 @@ public partial class gameSystem     {
 				}
 				else										/* 人獣 */
 				{
-					if((app.btl_emy_no[app.selUse] != KEY_DIR_15 && app.btl_emy_no[app.selUse] < 157) || app.btl_emy_no[app.selUse] >= 169 || app.btl_chr_hp[app.selUse+app.btl_ply_max]<=0
+					if((app.btl_emy_no[app.selUse] != 29 && app.btl_emy_no[app.selUse] < 157) || app.btl_emy_no[app.selUse] >= 169 || app.btl_chr_hp[app.selUse+app.btl_ply_max]<=0
 					|| (app.btl_chr_flg[app.selUse+app.btl_ply_max] & 0x01080000) != 0 )	//対象敵番号不一致
 					{
 						for(chk=app.btl_ply_max;chk<app.btl_chr_max;chk++)	//選択時ループ
 						{
-							if(app.btl_emy_no[chk-app.btl_ply_max] >= 157 && app.btl_emy_no[chk-app.btl_ply_max] < 169 || app.btl_emy_no[chk-app.btl_ply_max] == KEY_DIR_15)
+							if(app.btl_emy_no[chk-app.btl_ply_max] >= 157 && app.btl_emy_no[chk-app.btl_ply_max] < 169 || app.btl_emy_no[chk-app.btl_ply_max] == 29)
 							{
 								if(app.btl_chr_hp[chk] > 0 && (app.btl_chr_flg[chk] & 0x01080000) == 0)	//157 - 168番または15番があり、条件に合う敵がいたら
 								{
@@ -564,8 +564,8 @@ public partial class gameSystem     {
 	{
 		for(int i=0;i<app.btl_chr_max;i++)	//内容:全体の場合
 		{
-		   	// Once btl_short_cut_num reaches KEY_DIR_2, only allies are restored.
-		   	if(app.btl_short_cut_num < KEY_DIR_2 || i < app.btl_ply_max)
+		   	// Once btl_short_cut_num reaches 16, only allies are restored.
+		   	if(app.btl_short_cut_num < 16 || i < app.btl_ply_max)
 		   	{
 		g3d_col_set_chr( app, app.btl_chr_area[(i)], app.btl_chr_col[i,0], app.btl_chr_col[i,1], app.btl_chr_col[i,2], app.btl_chr_alpha_now[(i)], 0);
 		}
@@ -620,7 +620,7 @@ public partial class gameSystem     {
 					// Same placement as emy_hp_bar_draw, except that the bar adds
 					// shared_data.btl_scr_ofs_x and clamps y at 125; keep the two in step.
 					x = app.btl_chr_down_x[idx] - (app.btl_chr_width[idx]>>1)*emy_draw_rate_get(app,idx)/100 + btl_mon_tap_aera_ofs_tbl[app.btl_chr_img_no[idx]][0];
-					y = app.btl_chr_down_y[idx] - app.btl_chr_height[idx]*emy_draw_rate_get(app,idx)/100	+ btl_mon_tap_aera_ofs_tbl[app.btl_chr_img_no[idx]][1] + KEY_DIR_6;
+					y = app.btl_chr_down_y[idx] - app.btl_chr_height[idx]*emy_draw_rate_get(app,idx)/100	+ btl_mon_tap_aera_ofs_tbl[app.btl_chr_img_no[idx]][1] + 20;
 					w = btl_mon_tap_aera_ofs_tbl[app.btl_chr_img_no[idx]][2];
 					float def_size = btl_mon_def_size_get(app,idx-app.btl_ply_max,0) * -1.0f;
 					float def_sizey = btl_mon_def_size_get(app,idx-app.btl_ply_max,1);
@@ -645,7 +645,7 @@ public partial class gameSystem     {
 				// Keeps the cursor from going above y 71.
 				if(y<71)y=71;
 
-				draw_ptn_sub(app,264,x-KEY_DIR_3+9,y+KEY_DIR_6+app.curTim2,100,KEY_DIR_ANA_ALL,0);
+				draw_ptn_sub(app,264,x-17+9,y+20+app.curTim2,100,50,0);
 			}
 			zoom = 1.0f;
 			g3d_col_set_chr( app, app.btl_chr_area[(idx)], app.btl_chr_col[idx,0]*zoom, app.btl_chr_col[idx,1]*zoom, app.btl_chr_col[idx,2]*zoom, app.btl_chr_alpha_now[(idx)], 0);
@@ -664,26 +664,26 @@ public partial class gameSystem     {
 		int per = 100;
 		int	wide = 100;
 		
-		ofy = KEY_DIR_4;
+		ofy = 18;
 		
 		if(x<0)x=0;
 		
 		// Pattern 75+zoku-1: zoku 1 gives 75, zoku 2 gives 76, zoku 0 uses 77.
 		if(zoku!=0){
-			draw_ptn_sub(app,75+(zoku-1),x,y-4,KEY_DIR_13,KEY_DIR_13,0);
+			draw_ptn_sub(app,75+(zoku-1),x,y-4,27,27,0);
 		}else{
-			draw_ptn_sub(app,77,x,y-4,KEY_DIR_13,KEY_DIR_13,0);
+			draw_ptn_sub(app,77,x,y-4,27,27,0);
 		}
 		
 		stat_gage_draw_sub(app,num ,num_max,x+0+ofy,y+3,0,per,wide);
 		
 		x +=ofy;
-		y -= KEY_DIR_SC_UP;
+		y -= 12;
 	
 		if(	(app.btl_chr_flg3[idx] & 0x10000) != 0){		//内容:チャージアップフラグ
 			draw_ptn_sub(app,326,x,y,100,100,0);						//内容:ゲージの外枠
-			draw_ptn_sub(app,327,x+KEY_DIR_6,y,277,100,0);			//内容:ゲージ全体
-			draw_ptn_sub(app,328,x+90-KEY_DIR_6,y,100,100,0);	//内容:ゲージ最大値
+			draw_ptn_sub(app,327,x+20,y,277,100,0);			//内容:ゲージ全体
+			draw_ptn_sub(app,328,x+90-20,y,100,100,0);	//内容:ゲージ最大値
 			
 			// 84L makes the product 64-bit so large charge values cannot overflow int. With write
 			// 5 and max 1000, 84*5/1000 is 0, which the next step lifts to 2.
@@ -709,7 +709,7 @@ public partial class gameSystem     {
 		int zoom;
 		zoom = 10;
 		x = app.btl_chr_down_x[idx] - (app.btl_chr_width[idx]>>1)*emy_draw_rate_get(app,idx)/100	+ shared_data.btl_scr_ofs_x + btl_mon_tap_aera_ofs_tbl[app.btl_chr_img_no[idx]][0];
-		y = app.btl_chr_down_y[idx] - app.btl_chr_height[idx]*emy_draw_rate_get(app,idx)/100		+ btl_mon_tap_aera_ofs_tbl[app.btl_chr_img_no[idx]][1] + KEY_DIR_6;
+		y = app.btl_chr_down_y[idx] - app.btl_chr_height[idx]*emy_draw_rate_get(app,idx)/100		+ btl_mon_tap_aera_ofs_tbl[app.btl_chr_img_no[idx]][1] + 20;
 		w = btl_mon_tap_aera_ofs_tbl[app.btl_chr_img_no[idx]][2];
 		
 		float def_size = btl_mon_def_size_get(app,idx - app.btl_ply_max,0) * -1.0f;
@@ -729,7 +729,7 @@ public partial class gameSystem     {
 			ofw = app.btl_chr_width[idx] + w + (int)((app.btl_chr_scale[idx,0] - def_size)*(app.btl_chr_width[idx] + w));
 		}
 		
-		x += ofw/2 - KEY_DIR_ANA_ALL2;
+		x += ofw/2 - 51;
 
 		if(y<125)y=125;						//内容:y座標が125未満にならないように固定
 
@@ -740,7 +740,7 @@ public partial class gameSystem     {
 		else
 			stat_emy_hp_draw(app,app.btl_chr_hp_write[idx],app.btl_chr_hp_max[idx],app.btl_mst_zoku[idx-app.btl_ply_max],x,y,idx);	
 			
-		btl_stat_ptn_draw(app,idx , x+65 , y+KEY_DIR_SC_DN , app.btl_chr_stat[idx]);					//内容:敵のステタスゲージの描画
+		btl_stat_ptn_draw(app,idx , x+65 , y+13 , app.btl_chr_stat[idx]);					//内容:敵のステタスゲージの描画
 	}
 	
 	void cha_btl_trans_obj_reset(GameLib app,int chr)		/* 戦闘の描画順を初期化 */
@@ -751,9 +751,9 @@ public partial class gameSystem     {
 	int berserker_chk(GameLib app,int idx)							/* 攻撃力UP状態(バーサ、力の薬、力の護符）になっているとき */
 	{
 		int oset = 0;
-		// Returns 1 when flag2 bit 0x0100 or 0x0800 is set or equipment effect KEY_DIR_8 is
+		// Returns 1 when flag2 bit 0x0100 or 0x0800 is set or equipment effect 22 is
 		// present, else 0.
-		if(	 ( app.btl_chr_flg2[idx] & 0x0900) != 0  || soubi_kouka_chk(app,idx,KEY_DIR_8) !=0  )
+		if(	 ( app.btl_chr_flg2[idx] & 0x0900) != 0  || soubi_kouka_chk(app,idx,22) !=0  )
 		{
 			oset = 1;
 		}

@@ -38,14 +38,14 @@ public partial class gameSystem
 		}
 
 		// This replaces the result above: a double step, or a single step when the low byte is 1.
-		if (app.scr_flg[KEY_DIR_23] != 0)
+		if (app.scr_flg[37] != 0)
 		{
 			ret = (60 / cel_move_cnt * 2);
-			if ((app.sys_save[KEY_DIR_10] & KEY_DIR_1) != 0)
+			if ((app.sys_save[24] & 15) != 0)
 			{
 				ret = (60 / cel_move_cnt * 2);
 			}
-			if ((app.scr_flg[KEY_DIR_23] & 0x00FF) == 1)
+			if ((app.scr_flg[37] & 0x00FF) == 1)
 			{
 				ret = (60 / cel_move_cnt);
 			}
@@ -341,7 +341,7 @@ public partial class gameSystem
 				}
 
 				app.scr_hensu[262] = (short)num;
-				app.scr_hensu[254] = KEY_DIR_MENU;
+				app.scr_hensu[254] = 46;
 
 				app.scr_hensu[251] = 1;
 
@@ -637,7 +637,7 @@ public partial class gameSystem
 			app.player_walk_end_flg_bk = 0;
 			app.map_rewrite_flg = 1;
 			app.view_char = -1;
-			app.scr_flg[KEY_DIR_SC_DN] = 0;
+			app.scr_flg[13] = 0;
 			app.flo_ply_sub_flg = 0;
 			app.ply_slw_cnt[0] = app.ply_slw_cnt[1] = 0;
 
@@ -653,14 +653,14 @@ public partial class gameSystem
 				app.worpWalkOld = app.worpWalk = 0;
 			}
 
-			if (app.scr_flg[KEY_DIR_3] != 0)
+			if (app.scr_flg[17] != 0)
 			{
-				app.scr_flg[KEY_DIR_3] = 0;
+				app.scr_flg[17] = 0;
 			}
 
 			for (ix = app.eveChrCnt - 1; ix >= 0; ix--)
 			{
-				if (app.gchr_char_type[ix] == 1 && app.scr_flg[KEY_DIR_1] == 0 && (app.gchr_flg[ix] & 1) != 0)
+				if (app.gchr_char_type[ix] == 1 && app.scr_flg[15] == 0 && (app.gchr_flg[ix] & 1) != 0)
 				{
 					app.gchr_x[ix] = app.gchr_object_x[ix] = app.gchr_make_x[ix];
 					app.gchr_y[ix] = app.gchr_object_y[ix] = app.gchr_make_y[ix];
@@ -1191,7 +1191,7 @@ public partial class gameSystem
 					{
 						if (app.first_suberi_flg == 0)
 						{
-							snd_req_sub(app, KEY_DIR_10, 1);
+							snd_req_sub(app, 24, 1);
 						}
 
 						app.first_suberi_flg = 4;

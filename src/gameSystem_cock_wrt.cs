@@ -23,21 +23,21 @@ public partial class gameSystem {
     }
     //デモ帯
     if((flg & 2)!=0) {
-      if(app.gamPha==KEY_DIR_20 || app.gamPha==KEY_DIR_ALL || app.gamPha==KEY_DIR_MAX) {
+      if(app.gamPha==34 || app.gamPha==55 || app.gamPha==56) {
         if(!app.btl_result_flg && app.btl_jump!=1 && app.btl_end_flg==false) {
           if(app.btl_pha==9 || app.btl_pha==8) {
             window_draw(app,0,0,960,640,0x2000,1,100);
           }
           else if(app.scr_hensu[2]>=85) {
             // Start angle and sweep for each of the three gauge segments. Each segment holds
-            // KEY_DIR_19 gauge units.
-            int[] jap_d = new int[]{ 318,KEY_DIR_13,347,KEY_DIR_12,375,KEY_DIR_13};
-            wb =(b_icade_col_par_get_sub(5,app.sysTim)-KEY_DIR_ANA_ALL)*2;
+            // 33 gauge units.
+            int[] jap_d = new int[]{ 318,27,347,26,375,27};
+            wb =(b_icade_col_par_get_sub(5,app.sysTim)-50)*2;
             uyh=0;
             // Vertical slide of the gauge. During a player command turn the offset follows
             // btl_menu_move_time and time2 is primed to 6. Afterwards the offset steps 0, 6 ... 36
-            // as time2 counts down. Below one full segment the offset is fixed at KEY_DIR_22.
-            if(app.scr_hensu[554]>=KEY_DIR_19) {
+            // as time2 counts down. Below one full segment the offset is fixed at 36.
+            if(app.scr_hensu[554]>=33) {
               if(app.btl_auto_flg==false && app.btl_pha==2 && app.btl_start_mov==false && berserker_chk(app,app.btl_act_que_tbl[0])==0 && app.btl_act_que_tbl[0]<app.btl_ply_max && (app.btl_chr_flg[app.btl_act_que_tbl[0]]&4)==0 && app.bcombo_ply_flg2==false) {
                 uyh = app.btl_menu_move_time*6+screen_ofy;
                 app.btl_menu_move_time2=6;
@@ -48,63 +48,63 @@ public partial class gameSystem {
               }
             }
             else {
-              uyh = KEY_DIR_22+screen_ofy;
+              uyh = 36+screen_ofy;
             }
             // The empty ring is drawn first so the coloured segments overlay it.
             fillCirclePoly2(158,158,480,612+uyh,0,0,0,315,405,1);
-            // Fills segments in order, subtracting KEY_DIR_19 for each full one. A partial segment
-            // sets x to 0 so the segments after it stay empty. Example: x = 2*KEY_DIR_19 +
-            // KEY_DIR_19/2 fills the first two and half of jap_d[5].
+            // Fills segments in order, subtracting 33 for each full one. A partial segment
+            // sets x to 0 so the segments after it stay empty. Example: x = 2*33 +
+            // 33/2 fills the first two and half of jap_d[5].
             x = app.scr_hensu[554];
-            if(x>=KEY_DIR_19) {
+            if(x>=33) {
               // Full segments brighten their blue and green with wb, so they pulse with the timer.
               // The top byte is always 0xFF.
               fillCirclePoly2(158,158,480,612+uyh,0,(204*wb/100&255)|0xFF00|0xFF0000|unchecked((int)0xFF000000),(204*wb/100&255)|((198+57*wb/100&255)<<8)|0xFF0000|unchecked((int)0xFF000000),jap_d[0],jap_d[0]+jap_d[1],0);
-              x -= KEY_DIR_19;
+              x -= 33;
             }
             else if(x>0) {
-              h = jap_d[1]*x/KEY_DIR_19;
+              h = jap_d[1]*x/33;
               // A nonzero remainder always shows at least a one-unit sliver.
               if(h<1) { h=1; }
               // The partial end colour continues the full-segment ramp: green falls by 57 per
               // segment, 255 to 198 to 141 to 84, so the gauge shades from yellow toward orange.
-              fillCirclePoly2(158,158,480,612+uyh,0,0xFFFF00,((255-57*x/KEY_DIR_19&255)<<8)|0xFF0000|unchecked((int)0xFF000000),jap_d[0],jap_d[0]+h,0);
+              fillCirclePoly2(158,158,480,612+uyh,0,0xFFFF00,((255-57*x/33&255)<<8)|0xFF0000|unchecked((int)0xFF000000),jap_d[0],jap_d[0]+h,0);
               x = 0;
             }
-            if(x>=KEY_DIR_19) {
+            if(x>=33) {
               fillCirclePoly2(158,158,480,612+uyh,0,(204*wb/100&255)|((198+57*wb/100&255)<<8)|0xFF0000|unchecked((int)0xFF000000),(204*wb/100&255)|((141+114*wb/100&255)<<8)|0xFF0000|unchecked((int)0xFF000000),jap_d[2],jap_d[2]+jap_d[3],0);
-              x -= KEY_DIR_19;
+              x -= 33;
             }
             else if(x>0) {
-              h = jap_d[3]*x/KEY_DIR_19;
+              h = jap_d[3]*x/33;
               if(h<1) { h=1; }
-              fillCirclePoly2(158,158,480,612+uyh,0,0xFFC600,((198-57*x/KEY_DIR_19&255)<<8)|0xFF0000|unchecked((int)0xFF000000),jap_d[2],jap_d[2]+h,0);
+              fillCirclePoly2(158,158,480,612+uyh,0,0xFFC600,((198-57*x/33&255)<<8)|0xFF0000|unchecked((int)0xFF000000),jap_d[2],jap_d[2]+h,0);
               x = 0;
             }
-            if(x>=KEY_DIR_19) {
+            if(x>=33) {
               fillCirclePoly2(158,158,480,612+uyh,0,(204*wb/100&255)|((141+114*wb/100&255)<<8)|0xFF0000|unchecked((int)0xFF000000),(204*wb/100&255)|((84+171*wb/100&255)<<8)|0xFF0000|unchecked((int)0xFF000000),jap_d[4],jap_d[4]+jap_d[5],0);
             }
             else if(x>0) {
-              h = jap_d[5]*x/KEY_DIR_19;
+              h = jap_d[5]*x/33;
               if(h<1) { h=1; }
-              fillCirclePoly2(158,158,480,612+uyh,0,0xFF8D00,((141-57*x/KEY_DIR_19&255)<<8)|0xFF0000|unchecked((int)0xFF000000),jap_d[4],jap_d[4]+h,0);
+              fillCirclePoly2(158,158,480,612+uyh,0,0xFF8D00,((141-57*x/33&255)<<8)|0xFF0000|unchecked((int)0xFF000000),jap_d[4],jap_d[4]+h,0);
               x = 0;
             }
             draw_ptn(app,184,330,452+uyh);
             i = btl_otomo_act_icon[app.scr_hensu[411]];
             h = i*4;
-            SprReqSub(shared_data.all_img[app.all_idx[i]],462,482+uyh,app.all_ptn[h+0]+6,app.all_ptn[h+1]+3,KEY_DIR_18,KEY_DIR_8,0x00,0x00,100,100,0,-1,0,100,100);
+            SprReqSub(shared_data.all_img[app.all_idx[i]],462,482+uyh,app.all_ptn[h+0]+6,app.all_ptn[h+1]+3,32,22,0x00,0x00,100,100,0,-1,0,100,100);
             if(app.btl_auto_flg==false && app.btl_pha==2 && app.btl_start_mov==false && berserker_chk(app,app.btl_act_que_tbl[0])==0 && app.btl_act_que_tbl[0]<app.btl_ply_max && (app.btl_chr_flg[app.btl_act_que_tbl[0]]&4)==0 && app.bcombo_ply_flg2==false) {
               cw = 100;
-              // Dims the button to KEY_DIR_ANA_ALL percent when the actor's area is 3 or more.
-              if(app.btl_chr_area[app.btl_act_que_tbl[0]]>=3) { cw = KEY_DIR_ANA_ALL; }
+              // Dims the button to 50 percent when the actor's area is 3 or more.
+              if(app.btl_chr_area[app.btl_act_que_tbl[0]]>=3) { cw = 50; }
               i = 100;
-              if(app.btl_fever_sel_flg && app.sys_save[KEY_DIR_17]!=0) { i = icade_col_par_get(); }
+              if(app.btl_fever_sel_flg && app.sys_save[31]!=0) { i = icade_col_par_get(); }
               // Halves the alpha while the gauge is short of one full segment.
-              if(app.scr_hensu[554]<KEY_DIR_19) { i=i/2; }
+              if(app.scr_hensu[554]<33) { i=i/2; }
               // Passes 0 instead of KEY_DIR_10 when the gauge is short or the button is dimmed.
               // The returned value scales the label below.
-              x = btl_button_draw(app,395,508+uyh,0,i*cw/100, app.scr_hensu[554] < KEY_DIR_19 || cw != 100 ? 0 : KEY_DIR_10,409);
+              x = btl_button_draw(app,395,508+uyh,0,i*cw/100, app.scr_hensu[554] < 33 || cw != 100 ? 0 : KEY_DIR_10,409);
               if(!app.btl_fever_mode_flg) {
                 set_ptn_zoom_ofs(app,410,100,x);
                 draw_ptn_sub2(app,410,405+app.zoom_ofs[0],515+uyh+app.zoom_ofs[1],x,x,0,100,i*cw/100,0,0);
@@ -120,7 +120,7 @@ public partial class gameSystem {
         }
       }
       // モード
-      if((flg & KEY_DIR_2)!=0) {
+      if((flg & 16)!=0) {
         flg = flg & (int)~0x00000008;
         result_flg |= 0x00000008;
       }
@@ -130,25 +130,25 @@ public partial class gameSystem {
       scr_msg_code_set(app);
       // Runs after scr_msg_code_set so that the effect kind in the low 7 bits of efe_draw_flg is
       // current. For the listed kinds the message window is suppressed until mov_next_flg is set.
-      if((app.efe_draw_flg & 0x7F)==2 || (app.efe_draw_flg & 0x7F)==3 || (app.efe_draw_flg & 0x7F)==1 || (app.efe_draw_flg & 0x7F)==14 || (app.efe_draw_flg & 0x7F)==KEY_DIR_SC_DN || (app.efe_draw_flg & 0x7F)==KEY_DIR_2 || (app.efe_draw_flg & 0x7F)==KEY_DIR_1) {
+      if((app.efe_draw_flg & 0x7F)==2 || (app.efe_draw_flg & 0x7F)==3 || (app.efe_draw_flg & 0x7F)==1 || (app.efe_draw_flg & 0x7F)==14 || (app.efe_draw_flg & 0x7F)==13 || (app.efe_draw_flg & 0x7F)==16 || (app.efe_draw_flg & 0x7F)==15) {
         if(app.mov_next_flg==false) {
           flg = flg & (int)~0x00000008;
         }
       }
       result_flg |= SYS_KEY_BUTTON_MOVE_END;
     }
-    if(app.scr_flg[KEY_DIR_MAX]!=0) {
+    if(app.scr_flg[56]!=0) {
       //フェード
-      if(app.gamPha==KEY_DIR_SC_DN || app.gamPha==KEY_DIR_26 || app.gamPha==82) {
+      if(app.gamPha==13 || app.gamPha==40 || app.gamPha==82) {
         // Bit 0x1000 of cptDrw skips both the fade and the mini map.
         if((app.cptDrw & 0x1000)==0) {
           // alpha_mode applies only to this fill and is reset to 0 below, so later drawing is
           // unaffected.
-          shared_data.alpha_mode = (sbyte)((app.scr_flg[KEY_DIR_MAX]-1));
+          shared_data.alpha_mode = (sbyte)((app.scr_flg[56]-1));
           g = sint_get(app,app.scr_hensu,423);
           // The fade strength is a percentage turned into 0 to 255 for the alpha byte. Example: 50
           // gives 127.
-          fillRectRGB(0,0,960,640,(g&0xFF)|((g>>8)&0xFF)<<8|((g>>KEY_DIR_2)&0xFF)<<KEY_DIR_2|(app.scr_flg[USER_KEY_BUTTON_MAX]*255/100&0xFF)<<KEY_DIR_10,0,1);
+          fillRectRGB(0,0,960,640,(g&0xFF)|((g>>8)&0xFF)<<8|((g>>16)&0xFF)<<16|(app.scr_flg[USER_KEY_BUTTON_MAX]*255/100&0xFF)<<24,0,1);
           // Fade tween. data_FlgHalfDrawAlphaWork is fixed point with 4096 as 1.0, so 204800 gives
           // 50. The last frame snaps to data_FlgHalfDrawAlphaObj, and a target of 0 turns the fade
           // off.
@@ -156,7 +156,7 @@ public partial class gameSystem {
             if(app.data_FlgHalfDrawAlphaWait==1){
               app.scr_flg[USER_KEY_BUTTON_MAX] = (sbyte)app.data_FlgHalfDrawAlphaObj;
               if(app.scr_flg[USER_KEY_BUTTON_MAX]==0){
-                app.scr_flg[KEY_DIR_MAX] = 0;
+                app.scr_flg[56] = 0;
               }
             }
             else{
@@ -175,7 +175,7 @@ public partial class gameSystem {
     }
     // 2 covers the screen with black, 4 with white, and only when no menu is open.
     if(app.scr_flg[59]==2 || app.scr_flg[59]==4) {
-      if(app.gamPha==KEY_DIR_SC_DN || app.gamPha==KEY_DIR_26 || app.gamPha==82) {
+      if(app.gamPha==13 || app.gamPha==40 || app.gamPha==82) {
         if(app.mnuFlg==0) {
           if(app.scr_flg[59]==2) { __setColor(app,0); }
           else { __setColor(app,0xFFFFFF); }
@@ -189,20 +189,20 @@ public partial class gameSystem {
       kakin_menu_draw(app,flg);
       result_flg |= 0x04000000;
     }
-    if((flg & KEY_DIR_18)!=0 && app.kakin_shop_flg==0) {
+    if((flg & 32)!=0 && app.kakin_shop_flg==0) {
       if(app.world_jump_flg==0) {
         menu_main_draw(app,0,flg);
       }
-      // While the KEY_DIR_2 bit is set, menu_exec below handles and reports this frame, so
-      // KEY_DIR_18 is not reported here.
-      if((flg&KEY_DIR_2)==0) {
-        result_flg |= KEY_DIR_18;
+      // While the 16 bit is set, menu_exec below handles and reports this frame, so
+      // 32 is not reported here.
+      if((flg&16)==0) {
+        result_flg |= 32;
       }
     }
     //計算処理
-    if((flg & KEY_DIR_2)!=0) {
+    if((flg & 16)!=0) {
       menu_exec(app,1);
-      result_flg |= KEY_DIR_2;
+      result_flg |= 16;
     }
     //単品メニュー
     if((flg & 0x10002080)!=0) {
@@ -216,9 +216,9 @@ public partial class gameSystem {
         uy2 = 539;
         h = 0;
         // Highlights the selected slot, or its column in team mode, or every slot in item modes 6
-        // and 2. This applies only when sys_save[KEY_DIR_17] is nonzero.
+        // and 2. This applies only when sys_save[31] is nonzero.
         if(app.selUse == f || ((app.team_use_mode!=0 && app.selUse==f%leader_num) || app.item_use_mode==6 || app.item_use_mode==2)) {
-          if(app.sys_save[KEY_DIR_17]!=0) { h = 1; }
+          if(app.sys_save[31]!=0) { h = 1; }
         }
         // With sub members only the leader columns get frame 285. Otherwise every slot gets frame
         // 278.
@@ -240,8 +240,8 @@ public partial class gameSystem {
       }
       if(app.use_item_wait_cnt!=0) {
         fillRectRGB(0,0,960,544,0x7F000000,0,1);
-        window_draw(app,8,205,944,230,KEY_DIR_2,1,100);  // 帯
-        setFont(0,KEY_DIR_16);
+        window_draw(app,8,205,944,230,16,1,100);  // 帯
+        setFont(0,30);
         __setColor(app,0xFF0000);
         setShadowColor(app,0);
         if(app.item_use_mode==1 || app.item_use_mode==2) {
@@ -251,7 +251,7 @@ public partial class gameSystem {
         // The cursor bobs through offsets 0 to 4, advancing every 4 frames.
         draw_ptn(app,225,860,355+app.sysTim/4%5);
         sys_key_req(KEY_DIR_1,-screen_ofx,-screen_ofy,screen_width,screen_height,1,0x2);
-        setFont(0,KEY_DIR_6);
+        setFont(0,20);
       }
       else {
         if(app.dialogFlg==0) {
@@ -285,8 +285,8 @@ public partial class gameSystem {
                 }
               }
             }
-            else if(app.item_use_mode==2 && item_dat_tbl[app.use_item_num][2]==KEY_DIR_27) {
-              sel_window_draw(app,5,220,menu_sel_str_tbl[KEY_DIR_SC_UP],menu_sel_ans_str_tbl[KEY_DIR_SC_UP],2,f,14,0);
+            else if(app.item_use_mode==2 && item_dat_tbl[app.use_item_num][2]==41) {
+              sel_window_draw(app,5,220,menu_sel_str_tbl[12],menu_sel_ans_str_tbl[12],2,f,14,0);
             }
             else {
               sel_window_draw(app,5,220,menu_sel_str_tbl[11],menu_sel_ans_str_tbl[11],2,f,14,0);
@@ -296,34 +296,34 @@ public partial class gameSystem {
             if((flg & 0x10000000)!=0) {
               if(app.genFlg != 0) {
                 window_draw(app,8,205,944,230,2048,0,100);
-                window_draw(app,278,249,SYS_KEY_BUTTON_OFF,94,KEY_DIR_2,0,100);
-                window_draw(app,278,353,294,KEY_DIR_27,USER_KEY_BUTTON_MAX,0,100);
+                window_draw(app,278,249,SYS_KEY_BUTTON_OFF,94,16,0,100);
+                window_draw(app,278,353,294,41,USER_KEY_BUTTON_MAX,0,100);
                 i = 0;
                 if(app.selOpt>0) { i = 3; }
                 else if(app.selOpt<0) { i = 1; }
-                menu_bup_draw_sub(app,KEY_DIR_12,211,app.genFlg-1,5,i,0,0,-1,0,0);
+                menu_bup_draw_sub(app,26,211,app.genFlg-1,5,i,0,0,-1,0,0);
                 __setColor(app,0xFFFFFF);
                 setShadowColor(app,0);
                 drawString_sub(app,get_chr_name(app,app.genFlg-1),281,250,8);
                 for(f=0;f<2;f++) {
-                  drawString_sub(app,get_pname_chg(app,pre_response_tbl[app.genFlg-1][(app.selOptSta<<1)+f]),281,284+f*KEY_DIR_20,8);
+                  drawString_sub(app,get_pname_chg(app,pre_response_tbl[app.genFlg-1][(app.selOptSta<<1)+f]),281,284+f*34,8);
                 }
                 draw_ptn(app,212,282,356);
                 draw_ptn(app,213,468,356);
-                x = app.scr_hensu[KEY_DIR_5+app.genFlg-1]+app.genCnt;
+                x = app.scr_hensu[19+app.genFlg-1]+app.genCnt;
                 if(x<0) { x=0; }else if(x>100) { x=100; }
                 stat_gage_draw(app,x,100,326,363,4);
-                setFont(0,KEY_DIR_10);
+                setFont(0,24);
                 __setColor(app,0x493324);
-                draw_kazu_str_sub(app,x,1,548,363,1,0,KEY_DIR_8);
-                setFont(0,KEY_DIR_6);
+                draw_kazu_str_sub(app,x,1,548,363,1,0,22);
+                setFont(0,20);
                 if(app.selEqu==9999 && app.genCnt==app.selOpt) {
                   draw_ptn(app,225,860,355+app.sysTim/4%5);
                   sys_key_req(KEY_DIR_1,-screen_ofx,0,screen_width,640,1,0x2);
                 }
               }
               else {
-                sel_window_draw(app,5,220,menu_sel_str_tbl[KEY_DIR_24],menu_sel_ans_str_tbl[KEY_DIR_24],app.player_max,app.selUse,14,0);
+                sel_window_draw(app,5,220,menu_sel_str_tbl[38],menu_sel_ans_str_tbl[38],app.player_max,app.selUse,14,0);
               }
             }
             else{
@@ -333,7 +333,7 @@ public partial class gameSystem {
               }
               // Categories in this range or list use the plain target window. Others pass
               // member_slot_hold, which marks slots from leader_num upward with 1.
-              if(item_dat_tbl[app.use_item_num][2]>=KEY_DIR_17 && item_dat_tbl[app.use_item_num][2]<KEY_DIR_24 || (item_dat_tbl[app.use_item_num][2]==74 || item_dat_tbl[app.use_item_num][2]==75 || item_dat_tbl[app.use_item_num][2]==KEY_DIR_23 || item_dat_tbl[app.use_item_num][2]==71)) {
+              if(item_dat_tbl[app.use_item_num][2]>=31 && item_dat_tbl[app.use_item_num][2]<38 || (item_dat_tbl[app.use_item_num][2]==74 || item_dat_tbl[app.use_item_num][2]==75 || item_dat_tbl[app.use_item_num][2]==37 || item_dat_tbl[app.use_item_num][2]==71)) {
                 sel_window_draw_sub(app,5,220,menu_sel_str_tbl[10],menu_sel_ans_str_tbl[10],null,app.player_max,f,0x0E,0,0,0,0,0);  // 誰に
               }
               else {
@@ -357,24 +357,24 @@ public partial class gameSystem {
               if(app.max_use_mode==0) {
                 f |= 0x4000;
                 __setColor(app,0xFFFF00);
-                if(app.max_use_flg==2 && app.sys_save[KEY_DIR_17]!=0) { g = icade_col_par_get(); }
+                if(app.max_use_flg==2 && app.sys_save[31]!=0) { g = icade_col_par_get(); }
               }
-              window_draw(app,308,166,160,KEY_SENSOR_INIT,f,0,g);  // 帯
+              window_draw(app,308,166,160,54,f,0,g);  // 帯
               drawString_sub(app,"単品使用",370,188,0x08);
               draw_ptn_sub(app,61,320,172,70,70,0);
-              sys_key_req(KEY_DIR_20,308,166,160,KEY_SENSOR_INIT,1,0x2);
+              sys_key_req(KEY_DIR_20,308,166,160,54,1,0x2);
               f = SYS_KEY_BUTTON_ON;
               g = 100;
               __setColor(app,0xFFFFFF);
               if(app.max_use_mode==1) {
                 f |= 0x4000;
                 __setColor(app,0xFFFF00);
-                if(app.max_use_flg==2 && app.sys_save[KEY_DIR_17]!=0) { g = icade_col_par_get(); }
+                if(app.max_use_flg==2 && app.sys_save[31]!=0) { g = icade_col_par_get(); }
               }
-              window_draw(app,492,166,160,KEY_SENSOR_INIT,f,0,g);  // 帯
+              window_draw(app,492,166,160,54,f,0,g);  // 帯
               drawString_sub(app,"全品使用",554,188,0x08);
               draw_ptn_sub(app,70,504,172,70,70,0);
-              sys_key_req(KEY_DIR_21,492,166,160,KEY_SENSOR_INIT,1,0x2);
+              sys_key_req(KEY_DIR_21,492,166,160,54,1,0x2);
             }
           }
         }
@@ -384,7 +384,7 @@ public partial class gameSystem {
         __setColor(app,0x493324);
         setShadowColor(app,0);
         if(app.item_use_mode==1 || app.item_use_mode==2) {
-          window_draw(app,g+8,h+KEY_DIR_SC_UP,KEY_DIR_ANA_ALL,KEY_DIR_ANA_ALL,USER_KEY_BUTTON_MAX,0,100);
+          window_draw(app,g+8,h+12,50,50,USER_KEY_BUTTON_MAX,0,100);
           draw_ptn_sub2(app,get_item_icon(app.use_item_num),g+9,h+14,70,70,0,100,100,0,0);
           // Held counts live in two ranges of scr_flg. Item 310 reads scr_flg[605].
           if(app.use_item_num<305) {
@@ -393,9 +393,9 @@ public partial class gameSystem {
           else {
             f = app.scr_flg[600+app.use_item_num-305];
           }
-          draw_kazu_str_sub(app,f,1,g+374,h+KEY_DIR_13,0,0,10);
-          drawString_sub(app,"x",g+374-KEY_DIR_9,h+KEY_DIR_13,0);
-          drawString_sub(app,item_nam_tbl[app.use_item_num],g+76,h+KEY_DIR_13,0);
+          draw_kazu_str_sub(app,f,1,g+374,h+27,0,0,10);
+          drawString_sub(app,"x",g+374-23,h+27,0);
+          drawString_sub(app,item_nam_tbl[app.use_item_num],g+76,h+27,0);
         }
         else {
           skill_data_draw(app,g+8,h,app.show_chr,app.use_item_num,100,-1,0x08);
@@ -443,9 +443,9 @@ public partial class gameSystem {
       int DISP_ITEM_0 = 8;
       string body_str = string.Empty;
       int disp_num = 0;
-      int sel_x1 = KEY_DIR_14, sel_x2 = KEY_DIR_22;
+      int sel_x1 = 28, sel_x2 = 36;
       if(app.shop_mode==1) {
-        if(app.shop_sell_type!=0){ sel_x1 = KEY_DIR_7; sel_x2 = KEY_DIR_12; }
+        if(app.shop_sell_type!=0){ sel_x1 = 21; sel_x2 = 26; }
         else { DISP_ITEM_0 = 6; }
       }
       else if(app.shop_mode==0 && app.scr_hensu[464]==1) {
@@ -459,36 +459,36 @@ public partial class gameSystem {
         draw_menu_back(app);
       }
       window_draw(app,0,0,960,78,1,0,100);  // 枠アイコン
-      window_draw(app,KEY_DIR_30,10,872,KEY_SENSOR_INIT,KEY_DIR_2,0,100);  // 所持金枠アイコン
-      window_draw(app,72,KEY_ALL_WORK_IDX,816,400,KEY_DIR_18,0,100);
+      window_draw(app,44,10,872,54,16,0,100);  // 所持金枠アイコン
+      window_draw(app,72,120,816,400,32,0,100);
       wy = 474;
       if(DISP_ITEM_0==6) {
         wy += 11;
       }
       // 通貨型枠
       if(app.tap_key_select==false || (app.shop_mode==1 && app.shop_sell_type==0)) {
-        window_draw(app,324,wy,144,KEY_DIR_14,SYS_KEY_BUTTON_OFF,0,100);  // 所持枠
-        window_draw(app,492,wy,210,KEY_DIR_14,SYS_KEY_BUTTON_OFF,0,100);  // 合計枠
+        window_draw(app,324,wy,144,28,SYS_KEY_BUTTON_OFF,0,100);  // 所持枠
+        window_draw(app,492,wy,210,28,SYS_KEY_BUTTON_OFF,0,100);  // 合計枠
         w = 324;
       }
       else {
-        window_draw(app,408,wy,144,KEY_DIR_14,SYS_KEY_BUTTON_OFF,0,100);  // 所持枠
+        window_draw(app,408,wy,144,28,SYS_KEY_BUTTON_OFF,0,100);  // 所持枠
         w = 408;
       }
       if(app.shop_mode==0 || app.shop_mode==1) {  // 購入/売却
         draw_ptn(app,292,w+8,wy-2);  // マネー
         __setColor(app,0xFFFFFF);
-        draw_kazu_str_sub(app,sint_get(app,app.scr_hensu,469),1,w+KEY_ALL_WORK_IDX,wy+3,0,0x08,0x0A);  // 所持金
+        draw_kazu_str_sub(app,sint_get(app,app.scr_hensu,469),1,w+120,wy+3,0,0x08,0x0A);  // 所持金
       }
       else if(app.shop_mode==4) {  // 交換
         draw_ptn(app,332,w+8,wy-2);  // メダル
         __setColor(app,0xFFFFFF);
-        draw_kazu_str_sub(app,sint_get(app,app.scr_hensu,416),1,w+KEY_ALL_WORK_IDX,wy+3,0,0x08,0x0A);  // アークメダル枚数
+        draw_kazu_str_sub(app,sint_get(app,app.scr_hensu,416),1,w+120,wy+3,0,0x08,0x0A);  // アークメダル枚数
       }
       else if(app.shop_mode==8) {  // 課金
         draw_ptn(app,293,w+8,wy-2);  // マネー
         __setColor(app,0xFFFFFF);
-        draw_kazu_str_sub(app,kakin_dat_get(app),1,w+KEY_ALL_WORK_IDX,wy+3,0,0x08,0x0A);  // 有償アーク
+        draw_kazu_str_sub(app,kakin_dat_get(app),1,w+120,wy+3,0,0x08,0x0A);  // 有償アーク
       }
       __setColor(app,0xFFFFFF);
       setShadowColor(app,0x00000000);
@@ -496,14 +496,14 @@ public partial class gameSystem {
         wx = 492; wy=485;
         __setColor(app,0xFFBA00);
         draw_ptn(app,292,wx+8,wy-2);  // マネー
-        drawString_sub(app,"合計金額",wx+KEY_DIR_24,wy+2,0x08);  // 合計払い
+        drawString_sub(app,"合計金額",wx+38,wy+2,0x08);  // 合計払い
         __setColor(app,0xFFFFFF);
         draw_kazu_str_sub(app,app.shop_all_price,1,wx+194,wy+3,0,0x08,0x0A);  // 支払い
         for(f=0;f<2;f++) {
           // Label 2 replaces label 1 when all_wep_sell_chk is nonzero.
           h = f; if(f==1 && all_wep_sell_chk(app)!=0) { h=2; }
           g = 100;
-          if(app.selOdr != 0 && app.selGrp == f && app.sys_save[KEY_DIR_17]!=0) { __setColor(app,0xFFFF00); g = icade_col_par_get(); }
+          if(app.selOdr != 0 && app.selGrp == f && app.sys_save[31]!=0) { __setColor(app,0xFFFF00); g = icade_col_par_get(); }
           // Sell is halved when the total is 0 or less. The second button is halved when the list
           // is empty.
           if((f==0 && app.shop_all_price<=0) || (f==1 && app.mnuMax==0)) { g = g / 2; }
@@ -520,19 +520,19 @@ public partial class gameSystem {
         __setColor(app,0xFFBA00);
         if(app.shop_mode==8) {
           draw_ptn(app,293,wx+8,wy-2);  // マネー
-          drawString_sub(app,"合計個数",wx+KEY_DIR_24,wy+2,0x08);  // 合計払い
+          drawString_sub(app,"合計個数",wx+38,wy+2,0x08);  // 合計払い
           __setColor(app,0xFFFFFF);
           draw_kazu_str_sub(app,app.shop_all_price,1,wx+194,wy+3,0,0x08,0x0A);  // 支払い
         }
         else if(app.shop_mode==4) {
           draw_ptn(app,332,wx+8,wy-2);  // メダル
-          drawString_sub(app,"合計枚数",wx+KEY_DIR_24,wy+2,0x08);  // 合計払い
+          drawString_sub(app,"合計枚数",wx+38,wy+2,0x08);  // 合計払い
           __setColor(app,0xFFFFFF);
           draw_kazu_str_sub(app,app.shop_all_price,1,wx+194,wy+3,0,0x08,0x0A);  // 支払い
         }
         else {
           draw_ptn(app,292,wx+8,wy-2);  // マネー
-          drawString_sub(app,"合計金額",wx+KEY_DIR_24,wy+2,0x08);  // 合計払い
+          drawString_sub(app,"合計金額",wx+38,wy+2,0x08);  // 合計払い
           __setColor(app,0xFFFFFF);
           draw_kazu_str_sub(app,app.shop_all_price,1,wx+194,wy+3,0,0x08,0x0A);  // 支払い
         }
@@ -545,9 +545,9 @@ public partial class gameSystem {
         else {
           body_str = "購\u3000入";
         }
-        g = 100; if(app.selOdr != 0 && app.selGrp==0 && app.sys_save[KEY_DIR_17]!=0) { __setColor(app,0xFFFF00); g = icade_col_par_get(); }
+        g = 100; if(app.selOdr != 0 && app.selGrp==0 && app.sys_save[31]!=0) { __setColor(app,0xFFFF00); g = icade_col_par_get(); }
         // Buy dims when nothing is in the basket.
-        if(app.shop_all_price<=0) { g = KEY_DIR_ANA_ALL; }
+        if(app.shop_all_price<=0) { g = 50; }
         w = 0; if(app.shop_sel_flg==0 && app.dialogFlg==0){ w = KEY_DIR_12; }
         menu_button_draw(app,800+12,480,0,0,app.selOdr != 0 && app.selGrp==0 ? 1 : 0,g,w,0,body_str,1);  // 購入
       }
@@ -583,9 +583,9 @@ public partial class gameSystem {
         if(app.shop_mode==8 && get_have_item_num(app,app.shop_item_list[app.menu_csr],0)>=kakin_item_para[app.menu_csr, 4]) {
           __setColor(app,0xFF0000);
           if(app.shop_item_list[app.menu_csr] < 362) {
-            drawString_sub(app,"所持限界数を超えるため購入する事が出来ません。",480,KEY_DIR_1,9);
+            drawString_sub(app,"所持限界数を超えるため購入する事が出来ません。",480,15,9);
             if(item_price_tbl[app.shop_item_list[app.menu_csr]]>=0) {
-              drawString_sub(app,"再度購入するには一定個数を売却または消費する必要があります。",480,KEY_DIR_27,9);
+              drawString_sub(app,"再度購入するには一定個数を売却または消費する必要があります。",480,41,9);
             }
           }
         }
@@ -593,66 +593,66 @@ public partial class gameSystem {
           __setColor(app,0xFFFFFF);
           if(app.shop_item_list[app.menu_csr] < 362 && app.menu_pos_spd_x == 0) {
             for(f=0;f<2;f++) {
-              drawString_sub(app,get_quest_setumei_chg(app,item_setumei_tbl[(app.shop_item_list[app.menu_csr]<<1)+f]),480,KEY_DIR_1+f*KEY_DIR_12,9);
+              drawString_sub(app,get_quest_setumei_chg(app,item_setumei_tbl[(app.shop_item_list[app.menu_csr]<<1)+f]),480,15+f*26,9);
             }
           }
         }
       }
       // 選択
       if(app.shop_sel_flg != 0) {
-        if(app.shop_sel_flg < KEY_DIR_7) {
+        if(app.shop_sel_flg < 21) {
           if(app.shop_mode==1&&app.shop_sell_type==0) {  // 個数売却
             fillRectRGB(0,0,960,640,0x7F000000,0,1);
             draw_ptn(app,486,5,220);
             __setColor(app,0x493324);
             drawString_sub(app,"本当に売却しますか？",(640/2)+(320/2),202+40,0x01);
             w = 363; wy=284;
-            window_draw(app,w,wy,210,KEY_DIR_14,SYS_KEY_BUTTON_OFF,0,100);  // 合計枠
+            window_draw(app,w,wy,210,28,SYS_KEY_BUTTON_OFF,0,100);  // 合計枠
             draw_ptn(app,292,w+8,wy-2);  // マネー
             __setColor(app,0xFFBA00);
-            drawString_sub(app,"合計金額",w+KEY_DIR_24,wy+2,0x08);  // 合計払い
+            drawString_sub(app,"合計金額",w+38,wy+2,0x08);  // 合計払い
             __setColor(app,0xFFFFFF);
             draw_kazu_str_sub(app,app.shop_all_price,1,w+194,wy+3,0,0x08,0x0A);  // 支払い
             __setColor(app,0xFFBA00);
             for(f=0;f<2;f++) {
-              menu_button_draw(app,265+f*258,328,0,0,f==app.selAsk ? 1 : 0,100,KEY_DIR_20+f,0,menu_sel_ans_str_tbl[KEY_DIR_5][f],0);
+              menu_button_draw(app,265+f*258,328,0,0,f==app.selAsk ? 1 : 0,100,KEY_DIR_20+f,0,menu_sel_ans_str_tbl[19][f],0);
             }
           }
           else {
             if(app.tap_key_select) {
               window_draw(app,10,167,940,350,2048,0,100);  // 枠
               w = 693; wy = 478;
-              window_draw(app,w,wy,144,KEY_DIR_14,SYS_KEY_BUTTON_OFF,0,100);  // 所持枠
+              window_draw(app,w,wy,144,28,SYS_KEY_BUTTON_OFF,0,100);  // 所持枠
               if(app.shop_mode==0 || app.shop_mode==1) {
                 draw_ptn(app,292,w+8,wy-2);  // マネー
                 __setColor(app,0xFFFFFF);
-                draw_kazu_str_sub(app,sint_get(app,app.scr_hensu,469),1,w+KEY_ALL_WORK_IDX,wy+3,0,0x08,0x0A);  // 所持金
+                draw_kazu_str_sub(app,sint_get(app,app.scr_hensu,469),1,w+120,wy+3,0,0x08,0x0A);  // 所持金
               }
               else if(app.shop_mode==4) {  // 交換
                 draw_ptn(app,332,w+8,wy-2);  // メダル
                 __setColor(app,0xFFFFFF);
-                draw_kazu_str_sub(app,sint_get(app,app.scr_hensu,416),1,w+KEY_ALL_WORK_IDX,wy+3,0,0x08,0x0A);  // アークメダル枚数
+                draw_kazu_str_sub(app,sint_get(app,app.scr_hensu,416),1,w+120,wy+3,0,0x08,0x0A);  // アークメダル枚数
               }
               else if(app.shop_mode==8) {  // 課金
                 draw_ptn(app,293,w+8,wy-2);  // マネー
                 __setColor(app,0xFFFFFF);
-                draw_kazu_str_sub(app,kakin_dat_get(app),1,w+KEY_ALL_WORK_IDX,wy+3,0,0x08,0x0A);  // 有償アーク
+                draw_kazu_str_sub(app,kakin_dat_get(app),1,w+120,wy+3,0,0x08,0x0A);  // 有償アーク
               }
               w = 683; wy=352;
-              window_draw(app,w,wy,210,KEY_DIR_14,SYS_KEY_BUTTON_OFF,0,100);  // 合計枠
+              window_draw(app,w,wy,210,28,SYS_KEY_BUTTON_OFF,0,100);  // 合計枠
               __setColor(app,0xFFBA00);
               setShadowColor(app,0x00000000);
               if(app.shop_mode==8) {
                 draw_ptn(app,293,w+8,wy-2);  // マネー
-                drawString_sub(app,"合計個数",w+KEY_DIR_24,wy+2,0x08);  // 合計払い
+                drawString_sub(app,"合計個数",w+38,wy+2,0x08);  // 合計払い
               }
               else if(app.shop_mode==4) {
                 draw_ptn(app,332,w+8,wy-2);  // メダル
-                drawString_sub(app,"合計枚数",w+KEY_DIR_24,wy+2,0x08);  // 合計払い
+                drawString_sub(app,"合計枚数",w+38,wy+2,0x08);  // 合計払い
               }
               else {
                 draw_ptn(app,292,w+8,wy-2);  // マネー
-                drawString_sub(app,"合計金額",w+KEY_DIR_24,wy+2,0x08);  // 合計払い
+                drawString_sub(app,"合計金額",w+38,wy+2,0x08);  // 合計払い
               }
               __setColor(app,0xFFFFFF);
               // The total is hidden while drag_button_stat_chk(2) is nonzero, unless confirming
@@ -661,7 +661,7 @@ public partial class gameSystem {
                 draw_kazu_str_sub(app,app.shop_all_price,1,w+194,wy+3,0,0x08,0x0A);  // 支払い
               }
             }
-            if(app.shop_sel_flg < KEY_DIR_7) {
+            if(app.shop_sel_flg < 21) {
               // h is the step per press, 1 or the mode 8 bundle size. wb is the mode 8 cap, bundle
               // + limit - 1. Example: bundle 5, limit 10 gives 14.
               h = 1;
@@ -743,18 +743,18 @@ public partial class gameSystem {
                   }
                 }
                 drawString_sub(app,body_str,480,94*2,0x01);
-                g = 100; if(app.selMnu == 0 && app.sys_save[KEY_DIR_17]!=0) { g = icade_col_par_get(); }
+                g = 100; if(app.selMnu == 0 && app.sys_save[31]!=0) { g = icade_col_par_get(); }
                 menu_button_draw(app,73,340,0,0,app.selMnu != 0 ? 0 : 1,g,KEY_DIR_20,0,"キャンセル",0);  // 戻る
                 w = 265; wy = 94;
                 f = app.shop_item_list[app.menu_csr];
                 window_draw(app,w-10,wy,450,72,8192,0,100);  // 枠
-                draw_ptn_sub2(app,get_item_icon(f),w+KEY_DIR_5,wy+KEY_DIR_17-KEY_DIR_4,60,60,0,100,100,0,0);
+                draw_ptn_sub2(app,get_item_icon(f),w+19,wy+31-18,60,60,0,100,100,0,0);
                 __setColor(app,0xFFFFFF);
                 if(app.shop_mode == 8 && kakin_item_para[app.menu_csr, 3] > 1) {
-                  drawString_sub(app,app.menu_one_page_data[app.menu_csr]+$"×{kakin_item_para[app.menu_csr, 3]}",w+60,wy+KEY_DIR_9-KEY_DIR_4,0x08);
+                  drawString_sub(app,app.menu_one_page_data[app.menu_csr]+$"×{kakin_item_para[app.menu_csr, 3]}",w+60,wy+23-18,0x08);
                 }
                 else {
-                  drawString_sub(app,app.menu_one_page_data[app.menu_csr],w+60,wy+KEY_DIR_9-KEY_DIR_4,0x08);
+                  drawString_sub(app,app.menu_one_page_data[app.menu_csr],w+60,wy+23-18,0x08);
                 }
                 // For bits 0 and 1 of the flags, both counters 0 and 1 are shown. Bit 0 reads the
                 // weapon counters.
@@ -767,37 +767,37 @@ public partial class gameSystem {
                     ux = get_have_item_num(app,f, 0);
                     uyh = get_have_item_num(app,f, 1);
                   }
-                  draw_kazu_str_sub(app,ux,1,w+240,wy+60-KEY_DIR_4,0,0x08,0x0A);  // 所持数
-                  drawString_sub(app,"/",w+240-KEY_DIR_6-4,wy+60-KEY_DIR_4,0x08);
-                  draw_kazu_str_sub(app,uyh,1,w+240-KEY_DIR_16-8,wy+60-KEY_DIR_4,0,0x08,0x0A);  // 装備数
-                  drawString_sub(app,"所持数",w+84,wy+60-KEY_DIR_4,0x08);
+                  draw_kazu_str_sub(app,ux,1,w+240,wy+60-18,0,0x08,0x0A);  // 所持数
+                  drawString_sub(app,"/",w+240-20-4,wy+60-18,0x08);
+                  draw_kazu_str_sub(app,uyh,1,w+240-30-8,wy+60-18,0,0x08,0x0A);  // 装備数
+                  drawString_sub(app,"所持数",w+84,wy+60-18,0x08);
                 }
                 else {
-                  draw_kazu_str_sub(app,get_have_item_num(app,f, 0),1,w+240,wy+60-KEY_DIR_4,0,0x08,0x0A);  // 所持数
+                  draw_kazu_str_sub(app,get_have_item_num(app,f, 0),1,w+240,wy+60-18,0,0x08,0x0A);  // 所持数
                   // Bits 4 and 256 add counter 1 after a slash.
                   if((item_dat_tbl[f][0]&4)!=0 || (item_dat_tbl[f][0]&256)!=0) {
-                    drawString_sub(app,"/",w+240-KEY_DIR_6-4,wy+60-KEY_DIR_4,0x08);
-                    draw_kazu_str_sub(app,get_have_item_num(app,f, 1),1,w+240-KEY_DIR_16-8,wy+60-KEY_DIR_4,0,0x08,0x0A);  // 所持数
+                    drawString_sub(app,"/",w+240-20-4,wy+60-18,0x08);
+                    draw_kazu_str_sub(app,get_have_item_num(app,f, 1),1,w+240-30-8,wy+60-18,0,0x08,0x0A);  // 所持数
                   }
-                  drawString_sub(app,"所持数",w+84,wy+60-KEY_DIR_4,0x08);
+                  drawString_sub(app,"所持数",w+84,wy+60-18,0x08);
                 }
                 if(app.shop_mode==8) {
-                  draw_kazu_str_sub(app,app.shop_price_list[app.menu_csr],1,w+367+KEY_DIR_2,wy+KEY_DIR_13,0,0x08,0x0A);  // 価格
+                  draw_kazu_str_sub(app,app.shop_price_list[app.menu_csr],1,w+367+16,wy+27,0,0x08,0x0A);  // 価格
                 }
                 else {
-                  draw_kazu_str_sub(app,app.shop_price_list[app.menu_csr],1,w+397,wy+KEY_DIR_13,0,0x08,0x0A);  // 価格
+                  draw_kazu_str_sub(app,app.shop_price_list[app.menu_csr],1,w+397,wy+27,0,0x08,0x0A);  // 価格
                 }
                 if(app.shop_mode==8) {
-                  draw_ptn(app,293,w+367-KEY_DIR_MENU,wy+KEY_DIR_9);
+                  draw_ptn(app,293,w+367-46,wy+23);
                 }
                 else if(app.shop_mode==4) {
                   // 交換
-                  draw_ptn(app,332,w+397-KEY_DIR_22-10*kazu_keta_get(app,app.shop_price_list[app.menu_csr]),wy+KEY_DIR_9);
+                  draw_ptn(app,332,w+397-36-10*kazu_keta_get(app,app.shop_price_list[app.menu_csr]),wy+23);
                 }
                 else {
                   // Shifts the icon 10 px left per digit so it stays left of the right-aligned
                   // price. 1500 moves it 40 px.
-                  draw_ptn(app,292,w+397-KEY_DIR_22-10*kazu_keta_get(app,app.shop_price_list[app.menu_csr]),wy+KEY_DIR_9);  // マネー
+                  draw_ptn(app,292,w+397-36-10*kazu_keta_get(app,app.shop_price_list[app.menu_csr]),wy+23);  // マネー
                 }
               }
               if(app.shop_sel_flg >= 11) {
@@ -805,17 +805,17 @@ public partial class gameSystem {
                 wy = 220;
                 fillRectRGB(0,0,960,640,0x7F000000,0,1);
                 if(app.shop_mode==1) { // 売却
-                  sel_window_draw(app,5,wy,menu_sel_str_tbl[KEY_DIR_5],menu_sel_ans_str_tbl[KEY_DIR_5],2,app.selAsk,KEY_DIR_20,0);
+                  sel_window_draw(app,5,wy,menu_sel_str_tbl[19],menu_sel_ans_str_tbl[19],2,app.selAsk,KEY_DIR_20,0);
                 }
                 else if(app.shop_mode==4) {
-                  sel_window_draw(app,5,wy,menu_sel_str_tbl[KEY_DIR_6],menu_sel_ans_str_tbl[KEY_DIR_6],2,app.selAsk,KEY_DIR_20,0);
+                  sel_window_draw(app,5,wy,menu_sel_str_tbl[20],menu_sel_ans_str_tbl[20],2,app.selAsk,KEY_DIR_20,0);
                 }
                 else if(app.shop_mode==8) {
                   if(app.tap_key_select==false) {
                     w = 1;
                     h = 0;
                     // Counts the basket lines. Rows = 1 + (h-1)/3, and C# truncation gives 1 row
-                    // even for 0 items. Each extra row grows the window by KEY_DIR_8 above and
+                    // even for 0 items. Each extra row grows the window by 22 above and
                     // below. Example: 7 items give 3 rows.
                     for(f=0;f<app.mnuMax;f++) {
                       if(app.shop_buy_num_list[f]>0) {
@@ -823,26 +823,26 @@ public partial class gameSystem {
                       }
                     }
                     w += (h-1)/3;
-                    wb = (w-1)*KEY_DIR_8;
+                    wb = (w-1)*22;
                     window_draw(app,10,200-wb,950,78+wb*2,2048,0,100);  // 枠
                     wy = 279;
                     draw_ptn(app,486,5,wy);
-                    drawLinePoly(KEY_DIR_26,200-wb+KEY_DIR_22,920,200-wb+KEY_DIR_22,0,0xD2C290,0);
-                    drawLinePoly(KEY_DIR_26,200-wb+KEY_DIR_22+1,920,200-wb+KEY_DIR_22+1,0,0xD2C290,0);
-                    setFont(0,KEY_DIR_8);
+                    drawLinePoly(40,200-wb+36,920,200-wb+36,0,0xD2C290,0);
+                    drawLinePoly(40,200-wb+36+1,920,200-wb+36+1,0,0xD2C290,0);
+                    setFont(0,22);
                     __setColor(app,0x493324);
-                    drawString_sub(app,"交換商品",480,200-wb+KEY_DIR_SC_UP,0x01);
+                    drawString_sub(app,"交換商品",480,200-wb+12,0x01);
                     h = 0;
-                    setFont(0,KEY_DIR_4);
+                    setFont(0,18);
                     for(f=0;f<app.mnuMax;f++) {
                       if(app.shop_buy_num_list[f]>0) {
                         // Three entries per row, 270 px apart.
-                        drawString_sub(app,item_nam_tbl[app.shop_item_list[f]]+$" x{app.shop_buy_num_list[f]}", KEY_ALL_WORK_IDX + h%3 * 270, 242+4-wb+h/3*KEY_DIR_8, 0);
-                        draw_ptn_sub2(app,item_icon_ptn_get(app,app.shop_item_list[f]), KEY_ALL_WORK_IDX + h%3 * 270 - KEY_DIR_9, 242+4-wb+h/3*KEY_DIR_8, KEY_DIR_21, KEY_DIR_21, 0, 100, 100, 0, 0);
+                        drawString_sub(app,item_nam_tbl[app.shop_item_list[f]]+$" x{app.shop_buy_num_list[f]}", 120 + h%3 * 270, 242+4-wb+h/3*22, 0);
+                        draw_ptn_sub2(app,item_icon_ptn_get(app,app.shop_item_list[f]), 120 + h%3 * 270 - 23, 242+4-wb+h/3*22, 35, 35, 0, 100, 100, 0, 0);
                         h++;
                       }
                     }
-                    setFont(0,KEY_DIR_6);
+                    setFont(0,20);
                     sel_window_draw_sub(app,5,wy,menu_sel_str_tbl[63],menu_sel_ans_str_tbl[63],null,2,app.selAsk,KEY_DIR_20,0,0,0,0,1);
                   }
                   else {
@@ -850,10 +850,10 @@ public partial class gameSystem {
                   }
                 }
                 else {
-                  sel_window_draw(app,5,wy,menu_sel_str_tbl[KEY_DIR_4],menu_sel_ans_str_tbl[KEY_DIR_4],2,app.selAsk,KEY_DIR_20,0);
+                  sel_window_draw(app,5,wy,menu_sel_str_tbl[18],menu_sel_ans_str_tbl[18],2,app.selAsk,KEY_DIR_20,0);
                 }
                 // 合計払い
-                window_draw(app,363,wy+62,210,KEY_DIR_14,SYS_KEY_BUTTON_OFF,0,100);  // 合計枠
+                window_draw(app,363,wy+62,210,28,SYS_KEY_BUTTON_OFF,0,100);  // 合計枠
                 __setColor(app,0xFFBA00);
                 if(app.shop_mode==8) {
                   draw_ptn(app,293,363+8,wy+62-2);  // マネー
@@ -874,17 +874,17 @@ public partial class gameSystem {
           }
         }
         else {
-          // KEY_DIR_7 bought, KEY_DIR_10 or KEY_DIR_14 exchanged, KEY_DIR_8 sold. Any other value
+          // 21 bought, 24 or 28 exchanged, 22 sold. Any other value
           // leaves id empty.
           id = string.Empty;
           fillRectRGB(0,0,960,640,0x7F000000,0,1);
-          if(app.shop_sel_flg==KEY_DIR_7) {
+          if(app.shop_sel_flg==21) {
             id = $"購入しました。";
           }
-          else if(app.shop_sel_flg==KEY_DIR_10 || app.shop_sel_flg==KEY_DIR_14) {
+          else if(app.shop_sel_flg==24 || app.shop_sel_flg==28) {
             id = $"交換しました。";
           }
-          else if(app.shop_sel_flg==KEY_DIR_8) {
+          else if(app.shop_sel_flg==22) {
             id = $"売却しました。";
           }
           dialog_style_msg_draw(app,id,KEY_DIR_20);
@@ -939,7 +939,7 @@ public partial class gameSystem {
           wx = 0;
           wy = app.bupPosX[f];
           x = app.bupPosY[f];
-          if(app.bupImg[f] >= KEY_DIR_SC_DN) {
+          if(app.bupImg[f] >= 13) {
             _drawImageNum(app,0x04,wy,x);
           }
           else {
@@ -953,12 +953,12 @@ public partial class gameSystem {
               // Slot 1 is mirrored. The flag is reset after each portrait so other slots are not.
               shared_data.sprite_hanten_flg = 1;
             }
-            // Inactive speakers are drawn at KEY_DIR_ANA_ALL percent.
+            // Inactive speakers are drawn at 50 percent.
             if(app.bup_active_pos == f){
               wb = 100;
             }
             else{
-              wb = KEY_DIR_ANA_ALL;
+              wb = 50;
             }
             msg_bup_draw(app,wy,x,app.bupChr[f],app.bupNum[f]+wx,app.face_type[f],app.mouth_type[f],app.tere_type[f],app.bupCnt[f],wb);
             shared_data.sprite_hanten_flg = 0;

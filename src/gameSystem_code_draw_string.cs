@@ -3009,11 +3009,11 @@ using UnityStandardAssets.ImageEffects;
                                             num5 = str_num_get(app, menustr, app.str_num_idx, ",)");
                                             if( num5 == 1 )
                                             {
-                                                app.wk_move_flg_set[num9] |= (int)KEY_DIR_18;
+                                                app.wk_move_flg_set[num9] |= (int)32;
                                             }
                                             else
                                             {
-                                                app.wk_move_flg_clr[num9] |= (int)KEY_DIR_18;
+                                                app.wk_move_flg_clr[num9] |= (int)32;
                                             }
                                         break;
                                         case 'A':

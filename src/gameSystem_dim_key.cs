@@ -195,7 +195,7 @@ public partial class gameSystem {
         if (battle_auto_cancel > 0) battle_auto_cancel--;
 
         // Tag 12 (1 << 12 = 4096) with the cursor on a button whose KEY_DIR_SC_DN column equals
-        // KEY_DIR_SC_UP records that button for option change. It then stops key handling until
+        // 12 records that button for option change. It then stops key handling until
         // the next selection.
         if ((tag_typ_flg & 4096) != 0 && sys_key_flg == 1 && icade_btn_num >= 4)
         {
@@ -203,7 +203,7 @@ public partial class gameSystem {
             if (k != -1)
             {
                 int key_data = (int)sys_button_key[k, KEY_DIR_SC_DN];
-                if (key_data == KEY_DIR_SC_UP)
+                if (key_data == 12)
                 {
                     int key_num = (int)sys_button_key[k, KEY_DIR_SC_UP];
                     icade_opt_chg_num = key_num;
@@ -335,9 +335,9 @@ public partial class gameSystem {
             }
         }
 
-        // A button number of KEY_DIR_SC_UP takes the all-buttons path (4095) in
+        // A button number of 12 takes the all-buttons path (4095) in
         // icade_joy_data_get, so this reads every selected button at once.
-        now_gpad_key2 = icade_joy_data_get(KEY_DIR_SC_UP);
+        now_gpad_key2 = icade_joy_data_get(12);
         // 1920 is 128 + 256 + 512 + 1024.
         now_gpad_key2 |= dim_key_tag_dir_btn_get(1920);
         now_gpad_key2 |= now_gpad_key_mask;
@@ -882,7 +882,7 @@ public partial class gameSystem {
     void sys_key_resize()
     {
         // Restores each active rectangle from its base copy in columns 4 to 7. It then runs
-        // KEY_DIR_1 passes, growing each side by one unit unless that would overlap another active
+        // 15 passes, growing each side by one unit unless that would overlap another active
         // button; type-5 entries are not obstacles. Lower indices grow first within a pass, so
         // they win a contested gap.
         int i, loop_cnt;
@@ -906,7 +906,7 @@ public partial class gameSystem {
                 sys_button_key[i, 3] = sys_button_key[i, 7];
             }
         }
-        for (loop_cnt = 0; loop_cnt < KEY_DIR_1; loop_cnt++)
+        for (loop_cnt = 0; loop_cnt < 15; loop_cnt++)
         {
             for (i = 0; i < KEY_ALL_WORK_IDX; i++)
             {
@@ -1158,7 +1158,7 @@ public partial class gameSystem {
     void icase_joy_act_clr()
     {
         int i;
-        for (i = 0; i < KEY_DIR_SC_UP; i++)
+        for (i = 0; i < 12; i++)
         {
             icade_joy_act[i] = 0;
         }
@@ -1203,7 +1203,7 @@ public partial class gameSystem {
         // Buttons 0 to 3 and buttons without an action flag ignore requests. The type is stored
         // plus one, so 0 means no request.
         if (idx >= 4 &&
-            idx < KEY_DIR_SC_UP &&
+            idx < 12 &&
             icade_joy_act_chk[idx] != 0)
         {
             icade_joy_act[idx] = (sbyte)(type + 1);
@@ -1262,7 +1262,7 @@ public partial class gameSystem {
         icade_joy_act_chk[1] = 0;
         icade_joy_act_chk[2] = 0;
         icade_joy_act_chk[3] = 0;
-        for (i = 4; i < KEY_DIR_SC_UP; i++)
+        for (i = 4; i < 12; i++)
         {
             work_idx = -1;
             for (j = 102; j <= 108; j++)
@@ -1305,7 +1305,7 @@ public partial class gameSystem {
         {
             return 0;
         }
-        if (btnNum >= KEY_DIR_SC_UP)
+        if (btnNum >= 12)
         {
             // 4095 sets bits 0 to 11 for the loop below.
             data = 4095;
@@ -1315,7 +1315,7 @@ public partial class gameSystem {
             data = 1 << btnNum;
         }
 
-        for (i = 0; i < KEY_DIR_SC_UP; i++)
+        for (i = 0; i < 12; i++)
         {
             if ((data & (1 << i)) != 0)
             {
@@ -1459,7 +1459,7 @@ public partial class gameSystem {
             objCls.selNum = shared_data._selNum = pos_num;
             if (snd != 0)
             {
-                snd_req_sub(objCls, KEY_DIR_9, 1);
+                snd_req_sub(objCls, 23, 1);
             }
         }
     }

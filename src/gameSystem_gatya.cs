@@ -76,7 +76,7 @@ public partial class gameSystem{
 	};
 	/// <summary>
 	/// Read as [rank][category] with category 0..4 (the five weights of gatya_rare_tbl[1][rank]), so
-	/// rank must be below 3. Only the first KEY_DIR_6 ids of a list are copied into the working table.
+	/// rank must be below 3. Only the first 20 ids of a list are copied into the working table.
 	/// </summary>
 	private short[][][]	gatya_op_tbl = {			// ガチャオマケ値
 		new short[][] {									// リンクスキル
@@ -307,7 +307,7 @@ public partial class gameSystem{
         {
             app.scr_flg[185] = 1;	//	レビュー用
         }
-        app.sys_save[KEY_DIR_18] = 1;	//	モード
+        app.sys_save[32] = 1;	//	モード
         // The mode flag is written to the system save immediately, so it persists even if the app
         // is left for the store.
         data_idx_save(app, app.sys_save, 0, 0, SYS_KEY_BUTTON_ON);		//	システムセーブ書込み
@@ -356,7 +356,7 @@ public partial class gameSystem{
             app.keep_msg_game[0] = app.scr_hensu[437];
             app.keep_msg_game[1] = app.scr_hensu[438];
             app.keep_msg_game[2] = app.scr_hensu[258];
-            app.mnuFlg          = KEY_DIR_SHARP ;
+            app.mnuFlg          = 48 ;
             app.player_max      = (SByte)player_num_get( app );
             app.map_name_pha    = 0;
             app.itemIdxSta      = 0;
@@ -425,7 +425,7 @@ public partial class gameSystem{
         int     temp;
         short   idx, swap, dmg;
         short[,]   omake       = new short[4, 2];
-        short[,]   omake_tbl   = new short[5, KEY_DIR_6 ];
+        short[,]   omake_tbl   = new short[5, 20 ];
         int[]   omake_tbl_num  = new int[5];
         short  t2;
 
@@ -462,7 +462,7 @@ public partial class gameSystem{
             {
                 i = gatya_op_tbl[rank][k].Length;
                 omake_tbl_num[k] = 0;
-                for (j = 0; j < KEY_DIR_6 ; j++)
+                for (j = 0; j < 20 ; j++)
                 {
                     if (j < i)
                     {
@@ -533,8 +533,8 @@ public partial class gameSystem{
                         }
 
                         if (omake[temp, 0] == 11      //  武器属性
-                        || omake[temp, 0] == KEY_DIR_6      //  ガード
-                        || omake[temp, 0] == KEY_DIR_7     ) //  耐久
+                        || omake[temp, 0] == 20      //  ガード
+                        || omake[temp, 0] == 21     ) //  耐久
                         {
                             // These three bonus ids take a quarter of the rolled level, using
                             // integer division with a floor of 1. Example: 21 becomes 5, and 3

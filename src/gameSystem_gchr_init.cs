@@ -377,7 +377,7 @@ public partial class gameSystem
 			if (move_type == 0)
 			{
 				app.worp_chr_idx = num;
-				app.gchr_flg[num] |= gameSystem.KEY_DIR_2;
+				app.gchr_flg[num] |= 16;
 				app.gchr_char_type[num] = 2;
 				app.gchr_move_type[num] = 1;
 			}
@@ -389,7 +389,7 @@ public partial class gameSystem
 				{
 					app.mst_chr_idx = num;
 				}
-				app.gchr_flg[num] |= gameSystem.KEY_DIR_2;
+				app.gchr_flg[num] |= 16;
 				app.gchr_char_type[num] = 2;
 				app.gchr_move_type[num] = 1;
 			}
@@ -399,7 +399,7 @@ public partial class gameSystem
 				{
 					app.obj_chr_idx = num;
 				}
-				app.gchr_flg[num] |= gameSystem.KEY_DIR_2;
+				app.gchr_flg[num] |= 16;
 				app.gchr_char_type[num] = 2;
 				app.gchr_move_type[num] = 1;
 			}
@@ -572,7 +572,7 @@ public partial class gameSystem
 
 	private bool gchr_chk_life(gameSystem.GameLib app, int num)
 	{
-		return (app.gchr_flg[num] & gameSystem.KEY_DIR_3) == 1;
+		return (app.gchr_flg[num] & 17) == 1;
 	}
 
 	private void gchr_Reset(gameSystem.GameLib app, int num)

@@ -127,10 +127,10 @@ public partial class gameSystem{
 			if(draw_type == 0)
 			{
 				// Type 0 reads three strings per entry, at list value *3, *3+1 and *3+2.
-				drawString_sub(app, draw_str_tbl[list[b_idx] * 3], i + KEY_DIR_10, j + 7, 8);
-				drawString_sub(app, draw_str_tbl[list[b_idx] * 3 + 1], i + KEY_DIR_10 + 400, j + 7, 9);
+				drawString_sub(app, draw_str_tbl[list[b_idx] * 3], i + 24, j + 7, 8);
+				drawString_sub(app, draw_str_tbl[list[b_idx] * 3 + 1], i + 24 + 400, j + 7, 9);
 				__setColor(app, 0x493324);
-				drawString_sub(app, draw_str_tbl[list[b_idx] * 3 + 2], i + KEY_DIR_10, j + KEY_DIR_ANA_ALL - 14, 0);
+				drawString_sub(app, draw_str_tbl[list[b_idx] * 3 + 2], i + 24, j + 50 - 14, 0);
 				__setColor(app, 0xffffff);
 
 			}
@@ -140,25 +140,25 @@ public partial class gameSystem{
 				// The value 9999 is the entry that removes a placement.
 				if(list[b_idx] == 9999)
 				{
-					drawString_sub(app, "配置を解除", x + 125, j + KEY_DIR_2, l | 1);
+					drawString_sub(app, "配置を解除", x + 125, j + 16, l | 1);
 				}
 				else
 				if(list[b_idx] > -1)
 				{
 					// Names longer than 11 characters use the smaller font, and the font is
 					// restored after.
-					if(draw_str_tbl[b_idx].Length <= 11)drawString_sub(app, draw_str_tbl[b_idx], i + 125, j + KEY_DIR_2, l | 1);
+					if(draw_str_tbl[b_idx].Length <= 11)drawString_sub(app, draw_str_tbl[b_idx], i + 125, j + 16, l | 1);
 					else
 					{
-						setFont(0, KEY_DIR_4);
-						drawString_sub(app, draw_str_tbl[b_idx], i + 125, j + KEY_DIR_2, l | 1);
-						setFont(0, KEY_DIR_6);
+						setFont(0, 18);
+						drawString_sub(app, draw_str_tbl[b_idx], i + 125, j + 16, l | 1);
+						setFont(0, 20);
 					}
 					if(draw_type == 10)
 					{
                         if (app.scr_hensu[409] == list[b_idx] || app.scr_hensu[410] == list[b_idx] || app.scr_hensu[411] == list[b_idx])
                         {
-							draw_ptn(app, 336, i + 14, j + KEY_DIR_2);
+							draw_ptn(app, 336, i + 14, j + 16);
 						}
 					}
                     // The price is looked up by list position, not by entry value.
@@ -171,7 +171,7 @@ public partial class gameSystem{
 				if(list[b_idx] == -1)
 				{
 					// A value of -1 is an entry not yet unlocked.
-					drawString_sub(app, "？？？？？？？？？", x + 125, j + KEY_DIR_2, l | 1);
+					drawString_sub(app, "？？？？？？？？？", x + 125, j + 16, l | 1);
 				}
 				else
 				{
@@ -190,15 +190,15 @@ public partial class gameSystem{
 							otomon_zukan_kasira = "｢未発見のエリア｣";
 						}
 
-                        setFont(0, KEY_DIR_4);
+                        setFont(0, 18);
                     }
 					else
 					{
 						otomon_zukan_kasira = string.Format("【{0}】",
 										otomon_zukan_kasira_str[list[b_idx] * -1 - 2]);
 					}
-					drawString_sub(app, otomon_zukan_kasira, x + 125, j + KEY_DIR_2, l | 1);
-					if(draw_type == 9)setFont(0, KEY_DIR_6);
+					drawString_sub(app, otomon_zukan_kasira, x + 125, j + 16, l | 1);
+					if(draw_type == 9)setFont(0, 20);
 				}
 			}
 		}
@@ -232,7 +232,7 @@ public partial class gameSystem{
 			{
 				if(now_sel != ret)
 				{
-					snd_req_sub(app, KEY_DIR_9, 1);
+					snd_req_sub(app, 23, 1);
 					now_sel = ret;
 				}
 				else
@@ -266,7 +266,7 @@ public partial class gameSystem{
 				ret = get_sc_key_idx(app.joyTrg & key_def_tbl[chk_key_str + cnt]) - chk_key_str;
 				if(now_sel != sel_sta + ret)
 				{
-					snd_req_sub(app, KEY_DIR_9, 1);
+					snd_req_sub(app, 23, 1);
 					now_sel = sel_sta + ret;
 
 				}
@@ -309,7 +309,7 @@ public partial class gameSystem{
 		short[] item_icon_list  =  dram_roll_icon_list[drag_id];
 		bool l_flg  =  clip_enable_flg;
 
-		setFont(0, KEY_DIR_14);
+		setFont(0, 28);
 
 		if(app.sys_save[63] != 0)draw_width = (int)100;
 
@@ -333,14 +333,14 @@ public partial class gameSystem{
 		// only the selected row.
 		if(dram_roll_move_flg[drag_id] == 0)
 		{
-			k = dram_roll_height[drag_id] * KEY_DIR_16 / 100;
+			k = dram_roll_height[drag_id] * 30 / 100;
 		
 			window_draw(app, win_x - 9, drag_win_wc - 0x4, dram_roll_width[drag_id] + (int)18, dram_roll_height[drag_id] + (int)8, 16, 11, 100);
 		
 		}
 		else
 		{
-			window_draw(app, win_x - 9, drag_win_wc - 4 + drag_key_area_ofy[drag_id] + drag_btn_select_idx[drag_id] * drag_btn_height[drag_id], dram_roll_width[drag_id] + (int)18, drag_btn_height[drag_id] + (int)8, KEY_DIR_2, 11, 100);
+			window_draw(app, win_x - 9, drag_win_wc - 4 + drag_key_area_ofy[drag_id] + drag_btn_select_idx[drag_id] * drag_btn_height[drag_id], dram_roll_width[drag_id] + (int)18, drag_btn_height[drag_id] + (int)8, 16, 11, 100);
 
 		}
 
@@ -399,29 +399,29 @@ public partial class gameSystem{
 				if(app.shop_item_list[b_idx] == 1)
 				{
 					__setColor(app, 0x949494);
-					lc = (int)(KEY_DIR_ANA_ALL);
+					lc = (int)(50);
 				}
 
 				string item_name   =   item_str[item_list[b_idx]];
 
                 int item_icon      =   item_icon_list[item_list[b_idx]];
-				drawString_sub(app, string.Empty + item_name, x + dram_roll_width[drag_id] / 2, btn_y + drag_btn_height[drag_id] / 2 - KEY_DIR_SC_DN, dstr_col);
-				draw_ptn_sub2(app, item_icon, x + KEY_DIR_16 - 5, btn_y + 5, 100, 100, 0, 100, lc, 0, 0, 0, 0, 0, 0);
+				drawString_sub(app, string.Empty + item_name, x + dram_roll_width[drag_id] / 2, btn_y + drag_btn_height[drag_id] / 2 - 13, dstr_col);
+				draw_ptn_sub2(app, item_icon, x + 30 - 5, btn_y + 5, 100, 100, 0, 100, lc, 0, 0, 0, 0, 0, 0);
 
 			}
 			else
 			if(draw_type == 3)
 			{
-				drawString_sub(app, string.Empty + item_str[b_idx], x + dram_roll_width[drag_id] / 2, btn_y + drag_btn_height[drag_id] / 2 - KEY_DIR_SC_DN, dstr_col);
+				drawString_sub(app, string.Empty + item_str[b_idx], x + dram_roll_width[drag_id] / 2, btn_y + drag_btn_height[drag_id] / 2 - 13, dstr_col);
 			}
 			else
 			if(draw_type == 4)
 			{
-				draw_kazu_str_sub(app, item_list[b_idx], 1, x + dram_roll_width[drag_id] / 2, btn_y + drag_btn_height[drag_id] / 2 - KEY_DIR_SC_DN, 1, dstr_col, KEY_DIR_5);
+				draw_kazu_str_sub(app, item_list[b_idx], 1, x + dram_roll_width[drag_id] / 2, btn_y + drag_btn_height[drag_id] / 2 - 13, 1, dstr_col, 19);
 			}
 			else
 			{
-				drawString_sub(app, string.Empty + item_str[b_idx], x + dram_roll_width[drag_id] / 2, btn_y + drag_btn_height[drag_id] / 2 - KEY_DIR_SC_DN, dstr_col);
+				drawString_sub(app, string.Empty + item_str[b_idx], x + dram_roll_width[drag_id] / 2, btn_y + drag_btn_height[drag_id] / 2 - 13, dstr_col);
 			}
 			
 		}
@@ -441,7 +441,7 @@ public partial class gameSystem{
 		k = (dram_roll_width[drag_id] + 2 - 61) * 65535 / 8;
 		l = (k * 100 + 58982) / 65535;
         draw_ptn_sub2(app, 205, win_x - 1, y + 3, l, 100, 0, 100, icade_col_par_get_sub(2, app.sysTim), 0, 0, 0, 0, 0, 0);
-		setFont(0, KEY_DIR_6);
+		setFont(0, 20);
 
  	}   
     private int dram_item_list_ctrl(GameLib app, int drag_id, long key)

@@ -54,37 +54,37 @@ public partial class gameSystem
 	return key_val;}
 	public void map_img_free(GameLib app)
 	{int i;
-	image_delete(app, KEY_DIR_17);
-	image_delete(app, KEY_DIR_30);
+	image_delete(app, 31);
+	image_delete(app, 44);
 	image_delete(app, 60);
-	// Images 8 and KEY_DIR_25 are loaded only when map_op_del_flg is false, so they are freed
+	// Images 8 and 39 are loaded only when map_op_del_flg is false, so they are freed
 	// under the same test.
 	if (!app.map_op_del_flg)
 	{		image_delete(app, 8);
-		image_delete(app, KEY_DIR_25);}
+		image_delete(app, 39);}
 	image_delete(app, 59);
-	image_delete(app, KEY_DIR_24);
-	if (app.gamPha == KEY_DIR_SC_DN)
+	image_delete(app, 38);
+	if (app.gamPha == 13)
 	{
 		app_image_delate(app);}
-	image_delete(app, KEY_DIR_21);
-	image_delete(app, KEY_DIR_22);
-	image_delete(app, KEY_DIR_MENU);
-	image_delete(app, KEY_DIR_ASTER);
-	if (app.gamPha == KEY_DIR_SC_DN || app.gamPha == KEY_DIR_27)
+	image_delete(app, 35);
+	image_delete(app, 36);
+	image_delete(app, 46);
+	image_delete(app, 47);
+	if (app.gamPha == 13 || app.gamPha == 41)
 	{		image_delete(app, 57);
 		image_delete(app, 58);
 		image_delete(app, 0);
-		image_delete(app, KEY_DIR_SC_UP);
+		image_delete(app, 12);
 		image_delete(app, 11);
-		image_delete(app, KEY_DIR_MOVE);
-		image_delete(app, KEY_DIR_ANA_ALL2);
-		image_delete(app, KEY_DIR_ANA_ALL);
-		image_delete(app, KEY_DIR_MAX);
-		if (app.gamPha == KEY_DIR_27)
+		image_delete(app, 49);
+		image_delete(app, 51);
+		image_delete(app, 50);
+		image_delete(app, 56);
+		if (app.gamPha == 41)
 		{			image_delete(app, 1);
 			image_delete(app, 2);
-			image_delete(app, KEY_DIR_13);}}
+			image_delete(app, 27);}}
 	// Clearing tex_tbl[199] drops the font atlas reference that map_img_set stored there.
 	for(i = 0; i < 1; i++)
 	{		Resources.UnloadAsset (tex_font_res[i]);
@@ -116,17 +116,17 @@ public partial class gameSystem
 	else
 	if (map_img_set_cnt == Glb.Def.IMG_MAP_SET_JYOU)
 	{
-		image_ptn_set_name_png(app, "set",KEY_DIR_17, sys00_ptn, 0, 5, KEY_ALL_WORK_IDX);
+		image_ptn_set_name_png(app, "set",31, sys00_ptn, 0, 5, 120);
 		if (app.sys_img_read == true)
-		{			image_ptn_set_name_png(app, "set",KEY_DIR_30, sys01_ptn, 399, 6, KEY_ALL_WORK_IDX);
-			image_ptn_set_name_png(app, "set",60, null, -1, KEY_DIR_9, KEY_ALL_WORK_IDX);
+		{			image_ptn_set_name_png(app, "set",44, sys01_ptn, 399, 6, 120);
+			image_ptn_set_name_png(app, "set",60, null, -1, 23, 120);
 			if (!app.map_op_del_flg)
-			{				image_ptn_set_name_png(app, "set1",KEY_DIR_25, null, -1, KEY_DIR_11, KEY_ALL_WORK_IDX);
-				image_ptn_set_name_png(app, "set",8, null, -1, KEY_DIR_SC_UP, KEY_ALL_WORK_IDX);}
+			{				image_ptn_set_name_png(app, "set1",39, null, -1, 25, 120);
+				image_ptn_set_name_png(app, "set",8, null, -1, 12, 120);}
 			if (!ad_disable_chk())
-			{				image_ptn_set_name_png(app, "set",59, sys06_ptn, 646, KEY_DIR_8, KEY_ALL_WORK_IDX);
-				image_ptn_set_name_png(app, "set",KEY_DIR_24, null, -1, 9, KEY_ALL_WORK_IDX);}}
-		if (app.gamPha == KEY_DIR_SC_DN)
+			{				image_ptn_set_name_png(app, "set",59, sys06_ptn, 646, 22, 120);
+				image_ptn_set_name_png(app, "set",38, null, -1, 9, 120);}}
+		if (app.gamPha == 13)
 		{
 			app_image_load();}
 		menu_bup_img_set(app);
@@ -135,15 +135,15 @@ public partial class gameSystem
 	else
 	if (map_img_set_cnt == Glb.Def.IMG_MAP_SET_HIJYOU)
 	{
-		if (app.gamPha == KEY_DIR_SC_DN || app.gamPha == KEY_DIR_27)
+		if (app.gamPha == 13 || app.gamPha == 41)
 		{			map_chr_img_set(app, app.scr_hensu[460]);
 			if (app.kakin_img_read == true)
-			{				image_ptn_set_name_png(app, "set",57, sys04_ptn, 629, KEY_DIR_6, KEY_ALL_WORK_IDX);
-				image_ptn_set_name_png(app, "set",58, sys05_ptn, 632, KEY_DIR_7, KEY_ALL_WORK_IDX);}
+			{				image_ptn_set_name_png(app, "set",57, sys04_ptn, 629, 20, 120);
+				image_ptn_set_name_png(app, "set",58, sys05_ptn, 632, 21, 120);}
 		// These lines are still inside the gamPha check; only the font choice depends on the sign
 		// of scr_hensu[460].
 		if (app.scr_hensu[460] <= 0)
-			char_font_set(app, KEY_DIR_18);
+			char_font_set(app, 32);
 		else
 			char_font_set(app, USER_KEY_BUTTON_MAX);
 				gctrl_map_png_set(app, app.scr_hensu[460], app.scr_hensu[461]);}
@@ -180,8 +180,8 @@ ret_s = 1;}
 	{
 		shared_data.key_spr_not_draw = 0;
 		__setColor(app, 0xffffff);
-		if(japan) drawString_sub(app, "iCade 設定", screen_width/2, KEY_DIR_10, 1);
-		else drawString_sub(app, "iCade Setting", screen_width/2, KEY_DIR_10, 1);
+		if(japan) drawString_sub(app, "iCade 設定", screen_width/2, 24, 1);
+		else drawString_sub(app, "iCade Setting", screen_width/2, 24, 1);
 		
 		int i, j, jmax, k;
 		int x = 176;
@@ -217,7 +217,7 @@ ret_s = 1;}
 			
 			if (app.selOption != shared_data._selNum)
 			{				sel_opt_num_init = 2;
-				snd_req_sub(app, KEY_DIR_9, 1);}}
+				snd_req_sub(app, 23, 1);}}
 		
 		
 		app.selOption = shared_data._selNum;
@@ -285,7 +285,7 @@ ret_s = 1;}
 				switch (icade_opt_typ_tbl[i])
 				{				case 0:		// 枠
 					x = x_offset + 300 + 128 * k;
-					y = y_offset - KEY_DIR_2;
+					y = y_offset - 16;
 					w = 100;
 					h = 60;
 					
@@ -319,7 +319,7 @@ ret_s = 1;}
 					
 				case 1:		// 枠
 					x = x_offset + 300;
-					y = y_offset - KEY_DIR_2;
+					y = y_offset - 16;
 					w = 100 + 128;
 					h = 60;
 					
@@ -345,11 +345,11 @@ ret_s = 1;}
 				j++;}
 			
 			y_offset += dy;}
-			menu_ckpt_item_draw(app, 0, 8, KEY_DIR_4, 2, 0, 8);
+			menu_ckpt_item_draw(app, 0, 8, 18, 2, 0, 8);
 if (((app.joyTrg & _KEY_DIR_SOFT1) !=0))
-		{			snd_req_sub(app, KEY_DIR_10, 1);
+		{			snd_req_sub(app, 24, 1);
 			app.selOption = app.selOpt = 0;
-			app.gamPha = KEY_DIR_3;
+			app.gamPha = 17;
 			// On leaving, icade_active follows the first setting, sys_save[101].
 			if (app.sys_save[off] != 0)
 			{				icade_active = true;}
@@ -419,11 +419,11 @@ if (((app.joyTrg & _KEY_DIR_SOFT1) !=0))
 		DateTime ueki_time;
 		TimeSpan time;
 		now_time = DateTime.UtcNow;
-		// Only plots in state 1 with a stage of at least KEY_DIR_11 are checked. A start time in
+		// Only plots in state 1 with a stage of at least 25 are checked. A start time in
 		// the future is reset to now.
 		for (i=0 ; i<6 ; i++)
 		{			if (app.scr_hensu[3690 + i] == 1 &&
-				app.scr_hensu[3696 + i] >= KEY_DIR_11)
+				app.scr_hensu[3696 + i] >= 25)
 			{				ueki_time = new DateTime(
 					app.scr_hensu[3714 + i],
 					app.scr_hensu[3720 + i],
@@ -692,7 +692,7 @@ if (((app.joyTrg & _KEY_DIR_SOFT1) !=0))
 	src_x = src_y = 0;
 	map_szx = app.map_haba;
 	count = idx;
-	set_cnt = KEY_DIR_ANA_ALL;
+	set_cnt = 50;
 
 	// The tile sheet is map_haba tiles wide, with 60 px per tile. idx 25 with map_haba 10 reads
 	// from (300,120).
@@ -720,7 +720,7 @@ if (((app.joyTrg & _KEY_DIR_SOFT1) !=0))
 	src_x = src_y = 0;
 	map_szx = app.map_haba;
 	count = idx;
-	set_cnt = KEY_DIR_ANA_ALL;
+	set_cnt = 50;
 
 	set_ofsx = src_x + count % map_szx * 60;
 	set_ofsy = src_y + count / map_szx * 60;
@@ -755,7 +755,7 @@ if (((app.joyTrg & _KEY_DIR_SOFT1) !=0))
 	src_x = src_y = 0;
 	map_szx = app.map_haba;
 	count = idx;
-	set_cnt = KEY_DIR_ANA_ALL2;
+	set_cnt = 51;
 
 	set_ofsx = src_x + count % map_szx * 60;
 	set_ofsy = src_y + count / map_szx * 60;
@@ -792,7 +792,7 @@ if (((app.joyTrg & _KEY_DIR_SOFT1) !=0))
 	chr_haba = (chr_ptn[i + 3] & 0x00ff) * 2;
 	return chr_haba;}
 	/// <summary>
-	/// The flat index adds up the place counts of earlier maps, at most KEY_DIR_18 of them, then
+	/// The flat index adds up the place counts of earlier maps, at most 32 of them, then
 	/// adds pla_no.
 	/// </summary>
 	int gctrl_map_idx_get(GameLib app, int map_no,int pla_no)
@@ -800,7 +800,7 @@ if (((app.joyTrg & _KEY_DIR_SOFT1) !=0))
 		int i;
 		int tbl_idx;
 				tbl_idx = 0;
-				for (i=0 ; i<map_no && i<KEY_DIR_18 ; i++)
+				for (i=0 ; i<map_no && i<32 ; i++)
 				{
 					tbl_idx += map_pla_cnt_tbl[i];
 				}
@@ -823,7 +823,7 @@ if (((app.joyTrg & _KEY_DIR_SOFT1) !=0))
 				if (res > 0)
 				{
 					app.scr_stop_cnt = app.any_buff[0];
-					if (app.scr_stop_cnt <= KEY_DIR_ANA_ALL)
+					if (app.scr_stop_cnt <= 50)
 					{
 						dat_idx = 1;
 												for (i=0 ; i<app.scr_stop_cnt ; i++)
@@ -909,9 +909,9 @@ if (((app.joyTrg & _KEY_DIR_SOFT1) !=0))
 		int h;
 		int h1,x = 0,y = 0;
 			h = 0;
-				// The read is tried up to KEY_DIR_ANA_ALL times. If every try fails, x and y stay
+				// The read is tried up to 50 times. If every try fails, x and y stay
 				// 0 and no heights are written.
-				while (res == 0 && k < KEY_DIR_ANA_ALL)
+				while (res == 0 && k < 50)
 				{
 					tbl_idx = gctrl_map_idx_get(app, map_no,pla_no);
 					res = map_data_read(app, 7, tbl_idx, app.any_buff);
@@ -957,7 +957,7 @@ if (((app.joyTrg & _KEY_DIR_SOFT1) !=0))
 	int off;
 	int tbl_idx;
 		res = k = off = 0;
-			while (res == 0 && k < KEY_DIR_ANA_ALL)
+			while (res == 0 && k < 50)
 			{
 				tbl_idx = gctrl_map_idx_get(app, map_no,pla_no);
 

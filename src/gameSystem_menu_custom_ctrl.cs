@@ -129,7 +129,7 @@ public partial class gameSystem {
 			if( j == 0 ){
 				// Page count rounded up, e.g. 13 entries give 3 pages.
 				j = page_window_touch_ctrl( app, 480, 174,
-					KEY_DIR_14, KEY_DIR_22, (app.have_item_list_max + 6 - 1) / 6, app.itemIdxSta / 6 );
+					28, 36, (app.have_item_list_max + 6 - 1) / 6, app.itemIdxSta / 6 );
 
 				if( j > 0 ){
 				
@@ -377,7 +377,7 @@ public partial class gameSystem {
 				j = menu_flick_chk( app, app.menu_idx_start, i );
 				if( j == 0 ){
 					j = page_window_touch_ctrl( app, 480, 174,
-						KEY_DIR_14, KEY_DIR_22, (app.mnuMax + 6 - 1) / 6, app.menu_idx_start / 6 );
+						28, 36, (app.mnuMax + 6 - 1) / 6, app.menu_idx_start / 6 );
 
 					if( j > 0 ){
 					
@@ -714,7 +714,7 @@ public partial class gameSystem {
 				j = menu_flick_chk( app, app.menu_idx_start, i );
 				if( j == 0 ){
 					j = page_window_touch_ctrl( app, 480, 174,
-						KEY_DIR_14, KEY_DIR_22, (app.mnuMax + 6 - 1) / 6, app.menu_idx_start / 6 );
+						28, 36, (app.mnuMax + 6 - 1) / 6, app.menu_idx_start / 6 );
 
 					if( j > 0 ){
 					

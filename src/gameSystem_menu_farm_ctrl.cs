@@ -31,7 +31,7 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 				}
 				if( ((app.joyTrg & gameSystem._KEY_DIR_SELECT)!=0) || kidoku_flg==1 )
 				{
-					snd_req_sub(app,gameSystem.KEY_DIR_10,1);
+					snd_req_sub(app,24,1);
 			        if(app.scr_hensu[1]>=(int)sisetu_kaihou_jyouken[app.selOdr])
 			        {
 						app.selOpt=1;
@@ -43,7 +43,7 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 				}
 				else if( (app.joyCnt & (1L<<(7)))!=0 )		///* カーソル左／↑ */
 				{
-	                snd_req_sub(app,gameSystem.KEY_DIR_9,1);
+	                snd_req_sub(app,23,1);
 					app.selOdr--;
 					if(app.selOdr<0)
 					{
@@ -52,7 +52,7 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 				}
 				else if( (app.joyCnt & (1L<<(6)))!=0 )		///* カーソル右／↓ */
 				{
-	                snd_req_sub(app,gameSystem.KEY_DIR_9,1);
+	                snd_req_sub(app,23,1);
 					app.selOdr++;
 					if(app.selOdr>2)
 					{
@@ -65,12 +65,12 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 				if( ((app.joyCnt & (gameSystem._KEY_DIR_SELECT|gameSystem.DEF_KEY_MOVE))==0) && ((app.joyOldOffTrg & ((1L<<(27))|(1L<<(28))))!=0))
 				{
 					w1=app.selAsk;
-					app.selAsk=(short)(get_sc_key_idx( (long)(app.joyOldOffTrg & ((1L<<(27))|(1L<<(28)))) )-gameSystem.KEY_DIR_SC_DN);
+					app.selAsk=(short)(get_sc_key_idx( (long)(app.joyOldOffTrg & ((1L<<(27))|(1L<<(28)))) )-13);
 					kidoku_flg=1;
 				}
 				if( ( (app.joyTrg & gameSystem._KEY_DIR_SELECT)!=0) || kidoku_flg==1 )
 				{
-					snd_req_sub(app,gameSystem.KEY_DIR_10,1);
+					snd_req_sub(app,24,1);
 					app.selOpt=0;
 					if(app.selAsk!=0)
 					{
@@ -101,7 +101,7 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 				}
 				else if( (app.joyCnt & ((1L<<(7))|(1L<<(6))))!=0 )		///* カーソル左右／↑↓ */
 				{
-	                snd_req_sub(app,gameSystem.KEY_DIR_9,1);
+	                snd_req_sub(app,23,1);
 					// Toggles between 0 and 1.
 					app.selAsk=(short)(((app.selAsk+1))&0x01);
 				}
@@ -126,7 +126,7 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 							{
 												/* アイテムＬｉｓｔ(キー武器も処理) */
 								dialog(app,gameSystem.item_nam_tbl[app.scr_hensu[3702+app.selCurPos]]+"\u3000を収穫した！");
-								add_have_wep_item(app,(short)app.scr_hensu[3702+app.selCurPos],0,new short[]{0,KEY_DIR_7,KEY_DIR_16});
+								add_have_wep_item(app,(short)app.scr_hensu[3702+app.selCurPos],0,new short[]{0,21,30});
 								app.scr_hensu[3696+app.selCurPos]=0;
 								Update_Counter(app,(int)Def.INFO_ITEM,1);
 								Update_Counter(app,(int)Def.INFO_SYUUKAKUKAI,1);
@@ -160,7 +160,7 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 							}
 							// Plot IDs are stored one-based so that 0 can mean empty. The
 							// companion data is therefore indexed by ID-1.
-							otomo_exp_dat_set2(app,app.scr_hensu[3696+app.selCurPos]-1,gameSystem.KEY_DIR_16);	/* レベルアップ処理 */
+							otomo_exp_dat_set2(app,app.scr_hensu[3696+app.selCurPos]-1,30);	/* レベルアップ処理 */
 							app.scr_hensu[3696+app.selCurPos]=0;	/* ID */
 							analytics_send_idx(app,79,1L);
 						}
@@ -182,13 +182,13 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 					}
 					else
 					{
-		                snd_req_sub(app,gameSystem.KEY_DIR_9,1);
+		                snd_req_sub(app,23,1);
 						sel_ctrl_sub_init(app,2,app.selCurPos,6,3,1);
 					}
 				}
 				if( ((app.joyTrg & gameSystem._KEY_DIR_SELECT)!=0) || kidoku_flg==1 )
 				{
-					snd_req_sub(app,gameSystem.KEY_DIR_10,1);
+					snd_req_sub(app,24,1);
 					if(app.selSys!=0)
 					{
 						app.selSys=0;
@@ -198,7 +198,7 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 						
 					else if( (app.selPos!=0) && (app.sys_save[129+app.selCurPos]==0) )
 					{
-						if( (app.scr_hensu[3690+app.selCurPos]==1) && (app.scr_hensu[3696+app.selCurPos]>=KEY_DIR_11) )
+						if( (app.scr_hensu[3690+app.selCurPos]==1) && (app.scr_hensu[3696+app.selCurPos]>=25) )
 						{
 							k=ueki_time_get(app,app.selCurPos,0);
 							w1=ueki_time_get(app,app.selCurPos,1);
@@ -273,7 +273,7 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 						}
 						else if(app.scr_hensu[3690+app.selCurPos]==1)  /**< 畑 */
 						{
-							if(app.scr_hensu[3696+app.selCurPos]>=KEY_DIR_11)
+							if(app.scr_hensu[3696+app.selCurPos]>=25)
 							{
 								k=ueki_time_get(app,app.selCurPos,0);
 								w1=ueki_time_get(app,app.selCurPos,1);
@@ -331,7 +331,7 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 								}
 								else
 								{
-									if(app.scr_hensu[3696+app.selCurPos]>=KEY_DIR_11)
+									if(app.scr_hensu[3696+app.selCurPos]>=25)
 									{
 				                        if( get_have_item_num(app,343,1)>= wk )
 				                        {
@@ -352,14 +352,14 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 							else
 							{							
 								// selOpt 3 with genCnt=1 routes the next frames to the seed-list
-								// branch. Only seeds KEY_DIR_11 to KEY_DIR_18 with stock above
+								// branch. Only seeds 25 to 32 with stock above
 								// zero are listed.
 								app.selOpt=3;				/* 種を選択してくる */
 								app.genCnt=1;
 								app.itemIdx=0;
 								app.itemIdxSta=0;
 								app.have_item_list_max=0;
-								for(j=KEY_DIR_11;j<=KEY_DIR_18;j++)
+								for(j=25;j<=32;j++)
 								{
 				                	if( app.scr_flg[720+j] >0 ){
 										app.have_item_list[app.have_item_list_max]=(short)j;
@@ -475,7 +475,7 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 					app.selPos=(short)(get_sc_key_idx( (long)(app.joyOldOffTrg & ((1L<<(gameSystem.KEY_DIR_10))|(1L<<(gameSystem.KEY_DIR_11)))) )-10);
 					if(w1!=app.selPos)
 					{
-		                snd_req_sub(app,gameSystem.KEY_DIR_9,1);
+		                snd_req_sub(app,23,1);
 						app.selCurPos=0;
 						sel_ctrl_sub_init(app,2,app.selCurPos,6,3,1);
 					}
@@ -487,7 +487,7 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 						// for the tab row.
 						if( ( ((app.selCurPos/3)==0) && ((app.joyCnt & (1L<<(0)))!=0) )||( ((app.selCurPos/3)==1) && ((app.joyCnt & (1L<<(3)))   !=0) ) )
 						{
-							snd_req_sub(app,gameSystem.KEY_DIR_9,1);
+							snd_req_sub(app,23,1);
 							app.selSys=1;
 						}
 						else{
@@ -497,11 +497,11 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 					else{
 						if( (app.joyCnt & ((1L<<(7))|(1L<<(6))))!=0 )
 						{
-		                    snd_req_sub(app,gameSystem.KEY_DIR_9,1);
+		                    snd_req_sub(app,23,1);
 							app.selPos=( short )(((app.selPos+1))&0x01);
 						}
 						else{
-		                    snd_req_sub(app,gameSystem.KEY_DIR_9,1);
+		                    snd_req_sub(app,23,1);
 							app.selSys=0;
 							if((app.joyCnt & (1L<<(0)))!=0)
 							{
@@ -524,13 +524,13 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 				kidoku_flg=0;
 				if( ((app.joyCnt & (gameSystem._KEY_DIR_SELECT|gameSystem.DEF_KEY_MOVE))==0) && (( app.joyOldOffTrg & ((1L<<(26))|(1L<<(27))|(1L<<(28))))!=0 ) )
 				{
-					i=(int)get_sc_key_idx( (long)(app.joyOldOffTrg & ((1L<<(26))|(1L<<(27))|(1L<<(28)))) )-gameSystem.KEY_DIR_SC_UP;
+					i=(int)get_sc_key_idx( (long)(app.joyOldOffTrg & ((1L<<(26))|(1L<<(27))|(1L<<(28)))) )-12;
 					if(app.selAsk!=i)
 					{
                         app.selAsk=(short)i;
 						if(touch_mode==0)
 						{
-		                    snd_req_sub(app,gameSystem.KEY_DIR_9,1);
+		                    snd_req_sub(app,23,1);
 						}
 						else
 						{
@@ -547,7 +547,7 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 				{
 					if( ( ( app.joyTrg & gameSystem._KEY_DIR_SELECT)!=0) || ( kidoku_flg==1 ) )
 					{
-	                    snd_req_sub(app,gameSystem.KEY_DIR_10,1);
+	                    snd_req_sub(app,24,1);
 						// Option 1 shows the item this companion collects and option 2 opens the
 						// index. Both, like option 0, close the menu by clearing genCnt.
 						if(app.selAsk==1)
@@ -574,13 +574,13 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 				}
 				else if( (app.joyCnt & (1L<<(7)))!=0 )		///* カーソル左／↑ */
 				{
-	                snd_req_sub(app,gameSystem.KEY_DIR_9,1);
+	                snd_req_sub(app,23,1);
 					app.selAsk--;
 					if(app.selAsk<0) app.selAsk=2;
 				}
 				else if( (app.joyCnt & (1L<<(6)))!=0 )		///* カーソル右／↓ */
 				{
-	                snd_req_sub(app,gameSystem.KEY_DIR_9,1);
+	                snd_req_sub(app,23,1);
 					app.selAsk++;
 					if(app.selAsk>=3) app.selAsk=0;
 				}
@@ -594,7 +594,7 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 					w1=(int)get_sc_key_idx((long)(app.joyOldOffTrg&0x00FFC000L));
 					if(app.itemIdx!=w1)
 					{
-		                snd_req_sub(app,gameSystem.KEY_DIR_9,1);
+		                snd_req_sub(app,23,1);
 						app.itemIdx=w1;
 					}
 					else
@@ -607,7 +607,7 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 					// Confirm does nothing when no seeds are owned.
 					if(app.have_item_list_max>0)
 					{
-						snd_req_sub(app,gameSystem.KEY_DIR_10,1);
+						snd_req_sub(app,24,1);
 						app.selOpt=4;
 						app.selAsk=1;
 						app.selOdr=0;
@@ -637,7 +637,7 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 						}
 						if(w1!=app.itemIdx && app.have_item_list_max>0)
 						{
-							snd_req_sub(app,gameSystem.KEY_DIR_9,1);
+							snd_req_sub(app,23,1);
 						}
 					}
 				}
@@ -656,13 +656,13 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 					{
 						// The two confirm buttons map to selOdr 0 and 1. 0 cancels, 1 carries out
 						// the pending action.
-						w1=(int)get_sc_key_idx( (long)(app.joyOldOffTrg & ((1L<<(29))|(1L<<(30)))) )-gameSystem.KEY_DIR_1;
+						w1=(int)get_sc_key_idx( (long)(app.joyOldOffTrg & ((1L<<(29))|(1L<<(30)))) )-15;
 						if(app.selOdr!=w1)
 						{
 							app.selOdr=(short)w1;
 							if(touch_mode==0)
 							{
-								snd_req_sub(app,gameSystem.KEY_DIR_9,1);
+								snd_req_sub(app,23,1);
 							}
 							else
 							{
@@ -687,7 +687,7 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 			{
 				if( ( (app.joyTrg & gameSystem._KEY_DIR_SELECT)!=0) || kidoku_flg ==1 )
 				{
-					snd_req_sub(app,gameSystem.KEY_DIR_10,1);
+					snd_req_sub(app,24,1);
 					if(app.selAsk==1)
 					{
 						if(app.selOdr==0)
@@ -729,8 +729,8 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 							// gives 2 (10%), 96 to 99 gives 3 (4%). Since the roll is always below
 							// 100, the loop always breaks with j from 0 to 3.
 							int[] har_num ={70,86,96,100};
-							// Rows are seed tiers: seeds below KEY_DIR_16, seed KEY_DIR_16, and
-							// seeds from KEY_DIR_17 up. For example, a tier-0 seed rolling j=3
+							// Rows are seed tiers: seeds below 30, seed 30, and
+							// seeds from 31 up. For example, a tier-0 seed rolling j=3
 							// yields 10, or 15 while holding both bonus items.
 							short[,] sel_item_num={{3,4,5,10},{2,3,4,8},{1,2,3,6}};
 							app.mnuFlg &=(~0x20000000);/* extend reset */
@@ -744,14 +744,14 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 							app.scr_hensu[3696+app.selCurPos]=(short)app.have_item_list[app.itemIdx];
 							// The harvest item is offset from the seed. With KEY_DIR_11=25 and
 							// KEY_DIR_19=33, seed 27 yields item 35.
-							app.scr_hensu[3702+app.selCurPos]=(short)(KEY_DIR_19+(app.have_item_list[app.itemIdx]-KEY_DIR_11));
+							app.scr_hensu[3702+app.selCurPos]=(short)(33+(app.have_item_list[app.itemIdx]-25));
 				            i=srnd(app)%100;
 				            for(j=0;j<4;j++)
 				            {
 				                if(i<har_num[j])
 				                    break;
 				            }
-				            if(app.have_item_list[app.itemIdx]<KEY_DIR_16)
+				            if(app.have_item_list[app.itemIdx]<30)
 				            {
 								app.scr_hensu[3708+app.selCurPos]=(short)sel_item_num[0,j];
 								if(get_have_item_num(app,358,1)>0)	/* 豊作のお札 */
@@ -763,7 +763,7 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 									app.scr_hensu[3708+app.selCurPos]+=3;
 								}
 				            }
-				            else if(app.have_item_list[app.itemIdx]<KEY_DIR_17)
+				            else if(app.have_item_list[app.itemIdx]<31)
 				            {
 								app.scr_hensu[3708+app.selCurPos]=(short)sel_item_num[1,j];
 								if(get_have_item_num(app,359,1)>0)
@@ -807,7 +807,7 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 			}
 			else if( ( (app.joyCnt & ((1L<<(7))|(1L<<(6))))!=0 ) && app.selAsk==1 )		///* カーソル左右／↑↓ */
 			{
-                snd_req_sub(app,gameSystem.KEY_DIR_9,1);
+                snd_req_sub(app,23,1);
 				// Toggles between 0 and 1.
 				app.selOdr=(short)(((app.selOdr+1))&0x01);
 			}

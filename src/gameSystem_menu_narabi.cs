@@ -55,7 +55,7 @@ public partial class gameSystem
 				app.selOdr = 0;
 			} else if((app.joyTrg & (7L << 26)) != 0) {
 				// テンキー: 選択
-				pos = (get_sc_key_idx(app.joyTrg & (7L << 26)) - KEY_DIR_SC_UP);
+				pos = (get_sc_key_idx(app.joyTrg & (7L << 26)) - 12);
 				k = app.selAsk;
 				app.selOdr = 1;
 				app.selAsk = (short)pos;
@@ -70,7 +70,7 @@ public partial class gameSystem
 		}
 
 		if((app.joyTrg & _KEY_DIR_SELECT) != 0 || (update != 0)) {
-			snd_req_sub(app, KEY_DIR_10, 1);
+			snd_req_sub(app, 24, 1);
 			if(app.selOdr != 0) {
 				// On the support panel only a held familiar can be placed; a held member with id
 				// below 5 is refused and the hold is dropped.
@@ -229,7 +229,7 @@ public partial class gameSystem
 			// Stepping left of the first line hands the cursor to the option row.
 			pos = app.selPos % 3 - 1;// 左のユニットへ
 			if(pos < 0) {
-				snd_req_sub(app, KEY_DIR_9, 1);
+				snd_req_sub(app, 23, 1);
 				app.selOptSta = 0;
 				app.selOpt = 0;
 			} else {
@@ -251,7 +251,7 @@ public partial class gameSystem
 				}
 				
 				if(app.character_max > 1) {
-					snd_req_sub(app, KEY_DIR_9, 1);
+					snd_req_sub(app, 23, 1);
 				}
 			}
 		} else if((app.joyTrg & 8) != 0) {// ↓
@@ -264,7 +264,7 @@ public partial class gameSystem
 			pos = app.selPos % 3 + 1;// 右のユニットへ
 			if(app.selCurPos >= 0) {
 				if(pos >= ch_count) {
-					snd_req_sub(app, KEY_DIR_9, 1);
+					snd_req_sub(app, 23, 1);
 					app.selOptSta = 0;
 					app.selOpt = 0;
 				} else {
@@ -283,14 +283,14 @@ public partial class gameSystem
 					}
 					
 					if(app.character_max > 1) {
-						snd_req_sub(app, KEY_DIR_9, 1);
+						snd_req_sub(app, 23, 1);
 					}
 				}
 			} else {
 				// Without a hold the cursor also leaves when the next slot index reaches
 				// character_max.
 				if(pos >= ch_count || app.selPos + 1 >= app.character_max) {
-					snd_req_sub(app, KEY_DIR_9, 1);
+					snd_req_sub(app, 23, 1);
 					app.selOptSta = 0;
 					app.selOpt = 0;
 				} else {
@@ -311,7 +311,7 @@ public partial class gameSystem
 					}
 					
 					if(app.character_max > 1) {
-						snd_req_sub(app, KEY_DIR_9, 1);
+						snd_req_sub(app, 23, 1);
 					}
 				}
 			}
@@ -366,12 +366,12 @@ public partial class gameSystem
 					app.selPos = (short)(narabi_key_pos_tbl[app.selPosIdxY, app.selPosIdxX] / 2);
 					app.selSubPos = (short)(narabi_key_pos_tbl[app.selPosIdxY, app.selPosIdxX] & 1);
 				}
-				snd_req_sub(app, KEY_DIR_9, 1);
+				snd_req_sub(app, 23, 1);
 			} else {
 				if(app.scr_hensu[2] >= 85 && leader_num_get(app) == 3) {
 					if(app.selPos < 3) {
 						if(app.selOdr == 0 && ((app.joyTrg & (1 << 7)) != 0)) {
-							snd_req_sub(app, KEY_DIR_9, 1);
+							snd_req_sub(app, 23, 1);
 							app.selPos = 0;
 							app.selOdr = 1;
 							// The support slot takes its column from the member in slot 0.
@@ -385,11 +385,11 @@ public partial class gameSystem
 								}
 							}
 							app.selOdr = 0;
-							snd_req_sub(app, KEY_DIR_9, 1);
+							snd_req_sub(app, 23, 1);
 						}
 					} else {
 						if(app.selOdr == 0 && ((app.joyTrg & (1 << 6)) != 0)) {
-							snd_req_sub(app, KEY_DIR_9, 1);
+							snd_req_sub(app, 23, 1);
 							app.selPos = 0;
 							app.selOdr = 1;
 							app.selSubPos = app.scr_hensu[699 + app.scr_hensu[1211 + 0]];// 使い魔は１行目固定
@@ -400,7 +400,7 @@ public partial class gameSystem
 								app.selPos -= 3;
 							}
 							app.selOdr = 0;
-							snd_req_sub(app, KEY_DIR_9, 1);
+							snd_req_sub(app, 23, 1);
 						}
 					}
 				} else {
@@ -408,7 +408,7 @@ public partial class gameSystem
 						// Without the support panel, left and right only toggle between first and
 						// second row, and only while sub_num_get is above zero.
 						if(sub_num_get(app) > 0) {
-							snd_req_sub(app, KEY_DIR_9, 1);
+							snd_req_sub(app, 23, 1);
 							if(app.selPos < 3) {
 								app.selPos += 3;// 左キー押した時にユニットを下げる
 							} else {
@@ -417,7 +417,7 @@ public partial class gameSystem
 						}
 					} else if((app.joyTrg & (1 << 6)) != 0) {// →
 						if(sub_num_get(app) > 0) {
-							snd_req_sub(app, KEY_DIR_9, 1);
+							snd_req_sub(app, 23, 1);
 							if(app.selPos < 3) {
 								app.selPos += 3;// 右キー押した時にユニットを下げる
 							} else {
@@ -468,7 +468,7 @@ public partial class gameSystem
 		}
 
 		// 画面下の下ユニットウィンドウを表示
-		frm2 = KEY_DIR_2;
+		frm2 = 16;
 		pos = 280;
 		window_draw(app, 30, 130 + 24, 258, 100, 2048, 1, 100);
 		window_draw(app, 30, 258, 258, 100, 2048, 1, 100);

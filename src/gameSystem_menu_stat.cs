@@ -91,7 +91,7 @@ public partial class gameSystem
                 else if ((app.joyTrg & 1) != 0
                     || (app.joyTrg & 8) != 0)
                 {
-                    snd_req_sub(app, gameSystem.KEY_DIR_9, 1);
+                    snd_req_sub(app, 23, 1);
                     app.selOptSta = 1;
                     app.selSys = 0;
                     sel_ctrl_init(app, 0, app.selSys, 1);
@@ -102,7 +102,7 @@ public partial class gameSystem
                 // state together.
                 if ((sbyte)show_chr_pre != app.show_chr)
                 {
-                    snd_req_sub(app, gameSystem.KEY_DIR_9, 1);
+                    snd_req_sub(app, 23, 1);
                     b = app.scr_hensu[430 + app.show_chr];
                     app.selOpt = 0;
 
@@ -115,7 +115,7 @@ public partial class gameSystem
             else if ((app.joyTrg & gameSystem._KEY_DIR_SELECT) != 0
                 || c == 1)
             {
-                snd_req_sub(app, gameSystem.KEY_DIR_10, 1);
+                snd_req_sub(app, 24, 1);
                 menu_stat_skill_init(app);
                 d = 1;
             }
@@ -126,7 +126,7 @@ public partial class gameSystem
 
                 if (((app.joyTrg & 1) != 0) || ((app.joyTrg & 8) != 0))
                 {
-                    snd_req_sub(app, gameSystem.KEY_DIR_9, 1);
+                    snd_req_sub(app, 23, 1);
                     app.selOptSta = 0;
                 }
             }
@@ -155,7 +155,7 @@ public partial class gameSystem
         if ((d == 1
                 && app.scr_hensu[2] >= 85
                 && app.scr_hensu[460] != 1
-                && app.scr_hensu[460] != KEY_DIR_17))
+                && app.scr_hensu[460] != 31))
         {
             u = 1309;
         }
@@ -164,7 +164,7 @@ public partial class gameSystem
 
         shared_data.alpha_mode = 3;
         fillRectGradationRGB(
-            gameSystem.KEY_DIR_SC_DN,
+            13,
             14,
             700,
             612,
@@ -216,8 +216,8 @@ public partial class gameSystem
             // different sizes line up.
             menu_bup_draw(
                 app,
-                (946 - get_ptn_width(app, u + KEY_DIR_ANA_ALL4)),
-                (626 - get_ptn_height(app, u + KEY_DIR_ANA_ALL4)),
+                (946 - get_ptn_width(app, u + 53)),
+                (626 - get_ptn_height(app, u + 53)),
                 d,
                 app.genFlg,
                 a,
@@ -231,7 +231,7 @@ public partial class gameSystem
 
         if (a == app.selSys
             && app.selOptSta != 0
-            && app.sys_save[KEY_DIR_17] != 0)
+            && app.sys_save[31] != 0)
         {
             b = icade_col_par_get();
             c = 1;
@@ -276,14 +276,14 @@ public partial class gameSystem
         a = 0;
         while (a < app.player_max)
         {
-            // Tabs are 110 pixels apart. The first one moves left by KEY_DIR_ALL for each extra
+            // Tabs are 110 pixels apart. The first one moves left by 55 for each extra
             // party member, so with a single member it sits at x 183.
-            c = (183 - ((app.player_max - 1) * KEY_DIR_ALL) + (a * 110));
+            c = (183 - ((app.player_max - 1) * 55) + (a * 110));
             b = 0;
 
             if (a == app.show_chr
                 && app.selOptSta == 0
-                && app.sys_save[KEY_DIR_17] != 0)
+                && app.sys_save[31] != 0)
             {
                 b = 2;
             }
@@ -321,10 +321,10 @@ public partial class gameSystem
             h = (h + (960 * (l * o)) - 496);
             i = g;
 
-            setFont(0, gameSystem.KEY_DIR_8);
+            setFont(0, 22);
             __setColor(app, 16777215);
             setShadowColor(app, 0);
-            drawString_sub(app, get_chr_name(app, d), (h + 710), (i + KEY_DIR_20), 9);
+            drawString_sub(app, get_chr_name(app, d), (h + 710), (i + 34), 9);
 
             if (d != 3)
             {
@@ -332,11 +332,11 @@ public partial class gameSystem
                 // ini_ply_data, and the level is read from a per-job base plus d. It is stored
                 // zero-based and shown +1.
                 a = ini_ply_data[d][1];
-                draw_ptn_sub(app, job_icon_tbl[a], (h + 664), (i + gameSystem.USER_KEY_BUTTON_MAX), gameSystem.KEY_DIR_ANA_ALL, gameSystem.KEY_DIR_ANA_ALL, 0);
+                draw_ptn_sub(app, job_icon_tbl[a], (h + 664), (i + gameSystem.USER_KEY_BUTTON_MAX), 50, 50, 0);
                 draw_kazu_str_sub(app, app.scr_hensu[zoku_lv_idx[a] + d] + 1, 1, (h + 712), (i + 70), 0, 8, 11);
                 drawString_sub(app, "LV",  (h + 564), (i + 70), 8);
                 drawString_sub(app, "NEXT",  (h + 564), (i + 114), 8);
-                draw_kazu_str_sub(app, app.scr_hensu[899 + d] + 1, 1, (h + 564 + KEY_DIR_ALL), (i + 70), 0, 8, 11);
+                draw_kazu_str_sub(app, app.scr_hensu[899 + d] + 1, 1, (h + 564 + 55), (i + 70), 0, 8, 11);
 
                 // A stored value of 998 or more (shown as 999) draws dashes instead of the
                 // two-slot amount read by sint_get at 907 + d * 2.
@@ -356,12 +356,12 @@ public partial class gameSystem
                 a = 0;
                 while (a < 3)
                 {
-                    draw_ptn_sub(app, job_icon_tbl[a], (h + 664 + (a * 68)), (i + gameSystem.USER_KEY_BUTTON_MAX), gameSystem.KEY_DIR_ANA_ALL, gameSystem.KEY_DIR_ANA_ALL, 0);
+                    draw_ptn_sub(app, job_icon_tbl[a], (h + 664 + (a * 68)), (i + gameSystem.USER_KEY_BUTTON_MAX), 50, 50, 0);
                     minus_draw_str(app, (h + 712 + (a * 68)), (i + 70), 2, 0, 8, 11);
                     a++;
                 }
-                drawString_sub(app, "本気度", (h + 564 + gameSystem.KEY_DIR_MOVE), (i + 70), 9);
-                drawString_sub(app, maou_lv_msg[maou_lv_dankai_get(app)], (h + 564 + gameSystem.KEY_DIR_MOVE), (i + 70 + gameSystem.KEY_DIR_11), 9);
+                drawString_sub(app, "本気度", (h + 564 + 49), (i + 70), 9);
+                drawString_sub(app, maou_lv_msg[maou_lv_dankai_get(app)], (h + 564 + 49), (i + 70 + 25), 9);
             }
 
             drawString_sub(app, "HP", (h + 564 + 164), (i + 114), 8);
@@ -370,7 +370,7 @@ public partial class gameSystem
             a = 0;
             while (a < 4)
             {
-                drawString_sub(app, w[a], (h + 564 + (a % 2) * 164), (i + 114 + KEY_DIR_14 + (a / 2) * 28), 8);
+                drawString_sub(app, w[a], (h + 564 + (a % 2) * 164), (i + 114 + 28 + (a / 2) * 28), 8);
                 // Each attribute is the sum of three slots taken from the matching row of v,
                 // capped at 9999. a % 2 picks the column and a / 2 the row of a 2x2 grid.
                 b = app.scr_hensu[v[a, 0] + d] + app.scr_hensu[v[a, 1] + d] + app.scr_hensu[v[a, 2] + d];
@@ -378,7 +378,7 @@ public partial class gameSystem
                 {
                     b = 9999;
                 }
-                draw_kazu_str_sub(app, b, 1, (h + 686 + (a % 2) * 164), (i + 114 + KEY_DIR_14 + (a / 2) * KEY_DIR_14), 0, 8, 11);
+                draw_kazu_str_sub(app, b, 1, (h + 686 + (a % 2) * 164), (i + 114 + 28 + (a / 2) * 28), 0, 8, 11);
                 a++;
             }
             drawString_sub(app, "ATK", (h + 564), (i + 114 + 84), 8);
@@ -404,14 +404,14 @@ public partial class gameSystem
                     && d == 1
                     && app.scr_hensu[2] >= 85
                     && app.scr_hensu[460] != 1
-                    && app.scr_hensu[460] != KEY_DIR_17)
+                    && app.scr_hensu[460] != 31)
                 {
-                    drawString_sub(app, personal_data_idx[a + 1], (h + 564), (i + 254 + (a * KEY_DIR_30)), 8);
+                    drawString_sub(app, personal_data_idx[a + 1], (h + 564), (i + 254 + (a * 44)), 8);
                 }
                 else
                 {
-                    drawString_sub(app, personal_data_idx[a], (h + 564), (i + 254 + (a * KEY_DIR_30)), 8);
-                    drawString_sub(app, get_pname_chg(app, personal_data[d, a]), (h + 630), (i + 254 + (a * KEY_DIR_30)), 8);
+                    drawString_sub(app, personal_data_idx[a], (h + 564), (i + 254 + (a * 44)), 8);
+                    drawString_sub(app, get_pname_chg(app, personal_data[d, a]), (h + 630), (i + 254 + (a * 44)), 8);
                 }
 
                 a++;
@@ -419,24 +419,24 @@ public partial class gameSystem
             drawString_sub(app, "熟練度", (h + 564), (i + 254 + 176), 8);
             draw_ptn(app, 212, (h + 654), (i + 422));
             draw_ptn(app, 213, (h + 654 + 178), (i + 422));
-            stat_gage_draw(app, app.scr_hensu[KEY_DIR_5 + d], 100, (h + 654 + 40), (i + 422 + 8), 4);
+            stat_gage_draw(app, app.scr_hensu[19 + d], 100, (h + 654 + 40), (i + 422 + 8), 4);
             // Mastery tiers: 90 and above is level 3, 60 to 89 is level 2, and anything lower is
             // level 1. For example, 75 is drawn as "75(能力Lv.2)".
-            if (app.scr_hensu[KEY_DIR_5 + d] >= 90)
+            if (app.scr_hensu[19 + d] >= 90)
             {
-                drawString_sub(app, (app.scr_hensu[KEY_DIR_5 + d]) + "(能力Lv.3)", (h + 694 + 68), (i + 430 + KEY_DIR_11), 9);
+                drawString_sub(app, (app.scr_hensu[19 + d]) + "(能力Lv.3)", (h + 694 + 68), (i + 430 + 25), 9);
             }
-            else if (app.scr_hensu[KEY_DIR_5 + d] >= 60)
+            else if (app.scr_hensu[19 + d] >= 60)
             {
-                drawString_sub(app, (app.scr_hensu[KEY_DIR_5 + d]) + "(能力Lv.2)", (h + 694 + 68), (i + 430 + KEY_DIR_11), 9);
+                drawString_sub(app, (app.scr_hensu[19 + d]) + "(能力Lv.2)", (h + 694 + 68), (i + 430 + 25), 9);
             }
             else
             {
-                drawString_sub(app, (app.scr_hensu[KEY_DIR_5 + d]) + "(能力Lv.1)", (h + 694 + 68), (i + 430 + KEY_DIR_11), 9);
+                drawString_sub(app, (app.scr_hensu[19 + d]) + "(能力Lv.1)", (h + 694 + 68), (i + 430 + 25), 9);
             }
         }
         // Restores the font that the rest of the menu expects.
-        setFont(0, gameSystem.KEY_DIR_6);
+        setFont(0, 20);
     }
     
     private void menu_stat_ret(gameSystem.GameLib app)
@@ -460,7 +460,7 @@ public partial class gameSystem
 
         // Otomon mode reuses the item list, so its cursor is saved here and restored in
         // menu_stat_skill_ret. Any other mode clears the list count.
-        if (app.selMnu == KEY_DIR_6 || app.otomon_zukan_flg || app.otomon_haken_flg || app.otomon_otachidai_flg)
+        if (app.selMnu == 20 || app.otomon_zukan_flg || app.otomon_haken_flg || app.otomon_otachidai_flg)
         {
             app.itemIdxKeep = app.itemIdx;
             app.itemIdxStaKeep = app.itemIdxSta;
@@ -484,7 +484,7 @@ public partial class gameSystem
         page_window_touch_init(app);
 
         app.selPos = 0;
-        if (app.selMnu == KEY_DIR_6 || app.otomon_zukan_flg || app.otomon_haken_flg || app.otomon_otachidai_flg)
+        if (app.selMnu == 20 || app.otomon_zukan_flg || app.otomon_haken_flg || app.otomon_otachidai_flg)
         {
             app.have_item_list_max2 = 0;
             // Collects the otomon's skills from parameters 8 to 13 and stops at the first -1, so
@@ -553,13 +553,13 @@ public partial class gameSystem
                 a = get_sc_key_idx((app.joyTrg & 507904));
                 if (app.selGrp != a)
                 {
-                    snd_req_sub(app, KEY_DIR_9, 1);
+                    snd_req_sub(app, 23, 1);
                     app.selGrp = a;
                     app.itemIdx = 0;
                     app.itemIdxSta = 0;
                     if (app.selSys == 0)
                     {
-                        if (app.selMnu != KEY_DIR_6 && !app.otomon_zukan_flg && !app.otomon_haken_flg && !app.otomon_otachidai_flg)
+                        if (app.selMnu != 20 && !app.otomon_zukan_flg && !app.otomon_haken_flg && !app.otomon_otachidai_flg)
                         {
                             // The last group lists type 19 and the one before it type 18. All
                             // other groups list by the attribute bit from use_zoku_tbl.
@@ -623,7 +623,7 @@ public partial class gameSystem
                 a = get_sc_key_idx((app.joyTrg & 534773760)) - 7 + app.itemIdxSta;
                 if (app.itemIdx != a)
                 {
-                    snd_req_sub(app, KEY_DIR_9, 1);
+                    snd_req_sub(app, 23, 1);
                     app.itemIdx = (int)a;
                 }
                 else
@@ -647,7 +647,7 @@ public partial class gameSystem
         }
         if (g == 0)
         {
-            if (app.selMnu == KEY_DIR_6 || app.otomon_zukan_flg || app.otomon_haken_flg || app.otomon_otachidai_flg)
+            if (app.selMnu == 20 || app.otomon_zukan_flg || app.otomon_haken_flg || app.otomon_otachidai_flg)
             {
                 // The selector range is 2 for the group toggle, 1 inside group 1, and otherwise
                 // the skill count.
@@ -658,14 +658,14 @@ public partial class gameSystem
                 {
                     if ((app.joyCnt & 192) != 0)
                     {
-                        snd_req_sub(app, KEY_DIR_9, 1);
+                        snd_req_sub(app, 23, 1);
                         // Left or right toggles between group 0 and group 1, swapping the first
                         // list entry the same way as a tab touch.
                         app.selGrp = (app.selGrp != 0) ? 0 : 1;
                         if (app.selGrp == 1)
                         {
                             app.selOtomo = app.have_item_list2[0];
-                            app.have_item_list2[0] = (short)(app.have_item_list[app.itemIdxKeep] + KEY_ALL_WORK_IDX);
+                            app.have_item_list2[0] = (short)(app.have_item_list[app.itemIdxKeep] + 120);
                         }
                         else if (app.selGrp == 0)
                         {
@@ -677,7 +677,7 @@ public partial class gameSystem
                     {
                         if (app.selGrp != 1)
                         {
-                            snd_req_sub(app, KEY_DIR_9, 1);
+                            snd_req_sub(app, 23, 1);
                             app.itemIdx = 0;
                             app.selPos = 1;
                         }
@@ -712,7 +712,7 @@ public partial class gameSystem
                         {
                             if (e - 1 != (app.itemIdxSta / f))
                             {
-                                snd_req_sub(app, KEY_DIR_10, 1);
+                                snd_req_sub(app, 24, 1);
                                 menu_flick_set(app, (e - 1), app.itemIdxSta, f, 0);
                             }
                             else
@@ -740,7 +740,7 @@ public partial class gameSystem
                             {
                                 if ((app.joyCnt & 1) != 0)
                                 {
-                                    snd_req_sub(app, KEY_DIR_9, 1);
+                                    snd_req_sub(app, 23, 1);
                                     // When the cursor is already at the top edge, up wraps to the
                                     // bottom row of the same column. For example, with 5 skills,
                                     // index 1 goes to 7, then steps back by 2 to 5 and then 3.
@@ -752,7 +752,7 @@ public partial class gameSystem
                                 }
                                 else if ((app.joyCnt & 8) != 0)
                                 {
-                                    snd_req_sub(app, KEY_DIR_9, 1);
+                                    snd_req_sub(app, 23, 1);
                                     // Down at the bottom edge wraps to the top row of the same
                                     // column.
                                     app.itemIdx = (app.itemIdx % 2);
@@ -799,11 +799,11 @@ public partial class gameSystem
                     {
                         if (app.selGrp == (app.use_zoku_max + 1))
                         {
-                            use_skill_list_set(app, b, b, KEY_DIR_5);
+                            use_skill_list_set(app, b, b, 19);
                         }
                         else if (app.selGrp == app.use_zoku_max)
                         {
-                            use_skill_list_set(app, b, b, KEY_DIR_4);
+                            use_skill_list_set(app, b, b, 18);
                         }
                         else
                         {
@@ -819,19 +819,19 @@ public partial class gameSystem
                 {
                     if ((app.joyTrg & 1) != 0)
                     {
-                        snd_req_sub(app, KEY_DIR_9, 1);
+                        snd_req_sub(app, 23, 1);
                         app.selPos = 0;
                     }
                     else if ((app.joyTrg & 8) != 0)
                     {
-                        snd_req_sub(app, KEY_DIR_9, 1);
+                        snd_req_sub(app, 23, 1);
                         app.selPos = 1;
                         app.itemIdx = app.itemIdxSta;
                     }
                 }
                 else if ((app.joyTrg & 9) != 0)
                 {
-                    snd_req_sub(app, KEY_DIR_9, 1);
+                    snd_req_sub(app, 23, 1);
                     app.selPos = 0;
                 }
             }
@@ -880,7 +880,7 @@ public partial class gameSystem
                             {
                                 if (app.have_item_list_max > 0)
                                 {
-                                    snd_req_sub(app, KEY_DIR_9, 1);
+                                    snd_req_sub(app, 23, 1);
                                     app.selPos = 1;
 
                                     app.itemIdx = (app.itemIdxSta + f - 2);
@@ -891,7 +891,7 @@ public partial class gameSystem
                                 }
                                 else if (app.selSys == 0)
                                 {
-                                    snd_req_sub(app, KEY_DIR_9, 1);
+                                    snd_req_sub(app, 23, 1);
                                     app.selPos = 2;
                                 }
                             }
@@ -908,19 +908,19 @@ public partial class gameSystem
                             {
                                 if (app.have_item_list_max > 0)
                                 {
-                                    snd_req_sub(app, KEY_DIR_9, 1);
+                                    snd_req_sub(app, 23, 1);
                                     app.selPos = 1;
                                 }
                                 else if (app.selSys == 0)
                                 {
-                                    snd_req_sub(app, KEY_DIR_9, 1);
+                                    snd_req_sub(app, 23, 1);
                                     app.selPos = 2;
                                 }
                             }
                         }
                         if (show_chr_pre != app.show_chr)
                         {
-                            snd_req_sub(app, KEY_DIR_9, 1);
+                            snd_req_sub(app, 23, 1);
 
                             menu_flick_init(app);
 
@@ -993,7 +993,7 @@ public partial class gameSystem
                     {
                         if (e - 1 != (app.itemIdxSta / f))
                         {
-                            snd_req_sub(app, KEY_DIR_10, 1);
+                            snd_req_sub(app, 24, 1);
                             menu_flick_set(app, (e - 1), app.itemIdxSta, f, 0);
                         }
                         else
@@ -1024,7 +1024,7 @@ public partial class gameSystem
                         {
                             if ((app.joyCnt & 1) != 0)
                             {
-                                snd_req_sub(app, KEY_DIR_9, 1);
+                                snd_req_sub(app, 23, 1);
                                 if (app.selSys == 0)
                                 {
                                     app.selPos = 2;
@@ -1036,7 +1036,7 @@ public partial class gameSystem
                             }
                             else if ((app.joyCnt & 8) != 0)
                             {
-                                snd_req_sub(app, KEY_DIR_9, 1);
+                                snd_req_sub(app, 23, 1);
                                 if (app.have_item_list_max > 0)
                                 {
                                     app.selPos = 0;
@@ -1082,7 +1082,7 @@ public partial class gameSystem
         {
             chr_skill_draw(app, 1);
         }
-        else if (app.selMnu == KEY_DIR_6
+        else if (app.selMnu == 20
             || app.otomon_zukan_flg
             || app.otomon_haken_flg
             || app.otomon_otachidai_flg)
@@ -1099,7 +1099,7 @@ public partial class gameSystem
                 int c = (int)b;
 
                 // Passing -1 draws the party strip without a highlighted member.
-                if (app.selPos != 0 || app.sys_save[KEY_DIR_17] == 0)
+                if (app.selPos != 0 || app.sys_save[31] == 0)
                 {
                     a = -1;
                 }
@@ -1111,7 +1111,7 @@ public partial class gameSystem
     
     private void menu_stat_skill_ret(gameSystem.GameLib app)
     {
-        if (app.selMnu == KEY_DIR_6
+        if (app.selMnu == 20
             || app.otomon_zukan_flg
             || app.otomon_haken_flg
             || app.otomon_otachidai_flg)

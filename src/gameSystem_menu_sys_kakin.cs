@@ -30,12 +30,12 @@ public partial class gameSystem
 		nouryoku_princess = tairetu_idx_get(app,5);
 		flg = 0;
 		if(((app.joyCnt & 1225L) == 0L) && (app.joyTrg & 120259084288L) != 0L){
-			j = get_sc_key_idx(app.joyTrg & 120259084288L) - KEY_DIR_6;
+			j = get_sc_key_idx(app.joyTrg & 120259084288L) - 20;
 			// Touching the option already selected does nothing. The locked third option still
 			// becomes the selection and shows the notice.
 			if(j != app.selOpt){
 				app.selOpt = j;
-				snd_req_sub(app,KEY_DIR_10,1);
+				snd_req_sub(app,24,1);
 				// The third option is locked while tairetu_idx_get(app,5) returns -1.
 				if((app.selOpt == 2) && (nouryoku_princess == -1)){
 					dialog(app,"現在この機能は解放されていません。");
@@ -62,7 +62,7 @@ public partial class gameSystem
 		// touch.
 		if((app.selOptSta == 0) || (flg != 0)){
 			if((app.joyCnt & 128L) != 0L){//UP
-				snd_req_sub(app,KEY_DIR_9,1);
+				snd_req_sub(app,23,1);
 				i = app.selOpt - 1;
 				app.selOpt = i;
 				// Upward wrap goes to the last option: 1 when the third is locked, 2 otherwise.
@@ -92,7 +92,7 @@ public partial class gameSystem
 				}
 			}
 			else if((app.joyCnt & 64L) != 0L){//DOWN
-				snd_req_sub(app,KEY_DIR_9,1);
+				snd_req_sub(app,23,1);
 				i = app.selOpt + 1;
 				app.selOpt = i;
 				// Downward wrap covers two options when locked, three otherwise.
@@ -126,7 +126,7 @@ public partial class gameSystem
 			}
 			else if((app.joyCnt & 1L) != 0L){//RIGHT
 				app.selOptSta = 1;
-				snd_req_sub(app,KEY_DIR_9,1);
+				snd_req_sub(app,23,1);
 				if(app.selOpt == 0){
 					i = leader_num_get(app);
 					// RIGHT puts the formation cursor on the last leader, one slot earlier when
@@ -151,7 +151,7 @@ public partial class gameSystem
 			}
 			else if((app.joyCnt & 8L) != 0L){//LEFT
 				app.selOptSta = 1;
-				snd_req_sub(app,KEY_DIR_9,1);
+				snd_req_sub(app,23,1);
 				if(app.selOpt == 0){
 					app.selPos = 0;
 					sel_ctrl_sub_init(app,2,(int)app.selPos,(int)app.player_max,1,0);
@@ -210,7 +210,7 @@ public partial class gameSystem
 				rgb = 100;
 				col = SYS_KEY_BUTTON_ON;
 				if(i == app.selOpt){
-					if((app.sys_save[KEY_DIR_17] != 0) && (app.selOptSta == 0)){
+					if((app.sys_save[31] != 0) && (app.selOptSta == 0)){
 						rgb = icade_col_par_get();
 						__setColor(app,0xffff00);
 					}
@@ -287,7 +287,7 @@ public partial class gameSystem
 				app.sync_time = 80;
 				app.ply_stat_draw_flg = 2;
 				shared_data.key_spr_not_draw = 1;
-				shared_data.sys_window_flg = shared_data.sys_window_flg | KEY_DIR_18;
+				shared_data.sys_window_flg = shared_data.sys_window_flg | 32;
 				kill_menu();
 			}
 		}
@@ -351,7 +351,7 @@ public partial class gameSystem
 						// In KEY_TRG mode, a touch on the other answer only moves the cursor. In
 						// any other mode it confirms at once.
 						if(touch_mode == KEY_TRG){
-							snd_req_sub(app,KEY_DIR_9,1);
+							snd_req_sub(app,23,1);
 						} else{
 							flg = 1;
 						}
@@ -365,7 +365,7 @@ public partial class gameSystem
 				if((app.selSys == 1) && (app.ttlDsp == 0)){
 				}
 				else if(sub_menu_lock_chk(app,app.selSys) != 0){
-					snd_req_sub(app,KEY_DIR_10,1);
+					snd_req_sub(app,24,1);
 					if(app.genCnt == 0){
 						// Entry 6 has no init. It opens a yes/no question instead.
 						if(app.selSys != 6){
@@ -403,7 +403,7 @@ public partial class gameSystem
 			else if((app.joyCnt & 192L) != 0L){
 				// + binds tighter than &, so the answer toggles between 0 and 1.
 				app.selAsk = app.selAsk + 1 & 1;
-				snd_req_sub(app,KEY_DIR_9,1);
+				snd_req_sub(app,23,1);
 			}
 		}
 		else{
@@ -447,12 +447,12 @@ public partial class gameSystem
 				x = (int)pos_tbl[i*2];
 				y = (int)pos_tbl[i*2 + 1];
 				rgb = 100;
-				if((i == app.selSys) && (app.sys_save[KEY_DIR_17] != 0)){
+				if((i == app.selSys) && (app.sys_save[31] != 0)){
 					rgb = icade_col_par_get();
 				}
 				if(((i == 1) && (app.ttlDsp == 0)) || (sub_menu_lock_chk(app,i) == 0)) {
-					// Disabled entries are scaled to KEY_DIR_ANA_ALL percent brightness.
-					rgb = rgb * KEY_DIR_ANA_ALL / 100;
+					// Disabled entries are scaled to 50 percent brightness.
+					rgb = rgb * 50 / 100;
 				}
 				ofs = 14 + i;
 				if(app.dialogFlg != 0){
@@ -510,7 +510,7 @@ public partial class gameSystem
 					app.sync_time = 80;
 					app.ply_stat_draw_flg = 2;
 					shared_data.key_spr_not_draw = 1;
-					shared_data.sys_window_flg = shared_data.sys_window_flg | KEY_DIR_18;
+					shared_data.sys_window_flg = shared_data.sys_window_flg | 32;
 				}
 				kill_menu();
 			}
@@ -610,7 +610,7 @@ public partial class gameSystem
 
 		// The save-shop character and save setup run only when this system flag is set. Only then
 		// does the shop flag become 2.
-		if(app.sys_save[KEY_DIR_ASTER] != 0)
+		if(app.sys_save[47] != 0)
 		{
 			initKakinShop(app, MODE_INIT_KAKIN_SHOP_OTHER);
 			setupSaveChar(app);
@@ -832,7 +832,7 @@ public partial class gameSystem
 			pos	= new Pos2Int(-screen_ofx, -screen_ofy);
 			sca	= new Pos2Int(screen_width, screen_height);
 			alp	= 0;
-			alp2	= KEY_DIR_ANA_ALL;	//50
+			alp2	= 50;	//50
 			rgbWk	= 0x000000;
 
 			reqImgCtrl(codeFill, pos, sca, alp, rgbWk, 0f, "easeOutExpo");
@@ -944,7 +944,7 @@ public partial class gameSystem
 		// ignored.
 		if((kakin_dat_get(app) < 15000) && isKeyOnLayoutItem(app.joyOldOffTrg, layoutItemButtonKakinPointShop[mode]))
 		{
-			snd_req_sub(app,KEY_DIR_10,1);
+			snd_req_sub(app,24,1);
 			changePhasePointShop(app);
 		}
 	}
@@ -955,7 +955,7 @@ public partial class gameSystem
 		{
 			int		rgb			= 100;
 			int		alp			= 100;
-			int		alp2		= KEY_DIR_ANA_ALL;	//50
+			int		alp2		= 50;	//50
 			int		rgb2		= 0xffffff;
 
 			bool	isActive	= false;
@@ -980,7 +980,7 @@ public partial class gameSystem
 
 	private void setupSaveChar(GameLib app)
 	{
-		image_ptn_set_name_png(app,"set1",KEY_DIR_ALL,st_bup04_ptn,793,17,KEY_ALL_WORK_IDX);
+		image_ptn_set_name_png(app,"set1",55,st_bup04_ptn,793,17,120);
 		changeSaveCharMsg(app);
 		changeSaveCharHyo(app);
 	}
@@ -1007,7 +1007,7 @@ public partial class gameSystem
 
 	private void freeSaveChar(GameLib app)
 	{
-		image_delete(app, KEY_DIR_ALL);
+		image_delete(app, 55);
 	}
 
 	private void drawSaveChar(	GameLib app,
@@ -1030,7 +1030,7 @@ public partial class gameSystem
 		// keyMsg 0 means no touch key. A tap on that key advances the message.
 		if((keyMsg != 0) && ((app.joyTrg & (1L << keyMsg)) != 0L))
 		{
-			snd_req_sub(app, KEY_DIR_10, 1);
+			snd_req_sub(app, 24, 1);
 			changeSaveCharMsg(app);
 		}
 

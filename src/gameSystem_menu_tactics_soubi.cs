@@ -25,7 +25,7 @@ public partial class gameSystem {
 				// There are player_max + 1 rows, because row 0 is the all-members row in front of
 				// the members.
 				sel_ctrl_sub_init( app, 0, app.selSys, app.player_max + 1, 1, 1 );
-				snd_req_sub( app, KEY_DIR_9, 1 );
+				snd_req_sub( app, 23, 1 );
 				selSys_f = 2;
 			}
 			else {
@@ -39,7 +39,7 @@ public partial class gameSystem {
 
 		if( app.selGrp == 0 ) {
 			if( selSys_f != 2 && ( ( app.joyTrg & _KEY_DIR_SELECT ) != 0 || selSys_f == 1 ) ) {
-				snd_req_sub( app, KEY_DIR_10, 1 );
+				snd_req_sub( app, 24, 1 );
 				app.selGrp = 1;
 				tactics_cur_init( app );
 			}
@@ -68,7 +68,7 @@ public partial class gameSystem {
 				app.itemIdx = item_list_ctrl( app, app.itemIdx, app.itemIdxSta, 0, 5, 0 );
 
 				if( ( app.joyTrg & _KEY_DIR_SELECT ) != 0 ) {
-					snd_req_sub( app, KEY_DIR_10, 1 );
+					snd_req_sub( app, 24, 1 );
 					// Row 0 is the all-members row, so the chosen tactic is written for every
 					// member. Otherwise only the member on row selSys - 1 gets it.
 					if( app.selSys == 0 ) {
@@ -127,9 +127,9 @@ public partial class gameSystem {
 		party_stat_draw( app, -1, -1, 1, 0, 0, 1 );
 
 		window_draw( app, 0, 00, 960, 78, 1, 0, 100 );
-		window_draw( app, KEY_DIR_6, 128, 916, 392, KEY_DIR_18, 0, 100 );
-		window_draw( app, KEY_DIR_26, 11, 878, KEY_DIR_MAX, KEY_DIR_2, 0, 100 );
-		window_draw( app, KEY_DIR_12, 140, 266, 370, 8, 0, 100 );
+		window_draw( app, 20, 128, 916, 392, 32, 0, 100 );
+		window_draw( app, 40, 11, 878, 56, 16, 0, 100 );
+		window_draw( app, 26, 140, 266, 370, 8, 0, 100 );
 		window_draw( app, 316, 140, 614, 370, 8, 0, 100 );
 
 		int	cr_col = 100;
@@ -142,7 +142,7 @@ public partial class gameSystem {
 
 			if( i == app.selSys && app.selOptSta != 0 ) {
 				win_col |= 0x4000;
-				if( app.selSys == 0 && app.sys_save[ KEY_DIR_17 ] != 0 ) {
+				if( app.selSys == 0 && app.sys_save[ 31 ] != 0 ) {
 					cr_col = icade_col_par_get();
 				}
 				__setColor( app, 0xffff00 );
@@ -152,7 +152,7 @@ public partial class gameSystem {
 				menu_button_draw( app, 62, 144, 0, 0, ( i != app.selSys || app.selOptSta == 0 ) ? 0 : 1, cr_col, KEY_DIR_6 + i, 0, "一括設定", 0, 0xffffff );
 			}
 			else {
-				draw_win_cur_area( app, KEY_DIR_16, 200 + ( i - 1 ) * 78, 258, 74, win_col, 0, cr_col, KEY_DIR_6 + i );
+				draw_win_cur_area( app, 30, 200 + ( i - 1 ) * 78, 258, 74, win_col, 0, cr_col, KEY_DIR_6 + i );
 			}
 
 			if (i == 0) {
@@ -160,14 +160,14 @@ public partial class gameSystem {
 			}
 			// Row 0 has no member, so it gets no name or tactic line.
 			idx = app.scr_hensu[ 430 + ( i - 1 ) ];
-			drawString_sub_key( app, get_chr_name( app, idx ), KEY_DIR_30, 208 + ( i - 1 ) * 78, 8, KEY_DIR_6 + i );
+			drawString_sub_key( app, get_chr_name( app, idx ), 44, 208 + ( i - 1 ) * 78, 8, KEY_DIR_6 + i );
 
 			if( ( i == app.selSys && app.selOptSta != 0 ) == false ) {
 				__setColor( app, 0x493324 );
 			}
 			// tactics_tbl holds three strings per tactic (name, description, rates), so tactic t's
 			// name is at t * 3. For example, tactic 2 uses entry 6.
-			drawString_sub_key( app, tactics_tbl[ app.scr_hensu[ 1174 + idx ] * 3 ], KEY_DIR_30, 237 + ( i - 1 ) * 78,
+			drawString_sub_key( app, tactics_tbl[ app.scr_hensu[ 1174 + idx ] * 3 ], 44, 237 + ( i - 1 ) * 78,
 				( i == app.selSys && app.selOptSta != 0 ) ? ( 4 ) : 0,
 				KEY_DIR_6 + i
 			);
@@ -175,8 +175,8 @@ public partial class gameSystem {
 
 		__setColor( app, 0xffffff );
 		setHutiColor( app, 0 );
-		drawString_sub( app, "作戦を変更するキャラを選んでください。", 480, KEY_DIR_2, 9 );
-		drawString_sub( app, "行動率　◎：高い　〇：普通　△：低い　×：しない", 480, KEY_DIR_26, 9 );
+		drawString_sub( app, "作戦を変更するキャラを選んでください。", 480, 16, 9 );
+		drawString_sub( app, "行動率　◎：高い　〇：普通　△：低い　×：しない", 480, 40, 9 );
 
 		// This uses the same position, width and row sizes as item_list_draw below, so touch and
 		// drawing line up.
@@ -308,7 +308,7 @@ public partial class gameSystem {
 						// prompt at once. Indices 0 to 4 are slots, and tapping the slot that is
 						// already selected acts as select.
 						if( key_idx >= 5 ) {
-							snd_req_sub( app, KEY_DIR_10, 1 );
+							snd_req_sub( app, 24, 1 );
 							app.selAsk = 1;
 							app.selOdr = 0;
 							app.selEqu = key_idx;
@@ -316,7 +316,7 @@ public partial class gameSystem {
 						}
 						else if( app.selEqu != key_idx ) {
 							app.selEqu = key_idx;
-							snd_req_sub( app, KEY_DIR_9, 1 );
+							snd_req_sub( app, 23, 1 );
 						}
 						else {
 							touch_f = 1;
@@ -360,7 +360,7 @@ public partial class gameSystem {
 							} while( app.scr_hensu[ 1211 + tairetu_narabi_idx_tbl[ app.show_chr ] ] == -1 );
 						}
 						else if( ( app.joyTrg & 1 ) != 0 ) {
-							snd_req_sub( app, KEY_DIR_9, 1 );
+							snd_req_sub( app, 23, 1 );
 							app.selOptSta = 1;
 							app.selEqu = 5;
 							if( app.scr_hensu[ 1211 + tairetu_narabi_idx_tbl[ app.show_chr ] ] >= 5 ) {
@@ -368,7 +368,7 @@ public partial class gameSystem {
 							}
 						}
 						else if( ( app.joyTrg & 8 ) != 0 ) {
-							snd_req_sub( app, KEY_DIR_9, 1 );
+							snd_req_sub( app, 23, 1 );
 							app.selOptSta = 1;
 							app.selEqu = 0;
 							if( app.scr_hensu[ 1211 + tairetu_narabi_idx_tbl[ app.show_chr ] ] >= 5 ) {
@@ -377,7 +377,7 @@ public partial class gameSystem {
 						}
 
 						if( old_show_chr != app.show_chr ) {
-							snd_req_sub( app, KEY_DIR_9, 1 );
+							snd_req_sub( app, 23, 1 );
 							if( app.scr_hensu[ 1211 + tairetu_narabi_idx_tbl[ app.show_chr ] ] >= 5 ) {
 								app.selEqu = 2;
 							}
@@ -389,18 +389,18 @@ public partial class gameSystem {
 						// currency is held. Otherwise a shortage dialog is shown.
 						if( app.selEqu != 4 || app.sys_save[ 135 + app.scr_hensu[ 1211 + tairetu_narabi_idx_tbl[ app.show_chr ] ] ] != 0 ) {
 							if( app.selEqu >= 5 ) {
-								snd_req_sub( app, KEY_DIR_10, 1 );
+								snd_req_sub( app, 24, 1 );
 								app.selAsk = 1;
 								app.selOdr = 0;
 								app.mnuFlg |= 0x80000;
 							}
 							else {
-								snd_req_sub( app, KEY_DIR_10, 1 );
+								snd_req_sub( app, 24, 1 );
 								menu_soubi_sub_init( app );
 							}
 						}
 						else {
-							snd_req_sub( app, KEY_DIR_10, 1 );
+							snd_req_sub( app, 24, 1 );
 							if( kakin_dat_get( app ) >= 200 ) {
 								app.selAsk = 1;
 								app.selOdr = 0;
@@ -430,17 +430,17 @@ public partial class gameSystem {
 						if( key_idx >= 0 ) {
 							key_idx = cur_move_tbl[ app.selEqu, key_idx ];
 							if( key_idx == 7 ) {
-								snd_req_sub( app, KEY_DIR_9, 1 );
+								snd_req_sub( app, 23, 1 );
 								app.selOptSta = 0;
 							}
 							else if( key_idx != -1 ) {
 								app.selEqu = key_idx;
-								snd_req_sub( app, KEY_DIR_9, 1 );
+								snd_req_sub( app, 23, 1 );
 							}
 						}
 					}
 					else if( ( app.joyCnt & ( 8 | 1 ) ) != 0 ) {
-						snd_req_sub( app, KEY_DIR_9, 1 );
+						snd_req_sub( app, 23, 1 );
 						app.selOptSta = 0;
 					}
 				}
@@ -458,7 +458,7 @@ public partial class gameSystem {
 						if( app.selOdr != key_idx ) {
 							app.selOdr = key_idx;
 							if( touch_mode == 0 ) {
-								snd_req_sub( app, KEY_DIR_9, 1 );
+								snd_req_sub( app, 23, 1 );
 							}
 							else {
 								touch_f = 1;
@@ -476,7 +476,7 @@ public partial class gameSystem {
 
 			if( ( app.joyTrg & _KEY_DIR_SELECT ) != 0 || ( app.joyOldOffTrg & _KEY_DIR_SOFT1 ) != 0 || touch_f != 0 ) {
 				if( ( app.joyTrg & _KEY_DIR_SELECT ) != 0 || touch_f != 0 ) {
-					snd_req_sub( app, KEY_DIR_10, 1 );
+					snd_req_sub( app, 24, 1 );
 					if( app.selAsk == 1 ) {
 						if( app.selOdr == 0 ) {
 							app.mnuFlg &= ~( 0x20000 | 0x80000 );
@@ -517,13 +517,13 @@ public partial class gameSystem {
 					}
 				}
 				else if( ( app.joyOldOffTrg & _KEY_DIR_SOFT1 ) != 0 ) {
-					snd_req_sub( app, KEY_DIR_10, 1 );
+					snd_req_sub( app, 24, 1 );
 					app.mnuFlg &= ~( 0x20000 | 0x80000 );
 				}
 				app.cptDrw |= 2;
 			}
 			else if( ( app.joyCnt & ( 128 | 64 ) ) != 0 && app.selAsk == 1 ) {
-				snd_req_sub( app, KEY_DIR_9, 1 );
+				snd_req_sub( app, 23, 1 );
 				// There are only two answers, so up or down toggles between 0 and 1.
 				app.selOdr = ( app.selOdr + 1 ) & 1;
 			}
@@ -546,13 +546,13 @@ public partial class gameSystem {
 		string	msg, title;
 
 		window_draw( app, 0, 0, 960, 78, 1, 0, 100 );
-		window_draw( app, KEY_DIR_30, 10, 872, KEY_SENSOR_INIT, KEY_DIR_2, 0, 100 );
-		window_draw( app, KEY_DIR_26, 100, 880, 420, KEY_DIR_18, 0, 100 );
+		window_draw( app, 44, 10, 872, 54, 16, 0, 100 );
+		window_draw( app, 40, 100, 880, 420, 32, 0, 100 );
 		if( chr < 5 ) {
-			window_draw( app, KEY_DIR_ANA_ALL3, 182, 410, 330, 8, 0, 100 );
+			window_draw( app, 52, 182, 410, 330, 8, 0, 100 );
 			window_draw( app, 496, 182, 410, 330, 8, 0, 100 );
 		}
-		window_draw( app, KEY_DIR_26, 100, 880, 80, 2048, 0, 100 );
+		window_draw( app, 40, 100, 880, 80, 2048, 0, 100 );
 		window_draw( app, 0, 530, 960, 110, 4, 2, 100 );
 
 		// On the locked third slot, the stats are drawn in mode 0 with the currency shown, so the
@@ -623,12 +623,12 @@ public partial class gameSystem {
 				item_idx = app.scr_hensu[ soubi_idx_tbl[i] + chr ];
 				if( item_idx >= 0 ) {
 					if( i == 0 ) {
-						window_draw( app, x + KEY_DIR_SC_UP, y + KEY_DIR_24, KEY_DIR_ANA_ALL, KEY_DIR_ANA_ALL, USER_KEY_BUTTON_MAX, 0, alpha );
-						draw_ptn_sub2( app, get_item_icon( item_idx ), x + KEY_DIR_SC_DN, y + KEY_DIR_26, 70, 70, 0, 100, alpha, 0, 0, 0, 0, 0, 0 );
+						window_draw( app, x + 12, y + 38, 50, 50, USER_KEY_BUTTON_MAX, 0, alpha );
+						draw_ptn_sub2( app, get_item_icon( item_idx ), x + 13, y + 40, 70, 70, 0, 100, alpha, 0, 0, 0, 0, 0, 0 );
 					}
 					else {
-						window_draw( app, x + KEY_DIR_SC_UP, y + KEY_DIR_17, KEY_DIR_ANA_ALL, KEY_DIR_ANA_ALL, USER_KEY_BUTTON_MAX, 0, alpha );
-						draw_ptn_sub2( app, get_item_icon( item_idx ), x + KEY_DIR_SC_DN, y + KEY_DIR_19, 70, 70, 0, 100, alpha, 0, 0, 0, 0, 0, 0 );
+						window_draw( app, x + 12, y + 31, 50, 50, USER_KEY_BUTTON_MAX, 0, alpha );
+						draw_ptn_sub2( app, get_item_icon( item_idx ), x + 13, y + 33, 70, 70, 0, 100, alpha, 0, 0, 0, 0, 0, 0 );
 					}
 
 					// Items 100 to 179 are weapons and index wep_str_tbl at item - 100. Items 180
@@ -637,17 +637,17 @@ public partial class gameSystem {
 					if( item_idx >= 100 && item_idx < 180 ) {
 						add_atk = get_equ_wep_atk( app, chr, 2 );
 						if( add_atk > 0 ) {
-							window_draw( app, x + 249, y + 76, 142, KEY_DIR_7, USER_KEY_BUTTON_MAX, 0, alpha );
+							window_draw( app, x + 249, y + 76, 142, 21, USER_KEY_BUTTON_MAX, 0, alpha );
 						}
 						else {
-							window_draw( app, x + 249, y + 76, 82, KEY_DIR_7, USER_KEY_BUTTON_MAX, 0, alpha );
+							window_draw( app, x + 249, y + 76, 82, 21, USER_KEY_BUTTON_MAX, 0, alpha );
 						}
 
 						if( ( str_flg & 4 ) != 0 ) {
-							wep_name_draw( app, 180 + chr, x + 76, y + KEY_DIR_ANA_ALL3, 1, str_flg );
+							wep_name_draw( app, 180 + chr, x + 76, y + 52, 1, str_flg );
 						}
 						else {
-							wep_name_draw( app, 180 + chr, x + 76, y + KEY_DIR_ANA_ALL3, 0, 0 );
+							wep_name_draw( app, 180 + chr, x + 76, y + 52, 0, 0 );
 						}
 						wep_option_draw( app, x + 58, y + 104, app.scr_hensu[ 1855 + chr ], 0, alpha );
 
@@ -660,41 +660,41 @@ public partial class gameSystem {
 						draw_kazu_str_sub( app, wep_str_tbl[ item_idx - 100 ], 1, x + 249 + 8 + 60, y + 76 + 1, 0, 0, 10 );
 						if( add_atk > 0 ) {
 							drawString_sub( app, "+", x + 249 + 8 + 80, y + 76 + 1, 0 );
-							draw_kazu_str_sub( app, add_atk, 1, x + 249 + 8 + KEY_ALL_WORK_IDX, y + 76 + 1, 0, 0, 10 );
+							draw_kazu_str_sub( app, add_atk, 1, x + 249 + 8 + 120, y + 76 + 1, 0, 0, 10 );
 						}
 					}
 					else if( item_idx >= 180 && item_idx < 228 ) {
-						window_draw( app, x + 306, y + KEY_DIR_24, 82, KEY_DIR_7, USER_KEY_BUTTON_MAX, 0, alpha );
-						drawString_sub( app, item_nam_tbl[ item_idx ], x + 76, y + KEY_DIR_SHARP, str_flg );
+						window_draw( app, x + 306, y + 38, 82, 21, USER_KEY_BUTTON_MAX, 0, alpha );
+						drawString_sub( app, item_nam_tbl[ item_idx ], x + 76, y + 48, str_flg );
 
 						if( shared_data.now_col == 0xffff00 ) {
 							__setColor( app, 0x493324 );
 						}
-						drawString_sub( app, "DEF", x + 306 + 8, y + KEY_DIR_24 + 1, 0 );
-						draw_kazu_str_sub( app, amr_def_tbl[ item_idx - 180 ], 1, x + 306 + 68, y + KEY_DIR_24 + 1, 0, 0, 10 );
+						drawString_sub( app, "DEF", x + 306 + 8, y + 38 + 1, 0 );
+						draw_kazu_str_sub( app, amr_def_tbl[ item_idx - 180 ], 1, x + 306 + 68, y + 38 + 1, 0, 0, 10 );
 					}
 					else {
-						drawString_sub( app, item_nam_tbl[ item_idx ], x + 76, y + KEY_DIR_SHARP, str_flg );
+						drawString_sub( app, item_nam_tbl[ item_idx ], x + 76, y + 48, str_flg );
 					}
 				}
 				else if( i == 0 ) {
-					window_draw( app, x + KEY_DIR_SC_UP, y + KEY_DIR_24, KEY_DIR_ANA_ALL, KEY_DIR_ANA_ALL, USER_KEY_BUTTON_MAX, 0, alpha );
-					draw_ptn_sub2( app, KEY_SENSOR_INIT, x + KEY_DIR_SC_DN, y + KEY_DIR_26, 70, 70, 0, 100, alpha, 0, 0, 0, 0, 0, 0 );
-					drawString_sub( app, "未装備", x + 76, y + KEY_DIR_ANA_ALL3, str_flg );
+					window_draw( app, x + 12, y + 38, 50, 50, USER_KEY_BUTTON_MAX, 0, alpha );
+					draw_ptn_sub2( app, 54, x + 13, y + 40, 70, 70, 0, 100, alpha, 0, 0, 0, 0, 0, 0 );
+					drawString_sub( app, "未装備", x + 76, y + 52, str_flg );
 				}
 				else if( i == 1 ) {
-					window_draw( app, x + KEY_DIR_SC_UP, y + KEY_DIR_17, KEY_DIR_ANA_ALL, KEY_DIR_ANA_ALL, USER_KEY_BUTTON_MAX, 0, alpha );
-					draw_ptn_sub2( app, 59, x + KEY_DIR_SC_DN, y + KEY_DIR_19, 70, 70, 0, 100, alpha, 0, 0, 0, 0, 0, 0 );
-					drawString_sub( app, "未装備", x + 76, y + KEY_DIR_SHARP, str_flg );
+					window_draw( app, x + 12, y + 31, 50, 50, USER_KEY_BUTTON_MAX, 0, alpha );
+					draw_ptn_sub2( app, 59, x + 13, y + 33, 70, 70, 0, 100, alpha, 0, 0, 0, 0, 0, 0 );
+					drawString_sub( app, "未装備", x + 76, y + 48, str_flg );
 				}
 				else {
-					window_draw( app, x + KEY_DIR_SC_UP, y + KEY_DIR_17, KEY_DIR_ANA_ALL, KEY_DIR_ANA_ALL, USER_KEY_BUTTON_MAX, 0, alpha );
+					window_draw( app, x + 12, y + 31, 50, 50, USER_KEY_BUTTON_MAX, 0, alpha );
 					if( i != 4 || app.sys_save[ 135 + chr ] != 0 ) {
-						draw_ptn_sub2( app, 60, x + KEY_DIR_SC_DN, y + KEY_DIR_19, 70, 70, 0, 100, alpha, 0, 0, 0, 0, 0, 0 );
-						drawString_sub( app, "未装備", x + 76, y + KEY_DIR_SHARP, str_flg );
+						draw_ptn_sub2( app, 60, x + 13, y + 33, 70, 70, 0, 100, alpha, 0, 0, 0, 0, 0, 0 );
+						drawString_sub( app, "未装備", x + 76, y + 48, str_flg );
 					}
 					else {
-						draw_ptn_sub2( app, 60, x + KEY_DIR_SC_DN, y + KEY_DIR_19, 70, 70, 0, 100, KEY_DIR_ANA_ALL, 0, 0, 0, 0, 0, 0 );
+						draw_ptn_sub2( app, 60, x + 13, y + 33, 70, 70, 0, 100, 50, 0, 0, 0, 0, 0, 0 );
 					}
 				}
 
@@ -708,11 +708,11 @@ public partial class gameSystem {
 					__setColor( app, 0xffff00 );
 					setHutiColor( app, 0 );
 				}
-				drawString_sub( app, title, x + KEY_DIR_2, y + 9, str_flg );
+				drawString_sub( app, title, x + 16, y + 9, str_flg );
 
 				if( i == 4 && app.sys_save[ 135 + chr ] == 0 ) {
-					draw_ptn_sub2( app, 422, x + 83, y + 10, 100, 100, 0, 100, KEY_DIR_ANA_ALL, 0, 0, 0, 0, 0, 0 );
-					window_draw( app, 552 + ofs, 456 + ofs, 300, KEY_DIR_16, 8, 0, 100 );
+					draw_ptn_sub2( app, 422, x + 83, y + 10, 100, 100, 0, 100, 50, 0, 0, 0, 0, 0, 0 );
+					window_draw( app, 552 + ofs, 456 + ofs, 300, 30, 8, 0, 100 );
 					draw_ptn( app, 293, 594 + ofs, 455 + ofs );
 					__setColor( app, 0xffffff );
 					if( i == app.selEqu && app.selOptSta != 0 ) {
@@ -757,21 +757,21 @@ public partial class gameSystem {
 				// table.
 				if( item_idx >= 0 && item_idx < 362 ) {
 					for( i = 0; i < 2; i++ ) {
-						drawString_sub( app, get_quest_setumei_chg( app, item_setumei_tbl[ ( item_idx << 1 ) + i ] ), 480, KEY_DIR_1 + i * KEY_DIR_12, 9 );
+						drawString_sub( app, get_quest_setumei_chg( app, item_setumei_tbl[ ( item_idx << 1 ) + i ] ), 480, 15 + i * 26, 9 );
 					}
 				}
 				else if( app.selEqu < 5 ) {
 					if( app.selEqu == 4 && app.sys_save[ 135 + chr ] == 0 ) {
-						drawString_sub( app, app.ply_name_tbl[ chr ] + "の３つ目のカード枠を解放できます。", 480, KEY_DIR_1, 9 );
-						drawString_sub( app, "※１度解放すると他のセーブデータでも解放状態となります。", 480, KEY_DIR_27, 9 );
+						drawString_sub( app, app.ply_name_tbl[ chr ] + "の３つ目のカード枠を解放できます。", 480, 15, 9 );
+						drawString_sub( app, "※１度解放すると他のセーブデータでも解放状態となります。", 480, 41, 9 );
 					}
 					else {
-						drawString_sub( app, "何も装備されていません。", 480, KEY_DIR_1, 9 );
+						drawString_sub( app, "何も装備されていません。", 480, 15, 9 );
 					}
 				}
 			}
 
-			soubi_param_draw( app, KEY_DIR_26, 100, chr );
+			soubi_param_draw( app, 40, 100, chr );
 
 			if( ( app.mnuFlg & ( 0x20000 | 0x80000 ) ) != 0 ) {
 				// This full-screen black overlay at about half alpha (0x7f) dims the menu behind
@@ -779,10 +779,10 @@ public partial class gameSystem {
 				fillRectRGB( 0, 0, 960, 640, 0x7f << 24, 0, 1 );
 				if( app.selAsk == 1 ) {
 					if( ( app.mnuFlg & 0x20000 ) != 0 ) {
-						sel_window_draw( app, 5, 220, menu_sel_str_tbl[ KEY_SENSOR_INIT ], menu_sel_ans_str_tbl[ KEY_SENSOR_INIT ], 2, app.selOdr, KEY_DIR_7, 0 );
+						sel_window_draw( app, 5, 220, menu_sel_str_tbl[ 54 ], menu_sel_ans_str_tbl[ 54 ], 2, app.selOdr, KEY_DIR_7, 0 );
 					}
 					else if( app.selEqu == 5 ) {
-						sel_window_draw( app, 5, 220, menu_sel_str_tbl[ KEY_DIR_SC_DN ], menu_sel_ans_str_tbl[ KEY_DIR_SC_DN ], 2, app.selOdr, KEY_DIR_7, 0 );
+						sel_window_draw( app, 5, 220, menu_sel_str_tbl[ 13 ], menu_sel_ans_str_tbl[ 13 ], 2, app.selOdr, KEY_DIR_7, 0 );
 					}
 					else {
 						sel_window_draw( app, 5, 220, menu_sel_str_tbl[ 14 ], menu_sel_ans_str_tbl[ 14 ], 2, app.selOdr, KEY_DIR_7, 0 );
@@ -835,32 +835,32 @@ public partial class gameSystem {
 			else {
 				ofs = draw_win_cur_area( app, x, y, w, hgt, win_flg, 0, alpha, -1 );
 			}
-			window_draw( app, x + KEY_DIR_SC_UP + ofs, y + KEY_DIR_17 + ofs, KEY_DIR_ANA_ALL, KEY_DIR_ANA_ALL, USER_KEY_BUTTON_MAX, 0, alpha );
-			draw_ptn_sub2( app, 60, x + KEY_DIR_SC_DN + ofs, y + KEY_DIR_19 + ofs, 70, 70, 0, 100, 100, 0, 0, 0, 0, 0, 0 );
+			window_draw( app, x + 12 + ofs, y + 31 + ofs, 50, 50, USER_KEY_BUTTON_MAX, 0, alpha );
+			draw_ptn_sub2( app, 60, x + 13 + ofs, y + 33 + ofs, 70, 70, 0, 100, 100, 0, 0, 0, 0, 0, 0 );
 
 			if( item_idx >= 0 ) {
-				drawString_sub_key( app, item_nam_tbl[ item_idx ], x + 76, y + KEY_DIR_SHARP, str_flg, KEY_DIR_2 );
+				drawString_sub_key( app, item_nam_tbl[ item_idx ], x + 76, y + 48, str_flg, KEY_DIR_2 );
 			}
 			else {
-				drawString_sub_key( app, "未装備", x + 76, y + KEY_DIR_SHARP, str_flg, KEY_DIR_2 );
+				drawString_sub_key( app, "未装備", x + 76, y + 48, str_flg, KEY_DIR_2 );
 			}
-			drawString_sub_key( app, title, x + KEY_DIR_2, y + 9, str_flg, KEY_DIR_2 );
+			drawString_sub_key( app, title, x + 16, y + 9, str_flg, KEY_DIR_2 );
 
 			if( app.selOptSta != 0 ) {
 				__setColor( app, 0xffffff );
 				setShadowColor( app, 0 );
 				if( item_idx >= 0 ) {
 					for( i = 0; i < 2; i++ ) {
-						drawString_sub( app, item_setumei_tbl[ ( item_idx << 1 ) + i ], 480, KEY_DIR_1 + i * KEY_DIR_12, 9 );
+						drawString_sub( app, item_setumei_tbl[ ( item_idx << 1 ) + i ], 480, 15 + i * 26, 9 );
 					}
 				}
 				else {
-					drawString_sub( app, "何も装備されていません。", 480, KEY_DIR_1, 9 );
-					drawString_sub( app, "使い魔は『使い魔専用のカード』のみ装備できます。", 480, KEY_DIR_27, 9 );
+					drawString_sub( app, "何も装備されていません。", 480, 15, 9 );
+					drawString_sub( app, "使い魔は『使い魔専用のカード』のみ装備できます。", 480, 41, 9 );
 				}
 			}
 
-			soubi_param_draw( app, KEY_DIR_26, 100, chr );
+			soubi_param_draw( app, 40, 100, chr );
 		}
 	}
 

@@ -84,7 +84,7 @@ public partial class gameSystem
         for (; i < ed; i++)
         {
             if (app.gchr_flg[i] != 0 &&
-                app.gchr_char_type[i] == KEY_DIR_SC_UP)
+                app.gchr_char_type[i] == 12)
             {
                 // Unlike warps, floating characters get no +1 for a partial cell, so their
                 // rectangle starts on the cell boundary.
@@ -142,7 +142,7 @@ public partial class gameSystem
     {
         int sx, sy, size_x, size_y;
         int gcel = 498;
-        int mcel = KEY_DIR_8;
+        int mcel = 22;
         int zoom = app.scr_hensu[371];
 
         int[] vec = new int[2];
@@ -155,7 +155,7 @@ public partial class gameSystem
         int h = 2;
 
         // マップ情報がない・グラフィックがロードされていない場合はここで切る.
-        if (app.map_size_x == 0 || shared_data.all_img[KEY_DIR_MAX] == -1)
+        if (app.map_size_x == 0 || shared_data.all_img[56] == -1)
         {
             return;
         }
@@ -184,7 +184,7 @@ public partial class gameSystem
 
             // Source coordinates and sizes are divided by h, and the same h appears in the 100*h
             // arguments, so both must change together.
-            SprReqSub(shared_data.all_img[(int)KEY_DIR_MAX], map_px + ofx * hneed, map_py + ofy * hneed,
+            SprReqSub(shared_data.all_img[(int)56], map_px + ofx * hneed, map_py + ofy * hneed,
                 (sx * hneed + pxofs / (60 / hneed)) / h,
                 (sy * hneed + pyofs / (60 / hneed)) / h, size_x * hneed / h, size_y * hneed / h,
                 0, 0, 100 * h, 100 * h, 0, -1, 0, 65, 100);
@@ -249,7 +249,7 @@ public partial class gameSystem
                 size_y = (app.scr_max_y - app.scr_min_y) / app.map_cel_size * hneed;
             }
 
-            SprReqSub(shared_data.all_img[(int)KEY_DIR_MAX], map_px, map_py, 
+            SprReqSub(shared_data.all_img[(int)56], map_px, map_py, 
                 (sx * hneed + pxofs / (60 / hneed) + xx) / h,
                 (sy * hneed + pyofs / (60 / hneed) + yy) / h, size_x / h, size_y / h,
                 0, 0, 100 * h, 100 * h, 0, -1, 0, 75, 100);
@@ -679,9 +679,9 @@ public partial class gameSystem
             app.item_show_mode = 3;
         }
         else
-        if (item < KEY_ALL_WORK_IDX)
+        if (item < 120)
         {
-            use_skill_list_set(app, 0, chr, KEY_DIR_5);
+            use_skill_list_set(app, 0, chr, 19);
             i = 1;
             if (app.scr_flg[89] != 0 && app.bcombo_ply_flg2 == false)
                 i++;
@@ -705,9 +705,9 @@ public partial class gameSystem
                 app.selGrp = 0;
             }
 
-            // For characters 5 and up, a semi-auto value at or above KEY_ALL_WORK_IDX moves the
+            // For characters 5 and up, a semi-auto value at or above 120 moves the
             // group to use_zoku_max.
-            if (app.scr_hensu[1153 + chr] >= KEY_ALL_WORK_IDX && chr >= 5)
+            if (app.scr_hensu[1153 + chr] >= 120 && chr >= 5)
             {
                 app.selGrp = app.use_zoku_max;
             }
@@ -774,10 +774,10 @@ public partial class gameSystem
     private int heel_hp_damage_get(GameLib app, int use_chr_mnd, int skl_no, int idx)
     {
         int hp, max;
-        // Column 8 is the base power. The KEY_DIR_SC_UP column is a cap, and -1 there means no
+        // Column 8 is the base power. The 12 column is a cap, and -1 there means no
         // cap.
         int pw = skill_data_tbl[skl_no][8];    // 1=HP/2=MP
-        int pw2 = skill_data_tbl[skl_no][KEY_DIR_SC_UP];   // 固定.
+        int pw2 = skill_data_tbl[skl_no][12];   // 固定.
 
         max = 0;
 
@@ -804,7 +804,7 @@ public partial class gameSystem
                 pw += (pw * soubi_heel_up) / 100;
             }
 
-            if (skill_data_tbl[skl_no][KEY_DIR_SC_UP] != -1)
+            if (skill_data_tbl[skl_no][12] != -1)
             {
                 pw2 = bskill_pw_get(app, chr, skl_no, pw2, 0);
             }
@@ -816,7 +816,7 @@ public partial class gameSystem
 
             pw = bskill_pw_get(app, chr, skl_no, pw, 0);
 
-            if (skill_data_tbl[skl_no][KEY_DIR_SC_UP] != -1)
+            if (skill_data_tbl[skl_no][12] != -1)
             {
                 pw2 = bskill_pw_get(app, chr, skl_no, pw2, 0);
             }
@@ -825,7 +825,7 @@ public partial class gameSystem
         // For example, pw 60 and mnd 150 give 90. The clamp below applies only when a cap exists.
         hp = (pw * use_chr_mnd) / 100;
 
-        if (skill_data_tbl[skl_no][KEY_DIR_SC_UP] != -1)
+        if (skill_data_tbl[skl_no][12] != -1)
         {
             if (hp < max)
                 hp = max;

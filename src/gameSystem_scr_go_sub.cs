@@ -15,7 +15,7 @@ public partial class gameSystem {
 		StringBuilder buf = new StringBuilder();
 		string str;
 		int wait_con = 0, secret_chk = 0;
-		byte[] custom_page = new byte[KEY_DIR_16];
+		byte[] custom_page = new byte[30];
 		
 		int c, d, e, f, g, h, rnd_win;
 		e = 0;
@@ -152,8 +152,8 @@ public partial class gameSystem {
 										// An optional digit after \U sets the depth. It is then
 										// raised by one, so \U with no digit gives 1, which
 										// matters for the label offset at commit.
-										if (j >= KEY_DIR_SHARP && j <= '9') {
-											app.uin_sindo = (short)(j - KEY_DIR_SHARP);
+										if (j >= 48 && j <= '9') {
+											app.uin_sindo = (short)(j - 48);
 											app.scr_msg_idx++;
 										}
 										app.uin_sindo++;
@@ -201,12 +201,12 @@ public partial class gameSystem {
 										app.kaiwa_time = 0;
 										
 										// \T reads three digits and divides them by 10, capped at
-										// KEY_DIR_16; for example, "120" gives 12. The index skips
+										// 30; for example, "120" gives 12. The index skips
 										// the letter and the three digits.
 										app.kaiwa_time_add = (sbyte)int.Parse(sjis_to_unicode(app.scr_data, app.scr_msg_idx + 1, 3));
 										app.kaiwa_time_add = (sbyte)((int)app.kaiwa_time_add / 10);
-										if (app.kaiwa_time_add > KEY_DIR_16) {
-											app.kaiwa_time_add = KEY_DIR_16;
+										if (app.kaiwa_time_add > 30) {
+											app.kaiwa_time_add = 30;
 										}
 										app.scr_msg_idx += 4;
 									} else if (code == 'S') {
@@ -274,7 +274,7 @@ public partial class gameSystem {
 											// The wait count set here is decremented once per
 											// later character, and the fast loop stops while it is
 											// nonzero.
-											app.scr_msg_wait_cnt = KEY_DIR_16;
+											app.scr_msg_wait_cnt = 30;
 											app.scr_msg_wait_mode = 0;
 											app.scr_msg_wait = 1;
 											app.scr_msg_idx++;
@@ -300,7 +300,7 @@ public partial class gameSystem {
 												app.scr_msg_wait_mode = 0;
 												app.scr_msg_wait = 4;
 											}
-										} else if (code >= KEY_DIR_SHARP && code <= '9') {
+										} else if (code >= 48 && code <= '9') {
 											ret_line = 1;
 										}
 
@@ -312,7 +312,7 @@ public partial class gameSystem {
 									// a 0x00 or a 0xFF. The closing marker is consumed but not
 									// kept. str holds the opening marker plus the body, so
 									// position 1 is the code letter.
-									if (sjis_flg == KEY_DIR_23) {
+									if (sjis_flg == 37) {
 										d = 0;
 										e = 0;
 										f = 0;
@@ -343,7 +343,7 @@ public partial class gameSystem {
 												break;
 											}
 											
-											if (code != KEY_DIR_23) {
+											if (code != 37) {
 												buf.Append(str);
 												buf.Append(sjis_to_unicode(app.scr_data, app.scr_msg_idx, 1));
 												str = buf.ToString();
@@ -387,7 +387,7 @@ public partial class gameSystem {
 												// The three variables form a base-3 index. For
 												// example, values 1, 2 and 0 give 1*9 + 2*3 + 0 =
 												// 15.
-												str = tougijyou_emy_grp_name[app.scr_hensu[269] * 3 * 3 + app.scr_hensu[270] * 3 + app.scr_hensu[KEY_DIR_14]];
+												str = tougijyou_emy_grp_name[app.scr_hensu[269] * 3 * 3 + app.scr_hensu[270] * 3 + app.scr_hensu[28]];
 											}
 
 											len = str.Length;
@@ -469,7 +469,7 @@ public partial class gameSystem {
 								app.old_scr_msg_wait = 0;
 
 								// scr_msg receives the raw text or code and a_msg the substituted
-								// text. scr_msg_cnt_max grows by len * KEY_DIR_6 per piece, and
+								// text. scr_msg_cnt_max grows by len * 20 per piece, and
 								// the typewriter counter scr_msg_put_cnt runs up to it.
 								if ((app.top_msg_flg != 2) && (c != 2) && app.scr_msg_line < 3) {
 									buf.Append(app.scr_msg[app.scr_msg_line]);
@@ -478,7 +478,7 @@ public partial class gameSystem {
 									buf.Length = 0;
 
 									app.scr_msg_cnt[app.scr_msg_line] += len;
-									app.scr_msg_cnt_max += len * KEY_DIR_6;
+									app.scr_msg_cnt_max += len * 20;
 								}
 							}
 						}
@@ -506,7 +506,7 @@ public partial class gameSystem {
 			// While an effect runs (low 7 bits 1 to 3) or queued effects exceed the lock, bits 3
 			// and 9 of cptDrw are cleared unless mov_next_flg is set.
 			if ((app.efe_draw_flg & 0x7F) == 2 || (app.efe_draw_flg & 0x7F) == 3 || (app.efe_draw_flg & 0x7F) == 1 || 
-				(shared_data.effect_req_cnt > app.tefe_lock_cnt && app.gamPha != KEY_DIR_MAX)) {
+				(shared_data.effect_req_cnt > app.tefe_lock_cnt && app.gamPha != 56)) {
 				
 				if (!app.mov_next_flg) {
 					app.cptDrw &= ~((0x1 << 9) | (0x1 << 3));
@@ -517,13 +517,13 @@ public partial class gameSystem {
 			if (mode == 0) {
 				app.map_rewrite_flg = 1;
 				
-				if ((app.scr_flg[137] == 0) && (app.scr_hensu[0xFE] == 4 || app.scr_hensu[0xFE] == KEY_DIR_8)) {
+				if ((app.scr_flg[137] == 0) && (app.scr_hensu[0xFE] == 4 || app.scr_hensu[0xFE] == 22)) {
 					if ((app.rireki_disp_flg == 0) && (app.mes_worp_flg == 0) && (app.scr_hensu[0x1B5] == 0) && (app.scr_flg[136] == 0)) {
-						app.sftKeyChg = KEY_DIR_3;
+						app.sftKeyChg = 17;
 						// Double touch drops the rest of the event text: flag 136 becomes 2, and
 						// top messages with a nonzero column 5 get 0x270F and empty text.
 						if (double_touch_chk(-1)) {
-							snd_req_sub(app, KEY_DIR_10, 1);
+							snd_req_sub(app, 24, 1);
 							app.scr_flg[136] = 0x2;
 							app.scr_msg_wait_mode = 0;
 							app.old_scr_msg_wait = 0;
@@ -535,7 +535,7 @@ public partial class gameSystem {
 							
 							next_msg_set(app, 1);
 
-							for (f = 0; f < KEY_DIR_16; f++) {
+							for (f = 0; f < 30; f++) {
 								if (app.top_msg_tbl[f][6] > 2) {
 									app.top_msg_tbl[f][6] = 2;
 								}
@@ -553,13 +553,13 @@ public partial class gameSystem {
 				
 				if (app.scr_flg[0xb1] == 0 && app.scr_flg[0x88] != 0x0002) {
 					f = 0;
-					if (app.rireki_disp_flg == 0 && app.yad_plate_flg == 0 && app.scr_hensu[0x1b6] != 0x0005 && app.scr_hensu[0x1ca] == 0 && app.scr_msg_shop_msg_flg == 0 && app.scr_hensu[0x1b6] != 0x0008 && app.scr_hensu[0x1b6] != 0x0009 && app.scr_hensu[0x1b6] != 0x0004 && app.scr_hensu[0x1b6] != 0x000a && app.scr_hensu[0x1b6] != 0x000b && app.scr_hensu[0x1b6] != KEY_DIR_SC_UP) {
+					if (app.rireki_disp_flg == 0 && app.yad_plate_flg == 0 && app.scr_hensu[0x1b6] != 0x0005 && app.scr_hensu[0x1ca] == 0 && app.scr_msg_shop_msg_flg == 0 && app.scr_hensu[0x1b6] != 0x0008 && app.scr_hensu[0x1b6] != 0x0009 && app.scr_hensu[0x1b6] != 0x0004 && app.scr_hensu[0x1b6] != 0x000a && app.scr_hensu[0x1b6] != 0x000b && app.scr_hensu[0x1b6] != 12) {
 						if (app.scr_hensu[0x1b5] == 0 || (app.scr_hensu[0x1b6] != 0x0000 && app.scr_hensu[0x1b6] != 0x0002)) {
-							app.sftKeyChg2 = KEY_DIR_27;
+							app.sftKeyChg2 = 41;
 							// Opening the history saves genFlg, and for a choice menu saves its
 							// count in uin_cnt_copy before uin_cnt is zeroed.
 							if ((app.joyTrg & 512L) != 0 || hp_history_btn_chk(0x1)) {
-								snd_req_sub(app, KEY_DIR_10, 1);
+								snd_req_sub(app, 24, 1);
 								
 								app.genFlgKeep = app.genFlg;
 								app.itemIdxKeepFlag = true;
@@ -588,7 +588,7 @@ public partial class gameSystem {
 						bool chosen = false;
 						n = 0;
 						if (app.scr_msg_sel_wait == 0) {
-							if ((app.mnuFlg & KEY_DIR_2) != 0) {
+							if ((app.mnuFlg & 16) != 0) {
 								m = SYS_KEY_BUTTON_ON;
 								app.sftKeyChg = 0x3;
 								if ((app.joyTrg & m) != 0) {
@@ -605,18 +605,18 @@ public partial class gameSystem {
 									}
 									chosen = true;
 								}
-							} else if (app.scr_hensu[0xfe] == KEY_DIR_9 || app.scr_hensu[0xfe] == KEY_DIR_10 || app.scr_hensu[0xfe] == KEY_DIR_11 || app.scr_hensu[0xfe] == KEY_DIR_17 || app.scr_hensu[0xfe] == KEY_DIR_18 || app.scr_hensu[0xfe] == KEY_DIR_16 || app.scr_hensu[0xfe] == KEY_DIR_22) {
+							} else if (app.scr_hensu[0xfe] == 23 || app.scr_hensu[0xfe] == 24 || app.scr_hensu[0xfe] == 25 || app.scr_hensu[0xfe] == 31 || app.scr_hensu[0xfe] == 32 || app.scr_hensu[0xfe] == 30 || app.scr_hensu[0xfe] == 36) {
 								m = SYS_KEY_BUTTON_ON;
 								app.sftKeyChg = 0x3;
 								if ((app.joyTrg & m) != 0) {
-									if (app.scr_hensu[0xfe] == KEY_DIR_16) {
+									if (app.scr_hensu[0xfe] == 30) {
 										app.sel_idx = 9;
 									} else {
 										app.sel_idx = 3;
 									}
 									chosen = true;
 								}
-							} else if (app.scr_hensu[0xfe] == 0x4 && app.scr_flg[KEY_DIR_ALL] != 0) {
+							} else if (app.scr_hensu[0xfe] == 0x4 && app.scr_flg[55] != 0) {
 								app.sftKeyChg = 0x3;
 								if ((app.joyTrg & _KEY_DIR_SOFT1) != 0) {
 									app.sel_idx = 9;
@@ -649,9 +649,9 @@ public partial class gameSystem {
 								if (n != 2 && !chosen) {
 									if (app.yad_plate_flg == 0 || app.yad_plate_flg == 1 || app.yad_plate_flg == 0x2) {
 										if (!chosen) {
-											snd_req_sub(app, KEY_DIR_10, 1);
+											snd_req_sub(app, 24, 1);
 										} else {
-											snd_req_sub(app, KEY_DIR_10, 1);
+											snd_req_sub(app, 24, 1);
 										}
 										app.tap_key_select = false;
 										if (n != 0 || (app.joyTrg & _KEY_DIR_SELECT) != 0 || (app.kaiwa_sel_flg != 0 && app.kaiwa_time >= 270)) {
@@ -664,7 +664,7 @@ public partial class gameSystem {
 													goto skip_04j;
 												}
 											}
-											app.scr_msg_sel_wait = KEY_DIR_1;
+											app.scr_msg_sel_wait = 15;
 										}
 										skip_04j:;
 										goto next;
@@ -672,9 +672,9 @@ public partial class gameSystem {
 								}
 								if (chosen || n == 1 || (n == 0 && (app.joyTrg & _KEY_DIR_SELECT) != 0)) {
 									if (!chosen) {
-										snd_req_sub(app, KEY_DIR_10, 1);
+										snd_req_sub(app, 24, 1);
 									} else {
-										snd_req_sub(app, KEY_DIR_10, 1);
+										snd_req_sub(app, 24, 1);
 									}
 								}
 								app.scr_msg_wait_mode = 0;
@@ -705,9 +705,9 @@ public partial class gameSystem {
 								bup_set(app, 0, 3);
 								
 								app.not_flip_cnt = 3;
-								if (app.scr_hensu[0xfe] == KEY_DIR_19) {
+								if (app.scr_hensu[0xfe] == 33) {
 									app.not_flip_cnt = 0;
-								} else if (app.scr_hensu[0xfe] == KEY_DIR_9 || app.scr_hensu[0xfe] == KEY_DIR_10) {
+								} else if (app.scr_hensu[0xfe] == 23 || app.scr_hensu[0xfe] == 24) {
 									app.not_flip_cnt = 4;
 								}
 								
@@ -726,13 +726,13 @@ public partial class gameSystem {
 											// Wraps within uin_cnt/2 entries; for example, uin_cnt
 											// 6 cycles 0, 1, 2.
 											app.sel_idx %= (short)(app.uin_cnt / 2);
-											snd_req_sub(app, KEY_DIR_9, 1);
+											snd_req_sub(app, 23, 1);
 										} else if ((app.joyCnt & 0x1) != 0) {
 											app.sel_idx--;
 											if (app.sel_idx < 0) {
 												app.sel_idx += (short)(app.uin_cnt / 2);
 											}
-											snd_req_sub(app, KEY_DIR_9, 1);
+											snd_req_sub(app, 23, 1);
 										}
 										goto skip_01j;
 									}
@@ -740,13 +740,13 @@ public partial class gameSystem {
 								if ((app.joyCnt & 0x8) != 0) {
 									app.sel_idx++;
 									app.sel_idx %= (short)(app.uin_cnt / 2);
-									snd_req_sub(app, KEY_DIR_9, 1);
+									snd_req_sub(app, 23, 1);
 								} else if ((app.joyCnt & 0x1) != 0) {
 									app.sel_idx--;
 									if (app.sel_idx < 0) {
 										app.sel_idx += (short)(app.uin_cnt / 2);
 									}
-									snd_req_sub(app, KEY_DIR_9, 1);
+									snd_req_sub(app, 23, 1);
 								}
 							}
 						}
@@ -826,7 +826,7 @@ public partial class gameSystem {
 					
 					if (msg_put == 0) {
 						if (app.efe_draw_flg == 0 || (app.efe_draw_flg & 0x80) != 0) {
-							if (shared_data.effect_req_cnt <= app.tefe_lock_cnt || app.gamPha == KEY_DIR_MAX) {
+							if (shared_data.effect_req_cnt <= app.tefe_lock_cnt || app.gamPha == 56) {
 								if ((app.msg_null_flg == 0 && 
 									!app.mov_next_flg && 
 									((app.joyCntPad & _KEY_DIR_SELECT) != 0 || 
@@ -922,7 +922,7 @@ public partial class gameSystem {
 					// range, flg_eve_sys_set_chk must allow index i - 230.
 					if (j == 0 || i < 230 || i >= 400 || flg_eve_sys_set_chk(app, i - 0xE6)) {
 						app.scr_flg[i] = (sbyte)j;
-						if (i == KEY_SENSOR_INIT || i == 0x41) {
+						if (i == 54 || i == 0x41) {
 							scr_flg_set(app, i, j);
 						}
 					}
@@ -933,21 +933,21 @@ public partial class gameSystem {
 						if (app.gchr_muki[app.eve_chr_num] < 0) {
 							app.gchr_muki[app.eve_chr_num] = 3;
 						}
-					} else if (i == KEY_SENSOR_INIT && j == 1 && app.scr_flg[KEY_DIR_23] == 1) {
-						app.scr_flg[KEY_DIR_25] = app.gchr_muki[app.plyIdx];
+					} else if (i == 54 && j == 1 && app.scr_flg[37] == 1) {
+						app.scr_flg[39] = app.gchr_muki[app.plyIdx];
 						world_ride_pos_set(app, 0, 2, app.gchr_muki[app.plyIdx]);
-					} else if (i == 0x3a && j == 1 && app.scr_flg[KEY_DIR_23] == 2) {
-						app.scr_flg[KEY_DIR_26] = app.gchr_muki[app.plyIdx];
+					} else if (i == 0x3a && j == 1 && app.scr_flg[37] == 2) {
+						app.scr_flg[40] = app.gchr_muki[app.plyIdx];
 						world_ride_pos_set(app, 1, 2, app.gchr_muki[app.plyIdx]);
-					} else if (i == 0x41 && j == 1 && app.scr_flg[KEY_DIR_23] == 5) {
-						app.scr_flg[KEY_DIR_17] = app.gchr_muki[app.plyIdx];
+					} else if (i == 0x41 && j == 1 && app.scr_flg[37] == 5) {
+						app.scr_flg[31] = app.gchr_muki[app.plyIdx];
 						world_ride_pos_set(app, 2, 2, app.gchr_muki[app.plyIdx]);
-					} else if (i == KEY_DIR_23 && j == 2 && kakoi_hit_chk(app, 2) > 0) {
+					} else if (i == 37 && j == 2 && kakoi_hit_chk(app, 2) > 0) {
 						app.air_ship_ofy = 0;
 						app.air_ship_addy = 4;
 					}
 					app.scr_idx += 4;
-					if (i != KEY_DIR_22) {
+					if (i != 36) {
 						app.chrMakChk = true;
 					}
 					break;
@@ -1044,7 +1044,7 @@ public partial class gameSystem {
 				case 28:
 					i = get_scr_code(app, app.scr_idx, 2);
 					
-					if (a == KEY_DIR_13) {
+					if (a == 27) {
 						j = get_scr_code(app, app.scr_idx + 2, 1);
 						j = app.scr_flg[j];
 					} else {
@@ -1058,7 +1058,7 @@ public partial class gameSystem {
 				case 0x25:
 					app.joy_wait = 3;
 					
-					i = get_scr_code(app, app.scr_idx, ((a != KEY_DIR_8) ? 1 : 2));
+					i = get_scr_code(app, app.scr_idx, ((a != 22) ? 1 : 2));
 					
 					// A value over 65535 left by opcode 38 in scr_work32 replaces this operand
 					// once and is then cleared.
@@ -1076,7 +1076,7 @@ public partial class gameSystem {
 					break;
 				case 0x15:
 				case 0x20:
-					j = get_scr_code(app, app.scr_idx + 2, ((a != KEY_DIR_7) ? 2 : 1));
+					j = get_scr_code(app, app.scr_idx + 2, ((a != 21) ? 2 : 1));
 					i = get_scr_code(app, app.scr_idx, 2);
 					set_scr_work(app, i, j);
 					app.scr_idx += 4;
@@ -1213,7 +1213,7 @@ public partial class gameSystem {
 				case 0x1E:
 					if (app.ret_cnt < 7) {
 						app.ret_idx[app.ret_cnt++] = app.scr_idx + 2;
-						app.scr_idx = get_scr_code(app, app.scr_idx, ((a != KEY_DIR_15) ? 1 : 2));
+						app.scr_idx = get_scr_code(app, app.scr_idx, ((a != 29) ? 1 : 2));
 					}
 					break;
 				case 0x1F:
@@ -1259,7 +1259,7 @@ public partial class gameSystem {
 						case 0x7:
 							app.scr_hensu[0xfe] = (short)get_byte_code(app, c);
 							if (app.gchr_flg[app.plyIdx] == 0) {
-								if (app.scr_hensu[0xfe] == 0x4 || app.scr_hensu[0xfe] == KEY_DIR_8) {
+								if (app.scr_hensu[0xfe] == 0x4 || app.scr_hensu[0xfe] == 22) {
 									char_make_ctrl(app);
 									in_flg = true;
 								}
@@ -1575,9 +1575,9 @@ public partial class gameSystem {
 					app.scr_flg[3] = (sbyte)k;
 					if (ko == 0 || ko == 2) {
 						if (app.scr_flg[2] != 3 && k != 11) {
-							snd_req_sub(app, KEY_DIR_SC_UP, 3);
+							snd_req_sub(app, 12, 3);
 						} else {
-							snd_req_sub(app, KEY_DIR_10, 1);
+							snd_req_sub(app, 24, 1);
 						}
 						
 						int ev;
@@ -1587,7 +1587,7 @@ public partial class gameSystem {
 						
 						// The chest is marked open only when its offset from tboxIdx is within the
 						// map's item count.
-						if (ev < KEY_DIR_18 && m > 0 && (cur - app.tboxIdx) < m) {
+						if (ev < 32 && m > 0 && (cur - app.tboxIdx) < m) {
 							tbox_open(app, app.scr_hensu[460], ev);
 							
 							Update_Counter(app, 1267, 1);
@@ -1695,7 +1695,7 @@ public partial class gameSystem {
 			
 			
 			// Cleared after every run of script opcodes.
-			app.scr_flg[KEY_DIR_21] = 0;
+			app.scr_flg[35] = 0;
 		}
 		
 		
