@@ -742,8 +742,8 @@ void menu_farm_ctrl(gameSystem.GameLib app){
 							// below.
 							app.scr_flg[720+(int)(app.have_item_list[app.itemIdx])]--;
 							app.scr_hensu[3696+app.selCurPos]=(short)app.have_item_list[app.itemIdx];
-							// The harvest item is offset from the seed. With KEY_DIR_11=25 and
-							// KEY_DIR_19=33, seed 27 yields item 35.
+							// The harvest item is offset from the seed: seed 25 yields item 33, so
+							// seed 27 yields item 35.
 							app.scr_hensu[3702+app.selCurPos]=(short)(33+(app.have_item_list[app.itemIdx]-25));
 				            i=srnd(app)%100;
 				            for(j=0;j<4;j++)

@@ -774,7 +774,7 @@ public partial class gameSystem
     private int heel_hp_damage_get(GameLib app, int use_chr_mnd, int skl_no, int idx)
     {
         int hp, max;
-        // Column 8 is the base power. The 12 column is a cap, and -1 there means no
+        // Column 8 is the base power. Column 12 is a cap, and -1 there means no
         // cap.
         int pw = skill_data_tbl[skl_no][8];    // 1=HP/2=MP
         int pw2 = skill_data_tbl[skl_no][12];   // 固定.
