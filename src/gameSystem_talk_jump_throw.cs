@@ -5,17 +5,18 @@ public partial class gameSystem
 	/// <summary>
 	/// Each row is indexed by direction. Its entries are corner codes (0 top-left, 1 +width, 2
 	/// +height, 3 both) for the leading edge. Callers read index j, so a row shorter than the loop
-	/// count will throw.
+	/// count will throw: the diagonals 4 to 7 (右上, 左上, 左下, 右下) hold three, as mov_hit_chk and
+	/// talk_chk_sub read three for them, the third being the corner the diagonal leads with.
 	/// </summary>
 	private sbyte[][]	move_point_tbl = {
 		new sbyte[]{2, 3},
 		new sbyte[]{0, 1},
 		new sbyte[]{1, 0},
 		new sbyte[]{2, 3},
-		new sbyte[]{0, 2},
-		new sbyte[]{2, 3},
-		new sbyte[]{1, 3},
-		new sbyte[]{1, 2},
+		new sbyte[]{0, 2, 1},
+		new sbyte[]{2, 3, 0},
+		new sbyte[]{1, 3, 2},
+		new sbyte[]{1, 2, 3},
 		new sbyte[]{0, 3},
 		new sbyte[]{0, 2},
 		new sbyte[]{0},

@@ -44,6 +44,19 @@ public class FieldTests
 		}
 	}
 
+	// Up and right on the pad at once: a diagonal step (右上), right and up together.
+	[Fact]
+	public void ThePadWalksTheHeroDiagonally()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.NewGame();
+			run.Do("drag 144 440 210 380 2", "wait 10");
+			Assert.True(HeroX(run) > 300);
+			Assert.True(HeroY(run) < 420);
+		}
+	}
+
 	// The pad-change icon switches to touch mode; then a tap is a destination. A tap on the villager (8,4)
 	// plans the route round the guide standing at (5,5) and starts his talk; a tap on a free cell walks there.
 	[Fact]
