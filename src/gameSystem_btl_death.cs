@@ -729,7 +729,6 @@ else{
 			}
 			else if(app.monster_dat_tbl[idx - app.btl_ply_max][18] != -1)
 			{
-				item_drop_set(app, idx, 2);
 				app.getItemEmyLv[app.get_item_cnt] = (byte)app.btl_emy_lv[(idx - app.btl_ply_max)];
 				app.getItemRareLv[app.get_item_cnt] = 2;
 				app.getItem[app.get_item_cnt++] = (short)app.monster_dat_tbl[idx - app.btl_ply_max][18];

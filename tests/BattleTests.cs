@@ -340,6 +340,28 @@ public class BattleTests
 		}
 	}
 
+	// The rare drop's third tier (column 18) records its item once: with columns 16 and 17 empty, the
+	// first kill (the rare-drop bonus at 100) adds one entry to the drop list.
+	[Fact]
+	public void ARareDropOfTheThirdTierIsRecordedOnce()
+	{
+		using (GameRun run = new GameRun())
+		{
+			ToBattle(run);
+			gameSystem.GameLib app = run.App;
+			for (int e = 0; e < app.btl_chr_max - app.btl_ply_max; e++)
+			{
+				app.monster_dat_tbl[e][16] = app.monster_dat_tbl[e][17] = -1;
+				app.monster_dat_tbl[e][18] = 0;
+			}
+			app.rare_percentage_up = 100;
+			run.Do("wait 10", "tap 25 481", "wait 5");
+			Until(run, () => app.get_item_cnt > 0 || app.btl_end_flg, 3000);
+			Assert.Equal(1, app.get_item_cnt);
+			Assert.Equal(0, (int)app.getItem[0]);
+		}
+	}
+
 	[Fact]
 	public void AutoIsCancelledAtTheHerosNextTurn()
 	{
