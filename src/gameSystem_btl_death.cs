@@ -206,7 +206,8 @@ public partial class gameSystem
 			anim = gobj.GetComponent<Animator>();
 			anim.speed = 1.5f*ply_speed;
 			// 後列が空 (-1) なら後列のキャラはいない: 無しでは cobj_data_obj[-1] で落ちる
-			if(app.scr_hensu[1211+app.btl_chr_area[idx] + 3] != -1)
+			// 後列 (area 3 以上) のキャラが倒れたときは +3 の先が並びの外なので見ない (下の停止と同じ)
+			if(app.btl_chr_area[idx] < 3 && app.scr_hensu[1211+app.btl_chr_area[idx] + 3] != -1)
 			{
 				gobj = GSYS.cobj_data_obj[app.scr_hensu[1211+app.btl_chr_area[idx] + 3]];
 				anim = gobj.GetComponent<Animator>();
