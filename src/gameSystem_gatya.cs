@@ -479,7 +479,9 @@ public partial class gameSystem{
             //  オマケ生成
             temp = 0;
             // Each rank gets gatya_op_num_tbl[rank] bonus attempts. The category weights sum to
-            // 100, so every attempt lands on one of the five categories and adds a bonus.
+            // 100, so every attempt lands on one of the five categories and adds a bonus, unless
+            // earlier attempts have used up that category's ids (rank 0's last two hold only 11
+            // and 17): then the attempt adds nothing.
             for (j = 0; j < gatya_op_num_tbl[rank]; j++)
             {
                 wdat = srnd_i(app, 1, 100);
@@ -487,6 +489,8 @@ public partial class gameSystem{
                 {
                     if (wdat < gatya_rare_tbl[1][rank][i])
                     {
+                        if (omake_tbl_num[i] == 0)
+                            break;
                         k = srnd_i(app, 1, omake_tbl_num[i]);
                         omake[temp, 0] = omake_tbl[i, k];
                         t2 = omake_tbl[i, k];

@@ -313,7 +313,8 @@ public class ShopTests
 
 	// Draws through gatya_play (its test mode: generate only) on a new game's weapon banner (rank 1): the
 	// weapon follows the rarity rolled (rarity r gives weapon 100 + r, named, with an attack value), and every
-	// bonus attempt (2 at rank 1) lands on one of the five bonus categories.
+	// bonus attempt (2 at rank 1) lands on one of the five bonus categories. The first draw and a ticket's
+	// (mode 1, rank 0) make three attempts, whose last may find its category used up: it draws all the same.
 	[Fact]
 	public void AGachaDrawGivesTheWeaponOfItsRarity()
 	{
@@ -336,6 +337,11 @@ public class ShopTests
 				seen[rarity] = true;
 			}
 			Assert.DoesNotContain(false, seen);
+			for (int i = 0; i < 400; i++)
+			{
+				object[] args = { run.App, (byte)1, 0, true };
+				Assert.Equal(100 + (short)play.Invoke(run.host.game, args), run.App.generate_data[0]);
+			}
 		}
 	}
 
