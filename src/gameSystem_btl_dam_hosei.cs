@@ -471,14 +471,16 @@ public partial class gameSystem{
 						int item_id;
 						int id1,id2;
 						// The part is turned into a one-bit mask to compare with column 2. A
-						// result of -1 gives mask 0, which matches no nonzero column value.
-						item_id = otomon_para_get(app,app.scr_hensu[409 + app.scr_hensu[1211 + app.btl_chr_area[use_idx] % 3] - 5],0,0);
+						// result of -1 gives mask 0, which matches no nonzero column value. Only a
+						// companion's slot (5 and up) has a part: 409 - 5 + a character's number
+						// would read past the companion list.
+						item_id = app.scr_hensu[1211 + app.btl_chr_area[use_idx] % 3] >= 5 ? otomon_para_get(app,app.scr_hensu[409 + app.scr_hensu[1211 + app.btl_chr_area[use_idx] % 3] - 5],0,0) : -1;
 						if(item_id != -1)
 							id1 = 1 << item_id;
 						else
 							id1 = 0;
 
-						item_id = otomon_para_get(app,app.scr_hensu[409 + app.scr_hensu[1211 + app.btl_chr_area[use_idx] % 3 + 3] - 5],0,0);
+						item_id = app.scr_hensu[1211 + app.btl_chr_area[use_idx] % 3 + 3] >= 5 ? otomon_para_get(app,app.scr_hensu[409 + app.scr_hensu[1211 + app.btl_chr_area[use_idx] % 3 + 3] - 5],0,0) : -1;
 						if(item_id != -1)
 							id2 = 1 << item_id;
 						else
